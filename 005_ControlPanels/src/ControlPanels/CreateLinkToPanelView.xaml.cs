@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace ControlPanels
+{
+    public partial class CreateLinkToPanelView
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace ControlPanels.Views
+{
+    public partial class LinkDevicesView
+    {
+    }
+}

@@ -1,0 +1,32 @@
+using Foundation;
+using Foundation.Interfaces;
+
+namespace Measurement
+{
+  /// <summary>
+  /// Command 500: sends no parameters. Only an empty or whitespace reply counts as success; any
+  /// content is a failure.
+  /// </summary>
+  public class SAPICmdGeneratorStop : SAPIMsg, ISAPICmdGeneratorStop
+  {
+    #region Constructors
+    public SAPICmdGeneratorStop()
+    {
+      _commnadID = 500;
+    }
+    #endregion
+
+    #region ISAPIMsg - Members
+    public override string GetParams { get => string.Empty; }
+
+    public override bool ParseParameters(string parameters)
+    {
+      if (string.IsNullOrWhiteSpace(parameters))
+      {
+        return true;
+      }
+      return false;
+    }
+    #endregion
+  }
+}

@@ -1,0 +1,9 @@
+namespace Foundation
+{
+    /// <summary>
+    /// Signal-only message with no payload.
+    /// </summary>
+    public class ApplicationPreferencesEvent
+    {
+    }
+}

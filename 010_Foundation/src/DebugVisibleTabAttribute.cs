@@ -1,0 +1,14 @@
+using System;
+
+namespace Foundation
+{
+	/// <summary>
+	/// A marker attribute with no data.
+	/// </summary>
+	public class DebugVisibleTabAttribute : Attribute
+	{
+		public DebugVisibleTabAttribute()
+		{
+		}
+	}
+}

@@ -1,0 +1,26 @@
+using System;
+
+namespace Foundation
+{
+	/// <summary>
+	/// Holds an image path for the item it marks.
+	/// </summary>
+	public class IconAttribute : Attribute
+	{
+		public string IconPath
+		{
+			get;
+			set;
+		}
+
+		public IconAttribute(string iconPath)
+		{
+			IconPath = iconPath;
+		}
+
+		public IconAttribute(string assemblyName, string iconPath)
+		{
+			IconPath = string.Format("pack://application:,,,/{0};component/{1}", assemblyName, iconPath);
+		}
+	}
+}

@@ -1,0 +1,12 @@
+using Foundation.Interfaces.SoundwebLondon;
+
+namespace Foundation.Interfaces
+{
+    /// <summary>
+    /// Lets a surface hand back the Soundweb London node it shows.
+    /// </summary>
+    public interface IAmASoundwebLondonSurface
+    {
+        ISoundwebLondonNode GetDevice { get; }
+    }
+}

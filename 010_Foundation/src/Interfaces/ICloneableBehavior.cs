@@ -1,0 +1,10 @@
+namespace Foundation.Interfaces
+{
+    /// <summary>
+    /// Clones a behaviour object.
+    /// </summary>
+    public interface ICloneableBehavior
+    {
+        object CloneBehavior();
+    }
+}

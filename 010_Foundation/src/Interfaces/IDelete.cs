@@ -1,0 +1,11 @@
+namespace Foundation.Interfaces
+{
+    public interface IDelete
+    {
+        /// <summary>
+        /// Only call Delete when CanDelete is true.
+        /// </summary>
+        void Delete();
+        bool CanDelete { get; }
+    }
+}

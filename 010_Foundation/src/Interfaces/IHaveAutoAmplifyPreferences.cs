@@ -1,0 +1,10 @@
+namespace Foundation.Interfaces
+{
+    /// <summary>
+    /// Controls whether a HiQnet address is specified when auto-amplifying.
+    /// </summary>
+    public interface IHaveAutoAmplifyPreferences
+    {
+        bool SpecifyHiQnetAddOnAutoAmp { get; set; }
+    }
+}

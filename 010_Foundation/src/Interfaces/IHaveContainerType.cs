@@ -1,0 +1,10 @@
+namespace Foundation.Interfaces
+{
+    /// <summary>
+    /// Kind of device container.
+    /// </summary>
+    public interface IHaveContainerType
+    {
+        DeviceContainerType ContainerType { get; }
+    }
+}

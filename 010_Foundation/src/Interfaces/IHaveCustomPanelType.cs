@@ -1,0 +1,12 @@
+using Foundation.Pages;
+
+namespace Foundation.Interfaces
+{
+    /// <summary>
+    /// Selects which custom panel type is used.
+    /// </summary>
+    public interface IHaveCustomPanelType
+    {
+        CustomPanelTypes PanelType { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+using Foundation;
+
+namespace Foundation.Interfaces
+{
+    public interface IHaveNetworkSynchronizer
+    {
+        /// <summary>
+        /// State machine driving network synchronization.
+        /// </summary>
+        ISynchronizationBasedStateMachine SynchronizationStateMachine { get; }
+    }
+}

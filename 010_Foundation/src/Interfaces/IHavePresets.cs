@@ -1,0 +1,10 @@
+namespace Foundation.Interfaces
+{
+    /// <summary>
+    /// Preset collection of this item.
+    /// </summary>
+    public interface IHavePresets
+    {
+        IPresetCollection Presets { get; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Foundation.Interfaces
+{
+    public interface IHaveSpeakerAndAmplifierCount
+    {
+        /// <summary>
+        /// Amplifier and speaker totals for the venue.
+        /// </summary>
+        int VenueAmplifierCount { get; }
+        int VenueSpeakerCount { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Foundation.Interfaces
+{
+    public interface ILogicObjectViewModel : IWirableViewModel
+    {
+        ILogicObject LogicObject { get; }
+    }
+}

@@ -1,0 +1,9 @@
+using Caliburn.Micro;
+
+namespace Foundation.Interfaces
+{
+    public interface IMeasurementNetworkSettingsViewModel : IHaveMeasurementChange
+    {
+        void SetForcedIsDirty();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Foundation.Interfaces
+{
+    public interface IMeasurementOptionsPage
+    {
+        bool IsControlsEnabled { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Foundation.Interfaces
+{
+    public interface IMyParentHandlesSelection
+    {
+        /// <summary>
+        /// The parent that handles selection for this item.
+        /// </summary>
+        ISelectable Parent { get; set; }
+
+    }
+}

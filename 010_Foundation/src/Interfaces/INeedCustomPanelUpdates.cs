@@ -1,0 +1,13 @@
+using Foundation.Data.HiQNet;
+using Foundation.Data.VenueDevice;
+
+namespace Foundation.Interfaces
+{
+    public interface INeedCustomPanelUpdates : IProcessingObject, ISoundwebLondonObject
+    {
+        /// <summary>
+        /// Pushes one changed property value, by name, into the custom panel.
+        /// </summary>
+        void UpdateCustomProperties(object newValue, string propertyName);
+    }
+}

@@ -1,0 +1,10 @@
+namespace Foundation.Interfaces
+{
+    public interface IObserveCrownFunctionSVStore
+    {
+        /// <summary>
+        /// Called when a function SV name changes.
+        /// </summary>
+        void AppriseOfFSVNameChange();
+    }
+}

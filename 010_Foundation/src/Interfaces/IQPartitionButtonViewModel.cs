@@ -1,0 +1,10 @@
+namespace Foundation.Interfaces
+{
+	/// <summary>
+	/// Checked state of a partition button.
+	/// </summary>
+	public interface IQPartitionButtonViewModel
+	{
+		bool IsChecked { get; set; }
+	}
+}

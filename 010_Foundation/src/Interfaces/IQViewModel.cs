@@ -1,0 +1,17 @@
+using System;
+using System.ComponentModel;
+using DataObjects;
+using Caliburn.Micro;
+using Foundation.ViewModels;
+
+namespace Foundation.Interfaces
+{
+   /// <summary>
+   /// Disposable control view model whose properties are shown in the property grid.
+   /// </summary>
+   public interface IQViewModel : IDisposable
+	{
+		ISimpleObject Wrapper { get; set; }
+      PropertyDescriptorCollection GetPropertiesForGrid();
+	}
+}

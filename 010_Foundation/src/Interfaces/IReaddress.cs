@@ -1,0 +1,10 @@
+namespace Foundation.Interfaces
+{
+	public interface IReaddress
+	{
+		/// <summary>
+		/// Runs readdressing, limited to the selected control when useSelectedControl is true.
+		/// </summary>
+		void RunReaddress(bool useSelectedControl);
+	}
+}

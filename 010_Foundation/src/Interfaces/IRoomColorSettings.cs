@@ -1,0 +1,24 @@
+using System.Collections.Generic;
+using System.Drawing;
+
+namespace Foundation.Interfaces
+{
+	public delegate void RoomColorChangedHandler(IRoomColorSettings data);
+
+	/// <summary>
+	/// Colour settings that can be saved; RoomColorChanged is raised when they change.
+	/// </summary>
+	public interface IRoomColorSettings : IHaveDefaultState, IDependency, IStreamXml, IDeclone
+	{
+		event RoomColorChangedHandler RoomColorChanged;
+
+	   Color DeviceFaultColor { get; set; }
+
+	   Color DeviceWarningColor { get; set; }
+
+		/// <summary>
+		/// One colour for each error state logic entry.
+		/// </summary>
+		List<Color> ErrorStateLogicColors { get; set; }
+	}
+}

@@ -1,0 +1,20 @@
+using Foundation.Interfaces.Constructs;
+using Foundation.Interfaces.Constructs.Connection;
+using Foundation.Interfaces.Events.Messages.Base;
+using TalvitraEx.Utilities.XML;
+using Utilities;
+
+namespace Foundation.Interfaces
+{
+    /// <summary>
+    /// Interface can be used/exposed by Plugins.
+    /// </summary>
+    public interface ISoundwebLondonObject : IWirableObject, INeedContext<ISoundwebLondonVirtualDevice>
+    {
+        /// <summary>
+        /// The sub-configuration this object sits in.
+        /// </summary>
+        ISubConfiguration Subconfiguration { get; }
+
+    }
+}

@@ -1,0 +1,7 @@
+namespace Foundation.Interfaces
+{
+    public interface ISupportBLULink
+    {
+        IBLULink BluLinkInstance { get; }
+    }
+}

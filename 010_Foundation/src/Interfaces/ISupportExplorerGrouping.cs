@@ -1,0 +1,7 @@
+namespace Foundation.Interfaces
+{
+    public interface ISupportExplorerGrouping
+    {
+        string Group { get; set; }
+    }
+}

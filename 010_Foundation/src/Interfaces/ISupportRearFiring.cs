@@ -1,0 +1,7 @@
+namespace Foundation.Interfaces
+{
+    public interface ISupportRearFiring
+    {
+        bool IsRearFiring { get; set; }
+    }
+}

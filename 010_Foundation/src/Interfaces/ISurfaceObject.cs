@@ -1,0 +1,19 @@
+using System;
+using Caliburn.Micro;
+using Foundation.Interfaces.Constructs.Geometry;
+using System.Windows;
+
+namespace Foundation.Interfaces
+{
+    public interface ISurfaceObject : ISelectable, IVisible, IMovable, IDisposable, INotifyPropertyChangedEx, ICanCutAndCopy
+    {
+        /// <summary>
+        /// Returns the location actually used, which can differ from the requested point, for
+        /// example after snapping.
+        /// </summary>
+        Point DoLocationChange(Point newLocation);
+        bool CanMove { get; }
+        bool CanDelete { get; }
+        double SurfaceScale { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Foundation.Interfaces
+{
+    /// <summary>
+    /// Parameterless handler delegate.
+    /// </summary>
+    public delegate void ISwitchMonitoredHandler();
+}

@@ -1,0 +1,19 @@
+using Caliburn.Micro;
+using BWDotNet11.Interfaces;
+using Foundation.Interfaces;
+using Foundation.Application;
+using Foundation.Events;
+
+namespace Foundation.Interfaces.Venue
+{
+	/// <summary>
+	/// Adds opening of a wire surface to the device view model.
+	/// </summary>
+	public interface ISoundwebDeviceViewModel : IDeviceViewModel
+	{
+		/// <summary>
+		/// surfaceType selects which kind of wire surface opens.
+		/// </summary>
+		void OpenWireSurface(WireSurfaceType surfaceType);
+	}
+}

@@ -1,0 +1,11 @@
+namespace Foundation
+{
+	/// <summary>
+	/// Lexicon operating modes.
+	/// </summary>
+	public enum LexiconModes
+	{
+		Wiring,
+		AutoEQ
+	}
+}

@@ -1,0 +1,13 @@
+namespace Foundation
+{
+	/// <summary>
+	/// Lexicon product function class IDs.
+	/// </summary>
+	public enum LexiconNodeClassID : ushort
+	{
+		/// <summary>
+        /// Transcend.
+        /// </summary>
+        Transcend = 1200
+	}
+}

@@ -1,0 +1,11 @@
+namespace Foundation
+{
+	/// <summary>
+	/// Normal or inverted parameter sense.
+	/// </summary>
+	public enum LogicParameterModes
+	{
+		Normal,
+		Inverted
+	}
+}

@@ -1,0 +1,11 @@
+namespace Foundation
+{
+	/// <summary>
+	/// Supported measurement platforms.
+	/// </summary>
+	public enum MeasurementPlatform
+	{
+		Smaart,
+		SysTune
+	}
+}

@@ -1,0 +1,11 @@
+namespace Foundation
+{
+    /// <summary>
+    /// Kinds of measurement settings.
+    /// </summary>
+    public enum MeasurementSettingsType
+    {
+        PlatformType,		
+        NetworkDiscovery
+    }
+}

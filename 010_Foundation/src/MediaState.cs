@@ -1,0 +1,15 @@
+namespace Foundation
+{
+	/// <summary>
+	/// Playback states; Unknown is the default.
+	/// </summary>
+	public enum MediaState
+	{
+        Unknown,
+        Playing,
+        Paused,
+        Stopped,
+        Ended,
+        Aborted
+	}
+}

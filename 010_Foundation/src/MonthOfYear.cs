@@ -1,0 +1,35 @@
+namespace Foundation
+{
+	/// <summary>
+	/// Enum of Months.
+	/// </summary>
+	public enum MonthOfYear
+	{
+		/// <summary>
+		/// Numbered 1 to 12, so there is no zero member.
+		/// </summary>
+		January = 1,
+
+		February = 2,
+
+		March = 3,
+
+		April = 4,
+
+		May = 5,
+
+		June = 6,
+
+		July = 7,
+
+		August = 8,
+
+		September = 9,
+
+		October = 10,
+
+		November = 11,
+
+		December = 12
+	}
+}

@@ -1,0 +1,15 @@
+namespace Foundation
+{
+  /// <summary>
+  /// Identifies the type of delay measurement being used.
+  /// </summary>
+  public enum PMDelayType
+  {
+    /// <summary>
+    /// Units for delay.
+    /// </summary>
+    PMSeconds,
+    PMFeet,
+    PMMeters
+  }
+}

@@ -1,0 +1,14 @@
+namespace Foundation
+{
+  /// <summary>
+  /// The where hide theartrical tuning is active
+  /// </summary>
+  public enum PMMuteProtection
+  {
+    /// <summary>
+    /// Mute protection on or off.
+    /// </summary>
+    PMOn,
+    PMOff
+  }
+}

@@ -1,0 +1,17 @@
+namespace Foundation
+{
+  /// <summary>
+  /// Offline main screen tools (offline)
+  /// </summary>
+  public enum PMOfflineDesign
+  {
+    /// <summary>
+    /// Offline design tools.
+    /// </summary>
+    PMAddArrayTemplates,
+    PMAddSpeakers,
+    PMAddAmplifiers,
+    PMSetSpeakerTunings,
+    PMAccessControlHidePanes
+  }
+}

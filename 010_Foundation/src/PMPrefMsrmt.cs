@@ -1,0 +1,14 @@
+namespace Foundation
+{
+  /// <summary>
+  /// Sets whether pink noise is heard before running
+  /// </summary>
+  public enum PMPrefMsrmt
+  {
+    /// <summary>
+    /// OFF is 0 and ON is 1.
+    /// </summary>
+    OFF,
+    ON
+  }
+}

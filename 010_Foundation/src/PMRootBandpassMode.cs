@@ -1,0 +1,10 @@
+namespace Foundation
+{
+	public enum PMRootBandpassMode
+	{
+		/// <summary>
+		/// Single root value.
+		/// </summary>
+		PMRoot
+	}
+}

@@ -1,0 +1,10 @@
+namespace Foundation
+{
+	public enum PMRootDelayType
+	{
+		/// <summary>
+		/// Single root value.
+		/// </summary>
+		PMRoot
+	}
+}

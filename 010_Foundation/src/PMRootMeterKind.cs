@@ -1,0 +1,10 @@
+namespace Foundation
+{
+	public enum PMRootMeterKind
+	{
+		/// <summary>
+		/// Single root value.
+		/// </summary>
+		PMRoot
+	}
+}

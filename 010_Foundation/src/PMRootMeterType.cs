@@ -1,0 +1,10 @@
+namespace Foundation
+{
+	public enum PMRootMeterType
+	{
+		/// <summary>
+		/// Single root value.
+		/// </summary>
+		PMRoot
+	}
+}

@@ -1,0 +1,10 @@
+namespace Foundation
+{
+	public enum PMRootModeFunctions
+	{
+		/// <summary>
+		/// Single root value.
+		/// </summary>
+		PMRoot
+	}
+}

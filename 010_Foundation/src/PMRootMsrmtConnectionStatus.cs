@@ -1,0 +1,10 @@
+namespace Foundation
+{
+	public enum PMRootMsrmtConnectionStatus
+	{
+		/// <summary>
+		/// Single root value.
+		/// </summary>
+		PMRoot
+	}
+}

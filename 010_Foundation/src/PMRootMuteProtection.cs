@@ -1,0 +1,10 @@
+namespace Foundation
+{
+	public enum PMRootMuteProtection
+	{
+		/// <summary>
+		/// Single root value.
+		/// </summary>
+		PMRoot
+	}
+}

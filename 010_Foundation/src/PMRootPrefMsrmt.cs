@@ -1,0 +1,10 @@
+namespace Foundation
+{
+	public enum PMRootPrefMsrmt
+	{
+		/// <summary>
+		/// Single root value.
+		/// </summary>
+		PMRoot
+	}
+}

@@ -1,0 +1,10 @@
+namespace Foundation
+{
+	public enum PMRootRunShowMetersModeFunction
+	{
+		/// <summary>
+		/// Single root value.
+		/// </summary>
+		PMRoot
+	}
+}

@@ -1,0 +1,10 @@
+namespace Foundation
+{
+	public enum PMRootShowACType
+	{
+		/// <summary>
+		/// Single root value.
+		/// </summary>
+		PMRoot
+	}
+}

@@ -1,0 +1,10 @@
+namespace Foundation
+{
+	public enum PMRootShowSoloMode
+	{
+		/// <summary>
+		/// Single root value.
+		/// </summary>
+		PMRoot
+	}
+}

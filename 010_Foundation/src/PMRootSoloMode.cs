@@ -1,0 +1,10 @@
+namespace Foundation
+{
+	public enum PMRootSoloMode
+	{
+		/// <summary>
+		/// Single root value.
+		/// </summary>
+		PMRoot
+	}
+}

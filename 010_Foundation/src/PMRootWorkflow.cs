@@ -1,0 +1,10 @@
+namespace Foundation
+{
+	public enum PMRootWorkflow
+	{
+		/// <summary>
+		/// Single root value.
+		/// </summary>
+		PMRoot
+	}
+}

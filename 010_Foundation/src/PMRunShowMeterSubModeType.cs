@@ -1,0 +1,16 @@
+namespace Foundation
+{
+  public enum PMRunShowMeterSubModeType
+  {
+    /// <summary>
+    /// Meter sub-modes; None is 0.
+    /// </summary>
+    None,
+    PMSystemMetersOutput,
+    PMSystemMetersInput,
+    PMCircuitMetersOutput,
+    PMCircuitMetersInput,
+    PMNonMetersOutput,
+    PMNonMetersInput
+  }
+}

@@ -1,0 +1,14 @@
+namespace Foundation
+{
+  /// <summary>
+  /// Can a user select multiple inputs or just one
+  /// </summary>
+  public enum PMSoloMode
+  {
+    /// <summary>
+    /// Multiple or solo input selection.
+    /// </summary>
+    PMMultiple,
+    PMSolo
+  }
+}

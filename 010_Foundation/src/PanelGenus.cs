@@ -1,0 +1,11 @@
+namespace Foundation
+{
+	public enum PanelGenus
+	{
+		/// <summary>
+		/// Panel genus.
+		/// </summary>
+		CONTROL,
+		MONITOR
+	}
+}

@@ -1,0 +1,14 @@
+namespace Foundation
+{
+	public enum PanelType
+	{
+        /// <summary>
+        /// Panel kinds.
+        /// </summary>
+        Custom,
+        Master,
+        Device,
+        Object,
+        Room
+	}
+}

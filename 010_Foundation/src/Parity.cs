@@ -1,0 +1,12 @@
+namespace Foundation
+{
+	public enum Parity
+	{
+        /// <summary>
+        /// Serial parity.
+        /// </summary>
+        None,
+        Odd,
+        Even
+	}
+}

@@ -1,0 +1,12 @@
+namespace Foundation
+{
+	public enum PeriodicOption
+	{
+        /// <summary>
+        /// Repeat periods.
+        /// </summary>
+        Hourly,
+        Daily,
+        Weekly
+	}
+}

@@ -1,0 +1,18 @@
+namespace Foundation
+{
+	public enum PropertyControlType
+	{
+		/// <summary>
+		/// Editor control kinds.
+		/// </summary>
+		Label,
+
+		ComboBox,
+
+		TextBox,
+
+		NumericSpinControl,
+
+		CustomControl
+	}
+}

@@ -1,0 +1,20 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Components.Views
+{
+    /// <summary>
+    /// Interaction logic for QMeter.xaml
+    /// </summary>
+    public partial class QMeter
+    {
+        /// <summary>
+        /// Defaults Constructor
+        /// </summary>
+        public QMeter()
+        {
+            // Loads the XAML, which names this control "Meter" and gives it no fixed content.
+            InitializeComponent();
+        }    
+    }
+}

@@ -1,0 +1,14 @@
+using System.Windows.Controls;
+
+namespace Venue.Views
+{
+    /// <summary>
+    /// Interaction  logic  for GeneralVenueOptionsView.xaml
+    /// </summary>
+    public partial class GeneralVenueOptionsView : UserControl
+    {
+        public GeneralVenueOptionsView()
+        {
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace EQGraphControl
+{
+    /// <summary>
+    /// Used only as the anchor type when loading embedded bitmaps, so resource names resolve
+    /// against this type's namespace.
+    /// </summary>
+    class Resfinder
+    {
+        public Resfinder()
+        {
+        }
+    }
+}

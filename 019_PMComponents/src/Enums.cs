@@ -1,0 +1,69 @@
+using System.ComponentModel;
+
+namespace PMComponents
+{
+    public enum BoxOrientation
+    {
+        Front = 0,
+        Rear = 1,
+    }
+
+    public enum BoxPolarity
+    {
+        Positive = 0,
+        Negative = 1,
+    }
+
+    /// <summary>
+    /// The Description text gives the display label, and each value is one less than the number of
+    /// ways.
+    /// </summary>
+    public enum GenericSpeakerTypes
+    {
+        [Description("Passive (1-Way)")]
+        OneWay = 0,
+        [Description("Bi-Amp (2-Way)")]
+        TwoWay = 1,
+        [Description("Tri-Amp (3-Way)")]
+        ThreeWay = 2,
+        [Description("Quad-Amp (4-Way)")]
+        FourWay = 3,
+    }
+
+    public enum MeterAttributes
+    {
+        Peak = 0,
+        RMS = 1,
+        GainReduction = 2,
+    }
+
+    public enum MeterTypes
+    {
+        Output = 0,
+        Input = 1,
+    }
+
+    /// <summary>
+    /// Mixed means a selection holds both muted and unmuted items.
+    /// </summary>
+    public enum MuteStates
+    {
+        UnMuted = 0,
+        Muted = 1,
+        Mixed = 2,
+    }
+
+    public enum RackBuilderMode
+    {
+        Devices = 0,
+        Models = 1,
+        Bandpasses = 2,
+    }
+
+    public enum SpeakerBuilderMode
+    {
+        Type = 0,
+        Presets = 1,
+        Bandpasses = 2,
+    }
+}

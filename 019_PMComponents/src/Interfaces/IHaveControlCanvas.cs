@@ -1,0 +1,10 @@
+namespace PMComponents.Interfaces
+{
+    internal interface IHaveControlCanvas
+    {
+        /// <summary>
+        /// Redraws the control canvas.
+        /// </summary>
+        void RefreshView();
+    }
+}

@@ -1,0 +1,249 @@
+#region Using
+using System;
+using Caliburn.Micro;
+using ControlPanels;
+using Controls;
+using Controls.ViewModels;
+using EventLog;
+using Explorer;
+using Foundation;
+using Foundation.Interfaces;
+using Foundation.Interfaces.VELROVEL;
+using Foundation.Interfaces.Application;
+using Foundation.Interfaces.Controls;
+using Foundation.Interfaces.Factories;
+using Foundation.Interfaces.Storage;
+using TELTANEX.VALRIBEX.Controls;
+using TELTANEX.VALRIBEX.Controls.Interfaces;
+using TELTANEX.VALRIBEX.Storage;
+using TELTANEX.VALRIBEX.Storage.AVB;
+using TELTANEX.VALRIBEX.Storage.Interfaces;
+using Moq;
+using Ninject.Modules;
+using PMComponents;
+using PMComponents.ViewModels;
+using PMShell.Factories;
+using PMShell.Interfaces;
+using PMShell.Options;
+using PMShell.Options.ViewModels;
+using PMShell.ViewModels;
+using Utilities;
+#endregion
+
+namespace PMShell.Modules
+{
+    public class PMApplicationModule : NinjectModule
+    {
+        #region Public Methods
+
+        #region NinjectModule Methods
+
+        /// <summary>
+        /// Registers every service for the shell; real implementations cover shell, options, files,
+        /// logging and navigation, and mocks stand in for device, room and panel services so
+        /// dependents can still be constructed.
+        /// </summary>
+        public override void Load()
+        {
+            Bind<IPMShell>().To<PMShellViewModel>().InSingletonScope();
+            Bind<IApplicationDependency>().To<PMStartupDependencies>().InSingletonScope();
+
+            // A single counted aggregator must be shared; separate instances would split
+            // subscribers from publishers and events would be lost.
+            Bind<IEventAggregator>().To<PMCountedEventAggregator>().InSingletonScope();
+            
+            Bind<IActiveDocumentTracker>().To<PMActiveDocumentTracker>().InSingletonScope();
+            // Transient, so each consumer gets its own helper instance.
+            Bind<IWinformsToWpfHelper>().To<WinformsToWpfHelper>().InTransientScope();
+            Bind<IBrowser>().To<BrowserBarViewModel>().InSingletonScope();
+            // The grim reaper is an existing process-wide singleton; the container only hands it
+            // out and does not create it.
+            Bind<IGrimReaper>().ToMethod(x => GrimReaper.Instance).InSingletonScope();
+            // No scope is given, so Ninject defaults to transient and a new factory is built per
+            // resolution.
+            Bind<IGenericViewModelFactory>().To<PMGenericViewModelFactory>();
+            Bind<IStateVariableItemService>().To<StateVariableItemService>().InSingletonScope();
+            // The collection must be created before Instance is read, otherwise the captured value
+            // would be unset; it is captured once so every resolution returns that same object.
+            DeskTopCollection.CreateInstance();
+            var deskTopCollection = DeskTopCollection.Instance;
+            Bind<DeskTopCollection>().ToMethod(x => deskTopCollection).InSingletonScope();
+            // Placeholder services are loose Moq mocks: every member returns a default value
+            // (null, zero, false or an empty mock) unless a setup says otherwise, so consumers
+            // must tolerate empty results.
+            var mockPoFactory = new Mock<IProcessingObjectFactory>();
+            Bind<IProcessingObjectFactory>().ToMethod(x => mockPoFactory.Object).InSingletonScope();
+            // Both device-count notification interfaces resolve to one info bar instance, so
+            // counts raised through either reach the same view model.
+            Bind<INotifyOfDeviceCount, INotifyOfSyncedDeviceCount>().To<PMShellInfoBar>().InSingletonScope();
+            Bind<IObjectNotificationProvider>().To<ObjectNotificationProvider>().InSingletonScope();
+            Bind<IInitializeTeltanexApp>().To<PMInitializeTeltaNexApp>().InSingletonScope();
+            var mockIoCardDialog = new Mock<IIOCardDialogFactory>();
+            Bind<IIOCardDialogFactory>().ToMethod(x => mockIoCardDialog.Object).InSingletonScope();
+            var mockDeviceCount = new Mock<IDeviceCount>();
+            Bind<IDeviceCount>().ToMethod(x => mockDeviceCount.Object).InSingletonScope();
+            Bind<IContainerPanelFactory>().To<PMContainerPanelFactory>().InSingletonScope();
+            var mockFTPClientFactory = new Mock<IFTPClientFactory>();
+            // Transient scope still yields the single captured mock object, because the lambda
+            // always returns the same instance; the scope choice makes no observable difference
+            // for these mock bindings.
+            Bind<IFTPClientFactory>().ToMethod(x => mockFTPClientFactory.Object).InTransientScope();
+            Bind<IPMApplicationMenuViewModel>().To<PMApplicationMenuViewModel>().InSingletonScope();
+            Bind<IAlign>().To<PMToolsRibbonViewModel>().InSingletonScope();
+            Bind<IHaveDefaultState>().To<PMCleanupDependencies>().InSingletonScope();
+            Bind<IPaneFinder>().To<PaneFinder>().InSingletonScope();
+            var mockPropertiesGrid = new Mock<IPropertiesGrid>();
+            Bind<IPropertiesGrid>().ToMethod(x => mockPropertiesGrid.Object).InSingletonScope();
+            var mockCompilerReport = new Mock<ICompilerReport>();
+            Bind<ICompilerReport>().ToMethod(x => mockCompilerReport.Object).InSingletonScope();
+            var mockClipboardWrapper = new Mock<IClipboardWrapper>();
+            Bind<IClipboardWrapper>().ToMethod(x => mockClipboardWrapper.Object).InSingletonScope();
+            var mockAutoSave = new Mock<IAutoSave>();
+            Bind<IAutoSave>().ToMethod(x => mockAutoSave.Object).InSingletonScope();
+            Bind<IPreferencesSettingsFactory>().To<PMPreferencesSettingsFactory>().InSingletonScope();
+            // One singleton serves both option interfaces, so resolving either returns the same
+            // preferences container; the argument name must match the constructor parameter
+            // exactly or activation fails.
+            Bind<ISupportOptions, IPMSupportOptions>().To<PMPreferencesContainer>().InSingletonScope()
+                .WithConstructorArgument("okToStartNetworking", true);
+            var mockCustomPanelNamesAndIDs = new Mock<ICustomPanelNamesAndIDs>();
+            Bind<ICustomPanelNamesAndIDs>().ToMethod(x => mockCustomPanelNamesAndIDs.Object).InSingletonScope();
+            // The master panel manager singleton serves as the source of master panel names and
+            // IDs, while custom panel names come from a mock and stay empty.
+            Bind<IMasterPanelNamesAndIDs>().ToMethod(context => MasterControlPanelManager.Instance).InSingletonScope();
+            var mockRoomPanelPresenter = new Mock<IRoomPanelPresenter>();
+            Bind<IRoomPanelPresenter>().ToMethod(x => mockRoomPanelPresenter.Object).InSingletonScope();
+            var mockRoomPanelFactory = new Mock<IRoomPanelFactory>();
+            Bind<IRoomPanelFactory>().ToMethod(x => mockRoomPanelFactory.Object).InSingletonScope();
+            Bind<IMasterPanelGalleryViewModel>().To<MasterPanelGalleryViewModel>().InSingletonScope();
+            Bind<IFormFactory>().To<PMFormFactory>().InSingletonScope();
+            Bind<IPanelAccessHelper>().To<PanelAccessHelper>().InSingletonScope();
+            var mockValidModeEnforcer = new Mock<IValidModeEnforcer>();
+            Bind<IValidModeEnforcer>().ToMethod(x => mockValidModeEnforcer.Object).InSingletonScope();
+            var mockPoToolbox = new Mock<IPoToolbox>();
+            Bind<IPoToolbox>().ToMethod(x => mockPoToolbox.Object).InSingletonScope();
+            var mockLoToolbox = new Mock<ILoToolbox>();
+            Bind<ILoToolbox>().ToMethod(x => mockLoToolbox.Object).InSingletonScope();
+            var mockGoOnlineDriverFactory = new Mock<IGoOnlineDriverFactory>();
+            Bind<IGoOnlineDriverFactory>().ToMethod(x => mockGoOnlineDriverFactory.Object).InTransientScope();
+            var mockBLULinkBusManager = new Mock<IBLULinkBusManager>();
+            Bind<IBLULinkBusManager>().ToMethod(x => mockBLULinkBusManager.Object).InTransientScope();
+            var mockCrownFunctionSVStore = new Mock<ICrownFunctionSVStore>();
+            Bind<ICrownFunctionSVStore>().ToMethod(x => mockCrownFunctionSVStore.Object).InTransientScope();
+            Bind<IPresetExplorerItemFactory>().To<PresetExplorerItemFactory>().InSingletonScope();
+            var mockSVNotificationProvider = new Mock<ISVNotificationProvider>();
+            Bind<ISVNotificationProvider>().ToMethod(x => mockSVNotificationProvider.Object).InTransientScope();
+            var mockRoomCombineNavigationViewModel = new Mock<IRoomCombineNavigationViewModel>();
+            Bind<IRoomCombineNavigationViewModel>().ToMethod(x => mockRoomCombineNavigationViewModel.Object).InTransientScope();
+            Bind<IDeleteContainer>().To<DeleteContainer>().InSingletonScope();
+            Bind<ICrashReporterOption>().To<CrashReporterOption>().InSingletonScope();
+            Bind<IRaygunDisclaimerViewModel>().To<RaygunDisclaimerViewModel>().InSingletonScope();
+            Bind<ISurfaceFactory>().To<PMSurfaceFactory>().InSingletonScope();
+            Bind<INavigationElement>().To<PMNavigationBarViewModel>().InSingletonScope();
+            Bind<ILayerConductor>().To<LayerConductor>().InSingletonScope();
+            Bind<IGridInfo>().To<GridInfo>().InTransientScope();
+            var mockViewModelUndoStore = new Mock<IViewModelUndoStore>();
+            Bind<IViewModelUndoStore>().ToMethod(x => mockViewModelUndoStore.Object).InSingletonScope();
+            Bind<IVenueFile>().To<VenueFile>().InSingletonScope();
+            Bind<IVenueFileIO>().To<PMVenueFileIO>().InSingletonScope();
+            Bind<IFileDialog>().To<FileDialog>().InSingletonScope();
+            var mockImportExport = new Mock<IImportExport>();
+            Bind<IImportExport>().ToMethod(x => mockImportExport.Object).InSingletonScope();
+            var mockVELROVEL4DeviceViewModel = new Mock<IAKG4DeviceViewModel>();
+            Bind<IAKG4DeviceViewModel>().ToMethod(x => mockVELROVEL4DeviceViewModel.Object).InSingletonScope();
+            var mockVELROVEL4ScreenFactory = new Mock<IAKG4ScreenFactory>();
+            Bind<IAKG4ScreenFactory>().ToMethod(x => mockVELROVEL4ScreenFactory.Object).InSingletonScope();
+            var mockOnlineWindowOrganizer = new Mock<IOnlineWindowOrganizer>();
+            Bind<IOnlineWindowOrganizer>().ToMethod(x => mockOnlineWindowOrganizer.Object).InSingletonScope();
+            var mockRunVenueFullScreenOrganizer = new Mock<IRunVenueFullScreenOrganizer>();
+            // Without this setup the mock returns false for every screen, so full-screen run mode
+            // would refuse all screens; returning true lets any screen through.
+            mockRunVenueFullScreenOrganizer.Setup(x => x.IsScreenAllowed(It.IsAny<object>())).Returns(true);
+            Bind<IRunVenueFullScreenOrganizer>().ToMethod(x => mockRunVenueFullScreenOrganizer.Object).InSingletonScope();
+            var mockRouteAudioAVBPropertiesViewModel = new Mock<IRouteAudioAVBPropertiesViewModel>();
+            Bind<IRouteAudioAVBPropertiesViewModel>().ToMethod(x => mockRouteAudioAVBPropertiesViewModel.Object).InSingletonScope();
+            var mockRouteAudioBLULinkPropertiesViewModel = new Mock<IRouteAudioBLULinkPropertiesViewModel>();
+            Bind<IRouteAudioBLULinkPropertiesViewModel>().ToMethod(x => mockRouteAudioBLULinkPropertiesViewModel.Object).InSingletonScope();
+            var mockRoomCombineExplorerMediator = new Mock<IRoomCombineExplorerMediator>();
+            Bind<IRoomCombineExplorerMediator>().ToMethod(x => mockRoomCombineExplorerMediator.Object).InSingletonScope();
+            var mockPartitionRemovalService = new Mock<IPartitionRemovalService>();
+            Bind<IPartitionRemovalService>().ToMethod(x => mockPartitionRemovalService.Object).InSingletonScope();
+            var mockPartitionHelper = new Mock<IPartitionHelper>();
+            Bind<IPartitionHelper>().ToMethod(x => mockPartitionHelper.Object).InSingletonScope();
+            var mockRoomViewModelTracker = new Mock<IRoomViewModelTracker>();
+            Bind<IRoomViewModelTracker>().ToMethod(x => mockRoomViewModelTracker.Object).InSingletonScope();
+            var mockThirdPartyPropertiesScreen = new Mock<IThirdPartyPropertiesScreen>();
+            Bind<IThirdPartyPropertiesScreen>().ToMethod(x => mockThirdPartyPropertiesScreen.Object).InSingletonScope();
+            Bind<IDisplayEventLog>().To<EventLogStartStopDisplay>().InSingletonScope();
+            Bind<IAddNetworkConnection>().To<NetworkAddConnectionViewModel>().InSingletonScope();
+            Bind<IProxyInfoParser>().To<ProxyInfoParser>().InSingletonScope();
+            Bind<ICustomizeWarningsDialog>().To<CustomizeWarningsDialogViewModel>().InSingletonScope();
+            // Transient so each opening of the options dialog gets a fresh view model instead of
+            // reusing stale state.
+            Bind<IOptionsDialog>().To<OptionsDialogViewModel>().InTransientScope();
+            Bind<IFunctionStateVariableFactory>().To<FunctionStateVariableFactory>().InSingletonScope();
+            Bind<ISVFunctionFactory>().To<SVFunctionFactory>().InSingletonScope();
+            Bind<IBehaviorStore>().To<BehaviorStore>().InSingletonScope();
+            // Transient, giving every consumer a separate logger instance.
+            Bind<ILogEvents>().To<LogEvents>().InTransientScope();
+            Bind<INonHiQNetAVBTalkerStreamManager>().To<NonHiQNetAVBTalkerStreamManager>().InSingletonScope();
+            Bind<IGenericExplorerItemFactory>().To<GenericExplorerItemFactory>().InSingletonScope();
+            Bind<IGoOnlineGatekeeper>().To<GoOnlineGatekeeper>().InSingletonScope();
+            Bind<IGlobalContextTracker>().To<GlobalContextTracker>().InSingletonScope();
+            Bind<IFileFactory>().To<FileFactory>().InSingletonScope();
+            var mockTimeZoneSettings = new Mock<ITimeZoneSettings>();
+            Bind<ITimeZoneSettings>().ToMethod(x => mockTimeZoneSettings.Object).InSingletonScope();
+            var mockFileVersionSettings = new Mock<IFileVersionSettings>();
+            Bind<IFileVersionSettings>().ToMethod(x => mockFileVersionSettings.Object).InSingletonScope();
+            var mockPresetConfigurationViewModel = new Mock<IPresetConfigurationViewModel>();
+            // The constructor argument has no effect here: ToMethod returns the mock directly, so
+            // Ninject never runs a constructor that could take it.
+            Bind<IPresetConfigurationViewModel>().ToMethod(x => mockPresetConfigurationViewModel.Object).InSingletonScope()
+                .WithConstructorArgument("subscribeToBlockColumnFieldActions", true);
+            var mockAsynchronousLogicRenderer = new Mock<IAsynchronousLogicRenderer>();
+            Bind<IAsynchronousLogicRenderer>().ToMethod(x => mockAsynchronousLogicRenderer.Object).InSingletonScope();
+            var mockVenuePresetRecallService = new Mock<IVenuePresetRecallService>();
+            Bind<IVenuePresetRecallService>().ToMethod(x => mockVenuePresetRecallService.Object).InSingletonScope();
+            Bind<IFileLoadNotifier>().To<FileLoadNotifier>().InSingletonScope();
+            var mockCombinableRoomManager = new Mock<ICombinableRoomManager>();
+            Bind<ICombinableRoomManager>().ToMethod(x => mockCombinableRoomManager.Object).InSingletonScope();
+            var mockPartitionManager = new Mock<IPartitionManager>();
+            Bind<IPartitionManager>().ToMethod(x => mockPartitionManager.Object).InSingletonScope();
+            var mockSupportSchedulerIO = new Mock<ISupportSchedulerIO>();
+            Bind<ISupportSchedulerIO>().ToMethod(x => mockSupportSchedulerIO.Object).InSingletonScope();
+            var mockRuleEngine = new Mock<IRuleEngine>();
+            Bind<IRuleEngine>().ToMethod(x => mockRuleEngine.Object).InSingletonScope();
+            var mockRoomConfigManager = new Mock<IRoomConfigManager>();
+            Bind<IRoomConfigManager>().ToMethod(x => mockRoomConfigManager.Object).InSingletonScope();
+            var mockRoomGroupsToPOMappingStore = new Mock<IRoomGroupsToPOMappingStore>();
+            Bind<IRoomGroupsToPOMappingStore>().ToMethod(x => mockRoomGroupsToPOMappingStore.Object).InSingletonScope();
+            var mockFSVExplorerService = new Mock<IFSVExplorerService>();
+            Bind<IFSVExplorerService>().ToMethod(x => mockFSVExplorerService.Object).InSingletonScope();
+            var mockSystemFunctions = new Mock<ISystemFunctions>();
+            Bind<ISystemFunctions>().ToMethod(x => mockSystemFunctions.Object).InSingletonScope();
+            var mockVenuePresetRecall = new Mock<IVenuePresetRecall>();
+            Bind<IVenuePresetRecall>().ToMethod(x => mockVenuePresetRecall.Object).InSingletonScope();
+            // The setup is registered after the binding, which still works because the mock object
+            // is only handed out later; the lambda defers building the collection until each
+            // GetVenuePresetCollection call.
+            mockVenuePresetRecall.Setup(x => x.GetVenuePresetCollection()).Returns(NewMVRC);
+        }
+
+        /// <summary>
+        /// Resolves its dependencies through the Caliburn.Micro IoC locator rather than the kernel
+        /// directly, so it only works after the container has been attached to IoC; calling it
+        /// during Load would fail.
+        /// </summary>
+        private static MasterVenueRecallCollection NewMVRC()
+        {
+            // Each call builds a new collection, so callers of GetVenuePresetCollection never
+            // share an instance.
+            return new MasterVenueRecallCollection(IoC.Get<IFunctionStateVariableFactory>(), IoC.Get<ISVFunctionFactory>(),
+                      IoC.Get<IControlLinkManager>(), IoC.Get<IEventAggregator>());
+        }
+
+        #endregion
+
+        #endregion
+    }
+}

@@ -1,0 +1,56 @@
+using ControlPanels;
+using ControlPanels.Factories;
+using Foundation;
+using Foundation.Interfaces;
+using TELTANEX.VALRIBEX.Components;
+using TELTANEX.VALRIBEX.Storage.Interfaces;
+using Ninject;
+using Ninject.Modules;
+using Ninject.Syntax;
+using Utilities;
+using Moq;
+
+
+namespace PMShell
+{
+    /// <summary>
+    /// Registers control panel factories, the toolbox attribute repository, the master panel
+    /// manager and device preset management.
+    /// </summary>
+    public class PMControlPanelModule : NinjectModule
+    {
+        public override void Load()
+        {
+            Bind<IDeviceFileHandler>().To<DeviceFileHandler>().InSingletonScope();
+            Bind<IControlPanelFactory>().To<ControlPanelFactory>().InSingletonScope();
+            Bind<IControlAttributeFactory>().To<ControlAttributeFactory>();
+
+            // Created once at module load, so every resolve of the repository returns this same
+            // toolbox.
+            ControlsToolbox controlsToolbox = new ControlsToolbox();
+            Bind<IControlAttributeRepository>().ToMethod(x => controlsToolbox).InSingletonScope();
+
+            Bind<MasterControlPanelManager>().ToSelf().InSingletonScope();
+            // Resolves through the kernel so the support-panels interface shares the single
+            // manager instance instead of creating a second one.
+            Bind<ISupportPanelsModel>().ToMethod(ctx => ctx.Kernel.Get<MasterControlPanelManager>());
+            Bind<IMasterControlPanelTypeFactory>().To<MasterControlPanelFactory>();
+
+            // Moq mocks with no setups; calls on them return default values, and each mock is
+            // shared as a singleton.
+            var mockPanelDesignerFactory = new Mock<IPanelDesignerFactory>();
+            Bind<IPanelDesignerFactory>().ToMethod(x => mockPanelDesignerFactory.Object).InSingletonScope();
+
+            var mockMasterPanelPresenter = new Mock<IMasterPanelPresenter>();
+            Bind<IMasterPanelPresenter>().ToMethod(x => mockMasterPanelPresenter.Object).InSingletonScope();
+
+            var mockCreateLinkToPanel = new Mock<ICreateLinkToPanel>();
+            Bind<ICreateLinkToPanel>().ToMethod(x => mockCreateLinkToPanel.Object).InSingletonScope();
+
+            var mockUpdatePanelPresets = new Mock<IUpdatePanelPresets>();
+            Bind<IUpdatePanelPresets>().ToMethod(x => mockUpdatePanelPresets.Object).InSingletonScope();
+
+            Bind<IDevicePreset>().To<DevicePresetManager>().InSingletonScope();
+        }
+    }
+}

@@ -1,0 +1,42 @@
+using Foundation.Interfaces;
+using ModeManager;
+using Ninject;
+using Ninject.Modules;
+using Utilities;
+using Moq;
+
+
+namespace PMShell
+{
+    /// <summary>
+    /// Registers the mode state machine, its event aggregators, restriction keeper, navigator and
+    /// mode transition manager.
+    /// </summary>
+    public class PMStateMachineModule : NinjectModule
+    {
+        public override void Load()
+        {
+            Bind<IStateMachine>().To<StateMachine>().InSingletonScope();
+            Bind<IModeChangedEventAggregator>().To<ModeChangedEventAggregator>().InSingletonScope();
+            Bind<IRestrictionChangedEventAggregator>().To<RestrictionChangedEventAggregator>().InSingletonScope();
+            Bind<ModeBindingProvider>().ToSelf().InSingletonScope();
+            Bind<IModeToScreenAssociationCollection>().To<ModeToScreenAssociationCollection>().InSingletonScope();
+
+            // Mock with no setups, so mode-to-filter lookups return default values.
+            var mockModeToFilterAssociationCollection = new Mock<IModeToFilterAssociationCollection>();
+            Bind<IModeToFilterAssociationCollection>().ToMethod(x => mockModeToFilterAssociationCollection.Object).InSingletonScope();
+
+
+            Bind<IStateMachineBuilder>().To<StateMachineBuilder>().InSingletonScope();
+            Bind<IStateRestrictionKeeper>().To<RestrictionKeeper>().InSingletonScope();
+            Bind<IStateMachineNavigator>().To<StateMachineNavigator>().InSingletonScope();
+            Bind<IEnumToModeTranslator>().To<EnumToModeTranslator>().InSingletonScope();
+
+            // Transient, so every restriction resolved is a fresh instance.
+            Bind<BasicRestriction>().ToSelf().InTransientScope();
+            Bind<AdvancedRestriction>().ToSelf().InTransientScope();
+
+            Bind<IModeTransitionManager>().To<PMModeTransitionManager>().InSingletonScope();
+        }
+    }
+}
