@@ -169,7 +169,6 @@ namespace Caliburn.Micro
             if (!IsInitialized)
             {
                 IsInitialized = initialized = true;
-                OnInitialize();
             }
 
             IsActive = true;
@@ -192,10 +191,6 @@ namespace Caliburn.Micro
             var handler = Deactivated;
             if (handler != null)
                 handler(this, new DeactivationEventArgs { WasClosed = close });
-        }
-
-        protected virtual void OnInitialize()
-        {
         }
 
         protected virtual void OnActivate()

@@ -34,7 +34,10 @@ namespace Caliburn.Micro
                 {
                     Bound.Remove(element);
                     Bound.Add(element, viewModel);
-                    var named = BindingScope.GetNamedElements(element).ToList();
+                    // A container made for a view (View.IsGenerated) has the conventions of the view it holds.
+                    var generated = (bool)element.GetValue(View.IsGeneratedProperty) ? element as ContentControl : null;
+                    var root = generated != null && generated.Content is FrameworkElement ? (FrameworkElement)generated.Content : element;
+                    var named = BindingScope.GetNamedElements(root).ToList();
                     BindProperties(BindActions(named, viewModel), viewModel);
                 }
                 element.DataContext = viewModel;
