@@ -14,7 +14,6 @@ namespace Caliburn.Micro
 
     public class ActivationEventArgs : EventArgs
     {
-        public bool WasInitialized { get; set; }
     }
 
     public class DeactivationEventArgs : EventArgs
@@ -165,18 +164,13 @@ namespace Caliburn.Micro
             if (IsActive)
                 return;
 
-            var initialized = false;
-            if (!IsInitialized)
-            {
-                IsInitialized = initialized = true;
-            }
-
+            IsInitialized = true;
             IsActive = true;
             OnActivate();
 
             var handler = Activated;
             if (handler != null)
-                handler(this, new ActivationEventArgs { WasInitialized = initialized });
+                handler(this, new ActivationEventArgs());
         }
 
         /// <summary>Deactivates an active screen; closing also reaches a screen that was initialized but is inactive.</summary>

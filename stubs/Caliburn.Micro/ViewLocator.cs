@@ -1,6 +1,7 @@
 // Stand-in for Caliburn.Micro (outside library that no package registry serves), written from this program's calls:
 // finding and creating the view of a view model by name (Foo.ViewModels.BarViewModel -> Foo.Views.BarView, or
-// Foo.BarView beside it; with a context, Foo.Views.Bar.<context> first). Each step can be replaced.
+// Foo.BarView beside it; with a context, Foo.Views.Bar.<context> first). The type lookup and the whole location can
+// be replaced.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,7 +25,7 @@ namespace Caliburn.Micro
                 .FirstOrDefault(t => t != null && typeof(UIElement).IsAssignableFrom(t));
         };
 
-        public static Func<Type, DependencyObject, object, UIElement> LocateForModelType = (modelType, displayLocation, context) =>
+        private static UIElement LocateForModelType(Type modelType, DependencyObject displayLocation, object context)
         {
             var viewType = LocateTypeForModelType(modelType, displayLocation, context);
             if (viewType == null)
@@ -33,7 +34,7 @@ namespace Caliburn.Micro
                 return new TextBlock { Text = string.Format("Cannot find view for {0}.", modelType) };
             }
             return GetOrCreateViewType(viewType);
-        };
+        }
 
         /// <summary>Reuses the view the model already has for the context when nothing holds it now.</summary>
         public static Func<object, DependencyObject, object, UIElement> LocateForModel = (model, displayLocation, context) =>
@@ -48,15 +49,15 @@ namespace Caliburn.Micro
             return LocateForModelType(model.GetType(), displayLocation, context);
         };
 
-        public static Func<Type, UIElement> GetOrCreateViewType = viewType =>
+        private static UIElement GetOrCreateViewType(Type viewType)
         {
             var view = (UIElement)Activator.CreateInstance(viewType);
             InitializeComponent(view);
             return view;
-        };
+        }
 
         /// <summary>Loads the XAML of a view whose constructor does not (its generated code loads it once only).</summary>
-        public static void InitializeComponent(object element)
+        private static void InitializeComponent(object element)
         {
             var method = element.GetType().GetMethod("InitializeComponent", BindingFlags.Public | BindingFlags.Instance, null, Type.EmptyTypes, null);
             if (method != null)
