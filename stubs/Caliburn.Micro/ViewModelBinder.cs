@@ -126,33 +126,46 @@ namespace Caliburn.Micro
             }
         }
 
-        /// <summary>Closes a window (with a dialog result when it is modal) or a popup that holds the view.</summary>
+        /// <summary>
+        /// Closes a view through its Close method (a window, with the dialog result when it is shown as a dialog) or its
+        /// IsOpen property (a popup); a view without either is closed through a popup or a generated container holding it.
+        /// </summary>
         private static bool CloseView(object view, bool? dialogResult)
         {
             var element = view as FrameworkElement;
-            var window = view as Window ?? (element != null ? element.Parent as Window : null);
-            if (window != null)
+            var holder = element != null ? element.Parent as FrameworkElement : null;
+            if (!Closes(view, dialogResult))
+                return holder != null && (holder is Popup || (bool)holder.GetValue(View.IsGeneratedProperty)) && Closes(holder, dialogResult);
+            return true;
+        }
+
+        private static bool Closes(object view, bool? dialogResult)
+        {
+            var type = view.GetType();
+            var close = type.GetMethod("Close", Type.EmptyTypes);
+            if (close != null)
             {
-                if (dialogResult != null)
+                var result = type.GetProperty("DialogResult");
+                if (dialogResult != null && result != null)
                 {
                     try
                     {
-                        window.DialogResult = dialogResult;
+                        result.SetValue(view, dialogResult, null);
                         return true;
                     }
-                    catch (InvalidOperationException)
+                    catch (TargetInvocationException)
                     {
                         // not shown as a dialog
                     }
                 }
-                window.Close();
+                close.Invoke(view, null);
                 return true;
             }
 
-            var popup = element != null ? element.Parent as Popup : null;
-            if (popup == null)
+            var isOpen = type.GetProperty("IsOpen");
+            if (isOpen == null || isOpen.PropertyType != typeof(bool) || !isOpen.CanWrite)
                 return false;
-            popup.IsOpen = false;
+            isOpen.SetValue(view, false, null);
             return true;
         }
 
