@@ -8,6 +8,7 @@ using System.Collections.Specialized;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
 using Infragistics.Windows.Controls.Events;
@@ -32,14 +33,23 @@ namespace Infragistics.Windows.DockManager
     /// <summary>Builds the code-made templates that show a pane collection.</summary>
     internal static class PaneTemplates
     {
+        /// <summary>The panes of the collection at the path, sharing the space side by side or one above the other.</summary>
         public static ControlTemplate ItemsOf(Type owner, string path, Orientation orientation)
         {
-            var panel = new FrameworkElementFactory(typeof(StackPanel));
-            panel.SetValue(StackPanel.OrientationProperty, orientation);
+            return new ControlTemplate(owner) { VisualTree = Items(path, orientation, true) };
+        }
+
+        public static FrameworkElementFactory Items(string path, Orientation orientation, bool share)
+        {
+            var panel = new FrameworkElementFactory(share ? typeof(UniformGrid) : typeof(StackPanel));
+            if(share)
+                panel.SetValue(orientation == Orientation.Horizontal ? UniformGrid.RowsProperty : UniformGrid.ColumnsProperty, 1);
+            else
+                panel.SetValue(StackPanel.OrientationProperty, orientation);
             var items = new FrameworkElementFactory(typeof(ItemsControl));
             items.SetBinding(ItemsControl.ItemsSourceProperty, new Binding(path) { RelativeSource = RelativeSource.TemplatedParent });
             items.SetValue(ItemsControl.ItemsPanelProperty, new ItemsPanelTemplate(panel));
-            return new ControlTemplate(owner) { VisualTree = items };
+            return items;
         }
 
         /// <summary>Keeps the elements of a collection as logical children of its owner.</summary>
@@ -80,9 +90,9 @@ namespace Infragistics.Windows.DockManager
             var layout = new FrameworkElementFactory(typeof(DockPanel));
             foreach(var dock in new[] { Dock.Left, Dock.Top, Dock.Right, Dock.Bottom })
             {
-                var side = new FrameworkElementFactory(typeof(ItemsControl));
+                var across = dock == Dock.Left || dock == Dock.Right ? Orientation.Horizontal : Orientation.Vertical;
+                var side = PaneTemplates.Items("DockedPanes[" + dock + "]", across, false);
                 side.SetValue(DockPanel.DockProperty, dock);
-                side.SetBinding(ItemsControl.ItemsSourceProperty, new Binding("DockedPanes[" + dock + "]") { RelativeSource = RelativeSource.TemplatedParent });
                 layout.AppendChild(side);
             }
             var content = new FrameworkElementFactory(typeof(ContentPresenter));
