@@ -1,5 +1,4 @@
 using System.IO;
-using Foundation;
 using Storage.Database.PresetsDatabaseDataSetTableAdapters;
 using System.Linq;
 using System.Windows.Forms;

@@ -1,0 +1,108 @@
+using System;
+using System.IO;
+using System.Linq;
+using NUnit.Framework;
+using Storage.Database;
+using Storage.Database.PresetsDatabaseDataSetTableAdapters;
+
+namespace PMShell.Tests
+{
+   [TestFixture]
+   public class TeltanexTests
+   {
+      private string _dir;
+
+      [SetUp]
+      public void SetUp()
+      {
+         _dir = Path.Combine(Path.GetTempPath(), "teltanex-" + Guid.NewGuid().ToString("N"));
+         Directory.CreateDirectory(_dir);
+         string schema = Path.Combine(TestContext.CurrentContext.TestDirectory, "Database", "PresetsDatabase.sql");
+         File.Copy(schema, Path.Combine(_dir, "Presets.sql"));
+      }
+
+      [TearDown]
+      public void TearDown()
+      {
+         Directory.Delete(_dir, true);
+      }
+
+      private string ConnectionString
+      {
+         // The program names its database with Windows separators; the stand-in makes them local.
+         get { return "Data Source=" + _dir + "\\Presets.sdf"; }
+      }
+
+      [Test]
+      public void PresetDatabase_StoresAndReadsPresetValuesAndBlocks()
+      {
+         var ds = new PresetsDatabaseDataSet();
+         using (var presets = new PresetsDrivePackTableAdapter())
+         using (var values = new SVValues_VTXTableAdapter())
+         using (var blocks = new BlocksTableAdapter())
+         {
+            presets.Connection.ConnectionString = ConnectionString;
+            values.Connection.ConnectionString = ConnectionString;
+            blocks.Connection.ConnectionString = ConnectionString;
+            ds.PresetsDrivePack.AddPresetsDrivePackRow(3, 101, 202, 1, 2, 0, 4, 42, "DPDA", 0);
+            ds.SVValues_VTX.AddSVValues_VTXRow(3, 7, "-6.5", 0);
+            ds.SVValues_VTX.AddSVValues_VTXRow(3, 8, null, 1);
+            ds.Blocks.AddBlocksRow(0, 5, new byte[] { 1, 2, 3 });
+            presets.Update(ds.PresetsDrivePack);
+            values.Update(ds.SVValues_VTX);
+            blocks.Update(ds.Blocks);
+
+            var read = new PresetsDatabaseDataSet();
+            presets.Fill(read.PresetsDrivePack);
+            values.Fill(read.SVValues_VTX);
+            blocks.Fill(read.Blocks);
+
+            var preset = read.PresetsDrivePack.Single(p => p.SpeakerID == 101 && p.SubID == 202 && p.VersionID == 42);
+            Assert.AreEqual(3, preset.PresetID);
+            Assert.AreEqual("DPDA", preset.PresetName);
+            var rows = read.SVValues_VTX.Where(v => v.PresetID == 3).OrderBy(v => v.SVAddressID).ToList();
+            Assert.AreEqual("-6.5", rows[0].Value);
+            Assert.IsTrue(rows[1].IsNull("Value"));
+            CollectionAssert.AreEqual(new byte[] { 1, 2, 3 }, read.Blocks.Single(b => b.BlockID == 5).Block);
+         }
+      }
+
+      [Test]
+      public void PresetDatabase_NewDatabaseHasOneCounterPerTableAndKeepsChangedAndDeletedRows()
+      {
+         var ds = new PresetsDatabaseDataSet();
+         using (var counters = new CountersTableAdapter())
+         using (var addresses = new SVAddressesTableAdapter())
+         {
+            counters.Connection.ConnectionString = ConnectionString;
+            addresses.Connection.ConnectionString = ConnectionString;
+            counters.Fill(ds.Counters);
+            foreach (int id in new[] { 1, 3, 4, 5, 6, 7 })
+            {
+               Assert.AreEqual(0, ds.Counters.Single(c => c.TableID == id).Counter);
+            }
+            ds.Counters.Single(c => c.TableID == 6).Counter = 12;
+            counters.Update(ds.Counters);
+            ds.SVAddresses.AddSVAddressesRow(0, 0x1000, 3, 2, 1);
+            ds.SVAddresses.AddSVAddressesRow(1, 0x1001, 4, 2, 1);
+            addresses.Update(ds.SVAddresses);
+            ds.SVAddresses.Single(a => a.IDX == 0).Delete();
+            addresses.Update(ds.SVAddresses);
+
+            var read = new PresetsDatabaseDataSet();
+            counters.Fill(read.Counters);
+            addresses.Fill(read.SVAddresses);
+            Assert.AreEqual(12, read.Counters.Single(c => c.TableID == 6).Counter);
+            Assert.AreEqual(new short[] { 1 }, read.SVAddresses.Select(a => a.IDX).ToArray());
+         }
+      }
+
+      [Test]
+      public void PresetDatabase_NullValueReadAsTypedThrows()
+      {
+         var ds = new PresetsDatabaseDataSet();
+         var row = ds.SVValues_DPDA.AddSVValues_DPDARow(1, 1, null, 0);
+         Assert.Throws<System.Data.StrongTypingException>(() => { var v = row.Value; });
+      }
+   }
+}
