@@ -1,4 +1,3 @@
-using Foundation.RALRAREXControlPorts;
 using Foundation.Interfaces;
 
 namespace Foundation

@@ -3,20 +3,6 @@ using Foundation.Interfaces.VELROVEL;
 
 namespace Foundation
 {
-	public interface ISlotInformation
-	{
-		int Slot
-		{
-			get;
-			set;
-		}
-		IAKG4Node Device
-		{
-			get;
-			set;
-		}
-	}
-
 	/// <summary>
 	/// Pairs a slot number with the device in that slot. Both are mutable.
 	/// </summary>

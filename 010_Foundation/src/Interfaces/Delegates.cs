@@ -206,4 +206,26 @@ namespace Foundation.Interfaces
     /// </summary>
     public delegate void ReceiveHelloHandler(IQNetAddress dest, IQNetAddress src, ushort flags, ushort sessionNo, ushort flagMask);
     public delegate void ReceiveGetNetworkInfoRequestHandler(GUID_BLOCK_TYPE Guid, IQNetAddress Dest, IQNetAddress Src, ushort Flags);
+    public delegate void ElementEventDelegate(IVenueItem item);
+    public delegate void ElementMovedDelegate(IVenueItem item, IVenueElementKey source, IVenueElementKey destination, System.Drawing.Point location);
+    public delegate void ElementNameChangedDelegate(IVenueItem item, string oldName, string newName);
+    public delegate void FitToGridChangedDelegate(bool fitToGrid);
+    public delegate void DeviceStateChangedHandler(ushort nodeAddress, enDeviceState deviceState);
+    public delegate void GuiFunctionAccessChangedEventHandler(object sender, IGuiFunctionAccessChangedMessage e);
+    public delegate void GalleryItemAddedDelegate(IGalleryItemModel galleryItemModel);
+    public delegate void GalleryItemRemovedDelegate(IGalleryItemModel galleryItemModel);
+    public delegate void GalleryItemRenamedDelegate(string oldName, string newName, IGalleryItemModel galleryItemModel);
+    public delegate void ColumnInsertedDelegate(int index, ushort rows);
+    public delegate void ColumnRemovedDelegate(ushort index);
+    public delegate void ColumnResizedDelegate(int index, int rows);
+    public delegate void FloorsModified(IRoomCollectionModel floor);
+    public delegate void GroundFloorModified(IVenueElementKey groundFloorKey);
+    public delegate void AuditionStatusChangedEventHandler(object sender, EventArgs e);
+    public delegate void AuditionPositionChangedEventHandler(object sender, EventArgs e);
+    public delegate void AuditionMeterChangedEventHandler(object sender, EventArgs e);
+    public delegate void AllCallbacksFinished();
+    public delegate void DeserializationCompletionCallback();
+    public delegate void DeserializationBreadcrumbCallback(object newIdentity);
+    public delegate void HandleObjectDisposing(Utilities.IQNetAddress objAddress);
+    public delegate void HandleObjectDisposed(Utilities.IQNetAddress objAddress);
 }

@@ -502,17 +502,6 @@ namespace Foundation.Interfaces
         Right
     }
 
-    public enum State
-    {
-        NoSignal, // no transmitter and no receiver
-        Ok, // connections OK
-        WarningNoTransmitter, // SignalProcessor has no audio transmitter
-        WarningNoReceiver, // SignalProcessor has no audio receiver
-        WarningPossibleClash, // SignalProcessor may clash
-        ErrorTooManyTransmitters, // SignalProcessor has too many transmitters
-        ErrorIncompatibleSampleRates, // incompatible sample rates
-    }
-
     public enum RecentSelectionType
     {
         Channel,

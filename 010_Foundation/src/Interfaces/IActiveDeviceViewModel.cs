@@ -1,4 +1,3 @@
-using Foundation.Interfaces.SoundwebLondon.CompiledObjects.DeviceCommands;
 
 
 namespace Foundation.Interfaces

@@ -1,4 +1,3 @@
-using Foundation.Interfaces.SoundwebLondon;
 
 namespace Foundation.Interfaces
 {

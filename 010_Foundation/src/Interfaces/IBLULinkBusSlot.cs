@@ -16,7 +16,6 @@ namespace Foundation.Interfaces
         TransmitterAndReceiverAssigned  // This is the state acheived when a transmitter is assigned to an id that already has a receiver connected to it
     }
 
-    public delegate void SlotConfigurationChanged(IBLULinkBusSlot slot);
 
     /// <summary>
     /// A BLU-LINK Bus Slot defines what was assigned to this busid along 

@@ -1,4 +1,3 @@
-using Foundation.Enums;
 
 
 namespace Foundation.Interfaces

@@ -1,3 +1,4 @@
+using PMComponents;
 using System.Collections.Generic;
 using Caliburn.Micro;
 

@@ -1,3 +1,4 @@
+using PMComponents;
 using System;
 using System.Windows;
 using System.Windows.Media;

@@ -1,6 +1,5 @@
 using System;
 using Utilities;
-using Foundation.HiQnet;
 
 namespace Foundation.Interfaces
 {

@@ -1,6 +1,5 @@
 using System;
 using Foundation;
-using Foundation.RALRAREX_DDM;
 
 namespace Foundation.Interfaces
 {

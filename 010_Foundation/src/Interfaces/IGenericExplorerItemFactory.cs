@@ -1,5 +1,4 @@
 using Caliburn.Micro;
-using Foundation.Explorer;
 using System;
 using Utilities;
 

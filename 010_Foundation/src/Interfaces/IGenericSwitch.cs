@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Foundation.Props;
 
 namespace Foundation.Interfaces
 {

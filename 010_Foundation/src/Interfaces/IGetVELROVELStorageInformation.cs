@@ -1,4 +1,3 @@
-using Foundation.Props.AudioKinetic;
 using System.Collections.Generic;
 
 namespace Foundation.Interfaces

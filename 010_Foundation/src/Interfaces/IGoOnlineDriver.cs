@@ -1,7 +1,5 @@
 using System;
 using Foundation;
-using Foundation.RALRAREX_DDM;
-using Foundation.Pages;
 using Foundation.Events;
 
 namespace Foundation.Interfaces

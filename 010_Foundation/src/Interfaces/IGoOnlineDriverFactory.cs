@@ -1,5 +1,3 @@
-using Foundation.RALRAREX_DDM;
-using Foundation.Pages;
 using System.ComponentModel;
 
 namespace Foundation.Interfaces

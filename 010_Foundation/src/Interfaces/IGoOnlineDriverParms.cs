@@ -1,7 +1,4 @@
 using System.ComponentModel;
-using Foundation.RALRAREX_DDM;
-using Foundation.HiQnet;
-using Foundation.Pages;
 
 namespace Foundation.Interfaces
 {

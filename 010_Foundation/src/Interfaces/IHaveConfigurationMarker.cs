@@ -1,5 +1,4 @@
 using System;
-using Foundation.RALRAREX_DDM;
 
 namespace Foundation.Interfaces
 {

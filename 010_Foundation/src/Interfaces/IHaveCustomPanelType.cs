@@ -1,4 +1,3 @@
-using Foundation.Pages;
 
 namespace Foundation.Interfaces
 {

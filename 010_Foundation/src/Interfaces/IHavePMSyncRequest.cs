@@ -1,5 +1,3 @@
-using Foundation.RALRAREX_DDM;
-using Foundation.HiQnet;
 
 namespace Foundation.Interfaces
 {

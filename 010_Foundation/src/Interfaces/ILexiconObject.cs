@@ -4,7 +4,6 @@ using HiQnet;
 using Utilities;
 
 using Foundation;
-using Foundation.HiQnet;
 
 using StandardInterfaces;
 

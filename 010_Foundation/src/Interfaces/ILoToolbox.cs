@@ -1,4 +1,3 @@
-using Foundation.Toolboxes;
 using StandardInterfaces;
 
 

@@ -1,5 +1,4 @@
 using System;
-using Foundation.HiQnet;
 using StandardInterfaces;
 
 namespace Foundation.Interfaces

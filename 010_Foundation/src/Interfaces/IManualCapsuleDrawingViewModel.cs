@@ -1,3 +1,4 @@
+using PMComponents;
 using System;
 using System.Collections.ObjectModel;
 using Caliburn.Micro;

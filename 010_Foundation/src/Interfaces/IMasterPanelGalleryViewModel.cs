@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Windows;
 using Caliburn.Micro;
-using Foundation.Serializables;
 using Utilities;
 
 namespace Foundation.Interfaces

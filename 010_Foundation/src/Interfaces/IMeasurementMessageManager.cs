@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Windows;
-using Foundation.Measurement.ViewModels;
 
 namespace Foundation.Interfaces
 {

@@ -1,5 +1,6 @@
 namespace Foundation.Interfaces
 {
+    using PMComponents;
     public interface IMyParentHandlesSelection
     {
         /// <summary>

@@ -1,5 +1,3 @@
-using Foundation.Data.HiQNet;
-using Foundation.Data.VenueDevice;
 
 namespace Foundation.Interfaces
 {

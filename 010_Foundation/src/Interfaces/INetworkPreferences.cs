@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Net.Configuration;
-using Foundation.Utilities;
 namespace Foundation.Interfaces
 {
     /// <summary>

@@ -4,10 +4,7 @@ using System.Windows;
 using System.Windows.Media;
 using Caliburn.Micro;
 using Foundation;
-using Foundation.Data.HiQNet;
-using Foundation.Data.VenueDevice;
 using Foundation.Interfaces;
-using Foundation.Utilities;
 
 namespace Foundation.Interfaces
 {

@@ -2,11 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using Foundation;
-using Foundation.Data.Proxy;
-using Foundation.Data.VenueDevice;
-using Foundation.Framework;
-using Foundation.Utilities;
-using Foundation.Utilities.UI;
 
 namespace Foundation.Interfaces
 {

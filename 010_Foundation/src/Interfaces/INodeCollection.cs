@@ -6,8 +6,6 @@ using System.Drawing;
 using System.Xml.Linq;
 using Caliburn.Micro;
 using Foundation;
-using Foundation.Framework;
-using Foundation.Utilities;
 namespace Foundation.Interfaces
 {
     /// <summary>

@@ -1,5 +1,4 @@
 using System.Xml.Linq;
-using Foundation.Utilities;
 
 namespace Foundation.Interfaces
 {

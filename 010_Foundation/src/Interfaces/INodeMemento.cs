@@ -2,7 +2,6 @@ using System;
 using System.Runtime.Serialization;
 using Foundation;
 using Foundation.Interfaces;
-using Foundation.Utilities;
 
 namespace Foundation.Interfaces
 {

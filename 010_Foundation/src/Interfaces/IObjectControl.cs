@@ -1,4 +1,3 @@
-using Foundation.Utilities;
 using System;
 
 namespace Foundation.Interfaces

@@ -1,4 +1,3 @@
-using Foundation.Utilities;
 
 namespace Foundation.Interfaces
 {

@@ -1,5 +1,6 @@
 namespace Foundation.Interfaces
 {
+    using PMComponents;
     using System;
     using System.Collections;
     using System.Collections.Generic;

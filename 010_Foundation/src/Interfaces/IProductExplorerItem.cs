@@ -1,7 +1,6 @@
 using System;
 using Caliburn.Micro;
 using DataObjects;
-using Foundation.ProductModel;
 
 namespace Foundation.Interfaces
 {

@@ -1,6 +1,5 @@
 using Caliburn.Micro;
 using Foundation.Events;
-using Foundation.ProductModel;
 
 namespace Foundation.Interfaces
 {

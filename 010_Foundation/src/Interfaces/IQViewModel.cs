@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using DataObjects;
 using Caliburn.Micro;
-using Foundation.ViewModels;
 
 namespace Foundation.Interfaces
 {

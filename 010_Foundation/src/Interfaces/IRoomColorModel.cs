@@ -6,7 +6,6 @@ using Foundation.Interfaces.Controls;
 
 namespace Foundation.Interfaces
 {
-	public delegate void RoomColorUpdatedHandler(Color rect);
 
 	/// <summary>
 	/// Works out a room's colours from device fault and warning states and from error state logic;

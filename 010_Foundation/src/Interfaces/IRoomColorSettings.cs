@@ -3,7 +3,6 @@ using System.Drawing;
 
 namespace Foundation.Interfaces
 {
-	public delegate void RoomColorChangedHandler(IRoomColorSettings data);
 
 	/// <summary>
 	/// Colour settings that can be saved; RoomColorChanged is raised when they change.

@@ -1,5 +1,3 @@
-using Foundation.Interfaces.Constructs;
-using Foundation.Interfaces.Constructs.Connection;
 using Foundation.Interfaces.Events.Messages.Base;
 using TalvitraEx.Utilities.XML;
 using Utilities;

@@ -1,4 +1,3 @@
-using Foundation.Interfaces.Constructs.Connection;
 using System.Xml.Linq;
 using Utilities;
 

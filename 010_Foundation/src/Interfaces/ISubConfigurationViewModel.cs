@@ -1,5 +1,3 @@
-using Foundation.Interfaces.Constructs;
-using Foundation.Interfaces.Constructs.Connection;
 using Utilities;
 
 namespace Foundation.Interfaces

@@ -1,4 +1,3 @@
-using Foundation.Interfaces.Constructs;
 using Utilities;
 
 namespace Foundation.Interfaces

@@ -1,5 +1,5 @@
+using PMComponents;
 using System.Windows;
-using Foundation.Interfaces.Constructs.Connection;
 using Caliburn.Micro;
 using System.Collections.Generic;
 

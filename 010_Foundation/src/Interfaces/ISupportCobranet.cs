@@ -1,6 +1,3 @@
-using Foundation.Interfaces.Constructs;
-using Foundation.Interfaces.Constructs.PersistableAdvanced;
-using Foundation.Persistence.PersistAdvanced;
 using Utilities;
 
 namespace Foundation.Interfaces

@@ -1,4 +1,3 @@
-using Foundation.Interfaces.Constructs;
 using Caliburn.Micro;
 
 namespace Foundation.Interfaces

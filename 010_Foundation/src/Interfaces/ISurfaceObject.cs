@@ -1,6 +1,6 @@
+using PMComponents;
 using System;
 using Caliburn.Micro;
-using Foundation.Interfaces.Constructs.Geometry;
 using System.Windows;
 
 namespace Foundation.Interfaces

@@ -1,4 +1,3 @@
-using Foundation.Interfaces.Constructs;
 
 namespace Foundation.Interfaces
 {

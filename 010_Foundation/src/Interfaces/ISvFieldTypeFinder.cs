@@ -1,11 +1,8 @@
 using System.Windows;
-using Foundation.Constructs.PersistableAdvanced;
-using Foundation.Interfaces.Constructs;
 using ControlsDesigner.Utilities;
 using ControlsDesigner.Model;
 using ControlsDesigner.DataCache;
 using Cobra3DLXml;
-using Foundation.Constructs;
 
 namespace Foundation.Interfaces
 {

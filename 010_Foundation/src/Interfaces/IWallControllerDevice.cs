@@ -1,4 +1,3 @@
-using Foundation.Interfaces.Devices;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -1,4 +1,3 @@
-using Foundation.DataTypes;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

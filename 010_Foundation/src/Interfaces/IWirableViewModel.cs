@@ -1,4 +1,3 @@
-using Foundation.Infrastructure.Drawing;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows;

@@ -3,33 +3,8 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq.Expressions;
 
-namespace Foundation.Interfaces
-{
-	/// <summary>
-	/// Reads and writes a value on one specific component.
-	/// </summary>
-	public interface IPropertyWrapper
-	{
-		object GetValue(object component);
-		void SetValue(object component, object newValue);
-
-		object Component { get; }
-	}
-}
-
 namespace Foundation
 {
-	/// <summary>
-	/// A property edited by picking from a list, with change notification.
-	/// </summary>
-	public interface ISelectableProperty : INotifyPropertyChanged, Foundation.Interfaces.IPropertyWrapper
-	{
-		IEnumerable<object> ItemsSource { get; }
-		object SelectedItem { get; set; }
-		bool IsEnabled { get; set; }
-		string PropertyName { get; }
-	}
-
 	/// <summary>
 	/// Binds one property of an object to a list of choices. Reads and writes go to the undo-store
 	/// copy when the object has one.

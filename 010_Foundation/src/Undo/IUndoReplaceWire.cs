@@ -1,4 +1,3 @@
-using Foundation.Wrappers;
 using Utilities;
 
 namespace Foundation.Undo

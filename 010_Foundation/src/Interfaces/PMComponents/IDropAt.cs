@@ -6,7 +6,6 @@ using Foundation.Interfaces;
 using BWDotNet11.Interfaces;
 using Caliburn.Micro;
 using Foundation.Events;
-using Foundation.JSON;
 using Foundation.Undo;
 
 namespace Foundation.Interfaces.PMComponents

@@ -1,7 +1,6 @@
 using Caliburn.Micro;
 using BWDotNet11.Interfaces;
 using Foundation.Interfaces;
-using Foundation.Application;
 using Foundation.Events;
 
 namespace Foundation.Interfaces.Venue

@@ -4,9 +4,6 @@ using System.Windows;
 using Caliburn.Micro;
 using Utilities;
 using Foundation.Events;
-using Foundation.JSON;
-using Foundation.Wrappers;
-using Foundation.Customization;
 
 namespace Foundation.Interfaces.Venue
 {

@@ -1,0 +1,12 @@
+namespace Foundation
+{
+    public enum AvbStreamMode
+    {
+        StreamReservation,
+        Endpoint,
+        Auto,
+        Unknown,
+        MultiCast,
+        Direct,
+    }
+}

@@ -1,0 +1,8 @@
+namespace Foundation.Enumerations
+{
+    public enum CompilerSelectionType
+    {
+        Select,
+        Deselect,
+    }
+}

@@ -1,0 +1,16 @@
+namespace Foundation.Enumerations
+{
+    public enum StateVariableLinkTypes
+    {
+        IntContinuous,
+        IntPush,
+        BoolContinuous,
+        BoolPush,
+        Exact,
+        Soft,
+        Radio,
+        RadioOff,
+        ONEWAY,
+        LOGIC,
+    }
+}

@@ -1,0 +1,8 @@
+namespace Foundation.Interfaces
+{
+    public enum BLULinkSync
+    {
+        Default,
+        BluLinkBus01,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Foundation.Interfaces
+{
+    public enum CustomPanelTypes
+    {
+        RegularCustomPanel,
+        Basic,
+        Windows,
+        Standard,
+    }
+}

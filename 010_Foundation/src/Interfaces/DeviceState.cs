@@ -1,0 +1,12 @@
+namespace Foundation.Interfaces
+{
+    public enum DeviceState
+    {
+        On,
+        Active,
+        Synced,
+        Venue,
+        Discovered,
+        Matched,
+    }
+}

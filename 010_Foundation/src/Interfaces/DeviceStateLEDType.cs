@@ -1,0 +1,13 @@
+namespace Foundation.Interfaces
+{
+    public enum DeviceStateLEDType
+    {
+        Off,
+        ShowMatched,
+        ShowUnMatched,
+        BlinkingGreen,
+        Green,
+        Red,
+        Enabled,
+    }
+}

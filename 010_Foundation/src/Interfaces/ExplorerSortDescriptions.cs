@@ -1,0 +1,12 @@
+namespace Foundation.Interfaces
+{
+    public enum ExplorerSortDescriptions
+    {
+        VenueExplorerName,
+        PerformanceManagerPriority,
+        VenueKey,
+        Alphabetical,
+        Numeric,
+        PriorityName,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Foundation.Interfaces
+{
+    public enum FSVPathLabelBehaviorType
+    {
+        CrownPresetRecallRangeIndicator,
+        CrownRecallPreset,
+        None,
+        UsePathFromActive,
+    }
+}

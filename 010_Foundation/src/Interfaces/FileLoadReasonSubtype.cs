@@ -1,0 +1,10 @@
+namespace Foundation.Interfaces
+{
+    public enum FileLoadReasonSubtype
+    {
+        None,
+        LoadCompleteVenue,
+        Test,
+        FileLoad,
+    }
+}
