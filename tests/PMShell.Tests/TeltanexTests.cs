@@ -4,6 +4,8 @@ using System.Linq;
 using NUnit.Framework;
 using Storage.Database;
 using Storage.Database.PresetsDatabaseDataSetTableAdapters;
+using Foundation.Interfaces;
+using TELTANEX.VALRIBEX.Storage;
 
 namespace PMShell.Tests
 {
@@ -103,6 +105,34 @@ namespace PMShell.Tests
          var ds = new PresetsDatabaseDataSet();
          var row = ds.SVValues_DPDA.AddSVValues_DPDARow(1, 1, null, 0);
          Assert.Throws<System.Data.StrongTypingException>(() => { var v = row.Value; });
+      }
+
+      [Test]
+      public void BandpassRules_SpeakerBandToRackBand()
+      {
+         Assert.IsTrue(BandpassTypesTests.IsCompatible(BandpassChannelTypes.Full, BandpassChannelTypes.Full));
+         Assert.IsFalse(BandpassTypesTests.IsCompatible(BandpassChannelTypes.Full, BandpassChannelTypes.Subwoofer));
+         Assert.IsTrue(BandpassTypesTests.IsCompatible(BandpassChannelTypes.Subwoofer, BandpassChannelTypes.MakeupFilterMa12));
+         Assert.IsFalse(BandpassTypesTests.IsCompatible(BandpassChannelTypes.MakeupFilterMa12, BandpassChannelTypes.Full));
+      }
+
+      [Test]
+      public void BandpassRules_AllSubsBandWiresToEachSubwooferBand()
+      {
+         Assert.IsTrue(BandpassTypesTests.IsCompatible(BandpassChannelTypes.FrloSubAll, BandpassChannelTypes.SubWooferBp6));
+         Assert.IsTrue(BandpassTypesTests.IsCompatible(BandpassChannelTypes.FrloSubAll, BandpassChannelTypes.SubWooferBp8));
+         Assert.IsFalse(BandpassTypesTests.IsCompatible(BandpassChannelTypes.SubWooferBp6, BandpassChannelTypes.FrloSubAll));
+         Assert.IsFalse(BandpassTypesTests.IsCompatible(BandpassChannelTypes.FrloSubAll, BandpassChannelTypes.Subwoofer));
+         Assert.IsTrue(BandpassTypesTests.IsCompatible("SUB", "S1S2"));
+         Assert.IsFalse(BandpassTypesTests.IsCompatible("S1", "SUB"));
+      }
+
+      [Test]
+      public void BandpassRules_SubwooferTypes()
+      {
+         Assert.IsTrue(BandpassTypesTests.IsSub(BandpassChannelTypes.FrloSubAll));
+         Assert.IsTrue(BandpassTypesTests.IsSub(BandpassChannelTypes.SubWooferBp7));
+         Assert.IsFalse(BandpassTypesTests.IsSub(BandpassChannelTypes.Full));
       }
    }
 }
