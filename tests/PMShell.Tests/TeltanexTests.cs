@@ -6,6 +6,7 @@ using Storage.Database;
 using Storage.Database.PresetsDatabaseDataSetTableAdapters;
 using Foundation.Interfaces;
 using TELTANEX.VALRIBEX.Storage;
+using TELTANEX.VALRIBEX.Networking;
 
 namespace PMShell.Tests
 {
@@ -133,6 +134,24 @@ namespace PMShell.Tests
          Assert.IsTrue(BandpassTypesTests.IsSub(BandpassChannelTypes.FrloSubAll));
          Assert.IsTrue(BandpassTypesTests.IsSub(BandpassChannelTypes.SubWooferBp7));
          Assert.IsFalse(BandpassTypesTests.IsSub(BandpassChannelTypes.Full));
+      }
+
+      [Test]
+      public void NetworkAdapter_StoredFormReadsBack()
+      {
+         var nic = new NICItem { IPAddr = "127.0.0.1", MACAddr = "00-11-22-33-44-55", IsDHCP = "Static", Name = "lo", Description = "Loopback" };
+         var read = new NICItem(nic.ToString());
+         Assert.AreEqual(nic, read);
+         Assert.AreEqual("127.0.0.1", nic.ToString().Split('\t')[0]);
+      }
+
+      [Test]
+      public void NetworkAdapter_AllAdaptersIsMarkedInTheNameField()
+      {
+         string[] fields = NICItem.AllAdapters.ToString().Split('\t');
+         Assert.AreEqual("All Adapters", fields[3]);
+         Assert.AreEqual(NICItem.AllAdapters, new NICItem(NICItem.AllAdapters.ToString()));
+         Assert.AreEqual("All Adapters", new NICItem("All Adapters").IPAddr);
       }
    }
 }
