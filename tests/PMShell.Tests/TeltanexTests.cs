@@ -7,6 +7,8 @@ using Storage.Database.PresetsDatabaseDataSetTableAdapters;
 using Foundation.Interfaces;
 using TELTANEX.VALRIBEX.Storage;
 using TELTANEX.VALRIBEX.Networking;
+using TELTANEX.VALRIBEX.Storage.Interfaces;
+using Moq;
 
 namespace PMShell.Tests
 {
@@ -152,6 +154,35 @@ namespace PMShell.Tests
          Assert.AreEqual("All Adapters", fields[3]);
          Assert.AreEqual(NICItem.AllAdapters, new NICItem(NICItem.AllAdapters.ToString()));
          Assert.AreEqual("All Adapters", new NICItem("All Adapters").IPAddr);
+      }
+
+      [Test]
+      public void VenueRecall_WritesNumberAndNameForTheVenueFile()
+      {
+         var sw = new StringWriter();
+         using (var w = new System.Xml.XmlTextWriter(sw))
+         {
+            new MasterVenueRecall("Show A", 12).ToXml(w);
+         }
+         var e = System.Xml.Linq.XElement.Parse(sw.ToString());
+         Assert.AreEqual("MasterVenueRecall", e.Name.LocalName);
+         Assert.AreEqual("12", (string)e.Attribute("uVenueRecall"));
+         Assert.AreEqual("Show A", (string)e.Attribute("Name"));
+      }
+
+      [Test]
+      public void VenueRecall_TellsItsCollectionOfRealChangesOnly()
+      {
+         var collection = new Mock<IObserveVenueRecalls>();
+         var recall = new MasterVenueRecall("Show A", 12);
+         recall.Name = "Show B";
+         recall.SubscribeForChanges(collection.Object);
+         recall.Name = "Show B";
+         recall.uVenueRecall = 12;
+         collection.Verify(c => c.AppriseOfNameOrNumberChange(recall), Times.Never());
+         recall.Name = "Show C";
+         recall.uVenueRecall = 13;
+         collection.Verify(c => c.AppriseOfNameOrNumberChange(recall), Times.Exactly(2));
       }
    }
 }
