@@ -8,6 +8,7 @@ namespace Foundation
 		/// <summary>
         /// Transcend.
         /// </summary>
-        Transcend = 1200
+        Transcend = 1200,
+        TranscendDualWideband = 1201,
 	}
 }

@@ -6,6 +6,24 @@ namespace Foundation
 	public enum MainWorkflow
 	{
         Offline,
-        Online
+        Online,
+        ONLINE = Online,
+        OFFLINE = Offline,
+        OnlineMode,
+        OfflineMode,
+        Normal,
+        Design,
+        OperateAndMonitor,
+        GatherServicePackets,
+        Venue,
+        ConverstationSwitch,
+        LaunchSelected,
+        OperateSelected,
+        Loading,
+        Simulate,
+        SimulatorMode,
+        ProjectMode,
+        VisualBuilder,
+        Designer,
 	}
 }

@@ -10,6 +10,11 @@ namespace Foundation
         DeviceConfigChanged,
         UserInformationChanged,
         ApplicationToolsChanged,
-        RoutingChanged
+        RoutingChanged,
+        NotSet,
+        ManuallyAdded,
+        TemplateDrop,
+        WsUserSettingChanged,
+        RackOrSpeakerBuilder,
 	}
 }

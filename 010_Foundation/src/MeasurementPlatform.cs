@@ -6,6 +6,7 @@ namespace Foundation
 	public enum MeasurementPlatform
 	{
 		Smaart,
-		SysTune
+		SysTune,
+		None,
 	}
 }

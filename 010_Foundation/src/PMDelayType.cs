@@ -10,6 +10,12 @@ namespace Foundation
     /// </summary>
     PMSeconds,
     PMFeet,
-    PMMeters
+    PMMeters,
+    Alignment,
+    PerBand,
+    Time,
+    Seconds,
+    Feet,
+    Meters,
   }
 }

@@ -11,6 +11,24 @@ namespace Foundation
     /// </summary>
     PMBandpass,
     PMDevice,
-    PMOrientation
+    PMOrientation,
+    Matching,
+    Orientation,
+    LowFrequencyMapping,
+    FurtherExplore,
+    EditMode,
+    Bandpass,
+    DesignRoot,
+    Design,
+    ClearToTest,
+    Normal,
+    Setup,
+    Execute,
+    Test,
+    BandpassControl,
+    OrientationControl,
+    LPF,
+    Bandpasses,
+    Devices,
   }
 }

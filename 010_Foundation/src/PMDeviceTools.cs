@@ -20,6 +20,15 @@ namespace Foundation
         [Description("Screen Saver")] PMScreenSaver,
         [Description("Channel Labels")] PMChannelLabels,
         [Description("Enable")] PMSleepEnable,
-        [Description("Disable")] PMSleepDisable
+        [Description("Disable")] PMSleepDisable,
+        StoreToPreset,
+        LockFrontPanels,
+        UnlockFrontPanels,
+        OutputConfigurationRefresh,
+        RefreshNumberAndTypeOfAmplifiersBridgesAndDSPutput,
+        OutputRefresh,
+        SpeakerTuningRefresh,
+        AmpWake,
+        AmpSleep,
     }
 }

@@ -10,6 +10,24 @@ namespace Foundation
     /// </summary>
     PMPreShow,
     PMRunShow,
-    PMMeasurementShow
+    PMMeasurementShow,
+    Measurement,
+    Tuning,
+    RunShow,
+    LoadingFile,
+    SavingFile,
+    WhiteNoiseAlign,
+    Test,
+    Show_Definition,
+    Show,
+    Tune,
+    Configuring,
+    PMEQTuningArrayTapering,
+    GroupingStep,
+    RootMode,
+    OperateShow,
+    Instrumentation,
+    RunMode,
+    WorkspaceLoading,
   }
 }

@@ -10,6 +10,10 @@ namespace Foundation
     /// </summary>
     PMPeak,
     PMRMS,
-    PMGainReduction
+    PMGainReduction,
+    VRMS,
+    Device,
+    Peak,
+    RMS,
   }
 }

@@ -10,6 +10,10 @@ namespace Foundation
     /// Input or output meter.
     /// </summary>
     PMInput,
-    PMOutput
+    PMOutput,
+    GainReduction,
+    Forensic,
+    Input,
+    Output,
   }
 }

@@ -9,6 +9,9 @@ namespace Foundation
     /// Test signal state.
     /// </summary>
     On,
-    Off
+    Off,
+    Disconnected,
+    Connected,
+    Closed,
   }
 }

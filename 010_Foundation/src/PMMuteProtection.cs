@@ -9,6 +9,14 @@ namespace Foundation
     /// Mute protection on or off.
     /// </summary>
     PMOn,
-    PMOff
+    PMOff,
+    PreventSoundAcrossApplication,
+    PreventSound,
+    Default,
+    MuteAlerts,
+    Active,
+    Inactive,
+    On,
+    Off,
   }
 }

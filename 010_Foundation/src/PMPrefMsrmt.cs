@@ -9,6 +9,11 @@ namespace Foundation
     /// OFF is 0 and ON is 1.
     /// </summary>
     OFF,
-    ON
+    ON,
+    Visible,
+    NotVisible,
+    Enabled,
+    Disabled,
+    Interval,
   }
 }

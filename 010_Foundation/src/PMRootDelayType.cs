@@ -5,6 +5,9 @@ namespace Foundation
 		/// <summary>
 		/// Single root value.
 		/// </summary>
-		PMRoot
+		PMRoot,
+		NetUpload,
+		AllOff,
+		NoDelayType,
 	}
 }

@@ -5,6 +5,10 @@ namespace Foundation
 		/// <summary>
 		/// Single root value.
 		/// </summary>
-		PMRoot
+		PMRoot,
+		RootPreShow,
+		Default,
+		PreShow,
+		Off,
 	}
 }

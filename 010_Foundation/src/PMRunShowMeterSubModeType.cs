@@ -11,6 +11,14 @@ namespace Foundation
     PMCircuitMetersOutput,
     PMCircuitMetersInput,
     PMNonMetersOutput,
-    PMNonMetersInput
+    PMNonMetersInput,
+    A_Meters,
+    Output,
+    OutMeters,
+    Input,
+    InMeters,
+    Undefined,
+    OutVsThermal,
+    InputVsThermal,
   }
 }

@@ -9,6 +9,9 @@ namespace Foundation
     /// Max or min AC display.
     /// </summary>
     PMMaxAC,
-    PMMinAC
+    PMMinAC,
+    VoltmeterAC,
+    MaxAC,
+    MinAC,
   }
 }

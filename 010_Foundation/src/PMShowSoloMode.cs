@@ -9,6 +9,9 @@ namespace Foundation
     /// Show or hide buttons.
     /// </summary>
     PMShow,
-    PMHide
+    PMHide,
+    PMShowSolo,
+    Idle,
+    Isolated,
   }
 }

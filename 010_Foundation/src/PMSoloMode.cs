@@ -9,6 +9,14 @@ namespace Foundation
     /// Multiple or solo input selection.
     /// </summary>
     PMMultiple,
-    PMSolo
+    PMSolo,
+    Deselect,
+    ReadOnly,
+    SoloSelection,
+    DynamicSolo,
+    Inactive,
+    Active,
+    Off,
+    On,
   }
 }

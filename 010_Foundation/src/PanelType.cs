@@ -9,6 +9,9 @@ namespace Foundation
         Master,
         Device,
         Object,
-        Room
+        Room,
+        MasterControlPanel,
+        CustomPanel,
+        MasterPanel,
 	}
 }

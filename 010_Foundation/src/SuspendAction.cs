@@ -97,7 +97,9 @@ namespace Foundation
             CLEAN_UP_VENUE,
             DOING_AMPLIFICATION,
             UPDATE_MUTE_MEDIATOR,
-            UPDATE_CIRCUIT_METERS
+            UPDATE_CIRCUIT_METERS,
+            All,
+            AddPastedItems,
         }
 
         static SuspendAction()

@@ -10,7 +10,9 @@ namespace Foundation
     {
         Normal,
         Warning,
-        Error
+        Error,
+        Progress,
+        Default,
     }
     /// <summary>
     /// Several groups have the same Description (for example "Workflow" and "Tools"), so a label
@@ -168,6 +170,14 @@ namespace Foundation
         PMMeasurementConnectionSettings,
         [Description("")]
         PMMeasurementNone,
+        NewLink,
+        MeasureChannels,
+        Window,
+        Run,
+        VenueDelete,
+        MuteProtection,
+        Devices,
+        PMRunShowMonitor,
     }
     /// <summary>
     /// Each tab is tied to the mode it appears in by ModeBindingTab, and ContextualTab marks tabs
@@ -333,7 +343,17 @@ namespace Foundation
 
         [Description("Mesurement")]
         [ModeBindingTab(PMMainWorkflow.PMMeasurementShow)]
-        PMMeasurementShow
+        PMMeasurementShow,
+        Design,
+        OnlineControl,
+        MeasurementSetup,
+        Measurement,
+        RunShow,
+        Production,
+        Venue,
+        Welcome,
+        Setup,
+        PMHome,
     }
     public enum RingType
     {
@@ -352,7 +372,12 @@ namespace Foundation
         Role1 = 0x08,
         Role2 = 0x04,
         Role3 = 0x02,
-        Role4 = 0x01
+        Role4 = 0x01,
+        Invalid = RoleInvalid,
+        RoleD = Role4,
+        RoleC = Role3,
+        RoleB = Role2,
+        RoleA = Role1,
     }
     /// <summary>
     /// Each value is the icon edge length in pixels, so (int)Icon128x128 gives 128 for a 128x128
@@ -371,7 +396,8 @@ namespace Foundation
     {
         Room,
         Floor,
-        Building
+        Building,
+        DesignableRoom,
     }
 
     public enum RoomTypes
@@ -382,7 +408,10 @@ namespace Foundation
         L_SHAPE,
         L_BACKWARD_SHAPE,
         T_SHAPE,
-        PIE_SHAPE
+        PIE_SHAPE,
+        MainBlock,
+        User,
+        Regular,
     }
 
     /// <summary>
@@ -399,6 +428,7 @@ namespace Foundation
     public enum RootMainWorkflow
     {
         Root,
+        EditVenueSetup,
     }
     public enum RouteAudio
     {
@@ -409,6 +439,9 @@ namespace Foundation
     {
         Monitor,
         RoomCombine,
+        Setup,
+        Play,
+        RunVenue,
     }
     /// <summary>
     /// The labels come from the Description attribute. The FIFO entries give a count of averages
@@ -452,7 +485,25 @@ namespace Foundation
         [Description("Slow")]
         sapiAvgSlow,
         [Description("Inf")]
-        sapiAvgInf
+        sapiAvgInf,
+        NONE = sapiAvgNone,
+        FIVE,
+        TEN,
+        TWENTY,
+        FIFTY,
+        HUNDRED,
+        FIVE_HUNDRED,
+        PEAK_5,
+        PEAK_10,
+        PEAK_20,
+        PEAK_50,
+        PEAK_100,
+        PEAK_500,
+        ROLL_5,
+        ROLL_10,
+        INFINITE,
+        HUNDRED_24,
+        FIVE_HUNDRED_24,
     }
     /// <summary>
     /// Numbering begins at 1, not 0, so a default(SAPI_AVGFORM) of 0 matches none of the named
@@ -480,7 +531,20 @@ namespace Foundation
         [Description("1/24")]
         sapiBand24th,
         [Description("1/48")]
-        sapiBand48th
+        sapiBand48th,
+        THIRD,
+        HALF,
+        FULL,
+        THIRD_LIBRARY,
+        WELLNESS_LIBRARY,
+        CUSTOM_LIBRARY,
+        OneOverFraction,
+        STAPI_BAND_OCTAVE,
+        STAPI_BAND_THIRD_OCT,
+        STAPI_BAND_SIXTH_OCT,
+        STAPI_BAND_12TH_OCT,
+        STAPI_BAND_24TH_OCT,
+        STAPI_BAND_48TH_OCT,
     }
     /// <summary>
     /// The command numbers fall into blocks of a hundred by area (groups, measurement, averaging,
@@ -548,6 +612,7 @@ namespace Foundation
         Failed_To_Start_Measurement = 104,
         
         Measurement_Not_Running     = 105,
+        SAPI_ERROR_NO_ERROR = No_Error,
     }
     /// <summary>
     /// Each value is the FFT size in points, for example 4k is 4096. MTW is set to 1 so that it
@@ -589,7 +654,14 @@ namespace Foundation
         [Description("Spectrum")]
         sapiGroupSpec,
         [Description("Transfer")]
-        sapiGroupXfer
+        sapiGroupXfer,
+        XFER_FUNCTION,
+        SPEC_ANALYSIS,
+        MEASUREMENT,
+        XFer,
+        Spec,
+        Xfer = XFer,
+        E_LIVE_SPEC,
     }
     /// <summary>
     /// The averaged types look like the plain type with an extra bit set: 1 | 2 = 3 for spectrum
@@ -600,7 +672,14 @@ namespace Foundation
         sapiMeasSpec        = 1,
         sapiMeasSpecAvg     = 3,
         sapiMeasXfer        = 4,
-        sapiMeasXferAvg     = 12
+        sapiMeasXferAvg     = 12,
+        DUET = 13,
+        E_LIVE_SPEC = 14,
+        E_LIVE_XFER = 15,
+        E_AVG_SPEC = 16,
+        E_AVG_XFER = 17,
+        NULL = 18,
+        FFT = 19,
     }
     /// <summary>
     /// These resolution ordinals follow the same order as SAPI_BAND, from narrowband through 1/48
@@ -632,7 +711,15 @@ namespace Foundation
         [Description("24th Octave")]
         sapiSmooth24th,
         [Description("48th Octave")]
-        sapiSmooth48th
+        sapiSmooth48th,
+        NONE = sapiSmoothNone,
+        ONE_TWELFTH,
+        ONE_SIXTH,
+        ONE_THIRD,
+        ONE_BY_ONE,
+        TWO_BY_ONE,
+        FIVE_BY_ONE,
+        oneDivThird,
     }
     public enum SIPTransport
     {
@@ -660,7 +747,10 @@ namespace Foundation
         ProtectedTuning     = 0x0004,   //State Variable is used for a loudspeaker protection purpose
         Modified            = 0x0008,   //State Variable is created by the user
         EventType           = 0x0010,   //State Variable is event type
-        ReadOnly            = 0x0020    //State Variable is read only (cannot be written)
+        ReadOnly            = 0x0020,    //State Variable is read only (cannot be written)
+        svNoReadAccess = 0x40,
+        svNotifyOnly = 0x80,
+        MANUALLY_SET = 0x100,
     }
     /// <summary>
     /// A second 16-bit flag word, read alongside SVFLAGS; each value is a single bit, so flags
@@ -683,7 +773,13 @@ namespace Foundation
         Internal                                        = 0x0400,
         DisallowValueCopy                               = 0x0800,
         AllowSoundwebLondonControlPortLEDAssign         = 0x1000,
-        MediaEngineInternal                             = 0x2000
+        MediaEngineInternal                             = 0x2000,
+        HQClear = 0x4000,
+        LinkingEnabled = 0x8000,
+        NONE = None,
+        SNAPSHOT_NOT_ALLOWED = 0x10000,
+        SNAPSHOT = 0x20000,
+        SEND_ONLY = 0x40000,
     }
     public enum SVType
     {
@@ -692,7 +788,9 @@ namespace Foundation
         SR4000,
         SR4500,
         SST4,
-        SST4500
+        SST4500,
+        CROWN_SELECTION_BUTTON,
+        CROWN_RECALL_PRESET_BUTTON,
     }
 
     /// <summary>
@@ -706,11 +804,16 @@ namespace Foundation
         SampleRate_48 = 48,
         [Description("96 kHz")]
         SampleRate_96 = 96,
+        NONE = SampleRate_Not_Supported,
+        SR_48 = SampleRate_48,
+        SR_96 = SampleRate_96,
     }
     public enum SampleRatePulldown
     {
         None,
         Pulldown,
+        NONE = None,
+        SR_95904,
     }
     public enum ScreenMode
     {
@@ -719,7 +822,9 @@ namespace Foundation
         Frequency,
         Time,
         Base,
-        FCalcWizard
+        FCalcWizard,
+        HubSlot,
+        Control,
     }
     /// <summary>
     /// This holds the same rates and values as SampleRate but leaves out the unsupported entry, so
@@ -732,6 +837,8 @@ namespace Foundation
         SampleRate_48 = 48,
         [Description("96 kHz")]
         SampleRate_96 = 96,
+        SR_96 = SampleRate_96,
+        SR_48 = SampleRate_48,
     }
     public enum SetDirtyFlag
     {
@@ -750,12 +857,19 @@ namespace Foundation
         ProxiesStaticRoutes,
         EventLog,
         EventLogMessaging,
-        SelfHealing
+        SelfHealing,
+        Log = EventLog,
+        LogMessaging = EventLogMessaging,
+        GeneralSettings = General,
+        WindowSettings = Window,
+        NetworkSettings = Network,
     }
     public enum Simulate
     {
         Simulating,
-        NotSimulating
+        NotSimulating,
+        Online,
+        Offline,
     }
 
     public enum SimulateRoot
@@ -766,7 +880,9 @@ namespace Foundation
     {
         ConfigureAudio,
         ConfigureLogic,
-        ConfigureControlPorts
+        ConfigureControlPorts,
+        KioskOrVenueRemote,
+        None,
     }
     public enum SpeakerContainers
     {
@@ -782,7 +898,34 @@ namespace Foundation
         [Description("Fill")]
         DistributedFill,
         [Description("Monitor Mix")]
-        Monitors
+        Monitors,
+        GroundstackSideBySide = GroundStackSideBySide,
+        Monitor,
+        Invalid,
+        Stand,
+        AdHoc,
+        Right,
+        Reverse,
+        Undefined,
+        Line,
+        Fill,
+        Top,
+        Grid,
+        GroundStack = Groundstack,
+        StackableSpeakerContainer,
+        StackableEndStackedSpeakerContainer,
+        PowerSpeakers,
+        Sidefill,
+        Speaker,
+        Ground,
+        HorizontalOnly,
+        VerticalOrHorizontal,
+        ArraySpeakerWall,
+        ArraySpeakerWallSideBySide,
+        ArraySpeakerWallSideBySideStacked,
+        RoomSpeakerGrid,
+        RoomSpeakerRow,
+        RoomMonitorRow,
     }
     /// <summary>
     /// These values match System.IO.Ports.StopBits shifted down by one: there, None is 0 and One is
@@ -804,7 +947,10 @@ namespace Foundation
         [Description("Random")]
         Random,
         [Description("Device MAC")]
-        NominatedDiscoveredDevice
+        NominatedDiscoveredDevice,
+        ProductSpecific,
+        Manual,
+        UseDevice,
     }
     /// <summary>
     /// Raised when the AVB stream mode changes; handlers get both the old and the new mode so they
@@ -816,18 +962,28 @@ namespace Foundation
         DuplicateName,
         ValidName,
         UpdateName,
-        Exit
+        Exit,
+        Valid,
+        NoValidationAvailable,
+        NameValidated,
+        NameIsEmpty,
     }
     public enum SurfaceAction
     {
         Add,
-        Remove
+        Remove,
+        Delete,
+        Create,
     }
     public enum SyncReasonType
     {
         None,
         FileLoadReason,
-        DeviceDiscoveredReason
+        DeviceDiscoveredReason,
+        ConnectionAdded,
+        NotSpecified,
+        FromFile,
+        FileLoad,
     }
     /// <summary>
     /// The Ask_ names list the choices the user is offered: NoAll means there is no "all" option,
@@ -849,7 +1005,10 @@ namespace Foundation
         Ask_NoAll_NoCancel_Receive,
         Ask_NoAll_NoPresets_NoCancel_Send,
         Ask_NoAll_NoPresets_NoCancel_Send_Receive,
-        ClearBusy
+        ClearBusy,
+        ALL,
+        UPDATE_NODE_OPTIONS,
+        FIRMWARE_CHECK,
     }
     /// <summary>
     /// A 64-bit mask of log categories; a category is enabled when its bit is set in the active
@@ -882,7 +1041,10 @@ namespace Foundation
         /// </summary>
         TestingException             = 0x2000000000000000,
         TestingAssert                = 0x4000000000000000,
-        All                          = 0xFFFFFFFFFFFFFFFF
+        All                          = 0xFFFFFFFFFFFFFFFF,
+        ProductFactory               = 0x0000000000010000,
+        R_STATIC_SERVICE             = 0x0000000000020000,
+        LINKING = Linking,
     }
     public enum ThirdPartyControllerModes
     {
@@ -890,6 +1052,9 @@ namespace Foundation
         VenuePresets,
         DevicePresets,
         SoundwebLondonPresets,
+        BMB,
+        Off,
+        Active,
     }
     public enum TickPlacementEnhanced
     {
@@ -898,7 +1063,9 @@ namespace Foundation
         TopLeft,
         [Description("Bottom or Right")]
         BottomRight,
-        Both
+        Both,
+        Left,
+        Right,
     }
     public enum ToolType
     {
@@ -913,6 +1080,11 @@ namespace Foundation
         Gallery,
         TextBox,
         Separator,
+        PropertyButton,
+        PropertyButtonReplacement,
+        CheckBox = Checkbox,
+        OverflowMenu,
+        TexButtonSeparator,
     }
     public enum TriggerSVPathDepth
     {
@@ -949,12 +1121,36 @@ namespace Foundation
         And,
         [Description("Any On")]
         Or,
+        average = Average,
+        max,
+        min,
+        maxAbsolute,
+        Default,
+        Min = min,
+        Max = max,
+        MaxAbs,
+        LogicAnd,
+        LogicOr,
+        MaximumPositive,
+        Sum,
+        Single,
+        Direct,
+        BitSelect,
+        DIV_BY,
+        None = none,
     }
     public enum VenueModes
     {
         LayeredVenue,
         BuildingVenue,
-        CampusVenue
+        CampusVenue,
+        Normal,
+        Building,
+        Campus,
+        RoomLayer,
+        BuildingLayer,
+        General,
+        ZonePaint,
     }
     public enum VenueOptionsPage
     {
@@ -963,7 +1159,8 @@ namespace Foundation
         FileVersion,
         SelfHealing,
         RoomColor,
-        Audio
+        Audio,
+        AudioOptions,
     }
     public enum VenueRecallList
     {

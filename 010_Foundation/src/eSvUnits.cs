@@ -9,5 +9,9 @@ namespace Foundation
         Filter,
         UnitNumber,
         eUnitString_0,
+        Frequency_Hz,
+        Gain_dB,
+        NoUnits,
+        UNITS,
     }
 }

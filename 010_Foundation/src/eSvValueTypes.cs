@@ -21,5 +21,10 @@ namespace Foundation
         Broadcast,
         Block,
         Block2,
+        Bool,
+        Byte,
+        Int,
+        UInt,
+        UShort,
     }
 }

@@ -19,5 +19,9 @@ namespace Foundation
         BROOT = 0x400,
         BFLSH = 0x800,
         StandAlone = 0x1000,
+        DeviceStateUnknown = 0x2000,
+        AudioClientError = 0x4000,
+        ctAudioClientError = 0x8000,
+        leDeviceOffline = 0x10000,
     }
 }

@@ -21,5 +21,6 @@ namespace Foundation.Interfaces
         None,
         Container,
         Loudspeaker,
+        PresetSelector,
     }
 }

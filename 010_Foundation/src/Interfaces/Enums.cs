@@ -19,6 +19,7 @@ namespace Foundation.Interfaces
     {
         Container,
         Children,
+        Last,
     }
 
     public enum ReleaseNoteType
@@ -40,18 +41,30 @@ namespace Foundation.Interfaces
         Rejected,
         RejectedWithExplanation,
         ErrorWithExplanation,
+        Success,
+        Error,
+        Failure,
+        Okay,
+        NotApplicable,
+        Warning,
+        NotOkay,
+        Fatal,
+        Unknown,
     }
 
     public enum NetworkSynchronizationType
     {
         Venue,
-        Explorer
+        Explorer,
+        EthernetControlFull,
+        None,
     }
 
     public enum NetworkFileOperation
     {
         Load,
-        Delete
+        Delete,
+        Open,
     }
 
     public enum WaitOnSyncDialogResult
@@ -131,6 +144,11 @@ namespace Foundation.Interfaces
         Closed,
         LexiconClosed,
         LexiconAutoEQ,
+        AUDIO = Audio,
+        LOGIC = Logic,
+        IOContacts,
+        ControlPortsSelect,
+        LogicParent,
     }
 
     /// <summary>
@@ -139,7 +157,18 @@ namespace Foundation.Interfaces
     public enum WaysToDisappear
     {
         Collapse, // the item collapses to make way for the screen, and does not disappear per se
-        Close     // the item's window is 'Close()'d and then deleted
+        Close,     // the item's window is 'Close()'d and then deleted
+        Closed,
+        Hidden,
+        X,
+        DoNothing,
+        NEVER,
+        NONE,
+        Impossible,
+        ApplicationClose,
+        Both,
+        HideWindowOnClose,
+        CloseButton,
     }
 
     public enum PositionInList
@@ -190,7 +219,8 @@ namespace Foundation.Interfaces
     public enum LastOperation
     {
         Offset,
-        Invert
+        Invert,
+        IsInverted,
     }
 
     public enum LinkChangeType
@@ -200,7 +230,21 @@ namespace Foundation.Interfaces
         LinkDeleted,
         LinkAdded,
         LinkChangedHost,
-        LinkChangedFolder
+        LinkChangedFolder,
+        NameChanged,
+        TypeChanged,
+        HostChanged,
+        FolderChanged,
+        LinkHostChanged,
+        Added,
+        Deleted,
+        ChangedHost,
+        ChangedFolder,
+        VDChanged,
+        DELETED = Deleted,
+        CREATED,
+        Rebuild,
+        NAME_CHANGED = NameChanged,
     }
 
     public enum LinkFolderChangeType
@@ -209,17 +253,32 @@ namespace Foundation.Interfaces
         FolderDeleted,
         FolderChangedFolder,
         FolderNameChanged,
+        FolderChanged,
+        NameChanged,
+        Added,
+        Deleted,
+        ChangedFolder,
+        DELETED = Deleted,
+        CREATED,
     }
 
     public enum LinkHiQnetThingChangeType
     {
         HiQnetThingsAttached,
         HiQnetThingsDetached,
+        HiQnetThingAttached,
+        HiQnetThingDetached,
+        Attached,
+        Detached,
+        Removed,
+        Added,
     }
 
     public enum LinkVirtualDeviceChangeType
     {
-        Deleted
+        Deleted,
+        VirtualDeviceDeleted,
+        Remove,
     }
 
     public enum VenueElementKeyType
@@ -231,7 +290,19 @@ namespace Foundation.Interfaces
         PassiveDeviceKey,
         WiringObjectKey,
         ObjectKey,
-        StateVariableKey
+        StateVariableKey,
+        RootDesignation,
+        UniqueDirectedIndexGenerator,
+        SoundWebLondonObject,
+        Device,
+        Explorer,
+        VenueDataKey,
+        HiQnetLink,
+        Node,
+        HiQnetLinkFolder,
+        Array,
+        RootListFilterSystemsItem,
+        CompoundObjectCollection,
     }
 
     public enum SimpleObjects
@@ -241,7 +312,8 @@ namespace Foundation.Interfaces
         Text,
         QSurfaceMeter,
         QSurfacePartitionButton,
-        Building
+        Building,
+        Images,
     }
 
 
@@ -398,6 +470,17 @@ namespace Foundation.Interfaces
         AvbOutput = 579,
         [Description("Dante Output/Tx")]
         DanteOutput = 581,
+        VoIP = 582,
+        PassThroughTransmitter = 583,
+        PassThroughPairedDevice = 584,
+        PassThroughVipDevice = 585,
+        Input = 586,
+        Output = 587,
+        SwitcherOutput = 588,
+        InformationInput = 589,
+        VoSInput = 590,
+        AtmInput = 591,
+        SwitcherInput = 592,
     }
 
     /// <summary>
@@ -429,6 +512,8 @@ namespace Foundation.Interfaces
         /// Because Device reuses Application's value, Server takes the next number, 3.
         /// </summary>
         Server,
+        technical,
+        general,
     }
 
     public enum LogType
@@ -439,7 +524,8 @@ namespace Foundation.Interfaces
         /// <summary>
         /// Set to 255 to stay apart from the ordinary types 0 to 2.
         /// </summary>
-        ArchiveMaker = 255
+        ArchiveMaker = 255,
+        Information = Info,
     }
 
     public enum LogPriority
@@ -506,6 +592,9 @@ namespace Foundation.Interfaces
     {
         Channel,
         Trace,
+        Measurement,
+        IQNetDevice,
+        CapturedTrace,
     }
 
     /// <summary>
@@ -607,6 +696,9 @@ namespace Foundation.Interfaces
         Preset,
         AppNode,
         RoomCombine,
+        Product,
+        Folder,
+        Device,
     }
 
     /// <summary>

@@ -41,5 +41,7 @@ namespace Foundation.Interfaces
         EventLogRelatedChanges,
         NetworkOperation,
         EditSystemIOConfig,
+        FileOpen,
+        FileSave,
     }
 }

@@ -10,6 +10,14 @@ namespace Foundation.Interfaces
         NodeThing = 1,
         VirtualDeviceThing = 2,
         ObjectThing = 3,
-        StateVariableThing = 4
+        StateVariableThing = 4,
+        HiQnetStateVariable = StateVariableThing,
+        SV = StateVariableThing,
+        Obj = ObjectThing,
+        UNKNOWN = Invalid,
+        STATE_VARIABLE = StateVariableThing,
+        OBJECT = ObjectThing,
+        Object = ObjectThing,
+        StateVariable = StateVariableThing,
     }
 }

@@ -41,6 +41,15 @@ namespace Foundation.Interfaces
         /// <summary>
         /// Highest ID so far; add new attributes after it.
         /// </summary>
-        ContainerGUID = 28
+        ContainerGUID = 28,
+        AoNmZones = 29,
+        AoNmVerMajor = 30,
+        AoNmVerMinor = 31,
+        AoNmVerBuild = 32,
+        AoNmRACMODE = 33,
+        IQV22NODE_NAME = 34,
+        IQV22NODE_PRODUCT_SERIAL_NUMBER = 35,
+        IQV22NODE_CONTAINER_ID = 36,
+        IQV22NODE_APP_VERSION = 37,
     }
 }

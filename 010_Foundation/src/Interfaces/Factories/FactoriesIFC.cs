@@ -13,7 +13,9 @@ namespace Foundation.Interfaces.Factories
         Scheduler,
         VenueRecall,
         LogicRules,
-        FirmwareUpdate
+        FirmwareUpdate,
+        FirmwareUpdateTool = FirmwareUpdate,
+        FirmwareUpdateGui = FirmwareUpdate,
     }
 
 	public interface IFormFactory

@@ -1,0 +1,14 @@
+namespace Foundation
+{
+    public enum ConfigureAudio
+    {
+        Wiring,
+        MatrixMixer,
+        MatrixRouter,
+        MediaEngine,
+        BlueFinalCompile,
+        NotConfigureAudio,
+        Active,
+        Link,
+    }
+}

@@ -1,0 +1,7 @@
+namespace Foundation
+{
+    public enum CrownModes
+    {
+        ConfigureControlPorts,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Foundation
+{
+    public enum DeviceModes
+    {
+        ThirdPartyController,
+        WallController,
+        VELROVEL,
+    }
+}
