@@ -91,5 +91,103 @@ namespace PMAccessControl
         ArrayVolume,
         [Description("Array Level & Shading")]
         ArrayLevelAndShading,
+        /// <summary>
+        /// The names below are other spellings used by callers; each takes the value and label of
+        /// the permission it is checked against, so IsPermissionAllowed finds it in the tree.
+        /// </summary>
+        [Description("New")]
+        FileItemNew = New,
+        [Description("Open File")]
+        FileItemODF = OpenFile,
+        [Description("Open for Control/Receive")]
+        FileItemOSR = OpenControlReceive,
+        [Description("Open for Control/Send")]
+        FileItemOSS = OpenControlSend,
+        [Description("Save File")]
+        FileItemSave = SaveFile,
+        [Description("Exit")]
+        FileItemExit = Exit,
+        [Description("Options")]
+        ToolItemOptions = Options,
+        [Description("Offline Modes")]
+        ModeItemOfflineDesign = OfflineModes,
+        [Description("Offline Modes")]
+        ModeItemOFLFDesign = OfflineModes,
+        [Description("Offline Modes")]
+        ModeItemOFSSDesign = OfflineModes,
+        [Description("Offline Modes")]
+        ModeItemOFARDesign = OfflineModes,
+        [Description("Add Array Templates")]
+        AddRackTemplate = AddArrayTemplates,
+        [Description("Add Speakers")]
+        AddSpeaker = AddSpeakers,
+        [Description("Add Amps and DSP")]
+        AddAmplifier = AddAmplifiers,
+        [Description("Set Speaker Presets")]
+        SpeakerTunings = SetSpeakerTunings,
+        [Description("Go Online")]
+        OnlineSwitch = GoOnline,
+        [Description("Go Online")]
+        WorkflowOLGoOnline = GoOnline,
+        [Description("Go Online")]
+        ModeItemPreShow = GoOnline,
+        [Description("Online Modes")]
+        ModeItemOnlineControl = OnlineModes,
+        [Description("Online Modes")]
+        ModeItemOnlineDataEntry = OnlineModes,
+        [Description("Online Modes")]
+        ModeItemAdvancedEdit = OnlineModes,
+        [Description("Online Modes")]
+        ModeItemExitShowMode = OnlineModes,
+        [Description("Select Input Sources")]
+        EditInputSource = SelectInputSources,
+        [Description("Tune System")]
+        SpeakerTestTuning = TuneSystem,
+        [Description("Run Show Modes")]
+        RunShow = RunShowModes,
+        [Description("Run Show Modes")]
+        WorkflowOLRunMode = RunShowModes,
+        [Description("Run Show Modes")]
+        RMMenus = RunShowModes,
+        [Description("Run Show Modes")]
+        RMAdvanced = RunShowModes,
+        [Description("Run Show Modes")]
+        RMRouting = RunShowModes,
+        [Description("Group EQ")]
+        RMEQ = GroupEQ,
+        [Description("Group EQ")]
+        EQTuning = GroupEQ,
+        [Description("Calibrate Arrays")]
+        RMArrayControl = GroupArrayTapering,
+        [Description("Array Level & Shading")]
+        RMArrayLevel = ArrayLevelAndShading,
+        [Description("Array Level & Shading")]
+        CrossAmpGainControl = ArrayLevelAndShading,
+        [Description("Mute Matrix")]
+        RMMuting = MuteMatrix,
+        [Description("Mute Matrix")]
+        MutingAndSoloTab = MuteMatrix,
+        [Description("Mute Matrix")]
+        MutingAndSoloToggle = MuteMatrix,
+        [Description("Mute Protection")]
+        MuteProtectionToggle = MuteProtection,
+        [Description("Mute Protection")]
+        UnmuteAllForLaunch = MuteProtection,
+        [Description("Delay")]
+        GroupDelay = Delay,
+        [Description("Test System Mode Meters")]
+        MetersTab = TestSystemModeMeters,
+        [Description("Device View")]
+        VIEW_DEVICE_CONTROLS = ShowDeviceView,
+        [Description("Tools Ribbon Tab")]
+        BandpassesModesTab = ToolsTab,
+        [Description("Tools Ribbon Tab")]
+        UpdateFirmware = ToolsTab,
+        [Description("Device Access")]
+        EditAccessPointProperty = DeviceAccess,
+        [Description("Device Access")]
+        MappingTuning = DeviceAccess,
+        [Description("Device Access")]
+        SessionOpenPanelsLikeCurrent = DeviceAccess,
     }
 }

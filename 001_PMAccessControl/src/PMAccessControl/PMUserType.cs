@@ -16,6 +16,10 @@ namespace PMAccessControl
         [Description("Guest #2")]
         Guest2,
         [Description("None")]
-        None
+        None,
+        [Description("Front Of House Engineer")]
+        FohEngineer = FoHEngineer,
+        [Description("Venue (System Engineer)")]
+        Administrator = SystemEngineer
     }
 }

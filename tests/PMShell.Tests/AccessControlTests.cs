@@ -1,0 +1,87 @@
+using System.Linq;
+using NUnit.Framework;
+using PMAccessControl;
+
+namespace PMShell.Tests
+{
+    [TestFixture]
+    public class AccessControlTests
+    {
+        private static PMUserAccessPermissions DefaultsInDesignerTree()
+        {
+            var permissions = new PMUserAccessPermissions().SetDefaultPermissions();
+            SelectPermissionsViewModel.UserAccessPermissions = permissions;
+            SelectPermissionsViewModel.CreatePermissibleResource();
+            return permissions;
+        }
+
+        private static SelectPermissionsViewModel Find(SelectPermissionsViewModel node, string name)
+        {
+            if (node.Name == name)
+                return node;
+            return node.Children.Select(c => Find(c, name)).FirstOrDefault(c => c != null);
+        }
+
+        [Test]
+        public void DefaultPermissionsAllowEveryFunctionOfTheTreeUnderEachSpelling()
+        {
+            var permissions = new PMUserAccessPermissions().SetDefaultPermissions();
+
+            Assert.That(permissions.IsPermissionAllowed(PMAccessFunctions.New), Is.True);
+            Assert.That(permissions.IsPermissionAllowed(PMAccessFunctions.FileItemNew), Is.True);
+            Assert.That(permissions.IsPermissionAllowed(PMAccessFunctions.RMMenus), Is.True);
+            Assert.That(permissions.IsPermissionAllowed(PMAccessFunctions.ArrayLevelAndShading), Is.True);
+            Assert.That(permissions.IsPermissionAllowed(PMAccessFunctions.UpdateFirmware), Is.True);
+        }
+
+        [Test]
+        public void FunctionsWithoutANodeInTheTreeAreDenied()
+        {
+            var permissions = new PMUserAccessPermissions().SetDefaultPermissions();
+
+            Assert.That(permissions.IsPermissionAllowed(PMAccessFunctions.SelectBandpassMultipleSolo), Is.False);
+            Assert.That(permissions.IsPermissionAllowed(PMAccessFunctions.ArrayVolume), Is.False);
+        }
+
+        [Test]
+        public void UncheckingOneFunctionDeniesItAndItsOtherSpellingsButLeavesTheParentPartlyAllowed()
+        {
+            var permissions = DefaultsInDesignerTree();
+            Find(permissions.Root, "New").IsChecked = false;
+
+            Assert.That(permissions.IsPermissionAllowed(PMAccessFunctions.New), Is.False);
+            Assert.That(permissions.IsPermissionAllowed(PMAccessFunctions.FileItemNew), Is.False);
+            Assert.That(permissions.IsPermissionAllowed(PMAccessFunctions.OpenFile), Is.True);
+            Assert.That(Find(permissions.Root, "Application").IsChecked, Is.Null);
+            Assert.That(permissions.IsPermissionAllowed(PMAccessFunctions.Aplication), Is.True);
+            Assert.That(SelectPermissionsViewModel.IsSelectPermissionsDirty, Is.True);
+        }
+
+        [Test]
+        public void UncheckingAGroupDeniesAllItsFunctionsAndCheckingTheLastChildChecksTheGroupAgain()
+        {
+            var permissions = DefaultsInDesignerTree();
+            var offline = Find(permissions.Root, "Offline Modes");
+            offline.IsChecked = false;
+
+            Assert.That(permissions.IsPermissionAllowed(PMAccessFunctions.OfflineModes), Is.False);
+            Assert.That(permissions.IsPermissionAllowed(PMAccessFunctions.AddSpeakers), Is.False);
+            Assert.That(permissions.IsPermissionAllowed(PMAccessFunctions.AddAmplifier), Is.False);
+            Assert.That(permissions.IsPermissionAllowed(PMAccessFunctions.New), Is.True);
+
+            foreach (var child in offline.Children)
+                child.IsChecked = true;
+
+            Assert.That(offline.IsChecked, Is.True);
+            Assert.That(permissions.IsPermissionAllowed(PMAccessFunctions.ModeItemOfflineDesign), Is.True);
+        }
+
+        [Test]
+        public void UserTypesReadTheirLabelUnderEverySpelling()
+        {
+            Assert.That(new PMUser(PMUserType.FohEngineer, null).ToString(), Is.EqualTo("Front Of House Engineer"));
+            Assert.That(PMUser.GetEnumerationDescription(PMUserType.Administrator), Is.EqualTo("Venue (System Engineer)"));
+            Assert.That(default(PMUserType), Is.EqualTo(PMUserType.SystemEngineer));
+        }
+    }
+}
