@@ -1,4 +1,5 @@
 using System.Linq;
+using AccessControl;
 using NUnit.Framework;
 using PMAccessControl;
 
@@ -82,6 +83,38 @@ namespace PMShell.Tests
             Assert.That(new PMUser(PMUserType.FohEngineer, null).ToString(), Is.EqualTo("Front Of House Engineer"));
             Assert.That(PMUser.GetEnumerationDescription(PMUserType.Administrator), Is.EqualTo("Venue (System Engineer)"));
             Assert.That(default(PMUserType), Is.EqualTo(PMUserType.SystemEngineer));
+        }
+            [Test]
+        public void APasswordMatchesOnlyItsOwnHash()
+        {
+            byte[] stored = MD5HashPassword.hashPassword("front-of-house");
+            var password = new MD5HashPassword(stored);
+
+            Assert.That(MD5HashPassword.AreEqual(MD5HashPassword.hashPassword("front-of-house"), stored, stored.Length), Is.True);
+            Assert.That(MD5HashPassword.AreEqual(MD5HashPassword.hashPassword("Front-of-house"), stored, stored.Length), Is.False);
+            Assert.That(password.CompareHash(new MD5HashPassword("front-of-house").PasswordHash), Is.True);
+            Assert.That(password.CompareHash(null), Is.False);
+        }
+
+        [Test]
+        public void ComparingMoreBytesThanEitherHashHoldsFails()
+        {
+            byte[] stored = MD5HashPassword.hashPassword("x");
+
+            Assert.That(MD5HashPassword.AreEqual(stored, stored, stored.Length + 1), Is.False);
+            Assert.That(MD5HashPassword.AreEqual(stored, null, 0), Is.False);
+        }
+
+        [Test]
+        public void AClearedOrBlankPasswordCountsAsEmpty()
+        {
+            var password = new MD5HashPassword("secret");
+            Assert.That(MD5HashPassword.IsEmpty(password.PasswordHash), Is.False);
+
+            password.PasswordHash = MD5HashPassword.EmptyPassword;
+            Assert.That(MD5HashPassword.IsEmpty(password.PasswordHash), Is.True);
+            Assert.That(MD5HashPassword.IsEmpty(new MD5HashPassword(string.Empty).PasswordHash), Is.True);
+            Assert.That(MD5HashPassword.IsEmpty(null), Is.True);
         }
     }
 }

@@ -52,6 +52,8 @@ namespace TELTANEX.VALRIBEX.Components
 		/// <param name="e">The <see cref="System.EventArgs"/> instance containing the event data.</param>
 		private void ControlPanelForm_Closed(object sender, EventArgs e)
 		{
+			// The closed form leaves the alert manager whether or not the designer cleanup below runs.
+			AlertManager.Remove(this);
 			// Cleanup runs at most once. The flag is set only at the end of InitializeDesigner and
 			// cleared in FormCloseCleanup, so a form that never finished setup, or a second call
 			// from Dispose after a real close, does nothing here.

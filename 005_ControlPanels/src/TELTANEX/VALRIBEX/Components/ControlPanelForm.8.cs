@@ -42,14 +42,5 @@ namespace TELTANEX.VALRIBEX.Components
 			InitializeComponent();
 			EventAggregator = eventAggregator;
 		}
-
-		/// <summary>
-		/// Hooked to Closed in InitializeComponent, so it runs when the form closes and passes this
-		/// form to AlertManager.Remove.
-		/// </summary>
-		private void ControlPanelForm_Closed(object sender, EventArgs e)
-		{
-			AlertManager.Remove(this);
-		}
 	}
 }

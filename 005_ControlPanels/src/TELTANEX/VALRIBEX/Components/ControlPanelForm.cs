@@ -143,7 +143,6 @@ namespace TELTANEX.VALRIBEX.Components
         #endregion
 
         #region designer fields
-        private System.ComponentModel.IContainer components;
         private ContextMenuStrip panelContextMenuStrip;
         private ContextMenuStrip controlsContextMenuStrip;
         private ToolStripMenuItem cutToolStripMenuItem;

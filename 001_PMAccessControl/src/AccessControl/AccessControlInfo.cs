@@ -1,0 +1,13 @@
+using System;
+using Foundation;
+
+namespace AccessControl
+{
+    /// <summary>
+    /// The names of the GUI functions, one per GuiFunctionIndexes value and in its order.
+    /// </summary>
+    public static class AccessControlInfo
+    {
+        public static readonly string[] GuiFunctionNames = Enum.GetNames(typeof(GuiFunctionIndexes));
+    }
+}

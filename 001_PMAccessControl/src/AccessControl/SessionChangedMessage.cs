@@ -1,0 +1,10 @@
+namespace AccessControl
+{
+    /// <summary>
+    /// Published whenever the access session changes: a user logs in or out, or a user is set,
+    /// replaced or cleared.
+    /// </summary>
+    public class SessionChangedMessage
+    {
+    }
+}
