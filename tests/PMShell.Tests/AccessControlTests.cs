@@ -84,7 +84,8 @@ namespace PMShell.Tests
             Assert.That(PMUser.GetEnumerationDescription(PMUserType.Administrator), Is.EqualTo("Venue (System Engineer)"));
             Assert.That(default(PMUserType), Is.EqualTo(PMUserType.SystemEngineer));
         }
-            [Test]
+
+        [Test]
         public void APasswordMatchesOnlyItsOwnHash()
         {
             byte[] stored = MD5HashPassword.hashPassword("front-of-house");
