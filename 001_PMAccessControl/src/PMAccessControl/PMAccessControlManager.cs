@@ -1,5 +1,4 @@
 using Caliburn.Micro;
-using Infragistics.Windows.Ribbon;
 using System;
 using System.Collections.Generic;
 using System.IO;

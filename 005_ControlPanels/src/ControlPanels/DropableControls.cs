@@ -2,7 +2,6 @@ using System.ComponentModel;
 using Foundation;
 using Foundation.Attributes;
 using TELTANEX.VALRIBEX.Controls;
-using TELTANEX.VALRIBEX.GraphicsControls;
 using TELTANEX.VALRIBEX.Graphs;
 
 namespace ControlPanels

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Caliburn.Micro;
-using Infragistics.Windows.DockManager;
 using Foundation;
 using Foundation.Extensions;
 using Foundation.Interfaces;

@@ -21,7 +21,6 @@ using TELTANEX.VALRIBEX.Storage;
 using TELTANEX.VALRIBEX.Storage.Interfaces;
 using Utilities;
 using EventLog;
-using TELTANEX.VALRIBEX.Components.Specs;
 
 namespace TELTANEX.VALRIBEX.Components
 {

@@ -20,17 +20,13 @@ using Foundation.Interfaces;
 using TELTANEX.VALRIBEX.Components;
 using TELTANEX.VALRIBEX.Components.Interfaces;
 using TELTANEX.VALRIBEX.Components.Services;
-using TELTANEX.VALRIBEX.Components.Utilities.TypeConverters;
 using TELTANEX.VALRIBEX.Controls;
 using TELTANEX.VALRIBEX.Controls.SystemControlFunctions;
 using TELTANEX.VALRIBEX.Graphs;
 using TELTANEX.VALRIBEX.Storage;
-using TELTANEX.VALRIBEX.Storage.DataManagement;
 using TELTANEX.VALRIBEX.Storage.Interfaces;
-using TELTANEX.Utilities;
 using Storage;
 using Storage.CcpStatusMessages;
-using UpdaterClasses;
 using Utilities;
 using Factory = TELTANEX.VALRIBEX.Components.Services.Factory;
 

@@ -14,18 +14,13 @@ using Foundation;
 using Foundation.Events;
 using Foundation.Interfaces;
 
-using TELTANEX.VALRIBEX.Componentizer;
 using TELTANEX.VALRIBEX.Components.Interfaces;
 using TELTANEX.VALRIBEX.Controls;
 using TELTANEX.VALRIBEX.Controls.UtilityForms;
 using TELTANEX.VALRIBEX.Storage;
 using TELTANEX.VALRIBEX.Storage.Interfaces;
-using TELTANEX.VALRIBEX.Utilities;
-using TELTANEX.VALRIBEX.Wizard;
 
-using Ingredients.Files;
 
-using Infragistics.Win.UltraWinExplorerBar;
 
 using MenuItem = System.Windows.Controls.MenuItem;
 using UserControl = System.Windows.Controls.UserControl;

@@ -2,7 +2,6 @@ using Caliburn.Micro;
 using ControlPanels;
 using TELTANEX.VALRIBEX.Components.Interfaces;
 using TELTANEX.VALRIBEX.Components.Services;
-using TELTANEX.VALRIBEX.Components.Views;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Design;
@@ -21,7 +20,6 @@ using TELTANEX.VALRIBEX.Controls.ViewModels;
 using TELTANEX.VALRIBEX.Graphs;
 using TELTANEX.VALRIBEX.Storage;
 using TELTANEX.VALRIBEX.Storage.Interfaces;
-using Infragistics.Win;
 using ISupportLayout = TELTANEX.VALRIBEX.Controls.ISupportLayout<System.Drawing.Point>;
 using MenuCommandService = TELTANEX.VALRIBEX.Components.Services.MenuCommandService;
 
