@@ -1,0 +1,73 @@
+using System.Drawing.Design;
+using System.Linq;
+using System.Windows.Forms;
+using Foundation.Interfaces;
+using Moq;
+using NUnit.Framework;
+using TELTANEX.VALRIBEX.Components;
+
+namespace PMShell.Tests
+{
+    [TestFixture]
+    public class ControlPanelsTests
+    {
+        private static IControlAttributeInfo Control<T>(string name, int order)
+        {
+            var info = new Mock<IControlAttributeInfo>();
+            info.SetupGet(i => i.OwningType).Returns(typeof(T));
+            info.SetupGet(i => i.ToolBoxName).Returns(name);
+            info.SetupGet(i => i.ToolBoxOrder).Returns(order);
+            return info.Object;
+        }
+
+        [Test]
+        public void RegisteredControlsBecomeBasicToolboxItemsInToolboxOrder()
+        {
+            var toolbox = new ControlsToolbox();
+            toolbox.AddControl(Control<Label>("Label", 2));
+            toolbox.AddControl(Control<Button>("Button", 1));
+            Assert.That(toolbox.GetToolboxItems().Count, Is.EqualTo(0));
+
+            toolbox.ControlAddingComplete();
+
+            var items = toolbox.GetToolboxItems("Basic").Cast<ToolboxItem>().ToList();
+            Assert.That(items.Select(i => i.DisplayName), Is.EqualTo(new[] { "Button", "Label" }));
+            Assert.That(items[0].TypeName, Is.EqualTo(typeof(Button).FullName));
+            Assert.That(toolbox.GetToolboxItems("Other").Count, Is.EqualTo(0));
+        }
+
+        [Test]
+        public void APickedItemIsPlacedOnceAndARemovedItemCannotBePlaced()
+        {
+            var toolbox = new ControlsToolbox();
+            var button = new ToolboxItem(typeof(Button));
+            var label = new ToolboxItem(typeof(Label));
+            toolbox.AddToolboxItem(button);
+            toolbox.AddToolboxItem(label);
+
+            toolbox.SetSelectedToolboxItem(button);
+            Assert.That(toolbox.GetSelectedToolboxItem(), Is.SameAs(button));
+            toolbox.SelectedToolboxItemUsed();
+            Assert.That(toolbox.GetSelectedToolboxItem(), Is.Null);
+
+            toolbox.SetSelectedToolboxItem(label);
+            toolbox.RemoveToolboxItem(label);
+            Assert.That(toolbox.GetSelectedToolboxItem(), Is.Null);
+            Assert.That(toolbox.GetToolboxItems().Cast<ToolboxItem>(), Is.EqualTo(new[] { button }));
+        }
+
+        [Test]
+        public void AToolboxItemSurvivesTheClipboardFormatButOtherDataIsNoToolboxItem()
+        {
+            var toolbox = new ControlsToolbox();
+            var button = new ToolboxItem(typeof(Button));
+
+            object serialized = toolbox.SerializeToolboxItem(button);
+
+            Assert.That(toolbox.IsToolboxItem(serialized), Is.True);
+            Assert.That(toolbox.DeserializeToolboxItem(serialized), Is.SameAs(button));
+            Assert.That(toolbox.IsToolboxItem(new DataObject(DataFormats.Text, "text")), Is.False);
+            Assert.That(toolbox.DeserializeToolboxItem("not a data object"), Is.Null);
+        }
+    }
+}
