@@ -1,6 +1,7 @@
 using System;
 using System.Security.Cryptography;
 using System.Text;
+using Foundation.Interfaces;
 
 namespace AccessControl
 {
@@ -8,7 +9,7 @@ namespace AccessControl
     /// A password kept only as its MD5 hash. The empty password is the hash of the empty text.
     /// </summary>
     [Serializable]
-    public class MD5HashPassword
+    public class MD5HashPassword : IMD5HashPassword
     {
         public static readonly byte[] EmptyPassword = hashPassword(string.Empty);
 
