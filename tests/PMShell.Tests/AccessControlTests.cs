@@ -117,5 +117,21 @@ namespace PMShell.Tests
             Assert.That(MD5HashPassword.IsEmpty(new MD5HashPassword(string.Empty).PasswordHash), Is.True);
             Assert.That(MD5HashPassword.IsEmpty(null), Is.True);
         }
+
+        [Test]
+        public void APanelTheUserMayModifyMayAlsoBeOpenedButNotTheOtherWayRound()
+        {
+            var panels = new SessionCustomPanel { StartupPanel = "7" };
+            panels.SetCustomPanelModify("3", true);
+            panels.SetCustomPanelAccess("5", true);
+
+            Assert.That(panels.GetCustomPanelAccess("3"), Is.True);
+            Assert.That(panels.GetCustomPanelModify("5"), Is.False);
+            Assert.That(panels.GetCustomPanelAccess("7"), Is.False);
+            Assert.That(panels.IsCustomPanelStartup("7"), Is.True);
+
+            panels.SetCustomPanelModify("3", false);
+            Assert.That(panels.GetCustomPanelAccess("3"), Is.False);
+        }
     }
 }
