@@ -1,3 +1,4 @@
+using System.ComponentModel.Design;
 using System.Drawing.Design;
 using System.Linq;
 using System.Windows.Forms;
@@ -5,6 +6,7 @@ using Foundation.Interfaces;
 using Moq;
 using NUnit.Framework;
 using TELTANEX.VALRIBEX.Components;
+using TELTANEX.VALRIBEX.Components.Services;
 
 namespace PMShell.Tests
 {
@@ -68,6 +70,34 @@ namespace PMShell.Tests
             Assert.That(toolbox.DeserializeToolboxItem(serialized), Is.SameAs(button));
             Assert.That(toolbox.IsToolboxItem(new DataObject(DataFormats.Text, "text")), Is.False);
             Assert.That(toolbox.DeserializeToolboxItem("not a data object"), Is.Null);
+        }
+
+        [Test]
+        public void ANewControlIsNamedAfterItsTypeWithTheFirstFreeNumber()
+        {
+            using (var surface = new DesignSurface())
+            {
+                surface.BeginLoad(typeof(UserControl));
+                var host = (IDesignerHost)surface.GetService(typeof(IDesignerHost));
+                host.CreateComponent(typeof(Button), "Button1");
+                host.CreateComponent(typeof(Button), "Button3");
+                var names = new NameCreationService(surface);
+
+                Assert.That(names.CreateName(null, typeof(Button)), Is.EqualTo("Button2"));
+                Assert.That(names.CreateName(host.Container, typeof(Label)), Is.EqualTo("Label1"));
+            }
+        }
+
+        [Test]
+        public void ControlNamesMustBeIdentifiers()
+        {
+            var names = new NameCreationService(null);
+
+            Assert.That(names.IsValidName("_gain2"), Is.True);
+            Assert.That(names.IsValidName("2gain"), Is.False);
+            Assert.That(names.IsValidName("gain level"), Is.False);
+            Assert.That(names.IsValidName(""), Is.False);
+            Assert.Throws<System.ArgumentException>(() => names.ValidateName("a-b"));
         }
     }
 }
