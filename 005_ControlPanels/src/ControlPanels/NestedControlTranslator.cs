@@ -1,0 +1,45 @@
+using System.Drawing;
+using System.Windows.Forms;
+using System.Windows.Forms.Design.Behavior;
+
+namespace ControlPanels
+{
+    /// <summary>
+    /// Maps between the design surface's adorner window and the control under design nested in the
+    /// surface's view.
+    /// </summary>
+    public class NestedControlTranslator
+    {
+        private readonly Control _panel;
+        private readonly Control _innerControl;
+        private readonly BehaviorService _behaviorService;
+
+        public NestedControlTranslator(Control panel, Control innerControl, BehaviorService behaviorService)
+        {
+            _panel = panel;
+            _innerControl = innerControl;
+            _behaviorService = behaviorService;
+        }
+
+        /// <summary>
+        /// The point of the adorner window as a point on the control under design.
+        /// </summary>
+        public virtual Point GetPointOnInnerControl(Point pointInAdornerWindow)
+        {
+            return _innerControl.PointToClient(_behaviorService.AdornerWindowPointToScreen(pointInAdornerWindow));
+        }
+
+        /// <summary>
+        /// Where the control under design lies in the adorner window, cut to the visible view.
+        /// </summary>
+        public virtual Rectangle InnerControlBoundsInAdornerWindow
+        {
+            get
+            {
+                Rectangle inner = _behaviorService.ControlRectInAdornerWindow(_innerControl);
+                Rectangle view = _behaviorService.ControlRectInAdornerWindow(_panel);
+                return Rectangle.Intersect(inner, view);
+            }
+        }
+    }
+}
