@@ -28,6 +28,8 @@ namespace Foundation
         }
     }
 
+    public delegate void CaretakerChangedHandler(object sender, CaretakerChangedEventArgs e);
+
     /// <summary>
     /// Keeps the undo and redo stacks with a bounded depth, groups commands into auto composites,
     /// and tracks the dirty state relative to the last save.

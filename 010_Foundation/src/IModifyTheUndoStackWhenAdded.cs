@@ -1,6 +1,10 @@
 namespace Foundation
 {
-    public interface IModifyTheUndoStackWhenAdded
+    /// <summary>
+    /// A command that, when added, may cancel or replace an earlier matching command on the undo stack.
+    /// </summary>
+    public interface IModifyTheUndoStackWhenAdded : ICommand
     {
+        bool ShouldTheUndoStackBeModified(IModifyTheUndoStackWhenAdded possibleCorrespondingCommand, out ICommand replacementCommand);
     }
 }

@@ -775,11 +775,11 @@ namespace Foundation
         AllowSoundwebLondonControlPortLEDAssign         = 0x1000,
         MediaEngineInternal                             = 0x2000,
         HQClear = 0x4000,
-        LinkingEnabled = 0x8000,
+        SEND_ONLY = 0x8000,
+        LinkingEnabled = Linkable,
         NONE = None,
-        SNAPSHOT_NOT_ALLOWED = 0x10000,
-        SNAPSHOT = 0x20000,
-        SEND_ONLY = 0x40000,
+        SNAPSHOT_NOT_ALLOWED = Hidden,
+        SNAPSHOT = SoundwebPresetCompatible,
     }
     public enum SVType
     {

@@ -1,0 +1,11 @@
+namespace Foundation
+{
+    public enum CaretakerChanges
+    {
+        Add,
+        Undo,
+        Redo,
+        Clear,
+        IsDirty,
+    }
+}
