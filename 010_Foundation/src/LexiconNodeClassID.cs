@@ -9,6 +9,6 @@ namespace Foundation
         /// Transcend.
         /// </summary>
         Transcend = 1200,
-        TranscendDualWideband = 1201,
+        TranscendDualWideband = Transcend,
 	}
 }

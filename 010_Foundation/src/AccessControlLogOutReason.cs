@@ -1,0 +1,7 @@
+namespace Foundation
+{
+    public enum AccessControlLogOutReason
+    {
+        TimeoutExpired,
+    }
+}

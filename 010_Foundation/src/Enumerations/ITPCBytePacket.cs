@@ -1,0 +1,6 @@
+namespace Foundation.Enumerations
+{
+    public interface ITPCBytePacket
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Foundation.Enumerations
+{
+    public enum JsonErrorCode
+    {
+        AutoSaveFailed,
+    }
+}

@@ -1,0 +1,14 @@
+namespace Foundation.Events
+{
+    public enum AmplificationState
+    {
+        Completed,
+        StateChanged,
+        Started,
+        Prepare,
+        Amplified,
+        NonAmplified,
+        Success,
+        Failure,
+    }
+}

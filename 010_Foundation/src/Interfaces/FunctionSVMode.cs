@@ -1,0 +1,10 @@
+namespace Foundation.Interfaces
+{
+    public enum FunctionSVMode
+    {
+        Calculated,
+        Controlling,
+        Normal,
+        RedundancyEnforced,
+    }
+}

@@ -1,0 +1,6 @@
+namespace Foundation.Interfaces
+{
+    public interface IGenericExplorerItem<T1, T2>
+    {
+    }
+}

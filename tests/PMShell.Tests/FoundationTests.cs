@@ -1,0 +1,73 @@
+using System;
+using System.Collections.Generic;
+using Foundation;
+using Foundation.Interfaces;
+using NUnit.Framework;
+
+namespace PMShell.Tests
+{
+    [TestFixture]
+    public class FoundationTests
+    {
+        private class Key : IMultiKey
+        {
+            public Key(params object[] parts) { Keys = new HashSet<object>(parts); }
+            public HashSet<object> Keys { get; private set; }
+        }
+
+        [Test]
+        public void MultiKeyDictionary_PartialKeyMatchesEveryKeyHoldingAllItsParts()
+        {
+            var dict = new MultiKeyDictionary<Key, string>();
+            dict.Add(new Key("room", 1, "left"), "a");
+            dict.Add(new Key("room", 2, "left"), "b");
+            dict.Add(new Key("hall", 1, "left"), "c");
+
+            CollectionAssert.AreEquivalent(new[] { "a", "b" }, dict.GetItemsByPartialKey(new Key("room", "left")));
+            CollectionAssert.AreEquivalent(new[] { "a" }, dict.GetItemsByPartialKey(new Key("room", 1)));
+            CollectionAssert.IsEmpty(dict.GetItemsByPartialKey(new Key("room", 3)));
+            CollectionAssert.AreEquivalent(new[] { "a", "b", "c" }, dict.GetItemsByPartialKey(new Key()));
+        }
+
+        [Test]
+        public void MultiKeyDictionary_LookupByValueFindsTheKeyOrThrows()
+        {
+            var dict = new MultiKeyDictionary<Key, string>();
+            var first = new Key("x");
+            dict.Add(first, "a");
+            dict.Add(new Key("y"), "b");
+
+            Assert.AreSame(first, dict["a"]);
+            Assert.Throws<ValueNotFoundException>(() => { var k = dict["missing"]; });
+
+            var added = new Key("z");
+            dict["c"] = added;
+            Assert.AreEqual("c", dict[added]);
+        }
+
+        [Test]
+        public void NodeIdHelpers_SortDevicesByClassId()
+        {
+            // Configurable and fixed card models both support cards; Contrio servers do not.
+            Assert.IsTrue(RALRAREXNodeIDHelpers.SupportsCards(0x0B));
+            Assert.IsTrue(RALRAREXNodeIDHelpers.SupportsCards(0x137));
+            Assert.IsFalse(RALRAREXNodeIDHelpers.SupportsCards((ushort)RALRAREXNodeClassID.Contrio15));
+
+            Assert.IsTrue(RALRAREXNodeIDHelpers.IsSoundwebDevice((ushort)RALRAREXNodeClassID.BLULink24));
+            Assert.IsFalse(RALRAREXNodeIDHelpers.IsSoundwebDevice((ushort)RALRAREXNodeClassID.Contrio30));
+            Assert.IsFalse(RALRAREXNodeIDHelpers.IsSoundwebDevice((ushort)RALRAREXNodeClassID.WALL_CTRL_1BUTTON));
+            Assert.IsFalse(RALRAREXNodeIDHelpers.IsRALRAREXDevice(0x7FFF));
+
+            Assert.IsTrue(RALRAREXNodeIDHelpers.HasFTPStorage((ushort)RALRAREXNodeClassID.Contrio15));
+            Assert.IsFalse(RALRAREXNodeIDHelpers.HasFTPStorage((ushort)RALRAREXNodeClassID.VAF_CTRL));
+
+            Assert.IsTrue(RALRAREXNodeIDHelpers.IsDanteCompatible((ushort)RALRAREXNodeClassID.VliteDante));
+            Assert.IsFalse(RALRAREXNodeIDHelpers.IsDanteCompatible((ushort)RALRAREXNodeClassID.BluLink824AVB));
+            Assert.IsTrue(RALRAREXNodeIDHelpers.IsAVBCompatible((ushort)RALRAREXNodeClassID.BluLink824AVB));
+            Assert.IsTrue(RALRAREXNodeIDHelpers.IsCobranetCompatible((ushort)RALRAREXNodeClassID.BLULink2404));
+
+            Assert.IsTrue(LexiconNodeIDHelpers.IsTranscendDevice((ushort)LexiconNodeClassID.Transcend));
+            Assert.IsFalse(LexiconNodeIDHelpers.IsTranscendDevice(0x0B));
+        }
+    }
+}
