@@ -13,7 +13,6 @@ using TELTANEX.VALRIBEX.Components.Services;
 using Utilities;
 using Caliburn.Micro;
 using ControlPanels;
-using ControlPanels.Reorder_Tab_Pages;
 using Foundation;
 using Foundation.EventAggregatorExtensions;
 using Foundation.Events;
@@ -21,7 +20,6 @@ using Foundation.External;
 using Foundation.Interfaces;
 using TELTANEX.VALRIBEX.Controls;
 using TELTANEX.VALRIBEX.Graphs;
-using TELTANEX.VALRIBEX.OnScreenDisplay;
 using TELTANEX.VALRIBEX.Storage;
 using Foundation.Extensions;
 using TELTANEX.VALRIBEX.Components.Interfaces;
@@ -52,6 +50,8 @@ namespace TELTANEX.VALRIBEX.Components
 		/// <param name="e">The <see cref="System.EventArgs"/> instance containing the event data.</param>
 		private void ControlPanelForm_Closed(object sender, EventArgs e)
 		{
+			// The closed form leaves the alert manager whether or not the designer cleanup below runs.
+			AlertManager.Remove(this);
 			// Cleanup runs at most once. The flag is set only at the end of InitializeDesigner and
 			// cleared in FormCloseCleanup, so a form that never finished setup, or a second call
 			// from Dispose after a real close, does nothing here.

@@ -5,21 +5,14 @@ using System.Drawing;
 using System.Windows;
 using System.Windows.Forms;
 using Caliburn.Micro;
-using ControlPanel;
 using ControlPanels;
 using Controls;
 using Foundation.Events;
 using Foundation.Interfaces;
-using TELTANEX.VALRIBEX.Assemblies;
 using TELTANEX.VALRIBEX.Components.Interfaces;
 using TELTANEX.VALRIBEX.Controls;
-using TELTANEX.VALRIBEX.DeviceUtilities;
-using TELTANEX.VALRIBEX.Drawing;
-using TELTANEX.VALRIBEX.Logic.Description;
 using TELTANEX.VALRIBEX.Storage;
 using TELTANEX.VALRIBEX.Storage.Interfaces;
-using TELTANEX.VALRIBEX.Utilities;
-using TELTANEX.VALRIBEX.Utilities.Interfaces;
 using Utilities;
 using Size = System.Drawing.Size;
 
@@ -41,15 +34,6 @@ namespace TELTANEX.VALRIBEX.Components
 			// EventAggregator is still unset while this runs.
 			InitializeComponent();
 			EventAggregator = eventAggregator;
-		}
-
-		/// <summary>
-		/// Hooked to Closed in InitializeComponent, so it runs when the form closes and passes this
-		/// form to AlertManager.Remove.
-		/// </summary>
-		private void ControlPanelForm_Closed(object sender, EventArgs e)
-		{
-			AlertManager.Remove(this);
 		}
 	}
 }
