@@ -1,6 +1,7 @@
 namespace EQGraphControl
 {
     using System;
+    using filter = EQCurve;
 
     /// <summary>
     /// Carries the index of the changed filter together with its curve object.

@@ -1,4 +1,7 @@
 using System;
+using TELTANEX.VALRIBEX.Controls;
+using TELTANEX.VALRIBEX.Graphs;
+using Utilities;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Collections;

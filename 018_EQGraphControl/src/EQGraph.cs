@@ -1,4 +1,6 @@
 using System;
+using TELTANEX.VALRIBEX.Controls;
+using TELTANEX.VALRIBEX.Graphs;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;

@@ -1,4 +1,4 @@
-namespace EQGraphControl
+namespace TELTANEX.VALRIBEX.Controls
 {
     using System.ComponentModel;
     using System.Drawing;

@@ -1,10 +1,12 @@
-namespace EQGraphControl
+namespace TELTANEX.VALRIBEX.Controls
 {
     using System;
     using System.Collections;
     using System.Drawing;
     using System.IO;
     using System.Security.Cryptography;
+    using System.Xml;
+    using Foundation.Interfaces;
 
     /// <summary>
     /// Process-wide singleton cache of images keyed by integer handle. Handles start at 1 after
@@ -61,9 +63,9 @@ namespace EQGraphControl
                 {
                     if (resType == ResType.THIS_DLL)
                     {
-                        // The name is resolved relative to the Resfinder type's namespace in this
+                        // The name is resolved relative to the resfinder type's namespace in this
                         // assembly.
-                        image = new Bitmap(typeof(Resfinder), resourceName);
+                        image = new Bitmap(typeof(resfinder), resourceName);
                     }
                     else if (resType == ResType.FILE)
                     {
@@ -375,6 +377,86 @@ namespace EQGraphControl
             return info.Image;
         }
     
+        /// <summary>
+        /// Writes the items marked in the current garbage-collection pass as Image elements. Images
+        /// of this assembly are written by name; the others carry their PNG data.
+        /// </summary>
+        public void ToXml(XmlWriter writer)
+        {
+            foreach (DictionaryEntry entry in _dictionary)
+            {
+                ImageInfoItem item = (ImageInfoItem) entry.Value;
+                if (item.GarbageCollectionTag != _gcTag)
+                {
+                    continue;
+                }
+                writer.WriteStartElement("Image");
+                writer.WriteAttributeString("Handle", item.Handle.ToString());
+                writer.WriteAttributeString("ResType", item.ResType.ToString());
+                if (item.ResourceName != null)
+                {
+                    writer.WriteAttributeString("ResourceName", item.ResourceName);
+                }
+                if (item.ResType != ResType.THIS_DLL && item.Image != null)
+                {
+                    using (var ms = new MemoryStream())
+                    {
+                        item.Image.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                        writer.WriteString(Convert.ToBase64String(ms.ToArray()));
+                    }
+                }
+                writer.WriteEndElement();
+            }
+        }
+
+        /// <summary>
+        /// Reads the Image elements of the element the reader is on. Into an empty library the
+        /// items keep their handles; into a filled one (an import) each is matched or added and
+        /// its old handle forwarded to the new one.
+        /// </summary>
+        public void FromXml(XmlReader reader)
+        {
+            bool merge = _dictionary.Count > 0;
+            if (merge)
+            {
+                Integrating = true;
+            }
+            if (reader.IsEmptyElement)
+            {
+                return;
+            }
+            int depth = reader.Depth;
+            while (reader.Read() && reader.Depth > depth)
+            {
+                if (reader.NodeType != XmlNodeType.Element || reader.Name != "Image")
+                {
+                    continue;
+                }
+                int handle = int.Parse(reader.GetAttribute("Handle"));
+                ResType resType = (ResType) Enum.Parse(typeof(ResType), reader.GetAttribute("ResType"));
+                string name = reader.GetAttribute("ResourceName");
+                string data = reader.IsEmptyElement ? String.Empty : reader.ReadElementContentAsString();
+                Image image = data.Length > 0 ? Image.FromStream(new MemoryStream(Convert.FromBase64String(data))) : null;
+
+                ImageInfoItem item;
+                if (merge)
+                {
+                    item = image != null ? LookupResource(image, resType) : LookupResource(name, resType);
+                    _integrationList.Add(handle, item.Handle);
+                }
+                else
+                {
+                    if (image == null)
+                    {
+                        image = NewImageInfo(name, resType, false).Image;
+                    }
+                    item = new ImageInfoItem(handle, name, image, false, resType);
+                    _dictionary.Add(item);
+                    _lastHandle = Math.Max(_lastHandle, handle);
+                }
+            }
+        }
+
         private class ImageDictionary : DictionaryBase
         {
             public ImageDictionary()
@@ -399,6 +481,11 @@ namespace EQGraphControl
             public IntegrationList()
             {
                 Dictionary.Clear();
+            }
+
+            public void Add(int oldHandle, int newHandle)
+            {
+                Dictionary[oldHandle] = newHandle;
             }
 
             /// <summary>
