@@ -51,9 +51,12 @@ namespace EQGraphControl
         }
 
         [DefaultValue("0.##")]
-        /// <summary>The control's name, kept with the designer's site name.</summary>
+        /// <summary>
+        /// The control's name. The designer's site owns the name, so it is set there as well.
+        /// </summary>
         [Browsable(false)]
-        protected string CtrlName
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public string CtrlName
         {
             get { return Site != null ? Site.Name : Name; }
             set

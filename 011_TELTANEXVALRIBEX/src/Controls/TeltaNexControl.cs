@@ -1,0 +1,276 @@
+namespace TELTANEX.VALRIBEX.Controls
+{
+    using System;
+    using System.Collections;
+    using System.ComponentModel;
+    using System.ComponentModel.Design;
+    using System.ComponentModel.Design.Serialization;
+    using System.Drawing;
+    using System.Globalization;
+    using System.Xml;
+    using EQGraphControl;
+    using Foundation.Interfaces;
+
+    /// <summary>
+    /// Base of the control-panel widgets: designer name and type, the property-grid lists of
+    /// hidden properties, and the panel file format (attributes of the Control element, a
+    /// ControlProperties element of name/value pairs from WriteProperties, and ComplexProperties
+    /// blocks tagged by the class that wrote them).
+    /// </summary>
+    public class TeltaNexControl : GraphControl, IXMLSerializableControl, IControlInfo, IHiddenProperties, IImageInfoItem
+    {
+        // Property-grid category prefixes; more tabs sort a group higher.
+        protected const string generalCat = "\t\t\t";
+        protected const string apprCat = "\t\t";
+        protected const string meterCat = "\t";
+        protected const string parCat = "";
+
+        /// <summary>Set while the panel designer creates a new control from its toolbox.</summary>
+        public static bool CreatingControlOnCCPanel;
+
+        private string _toolTipText = "";
+
+        [Browsable(false)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public virtual double Version
+        {
+            get { return 1.0; }
+        }
+
+        [Browsable(false)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public virtual string HappyClassName
+        {
+            get { return CtrlType; }
+        }
+
+        /// <summary>The class name without its namespace.</summary>
+        [Browsable(false)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public string CtrlType
+        {
+            get { return GetType().Name; }
+        }
+
+        /// <summary>The help page of the control.</summary>
+        [Browsable(false)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public string HelpLink { get; protected set; }
+
+        /// <summary>A locked control cannot be moved or resized in the panel designer.</summary>
+        [DefaultValue(false)]
+        [DisplayName("Locked")]
+        [Category(generalCat + "General")]
+        public bool TeltaNexLocked { get; set; }
+
+        [DefaultValue("")]
+        [DisplayName("Tool Tip")]
+        [Category(generalCat + "General")]
+        public virtual string ToolTipText
+        {
+            get { return _toolTipText; }
+            set { _toolTipText = value ?? ""; }
+        }
+
+        /// <summary>Whether the control may be docked in its parent.</summary>
+        protected virtual bool IsDockable
+        {
+            get { return true; }
+        }
+
+        public virtual Size GetDefaultSize()
+        {
+            return Size;
+        }
+
+        #region Hidden properties
+
+        public virtual ArrayList HiddenProperties
+        {
+            get
+            {
+                ArrayList props = FactoryHiddenProperties;
+                props.AddRange(DynamicHiddenProperties);
+                if (!IsDockable)
+                    props.Add("Dock");
+                return props;
+            }
+        }
+
+        /// <summary>The properties no panel designer shows for any control.</summary>
+        public virtual ArrayList FactoryHiddenProperties
+        {
+            get
+            {
+                return new ArrayList
+                {
+                    "HiddenProperties", "FactoryHiddenProperties", "DynamicHiddenProperties",
+                    "CtrlName", "CtrlType", "Version", "HappyClassName", "Highlight",
+                    "ContextMenu", "ContextMenuStrip", "DataBindings", "Modifiers", "Locked",
+                    "ImeMode", "UseWaitCursor", "Margin", "Padding", "MaximumSize", "MinimumSize"
+                };
+            }
+        }
+
+        /// <summary>Properties hidden by the control's current state.</summary>
+        public virtual ArrayList DynamicHiddenProperties
+        {
+            get { return new ArrayList(); }
+        }
+
+        public bool IsHiddenProperty(string propertyName)
+        {
+            return HiddenProperties.Contains(propertyName);
+        }
+
+        #endregion
+
+        /// <summary>Takes over the common appearance of the control this one replaces.</summary>
+        public virtual void MorphMe(TeltaNexControl srcCtrl)
+        {
+            Location = srcCtrl.Location;
+            Size = srcCtrl.Size;
+            BackColor = srcCtrl.BackColor;
+            ForeColor = srcCtrl.ForeColor;
+            Font = srcCtrl.Font;
+            ToolTipText = srcCtrl.ToolTipText;
+            TeltaNexLocked = srcCtrl.TeltaNexLocked;
+        }
+
+        /// <summary>Builds the control's context menu; the base control has none.</summary>
+        public virtual void SetupContextMenu()
+        {
+        }
+
+        /// <summary>Marks the library images in use; the base control uses none.</summary>
+        public virtual void MarkImages()
+        {
+        }
+
+        #region Panel file
+
+        public virtual void ToXml(XmlTextWriter w)
+        {
+            w.WriteAttributeString("Name", CtrlName);
+            w.WriteAttributeString("Type", GetType().ToString());
+            w.WriteAttributeString("Assembly", GetType().Assembly.FullName);
+            w.WriteAttributeString("Size", ToText(Size));
+            w.WriteAttributeString("Location", ToText(Location));
+
+            WriteComplexProperties(w);
+
+            Hashtable h = new Hashtable();
+            WriteProperties(h);
+            w.WriteStartElement("ControlProperties");
+            foreach (DictionaryEntry e in h)
+                w.WriteElementString((string)e.Key, (string)e.Value);
+            w.WriteEndElement();
+        }
+
+        public virtual void FromXml(XmlTextReader r)
+        {
+            Size size = (Size)FromText(typeof(Size), r.GetAttribute("Size"), Size);
+            Point location = (Point)FromText(typeof(Point), r.GetAttribute("Location"), Location);
+            if (r.IsEmptyElement)
+            {
+                Size = size;
+                Location = location;
+                return;
+            }
+
+            Hashtable h = new Hashtable();
+            string lastElement = "";
+            while (r.Read())
+            {
+                if (r.NodeType == XmlNodeType.Element)
+                {
+                    if (r.Name == "ComplexProperties" && !r.IsEmptyElement)
+                        ReadComplexProperties(r, r.GetAttribute("Tag"));
+                    else if (r.Name != "ControlProperties")
+                        lastElement = r.Name;
+                }
+                else if (r.NodeType == XmlNodeType.Text)
+                {
+                    if (lastElement.Length > 0 && !h.Contains(lastElement))
+                        h.Add(lastElement, r.Value);
+                    lastElement = "";
+                }
+                else if (r.NodeType == XmlNodeType.EndElement && r.Name == "Control")
+                {
+                    break;
+                }
+            }
+            ReadProperties(h);
+            Size = size;
+            Location = location;
+        }
+
+        /// <summary>
+        /// Reads a pasted control: it keeps its saved name when the designer accepts it and no
+        /// other component has it, else the name the designer gave it.
+        /// </summary>
+        public virtual void CopyFromXml(XmlTextReader r)
+        {
+            string origName = r.GetAttribute("Name");
+            bool keepName = false;
+            var nameSvc = GetService(typeof(INameCreationService)) as INameCreationService;
+            var host = Container as IDesignerHost;
+            if (nameSvc != null && host != null && origName != null)
+                keepName = nameSvc.IsValidName(origName) && host.Container.Components[origName] == null;
+            FromXml(r);
+            CtrlName = keepName ? origName : Name;
+        }
+
+        public virtual void WriteProperties(Hashtable h)
+        {
+            h.Add("Version", Version.ToString(CultureInfo.InvariantCulture));
+            h.Add("BackColor", ToText(BackColor));
+            h.Add("ForeColor", ToText(ForeColor));
+            h.Add("Font", ToText(Font));
+            h.Add("ToolTipText", ToolTipText);
+            h.Add("TeltaNexLocked", TeltaNexLocked.ToString());
+            h.Add("Format", Format);
+        }
+
+        public virtual void ReadProperties(Hashtable h)
+        {
+            BackColor = (Color)FromText(typeof(Color), h["BackColor"], BackColor);
+            ForeColor = (Color)FromText(typeof(Color), h["ForeColor"], ForeColor);
+            Font = (Font)FromText(typeof(Font), h["Font"], Font);
+            ToolTipText = (string)h["ToolTipText"] ?? ToolTipText;
+            TeltaNexLocked = (bool)FromText(typeof(bool), h["TeltaNexLocked"], TeltaNexLocked);
+            Format = (string)h["Format"] ?? Format;
+        }
+
+        /// <summary>Reads the ComplexProperties block with the given tag; the reader is on its start.</summary>
+        public virtual void ReadComplexProperties(XmlTextReader r, string tag)
+        {
+        }
+
+        public virtual void WriteComplexProperties(XmlTextWriter w)
+        {
+        }
+
+        private static string ToText(object value)
+        {
+            return TypeDescriptor.GetConverter(value.GetType()).ConvertToInvariantString(value);
+        }
+
+        private static object FromText(Type type, object text, object fallback)
+        {
+            var s = text as string;
+            if (string.IsNullOrEmpty(s))
+                return fallback;
+            try
+            {
+                return TypeDescriptor.GetConverter(type).ConvertFromInvariantString(s);
+            }
+            catch (Exception)
+            {
+                return fallback;
+            }
+        }
+
+        #endregion
+    }
+}
