@@ -7,14 +7,13 @@ using System.Windows.Forms;
 using System.Xml;
 using Foundation;
 using Foundation.Attributes;
-using Foundation.Debugging;
 using TELTANEX.VALRIBEX.Storage;
 using Control = System.Windows.Forms.Control;
-using StringFormat = Foundation.StringFormat;
+using StringFormat = System.Drawing.StringFormat;
 using Utilities;
-using Point = Foundation.Point;
-using Rectangle = Foundation.Rectangle;
-using Size = Foundation.Size;
+using Point = System.Drawing.Point;
+using Rectangle = System.Drawing.Rectangle;
+using Size = System.Drawing.Size;
 
 namespace TELTANEX.VALRIBEX.Controls
 {

@@ -1,0 +1,34 @@
+namespace TELTANEX.VALRIBEX.Controls
+{
+    using System.Collections;
+    using System.Windows.Forms.Design;
+    using Foundation.Interfaces;
+
+    /// <summary>
+    /// Designer of the panel widgets: hides the properties the control lists as hidden, and keeps
+    /// a locked control from being moved or resized.
+    /// </summary>
+    public class TeltaNexBaseDesigner : ControlDesigner
+    {
+        protected override void PostFilterProperties(IDictionary properties)
+        {
+            base.PostFilterProperties(properties);
+            var hider = Control as IHiddenProperties;
+            if (hider == null)
+                return;
+            foreach (string name in hider.HiddenProperties)
+                properties.Remove(name);
+        }
+
+        public override SelectionRules SelectionRules
+        {
+            get
+            {
+                var ctrl = Control as TeltaNexControl;
+                if (ctrl != null && ctrl.TeltaNexLocked)
+                    return SelectionRules.Locked;
+                return base.SelectionRules;
+            }
+        }
+    }
+}
