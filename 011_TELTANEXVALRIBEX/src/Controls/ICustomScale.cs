@@ -1,0 +1,13 @@
+namespace TELTANEX.VALRIBEX.Controls
+{
+    /// <summary>A control whose scale ticks can be replaced by a custom set.</summary>
+    public interface ICustomScale
+    {
+        CustomScaleMode ScaleMode { get; set; }
+
+        TickData[] TickData { get; set; }
+
+        /// <summary>The ticks the control draws when no custom scale is set.</summary>
+        TickData[] DefaultTickData { get; }
+    }
+}

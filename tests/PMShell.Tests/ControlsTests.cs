@@ -1,0 +1,88 @@
+using System.Drawing;
+using System.IO;
+using System.Xml;
+using NUnit.Framework;
+using TELTANEX.VALRIBEX.Controls;
+
+namespace PMShell.Tests
+{
+    [TestFixture]
+    public class ControlsTests
+    {
+        private static string WriteControl(TeltaNexControl ctrl)
+        {
+            var sw = new StringWriter();
+            var w = new XmlTextWriter(sw);
+            w.WriteStartElement("Panel");
+            w.WriteStartElement("Control");
+            ctrl.ToXml(w);
+            w.WriteEndElement();
+            w.WriteEndElement();
+            w.Flush();
+            return sw.ToString();
+        }
+
+        private static TeltaNexControl ReadControl(string xml)
+        {
+            var r = new XmlTextReader(new StringReader(xml));
+            while (r.Read() && !(r.NodeType == XmlNodeType.Element && r.Name == "Control"))
+            {
+            }
+            var ctrl = new TeltaNexControl();
+            ctrl.FromXml(r);
+            return ctrl;
+        }
+
+        [Test]
+        public void PanelFileKeepsAControlsLayoutAndLook()
+        {
+            var ctrl = new TeltaNexControl
+            {
+                Size = new Size(40, 120),
+                Location = new Point(7, 9),
+                BackColor = Color.DarkBlue,
+                ForeColor = Color.Yellow,
+                ToolTipText = "Main level",
+                TeltaNexLocked = true,
+                Format = "0.0"
+            };
+
+            var copy = ReadControl(WriteControl(ctrl));
+
+            Assert.AreEqual(new Size(40, 120), copy.Size);
+            Assert.AreEqual(new Point(7, 9), copy.Location);
+            Assert.AreEqual(Color.DarkBlue.ToArgb(), copy.BackColor.ToArgb());
+            Assert.AreEqual(Color.Yellow.ToArgb(), copy.ForeColor.ToArgb());
+            Assert.AreEqual("Main level", copy.ToolTipText);
+            Assert.IsTrue(copy.TeltaNexLocked);
+            Assert.AreEqual("0.0", copy.Format);
+        }
+
+        [Test]
+        public void ReadingStopsAtTheEndOfItsOwnControlElement()
+        {
+            string xml = WriteControl(new TeltaNexControl { ToolTipText = "first" })
+                .Replace("</Panel>", "<Next>after</Next></Panel>");
+            var r = new XmlTextReader(new StringReader(xml));
+            while (r.Read() && r.Name != "Control")
+            {
+            }
+            new TeltaNexControl().FromXml(r);
+
+            Assert.AreEqual(XmlNodeType.EndElement, r.NodeType);
+            Assert.AreEqual("Control", r.Name);
+        }
+
+        [Test]
+        public void AnUnreadableValueLeavesTheControlsOwn()
+        {
+            string xml = WriteControl(new TeltaNexControl { BackColor = Color.Red })
+                .Replace("<BackColor>Red</BackColor>", "<BackColor>no colour</BackColor>");
+            var fresh = new TeltaNexControl();
+
+            var copy = ReadControl(xml);
+
+            Assert.AreEqual(fresh.BackColor, copy.BackColor);
+        }
+    }
+}
