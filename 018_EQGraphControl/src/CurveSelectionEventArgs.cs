@@ -1,7 +1,6 @@
-namespace TELTANEX.VALRIBEX.Graphs
+namespace EQGraphControl
 {
     using System;
-    using EQGraphControl;
 
     /// <summary>Carries the curve a graph has selected.</summary>
     public class CurveSelectionEventArgs : EventArgs
