@@ -6,7 +6,6 @@ namespace TELTANEX.VALRIBEX.Controls
     using System.ComponentModel.Design;
     using System.ComponentModel.Design.Serialization;
     using System.Drawing;
-    using System.Globalization;
     using System.Xml;
     using EQGraphControl;
     using Foundation.Interfaces;
@@ -184,10 +183,15 @@ namespace TELTANEX.VALRIBEX.Controls
             {
                 if (r.NodeType == XmlNodeType.Element)
                 {
-                    if (r.Name == "ComplexProperties" && !r.IsEmptyElement)
-                        ReadComplexProperties(r, r.GetAttribute("Tag"));
+                    if (r.Name == "ComplexProperties")
+                    {
+                        if (!r.IsEmptyElement)
+                            ReadComplexProperties(r, r.GetAttribute("Tag"));
+                    }
                     else if (r.Name != "ControlProperties")
+                    {
                         lastElement = r.Name;
+                    }
                 }
                 else if (r.NodeType == XmlNodeType.Text)
                 {
@@ -221,12 +225,14 @@ namespace TELTANEX.VALRIBEX.Controls
             CtrlName = keepName ? origName : Name;
         }
 
+        /// <summary>
+        /// Adds the base properties. Hashtable.Add throws on a duplicate key, and the widgets
+        /// write their own Version and Font, so the base writes neither.
+        /// </summary>
         public virtual void WriteProperties(Hashtable h)
         {
-            h.Add("Version", Version.ToString(CultureInfo.InvariantCulture));
             h.Add("BackColor", ToText(BackColor));
             h.Add("ForeColor", ToText(ForeColor));
-            h.Add("Font", ToText(Font));
             h.Add("ToolTipText", ToolTipText);
             h.Add("TeltaNexLocked", TeltaNexLocked.ToString());
             h.Add("Format", Format);
@@ -236,7 +242,6 @@ namespace TELTANEX.VALRIBEX.Controls
         {
             BackColor = (Color)FromText(typeof(Color), h["BackColor"], BackColor);
             ForeColor = (Color)FromText(typeof(Color), h["ForeColor"], ForeColor);
-            Font = (Font)FromText(typeof(Font), h["Font"], Font);
             ToolTipText = (string)h["ToolTipText"] ?? ToolTipText;
             TeltaNexLocked = (bool)FromText(typeof(bool), h["TeltaNexLocked"], TeltaNexLocked);
             Format = (string)h["Format"] ?? Format;
