@@ -124,6 +124,17 @@ namespace TELTANEX.VALRIBEX.Controls
 
         #endregion
 
+        /// <summary>Runs once, when the control is first created on its panel.</summary>
+        protected virtual void OnLoad(EventArgs e)
+        {
+        }
+
+        protected override void OnCreateControl()
+        {
+            base.OnCreateControl();
+            OnLoad(EventArgs.Empty);
+        }
+
         /// <summary>Takes over the common appearance of the control this one replaces.</summary>
         public virtual void MorphMe(TeltaNexControl srcCtrl)
         {
