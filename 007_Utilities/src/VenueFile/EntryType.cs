@@ -1,0 +1,55 @@
+namespace Utilities
+{
+    /// <summary>
+    /// Kind of a section in the venue file; stored as one byte in the table of contents. The
+    /// writer and the reader name some sections differently: each pair is one value.
+    /// </summary>
+    public enum EntryType : byte
+    {
+        VenueHeader = 0,
+        VenueRecalls = 1,
+        AccessControl = 2,
+        RoomGroups = 3,
+        NodeCollection = 4,
+        NodeCollections = NodeCollection,
+        CustomControl = 5,
+        CustomControlPanels = CustomControl,
+        MasterControl = 6,
+        MasterControlPanels = MasterControl,
+        ImageLibrarian = 7,
+        Explorer = 8,
+        VenueModel = Explorer,
+        WindowPositions = 9,
+        OpenedWindows = WindowPositions,
+        VenueView = 10,
+        Scheduler = 11,
+        VenueStatements = 12,
+        LogicStatements = VenueStatements,
+        VenueInfoStore = 13,
+        BandpassAssociations = 14,
+        BandpasHelperData = BandpassAssociations,
+        EQMappingStorage = 15,
+        EQBandGroupMapping = EQMappingStorage,
+        VenueGroupsStorage = 16,
+        DeviceGroups = VenueGroupsStorage,
+        UserGroupsStorage = 17,
+        UserGroups = UserGroupsStorage,
+        RackTempalatesStorage = 18,
+        RackTemplates = RackTempalatesStorage,
+        GenericSpeakerStorage = 19,
+        GenericSpeakerLists = GenericSpeakerStorage,
+        VenuePreferences = 20,
+        BLULinkBusInfo = 21,
+        BluLinkData = BLULinkBusInfo,
+        NodeMCPUsed = 22,
+        Devices = NodeMCPUsed,
+        PresetsStore = 23,
+        BasicPresetManager = PresetsStore,
+        VenueFsv = 24,
+        VenueNode = VenueFsv,
+        CrownFsvStore = 25,
+        AVBStreams = 26,
+        NonHiQnetAVBStorage = 27,
+        NonHiQnetAVBTalkerStreamManager = NonHiQnetAVBStorage,
+    }
+}
