@@ -1,0 +1,86 @@
+using System;
+using System.Collections.Generic;
+using EventLog;
+using Foundation.Interfaces;
+using NUnit.Framework;
+
+namespace PMShell.Tests
+{
+    [TestFixture]
+    public class EventLogTests
+    {
+        [SetUp]
+        public void ClearLog()
+        {
+            TeltaNexLog.MsgBoxOut = false;
+            TeltaNexLog.Clear();
+        }
+
+        [Test]
+        public void TheLogKeepsEntriesInOrderAndAnnouncesThemByPriority()
+        {
+            var heard = new List<string>();
+            LogPriorityEventHandler high = (p, t, c, id) => heard.Add("high " + id);
+            LogPriorityEventHandler medium = (p, t, c, id) => heard.Add("medium " + id);
+            LogPriorityEventHandler low = (p, t, c, id) => heard.Add("low " + id);
+            EventLogReader.HighPriorityEvent += high;
+            EventLogReader.MediumPriorityEvent += medium;
+            EventLogReader.LowPriorityEvent += low;
+            try
+            {
+                TeltaNexLog.Log(7, 1, logType.ERROR, logCategory.SYSTEM, logPriority.critical, DateTime.Now, "first", "a");
+                TeltaNexLog.Log(7, 2, logType.discrepancy, logCategory.software, logPriority.MED, DateTime.Now, "second", "b");
+                TeltaNexLog.Log(0, 3, logType.Success, logCategory.Venue, logPriority.Information, DateTime.Now, "third", "c", 4, "group");
+            }
+            finally
+            {
+                EventLogReader.HighPriorityEvent -= high;
+                EventLogReader.MediumPriorityEvent -= medium;
+                EventLogReader.LowPriorityEvent -= low;
+            }
+
+            var entries = TeltaNexLog.Entries;
+            Assert.That(entries.ConvertAll(e => e.EventName), Is.EqualTo(new[] { "first", "second", "third" }));
+            Assert.That(heard, Is.EqualTo(new[] { "high 1", "medium 2", "low 3" }));
+            Assert.That(new object[] { entries[2].DeviceEventCategoryID, entries[2].GroupName }, Is.EqualTo(new object[] { 4, "group" }));
+        }
+
+        [Test]
+        public void AnExceptionIsLoggedAsAHighErrorWithItsInnerExceptions()
+        {
+            TeltaNexLog.Log(new InvalidOperationException("outer", new ArgumentException("inner")), "while saving");
+
+            var entry = TeltaNexLog.Entries[0];
+            Assert.That(new object[] { entry.Type, entry.Priority, entry.EventName }, Is.EqualTo(new object[] { logType.Error, logPriority.High, "InvalidOperationException" }));
+            Assert.That(entry.EventDetail, Does.StartWith("while saving"));
+            Assert.That(entry.EventDetail, Does.Contain("System.ArgumentException: inner"));
+        }
+
+        [Test]
+        public void EverySharedLogNameHasAMemberOfTheLoggersOwnEnums()
+        {
+            // LogEvents hands the shared enums to the logger by name.
+            Assert.Multiple(() =>
+            {
+                foreach (var name in Enum.GetNames(typeof(LogType)))
+                    Assert.That(Enum.IsDefined(typeof(logType), name), name);
+                foreach (var name in Enum.GetNames(typeof(LogCategory)))
+                    Assert.That(Enum.IsDefined(typeof(logCategory), name), name);
+                foreach (var name in Enum.GetNames(typeof(LogPriority)))
+                    Assert.That(Enum.IsDefined(typeof(logPriority), name), name);
+            });
+            Assert.That(logCategory.Device, Is.EqualTo(logCategory.Application));
+        }
+
+        [Test]
+        public void SpellingsOfOnePriorityOrTypeAreOneValue()
+        {
+            Assert.That(new[] { logPriority.LOW, logPriority.low, logPriority.LOPRI }, Is.All.EqualTo(logPriority.Low));
+            Assert.That(new[] { logPriority.HIGH, logPriority.high, logPriority.H }, Is.All.EqualTo(logPriority.High));
+            Assert.That(new[] { logType.WARNING, logType.WARN, logType.warning }, Is.All.EqualTo(logType.Warning));
+            // The warnings filter tells these apart (PMEventLogButtonUpdater switches on them).
+            Assert.That(new[] { logType.Error, logType.Info, logType.Success }, Is.Unique);
+            Assert.That(new[] { logCategory.Service, logCategory.User, logCategory.Common }, Is.Unique);
+        }
+    }
+}

@@ -1,0 +1,124 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Globalization;
+using NUnit.Framework;
+using Utilities;
+using Utilities.Tools;
+
+namespace PMShell.Tests
+{
+    [TestFixture]
+    public class UtilitiesTests
+    {
+        [Test]
+        public void VenueFileIndexRecordsKeepTheirFixedSizesAndValues()
+        {
+            var header = new PMVenueFileHeader(3, 4.0f, 0xDEADBEEF);
+            byte[] headerBytes = header.ToByteArray();
+            var headerBack = PMVenueFileHeader.FromByteArray(headerBytes);
+
+            var entry = new VenueFileEntry(EntryType.CrownFsvStore) { DataIndex = 12 + 3 * 33, DataSize = 0x1_0000_0001L };
+            entry.CalculateHash(new System.IO.MemoryStream(new byte[] { 1, 2, 3 }));
+            byte[] entryBytes = entry.ToByteArray();
+            var entryBack = VenueFileEntry.FromByteArray(entryBytes);
+
+            Assert.That(headerBytes.Length, Is.EqualTo(12));
+            Assert.That(new object[] { headerBack.NumberOfEntries, headerBack.Version, headerBack.Signature }, Is.EqualTo(new object[] { 3, 4.0f, 0xDEADBEEF }));
+            Assert.That(entryBytes.Length, Is.EqualTo(33));
+            Assert.That(new object[] { entryBack.Type, entryBack.DataIndex, entryBack.DataSize }, Is.EqualTo(new object[] { EntryType.CrownFsvStore, 111L, 0x1_0000_0001L }));
+            Assert.That(entryBack.Hash, Is.EqualTo(entry.Hash));
+        }
+
+        [Test]
+        public void EntryTypesWrittenUnderOneNameAreReadUnderTheReadersName()
+        {
+            // PMVenueFileWriter writes these sections under the first name, PMVenueFileReader looks
+            // them up under the second.
+            Assert.Multiple(() =>
+            {
+                Assert.That(EntryType.NodeCollections, Is.EqualTo(EntryType.NodeCollection));
+                Assert.That(EntryType.CustomControlPanels, Is.EqualTo(EntryType.CustomControl));
+                Assert.That(EntryType.MasterControlPanels, Is.EqualTo(EntryType.MasterControl));
+                Assert.That(EntryType.VenueModel, Is.EqualTo(EntryType.Explorer));
+                Assert.That(EntryType.OpenedWindows, Is.EqualTo(EntryType.WindowPositions));
+                Assert.That(EntryType.LogicStatements, Is.EqualTo(EntryType.VenueStatements));
+                Assert.That(EntryType.BandpasHelperData, Is.EqualTo(EntryType.BandpassAssociations));
+                Assert.That(EntryType.EQBandGroupMapping, Is.EqualTo(EntryType.EQMappingStorage));
+                Assert.That(EntryType.DeviceGroups, Is.EqualTo(EntryType.VenueGroupsStorage));
+                Assert.That(EntryType.UserGroups, Is.EqualTo(EntryType.UserGroupsStorage));
+                Assert.That(EntryType.RackTemplates, Is.EqualTo(EntryType.RackTempalatesStorage));
+                Assert.That(EntryType.GenericSpeakerLists, Is.EqualTo(EntryType.GenericSpeakerStorage));
+                Assert.That(EntryType.BluLinkData, Is.EqualTo(EntryType.BLULinkBusInfo));
+                Assert.That(EntryType.Devices, Is.EqualTo(EntryType.NodeMCPUsed));
+                Assert.That(EntryType.BasicPresetManager, Is.EqualTo(EntryType.PresetsStore));
+                Assert.That(EntryType.VenueNode, Is.EqualTo(EntryType.VenueFsv));
+                Assert.That(EntryType.NonHiQnetAVBTalkerStreamManager, Is.EqualTo(EntryType.NonHiQnetAVBStorage));
+            });
+        }
+
+        [Test]
+        public void AddressesReadBackFromTheirTextAndMatchAsDictionaryKeys()
+        {
+            var address = new IQNetAddress(513, 0x03000007);
+            var map = new Dictionary<IQNetAddress, string> { { address, "object" } };
+
+            Assert.That(address.ToString(), Is.EqualTo("513.3.7"));
+            Assert.That(map[new IQNetAddress(address.ToString())], Is.EqualTo("object"));
+            Assert.That(new IQNetAddress(513, 3, 8).CompareTo(address), Is.GreaterThan(0));
+            // A panel id and a device address with the same numbers are not the same thing.
+            Assert.That(new FormId(513, 3, 7).Equals(address), Is.False);
+        }
+
+        [TestCase("0.7.1", true)]
+        [TestCase("65535.255.16777215", true)]
+        [TestCase("65536.0.0", false)]
+        [TestCase("1.2", false)]
+        [TestCase("-1.0.0", false)]
+        [TestCase("", false)]
+        [TestCase(null, false)]
+        public void FormIdTextIsValidOnlyWhenItReadsBack(string text, bool valid)
+        {
+            Assert.That(FormId.IsValid(text), Is.EqualTo(valid));
+            if (valid)
+            {
+                Assert.That(FormId.FromString(text).ToString(), Is.EqualTo(text));
+            }
+            else
+            {
+                Assert.Throws<FormatException>(() => FormId.FromString(text));
+            }
+        }
+
+        [Test]
+        public void RemovingTheLastValueOfAKeyDropsTheKey()
+        {
+            var sets = new Dictionary<int, HashSet<object>>();
+            var a = new object();
+            var b = new object();
+
+            sets.AddToSetInDictionary(1, a);
+            sets.AddToSetInDictionary(1, b);
+            sets.AddToSetInDictionary(1, a);
+            Assert.That(sets[1].Count, Is.EqualTo(2));
+
+            sets.RemoveFromSetInDictionary(1, a);
+            Assert.That(sets.ContainsKey(1), Is.True);
+            sets.RemoveFromSetInDictionary(1, b);
+            Assert.That(sets.ContainsKey(1), Is.False);
+            Assert.DoesNotThrow(() => sets.RemoveFromSetInDictionary(2, a));
+        }
+
+        [Test]
+        public void PointFTextFollowsTheCultureAndRejectsAWrongCount()
+        {
+            var converter = new PointFConverter();
+            var german = CultureInfo.GetCultureInfo("de-DE");
+
+            string text = (string)converter.ConvertTo(null, german, new PointF(1.5f, -2f), typeof(string));
+            Assert.That(text, Is.EqualTo("1,5; -2"));
+            Assert.That(converter.ConvertFrom(null, german, text), Is.EqualTo(new PointF(1.5f, -2f)));
+            Assert.Throws<ArgumentException>(() => converter.ConvertFrom(null, CultureInfo.InvariantCulture, "1, 2, 3"));
+        }
+    }
+}
