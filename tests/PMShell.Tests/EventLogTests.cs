@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using EventLog;
 using Foundation.Interfaces;
+using Moq;
 using NUnit.Framework;
 
 namespace PMShell.Tests
@@ -13,7 +14,55 @@ namespace PMShell.Tests
         public void ClearLog()
         {
             TeltaNexLog.MsgBoxOut = false;
+            TeltaNexLog.Preferences = null;
             TeltaNexLog.Clear();
+        }
+
+        [TearDown]
+        public void ResetPreferences()
+        {
+            TeltaNexLog.Preferences = null;
+        }
+
+        private static void LogNumbered(int count)
+        {
+            for (int i = 1; i <= count; i++)
+                TeltaNexLog.Log(0, i, logType.Info, logCategory.Application, logPriority.Low, DateTime.Now, "entry " + i, string.Empty);
+        }
+
+        [Test]
+        public void ClearOldGrowthDropsTheOldestEntriesBeyondTheMaximum()
+        {
+            TeltaNexLog.Preferences = Mock.Of<ILogPrefs>(p => p.GrowthType == eLogGrowthType.ClearOld && p.MaxSize == 2UL);
+            LogNumbered(3);
+            Assert.That(TeltaNexLog.Entries.ConvertAll(e => e.EventID), Is.EqualTo(new[] { 2, 3 }));
+        }
+
+        [Test]
+        public void ContinuousGrowthKeepsEveryEntry()
+        {
+            TeltaNexLog.Preferences = Mock.Of<ILogPrefs>(p => p.GrowthType == eLogGrowthType.Continuous && p.MaxSize == 2UL);
+            LogNumbered(3);
+            Assert.That(TeltaNexLog.Entries.Count, Is.EqualTo(3));
+        }
+
+        [Test]
+        public void ADisabledLogTakesNoEntriesAndAnnouncesNone()
+        {
+            int announced = 0;
+            LogPriorityEventHandler low = (p, t, c, id) => announced++;
+            EventLogReader.LowPriorityEvent += low;
+            try
+            {
+                TeltaNexLog.Preferences = Mock.Of<ILogPrefs>(p => p.Disable == true);
+                LogNumbered(1);
+            }
+            finally
+            {
+                EventLogReader.LowPriorityEvent -= low;
+            }
+            Assert.That(TeltaNexLog.Entries, Is.Empty);
+            Assert.That(announced, Is.Zero);
         }
 
         [Test]

@@ -1,0 +1,35 @@
+using Foundation;
+using Foundation.Interfaces;
+using System.Collections.Generic;
+
+namespace EventLog
+{
+    /// <summary>
+    /// The log's preferences, set by the options pages: Disable stops the log taking entries;
+    /// with GrowthType ClearOld the oldest entries are dropped once there are more than MaxSize,
+    /// with Continuous the log keeps them all.
+    /// </summary>
+    public static partial class TeltaNexLog
+    {
+        public static ILogPrefs Preferences { get; set; }
+
+        static partial void OnLogging(LogEntry entry, ref bool keep)
+        {
+            if (Preferences != null && Preferences.Disable)
+            {
+                keep = false;
+            }
+        }
+
+        static partial void OnAdded(List<LogEntry> entries)
+        {
+            if (Preferences != null && Preferences.GrowthType == eLogGrowthType.ClearOld)
+            {
+                while ((ulong)entries.Count > Preferences.MaxSize)
+                {
+                    entries.RemoveAt(0);
+                }
+            }
+        }
+    }
+}
