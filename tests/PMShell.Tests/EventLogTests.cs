@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using EventLog;
+using EventLog.Interfaces;
 using Foundation.Interfaces;
 using Moq;
 using NUnit.Framework;
@@ -130,6 +131,30 @@ namespace PMShell.Tests
             // The warnings filter tells these apart (PMEventLogButtonUpdater switches on them).
             Assert.That(new[] { logType.Error, logType.Info, logType.Success }, Is.Unique);
             Assert.That(new[] { logCategory.Service, logCategory.User, logCategory.Common }, Is.Unique);
+        }
+
+        [Test]
+        public void TheViewerShowsWhatTheUserFilterAcceptsOnlyWhileItIsApplied()
+        {
+            var shown = new List<int>();
+            var view = new Mock<IEventLogView>();
+            view.Setup(v => v.ShowEntries(It.IsAny<IList<LogEntry>>())).Callback<IList<LogEntry>>(list => { shown.Clear(); foreach (var e in list) shown.Add(e.EventID); });
+            view.Setup(v => v.AddEntry(It.IsAny<LogEntry>())).Callback<LogEntry>(e => shown.Add(e.EventID));
+            LogNumbered(2);
+
+            using (var presenter = new EventLogPresenter(view.Object) { UserFilter = e => e.EventID % 2 == 1 })
+            {
+                presenter.Refresh();
+                Assert.That(shown, Is.EqualTo(new[] { 1, 2 }));
+
+                presenter.ApplyUserFilter = true;
+                TeltaNexLog.Log(0, 3, logType.Info, logCategory.User, logPriority.Low, DateTime.Now, "third", string.Empty);
+                TeltaNexLog.Log(0, 4, logType.Info, logCategory.User, logPriority.Low, DateTime.Now, "fourth", string.Empty);
+                Assert.That(shown, Is.EqualTo(new[] { 1, 3 }));
+
+                presenter.ApplyUserFilter = false;
+                Assert.That(shown, Is.EqualTo(new[] { 1, 2, 3, 4 }));
+            }
         }
     }
 }
