@@ -1,6 +1,5 @@
 using EventLog.Interfaces;
 using Foundation;
-using Foundation.Enums;
 using Foundation.Events;
 using Foundation.Interfaces;
 using System;
