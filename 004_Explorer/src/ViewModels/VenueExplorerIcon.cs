@@ -1,7 +1,5 @@
 using System.Windows;
 using Caliburn.Micro;
-using Explorer.Controls;
-using Explorer.Views;
 
 namespace Explorer.ViewModels
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Media;
 using System.Windows.Input;
+using ICommand = System.Windows.Input.ICommand;
 using System.Drawing.Design;
 using System.ComponentModel;
 using System.Collections.ObjectModel;

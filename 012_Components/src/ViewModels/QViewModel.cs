@@ -230,7 +230,7 @@ namespace Components.ViewModels
                 Dependencies.Add(dependent);
             }
 
-            public DependsUponAttribute(string[] dependencies)
+            public DependsUponAttribute(params string[] dependencies)
             {
                 this.Dependencies = dependencies.ToList();
             }

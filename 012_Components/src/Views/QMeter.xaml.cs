@@ -6,12 +6,12 @@ namespace Components.Views
     /// <summary>
     /// Interaction logic for QMeter.xaml
     /// </summary>
-    public partial class QMeter
+    public partial class QMeterView
     {
         /// <summary>
         /// Defaults Constructor
         /// </summary>
-        public QMeter()
+        public QMeterView()
         {
             // Loads the XAML, which names this control "Meter" and gives it no fixed content.
             InitializeComponent();

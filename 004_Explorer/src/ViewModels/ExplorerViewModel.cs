@@ -1,0 +1,139 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Caliburn.Micro;
+using Foundation;
+using Foundation.Interfaces;
+
+namespace Explorer.ViewModels
+{
+    /// <summary>
+    /// The explorer pane: the venue, discovered, link, preset, application-node, room-combine and
+    /// folder trees side by side, sorted by name (by priority in the performance manager) and
+    /// filtered by the explorer filter of the current mode and by the search criteria.
+    /// </summary>
+    public class ExplorerViewModel : Screen, IExplorer
+    {
+        private readonly ITreeItemStore _store;
+        private readonly BindableCollection<ITreeViewItem> _items = new BindableCollection<ITreeViewItem>();
+        private ExplorerFilter _filter = ExplorerFilter.None;
+
+        public ExplorerViewModel(ITreeItemStore store)
+        {
+            _store = store;
+            DisplayName = "Explorer";
+
+            foreach (TreeItemType type in Enum.GetValues(typeof(TreeItemType)))
+                _store.SubscribeItemsToUpdate(type, _items);
+        }
+
+        /// <summary>The top items of every tree, as the view shows them.</summary>
+        public IObservableCollection<ITreeViewItem> Items
+        {
+            get { return _items; }
+        }
+
+        public ExplorerFilter Filter
+        {
+            get { return _filter; }
+            set
+            {
+                _filter = value;
+                NotifyOfPropertyChange(() => Filter);
+                RefreshFilter();
+            }
+        }
+
+        /// <summary>Shows the items that pass the explorer filter and match the search.</summary>
+        public Predicate<object> Predicate
+        {
+            get
+            {
+                return o =>
+                {
+                    var item = o as ITreeViewItem;
+                    return item != null && item.NeedsFilter && item.IsMatch;
+                };
+            }
+        }
+
+        public IEnumerable<ITreeViewItem> SelectedItems
+        {
+            get { return AllItems(_items).Where(item => item.IsSelected); }
+        }
+
+        public ITreeViewItem FindItemByKey(IVenueElementKey key, TreeItemType type)
+        {
+            return _store.FindItemByKey(key, type);
+        }
+
+        public IVenueExplorerItem FindVenueItemByKey(IVenueElementKey key)
+        {
+            return _store.FindVenueItemByKey(key);
+        }
+
+        public ITreeViewItem FindRootByType(TreeItemType type)
+        {
+            return _store.FindRootByType(type);
+        }
+
+        /// <summary>
+        /// Puts the item into its tree; then sorts and refreshes the filter when asked, or marks
+        /// them for the end of the current suspend.
+        /// </summary>
+        public void AddItemToStore(ITreeViewItem item, TreeItemType type, bool sort, bool refreshFilter)
+        {
+            _store.AddItemToStore(item, type);
+            SortAndRefresh(sort, refreshFilter);
+        }
+
+        public void RemoveItemFromStore(ITreeViewItem item, TreeItemType type, bool sort, bool refreshFilter)
+        {
+            _store.RemoveItemFromStore(item, type);
+            SortAndRefresh(sort, refreshFilter);
+        }
+
+        public void Sort()
+        {
+            var sortBy = ApplicationState.IsPerformanceManager
+                ? ExplorerSortDescriptions.PerformanceManagerPriority
+                : ExplorerSortDescriptions.VenueExplorerName;
+            CollectionViewHelper.RecursiveSort(_items, CollectionViewHelper.GetComparerFor(sortBy));
+        }
+
+        public void RefreshFilter()
+        {
+            CollectionViewHelper.RecursiveFilter(_items, Predicate, _filter);
+        }
+
+        private void SortAndRefresh(bool sort, bool refreshFilter)
+        {
+            bool suspended = VERefreshSuspendAction.IsSuspended();
+            if (sort)
+            {
+                if (suspended)
+                    VERefreshSuspendAction.MarkForSort(this);
+                else
+                    Sort();
+            }
+
+            if (refreshFilter)
+            {
+                if (suspended)
+                    VERefreshSuspendAction.MarkForRefresh(this);
+                else
+                    RefreshFilter();
+            }
+        }
+
+        private static IEnumerable<ITreeViewItem> AllItems(IEnumerable<ITreeViewItem> items)
+        {
+            foreach (var item in items)
+            {
+                yield return item;
+                foreach (var child in AllItems(item.Children))
+                    yield return child;
+            }
+        }
+    }
+}
