@@ -10,7 +10,6 @@ using System.Windows.Input;
 using Caliburn.Micro;
 using Controls;
 using EventLog;
-using Explorer.Behaviors;
 using Foundation;
 using Foundation.Interfaces;
 using Infragistics.Windows.DockManager;
