@@ -69,5 +69,23 @@ namespace PMShell.Tests
             Assert.IsTrue(LexiconNodeIDHelpers.IsTranscendDevice((ushort)LexiconNodeClassID.Transcend));
             Assert.IsFalse(LexiconNodeIDHelpers.IsTranscendDevice(0x0B));
         }
+
+        [Test]
+        public void VenueElementKeys_SurviveTheRoundTripThroughXmlAndStrings()
+        {
+            IVenueElementKeyFactory factory = VenueElementKeyFactory.Instance;
+            var key = factory.MakeNewKey(VenueElementKeyType.Device);
+            var other = factory.MakeNewKey(VenueElementKeyType.Device);
+            Assert.AreNotEqual(key, other);
+
+            var fromXml = factory.MakeKeyFromXml(key.ToXml());
+            var fromString = factory.MakeKeyFromString(key.ToXmlAttributeString(), VenueElementKeyType.Device);
+            Assert.AreEqual(key, fromXml);
+            Assert.AreEqual(key, fromString);
+
+            var byKey = new Dictionary<IVenueElementKey, string> { { key, "rack" } };
+            Assert.AreEqual("rack", byKey[fromXml]);
+            Assert.Throws<FormatException>(() => factory.MakeKeyFromXml(new System.Xml.Linq.XElement("VenueElementKey")));
+        }
     }
 }

@@ -294,7 +294,7 @@ namespace Foundation.Interfaces
         RootDesignation,
         UniqueDirectedIndexGenerator,
         SoundWebLondonObject,
-        Device,
+        Device = DeviceKey,
         Explorer,
         VenueDataKey,
         HiQnetLink,
