@@ -1,8 +1,6 @@
 using Foundation;
 using Foundation.Interfaces;
 using Utilities;
-using Networking;
-using NetworkSynchronization;
 using Caliburn.Micro;
 
 namespace Explorer.ViewModels
