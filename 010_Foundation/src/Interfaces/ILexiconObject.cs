@@ -1,11 +1,9 @@
 using System;
 
-using HiQnet;
 using Utilities;
 
 using Foundation;
 
-using StandardInterfaces;
 
 namespace Foundation.Interfaces
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
-using GSS3rdParty;
-using HiQnet;
 
 namespace Foundation.Interfaces
 {

@@ -1,4 +1,3 @@
-using StandardInterfaces;
 
 
 namespace Foundation.Interfaces

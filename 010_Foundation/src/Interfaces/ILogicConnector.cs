@@ -1,4 +1,3 @@
-using HiQnet;
 
 
 namespace Foundation.Interfaces

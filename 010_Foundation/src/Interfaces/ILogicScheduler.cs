@@ -1,5 +1,4 @@
 using System;
-using StandardInterfaces;
 
 namespace Foundation.Interfaces
 {

@@ -2,7 +2,6 @@ using System;
 using Caliburn.Micro;
 using Foundation.Events;
 using Microsoft.Win32;
-using StandardInterfaces;
 using Utilities;
 
 namespace Foundation.Interfaces

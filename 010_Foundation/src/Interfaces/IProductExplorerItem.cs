@@ -1,6 +1,5 @@
 using System;
 using Caliburn.Micro;
-using DataObjects;
 
 namespace Foundation.Interfaces
 {

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using DataObjects;
 using Caliburn.Micro;
 
 namespace Foundation.Interfaces

@@ -1,5 +1,4 @@
 using System.Windows.Media;
-using DataObjects;
 
 namespace Foundation.Interfaces
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Xml.Linq;
-using DataObjects;
 
 namespace Foundation.Interfaces
 {

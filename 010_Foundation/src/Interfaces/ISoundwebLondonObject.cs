@@ -1,5 +1,4 @@
 using Foundation.Interfaces.Events.Messages.Base;
-using TalvitraEx.Utilities.XML;
 using Utilities;
 
 namespace Foundation.Interfaces

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Xml;
-using TalvitraEx.Utilities.XML;
 using Foundation.Interfaces;
 using Utilities;
 

@@ -1,8 +1,4 @@
 using System.Windows;
-using ControlsDesigner.Utilities;
-using ControlsDesigner.Model;
-using ControlsDesigner.DataCache;
-using Cobra3DLXml;
 
 namespace Foundation.Interfaces
 {

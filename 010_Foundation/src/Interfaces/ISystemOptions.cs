@@ -1,5 +1,3 @@
-using TalvitraEx.Logging.PreferencesEx;
-using TalvitraEx.Networking.AccessControl.PreferencesEx;
 using System;
 using Utilities;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using BWDotNet11.Interfaces;
 using Utilities;
 
 namespace Foundation.Interfaces.Device

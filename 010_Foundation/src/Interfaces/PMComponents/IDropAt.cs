@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media.Media3D;
 using Foundation.Interfaces;
-using BWDotNet11.Interfaces;
 using Caliburn.Micro;
 using Foundation.Events;
 using Foundation.Undo;

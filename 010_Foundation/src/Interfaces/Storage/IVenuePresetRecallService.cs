@@ -2,7 +2,6 @@ using Foundation.Interfaces.Venue;
 using System;
 using Caliburn.Micro;
 using Foundation.Events;
-using BWDotNet11.Interfaces;
 
 namespace Foundation.Interfaces.Storage
 {

@@ -1,5 +1,4 @@
 using Caliburn.Micro;
-using BWDotNet11.Interfaces;
 using Foundation.Interfaces;
 using Foundation.Events;
 

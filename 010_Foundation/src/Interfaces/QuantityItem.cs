@@ -1,0 +1,18 @@
+namespace Foundation.Interfaces
+{
+    /// <summary>
+    /// An item to add with how many of it to add and the node address the first one takes.
+    /// </summary>
+    public class QuantityItem<T>
+    {
+        public QuantityItem(T data)
+        {
+            Data = data;
+            Quantity = 1;
+        }
+
+        public T Data { get; private set; }
+        public int Quantity { get; set; }
+        public ushort StartNodeAddress { get; set; }
+    }
+}

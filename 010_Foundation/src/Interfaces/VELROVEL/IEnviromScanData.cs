@@ -1,0 +1,6 @@
+namespace Foundation.Interfaces.VELROVEL
+{
+    public interface IEnviromScanData
+    {
+    }
+}

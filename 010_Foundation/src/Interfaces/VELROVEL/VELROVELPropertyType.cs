@@ -1,0 +1,7 @@
+namespace Foundation.Interfaces.VELROVEL
+{
+    public enum VELROVELPropertyType
+    {
+        AKGHUB,
+    }
+}
