@@ -1,6 +1,5 @@
 using TELTANEX.VALRIBEX.Controls;
 using TELTANEX.VALRIBEX.Storage;
-using TELTANEX.VALRIBEX.Storage.Presets;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
