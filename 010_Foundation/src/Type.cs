@@ -593,7 +593,18 @@ namespace Foundation
         sapiDataFreq  = 1,
         sapiDataMag   = 2,
         sapiDataPhase = 4,
-        sapiDataCoh   = 8
+        sapiDataCoh   = 8,
+        FrequencyArray = sapiDataFreq,
+        XValue = sapiDataFreq,
+        XferMagnitude = sapiDataMag,
+        XferPhase = sapiDataPhase,
+        XferCoherence = sapiDataCoh,
+        Coherence = sapiDataCoh,
+        RealTimeIlogarithmic = 16,
+        RealTimeLinear = 32,
+        MeasurementError = 64,
+        Independent = 128,
+        Dependent = 256,
     }
     /// <summary>
     /// These error codes are numbers that come back in a response; below 100 is a general failure,

@@ -2,13 +2,6 @@ using System;
 
 namespace Foundation.Interfaces
 {
-	public enum SAPI_DATA_TYPE
-	{
-		SAPI_DATA_TYPE_UNDEFINED,
-		SAPI_DATA_TYPE_FMAX,
-		SAPI_DATA_TYPE_FVECTOR
-	}
-
     /// <summary>
     /// A typed block of float data.
     /// </summary>
