@@ -87,5 +87,33 @@ namespace PMShell.Tests
             Assert.AreEqual("rack", byKey[fromXml]);
             Assert.Throws<FormatException>(() => factory.MakeKeyFromXml(new System.Xml.Linq.XElement("VenueElementKey")));
         }
+
+        [Test]
+        public void TimeCode_ParsesClockAndUnitForms()
+        {
+            TimeCode tc;
+            Assert.IsTrue(TimeCode.TryParse("01:02:03.04", out tc));
+            Assert.AreEqual("01:02:03.04", tc.ToTimeString());
+
+            Assert.IsTrue(TimeCode.TryParse("1h 2m 10s 23f", out tc));
+            Assert.AreEqual("01:02:10.23", tc.ToTimeString());
+
+            TimeCode frames;
+            Assert.IsTrue(TimeCode.TryParse("150F", out frames));
+            Assert.AreEqual(150, frames.frame);
+            Assert.IsTrue(new TimeCode { frame = 150, fps = 25 }.TimeEquals(frames));
+        }
+
+        [Test]
+        public void TimeCode_RejectsOutOfRangeParts()
+        {
+            TimeCode tc;
+            Assert.IsFalse(TimeCode.TryParse("00:60:00.00", out tc));
+            Assert.IsNull(tc);
+            Assert.IsFalse(TimeCode.TryParse("75s", out tc));
+            Assert.IsFalse(TimeCode.TryParse("300f", out tc));
+            Assert.IsFalse(TimeCode.TryParse("x1 00:00:10.05", out tc));
+            Assert.IsFalse(TimeCode.TryParse("no time here", out tc));
+        }
     }
 }
