@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Caliburn.Micro;
 
 using Foundation.Events;
 

@@ -1,4 +1,3 @@
-using Caliburn.Micro;
 using Foundation;
 
 namespace Foundation.Interfaces

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Caliburn.Micro;
 
 namespace Foundation.Interfaces
 {

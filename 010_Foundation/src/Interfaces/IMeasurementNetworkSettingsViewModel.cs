@@ -1,4 +1,3 @@
-using Caliburn.Micro;
 
 namespace Foundation.Interfaces
 {

@@ -1,5 +1,4 @@
 using System.Windows.Input;
-using Caliburn.Micro;
 
 namespace Foundation.Interfaces
 {

@@ -1,5 +1,4 @@
 using System.Windows;
-using Caliburn.Micro;
 
 namespace Foundation.Interfaces
 {

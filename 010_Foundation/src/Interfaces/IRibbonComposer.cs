@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Controls;
 using Infragistics.Windows.Ribbon;
-using Caliburn.Micro;
 
 namespace Foundation.Interfaces
 {

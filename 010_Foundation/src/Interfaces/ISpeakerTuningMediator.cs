@@ -1,5 +1,4 @@
 using System;
-using Caliburn.Micro;
 using Foundation.Interfaces.Events.Messages.Base;
 
 namespace Foundation.Interfaces

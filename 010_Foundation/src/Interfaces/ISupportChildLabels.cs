@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Caliburn.Micro;
 
 namespace Foundation.Interfaces
 {

@@ -1,6 +1,5 @@
 using PMComponents;
 using System.Windows;
-using Caliburn.Micro;
 using System.Collections.Generic;
 
 namespace Foundation.Interfaces

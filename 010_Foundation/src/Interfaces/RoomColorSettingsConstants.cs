@@ -1,5 +1,4 @@
 using System.Drawing;
-using Caliburn.Micro;
 using System.Diagnostics.CodeAnalysis;
 
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Caliburn.Micro;
 
 namespace Foundation.OfflinePreset
 {

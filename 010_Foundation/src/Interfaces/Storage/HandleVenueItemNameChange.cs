@@ -1,4 +1,3 @@
-using Caliburn.Micro;
 using Utilities;
 using Foundation.Interfaces;
 namespace Foundation.Interfaces.Storage
