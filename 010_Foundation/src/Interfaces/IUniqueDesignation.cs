@@ -1,5 +1,9 @@
 namespace Foundation.Interfaces
 {
+    public interface IUniqueDesignation
+    {
+    }
+
     public interface IUniqueDesignation<T>
     {
     }
