@@ -1,5 +1,6 @@
 using Caliburn.Micro;
 using Foundation;
+using Foundation.Attributes;
 using Foundation.Events;
 using Foundation.Factories;
 using Foundation.Factories.Producers;

@@ -167,7 +167,7 @@ namespace Venue
                 int top;
 
                 //keep popup fully on the nearest screen 
-                var screen = Screen.FromPoint(new Point(cursor.X, cursor.Y));
+                var screen = System.Windows.Forms.Screen.FromPoint(new Point(cursor.X, cursor.Y));
                 // Shifts the dialog left so its right edge stays inside the screen's right bound.
                 if (left + view.Width > screen.Bounds.X + screen.Bounds.Width)
                 {

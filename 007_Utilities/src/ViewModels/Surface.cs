@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using Caliburn.Micro;
 using Foundation;
 using Foundation.Events;
@@ -54,6 +56,9 @@ namespace Utilities.ViewModels
         private double _scale = 1.0;
         private Vector _offsetFromOrigin;
         private Rect _bounds;
+        private string _searchContent = string.Empty;
+        private bool _isMatchCase;
+        private ICollectionView _collectionView;
 
         #endregion
 
@@ -394,6 +399,11 @@ namespace Utilities.ViewModels
             PublishSelection(new object[0], toUnselect.Cast<object>().ToArray());
         }
 
+        protected void UnselectItems(IEnumerable<T> items)
+        {
+            UnselectOnly(items.Cast<ISelectable>().ToList());
+        }
+
         public void UnselectAll()
         {
             UnselectOnly(_items.Where(i => i.IsSelected).Cast<ISelectable>().ToList());
@@ -543,6 +553,19 @@ namespace Utilities.ViewModels
             }
         }
 
+        /// <summary>
+        /// The scroll position: the surface point shown at the top left of the canvas.
+        /// </summary>
+        public double ScrollX
+        {
+            get { return OffsetFromOrigin.X; }
+        }
+
+        public double ScrollY
+        {
+            get { return OffsetFromOrigin.Y; }
+        }
+
         public double CanvasWidth
         {
             get { return _canvas == null ? 0 : _canvas.ActualWidth; }
@@ -646,6 +669,57 @@ namespace Utilities.ViewModels
                 if (data != null && CheckTypeCompatibility(data.GetType()))
                     CreateSurfaceObject(data);
             }
+        }
+
+        #endregion
+
+        #region Search
+
+        /// <summary>
+        /// The items whose name holds the search text; all of them while the text is empty.
+        /// </summary>
+        public ICollectionView CollectionView
+        {
+            get
+            {
+                if (_collectionView == null)
+                {
+                    _collectionView = CollectionViewSource.GetDefaultView(_items);
+                    _collectionView.Filter = MatchesSearch;
+                }
+                return _collectionView;
+            }
+        }
+
+        public string SearchContent
+        {
+            get { return _searchContent; }
+            set
+            {
+                _searchContent = value ?? string.Empty;
+                NotifyOfPropertyChange(() => SearchContent);
+                CollectionView.Refresh();
+            }
+        }
+
+        public bool IsMatchCase
+        {
+            get { return _isMatchCase; }
+            set
+            {
+                _isMatchCase = value;
+                NotifyOfPropertyChange(() => IsMatchCase);
+                CollectionView.Refresh();
+            }
+        }
+
+        private bool MatchesSearch(object item)
+        {
+            if (string.IsNullOrEmpty(_searchContent))
+                return true;
+            var nameable = item as INameable;
+            return nameable != null && nameable.Name != null
+                && nameable.Name.IndexOf(_searchContent, _isMatchCase ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase) >= 0;
         }
 
         #endregion

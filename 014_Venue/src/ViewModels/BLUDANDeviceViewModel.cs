@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using Caliburn.Micro;
 using Foundation;
+using Foundation.Attributes;
 using Foundation.Interfaces;
 using Foundation.Interfaces.Application;
 using Foundation.Interfaces.Factories;

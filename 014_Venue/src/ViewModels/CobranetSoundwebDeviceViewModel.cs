@@ -3,6 +3,7 @@ using System.ComponentModel;
 using Caliburn.Micro;
 
 using Foundation;
+using Foundation.Attributes;
 using Foundation.Interfaces;
 using Foundation.Interfaces.Factories;
 using Foundation.Interfaces.Venue;

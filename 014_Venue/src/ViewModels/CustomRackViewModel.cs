@@ -20,6 +20,7 @@ namespace Venue.ViewModels
     using EventLog;
 
     using Foundation;
+    using Foundation.Attributes;
     using Foundation.Assets;
     using Foundation.Controls;
     using Foundation.Events;
@@ -34,7 +35,6 @@ namespace Venue.ViewModels
     using PMComponents.ViewModels;
     using PMComponents.Views;
 
-    using Processor.Interfaces;
 
     using Storage.Interfaces;
     using Storage.Models;

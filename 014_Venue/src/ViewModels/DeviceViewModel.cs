@@ -13,6 +13,7 @@ using Caliburn.Micro;
 using AccessControl;
 
 using Foundation;
+using Foundation.Attributes;
 using Foundation.Interfaces;
 using Foundation.Interfaces.Application;
 using Foundation.Interfaces.Device;

@@ -2,6 +2,7 @@ namespace Venue.ViewModels
 {
     using Caliburn.Micro;
     using Foundation;
+    using Foundation.Attributes;
     using PMComponents;
     using Foundation.Interfaces;
     using Foundation.Interfaces.Component;

@@ -20,14 +20,12 @@ using Foundation.Interfaces.PMComponents;
 using TELTANEX.VALRIBEX.Storage;
 using Utilities;
 using Utilities.ViewModels;
-using Venue.Venue;
 using Venue.Views;
 using PMAccessControl;
 using PMComponents;
 using PMComponents.Interfaces;
 using PMComponents.ViewModels;
 using PMComponents.Views;
-using VenueExp;
 
 namespace Venue.ViewModels
 {

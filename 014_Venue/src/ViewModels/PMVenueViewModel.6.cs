@@ -27,7 +27,6 @@ using PMComponents;
 using PMComponents.Controls;
 using PMComponents.Interfaces;
 using PMComponents.ViewModels;
-using QuickBSP.Venue.Utilities;
 using Utilities;
 using Utilities.ViewModels;
 using IAmplifiableVenueItemWithAmpSettings = Foundation.Interfaces.IAmplifiableVenueItemWithAmpSettings;

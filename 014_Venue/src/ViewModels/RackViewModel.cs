@@ -14,7 +14,6 @@ using Foundation.Interfaces.VELROVEL;
 using TELTANEX.VALRIBEX.Storage.AVB;
 using Utilities;
 using Utilities.ViewModels;
-using Venue.Extensions;
 using Venue.Views;
 
 namespace Venue.ViewModels

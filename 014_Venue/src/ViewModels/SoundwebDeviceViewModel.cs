@@ -11,6 +11,7 @@ namespace Venue.ViewModels {
     using Caliburn.Micro;
 
     using Foundation;
+    using Foundation.Attributes;
     using Foundation.Events;
     using Foundation.Extensions;
     using Foundation.Interfaces;

@@ -1,12 +1,11 @@
 using System.ComponentModel;
+using Caliburn.Micro;
 using Foundation;
 using Foundation.Events;
 using Foundation.Extensions;
 using Foundation.Interfaces;
 using PMComponents.Interfaces;
-using ObroDexAudio.CommonMessages;
 using Utilities;
-using Venue.ControlPanels.Views;
 
 namespace Venue.ViewModels
 {

@@ -11,7 +11,6 @@ using Foundation.CommandParameters;
 using Foundation.Interfaces;
 using Foundation.Interfaces.PreductStrategy;
 using Foundation.Interfaces.Venue;
-using Neo.ApplicationInterfaces;
 using System.Runtime.CompilerServices;
 
 namespace Venue.ViewModels

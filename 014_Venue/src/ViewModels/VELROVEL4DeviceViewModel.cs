@@ -7,6 +7,7 @@ namespace Venue.ViewModels
     using System.Linq;
     using Caliburn.Micro;
     using Foundation;
+    using Foundation.Attributes;
     using Foundation.Events;
     using Foundation.Extensions;
     using Foundation.Interfaces;

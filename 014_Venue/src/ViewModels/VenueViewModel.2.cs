@@ -1,6 +1,4 @@
 using Caliburn.Micro;
-using Communication.ControlSystems.Interfaces.Specific.QuadraVerbund;
-using ControlManager.Services;
 using Foundation;
 using Foundation.AVB;
 using Foundation.Events;
@@ -17,12 +15,7 @@ using Foundation.Interfaces.Matrix;
 using Foundation.Interfaces.ModeMachine.Venue;
 using Foundation.Interfaces.Nodes;
 using Foundation.Interfaces.Venue;
-using GUIFramework;
-using GUIFramework.CustomColorSelection;
-using GUIFramework.Interfaces;
-using GUIFramework.Manipulators;
 using TELTANEX.VALRIBEX.Storage;
-using StorageService.Events;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -30,15 +23,12 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using EDEInterop;
-using Soliton.DCC.Venue.Module.Service;
 using Utilities;
 using Utilities.Canvases;
 using Utilities.Clipboards;
 using Utilities.Controls.Manipulators;
 using Utilities.VenueElementsPlacement;
 using Utilities.ViewModels;
-using Venue.Services;
 
 namespace Venue.ViewModels
 {

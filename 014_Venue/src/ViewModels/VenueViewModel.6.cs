@@ -22,26 +22,20 @@ using Foundation.Events;
 using Foundation.Extensions;
 using Foundation.Interfaces;
 using Venue.Interfaces;
+using Foundation.Interfaces.VELROVEL;
 using DragEventArgs = Foundation.DragEventArgs;
 using VenueMenu = Foundation.VenueMenu;
 using Foundation.DockingPane;
-using Venue.Events;
 using TELTANEX.VALRIBEX.Storage;
 using Foundation.Lib;
-using RALRAREX.SWLondon.Devices;
 using RALRAREX.Common;
 using Object = TELTANEX.VALRIBEX.Storage.Object;
 using System.Reflection;
 using System.Xml;
 using System.Text.RegularExpressions;
-using Venue.Enumerations;
 using Utilities.Serialization;
 using IO = Utilities.IO;
 using Utilities.Windows;
-using RALRAREX.BLUCompiler.OverrideConfigWriter;
-using RALRAREX.BLUCompiler.Abstract;
-using Con2100;
-using RALRAREX.BLUCompiler;
 using Foundation.AccessControl;
 using Foundation.Licensing;
 using Utilities.Messaging;
@@ -49,8 +43,6 @@ using Foundation.Storage;
 using Foundation.Interfaces.AccessControl;
 using Foundation.Security;
 using Foundation.Memento;
-using RALRAREX.Designer.RALRAREXEngine;
-using Con2100.Evsania;
 
 
 

@@ -22,19 +22,12 @@ using EventLog;
 using Storage;
 using Utilities.Extensions;
 using Utilities.Enumerations;
-using Venue.Messages;
-using Venue.Enumerations;
-using Venue.ViewModels.VELROVEL;
 using Infragistics.Windows.Docking.Events;
 using System.Windows.Controls.Primitives;
 using PM.Components;
 using Foundation.Interfaces.NCM;
-using Venue.Enumerations.Commands;
-using Venue.Messages.BLU;
 using Foundation.Events.BLURoutedAudio;
 using System.Net.Sockets;
-using Venue.ViewModels.Commands;
-using Venue.Messages.AVB;
 using Foundation.Events.AVBRoutedAudio;
 
 namespace Venue.ViewModels

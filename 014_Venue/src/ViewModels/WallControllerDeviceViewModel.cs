@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using Caliburn.Micro;
 using Foundation;
+using Foundation.Attributes;
 using Foundation.Extensions;
 using Foundation.Factories;
 using Foundation.HiQnetRoutingProtocol;

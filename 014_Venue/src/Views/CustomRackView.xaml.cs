@@ -16,7 +16,6 @@ using Point = System.Windows.Point;
 using Utilities;
 using Device = Foundation.Interfaces.Factories.Device;
 using Venue.ViewModels;
-using Venue.Views.Factories;
 
 namespace Venue.Views
 {
