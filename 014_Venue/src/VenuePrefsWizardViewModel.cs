@@ -7,7 +7,6 @@ using Foundation;
 using Foundation.Interfaces;
 using PMAccessControl;
 using Venue.ViewModels;
-using Utilities.FileSaveUtilities;
 
 namespace Venue
 {

@@ -6,7 +6,7 @@ namespace Foundation.Interfaces
     /// <summary>
     /// Venue-wide options that can be cloned, reverted to defaults and streamed as XML.
     /// </summary>
-    public interface IGeneralVenueOptions : IHaveDefaultState, ICloneable, IStreamXml
+    public interface IGeneralVenueOptions : IHaveDefaultState, ICloneable, IStreamXml, IDeclone
     {
         bool FitToGrid { get; set; }
         /// <summary>

@@ -20,6 +20,7 @@ namespace Venue.ViewModels
     using EventLog;
 
     using Foundation;
+    using TELTANEX.VALRIBEX.Controls;
     using Foundation.Attributes;
     using Foundation.Assets;
     using Foundation.Controls;

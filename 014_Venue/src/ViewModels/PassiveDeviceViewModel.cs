@@ -1,5 +1,6 @@
 using Caliburn.Micro;
 using Foundation;
+using TELTANEX.VALRIBEX.Controls;
 using Foundation.Events;
 using Foundation.Extensions;
 using Foundation.Interfaces;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Caliburn.Micro;
 using Foundation;
-using Foundation.Common;
-using Foundation.Common.Commissioning;
 using Foundation.Interfaces;
 using Media = System.Windows.Media;
 

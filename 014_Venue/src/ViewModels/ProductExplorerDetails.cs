@@ -5,6 +5,7 @@ namespace Venue.ViewModels
     using Utilities;
 
     using Foundation;
+    using TELTANEX.VALRIBEX.Controls;
 
     /// <summary>
     /// This is the data for the property grid to ProductExplorerItem
