@@ -10,6 +10,7 @@ using System.Xml;
 using Caliburn.Micro;
 using EventLog;
 using Foundation;
+using Foundation.Events;
 using Foundation.Interfaces;
 using Utilities;
 using Utilities.ViewModels;
