@@ -13,13 +13,11 @@ namespace Venue
     {
         private readonly ITimeZoneSettings _timeZoneSettingsOriginal;
         private readonly ITimeZoneSettings _timeZoneSettingsClone;
-        private readonly INodeAggregator _nodeAggregator;
 
         public TimeZoneSettingsViewModel(ITimeZoneSettings timeZoneSettings, INodeAggregator nodeAggregator)
         {
             GuardClause.Confirm("TimeZoneSettingsViewModel", timeZoneSettings, nodeAggregator);
             _timeZoneSettingsOriginal = timeZoneSettings;
-            _nodeAggregator = nodeAggregator;
             _timeZoneSettingsClone = timeZoneSettings.Clone() as ITimeZoneSettings;
         }
 

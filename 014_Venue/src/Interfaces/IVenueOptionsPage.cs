@@ -44,7 +44,5 @@ namespace Venue
     /// </summary>
     public interface IVenueOptionsDialog
     {
-        void SaveVenuePreferences();
-        void DiscardChanges();
     }
 }
