@@ -20,6 +20,8 @@ namespace Venue.ViewModels
     using EventLog;
 
     using Foundation;
+    using TELTANEX.VALRIBEX.Controls;
+    using Foundation.Attributes;
     using Foundation.Assets;
     using Foundation.Controls;
     using Foundation.Events;
@@ -34,7 +36,6 @@ namespace Venue.ViewModels
     using PMComponents.ViewModels;
     using PMComponents.Views;
 
-    using Processor.Interfaces;
 
     using Storage.Interfaces;
     using Storage.Models;

@@ -1,15 +1,12 @@
 using Caliburn.Micro;
 using Foundation;
+using TELTANEX.VALRIBEX.Controls;
 using Foundation.Events;
 using Foundation.Extensions;
 using Foundation.Interfaces;
-using TeltaNex.UserNotification;
 using PMComponents.Interfaces;
 using System.ComponentModel;
-using ObroDexAudio.CommonMessages;
 using Utilities;
-using Venue.ControlPanels.Views;
-using Venue.FirmwareUpdate.Update;
 using System.Diagnostics;
 using System.Windows.Forms;
 using System;
