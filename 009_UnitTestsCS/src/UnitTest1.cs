@@ -82,12 +82,12 @@ namespace UnitTestsCS
             get { return CurrentPath3 + "UnitTestsCPP.dll"; }
         }
 
-        [TestFixtureSetUp]
+        [OneTimeSetUp]
         public void Init()
         {
         }
 
-        [TestFixtureTearDown]
+        [OneTimeTearDown]
         public  void Cleanup()
         {
         }
