@@ -3,8 +3,6 @@ using System.Net;
 using System.ComponentModel;
 using Foundation;
 using Foundation.Interfaces;
-using EventLog;
-using Caliburn.Micro;
 using Utilities;
 
 namespace NetworkUtils

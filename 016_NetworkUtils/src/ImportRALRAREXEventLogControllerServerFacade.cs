@@ -1,10 +1,8 @@
 using System;
 using System.Net;
 using System.ComponentModel;
-using Caliburn.Micro;
 using Foundation;
 using Foundation.Interfaces;
-using EventLog;
 using NetworkUtils;
 using Utilities;
 

@@ -1,6 +1,13 @@
+using System;
+
 namespace Foundation.Interfaces
 {
-    public interface IImportRALRAREXEventLogController
+    /// <summary>
+    /// Polls one device for its event log between Start and Stop.
+    /// </summary>
+    public interface IImportRALRAREXEventLogController : IDisposable
     {
+        void Start();
+        void Stop();
     }
 }
