@@ -1,4 +1,3 @@
-using EventLog;
 using Foundation;
 using Foundation.Interfaces;
 using System;
