@@ -429,6 +429,11 @@ namespace Foundation.Interfaces
         /// Because Device reuses Application's value, Server takes the next number, 3.
         /// </summary>
         Server,
+        /// <summary>
+        /// Other names used for events read from a device and for transfer faults.
+        /// </summary>
+        general = FromDevice,
+        technical = Protocol,
     }
 
     public enum LogType
@@ -436,6 +441,7 @@ namespace Foundation.Interfaces
         Error,
         Warning,
         Info,
+        Information = Info,
         /// <summary>
         /// Set to 255 to stay apart from the ordinary types 0 to 2.
         /// </summary>
