@@ -5,6 +5,7 @@ using Caliburn.Micro;
 using Foundation;
 using Foundation.Events;
 using Foundation.Interfaces;
+using Measurement.Messages;
 using Controls;
 using Infragistics.Windows.DockManager;
 using PMComponents.Interfaces;

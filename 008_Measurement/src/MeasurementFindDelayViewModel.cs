@@ -6,6 +6,7 @@ using Foundation.Events;
 using Foundation.Interfaces;
 using Screen = Caliburn.Micro.Screen;
 using System.Windows.Input;
+using ICommand = System.Windows.Input.ICommand;
 using Utilities;
 
 namespace Measurement

@@ -5,6 +5,7 @@ using Caliburn.Micro;
 using Foundation;
 using Foundation.Events;
 using Foundation.Interfaces;
+using Measurement.Messages;
 using System.Net;
 using Utilities;
 

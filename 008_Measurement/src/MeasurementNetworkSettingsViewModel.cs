@@ -9,6 +9,7 @@ using Caliburn.Micro;
 using Foundation;
 using Foundation.Events;
 using Foundation.Interfaces;
+using Measurement.Messages;
 using PMComponents.Controls;
 using Screen = Caliburn.Micro.Screen;
 using System.Windows.Input;

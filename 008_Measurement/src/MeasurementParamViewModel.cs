@@ -11,13 +11,13 @@ namespace Measurement
     using Infragistics.Controls.Charts;
     using Foundation.Events;
     using Foundation.Interfaces;
+    using Measurement.Messages;
     using PMComponents.Interfaces;
     using Utilities;
     using static Utilities.WPFMessageBox;
     using PMComponents.ViewModels;
     using System.Linq;
     using Foundation.DataPointContainers;
-    using PMComponents.Models;
     using System.Timers;
     using PMComponents.Controls;
     using System.Collections.Concurrent;

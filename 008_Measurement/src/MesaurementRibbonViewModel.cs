@@ -4,6 +4,7 @@ using Foundation.Actions.Files;
 using Foundation.Actions.Settings;
 using Foundation.Events;
 using Foundation.Interfaces;
+using Measurement.Messages;
 using Foundation.Interfaces.PMComponents;
 using TELTANEX.VALRIBEX.Controls;
 using PMComponents.Interfaces;

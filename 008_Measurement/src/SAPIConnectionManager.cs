@@ -2,6 +2,7 @@ using Caliburn.Micro;
 using Foundation;
 using Foundation.Events;
 using Foundation.Interfaces;
+using Measurement.Messages;
 using System;
 using System.Collections.Generic;
 using System.Linq;

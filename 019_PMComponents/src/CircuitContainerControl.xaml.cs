@@ -17,8 +17,6 @@ using Foundation.Interfaces;
 using TELTANEX.VALRIBEX.Controls;
 using TELTANEX.VALRIBEX.Storage;
 using PMComponents.Controls;
-using PMComponents.Converters;
-using PMComponents.Enumerations;
 using PMComponents.Interfaces;
 using PMComponents.ViewModels;
 using PMComponents.Views;
@@ -34,14 +32,6 @@ using QSubrangedViewModel = Components.QSubrangedViewModel;
 
 namespace PMComponents
 {
-    public delegate void BandpassSelectionChangedEvent(object sender, EventArgs e);
-
-    public interface ISimpleSelectable
-    {
-        void Select();
-        void Unselect();
-    }
-
     public class CircuitContainerControl : UserControl, IDisposable, INotifyPropertyChanged, ISimpleSelectable, 
         IHandleModeChanged<IModeChangedMessage>
     {

@@ -66,4 +66,10 @@ namespace PMComponents
         Presets = 1,
         Bandpasses = 2,
     }
+
+    public enum SpeakerOrientation
+    {
+        Normal,
+        Rotated,
+    }
 }

@@ -1,7 +1,6 @@
-using ComponentParameters;
 using Foundation;
 using TELTANEX.VALRIBEX.Storage;
-using TELTANEX.VALRIBEX.Storage.LACDataHelper;
+using static TELTANEX.VALRIBEX.Storage.LACDataHelper;
 using TELTANEX.VALRIBEX.Storage.LookupData;
 using System;
 using System.Collections.Generic;

@@ -12,7 +12,7 @@ using Foundation.Interfaces;
 using TELTANEX.VALRIBEX.Storage;
 using TELTANEX.VALRIBEX.Storage.Interfaces;
 using TELTANEX.VALRIBEX.Storage.Interfaces.DeviceBaseViewModelInterfaces;
-using TELTANEX.VALRIBEX.Storage.LACDataHelper;
+using static TELTANEX.VALRIBEX.Storage.LACDataHelper;
 using JBLLAC;
 using Utilities;
 using IConfigByLAC = TELTANEX.VALRIBEX.Storage.Interfaces.IConfigByLAC;

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Windows;
-using PMComponents.Business;
 using PMComponents.Interfaces;
 using PMComponents.Views;
 using Foundation;

@@ -18,6 +18,6 @@ namespace PMComponents.Interfaces
         /// applied.
         /// </summary>
         bool IsOperationCanceled { get; }
-        void Initialize(IPMRackAddressInformation rackInfo, List<ICircuitableContainerViewModel> viewModels);
+        void Initialize(IPMRackAddressInformation rackInfo, List<ICircuitableContainerViewModel> viewModels = null);
     }
 }

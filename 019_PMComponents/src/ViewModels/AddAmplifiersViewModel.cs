@@ -12,6 +12,7 @@ using Utilities;
 using System.Windows;
 using Foundation.DataUtils;
 using System.Windows.Input;
+using ICommand = System.Windows.Input.ICommand;
 using Infragistics.Windows.OutlookBar;
 using System.Collections.ObjectModel;
 using System.Windows.Controls;

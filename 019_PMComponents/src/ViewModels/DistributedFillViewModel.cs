@@ -17,7 +17,6 @@ using TELTANEX.VALRIBEX.Storage;
 using TELTANEX.VALRIBEX.Storage.EventArgs;
 using TELTANEX.VALRIBEX.Storage.Interfaces;
 using PMComponents.Interfaces;
-using PMComponents.ViewModels.Controls;
 using Utilities;
 using Utilities.ViewModels;
 using Rect = System.Windows.Rect;

@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
+using ICommand = System.Windows.Input.ICommand;
 using Foundation;
 using Foundation.Interfaces;
 using TELTANEX.VALRIBEX.Storage;

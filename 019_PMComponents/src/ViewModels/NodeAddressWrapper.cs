@@ -3,6 +3,7 @@ namespace PMComponents.ViewModels
     using System;
     using System.Windows;
     using System.Windows.Input;
+    using ICommand = System.Windows.Input.ICommand;
     using Components;
     using Controls;
     using Foundation;

@@ -10,7 +10,6 @@ using TELTANEX.VALRIBEX.PMControlLibrary;
 using TELTANEX.VALRIBEX.PMControlLibrary.FileControlPanel.Venue;
 using TELTANEX.VALRIBEX.Storage;
 using TELTANEX.VALRIBEX.Storage.Interfaces;
-using PMComponents.CircuiberService;
 using Utilities;
 
 namespace PMComponents.ViewModels

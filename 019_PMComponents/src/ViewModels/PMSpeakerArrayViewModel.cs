@@ -8,6 +8,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Windows;
 using System.Windows.Input;
+using ICommand = System.Windows.Input.ICommand;
 using System.Windows.Media.Effects;
 using Caliburn.Micro;
 using Foundation;

@@ -4,8 +4,6 @@ using Foundation.Interfaces;
 using TELTANEX.VALRIBEX.Storage;
 using Utilities;
 using Utilities.ViewModels;
-using PMComponents.Commands;
-using PMComponents.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -19,7 +19,6 @@ using Foundation.Interfaces.PMComponents;
 using TELTANEX.VALRIBEX.Storage;
 using TELTANEX.VALRIBEX.Storage.Interfaces;
 using PMComponents.Interfaces;
-using PMComponents.Models;
 using PMComponents.Views;
 using Storage.Interfaces;
 using Utilities;

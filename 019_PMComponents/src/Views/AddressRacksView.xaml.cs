@@ -8,11 +8,9 @@ namespace PMComponents.Views
     /// </summary>
     public partial class AddressRacksView : Window
     {
-        /// <summary>
-        /// Without InitializeComponent the XAML spinners and labels are never built here.
-        /// </summary>
         public AddressRacksView()
         {
+            InitializeComponent();
         }
     }
 }

@@ -20,7 +20,6 @@ using TELTANEX.VALRIBEX.Controls;
 using TELTANEX.VALRIBEX.Storage;
 using TELTANEX.VALRIBEX.Storage.Interfaces;
 using PMComponents.Interfaces;
-using PMComponents.MeterControls;
 using PMComponents.ViewModels;
 using PMControls.ViewModels;
 using PMControls.Views;

@@ -2,8 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
 using Storage;
-using Storage.Composition;
-using JBL.LAC.II.DataElements;
 
 namespace PMComponents.Views
 {

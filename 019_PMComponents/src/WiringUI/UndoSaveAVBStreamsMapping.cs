@@ -3,9 +3,6 @@ using System.ComponentModel;
 using System.Windows;
 using Foundation;
 using Foundation.Interfaces;
-using TeltaNexControlLibrary.Storage;
-using JBLLACII;
-using WiringUI.Interfaces;
 using Component=System.ComponentModel.Component;
 
 namespace WiringUI
