@@ -99,7 +99,7 @@ namespace Measurement
 
 		public void SendData(byte[] data, int commandID, bool forced = false)
 		{
-			if (commandID == (int)SAPICommandID.CMD_MEAS_GET_DATA)
+			if (commandID == (int)SAPI_CMDS.sapiCmdMeasGetData)
 			{
 				_getGraphDataMessage = data;
 			}

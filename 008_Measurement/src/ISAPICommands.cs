@@ -112,6 +112,7 @@ namespace Measurement
         string GroupName { get; set; }
         string ChannelName { get; set; }
         SAPI_MEAS_TYPE MeasType { get; set; }
+        bool ParseData(string[] lines);
     }
 
     public interface ILiveMeasStatus : IMeasData

@@ -30,56 +30,56 @@ namespace Measurement
 	{
 		public static ISAPIMsg Create(int commnadID)
 		{
-			switch ((SAPICommandID)commnadID)
+			switch ((SAPI_CMDS)commnadID)
 			{
 				//SAPAI General Commands
-				case SAPICommandID.CMD_ECHO_ID:
+				case SAPI_CMDS.sapiCmdEcho:
 					return new SAPICmdEcho();
-				case SAPICommandID.CMD_GET_API_VERSION:
+				case SAPI_CMDS.sapiCmdGetAPIVersions:
 					return new SAPICmdGetAPIVersions();
-				case SAPICommandID.CMD_GET_SMAART_VERSION:
+				case SAPI_CMDS.sapiCmdGetSmaartVersion:
 					return new SAPICmdGetSmaartVersion();
 
 				//SAPAI Group Commands
-				case SAPICommandID.CMD_GROUP_GET_NAMES:
+				case SAPI_CMDS.sapiCmdGroupGetNames:
 					return new SAPICmdGroupGetNames();
-				case SAPICommandID.CMD_GROUP_GET_STATUS:
+				case SAPI_CMDS.sapiCmdGroupGetStatus:
 					return new SAPICmdGroupGetStatus();
-				case SAPICommandID.CMD_GROUP_GET_CURRENT:
+				case SAPI_CMDS.sapiCmdGroupGetCurrent:
 					return new SAPICmdGroupGetCurrent();
 
 				//SAPAI Meas Commands
-				case SAPICommandID.CMD_MEAS_GET_STATUS:
+				case SAPI_CMDS.sapiCmdMeasGetStatus:
 					return new SAPICmdMeasGetStatus();
-				case SAPICommandID.CMD_MEAS_GET_DATA:
+				case SAPI_CMDS.sapiCmdMeasGetData:
 					return new SAPICmdMeasGetData();
-				case SAPICommandID.CMD_MEAS_START:
+				case SAPI_CMDS.sapiCmdMeasStart:
 					return new SAPICmdMeasStart();
-				case SAPICommandID.CMD_MEAS_STOP:
+				case SAPI_CMDS.sapiCmdMeasStop:
 					return new SAPICmdMeasStop();
 
 				//SAPAI Delay
-				case SAPICommandID.CMD_DELAY_FIND:
+				case SAPI_CMDS.sapiCmdDelayFind:
 					return new SAPICmdDelayFind();
-				case SAPICommandID.CMD_DELAY_SET:
+				case SAPI_CMDS.sapiCmdDelaySet:
 					return new SAPICmdDelaySet();
 
 				//SAPI Averaging
-				case SAPICommandID.CMD_AVG_SET:
+				case SAPI_CMDS.sapiCmdAvgSet:
 					return new SAPICmdAvgSet();
 
 				//SAPI Generator
-				case SAPICommandID.CMD_GENERATOR_GET_STATUS:
+				case SAPI_CMDS.sapiCmdGeneratorGetStatus:
 					return new SAPICmdGeneratorGetStatus();
-				case SAPICommandID.CMD_GENERATOR_START:
+				case SAPI_CMDS.sapiCmdGeneratorStart:
 					return new SAPICmdGeneratorStart();
-				case SAPICommandID.CMD_GENERATOR_STOP:
+				case SAPI_CMDS.sapiCmdGeneratorStop:
 					return new SAPICmdGeneratorStop();
-				case SAPICommandID.CMD_GENERATOR_SET_LEVEL:
+				case SAPI_CMDS.sapiCmdGeneratorSetLevel:
 					return new SAPICmdGeneratorSetLevel();
 
 				//SAPI Trace
-				case SAPICommandID.CMD_TRACE_CAPTURE:
+				case SAPI_CMDS.sapiCmdTraceCapture:
 					return new SAPICmdTraceCapture();
 
 				default:
@@ -163,7 +163,7 @@ namespace Measurement
 	{
 		public SAPICmdEcho()
 		{
-			_commnadID = ((int)SAPICommandID.CMD_ECHO_ID);
+			_commnadID = ((int)SAPI_CMDS.sapiCmdEcho);
 		}
 
 		string _inputMsg;
@@ -196,7 +196,7 @@ namespace Measurement
 
 		public SAPICmdGetAPIVersions()
 		{
-			_commnadID = ((int)SAPICommandID.CMD_GET_API_VERSION);
+			_commnadID = ((int)SAPI_CMDS.sapiCmdGetAPIVersions);
 			_supportedApiVersions = new List<string>();
 		}
 
@@ -257,7 +257,7 @@ namespace Measurement
 
 		public SAPICmdGetSmaartVersion()
 		{
-			_commnadID = ((int)SAPICommandID.CMD_GET_SMAART_VERSION);
+			_commnadID = ((int)SAPI_CMDS.sapiCmdGetSmaartVersion);
 		}
 
 		public string DefaultMsg { get { return _defaultMsg; } }
@@ -315,7 +315,7 @@ namespace Measurement
 		public SAPICmdGroupGetNames()
 		{
 			_groupTypeInput = SAPI_GROUP_TYPE.MEASUREMENT;
-			_commnadID = ((int)SAPICommandID.CMD_GROUP_GET_NAMES);
+			_commnadID = ((int)SAPI_CMDS.sapiCmdGroupGetNames);
 
 			_groupNames = new List<string>();
 		}
