@@ -18,6 +18,6 @@ namespace PMComponents
         /// </summary>
         public static readonly string ChoosePresetFileText = "Choose a preset file for the {0} and the channel to copy for each band on this loudspeaker.";
         public static readonly string SelectBandpassesText = "Select the different bandpasses used on this loudspeaker.";
-        public static readonly string ImagePath = "pack://application:,,,/PMComponents;component/Resources/Generic Speakers/{0}.png";
+        public static readonly string ImagePath = "pack://application:,,,/PMShell;component/Resources/Generic Speakers/{0}.png";
     }
 }

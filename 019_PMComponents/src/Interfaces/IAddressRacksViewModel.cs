@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Windows;
 using Caliburn.Micro;
 using PMComponents.ViewModels;
-using Storage.Interfaces;
 
 namespace PMComponents.Interfaces
 {
