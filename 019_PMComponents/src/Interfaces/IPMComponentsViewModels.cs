@@ -20,6 +20,13 @@ namespace PMComponents.Interfaces
     {
     }
 
+    /// <summary>
+    /// A panel that docks into the shell's windows.
+    /// </summary>
+    public interface IPluggableWindowViewModel
+    {
+    }
+
     public interface IDPDAEductionDialog
     {
     }

@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+using NUnit.Framework;
+using PMComponents;
+
+namespace PMShell.Tests
+{
+    [TestFixture]
+    public class PMComponentsTests
+    {
+        [Test]
+        public void CircuitImpedance_OutOfRangeOnlyBeyondTwoToFiftyOhms_AndTheHighlightFollowsTheValue()
+        {
+            var data = new CircuitImpedanceData();
+            var changed = new List<string>();
+            data.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+
+            foreach (var inRange in new[] { 2.0, 8.0, 50.0 })
+            {
+                data.Impedance = inRange;
+                Assert.IsFalse(data.ImpedanceOutOfRange, inRange.ToString());
+            }
+            foreach (var outOfRange in new[] { 1.9, 0.0, 50.1 })
+            {
+                data.Impedance = outOfRange;
+                Assert.IsTrue(data.ImpedanceOutOfRange, outOfRange.ToString());
+            }
+            CollectionAssert.Contains(changed, "ImpedanceOutOfRange");
+        }
+
+        [Test]
+        public void CircuitImpedance_ReportEntryIsFoundByDeviceChannelAndCircuit_NotByImpedance()
+        {
+            var report = new List<CircuitImpedanceData>
+            {
+                new CircuitImpedanceData { ID = 5, ChannelNum = 1, CircuitName = "A", Impedance = 8 },
+                new CircuitImpedanceData { ID = 5, ChannelNum = 2, CircuitName = "A", Impedance = 8 },
+            };
+
+            Assert.AreEqual(1, report.IndexOf(new CircuitImpedanceData { ID = 5, ChannelNum = 2, CircuitName = "A", Impedance = 60 }));
+            Assert.AreEqual(-1, report.IndexOf(new CircuitImpedanceData { ID = 5, ChannelNum = 2, CircuitName = "B" }));
+            Assert.AreEqual(-1, report.IndexOf(new CircuitImpedanceData { ID = 6, ChannelNum = 1, CircuitName = "A" }));
+            Assert.IsFalse(report[0].Equals("A"));
+        }
+    }
+}
