@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Windows;
 using Caliburn.Micro;
 using PMComponents.ViewModels;
-using Storage.Interfaces;
 
 namespace PMComponents.Interfaces
 {
@@ -18,6 +17,6 @@ namespace PMComponents.Interfaces
         /// applied.
         /// </summary>
         bool IsOperationCanceled { get; }
-        void Initialize(IPMRackAddressInformation rackInfo, List<ICircuitableContainerViewModel> viewModels);
+        void Initialize(IPMRackAddressInformation rackInfo, List<ICircuitableContainerViewModel> viewModels = null);
     }
 }
