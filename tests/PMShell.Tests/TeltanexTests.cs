@@ -184,5 +184,81 @@ namespace PMShell.Tests
          recall.uVenueRecall = 13;
          collection.Verify(c => c.AppriseOfNameOrNumberChange(recall), Times.Exactly(2));
       }
+
+      [Test]
+      public void StateVariable_SetValue_KeepsDataTypeAndNotifiesOnlyOnChange()
+      {
+         var sv = new StateVariable(0x100, 7, null) { DataType = Foundation.eSvValueTypes.Byte, DefaultValue = (byte)0 };
+         var sender = new object();
+         var heard = new System.Collections.Generic.List<Tuple<object, Foundation.Interfaces.eSvChangeType>>();
+         sv.SvChanged += (s, v, t) => heard.Add(Tuple.Create(s, t));
+
+         sv.SetValue(sender, 1);
+         sv.SetValue(sender, 1);
+
+         Assert.That((byte)sv.Value, Is.EqualTo(1));
+         Assert.That(sv.UnitValue, Is.EqualTo(1.0));
+         Assert.That(heard.Count, Is.EqualTo(1));
+         Assert.That(heard[0].Item1, Is.SameAs(sender));
+         Assert.That(heard[0].Item2, Is.EqualTo(Foundation.Interfaces.eSvChangeType.Value));
+      }
+
+      [Test]
+      public void StateVariable_EnumeratedTextSetsValueAndReadsBack()
+      {
+         var sv = new StateVariable(0x100, 3, null) { DataType = Foundation.eSvValueTypes.Int, Min = 0, Max = 2, UnitStrings = new[] { "Off", "Low", "High" } };
+
+         sv.SetUnitString(sv.UnitType, "High");
+
+         Assert.That(sv.Value, Is.EqualTo(2));
+         Assert.That(sv.GetUnitString(sv.UnitType, null, true), Is.EqualTo("High"));
+         Assert.That(sv.GetList().Length, Is.EqualTo(3));
+      }
+
+      [Test]
+      public void StateVariableCollection_SameIdReplacesAndReportsTheOldOneRemoved()
+      {
+         var svs = new StateVariableCollection();
+         var first = new StateVariable(1, 5, null);
+         var second = new StateVariable(1, 5, null);
+         StateVariable removed = null;
+         svs.SVRemoved += sv => removed = sv;
+
+         svs.Add(first);
+         svs.Add(second);
+
+         Assert.That(svs.Count, Is.EqualTo(1));
+         Assert.That(svs[5], Is.SameAs(second));
+         Assert.That(removed, Is.SameAs(first));
+         Assert.That(svs[6], Is.Null);
+         Assert.That(svs.Remove(first), Is.False);
+      }
+
+      [Test]
+      public void PresetInfo_XmlRoundTripKeepsAmplifierChannelAndName()
+      {
+         var key = Foundation.Interfaces.VenueElementKeyFactory.Instance.MakeNewKey(VenueElementKeyType.Node);
+         var info = new PresetInfo(key, 2, "Sub 18") { MaxLimiterValue = 12.5 };
+
+         var read = PresetInfo.CreateFromXml(System.Xml.Linq.XElement.Parse(info.ToXml().ToString()));
+
+         Assert.That(read.NodeKey, Is.EqualTo(key));
+         Assert.That(read.Channel, Is.EqualTo(2));
+         Assert.That(read.Name, Is.EqualTo("Sub 18"));
+         Assert.That(read.MaxLimiterValue, Is.EqualTo(12.5));
+      }
+
+      [Test]
+      public void BandpassCopy_EqualCopiesAreOneAndPairingTellsThemApart()
+      {
+         var guid = Guid.NewGuid();
+         var a = new BandpassCopy(1, 0, "Low", guid);
+         var b = new BandpassCopy(1, 0, "Low", guid);
+         var paired = new BandpassCopy(1, 0, "Low", 3, 20, "Rack 1", guid);
+
+         Assert.That(a, Is.EqualTo(b));
+         Assert.That(a, Is.Not.EqualTo(paired));
+         Assert.That(new System.Collections.Generic.List<BandpassCopy> { a }.Contains(b), Is.True);
+      }
    }
 }

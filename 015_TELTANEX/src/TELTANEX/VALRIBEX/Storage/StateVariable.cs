@@ -1,0 +1,436 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using Foundation;
+using Foundation.Interfaces;
+
+namespace TELTANEX.VALRIBEX.Storage
+{
+    public delegate void SvChangeHandler(object Sender, StateVariable sv, eSvChangeType type);
+
+    /// <summary>
+    /// One parameter (state variable) of a HiQnet object: its value, limits and flags, and the
+    /// notification sent to its listeners when it changes.
+    /// </summary>
+    public partial class StateVariable : IDeviceStateVariable, IHiQnetThing, INameable, IDisposable
+    {
+        private object _value;
+
+        public event SvChangeHandler SvChanged;
+
+        public StateVariable(ushort classID, ushort id, Object parent, IVenueElementKey key = null)
+        {
+            ClassID = classID;
+            ID = id;
+            Parent = parent;
+            Key = key;
+            DataType = eSvValueTypes.Int;
+            UnitType = eSvUnits.NoUnits;
+        }
+
+        public ushort ClassID { get; protected set; }
+
+        public ushort ID { get; protected set; }
+
+        public string Name { get; set; }
+
+        public Object Parent { get; set; }
+
+        public IVenueElementKey Key { get; protected set; }
+
+        public HiQnetThingType HiQnetThingType
+        {
+            get { return HiQnetThingType.STATE_VARIABLE; }
+        }
+
+        public eSvValueTypes DataType { get; set; }
+
+        public SVFLAGS Flags { get; set; }
+
+        public SVFLAGS2 Flags2 { get; set; }
+
+        public object Min { get; set; }
+
+        public object Max { get; set; }
+
+        public object DefaultValue { get; set; }
+
+        public eSvUnits UnitType { get; set; }
+
+        public eSvUnits UnitsSet
+        {
+            get { return UnitType; }
+        }
+
+        /// <summary>
+        /// Texts of an enumerated variable, one per value starting at Min.
+        /// </summary>
+        public string[] UnitStrings { get; set; }
+
+        /// <summary>
+        /// Unit values of an enumerated variable, one per entry of UnitStrings.
+        /// </summary>
+        public double[] UnitValues { get; set; }
+
+        public bool IsSensor
+        {
+            get { return (Flags & SVFLAGS.Sensor) == SVFLAGS.Sensor; }
+        }
+
+        public bool IsReadOnly
+        {
+            get { return (Flags & SVFLAGS.ReadOnly) == SVFLAGS.ReadOnly; }
+        }
+
+        public bool IsDeveloperOnly
+        {
+            get { return (Flags & SVFLAGS.DeveloperOnly) == SVFLAGS.DeveloperOnly; }
+        }
+
+        public bool IsReadable
+        {
+            get { return (Flags & SVFLAGS.svNoReadAccess) != SVFLAGS.svNoReadAccess; }
+        }
+
+        public bool IsWriteable
+        {
+            get { return !IsReadOnly && !IsSensor; }
+        }
+
+        public bool DeveloperIsReadable
+        {
+            get { return IsReadable; }
+        }
+
+        public bool DeveloperIsWritable
+        {
+            get { return IsWriteable; }
+        }
+
+        /// <summary>
+        /// Access control may take rights away but never grants what the flags deny.
+        /// </summary>
+        public bool AccessControlIsReadable
+        {
+            get { return IsReadable && !AccessDenied; }
+        }
+
+        public bool AccessControlIsWriteable
+        {
+            get { return IsWriteable && !AccessDenied; }
+        }
+
+        /// <summary>
+        /// Set while the signed-in role may not touch this variable.
+        /// </summary>
+        public bool AccessDenied { get; set; }
+
+        public object Value
+        {
+            get { return _value ?? DefaultValue; }
+        }
+
+        /// <summary>
+        /// Stores the value in the variable's own data type; listeners hear of it only when it
+        /// changed, with the sender passed on so a listener can skip its own changes.
+        /// </summary>
+        public virtual void SetValue(object sender, object value)
+        {
+            object converted = ConvertToDataType(value);
+            if (Equals(converted, Value))
+            {
+                return;
+            }
+            _value = converted;
+            FireChangeNotification(sender, eSvChangeType.Value);
+        }
+
+        public double UnitValue
+        {
+            get { return ValueToUnitValue(Value); }
+            set { SetValue(this, UnitValueToValue(value)); }
+        }
+
+        public string ParameterValue
+        {
+            get { return UnitValueToUnitString(UnitValue); }
+        }
+
+        public string ParameterMin
+        {
+            get { return UnitValueToUnitString(ValueToUnitValue(Min)); }
+        }
+
+        public string ParameterMax
+        {
+            get { return UnitValueToUnitString(ValueToUnitValue(Max)); }
+        }
+
+        public string ParameterDefaultValue
+        {
+            get { return UnitValueToUnitString(ValueToUnitValue(DefaultValue)); }
+        }
+
+        public void FireChangeNotification(object sender, eSvChangeType type)
+        {
+            var handler = SvChanged;
+            if (handler != null)
+            {
+                handler(sender, this, type);
+            }
+        }
+
+        /// <summary>
+        /// A change made inside the application (not reported by the device) reaches the same
+        /// listeners.
+        /// </summary>
+        public void FireAppNotification(object sender, eSvChangeType type)
+        {
+            FireChangeNotification(sender, type);
+        }
+
+        public double ValueToUnitValue(object value)
+        {
+            if (value == null || value is string || value is byte[])
+            {
+                return 0.0;
+            }
+            if (value is bool)
+            {
+                return (bool)value ? 1.0 : 0.0;
+            }
+            return Convert.ToDouble(value, CultureInfo.InvariantCulture);
+        }
+
+        public object UnitValueToValue(double unitValue)
+        {
+            return ConvertToDataType(unitValue);
+        }
+
+        /// <summary>
+        /// Position 0..1 of a unit value between the unit minimum and maximum.
+        /// </summary>
+        public double UnitValToPos(double unitValue)
+        {
+            double min = ValueToUnitValue(Min);
+            double max = ValueToUnitValue(Max);
+            if (max == min)
+            {
+                return 0.0;
+            }
+            return Math.Max(0.0, Math.Min(1.0, (unitValue - min) / (max - min)));
+        }
+
+        public double UnitPosToUnitVal(double position)
+        {
+            double min = ValueToUnitValue(Min);
+            double max = ValueToUnitValue(Max);
+            return min + (max - min) * Math.Max(0.0, Math.Min(1.0, position));
+        }
+
+        /// <summary>
+        /// An enumerated variable shows the text of its value, any other the number.
+        /// </summary>
+        public string UnitValueToUnitString(double unitValue)
+        {
+            if (UnitStrings != null && UnitStrings.Length > 0)
+            {
+                int index = IndexOfUnitValue(unitValue);
+                if (index >= 0 && index < UnitStrings.Length)
+                {
+                    return UnitStrings[index];
+                }
+            }
+            return unitValue.ToString(CultureInfo.CurrentCulture);
+        }
+
+        public string GetUnitString(eSvUnits units, string format, bool displayUnits)
+        {
+            if (DataType == eSvValueTypes.String || DataType == eSvValueTypes.Unicode || DataType == eSvValueTypes.ASCIIZSTRING)
+            {
+                return Value as string ?? string.Empty;
+            }
+            if (UnitStrings != null && UnitStrings.Length > 0)
+            {
+                return UnitValueToUnitString(UnitValue);
+            }
+            string text = string.IsNullOrEmpty(format) ? UnitValue.ToString(CultureInfo.CurrentCulture) : UnitValue.ToString(format, CultureInfo.CurrentCulture);
+            return displayUnits && units != eSvUnits.NoUnits ? text + " " + units : text;
+        }
+
+        /// <summary>
+        /// Sets the value from its text: an entry of the enumeration texts, else a number.
+        /// </summary>
+        public void SetUnitString(eSvUnits units, string text)
+        {
+            if (DataType == eSvValueTypes.String || DataType == eSvValueTypes.Unicode || DataType == eSvValueTypes.ASCIIZSTRING)
+            {
+                SetValue(this, text);
+                return;
+            }
+            if (UnitStrings != null)
+            {
+                int index = Array.IndexOf(UnitStrings, text);
+                if (index >= 0)
+                {
+                    UnitValue = UnitValues != null && index < UnitValues.Length ? UnitValues[index] : ValueToUnitValue(Min) + index;
+                    return;
+                }
+            }
+            double unitValue;
+            if (double.TryParse(text, NumberStyles.Float, CultureInfo.CurrentCulture, out unitValue))
+            {
+                UnitValue = unitValue;
+            }
+        }
+
+        /// <summary>
+        /// The entries of an enumerated variable; empty for any other.
+        /// </summary>
+        public StringData[] GetList()
+        {
+            if (UnitStrings == null)
+            {
+                return new StringData[0];
+            }
+            return UnitStrings.Select(s => new StringData(s, s)).ToArray();
+        }
+
+        public virtual void Dispose()
+        {
+            FireChangeNotification(this, eSvChangeType.Destroyed);
+            SvChanged = null;
+        }
+
+        public override string ToString()
+        {
+            return Name ?? ID.ToString(CultureInfo.InvariantCulture);
+        }
+
+        private int IndexOfUnitValue(double unitValue)
+        {
+            if (UnitValues != null)
+            {
+                return Array.IndexOf(UnitValues, unitValue);
+            }
+            return (int)Math.Round(unitValue - ValueToUnitValue(Min));
+        }
+
+        private object ConvertToDataType(object value)
+        {
+            if (value == null)
+            {
+                return null;
+            }
+            switch (DataType)
+            {
+                case eSvValueTypes.Byte:
+                    return Convert.ToByte(value, CultureInfo.InvariantCulture);
+                case eSvValueTypes.Bool:
+                    return Convert.ToBoolean(value, CultureInfo.InvariantCulture);
+                case eSvValueTypes.UShort:
+                case eSvValueTypes.WORD:
+                    return Convert.ToUInt16(value, CultureInfo.InvariantCulture);
+                case eSvValueTypes.UInt:
+                    return Convert.ToUInt32(value, CultureInfo.InvariantCulture);
+                case eSvValueTypes.Int:
+                case eSvValueTypes.Integer:
+                    return Convert.ToInt32(value, CultureInfo.InvariantCulture);
+                case eSvValueTypes.String:
+                case eSvValueTypes.Unicode:
+                case eSvValueTypes.ASCIIZSTRING:
+                    return Convert.ToString(value, CultureInfo.InvariantCulture);
+                default:
+                    return value;
+            }
+        }
+    }
+
+    public delegate void StateVariableEventHandler(StateVariable sv);
+
+    /// <summary>
+    /// The state variables of one object, found by their id.
+    /// </summary>
+    public class StateVariableCollection : IEnumerable<StateVariable>
+    {
+        private readonly Dictionary<ushort, StateVariable> _byId = new Dictionary<ushort, StateVariable>();
+
+        public event StateVariableEventHandler SVAdded;
+        public event StateVariableEventHandler SVRemoved;
+
+        public int Count
+        {
+            get { return _byId.Count; }
+        }
+
+        /// <summary>
+        /// Null where the object has no variable of that id.
+        /// </summary>
+        public StateVariable this[ushort id]
+        {
+            get
+            {
+                StateVariable sv;
+                return _byId.TryGetValue(id, out sv) ? sv : null;
+            }
+        }
+
+        public IEnumerable<StateVariable> Collection
+        {
+            get { return _byId.Values; }
+        }
+
+        public IEnumerable<StateVariable> IDOrderedCollection
+        {
+            get { return _byId.Values.OrderBy(sv => sv.ID); }
+        }
+
+        public bool Contains(ushort id)
+        {
+            return _byId.ContainsKey(id);
+        }
+
+        /// <summary>
+        /// A variable with an id already held replaces the one before it.
+        /// </summary>
+        public void Add(StateVariable sv)
+        {
+            StateVariable old;
+            if (_byId.TryGetValue(sv.ID, out old) && !ReferenceEquals(old, sv))
+            {
+                Remove(old);
+            }
+            _byId[sv.ID] = sv;
+            if (SVAdded != null)
+            {
+                SVAdded(sv);
+            }
+        }
+
+        public bool Remove(StateVariable sv)
+        {
+            StateVariable held;
+            if (sv == null || !_byId.TryGetValue(sv.ID, out held) || !ReferenceEquals(held, sv))
+            {
+                return false;
+            }
+            _byId.Remove(sv.ID);
+            if (SVRemoved != null)
+            {
+                SVRemoved(sv);
+            }
+            return true;
+        }
+
+        public IEnumerator<StateVariable> GetEnumerator()
+        {
+            return IDOrderedCollection.GetEnumerator();
+        }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+    }
+}
