@@ -1,0 +1,132 @@
+using System;
+using System.ComponentModel;
+using Foundation;
+using Foundation.Interfaces;
+using TELTANEX.VALRIBEX.Networking;
+using Utilities;
+
+namespace TELTANEX.VALRIBEX.Storage
+{
+    public delegate void NodeEventDelegate(Node node);
+
+    /// <summary>
+    /// A device (HiQnet node) of the venue: its network address and its tree of virtual devices,
+    /// objects and state variables. Device kinds derive from it and make their own virtual
+    /// devices, objects and state variables through the factory methods.
+    /// </summary>
+    public class Node : IDisposable
+    {
+        protected string _ClassName;
+        private readonly VirtualDeviceCollection _virtualDevices = new VirtualDeviceCollection();
+
+        [Browsable(false)]
+        protected static IVenueElementKeyFactory KeyFactory
+        {
+            get { return ServiceLocator.Instance.GetService<IVenueElementKeyFactory>() ?? VenueElementKeyFactory.Instance; }
+        }
+
+        public Node(ushort address, bool online, IQMessaging msg, IVenueElementKey key = null)
+        {
+            Address = address;
+            Online = online;
+            Messaging = msg;
+            Key = key;
+            Busy = true;
+        }
+
+        public ushort Address { get; set; }
+
+        public bool Online { get; set; }
+
+        [Browsable(false)]
+        public IQMessaging Messaging { get; private set; }
+
+        public IVenueElementKey Key { get; protected set; }
+
+        public string Name { get; set; }
+
+        public string ClassName
+        {
+            get { return _ClassName; }
+        }
+
+        /// <summary>
+        /// Set while the node's data is being built or exchanged with the device.
+        /// </summary>
+        public bool Busy { get; set; }
+
+        public bool IsDisposed { get; private set; }
+
+        [Browsable(false)]
+        public VirtualDeviceCollection VirtualDevices
+        {
+            get { return _virtualDevices; }
+        }
+
+        /// <summary>
+        /// The node manager is virtual device 0.
+        /// </summary>
+        [Browsable(false)]
+        public VirtualDevice NodeManager
+        {
+            get { return _virtualDevices[0]; }
+        }
+
+        public IQNetAddress IQAddress
+        {
+            get { return new IQNetAddress(Address); }
+        }
+
+        protected void BusyClear()
+        {
+            Busy = false;
+        }
+
+        public virtual VirtualDevice VirtualDeviceFactory(byte vdIndex = 0)
+        {
+            return new VirtualDevice(0, vdIndex, this);
+        }
+
+        public virtual StateVariable StateVariableFactory(ushort classID, ushort index, Object o, IVenueElementKey key = null)
+        {
+            return new StateVariable(classID, index, o, key);
+        }
+
+        /// <summary>
+        /// The virtual device (object address 0) or object at the address; null when this node
+        /// has none there. The node address of Addr is not compared.
+        /// </summary>
+        public virtual Object FindObjectByAddressLegacy(IQNetAddress Addr, bool searchAppNode = false)
+        {
+            VirtualDevice vd = _virtualDevices[Addr.vd];
+            if (vd == null || Addr.Obj == 0)
+            {
+                return vd;
+            }
+            return vd.FindObjectByAddress(Addr.Obj);
+        }
+
+        public ISVParent FindObjectByAddress(IQNetAddress addr)
+        {
+            return FindObjectByAddressLegacy(addr);
+        }
+
+        public virtual void Dispose()
+        {
+            if (IsDisposed)
+            {
+                return;
+            }
+            foreach (VirtualDevice vd in _virtualDevices)
+            {
+                vd.Dispose();
+            }
+            IsDisposed = true;
+        }
+
+        public override string ToString()
+        {
+            return Name ?? Address.ToString();
+        }
+    }
+}
