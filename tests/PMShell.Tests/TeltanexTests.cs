@@ -216,6 +216,16 @@ namespace PMShell.Tests
       }
 
       [Test]
+      public void StateVariable_UnitTextIsKeptInRangeAndReadWithItsSymbol()
+      {
+         var sv = new StateVariable(0x100, 4, null) { DataType = Foundation.eSvValueTypes.Int, Min = -100, Max = 12, UnitType = Foundation.eSvUnits.Gain_dB };
+
+         Assert.That(sv.ValidateUnitString("20 dB", Foundation.eSvUnits.Gain_dB, null), Is.EqualTo("12 dB"));
+         Assert.That(sv.UnitStringToUnitValueAttributed("-6 dB", Foundation.eSvUnits.Gain_dB), Is.EqualTo(-6.0));
+         Assert.That(sv.UnitPosToString(0.0, Foundation.eSvUnits.Gain_dB, null, false), Is.EqualTo("-100"));
+      }
+
+      [Test]
       public void StateVariableCollection_SameIdReplacesAndReportsTheOldOneRemoved()
       {
          var svs = new StateVariableCollection();

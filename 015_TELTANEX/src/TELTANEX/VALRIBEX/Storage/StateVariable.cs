@@ -251,12 +251,102 @@ namespace TELTANEX.VALRIBEX.Storage
             {
                 return Value as string ?? string.Empty;
             }
+            return UnitValueToUnitStringAttributed(UnitValue, units, format, displayUnits);
+        }
+
+        /// <summary>
+        /// Format for numbers shown for this variable; null gives the plain form.
+        /// </summary>
+        public string UnitStringFormat { get; set; }
+
+        /// <summary>
+        /// The text of a unit value: the entry of an enumerated variable, else the number in the
+        /// format given, with the unit's symbol when asked.
+        /// </summary>
+        public string UnitValueToUnitStringAttributed(double unitValue, eSvUnits units, string format, bool displayUnits)
+        {
             if (UnitStrings != null && UnitStrings.Length > 0)
             {
-                return UnitValueToUnitString(UnitValue);
+                return UnitValueToUnitString(unitValue);
             }
-            string text = string.IsNullOrEmpty(format) ? UnitValue.ToString(CultureInfo.CurrentCulture) : UnitValue.ToString(format, CultureInfo.CurrentCulture);
-            return displayUnits && units != eSvUnits.NoUnits ? text + " " + units : text;
+            string text = string.IsNullOrEmpty(format) ? unitValue.ToString(CultureInfo.CurrentCulture) : unitValue.ToString(format, CultureInfo.CurrentCulture);
+            string symbol = UnitSymbol(units);
+            return displayUnits && symbol.Length > 0 ? text + " " + symbol : text;
+        }
+
+        public string ValueToUnitStringAttributed(object value, eSvUnits units, string format, bool displayUnits)
+        {
+            return UnitValueToUnitStringAttributed(ValueToUnitValue(value), units, format, displayUnits);
+        }
+
+        public string UnitPosToString(double position, eSvUnits units, string format, bool displayUnits)
+        {
+            return UnitValueToUnitStringAttributed(UnitPosToUnitVal(position), units, format, displayUnits);
+        }
+
+        /// <summary>
+        /// The unit value of a text: an entry of an enumerated variable, else a number, with or
+        /// without the unit's symbol. Text that is neither gives the current unit value.
+        /// </summary>
+        public double UnitStringToUnitValueAttributed(string text, eSvUnits units)
+        {
+            text = (text ?? string.Empty).Trim();
+            if (UnitStrings != null)
+            {
+                int index = Array.IndexOf(UnitStrings, text);
+                if (index >= 0)
+                {
+                    return UnitValues != null && index < UnitValues.Length ? UnitValues[index] : ValueToUnitValue(Min) + index;
+                }
+            }
+            string symbol = UnitSymbol(units);
+            if (symbol.Length > 0 && text.EndsWith(symbol, StringComparison.OrdinalIgnoreCase))
+            {
+                text = text.Substring(0, text.Length - symbol.Length).Trim();
+            }
+            double unitValue;
+            return double.TryParse(text, NumberStyles.Float, CultureInfo.CurrentCulture, out unitValue) ? unitValue : UnitValue;
+        }
+
+        /// <summary>
+        /// The value a text stands for, in the variable's own data type, as a number.
+        /// </summary>
+        public double DeprecatedUnitStringToValueAttributed(string text, eSvUnits units)
+        {
+            return ValueToUnitValue(UnitValueToValue(UnitStringToUnitValueAttributed(text, units)));
+        }
+
+        /// <summary>
+        /// The text kept within Min and Max and written again in the given format.
+        /// </summary>
+        public string ValidateUnitString(string text, eSvUnits units, string format)
+        {
+            double unitValue = UnitStringToUnitValueAttributed(text, units);
+            if (Min != null && Max != null)
+            {
+                unitValue = Math.Max(ValueToUnitValue(Min), Math.Min(ValueToUnitValue(Max), unitValue));
+            }
+            return UnitValueToUnitStringAttributed(unitValue, units, format, true);
+        }
+
+        public string ConvertUnitStringTo(string text, eSvUnits units, string format)
+        {
+            return UnitValueToUnitStringAttributed(UnitStringToUnitValueAttributed(text, units), units, format, true);
+        }
+
+        private static string UnitSymbol(eSvUnits units)
+        {
+            switch (units)
+            {
+                case eSvUnits.Hertz:
+                case eSvUnits.Frequency_Hz:
+                    return "Hz";
+                case eSvUnits.Gain:
+                case eSvUnits.Gain_dB:
+                    return "dB";
+                default:
+                    return string.Empty;
+            }
         }
 
         /// <summary>
