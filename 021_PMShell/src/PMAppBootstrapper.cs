@@ -85,21 +85,11 @@ namespace PMShell
 
         protected override IEnumerable<Assembly> SelectAssemblies()
         {
-            // Caliburn searches only these assemblies for views and view models. An assembly left
-            // out here has its views go unfound. A name that fails to load throws at startup.
+            // Caliburn searches only these assemblies for views and view models. Every part builds
+            // into this one assembly.
             return new[]
             {
-                Assembly.GetExecutingAssembly(),
-                Assembly.Load("Components"),
-                Assembly.Load("Venue"),
-                Assembly.Load("Controls"),
-                Assembly.Load("TeltaNexControlLibrary"),
-                Assembly.Load("Storage"),
-                Assembly.Load("Utilities"),
-                Assembly.Load("PMComponents"),
-                Assembly.Load("VenueExp"),
-                Assembly.Load("NetworkSynchronization"),
-                Assembly.Load("Measurement")
+                Assembly.GetExecutingAssembly()
             };
         }
 
@@ -273,7 +263,7 @@ namespace PMShell
 
             // Set before base.OnStartup so that it is already in place when the root view is
             // created.
-            TeltaNexStrings.AppAssemblyName = "PerformanceManager";
+            TeltaNexStrings.AppAssemblyName = "PMShell";
             ApplicationState.SetPerformanceManager();
 
             base.OnStartup(sender, e);

@@ -74,7 +74,7 @@ namespace PMShell
             _eventLogButton = eventLogButton;
 
 
-            String tExecutableAssemblyName = "PerformanceManager";
+            String tExecutableAssemblyName = "PMShell";
             _neutralImage = MakeImage(string.Format("pack://application:,,,/{0};component/Resources/SmallIcons/Event Log Inverted Color.png", tExecutableAssemblyName));
             _yellowImage = MakeImage(string.Format("pack://application:,,,/{0};component/Resources/SmallIcons/Event Log Yellow.png", tExecutableAssemblyName));
             _redImage = MakeImage(string.Format("pack://application:,,,/{0};component/Resources/SmallIcons/Event Log Red.png", tExecutableAssemblyName));

@@ -47,9 +47,9 @@ namespace PMShell.Factories
             var options = new Dictionary<string, object>();
             options.Add("ShowInTaskbar", true);
             options.Add("ResizeMode", ResizeMode.NoResize);
-            // Pack URI into the PerformanceManager assembly's resources; renaming that assembly or
+            // Pack URI into the PMShell assembly's resources; renaming that assembly or
             // moving the image breaks the icon load.
-            var imageUriStr = String.Format("pack://application:,,,/{0};component/" + "Resources/LargeIcons/Options.png", "PerformanceManager");
+            var imageUriStr = String.Format("pack://application:,,,/{0};component/" + "Resources/LargeIcons/Options.png", "PMShell");
             var image = new BitmapImage(new Uri(imageUriStr, UriKind.RelativeOrAbsolute));
             options.Add("Icon", image);
             return options;

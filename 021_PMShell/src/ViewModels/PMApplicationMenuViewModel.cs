@@ -518,8 +518,8 @@ namespace PMShell.ViewModels
             _optionsWindowSettings = new Dictionary<string, object>();
             _optionsWindowSettings.Add("ShowInTaskbar", false);
             _optionsWindowSettings.Add("ResizeMode", System.Windows.ResizeMode.NoResize);
-            // Pack URI pointing to an icon resource in the PerformanceManager assembly.
-            string strIconUri = string.Format("pack://application:,,,/{0};component/Resources/LargeIcons/Options.png", "PerformanceManager");
+            // Pack URI pointing to an icon resource in the PMShell assembly.
+            string strIconUri = string.Format("pack://application:,,,/{0};component/Resources/LargeIcons/Options.png", "PMShell");
             BitmapImage icon = new BitmapImage(new Uri(strIconUri, UriKind.RelativeOrAbsolute));
             _optionsWindowSettings.Add("Icon", icon);
         }

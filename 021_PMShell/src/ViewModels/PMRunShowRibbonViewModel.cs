@@ -87,12 +87,12 @@ namespace PMShell.ViewModels
             }
 
             // Initialize and cache static bitmap images here as well (construct these once)
-            _inputPriorityOKLargeIcon = new BitmapImage(new Uri("pack://application:,,,/PerformanceManager;component/Resources/LargeIcons/Input Priority Status.png"));
-            _inputPriorityOKSmallIcon = new BitmapImage(new Uri("pack://application:,,,/PerformanceManager;component/Resources/SmallIcons/Input Priority Status.png"));
-            _inputPriorityWarningLargeIcon = new BitmapImage(new Uri("pack://application:,,,/PerformanceManager;component/Resources/LargeIcons/Input Priority Warning.png"));
-            _inputPriorityWarningSmallIcon = new BitmapImage(new Uri("pack://application:,,,/PerformanceManager;component/Resources/SmallIcons/Input Priority Warning.png"));
-            _inputPriorityErrorLargeIcon = new BitmapImage(new Uri("pack://application:,,,/PerformanceManager;component/Resources/LargeIcons/Input Priority Error.png"));
-            _inputPriorityErrorSmallIcon = new BitmapImage(new Uri("pack://application:,,,/PerformanceManager;component/Resources/SmallIcons/Input Priority Error.png"));
+            _inputPriorityOKLargeIcon = new BitmapImage(new Uri("pack://application:,,,/PMShell;component/Resources/LargeIcons/Input Priority Status.png"));
+            _inputPriorityOKSmallIcon = new BitmapImage(new Uri("pack://application:,,,/PMShell;component/Resources/SmallIcons/Input Priority Status.png"));
+            _inputPriorityWarningLargeIcon = new BitmapImage(new Uri("pack://application:,,,/PMShell;component/Resources/LargeIcons/Input Priority Warning.png"));
+            _inputPriorityWarningSmallIcon = new BitmapImage(new Uri("pack://application:,,,/PMShell;component/Resources/SmallIcons/Input Priority Warning.png"));
+            _inputPriorityErrorLargeIcon = new BitmapImage(new Uri("pack://application:,,,/PMShell;component/Resources/LargeIcons/Input Priority Error.png"));
+            _inputPriorityErrorSmallIcon = new BitmapImage(new Uri("pack://application:,,,/PMShell;component/Resources/SmallIcons/Input Priority Error.png"));
             _inputPriorityOKLargeIcon.Freeze();
             _inputPriorityOKSmallIcon.Freeze();
             _inputPriorityWarningLargeIcon.Freeze();
@@ -100,10 +100,10 @@ namespace PMShell.ViewModels
             _inputPriorityErrorLargeIcon.Freeze();
             _inputPriorityErrorSmallIcon.Freeze();
 
-            _AESStatusOKLargeIcon = new BitmapImage(new Uri("pack://application:,,,/PerformanceManager;component/Resources/LargeIcons/AES.png"));
-            _AESStatusOKSmallIcon = new BitmapImage(new Uri("pack://application:,,,/PerformanceManager;component/Resources/SmallIcons/AES.png"));
-            _AESStatusErrorLargeIcon = new BitmapImage(new Uri("pack://application:,,,/PerformanceManager;component/Resources/LargeIcons/AES Error.png"));
-            _AESStatusErrorSmallIcon = new BitmapImage(new Uri("pack://application:,,,/PerformanceManager;component/Resources/SmallIcons/AES Error.png"));
+            _AESStatusOKLargeIcon = new BitmapImage(new Uri("pack://application:,,,/PMShell;component/Resources/LargeIcons/AES.png"));
+            _AESStatusOKSmallIcon = new BitmapImage(new Uri("pack://application:,,,/PMShell;component/Resources/SmallIcons/AES.png"));
+            _AESStatusErrorLargeIcon = new BitmapImage(new Uri("pack://application:,,,/PMShell;component/Resources/LargeIcons/AES Error.png"));
+            _AESStatusErrorSmallIcon = new BitmapImage(new Uri("pack://application:,,,/PMShell;component/Resources/SmallIcons/AES Error.png"));
             _AESStatusOKLargeIcon.Freeze();
             _AESStatusOKSmallIcon.Freeze();
             _AESStatusErrorLargeIcon.Freeze();

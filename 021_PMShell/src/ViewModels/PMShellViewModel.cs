@@ -467,8 +467,8 @@ namespace PMShell.ViewModels
         {
             var toBeReturnedBtn = new Button();
 
-            // A pack URI that loads the icon from the PerformanceManager assembly's resources.
-            String uriString = String.Format("pack://application:,,,/{0};component/Resources/ToolboxIcons/Help 16.png", "PerformanceManager");
+            // A pack URI that loads the icon from the PMShell assembly's resources.
+            String uriString = String.Format("pack://application:,,,/{0};component/Resources/ToolboxIcons/Help 16.png", "PMShell");
 
             var uri = new Uri(uriString, UriKind.RelativeOrAbsolute);
 

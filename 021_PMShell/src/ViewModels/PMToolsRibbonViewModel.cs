@@ -135,15 +135,15 @@ namespace PMShell.ViewModels
 
             _nodeEvents.DeviceStateChanged += _nodeEvents_DeviceStateChanged;
 
-            _locateOnLargeIcon = new BitmapImage(new Uri("pack://application:,,,/PerformanceManager;component/Resources/LargeIcons/Locate On.png"));
-            _locateOnSmallIcon = new BitmapImage(new Uri("pack://application:,,,/PerformanceManager;component/Resources/SmallIcons/Locate On.png"));
+            _locateOnLargeIcon = new BitmapImage(new Uri("pack://application:,,,/PMShell;component/Resources/LargeIcons/Locate On.png"));
+            _locateOnSmallIcon = new BitmapImage(new Uri("pack://application:,,,/PMShell;component/Resources/SmallIcons/Locate On.png"));
             // Freezing the images makes them read-only, so they can be shared and assigned to
             // ribbon controls repeatedly.
             _locateOnLargeIcon.Freeze();
             _locateOnSmallIcon.Freeze();
            
-            _locateOffLargeIcon = new BitmapImage(new Uri("pack://application:,,,/PerformanceManager;component/Resources/LargeIcons/Locate Off.png"));
-            _locateOffSmallIcon = new BitmapImage(new Uri("pack://application:,,,/PerformanceManager;component/Resources/SmallIcons/Locate Off.png"));
+            _locateOffLargeIcon = new BitmapImage(new Uri("pack://application:,,,/PMShell;component/Resources/LargeIcons/Locate Off.png"));
+            _locateOffSmallIcon = new BitmapImage(new Uri("pack://application:,,,/PMShell;component/Resources/SmallIcons/Locate Off.png"));
             _locateOffLargeIcon.Freeze();
             _locateOffSmallIcon.Freeze();
 

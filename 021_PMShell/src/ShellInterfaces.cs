@@ -1,0 +1,79 @@
+namespace PMShell
+{
+    using Caliburn.Micro;
+    using Foundation.Interfaces;
+
+    /// <summary>
+    /// Outcome of reading or writing a venue file.
+    /// </summary>
+    public enum FileOperationResult
+    {
+        Unknown,
+        Success,
+        Failure,
+        Cancelled
+    }
+
+    public interface IVenueFileIO
+    {
+        string CurrentVenueFileName { get; }
+
+        bool IsReading { get; }
+
+        FileOperationResult Read(string fileName, bool loadingTemplate);
+
+        FileOperationResult Write(string fileName, bool logExceptionsAsErrors = true);
+
+        void CancelAutoSaveAndDeleteFile();
+
+        void CancelWritingAndDeleteFile();
+
+        int GetVenueEntryCount();
+
+        void ClearAllData(bool restoreDefaults = true);
+
+        void SaveWindowSet();
+
+        bool IsCurrentVenueFileVersion(string filename);
+    }
+
+    public interface IVenueFileReader
+    {
+        void Close();
+    }
+
+    public interface IVenueFileWriter
+    {
+        bool Close();
+    }
+
+    /// <summary>
+    /// Creates the reader and writer of one venue file and releases them when done.
+    /// </summary>
+    public interface IFileFactory
+    {
+        IVenueFileReader CreateFileReader(string venueFileName, IScreen venueView);
+
+        IVenueFileWriter CreateFileWriter(string venueFileName, int numEntries);
+
+        void Release(IVenueFileReader instance);
+
+        void Release(IVenueFileWriter instance);
+    }
+
+    /// <summary>
+    /// Associates each working mode with the tool panels it shows.
+    /// </summary>
+    public interface IModeTransitionManager
+    {
+        void Initialize();
+    }
+
+    public interface IInitializeTeltanexApp : IApplicationDependency
+    {
+    }
+
+    public interface IPMDebugRibbonViewModel : IApplicationDependency
+    {
+    }
+}
