@@ -7,5 +7,9 @@ namespace PMShell
     /// </summary>
     public partial class App : Application
     {
+        public App()
+        {
+            new PMAppBootstrapper();
+        }
     }
 }
