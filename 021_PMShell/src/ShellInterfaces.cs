@@ -69,6 +69,16 @@ namespace PMShell
         void Initialize();
     }
 
+    /// <summary>
+    /// The state machine's modes by label.
+    /// </summary>
+    public interface IEnumToModeTranslator : IHaveDefaultState
+    {
+        void Register(IMode mode);
+
+        IMode Translate(System.Enum label);
+    }
+
     public interface IInitializeTeltanexApp : IApplicationDependency
     {
     }
