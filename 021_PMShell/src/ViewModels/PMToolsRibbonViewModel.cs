@@ -1249,13 +1249,13 @@ namespace PMShell.ViewModels
 
         private ButtonTool GetLocateControl()
         {
-            IRibbonControl ctrl = _ribbonComposer.FindControl(RibbonTabs.Setup, RibbonGroups.Tools, "Locate");
+            var ctrl = _ribbonComposer.FindControl(RibbonTabs.Setup, RibbonGroups.Tools, "Locate");
             return ctrl as ButtonTool;
         }
 
         private MenuTool GetDeviceToolsControl()
         {
-            IRibbonControl ctrl = _ribbonComposer.FindControl(RibbonTabs.Setup, RibbonGroups.Devices, "DeviceTools");
+            var ctrl = _ribbonComposer.FindControl(RibbonTabs.Setup, RibbonGroups.Devices, "DeviceTools");
             return ctrl as MenuTool ;
         }
 
