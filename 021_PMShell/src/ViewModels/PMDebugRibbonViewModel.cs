@@ -1,4 +1,5 @@
 using Foundation;
+using Infragistics.Windows.Ribbon;
 using Foundation.Interfaces;
 using TELTANEX.VALRIBEX.Storage;
 using Caliburn.Micro;
@@ -38,6 +39,7 @@ namespace PMShell.ViewModels
         /// <summary>
         /// Call Garbage collection - see Caretaker::Clear. ClearUndoCollectGarbage is on the PMDebugRibbonviewModel.
         /// </summary>
+        [RibbonComposition("Clear Undo, Collect Garbage", RibbonTabs.DebugTools, RibbonGroups.Tools, 0, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Clear Undo, Collect Garbage")]
         public void ClearUndoCollectGarbage() 
 			{ 
 			Caretaker.Instance.Clear(); 
@@ -53,6 +55,7 @@ namespace PMShell.ViewModels
         /// <summary>
         /// Writes a network trace marker to the debug output
         /// </summary>
+        [RibbonComposition("Network Trace", RibbonTabs.DebugTools, RibbonGroups.Tools, 2, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Network Trace")]
         public void NetworkTrace() 
 			{ 
 			Debug.WriteLine("@@@@@@@ NetworkTrace @@@@@@@");
@@ -62,6 +65,7 @@ namespace PMShell.ViewModels
         /// <summary>
         /// Memory usage dialog
         /// </summary>
+        [RibbonComposition("Memory Usage", RibbonTabs.DebugTools, RibbonGroups.Tools, 4, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Memory Usage")]
         public void MemoryUsage() 
 			{ 
 			TeltaNexPerformanceMonitor monitor = new TeltaNexPerformanceMonitor();
@@ -73,6 +77,7 @@ namespace PMShell.ViewModels
         /// <summary>
         /// Parameter Testing dialog
         /// </summary>
+        [RibbonComposition("Parameter Tester", RibbonTabs.DebugTools, RibbonGroups.Tools, 6, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Parameter Tester")]
         public void ParameterTester() 
 			{ 
 			ParameterTesterDialog dlg = new ParameterTesterDialog();
@@ -80,12 +85,14 @@ namespace PMShell.ViewModels
 			}
 
 
+        [RibbonComposition("Preset Parser", RibbonTabs.DebugTools, RibbonGroups.Tools, 8, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Preset Parser")]
         public void PresetParser() { }
         
 
         /// <summary>
         /// Clear User Libraries.
         /// </summary>
+        [RibbonComposition("Clear User Libraries", RibbonTabs.DebugTools, RibbonGroups.Tools, 10, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Clear User Libraries")]
         public void ClearUserLibraries() 
 			{
             // Rack templates are cleared before the generic speakers, as two separate calls.
@@ -94,6 +101,7 @@ namespace PMShell.ViewModels
             }
 
 
+        [RibbonComposition("Offline Bandpasses", RibbonTabs.DebugTools, RibbonGroups.Tools, 12, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Offline Bandpasses")]
         public void ShowOfflineBandpasses() { Debug.WriteLine("@@@@@@@ ShowOfflineBandpasses @@@@@@@"); }
         }
     }

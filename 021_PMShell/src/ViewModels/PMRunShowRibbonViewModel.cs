@@ -133,6 +133,7 @@ namespace PMShell.ViewModels
             get { return (PMAccessControlHelper.IsGUIFunctionAllowed(PMAccessFunctions.RMMenus)); }
         }
 
+        [RibbonComposition("System Meters", RibbonTabs.PMRunShow, RibbonGroups.PMRunShowMonitor, 0, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "System Meters")]
         public void ShowSystemMeters()
         {
             using (new SuspendAction(SuspendAction.SuspendActionType.AllExceptScreenRedraw))
@@ -153,6 +154,7 @@ namespace PMShell.ViewModels
             get { return (PMAccessControlHelper.IsGUIFunctionAllowed(PMAccessFunctions.RMMenus)); }
         }
 
+        [RibbonComposition("Circuit Meters", RibbonTabs.PMRunShow, RibbonGroups.PMRunShowMonitor, 2, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Circuit Meters")]
         public void ShowCircuitMeters()
         {
             using (new SuspendAction(SuspendAction.SuspendActionType.AllExceptScreenRedraw))
@@ -168,6 +170,7 @@ namespace PMShell.ViewModels
             get { return (PMAccessControlHelper.IsGUIFunctionAllowed(PMAccessFunctions.RMMenus)); }
         }
 
+        [RibbonComposition("Load", RibbonTabs.PMRunShow, RibbonGroups.PMRunShowMonitor, 4, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Load")]
         public void ShowLoad()
         {
             _stateMachine.ChangeMode(PMModeFunctions.ExitRunShow);
@@ -178,6 +181,7 @@ namespace PMShell.ViewModels
             get { return (PMAccessControlHelper.IsGUIFunctionAllowed(PMAccessFunctions.RMMenus)); }
         }
 
+        [RibbonComposition("Circuit Thermal", RibbonTabs.PMRunShow, RibbonGroups.PMRunShowMonitor, 6, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Circuit Thermal")]
         public void ShowCircuitThermal()
         {
             _stateMachine.ChangeMode(PMModeFunctions.ExitRunShow);
@@ -188,6 +192,7 @@ namespace PMShell.ViewModels
             get { return (PMAccessControlHelper.IsGUIFunctionAllowed(PMAccessFunctions.RMMenus)); }
         }
 
+        [RibbonComposition("Circuit AC", RibbonTabs.PMRunShow, RibbonGroups.PMRunShowMonitor, 8, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Circuit AC")]
         public void ShowCircuitAC()
         {
             _stateMachine.ChangeMode(PMModeFunctions.ExitRunShow);
@@ -199,6 +204,7 @@ namespace PMShell.ViewModels
             get { return (PMAccessControlHelper.IsGUIFunctionAllowed(PMAccessFunctions.RMMenus)); }
         }
 
+        [RibbonComposition("System Health", RibbonTabs.PMRunShow, RibbonGroups.PMRunShowMonitor, 10, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "System Health")]
         public void ShowSystemHealth()
         {
             _stateMachine.ChangeMode(PMModeFunctions.ExitRunShow);
@@ -210,6 +216,7 @@ namespace PMShell.ViewModels
             get { return (PMAccessControlHelper.IsGUIFunctionAllowed(PMAccessFunctions.RMMenus)); }
         }
 
+        [RibbonComposition("Input Priority Status", RibbonTabs.PMRunShow, RibbonGroups.PMRunShowMonitor, 12, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Input Priority Status")]
         public void ShowInputPriority()
         {
             _stateMachine.ChangeMode(PMModeFunctions.ExitRunShow);
@@ -220,6 +227,7 @@ namespace PMShell.ViewModels
             get { return (PMAccessControlHelper.IsGUIFunctionAllowed(PMAccessFunctions.RMMenus)); }
         }
 
+        [RibbonComposition("AES", RibbonTabs.PMRunShow, RibbonGroups.PMRunShowMonitor, 14, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "AES")]
         public void ShowAESStatus()
         {
             _stateMachine.ChangeMode(PMModeFunctions.ExitRunShow);
@@ -231,6 +239,7 @@ namespace PMShell.ViewModels
             // Does nothing
         }
 
+        [RibbonComposition("Output Meters", RibbonTabs.PMRunShow, RibbonGroups.PMMonitor, 2, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Output Meters")]
         public void ShowOutputMeters()
         {
             _stateMachine.ChangeMode(PMMeterType.Output);
@@ -252,6 +261,7 @@ namespace PMShell.ViewModels
             ShowApporpriateMeterKind();
         }
 
+        [RibbonComposition("Input Meters", RibbonTabs.PMRunShow, RibbonGroups.PMMonitor, 0, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Input Meters")]
         public void ShowInputMeters()
         {
             _stateMachine.ChangeMode(PMMeterType.Input);
@@ -268,11 +278,13 @@ namespace PMShell.ViewModels
             ShowApporpriateMeterKind();
         }
 
+        [RibbonComposition("Max AC", RibbonTabs.PMRunShow, RibbonGroups.PMMonitor, 8, ToolType.Button, RibbonToolSizingMode.ImageAndTextNormal, "Max AC")]
         public void ShowMaxAC()
         {
             _stateMachine.ChangeMode(PMShowACType.MaxAC);
         }
 
+        [RibbonComposition("Min AC", RibbonTabs.PMRunShow, RibbonGroups.PMMonitor, 10, ToolType.Button, RibbonToolSizingMode.ImageAndTextNormal, "Min AC")]
         public void ShowMinAC()
         {
             _stateMachine.ChangeMode(PMShowACType.MinAC);
@@ -282,6 +294,7 @@ namespace PMShell.ViewModels
             // Does nothing
         }
 
+        [RibbonComposition("Peak", RibbonTabs.PMRunShow, RibbonGroups.PMMonitor, 4, ToolType.Button, RibbonToolSizingMode.ImageAndTextNormal, "Peak")]
         public void ShowPeakMeters()
         {
             _stateMachine.ChangeMode(PMMeterKind.Peak);
@@ -289,6 +302,7 @@ namespace PMShell.ViewModels
             _events.Publish(new PMMeterKindChangeEvent { NewKind = PMMeterKind.Peak });
         }
 
+        [RibbonComposition("RMS", RibbonTabs.PMRunShow, RibbonGroups.PMMonitor, 6, ToolType.Button, RibbonToolSizingMode.ImageAndTextNormal, "RMS")]
         public void ShowRMSMeters()
         {
             _stateMachine.ChangeMode(PMMeterKind.RMS);
@@ -306,6 +320,7 @@ namespace PMShell.ViewModels
             get { return (PMAccessControlHelper.IsGUIFunctionAllowed(PMAccessFunctions.RMAdvanced)); }
         }
 
+        [RibbonComposition("Group Delay", RibbonTabs.PMRunShow, RibbonGroups.PMModeFunctions, 0, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Group Delay")]
         public void ShowDelay()
         {
             // Run show modes are cleared with Nothing rather than ExitRunShow before opening the
@@ -314,20 +329,24 @@ namespace PMShell.ViewModels
             _stateMachine.ChangeMode(PMModeFunctions.ShowDelay);
         }
 
+        [RibbonComposition("Seconds", RibbonTabs.PMRunShow, RibbonGroups.PMModeFunctions, 2, ToolType.Button, RibbonToolSizingMode.ImageAndTextNormal, "Seconds")]
         public void ShowDelaySeconds()
         {
             _stateMachine.ChangeMode(PMDelayType.Seconds);
         }
 
+        [RibbonComposition("Feet", RibbonTabs.PMRunShow, RibbonGroups.PMModeFunctions, 4, ToolType.Button, RibbonToolSizingMode.ImageAndTextNormal, "Feet")]
         public void ShowDelayFeet()
         {
             _stateMachine.ChangeMode(PMDelayType.Feet);
         }
 
+        [RibbonComposition("Meters", RibbonTabs.PMRunShow, RibbonGroups.PMModeFunctions, 6, ToolType.Button, RibbonToolSizingMode.ImageAndTextNormal, "Meters")]
         public void ShowDelayMeters()
         {
             _stateMachine.ChangeMode(PMDelayType.Meters);
         }
+        [RibbonComposition("Group EQ", RibbonTabs.PMRunShow, RibbonGroups.PMModeFunctions, 8, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Group EQ")]
         public void ShowGroupEQ()
         {
             _stateMachine.ChangeMode(PMRunShow.Nothing);
@@ -353,6 +372,7 @@ namespace PMShell.ViewModels
                 return (PMAccessControlHelper.IsGUIFunctionAllowed(PMAccessFunctions.RMArrayControl));
             }
         }
+        [RibbonComposition("Array Volume", RibbonTabs.PMRunShow, RibbonGroups.PMModeFunctions, 12, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Array Volume")]
         public void ShowArrayVolume()
         {
             _stateMachine.ChangeMode(PMModeFunctions.ShowArrayVolume);
@@ -364,6 +384,7 @@ namespace PMShell.ViewModels
                 return (PMAccessControlHelper.IsGUIFunctionAllowed(PMAccessFunctions.RMArrayLevel));
             }
         }
+        [RibbonComposition("Array Level and Shading", RibbonTabs.PMRunShow, RibbonGroups.PMModeFunctions, 10, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Array Level and Shading")]
         public void ShowArrayLevelAndShading()
         {
             _stateMachine.ChangeMode(PMModeFunctions.ShowArrayLevelAndShading);
@@ -378,6 +399,7 @@ namespace PMShell.ViewModels
             get { return (PMAccessControlHelper.IsGUIFunctionAllowed(PMAccessFunctions.RMRouting)); }
         }
 
+        [RibbonComposition("Mute Matrix", RibbonTabs.PMRunShow, RibbonGroups.MuteProtection, 0, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Mute Matrix")]
         public void ShowMuteMatrix()
         {
             _stateMachine.ChangeMode(PMRunShow.Nothing);
@@ -392,6 +414,7 @@ namespace PMShell.ViewModels
             }
         }
 
+        [RibbonComposition("Mute Protection", RibbonTabs.PMRunShow, RibbonGroups.MuteProtection, 2, ToolType.ToggleButton, RibbonToolSizingMode.ImageAndTextLarge, "Mute Protection")]
         public void ToggleMuteProtection()
         {
             // Flips between the two mute protection modes based on the current mode.
@@ -405,6 +428,7 @@ namespace PMShell.ViewModels
         {
             get { return (PMAccessControlHelper.IsGUIFunctionAllowed(PMAccessFunctions.RMMenus)); }
         }
+        [RibbonComposition("Exit Run Show", RibbonTabs.PMRunShow, RibbonGroups.Exit, 0, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Exit Run Show")]
         public void ExitRunShow()
         {
             _stateMachine.ChangeMode(PMPreShowWorkflow.SystemIdentification);

@@ -8,6 +8,7 @@ namespace PMShell.ViewModels
     using Foundation;
     using Foundation.Events;
     using Foundation.Interfaces;
+    using Foundation.Interfaces.Events.Messages.Base;
     using TELTANEX.VALRIBEX.Controls;
     using TELTANEX.VALRIBEX.Storage;
     using Infragistics.Windows.DockManager;
@@ -1091,6 +1092,7 @@ namespace PMShell.ViewModels
 
         public bool CanShowBandpasses { get { return PMAccessControlHelper.IsGUIFunctionAllowed(PMAccessFunctions.BandpassesModesTab); } }
 
+        [RibbonComposition("Bandpasses", RibbonTabs.PMTools, RibbonGroups.PMDeviceView, 0, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Bandpasses")]
         public void ShowBandpasses()
         {
             _stateMachine.ChangeMode(PMDeviceMode.Bandpasses);
@@ -1098,6 +1100,7 @@ namespace PMShell.ViewModels
 
         public bool CanShowDevices { get { return PMAccessControlHelper.IsGUIFunctionAllowed(PMAccessFunctions.BandpassesModesTab); } }
 
+        [RibbonComposition("Devices", RibbonTabs.PMTools, RibbonGroups.PMDeviceView, 2, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Devices")]
         public void ShowDevices()
         {
             _stateMachine.ChangeMode(PMDeviceMode.Devices);
@@ -1105,6 +1108,7 @@ namespace PMShell.ViewModels
 
         public bool CanShowOrientation { get { return PMAccessControlHelper.IsGUIFunctionAllowed(PMAccessFunctions.BandpassesModesTab); } }
 
+        [RibbonComposition("Orientation", RibbonTabs.PMTools, RibbonGroups.PMDeviceView, 4, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Orientation")]
         public void ShowOrientation()
         {
             _stateMachine.ChangeMode(PMDeviceMode.Orientation);
@@ -1121,6 +1125,7 @@ namespace PMShell.ViewModels
 
         public bool CanShowInputMeters { get { return PMAccessControlHelper.IsGUIFunctionAllowed(PMAccessFunctions.MetersTab); } }
 
+        [RibbonComposition("Input Meters", RibbonTabs.PMTools, RibbonGroups.PMMonitor, 0, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Input Meters")]
         public void ShowInputMeters()
         {
             // The function mode is entered before the meter type and kind. The helper and the
@@ -1135,6 +1140,7 @@ namespace PMShell.ViewModels
 
         public bool CanShowOutputMeters { get { return PMAccessControlHelper.IsGUIFunctionAllowed(PMAccessFunctions.MetersTab); } }
 
+        [RibbonComposition("Output Meters", RibbonTabs.PMTools, RibbonGroups.PMMonitor, 2, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Output Meters")]
         public void ShowOutputMeters()
         {
             _stateMachine.ChangeMode(PMModeFunctions.Meters);
@@ -1154,6 +1160,7 @@ namespace PMShell.ViewModels
 
         public bool CanShowMuteMatrix { get { return PMAccessControlHelper.IsGUIFunctionAllowed(PMAccessFunctions.MutingAndSoloTab); } }
 
+        [RibbonComposition("Mute Matrix", RibbonTabs.PMTools, RibbonGroups.Muting, 0, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Mute Matrix")]
         public void ShowMuteMatrix()
         {
             _stateMachine.ChangeMode(PMModeFunctions.MuteMatrix);
@@ -1169,6 +1176,7 @@ namespace PMShell.ViewModels
             }
         }
 
+        [RibbonComposition("Solo", RibbonTabs.PMTools, RibbonGroups.Muting, 2, ToolType.ToggleButton, RibbonToolSizingMode.ImageAndTextLarge, "Solo")]
         public void ToggleSolo()
         {
             // Solo is entered only from Inactive and only when the mediator allows a solo
@@ -1187,6 +1195,7 @@ namespace PMShell.ViewModels
 
         public bool CanToggleMuteProtection { get { return PMAccessControlHelper.IsGUIFunctionAllowed(PMAccessFunctions.MuteProtectionToggle); } }
 
+        [RibbonComposition("Mute Protection", RibbonTabs.PMTools, RibbonGroups.Muting, 4, ToolType.ToggleButton, RibbonToolSizingMode.ImageAndTextLarge, "Mute Protection")]
         public void ToggleMuteProtection()
         {
             // Flips mute protection between its two modes based on the current one.
@@ -1197,6 +1206,7 @@ namespace PMShell.ViewModels
         #endregion
 
         #region FiR Group - Group Array Tapering, Array Shading, Group Delay, Advanced Group EQ
+        [RibbonComposition("Group Array Tapering", RibbonTabs.PMTools, RibbonGroups.PMModeFunctions, 0, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Group Array Tapering")]
         public void ShowGroupArrayTapering()
         {
             _stateMachine.ChangeMode(PMModeFunctions.GroupArrayTapering);
@@ -1217,6 +1227,7 @@ namespace PMShell.ViewModels
 
         public bool CanShowArrayShading { get { return PMAccessControlHelper.IsGUIFunctionAllowed(PMAccessFunctions.ArrayShading); } }
 
+        [RibbonComposition("Array Shading", RibbonTabs.PMTools, RibbonGroups.PMModeFunctions, 2, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Array Shading")]
         public void ShowArrayShading()
         {
             _stateMachine.ChangeMode(PMModeFunctions.ArrayShading);
@@ -1224,6 +1235,7 @@ namespace PMShell.ViewModels
 
         public bool CanShowArrayLevelAndShading { get { return PMAccessControlHelper.IsGUIFunctionAllowed(PMAccessFunctions.ArrayLevelAndShading); } }
 
+        [RibbonComposition("Array Level and Shading", RibbonTabs.PMTools, RibbonGroups.PMModeFunctions, 4, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Array Level and Shading")]
         public void ShowArrayLevelAndShading()
         {
             _stateMachine.ChangeMode(PMModeFunctions.ArrayLevelAndShading);
@@ -1231,26 +1243,31 @@ namespace PMShell.ViewModels
 
         public bool CanShowDelay { get { return PMAccessControlHelper.IsGUIFunctionAllowed(PMAccessFunctions.GroupDelay); } }
 
+        [RibbonComposition("Group Delay", RibbonTabs.PMTools, RibbonGroups.PMModeFunctions, 6, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Group Delay")]
         public void ShowDelay()
         {
             _stateMachine.ChangeMode(PMModeFunctions.Delay);
         }
 
+        [RibbonComposition("Seconds", RibbonTabs.PMTools, RibbonGroups.PMModeFunctions, 8, ToolType.Button, RibbonToolSizingMode.ImageAndTextNormal, "Seconds")]
         public void ShowDelaySeconds()
         {
             _stateMachine.ChangeMode(PMDelayType.Seconds);
         }
 
+        [RibbonComposition("Feet", RibbonTabs.PMTools, RibbonGroups.PMModeFunctions, 10, ToolType.Button, RibbonToolSizingMode.ImageAndTextNormal, "Feet")]
         public void ShowDelayFeet()
         {
             _stateMachine.ChangeMode(PMDelayType.Feet);
         }
 
+        [RibbonComposition("Meters", RibbonTabs.PMTools, RibbonGroups.PMModeFunctions, 12, ToolType.Button, RibbonToolSizingMode.ImageAndTextNormal, "Meters")]
         public void ShowDelayMeters()
         {
             _stateMachine.ChangeMode(PMDelayType.Meters);
         }
 
+        [RibbonComposition("Advanced Group EQ", RibbonTabs.PMTools, RibbonGroups.PMModeFunctions, 14, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Advanced Group EQ")]
         public void ShowGroupEQ()
         {
             _stateMachine.ChangeMode(PMModeFunctions.GroupEQ);
@@ -1274,6 +1291,7 @@ namespace PMShell.ViewModels
 
         public bool CanShowArrayVolume { get { return PMAccessControlHelper.IsGUIFunctionAllowed(PMAccessFunctions.CrossAmpGainControl); } }
 
+        [RibbonComposition("Array Volume", RibbonTabs.PMTools, RibbonGroups.PMOperate, 0, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Array Volume")]
         public void ShowArrayVolume()
         {
             _stateMachine.ChangeMode(PMModeFunctions.ArrayVolume);
@@ -1332,6 +1350,7 @@ namespace PMShell.ViewModels
             }
         }
 
+        [RibbonComposition("Delete", RibbonTabs.PMTools, RibbonGroups.PMEditing, 0, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Delete")]
         public void Delete()
         {
             // The delete goes to the active item first, and to the tracked document only when the
@@ -1342,6 +1361,7 @@ namespace PMShell.ViewModels
             }
         }
 
+        [RibbonComposition("Select All", RibbonTabs.PMTools, RibbonGroups.PMEditing, 2, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Select All")]
         public void SelectAll()
         {
             IEdit screenToHaveAllSelected = _activeDocumentTracker.ActiveDocument as IEdit;
@@ -1358,6 +1378,7 @@ namespace PMShell.ViewModels
             FocusOnActiveItem();
         }
 
+        [RibbonComposition("Find Device", RibbonTabs.PMTools, RibbonGroups.PMEditing, 4, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Find Device")]
         public void FindDevice()
         {
             if (!CanFindDevice)
@@ -1455,27 +1476,32 @@ namespace PMShell.ViewModels
             return _applicationVm.SaveAs();
         }
 
+        [RibbonComposition("Align Left", RibbonTabs.PMTools, RibbonGroups.PMLayout, 0, ToolType.Button, RibbonToolSizingMode.ImageAndTextNormal, "Align Left")]
         public void AlignLeft()
         {
             _align.AlignLeftCommand();
         }
 
+        [RibbonComposition("Align Right", RibbonTabs.PMTools, RibbonGroups.PMLayout, 2, ToolType.Button, RibbonToolSizingMode.ImageAndTextNormal, "Align Right")]
         public void AlignRight()
         {
             _align.AlignRightCommand();
         }
 
+        [RibbonComposition("Align Top", RibbonTabs.PMTools, RibbonGroups.PMLayout, 4, ToolType.Button, RibbonToolSizingMode.ImageAndTextNormal, "Align Top")]
         public void AlignTop()
         {
             _align.AlignTopCommand();
         }
 
+        [RibbonComposition("Align Bottom", RibbonTabs.PMTools, RibbonGroups.PMLayout, 6, ToolType.Button, RibbonToolSizingMode.ImageAndTextNormal, "Align Bottom")]
         public void AlignBottom()
         {
             _align.AlignBottomCommand();
         }
         #endregion
 
+        [RibbonComposition("Rename", RibbonTabs.PMTools, RibbonGroups.PMEditing, 6, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Rename")]
         public void RenameItem()
         {
             var venueVM = _activeDocumentTracker.ActiveDocument as IPMVenueViewModel;

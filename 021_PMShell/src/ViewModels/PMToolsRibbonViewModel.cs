@@ -251,6 +251,7 @@ namespace PMShell.ViewModels
             }
         }
 
+        [RibbonComposition("NetSetter", RibbonTabs.Setup, RibbonGroups.Tools, 10, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "NetSetter")]
         public void ShowNetSetter()
         {
             ProcessStarter.StartProcess(System.Windows.Forms.Application.StartupPath, "HiQnet NetSetter.exe", "HiQnet NetSetter");
@@ -265,10 +266,12 @@ namespace PMShell.ViewModels
             }
         }
 
+        [RibbonComposition("Event Log", RibbonTabs.Setup, RibbonGroups.Tools, 0, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Event Log")]
         public void ShowEventLog()
         {
             _displayEventLog.Display(_windowGovernor);
         }
+        [RibbonComposition("Firmware Update", RibbonTabs.Setup, RibbonGroups.Tools, 2, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Firmware Update")]
         public void ShowFirmwareUpdate()
         {
             // Returns early when no user resources are available, so the dialog is never attempted
@@ -345,6 +348,7 @@ namespace PMShell.ViewModels
             }
         }
 
+        [RibbonComposition("Access Control", RibbonTabs.Setup, RibbonGroups.Tools, 4, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Access Control")]
         public void ShowAccessControl()
         {
             SetupAccessControl dialog = new SetupAccessControl();
@@ -363,6 +367,7 @@ namespace PMShell.ViewModels
             }
         }
 
+        [RibbonComposition("Rack Builder", RibbonTabs.Setup, RibbonGroups.Tools, 6, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Rack Builder")]
         public void ShowRackBuilder()
         {
             RackBuilder rackBuilder = new RackBuilder();
@@ -385,6 +390,7 @@ namespace PMShell.ViewModels
             }
         }
 
+        [RibbonComposition("Speaker Builder", RibbonTabs.Setup, RibbonGroups.Tools, 8, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Speaker Builder")]
         public void ShowSpeakerBuilder()
         {
             Debug.WriteLine("@@@@@@@ ShowSpeakerBuilder @@@@@@@");
@@ -393,6 +399,7 @@ namespace PMShell.ViewModels
         #endregion ReferenceTools
 
         #region DeviceTools
+        [RibbonComposition("Device Tools", RibbonTabs.Setup, RibbonGroups.Devices, 2, ToolType.Menu, RibbonToolSizingMode.ImageAndTextLarge, "Device Tools", PMDeviceTools.StoreToPreset, PMDeviceTools.LockFrontPanels, PMDeviceTools.UnlockFrontPanels, PMDeviceTools.OutputConfigurationRefresh, PMDeviceTools.RefreshNumberAndTypeOfAmplifiersBridgesAndDSPutput, PMDeviceTools.OutputRefresh, PMDeviceTools.SpeakerTuningRefresh, PMDeviceTools.AmpWake, PMDeviceTools.AmpSleep)]
         public void DeviceTools(object menuItem)
         {
             // Ribbon menu items arrive as an object. Anything that is not a PMDeviceTools value is
@@ -594,6 +601,7 @@ namespace PMShell.ViewModels
 
         #region WindowTools
 
+        [RibbonComposition("Open Device", RibbonTabs.Setup, RibbonGroups.Devices, 0, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Open Device")]
         public void OpenDevice()
         {
             if (_selectedItems == null) return;
@@ -729,6 +737,7 @@ namespace PMShell.ViewModels
             }
         }
 
+        [RibbonComposition("Locate", RibbonTabs.Setup, RibbonGroups.Tools, 12, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Locate")]
         public void Locate()
         {
             // Toggle rule: if every node is locating, all are switched off; otherwise all are
@@ -742,6 +751,7 @@ namespace PMShell.ViewModels
             NotifyOfPropertyChange(() => CanLocate);
         }
 
+        [RibbonComposition("Readdress HiQnet", RibbonTabs.Setup, RibbonGroups.PMReaddress, 0, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Readdress HiQnet")]
         public void ReaddressHiQnet()
         {
             LaunchDeviceAddresser(false);
@@ -764,6 +774,7 @@ namespace PMShell.ViewModels
             }
         }
 
+        [RibbonComposition("Readdress HiQnet", RibbonTabs.AddDevices, RibbonGroups.PMReaddress, 0, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Readdress HiQnet")]
         public void ReaddressHiQnetInAddAmplifierMode()
         {
             LaunchDeviceAddresser(false);
@@ -823,6 +834,7 @@ namespace PMShell.ViewModels
             addresser.Readdress();
         }
 
+        [RibbonComposition("Readdress IP", RibbonTabs.Setup, RibbonGroups.PMReaddress, 2, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Readdress IP")]
         public void ReaddressIP()
         {
             LaunchDeviceAddresser(true);
@@ -846,6 +858,7 @@ namespace PMShell.ViewModels
         {
         }
 
+        [RibbonComposition("Align", RibbonTabs.Setup, RibbonGroups.PMLayout, 0, ToolType.Menu, RibbonToolSizingMode.ImageAndTextLarge, "Align", PMLayoutMenuOptions.AlignLefts, PMLayoutMenuOptions.AlignHorizontalCenters, PMLayoutMenuOptions.AlignRights, PMLayoutMenuOptions.AlignTops, PMLayoutMenuOptions.AlignVerticalCenters, PMLayoutMenuOptions.AlignBottoms)]
         public void Align(PMLayoutMenuOptions alignOption)
         {
             // The layout commands re-check their guards, because they can be invoked without going
@@ -876,6 +889,7 @@ namespace PMShell.ViewModels
             }
         }
 
+        [RibbonComposition("Space", RibbonTabs.Setup, RibbonGroups.PMLayout, 2, ToolType.Menu, RibbonToolSizingMode.ImageAndTextLarge, "Space", PMLayoutMenuOptions.IncreaseHorizontalSpacing, PMLayoutMenuOptions.DecreaseHorizontalSpacing, PMLayoutMenuOptions.MakeHorizontalSpacingEqual, PMLayoutMenuOptions.RemoveHorizontalSpacing, PMLayoutMenuOptions.IncreaseVerticalSpacing, PMLayoutMenuOptions.DecreaseVerticalSpacing, PMLayoutMenuOptions.MakeVerticalSpacingEqual, PMLayoutMenuOptions.RemoveVerticalSpacing)]
         public void Space(PMLayoutMenuOptions spaceOption)
         {
             if (!CanSpace)
