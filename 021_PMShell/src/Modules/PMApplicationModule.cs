@@ -19,6 +19,9 @@ using TELTANEX.VALRIBEX.Storage;
 using TELTANEX.VALRIBEX.Storage.AVB;
 using TELTANEX.VALRIBEX.Storage.Interfaces;
 using Moq;
+using AccessControl;
+using NetworkUtils;
+using Venue;
 using Ninject.Modules;
 using PMComponents;
 using PMComponents.ViewModels;
@@ -83,11 +86,7 @@ namespace PMShell.Modules
             var mockDeviceCount = new Mock<IDeviceCount>();
             Bind<IDeviceCount>().ToMethod(x => mockDeviceCount.Object).InSingletonScope();
             Bind<IContainerPanelFactory>().To<PMContainerPanelFactory>().InSingletonScope();
-            var mockFTPClientFactory = new Mock<IFTPClientFactory>();
-            // Transient scope still yields the single captured mock object, because the lambda
-            // always returns the same instance; the scope choice makes no observable difference
-            // for these mock bindings.
-            Bind<IFTPClientFactory>().ToMethod(x => mockFTPClientFactory.Object).InTransientScope();
+            Bind<IFTPClientFactory>().To<FTPClientFactory>().InTransientScope();
             Bind<IPMApplicationMenuViewModel>().To<PMApplicationMenuViewModel>().InSingletonScope();
             Bind<IAlign>().To<PMToolsRibbonViewModel>().InSingletonScope();
             Bind<IHaveDefaultState>().To<PMCleanupDependencies>().InSingletonScope();
@@ -118,8 +117,7 @@ namespace PMShell.Modules
             Bind<IMasterPanelGalleryViewModel>().To<MasterPanelGalleryViewModel>().InSingletonScope();
             Bind<IFormFactory>().To<PMFormFactory>().InSingletonScope();
             Bind<IPanelAccessHelper>().To<PanelAccessHelper>().InSingletonScope();
-            var mockValidModeEnforcer = new Mock<IValidModeEnforcer>();
-            Bind<IValidModeEnforcer>().ToMethod(x => mockValidModeEnforcer.Object).InSingletonScope();
+            Bind<IValidModeEnforcer>().To<ValidModeEnforcer>().InSingletonScope();
             var mockPoToolbox = new Mock<IPoToolbox>();
             Bind<IPoToolbox>().ToMethod(x => mockPoToolbox.Object).InSingletonScope();
             var mockLoToolbox = new Mock<ILoToolbox>();
@@ -128,8 +126,7 @@ namespace PMShell.Modules
             Bind<IGoOnlineDriverFactory>().ToMethod(x => mockGoOnlineDriverFactory.Object).InTransientScope();
             var mockBLULinkBusManager = new Mock<IBLULinkBusManager>();
             Bind<IBLULinkBusManager>().ToMethod(x => mockBLULinkBusManager.Object).InTransientScope();
-            var mockCrownFunctionSVStore = new Mock<ICrownFunctionSVStore>();
-            Bind<ICrownFunctionSVStore>().ToMethod(x => mockCrownFunctionSVStore.Object).InTransientScope();
+            Bind<ICrownFunctionSVStore>().To<CrownFunctionSVStore>().InSingletonScope();
             Bind<IPresetExplorerItemFactory>().To<PresetExplorerItemFactory>().InSingletonScope();
             var mockSVNotificationProvider = new Mock<ISVNotificationProvider>();
             Bind<ISVNotificationProvider>().ToMethod(x => mockSVNotificationProvider.Object).InTransientScope();
@@ -191,10 +188,8 @@ namespace PMShell.Modules
             Bind<IGoOnlineGatekeeper>().To<GoOnlineGatekeeper>().InSingletonScope();
             Bind<IGlobalContextTracker>().To<GlobalContextTracker>().InSingletonScope();
             Bind<IFileFactory>().To<FileFactory>().InSingletonScope();
-            var mockTimeZoneSettings = new Mock<ITimeZoneSettings>();
-            Bind<ITimeZoneSettings>().ToMethod(x => mockTimeZoneSettings.Object).InSingletonScope();
-            var mockFileVersionSettings = new Mock<IFileVersionSettings>();
-            Bind<IFileVersionSettings>().ToMethod(x => mockFileVersionSettings.Object).InSingletonScope();
+            Bind<ITimeZoneSettings>().To<TimeZoneSettings>().InSingletonScope();
+            Bind<IFileVersionSettings>().To<FileVersionSettings>().InSingletonScope();
             var mockPresetConfigurationViewModel = new Mock<IPresetConfigurationViewModel>();
             // The constructor argument has no effect here: ToMethod returns the mock directly, so
             // Ninject never runs a constructor that could take it.
@@ -211,8 +206,7 @@ namespace PMShell.Modules
             Bind<IPartitionManager>().ToMethod(x => mockPartitionManager.Object).InSingletonScope();
             var mockSupportSchedulerIO = new Mock<ISupportSchedulerIO>();
             Bind<ISupportSchedulerIO>().ToMethod(x => mockSupportSchedulerIO.Object).InSingletonScope();
-            var mockRuleEngine = new Mock<IRuleEngine>();
-            Bind<IRuleEngine>().ToMethod(x => mockRuleEngine.Object).InSingletonScope();
+            Bind<IRuleEngine>().To<RuleEngine>().InSingletonScope();
             var mockRoomConfigManager = new Mock<IRoomConfigManager>();
             Bind<IRoomConfigManager>().ToMethod(x => mockRoomConfigManager.Object).InSingletonScope();
             var mockRoomGroupsToPOMappingStore = new Mock<IRoomGroupsToPOMappingStore>();
