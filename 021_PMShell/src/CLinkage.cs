@@ -72,4 +72,20 @@ namespace PMShell
         }
         #endregion
     }
+
+    /// <summary>
+    /// The Win32 placement of a window: its show state and its positions when minimized,
+    /// maximized and restored.
+    /// </summary>
+    [Serializable]
+    [StructLayout(LayoutKind.Sequential)]
+    public struct WINDOWPLACEMENT
+    {
+        public int length;
+        public int flags;
+        public int showCmd;
+        public POINT minPosition;
+        public POINT maxPosition;
+        public RECT normalPosition;
+    }
 }
