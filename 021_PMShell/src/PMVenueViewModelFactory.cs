@@ -1,3 +1,4 @@
+using System;
 using Foundation.Interfaces;
 
 using Explorer.ViewModels;
@@ -6,11 +7,21 @@ using TELTANEX.VALRIBEX.Storage;
 using TELTANEX.VALRIBEX.Controls.Models;
 
 using PMComponents.Interfaces;
+using Venue.ViewModels;
 
 namespace PMShell
 {
     public class PMVenueViewModelFactory : IPMVenueViewModelFactory
     {
+        /// <summary>
+        /// The virtual rack that shows a rack's devices, built on the same model and surface.
+        /// </summary>
+        public ICollectionViewModel CreateAdler(INodeCollection model, ISurface parent)
+        {
+            return PMCompositionRoot.Instance.Resolve(typeof(VRackViewModel),
+                new Tuple<string, object>("model", model), new Tuple<string, object>("parent", parent)) as ICollectionViewModel;
+        }
+
         /// <summary>
         /// Venue objects and collection view models go back to the composition root that resolved
         /// them.
