@@ -20,6 +20,11 @@ namespace PMShell
 
         bool IsReading { get; }
 
+        /// <summary>
+        /// The shell's screens, among them the venue views the file writes and reads into.
+        /// </summary>
+        IObservableCollection<IScreen> Items { get; set; }
+
         FileOperationResult Read(string fileName, bool loadingTemplate);
 
         FileOperationResult Write(string fileName, bool logExceptionsAsErrors = true);
