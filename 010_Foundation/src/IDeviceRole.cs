@@ -1,6 +1,14 @@
 namespace Foundation
 {
-    public interface IDeviceRole
+    /// <summary>
+    /// The users a role lets at one device, and whether the role is on for it.
+    /// </summary>
+    public partial interface IDeviceRole
     {
+        RoleIndex Index { get; set; }
+        bool Enabled { get; }
+        bool HasUserName(string userName);
+        void RemoveUserByName(string userName);
+        void RemoveAllUsers();
     }
 }

@@ -1,6 +1,6 @@
 namespace Foundation.Interfaces
 {
-    public interface IValidModeEnforcer
+    public interface IValidModeEnforcer : IDependency
     {
     }
 }

@@ -742,7 +742,7 @@ namespace PMShell.ViewModels
             get
             {
                 Session session = AccessControlManager.CurrentSession as Session;
-                return (session == null) || session.IsAllowedGuiFunction(Foundation.GuiFunctionIndexes.FileOpen);
+                return (session == null) || session.IsAllowedGuiFunction(Foundation.Interfaces.GuiFunctionIndexes.FileOpen);
             }
         }
         /// <summary>
@@ -846,7 +846,7 @@ namespace PMShell.ViewModels
                 Session session = AccessControlManager.CurrentSession as Session;
                 // Saving needs the EnableSave preference and, when a session exists, the FileSave
                 // function.
-                return (_preferences.EnableSave) && ((session == null) || session.IsAllowedGuiFunction(Foundation.GuiFunctionIndexes.FileSave));
+                return (_preferences.EnableSave) && ((session == null) || session.IsAllowedGuiFunction(Foundation.Interfaces.GuiFunctionIndexes.FileSave));
             }
         }
 

@@ -1,0 +1,7 @@
+namespace Foundation
+{
+    public partial interface IDeviceRole
+    {
+        void AddUser(ISessionUser user);
+    }
+}
