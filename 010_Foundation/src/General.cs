@@ -1,0 +1,44 @@
+using System;
+using System.ComponentModel;
+using System.Linq;
+
+namespace Foundation
+{
+    /// <summary>
+    /// Small helpers shared by all parts: enum attributes, property descriptors, and conversions
+    /// between the WinForms (System.Drawing) and WPF point and color types.
+    /// </summary>
+    public static class General
+    {
+        /// <summary>
+        /// The attribute of type T on the enum value's field, or null when it has none.
+        /// </summary>
+        public static T GetEnumAttribute<T>(Enum value) where T : Attribute
+        {
+            if (value == null)
+                return null;
+            var field = value.GetType().GetField(value.ToString());
+            return field == null ? null : field.GetCustomAttributes(typeof(T), false).OfType<T>().FirstOrDefault();
+        }
+
+        public static PropertyDescriptor GetPropertyDescriptor(object component, string propertyName)
+        {
+            return TypeDescriptor.GetProperties(component)[propertyName];
+        }
+
+        public static System.Windows.Point ToWindowsPoint(System.Drawing.Point point)
+        {
+            return new System.Windows.Point(point.X, point.Y);
+        }
+
+        public static System.Drawing.Point ToDrawingPoint(System.Windows.Point point)
+        {
+            return new System.Drawing.Point((int)Math.Round(point.X), (int)Math.Round(point.Y));
+        }
+
+        public static System.Drawing.Color ToDrawingColor(System.Windows.Media.Color color)
+        {
+            return System.Drawing.Color.FromArgb(color.A, color.R, color.G, color.B);
+        }
+    }
+}
