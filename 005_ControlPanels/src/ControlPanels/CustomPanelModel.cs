@@ -1,0 +1,193 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using Foundation;
+using Foundation.Interfaces;
+using TELTANEX.VALRIBEX.Components;
+using TELTANEX.VALRIBEX.Controls;
+using Utilities;
+
+namespace ControlPanels
+{
+    /// <summary>
+    /// The custom control panels of the venue, each found by its FormId, with the name sync that
+    /// keeps a panel's name and its views' names the same.
+    /// </summary>
+    public class CustomPanelModel : IHaveDefaultState
+    {
+        private static CustomPanelModel _instance;
+
+        private readonly Dictionary<FormId, CustomControlPanel> _panels = new Dictionary<FormId, CustomControlPanel>();
+        private readonly Dictionary<FormId, UnitSync<string>> _namingSyncs = new Dictionary<FormId, UnitSync<string>>();
+
+        public static CustomPanelModel Instance
+        {
+            get { return _instance ?? (_instance = new CustomPanelModel()); }
+        }
+
+        /// <summary>
+        /// While set, a name arriving through this panel's naming sync is its first one: it is
+        /// taken as the panel's name without a rename.
+        /// </summary>
+        public FormId FormBeingSyncedForTheFirstTime { get; set; }
+
+        public List<FormId> PanelIds
+        {
+            get { return new List<FormId>(_panels.Keys); }
+        }
+
+        public bool ContainsCustomPanel(FormId formId)
+        {
+            return formId != null && _panels.ContainsKey(formId);
+        }
+
+        public CustomControlPanel GetCustomPanel(FormId formId)
+        {
+            CustomControlPanel panel = null;
+            if (formId != null)
+            {
+                _panels.TryGetValue(formId, out panel);
+            }
+            return panel;
+        }
+
+        public FormId GetCustomPanelFormId(string panelName)
+        {
+            return _panels.Where(kvp => kvp.Value.Name == panelName).Select(kvp => kvp.Key).FirstOrDefault();
+        }
+
+        public string GetCustomPanelName(FormId formId)
+        {
+            CustomControlPanel panel = GetCustomPanel(formId);
+            return panel != null ? panel.Name : string.Empty;
+        }
+
+        public List<string> GetPresetCustomPanelNames()
+        {
+            return _panels.Values.Where(p => p.PanelPresets != null && p.PanelPresets.Count > 0).Select(p => p.Name).ToList();
+        }
+
+        /// <summary>
+        /// A FormId that no custom panel uses.
+        /// </summary>
+        public FormId CreateNewCustomPanelFormId()
+        {
+            uint obj = 1;
+            while (_panels.ContainsKey(new FormId(0, 0, obj)))
+            {
+                obj++;
+            }
+            return new FormId(0, 0, obj);
+        }
+
+        /// <summary>
+        /// A closing designer hands its panel back: the model keeps it under the panel's FormId.
+        /// </summary>
+        public void UpdateCustomPanelFormOnClose(ControlPanelForm designer)
+        {
+            CustomControlPanel panel = designer.CustomForm;
+            if (panel != null && panel.FormId != null)
+            {
+                _panels[panel.FormId] = panel;
+            }
+        }
+
+        /// <summary>
+        /// Renames a panel; a name that another panel already has is refused with an exception.
+        /// </summary>
+        public void RenamePanel(string oldName, string newName)
+        {
+            FormId formId = GetCustomPanelFormId(oldName);
+            if (formId == null || oldName == newName)
+            {
+                return;
+            }
+            if (GetCustomPanelFormId(newName) != null)
+            {
+                throw new ArgumentException(string.Format("A panel named {0} already exists.", newName));
+            }
+            _panels[formId].Name = newName;
+            UnitSync<string> sync;
+            if (_namingSyncs.TryGetValue(formId, out sync))
+            {
+                sync.SettableValue = newName;
+            }
+        }
+
+        /// <summary>
+        /// The name sync of a panel the model holds; null for any other id.
+        /// </summary>
+        public IListeningUnitSync<string> GetPanelNamingSync(FormId formId)
+        {
+            if (!ContainsCustomPanel(formId))
+            {
+                return null;
+            }
+            UnitSync<string> sync;
+            if (!_namingSyncs.TryGetValue(formId, out sync))
+            {
+                sync = new UnitSync<string>(new SyncSettings<string>
+                {
+                    InitialValue = _panels[formId].Name,
+                    Tag = formId,
+                    ValueChanged = OnPanelNameSynced
+                });
+                _namingSyncs.Add(formId, sync);
+            }
+            return sync;
+        }
+
+        private void OnPanelNameSynced(string oldName, string newName, object tag)
+        {
+            var formId = (FormId)tag;
+            CustomControlPanel panel = GetCustomPanel(formId);
+            if (panel == null || panel.Name == newName)
+            {
+                return;
+            }
+            if (formId.Equals(FormBeingSyncedForTheFirstTime))
+            {
+                panel.Name = newName;
+            }
+            else
+            {
+                RenamePanel(panel.Name, newName);
+            }
+        }
+
+        /// <summary>
+        /// Writes the given panels, one after the other, to the stream and hands the stream back.
+        /// </summary>
+        public Stream SavePanels(Stream stream, List<FormId> panelIds, bool flush)
+        {
+            var writer = new XmlTextWriter(stream, null)
+            {
+                Formatting = Formatting.Indented,
+                IndentChar = '\t',
+                Indentation = 1
+            };
+            foreach (FormId formId in panelIds)
+            {
+                CustomControlPanel panel = GetCustomPanel(formId);
+                if (panel != null)
+                {
+                    panel.ToXml(writer);
+                }
+            }
+            if (flush)
+            {
+                writer.Flush();
+            }
+            return stream;
+        }
+
+        public void RevertToDefault()
+        {
+            _panels.Clear();
+            _namingSyncs.Clear();
+            FormBeingSyncedForTheFirstTime = null;
+        }
+    }
+}
