@@ -1,5 +1,5 @@
 using System;
-using Foundation;
+using Foundation.Interfaces;
 
 namespace ControlPanels
 {
