@@ -1,6 +1,6 @@
 namespace Foundation.Interfaces
 {
-    public interface IExplorerItemViewModel<T1, T2>
+    public interface IExplorerItemViewModel<T1, T2> : ITreeViewItem, IUniqueDesignation<T1>
     {
     }
 }

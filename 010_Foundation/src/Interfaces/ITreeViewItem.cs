@@ -1,6 +1,30 @@
+using System;
+using Caliburn.Micro;
+
 namespace Foundation.Interfaces
 {
-    public interface ITreeViewItem
+    /// <summary>
+    /// An item of an explorer tree: its place in the tree, its model, and its selection,
+    /// expansion and filter state.
+    /// </summary>
+    public interface ITreeViewItem : IComparable
     {
+        ITreeViewItem Parent { get; set; }
+        IObservableCollection<ITreeViewItem> Children { get; }
+        object Model { get; }
+        string DisplayName { get; }
+        bool IsSelected { get; set; }
+        bool IsExpanded { get; set; }
+        /// <summary>
+        /// Whether the item matches the current search.
+        /// </summary>
+        bool IsMatch { get; set; }
+        bool NeedsFilter { get; set; }
+        bool AreChildrenSorted { get; }
+        /// <summary>
+        /// Whether the item passes the given filter.
+        /// </summary>
+        bool IsFiltered(ExplorerFilter filter);
+        void Expand();
     }
 }

@@ -6,5 +6,6 @@ namespace Foundation.Interfaces
 
     public interface IUniqueDesignation<T>
     {
+        T ID { get; }
     }
 }

@@ -1,6 +1,6 @@
 namespace Foundation.Interfaces
 {
-    public interface IVenueExplorerItem
+    public interface IVenueExplorerItem : ITreeViewItem
     {
     }
 }
