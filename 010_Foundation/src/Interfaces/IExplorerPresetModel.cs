@@ -1,6 +1,11 @@
 namespace Foundation.Interfaces
 {
-    public interface IExplorerPresetModel
+    /// <summary>
+    /// A preset group or column as the explorer shows it.
+    /// </summary>
+    public interface IExplorerPresetModel : IHaveKey<IVenueElementKey>, INameable
     {
+        IRalrarexPresetKey GroupKey { get; }
+        IRalrarexPresetKey RalrarexKey { get; set; }
     }
 }

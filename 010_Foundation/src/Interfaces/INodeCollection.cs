@@ -13,7 +13,7 @@ namespace Foundation.Interfaces
     /// XML.
     /// </summary>
     public interface INodeCollection : IVenueItem, ISimpleVenueItem, IHaveContainerType, INotifyPropertyChangedEx, IVisible, ICanCutAndCopy, INameable,
-        IDisposable, ICanBeExported, IEnumerable, ILinqXml, IHaveDisplayName
+        IDisposable, ICanBeExported, IEnumerable, ILinqXml, IHaveDisplayName, IHaveKey<IVenueElementKey>
     {
         Size Size { get; set; }
         /// <summary>

@@ -59,9 +59,22 @@ namespace Foundation.Interfaces
             return other != null && other._id == _id;
         }
 
+        public bool Equals(IVenueElementKey other)
+        {
+            return Equals((object)other);
+        }
+
         public override int GetHashCode()
         {
             return _id.GetHashCode();
+        }
+
+        /// <summary>
+        /// Keys sort by their id.
+        /// </summary>
+        public int CompareTo(IVenueElementKey other)
+        {
+            return other == null ? 1 : string.CompareOrdinal(_id, other.ToXmlAttributeString());
         }
 
         public override string ToString()
