@@ -1,6 +1,6 @@
 namespace Foundation.Interfaces
 {
-    public interface IVenueExplorerItem : ITreeViewItem
+    public interface IVenueExplorerItem : ITreeViewItem, IUniqueDesignation<IVenueElementKey>
     {
     }
 }
