@@ -1,6 +1,15 @@
 namespace Foundation.Interfaces
 {
-    public interface IDiscoveredDeviceModel
+    /// <summary>
+    /// A device found on the network, as the explorer shows it.
+    /// </summary>
+    public partial interface IDiscoveredDeviceModel : IHaveKey<IVenueElementKey>, INameable
     {
+        ushort Address { get; }
+        string ClassName { get; }
+        string SoftwareVersion { get; }
+        byte[] MacAddr { get; }
+        VenueData VenueData { get; }
+        bool IsLocating { get; }
     }
 }

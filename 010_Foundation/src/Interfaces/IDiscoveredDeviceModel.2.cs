@@ -1,0 +1,7 @@
+namespace Foundation.Interfaces
+{
+    public partial interface IDiscoveredDeviceModel
+    {
+        IProductInfo ProductInfo { get; }
+    }
+}
