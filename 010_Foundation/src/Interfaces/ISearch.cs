@@ -1,6 +1,14 @@
+using System.ComponentModel;
+
 namespace Foundation.Interfaces
 {
-    public interface ISearch
+    /// <summary>
+    /// A surface whose objects can be searched; it keeps its own search text and match-case setting.
+    /// </summary>
+    public partial interface ISearch
     {
+        ICollectionView CollectionView { get; }
+        string SearchContent { get; set; }
+        bool IsMatchCase { get; set; }
     }
 }
