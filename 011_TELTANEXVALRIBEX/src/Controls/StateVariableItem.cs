@@ -1,0 +1,207 @@
+namespace TELTANEX.VALRIBEX.Controls
+{
+    using System.Globalization;
+    using System.Xml;
+    using System.Xml.Linq;
+    using Foundation.Interfaces;
+    using TELTANEX.VALRIBEX.Storage;
+    using Utilities;
+
+    /// <summary>
+    /// Names one state variable of a device object (object address and SV id) for a control, and
+    /// holds the live variable once attached. Saved as a StateVariableItem element.
+    /// </summary>
+    public class StateVariableItem : IStateVariableItem
+    {
+        private IQNetAddress _iAddr = new IQNetAddress();
+        private StateVariable _sv;
+        private event StateVariableChangeHandler _svChanged;
+
+        public StateVariableItem()
+        {
+        }
+
+        public StateVariableItem(StateVariable sv)
+        {
+            SV = sv;
+            if (sv != null)
+            {
+                svID = sv.ID;
+                svClassID = sv.ClassID;
+                OBJ = sv.Parent;
+                if (OBJ != null)
+                {
+                    _iAddr = new IQNetAddress(OBJ.IQAddress);
+                    ObjectClassID = OBJ.ClassID;
+                }
+            }
+        }
+
+        public StateVariableItem(IQNetAddress addr, ushort svID, ushort nubIdx)
+        {
+            _iAddr = new IQNetAddress(addr);
+            this.svID = svID;
+            this.nubIdx = nubIdx;
+        }
+
+        public StateVariableItem(Object obj, ushort svID, ushort nubIdx)
+        {
+            OBJ = obj;
+            if (obj != null)
+            {
+                _iAddr = new IQNetAddress(obj.IQAddress);
+                ObjectClassID = obj.ClassID;
+            }
+            this.svID = svID;
+            this.nubIdx = nubIdx;
+        }
+
+        public ushort svClassID { get; set; }
+
+        public ushort svID { get; set; }
+
+        public ushort ObjectClassID { get; set; }
+
+        public ushort nodeClassID { get; set; }
+
+        /// <summary>
+        /// Which nub of a graph this item drives; NubID is the same value.
+        /// </summary>
+        public ushort nubIdx { get; set; }
+
+        public ushort NubID
+        {
+            get { return nubIdx; }
+            set { nubIdx = value; }
+        }
+
+        /// <summary>
+        /// The last value a control showed for this item; 0 until one arrives.
+        /// </summary>
+        public float stateCache { get; set; }
+
+        /// <summary>
+        /// Free slot for the control that owns the item.
+        /// </summary>
+        public object Tag { get; set; }
+
+        public Object OBJ { get; set; }
+
+        public IQNetAddress iAddr
+        {
+            get { return _iAddr; }
+            set { _iAddr = value ?? new IQNetAddress(); }
+        }
+
+        public ushort NodeAddr
+        {
+            get { return _iAddr.node; }
+        }
+
+        public string ObjectAddrStr
+        {
+            get { return _iAddr.ToString(); }
+            set { _iAddr = new IQNetAddress(value); }
+        }
+
+        public StateVariable SV
+        {
+            get { return _sv; }
+            set
+            {
+                if (_sv == value)
+                    return;
+                if (_sv != null)
+                    _sv.SvChanged -= OnSvChanged;
+                _sv = value;
+                if (_sv != null && _svChanged != null)
+                    _sv.SvChanged += OnSvChanged;
+            }
+        }
+
+        IDeviceStateVariable IStateVariableItem.SV
+        {
+            get { return _sv; }
+            set { SV = value as StateVariable; }
+        }
+
+        public bool isAttached
+        {
+            get { return _sv != null; }
+        }
+
+        /// <summary>
+        /// Looks the variable up by the item's address: the node, its object, then the SV id.
+        /// </summary>
+        public void Attach()
+        {
+            Node node = NodeCollectionManager.Instance.GetNodeByAddress(_iAddr.node);
+            OBJ = node == null ? null : node.FindObjectByAddressLegacy(_iAddr);
+            SV = OBJ == null ? null : OBJ.StateVariables[svID];
+        }
+
+        public void Attach(IDeviceStateVariable dsv)
+        {
+            SV = dsv as StateVariable;
+        }
+
+        public void Detach()
+        {
+            SV = null;
+        }
+
+        public void SubscribeSvChangedEvents(StateVariableChangeHandler controlSvChangedEventHandler)
+        {
+            bool first = _svChanged == null;
+            _svChanged += controlSvChangedEventHandler;
+            if (first && _sv != null)
+                _sv.SvChanged += OnSvChanged;
+        }
+
+        public void UnsubscribeSvChangedEvents(StateVariableChangeHandler controlSvChangedEventHandler)
+        {
+            _svChanged -= controlSvChangedEventHandler;
+            if (_svChanged == null && _sv != null)
+                _sv.SvChanged -= OnSvChanged;
+        }
+
+        private void OnSvChanged(object sender, StateVariable sv, eSvChangeType type)
+        {
+            var handler = _svChanged;
+            if (handler != null)
+                handler(sender, sv, type);
+        }
+
+        public void ToXml(XmlTextWriter w)
+        {
+            w.WriteStartElement("StateVariableItem");
+            w.WriteAttributeString("ObjectAddr", ObjectAddrStr);
+            w.WriteAttributeString("svClassID", svClassID.ToString(CultureInfo.InvariantCulture));
+            w.WriteAttributeString("svID", svID.ToString(CultureInfo.InvariantCulture));
+            w.WriteAttributeString("ObjectClassID", ObjectClassID.ToString(CultureInfo.InvariantCulture));
+            w.WriteAttributeString("nodeClassID", nodeClassID.ToString(CultureInfo.InvariantCulture));
+            w.WriteAttributeString("NubID", nubIdx.ToString(CultureInfo.InvariantCulture));
+            w.WriteEndElement();
+        }
+
+        /// <summary>
+        /// Reads an element written by ToXml and attaches the item; null for a missing element.
+        /// </summary>
+        public static StateVariableItem FromXml(XElement element)
+        {
+            if (element == null)
+                return null;
+            var svi = new StateVariableItem
+            {
+                ObjectAddrStr = (string)element.Attribute("ObjectAddr"),
+                svClassID = (ushort?)(uint?)element.Attribute("svClassID") ?? 0,
+                svID = (ushort?)(uint?)element.Attribute("svID") ?? 0,
+                ObjectClassID = (ushort?)(uint?)element.Attribute("ObjectClassID") ?? 0,
+                nodeClassID = (ushort?)(uint?)element.Attribute("nodeClassID") ?? 0,
+                nubIdx = (ushort?)(uint?)element.Attribute("NubID") ?? 0,
+            };
+            svi.Attach();
+            return svi;
+        }
+    }
+}
