@@ -84,12 +84,13 @@ namespace PMShell.Tests
         public void VenueElementCollection_FindGivesTheElementOrNullForAnUnknownKey()
         {
             var elements = new VenueElementCollection();
-            var key = new Mock<IVenueElementKey>().Object;
+            var keys = VenueElementKeyFactory.Instance;
+            var key = keys.MakeNewKey(VenueElementKeyType.Node);
             var item = new Mock<IVenueItem>().Object;
             elements.Add(key, item);
 
-            Assert.AreSame(item, elements.Find(key));
-            Assert.IsNull(elements.Find(new Mock<IVenueElementKey>().Object));
+            Assert.AreSame(item, elements.Find(keys.MakeKeyFromString(key.ToXmlAttributeString(), VenueElementKeyType.Node)));
+            Assert.IsNull(elements.Find(keys.MakeNewKey(VenueElementKeyType.Node)));
         }
     }
 }
