@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Globalization;
 using System.Xml;
 
-namespace Foundation.Interfaces
+namespace Foundation
 {
     public interface IVenueData
     {
