@@ -16,6 +16,7 @@ using Foundation.Extensions;
 using Foundation.Interfaces;
 using Infragistics.Windows.Ribbon;
 using Infragistics.Windows.Themes;
+using ModeManager;
 using Utilities;
 
 namespace ComposableRibbon

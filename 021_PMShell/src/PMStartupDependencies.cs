@@ -15,6 +15,7 @@ using Utilities.Collections;
 using Foundation.Interfaces;
 using Foundation.Interfaces.Application;
 using Storage.Database;
+using NetworkUtils;
 
 namespace PMShell
 {   
@@ -31,12 +32,13 @@ namespace PMShell
                                    IPMToolsRibbonViewModel toolsRibbon, IPMDebugRibbonViewModel debugRibbon,
                                    IPMRunShowRibbonViewModel runShowRibbon, IHaveDefaultState haveDefaultState, 
                                    IPaneFinder paneFinder, IObjectNotificationProvider objectNotification, IValidModeEnforcer validModeEnforcer,
-                                   IMesaurementRibbonViewModel msrmtRibbon, DatabaseLoader databaseLoader
+                                   IMesaurementRibbonViewModel msrmtRibbon, DatabaseLoader databaseLoader,
+                                   ImportRALRAREXEventLogThrottleInitializer eventLogThrottle
                  )
       {
          // Every constructor argument must be passed here. In DEBUG builds the count is checked
          // against the constructor's parameters.
-         AddDependencies(dllLoader, optionsSupport, observer, discoverer, displayEventLog, initializeTeltanexApp, toolsRibbon, debugRibbon, runShowRibbon, haveDefaultState, paneFinder, objectNotification, validModeEnforcer, msrmtRibbon, databaseLoader);
+         AddDependencies(dllLoader, optionsSupport, observer, discoverer, displayEventLog, initializeTeltanexApp, toolsRibbon, debugRibbon, runShowRibbon, haveDefaultState, paneFinder, objectNotification, validModeEnforcer, msrmtRibbon, databaseLoader, eventLogThrottle);
       }
 
 
