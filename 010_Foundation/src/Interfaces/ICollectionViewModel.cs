@@ -7,7 +7,7 @@ namespace Foundation.Interfaces
     /// <summary>
     /// A type of view model that has searchable children.
     /// </summary>
-    public interface ICollectionViewModel : IHaveDataModel<INodeCollection>, ISupportCollectionSearch, IHandleDrop
+    public interface ICollectionViewModel : IVenueObject, IHaveDataModel<INodeCollection>, ISupportCollectionSearch, IHandleDrop
     {
         /// <summary>
         /// Collection of elements being displayed and toggled in this collection.
@@ -46,5 +46,7 @@ namespace Foundation.Interfaces
         /// result carries the caller's state and is passed through.
         /// </summary>
         bool AddDiscoveredDevice(Point? index, bool result, IDiscoveredDeviceModel device);
+
+        void ResetContextMenu();
     }
 }

@@ -16,5 +16,6 @@ namespace Foundation.Interfaces
         /// Type of the node to rebuild.
         /// </summary>
         Type NodeType { get; }
+        IVenueElementKey ParentKey { get; }
     }
 }

@@ -1,4 +1,5 @@
 using System.Windows.Media;
+using System.Xml.Linq;
 
 namespace Foundation.Interfaces
 {
@@ -34,5 +35,7 @@ namespace Foundation.Interfaces
       /// </summary>
       /// <param name="gridSize"></param>
       void ScaleToGridSize(int gridSize);
+
+      XElement ToXml();
 	}
 }

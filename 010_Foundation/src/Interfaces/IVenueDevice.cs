@@ -1,6 +1,9 @@
 namespace Foundation.Interfaces
 {
-    public interface IVenueDevice
+    public interface IVenueDevice : IVenueItem
     {
+        string ClassName { get; }
+        string ParentPath { get; }
+        bool DimBluLinkDevice { get; }
     }
 }

@@ -1,6 +1,28 @@
+using System.Collections.Generic;
+using System.Drawing;
+using System.Xml;
+
 namespace Foundation.Interfaces
 {
+    /// <summary>
+    /// The venue's elements by key: finds, inserts, moves and removes devices and containers.
+    /// </summary>
     public interface IVenueModel
     {
+        int MatchedDeviceCount { get; }
+
+        IVenueItem Find(IVenueElementKey key);
+
+        void InsertDevice(IVenueDevice model, IVenueElementKey parentKey = null, Point? location = null);
+
+        bool RemoveAndDeleteDevice(IVenueElementKey deviceKey);
+
+        void MoveToContainer(IVenueElementKey itemKey, IVenueElementKey parentKey, Point insertPosition, bool needsUndo = true);
+
+        void Remove(IVenueElementKey key);
+
+        bool ChangeElementKey(IVenueElementKey oldKey, IVenueElementKey newKey);
+
+        void ExportToXml(IList<ISimpleVenueItem> elementList, XmlTextWriter w);
     }
 }

@@ -1,6 +1,15 @@
+using System.Windows;
+
 namespace Foundation.Interfaces
 {
-    public interface IVenueObject
+    /// <summary>
+    /// A venue element as shown on the surface: the surface object of the venue item with the
+    /// same key.
+    /// </summary>
+    public interface IVenueObject : ISurfaceObject, IHaveKey<IVenueElementKey>, IHaveContainerType
     {
+        string Name { get; }
+        Rect RectangleBounds { get; }
+        IVenueDisplayOptions DisplayOptions { get; }
     }
 }

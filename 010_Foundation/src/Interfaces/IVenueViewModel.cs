@@ -1,6 +1,9 @@
+using System.Collections.Generic;
+
 namespace Foundation.Interfaces
 {
     public interface IVenueViewModel
     {
+        void RemoveElements(List<IVenueObject> items);
     }
 }

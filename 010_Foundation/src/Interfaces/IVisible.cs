@@ -2,5 +2,6 @@ namespace Foundation.Interfaces
 {
     public interface IVisible
     {
+        bool IsVisible { get; set; }
     }
 }
