@@ -133,8 +133,11 @@ namespace TELTANEX.VALRIBEX.Controls
                 case eSvChangeType.EpMax:
                 case eSvChangeType.SetVarMin:
                 case eSvChangeType.SetVarMax:
+                    StateVariableMinMaxChanged(type);
+                    break;
                 case eSvChangeType.Unit:
                     StateVariableMinMaxChanged(type);
+                    ValueUnitChanged();
                     break;
                 case eSvChangeType.SV_CHANGE_ATT:
                     StateVariableAccessChanged();
@@ -159,6 +162,13 @@ namespace TELTANEX.VALRIBEX.Controls
         }
 
         public virtual void StateVariableAccessChanged()
+        {
+        }
+
+        /// <summary>
+        /// Called when the variable's units change, so a widget can redo its unit texts.
+        /// </summary>
+        protected virtual void ValueUnitChanged()
         {
         }
 
