@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 
 namespace Utilities
 {
@@ -32,7 +31,8 @@ namespace Utilities
         {
             if (path == null)
                 return null;
-            string name = Path.GetFileName(path.TrimEnd('\\', '/'));
+            string trimmed = path.TrimEnd('\\', '/');
+            string name = trimmed.Substring(trimmed.LastIndexOfAny(new[] { '\\', '/' }) + 1);
             Version v;
             return Version.TryParse(name, out v) ? v : null;
         }

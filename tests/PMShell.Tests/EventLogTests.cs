@@ -40,6 +40,15 @@ namespace PMShell.Tests
         }
 
         [Test]
+        public void EntriesThatClearOldDropsGoToTheArchive()
+        {
+            int archivedBefore = TeltaNexLog.ArchivedEntries.Count;
+            TeltaNexLog.Preferences = Mock.Of<ILogPrefs>(p => p.GrowthType == eLogGrowthType.ClearOld && p.MaxSize == 2UL);
+            LogNumbered(4);
+            Assert.That(TeltaNexLog.ArchivedEntries.GetRange(archivedBefore, 2).ConvertAll(e => e.EventID), Is.EqualTo(new[] { 1, 2 }));
+        }
+
+        [Test]
         public void ContinuousGrowthKeepsEveryEntry()
         {
             TeltaNexLog.Preferences = Mock.Of<ILogPrefs>(p => p.GrowthType == eLogGrowthType.Continuous && p.MaxSize == 2UL);

@@ -5,6 +5,7 @@ using System.Globalization;
 using NUnit.Framework;
 using Utilities;
 using Utilities.Tools;
+using CheckBoxStyle = TELTANEX.VALRIBEX.Controls.CheckBoxStyle;
 
 namespace PMShell.Tests
 {
@@ -119,6 +120,76 @@ namespace PMShell.Tests
             Assert.That(text, Is.EqualTo("1,5; -2"));
             Assert.That(converter.ConvertFrom(null, german, text), Is.EqualTo(new PointF(1.5f, -2f)));
             Assert.Throws<ArgumentException>(() => converter.ConvertFrom(null, CultureInfo.InvariantCulture, "1, 2, 3"));
+        }
+    
+
+        [Test]
+        public void StoredValuesReadBackAndUnreadableOnesGiveTheDefault()
+        {
+            Assert.Multiple(() =>
+            {
+                Assert.That(Safe.ToColor(Safe.FromColor(Color.Red)).ToArgb(), Is.EqualTo(Color.Red.ToArgb()));
+                Assert.That(Safe.ToColor(Safe.FromColor(Color.FromArgb(128, 10, 20, 30))).ToArgb(), Is.EqualTo(Color.FromArgb(128, 10, 20, 30).ToArgb()));
+                Assert.That(Safe.ToSize(Safe.FromSize(new Size(12, 7)), Size.Empty), Is.EqualTo(new Size(12, 7)));
+                Assert.That(Safe.ToPoint(Safe.FromPoint(new Point(-3, 4)), Point.Empty), Is.EqualTo(new Point(-3, 4)));
+                Assert.That(Safe.ToEnum(typeof(CheckBoxStyle), "flat", CheckBoxStyle.NORMAL), Is.EqualTo(CheckBoxStyle.FLAT));
+
+                Assert.That(Safe.ToInt("1.5", 7), Is.EqualTo(7));
+                Assert.That(Safe.ToInt(null, -1), Is.EqualTo(-1));
+                Assert.That(Safe.ToBool(null), Is.False);
+                Assert.That(Safe.ToColor("", Color.Blue).ToArgb(), Is.EqualTo(Color.Blue.ToArgb()));
+                Assert.That(Safe.ToSize("12", new Size(1, 1)), Is.EqualTo(new Size(1, 1)));
+                Assert.That(Safe.ToEnum(typeof(CheckBoxStyle), "NoSuchStyle", CheckBoxStyle.FLAT), Is.EqualTo(CheckBoxStyle.FLAT));
+                Assert.That(Safe.ToGuid("not a guid", Guid.Empty), Is.EqualTo(Guid.Empty));
+            });
+        }
+
+        [Test]
+        public void EnumsConvertToAndFromTheirDescriptionOrElseTheirName()
+        {
+            var latency = new EnumDescConverter(typeof(Foundation.Latency));
+            var style = new EnumDescConverter(typeof(CheckBoxStyle));
+
+            Assert.That(latency.ConvertToString(Foundation.Latency.TwoAndTwoThirds), Is.EqualTo("2 2/3 ms"));
+            Assert.That(latency.ConvertFromString("1 1/3 ms"), Is.EqualTo(Foundation.Latency.OneAndOneThird));
+            Assert.That(style.ConvertToString(CheckBoxStyle.FLAT), Is.EqualTo("FLAT"));
+            Assert.That(style.ConvertFromString("FLAT"), Is.EqualTo(CheckBoxStyle.FLAT));
+        }
+
+        [Test]
+        public void NamesOrderByTheirNumbersAndWithoutRegardToCase()
+        {
+            var names = new List<string> { "Input 10", "input 2", "Input 1b", "Input", "Input 02a", null };
+            names.Sort(new AlphaNumericStringComparer());
+            Assert.That(names, Is.EqualTo(new[] { null, "Input", "Input 1b", "input 2", "Input 02a", "Input 10" }));
+        }
+
+        [Test]
+        public void VersionFoldersOrderFromOldestToNewestAfterOtherFolders()
+        {
+            var dirs = new List<string> { @"C:\Data\10.0.1", @"C:\Data\9.2", @"C:\Data\Shared", @"C:\Data\9.10\" };
+            dirs.Sort(new VersionComparer());
+            Assert.That(dirs, Is.EqualTo(new[] { @"C:\Data\Shared", @"C:\Data\9.2", @"C:\Data\9.10\", @"C:\Data\10.0.1" }));
+        }
+
+        [Test]
+        public void SerializationCultureIsUsedUntilItIsPoppedAgain()
+        {
+            var before = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
+            try
+            {
+                TeltaNexCulture.PushSerializationVenueCulture();
+                Assert.That(1.5.ToString(), Is.EqualTo("1.5"));
+                TeltaNexCulture.PopVenueCulture();
+                Assert.That(1.5.ToString(), Is.EqualTo("1,5"));
+                TeltaNexCulture.PopVenueCulture();
+                Assert.That(System.Threading.Thread.CurrentThread.CurrentCulture.Name, Is.EqualTo("de-DE"));
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = before;
+            }
         }
     }
 }
