@@ -191,5 +191,14 @@ namespace PMShell.Tests
                 System.Threading.Thread.CurrentThread.CurrentCulture = before;
             }
         }
+    
+
+        [Test]
+        public void InsertionSortKeepsEqualItemsInTheirOrder()
+        {
+            var items = new List<string> { "b1", "a1", "b2", "a2", "c1", "a3" };
+            TeltaNexCommon.InsertionSort(items, (x, y) => x[0].CompareTo(y[0]));
+            Assert.That(items, Is.EqualTo(new[] { "a1", "a2", "a3", "b1", "b2", "c1" }));
+        }
     }
 }
