@@ -1093,9 +1093,9 @@ namespace Foundation
         Separator,
         PropertyButton,
         PropertyButtonReplacement,
-        CheckBox = Checkbox,
         OverflowMenu,
         TexButtonSeparator,
+        CheckBox = Checkbox,
     }
     public enum TriggerSVPathDepth
     {
