@@ -67,9 +67,9 @@ namespace TELTANEX.VALRIBEX.Storage
         /// The node manager is virtual device 0.
         /// </summary>
         [Browsable(false)]
-        public VirtualDevice NodeManager
+        public NodeManager NodeManager
         {
-            get { return _virtualDevices[0]; }
+            get { return _virtualDevices[0] as NodeManager; }
         }
 
         public IQNetAddress IQAddress
@@ -84,7 +84,7 @@ namespace TELTANEX.VALRIBEX.Storage
 
         public virtual VirtualDevice VirtualDeviceFactory(byte vdIndex = 0)
         {
-            return new VirtualDevice(0, vdIndex, this);
+            return vdIndex == 0 ? new NodeManager(0, this) : new VirtualDevice(0, vdIndex, this);
         }
 
         public virtual StateVariable StateVariableFactory(ushort classID, ushort index, Object o, IVenueElementKey key = null)
