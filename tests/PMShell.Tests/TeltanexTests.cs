@@ -270,5 +270,19 @@ namespace PMShell.Tests
          Assert.That(a, Is.Not.EqualTo(paired));
          Assert.That(new System.Collections.Generic.List<BandpassCopy> { a }.Contains(b), Is.True);
       }
-   }
+   
+      [Test]
+      public void ChannelTable_FindsAChannelByNumberAndDirection()
+      {
+         var table = new ChannelTable();
+         table.Add(new Channel(1, eChannelType.Input));
+         table.Add(new Channel(1, eChannelType.Output));
+         table.Add(new Channel(2, eChannelType.Output, "Sub"));
+
+         Assert.That(table[1, eChannelType.Output], Is.SameAs(table.Collection[1]));
+         Assert.That(table[2, eChannelType.Output].Name, Is.EqualTo("Sub"));
+         Assert.That(table[2, eChannelType.Input], Is.Null);
+         Assert.That(new ChannelData(null, table[2, eChannelType.Output]).ChannelNumber, Is.EqualTo(2));
+      }
+}
 }
