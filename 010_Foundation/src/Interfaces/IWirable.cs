@@ -43,6 +43,6 @@ namespace Foundation.Interfaces
         /// Gets called when this <see cref="IWirableObject"/> needs to update its GridInfo because it went in or out of
         /// fit to grid.
         /// </summary>
-        event FitTogridChangedEventHandler FitToGridChanged;
+        event FitToGridChangedDelegate FitToGridChanged;
     }
 }
