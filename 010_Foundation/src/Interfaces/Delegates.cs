@@ -172,6 +172,14 @@ namespace Foundation.Interfaces
         );
 
     public delegate void WayPointEvent(object sender, WayPointEventArgs e);
+    /// <summary>
+    /// The wirable events below carry what changed: the docks a new connection joins, the new back
+    /// colour, the dock whose state changed, and the object selected in the venue explorer.
+    /// </summary>
+    public delegate void ConnectionEvent(IWireDock output, IWireDock input);
+    public delegate void ColorChangedDelegate(System.Windows.Media.Color newColor);
+    public delegate void DockChangedEvent(IWireDock dock, bool state);
+    public delegate void ExplorerSelectionEvent(object sender);
     public delegate void WirableObjectsAddedHandler(object sender, ListChangedEventArgs<IWirableModel> e);
     public delegate void WirableObjectsRemovedHandler(object sender, ListChangedEventArgs<IWirableModel> e);
     public delegate void WireCompletionChangedEvent(WireConnectionChangedEventArgs eventArgs);
