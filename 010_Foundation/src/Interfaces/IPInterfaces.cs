@@ -1,5 +1,6 @@
 namespace Foundation.Interfaces
 {
+    using Foundation.Interfaces.Events.Messages.Base;
     using PMComponents;
     using System;
     using System.Collections;
@@ -10,6 +11,7 @@ namespace Foundation.Interfaces
     using System.Runtime.Serialization;
     using System.Windows;
     using System.Xml.Linq;
+    using Utilities;
 
     /// <summary>
     /// Changes the stacking order of items on the surface.
