@@ -1,6 +1,6 @@
 namespace Foundation.Interfaces
 {
-    using PMComponents;
+    using global::PMComponents;
     public interface IMyParentHandlesSelection
     {
         /// <summary>

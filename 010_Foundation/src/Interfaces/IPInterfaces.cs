@@ -1,7 +1,7 @@
 namespace Foundation.Interfaces
 {
     using Foundation.Interfaces.Events.Messages.Base;
-    using PMComponents;
+    using global::PMComponents;
     using System;
     using System.Collections;
     using System.Collections.Generic;
