@@ -65,7 +65,7 @@ namespace Foundation.Interfaces
         YesOrNo OptimizedChangeBlock { get; set; }
         YesOrNo SubscribeControlPorts { get; set; }
         YesOrNo RecallControlPorts { get; set; }
-        Utilities.IFTPClientFactory FTPClientFactory { get; set; }
+        IFTPClientFactory FTPClientFactory { get; set; }
         void DockStateChange(IWireDock dock, bool state);
         Utilities.ErrorStatus GetErrorCondition();
         Utilities.ErrorStatus ValidateName(string name);
