@@ -1,6 +1,7 @@
 namespace Foundation.Interfaces
 {
-    using PMComponents;
+    using Foundation.Interfaces.Events.Messages.Base;
+    using global::PMComponents;
     using System;
     using System.Collections;
     using System.Collections.Generic;
@@ -10,6 +11,7 @@ namespace Foundation.Interfaces
     using System.Runtime.Serialization;
     using System.Windows;
     using System.Xml.Linq;
+    using Utilities;
 
     /// <summary>
     /// Changes the stacking order of items on the surface.
