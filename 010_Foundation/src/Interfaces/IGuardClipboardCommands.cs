@@ -1,5 +1,3 @@
-using Event = Foundation.Events.GuardClipboardCommands;
-
 namespace Foundation.Interfaces
 {
     /// <summary>

@@ -9,7 +9,7 @@ namespace Foundation.Interfaces
     /// <summary>
     /// Gallery of master control panels for the selected devices.
     /// </summary>
-    public interface IMasterPanelGalleryViewModel : IHaveDefaultState, IDependency, Utilities.IStringValidation,
+    public interface IMasterPanelGalleryViewModel : IHaveDefaultState, IDependency, IStringValidation,
                                                     Caliburn.Micro.IHandle<ISessionChangedMessage>,
                                                     IGalleryEvent
     {

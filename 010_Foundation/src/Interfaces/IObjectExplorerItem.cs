@@ -1,3 +1,5 @@
+using Utilities;
+
 
 namespace Foundation.Interfaces
 {

@@ -1,3 +1,5 @@
+using NetworkSynchronization;
+
 namespace Foundation.Interfaces
 {
 	/// <summary>

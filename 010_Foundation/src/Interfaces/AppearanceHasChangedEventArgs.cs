@@ -1,0 +1,11 @@
+using System;
+
+namespace Foundation.Interfaces
+{
+    /// <summary>
+    /// Tells that the appearance of a drawing has changed.
+    /// </summary>
+    public class AppearanceHasChangedEventArgs : EventArgs
+    {
+    }
+}
