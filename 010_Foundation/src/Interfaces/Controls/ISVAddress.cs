@@ -1,0 +1,9 @@
+namespace Foundation.Interfaces.Controls
+{
+    /// <summary>
+    /// The address of a state variable on a device.
+    /// </summary>
+    public interface ISVAddress
+    {
+    }
+}

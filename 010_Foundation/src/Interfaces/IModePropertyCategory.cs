@@ -1,0 +1,9 @@
+namespace Foundation.Interfaces
+{
+    /// <summary>
+    /// A view model whose properties are grouped under the mode category.
+    /// </summary>
+    public interface IModePropertyCategory
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Foundation.Interfaces
+{
+    /// <summary>
+    /// An object that transmits audio to receivers.
+    /// </summary>
+    public interface ITransmitterObject
+    {
+    }
+}

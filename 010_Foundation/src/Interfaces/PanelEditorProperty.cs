@@ -1,0 +1,9 @@
+namespace Foundation.Interfaces
+{
+    /// <summary>
+    /// The panel assigned to an object, as shown in the property editor.
+    /// </summary>
+    public class PanelEditorProperty
+    {
+    }
+}
