@@ -1,6 +1,5 @@
 using System.Windows.Media;
 using Caliburn.Micro;
-using NodeCollection;
 
 namespace Foundation.Interfaces
 {

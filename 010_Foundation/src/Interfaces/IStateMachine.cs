@@ -2,7 +2,6 @@ using System;
 using System.Collections.ObjectModel;
 using Caliburn.Micro;
 using Foundation.Interfaces.Events.Messages;
-using IHandleModeChangedGenerator = Foundation.Events.Messages.Generator.IHandleModeChangedGenerator;
 
 namespace Foundation.Interfaces
 {
