@@ -234,4 +234,14 @@ namespace TELTANEX.VALRIBEX.Controls
         REGULAR_ADDRESS,
         CHANNEL_ACTIVE_ADDRESS
     }
+
+    /// <summary>Property grid order of a state indication's image, label and colour settings.</summary>
+    public enum ComplexPropertyOrder
+    {
+        Image,
+        LabelText,
+        LabelColor,
+        BackingColor,
+        ImageLocation
+    }
 }

@@ -4,7 +4,7 @@ namespace TELTANEX.VALRIBEX.Controls
     using System.Windows.Forms;
     using EventLog;
     using Storage;
-    using Utilities;
+    using global::Utilities;
 
     /// <summary>
     /// Lets editors and converters reach a control's On and Off indication items without knowing

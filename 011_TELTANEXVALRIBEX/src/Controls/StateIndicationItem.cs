@@ -4,7 +4,7 @@ namespace TELTANEX.VALRIBEX.Controls
     using System.Drawing;
     using System.ComponentModel;
     using System.Drawing.Design;
-    using Utilities;
+    using global::Utilities;
 
     /// <summary>
     /// Wraps one ImageInfoItem and exposes its label, colours, image and location as designer

@@ -5,7 +5,7 @@ namespace TELTANEX.VALRIBEX.Controls
     using System.Xml.Linq;
     using Foundation.Interfaces;
     using TELTANEX.VALRIBEX.Storage;
-    using Utilities;
+    using global::Utilities;
 
     /// <summary>
     /// Names one state variable of a device object (object address and SV id) for a control, and

@@ -252,7 +252,7 @@ namespace TELTANEX.VALRIBEX.Controls
 		[Description("The buttons text.")]
 		[Browsable(true)]
 		[DisplayName("Multi-line")]
-		[Utilities.PropertyOrder(600)]
+		[PropertyOrder(600)]
 		public bool IsMultiLine
 		{
 			get
@@ -281,7 +281,7 @@ namespace TELTANEX.VALRIBEX.Controls
 			}
 		}
 		[DefaultValue("Button")]
-		[Utilities.PropertyOrder(700)]
+		[PropertyOrder(700)]
 		[DisplayName("Bump up")]
 		[Description("The buttons text.")]
 		[Browsable(true)]
@@ -311,7 +311,7 @@ namespace TELTANEX.VALRIBEX.Controls
 				}
 			}
 		}
-		[Utilities.PropertyOrder(800)]
+		[PropertyOrder(800)]
 		[DisplayName("Bump Down")]
 		[Description("The buttons text.")]
 		[Browsable(true)]
@@ -344,7 +344,7 @@ namespace TELTANEX.VALRIBEX.Controls
 		[Description("The buttons text.")]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
 		[DefaultValue("Button")]
-		[Utilities.PropertyOrder(800)]
+		[PropertyOrder(800)]
 		[DisplayName("Bump %")]
 
 		public string Bumppercent
@@ -378,7 +378,7 @@ namespace TELTANEX.VALRIBEX.Controls
 		[Editor(typeof(System.Drawing.Design.FontEditor), typeof(UITypeEditor))]
 		[Category("				Button")]
 		[DisplayName("Primary Font")]
-		[Utilities.PropertyOrder(400)]
+		[PropertyOrder(400)]
 		public override Font LabelFont
 		{
 			get
@@ -395,7 +395,7 @@ namespace TELTANEX.VALRIBEX.Controls
 		[Editor(typeof(System.Drawing.Design.FontEditor), typeof(UITypeEditor))]
 		[Category("				Button")]
 		[DisplayName("Secondary Font")]
-		[Utilities.PropertyOrder(401)]
+		[PropertyOrder(401)]
 		[Description("The font of the secondary text.")]
 		[DefaultValue(typeof(Font), "Microsoft Sans Serif")]
 		[TypeConverter(typeof(TeltaNexFontContverter))]
@@ -417,7 +417,7 @@ namespace TELTANEX.VALRIBEX.Controls
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
 		[Description("Sets the Button Label, Label Color, Background Color, and Background Image for the On State.")]
 		[Editor("TELTANEX.VALRIBEX.Controls.StateIndicationEditor", typeof(UITypeEditor))]
-		[Utilities.PropertyOrder(402)]
+		[PropertyOrder(402)]
 		[TeltaNexCopyPasteProperty(true)]
 		[IosFriendly]
 		[TypeConverter(typeof(IHProStateIndicationConverter))]
@@ -447,7 +447,7 @@ namespace TELTANEX.VALRIBEX.Controls
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
 		[Description("Sets the Button Label, Label Color, Background Color, and Background Image for the On State.")]
 		[Editor("TELTANEX.VALRIBEX.Controls.StateIndicationEditor", typeof(UITypeEditor))]
-		[Utilities.PropertyOrder(403)]
+		[PropertyOrder(403)]
 		[TeltaNexCopyPasteProperty(true)]
 		[IosFriendly]
 		[TypeConverter(typeof(IHProStateIndicationConverter))]
@@ -470,7 +470,7 @@ namespace TELTANEX.VALRIBEX.Controls
 		[Editor("TELTANEX.VALRIBEX.Controls.StateIndicationEditor", typeof(UITypeEditor))]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
 		[Description("Sets the Button Label, Label Color, Background Color, and Background Image for the Off State.")]
-		[Utilities.PropertyOrder(404)]
+		[PropertyOrder(404)]
 		[TeltaNexCopyPasteProperty(true)]
 		[IosFriendly]
 		[TypeConverter(typeof(IHProStateIndicationConverter))]
@@ -497,7 +497,7 @@ namespace TELTANEX.VALRIBEX.Controls
 		[Editor("TELTANEX.VALRIBEX.Controls.StateIndicationEditor", typeof(UITypeEditor))]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
 		[Description("Sets the Button Label, Label Color, Background Color, and Background Image for the Off State.")]
-		[Utilities.PropertyOrder(405)]
+		[PropertyOrder(405)]
 		[TeltaNexCopyPasteProperty(true)]
 		[IosFriendly]
 		[TypeConverter(typeof(IHProStateIndicationConverter))]

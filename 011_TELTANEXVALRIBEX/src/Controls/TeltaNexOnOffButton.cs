@@ -13,7 +13,7 @@ namespace TELTANEX.VALRIBEX.Controls
     using System.Xml;
     using System.Timers;
     using EventLog;
-    using Utilities;
+    using global::Utilities;
     using Storage;
     using Foundation;
     using Foundation.Attributes;

@@ -12,10 +12,10 @@ namespace TELTANEX.VALRIBEX.Controls
 	using System.ComponentModel.Design.Serialization;
 	using Foundation.Interfaces;
 	using TELTANEX.VALRIBEX.Controls;
-	using Utilities;
+	using global::Utilities;
 	using TELTANEX.VALRIBEX.Storage;
 
-	[TypeConverter(typeof(Utilities.PropertiesTypeConverter))]
+	[TypeConverter(typeof(global::Utilities.PropertiesTypeConverter))]
 	[Designer(typeof(TeltaNexContainerDesigner))]
 	[ToolboxName("Panel")]
 	[ToolboxOrder(1)]

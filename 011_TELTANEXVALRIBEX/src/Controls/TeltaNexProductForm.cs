@@ -6,7 +6,7 @@ namespace TELTANEX.VALRIBEX.Controls
 
   using Foundation;
   using Foundation.Interfaces;
-  using Utilities;
+  using global::Utilities;
 
   public class TeltaNexProductForm : TeltaNexFormBase, ILegacyProductForm
   {

@@ -12,7 +12,7 @@ namespace TELTANEX.VALRIBEX.Controls
     using System.Linq;
     using System.Xml;
     using System.Xml.Linq;
-    using Utilities;
+    using global::Utilities;
     using Storage;
     using Foundation;
     using Foundation.Interfaces;

@@ -7,7 +7,7 @@ namespace TELTANEX.VALRIBEX.Controls
     using Foundation;
     using Foundation.Interfaces;
     using TELTANEX.VALRIBEX.Storage;
-    using Utilities;
+    using global::Utilities;
 
     /// <summary>
     /// Base of the widgets bound to device state variables: holds the control's state variable

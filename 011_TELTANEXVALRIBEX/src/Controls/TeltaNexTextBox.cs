@@ -109,7 +109,7 @@ namespace TELTANEX.VALRIBEX.Controls
 		[SituationalReadonly("IsTextEditable")]
 		[DisplayName("Text")]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
-		[Utilities.PropertyOrder(600)]
+		[PropertyOrder(600)]
 		[Browsable(true)]
 		[DefaultValue(DefaultText)]
 		[IosFriendlyAttribute]
@@ -143,7 +143,7 @@ namespace TELTANEX.VALRIBEX.Controls
 		[DefaultValue(32767)]
 		[Browsable(true)]
 		[Category("Text Attributes")]
-		[Utilities.PropertyOrder(605)]
+		[PropertyOrder(605)]
 		[DisplayName("Maximum Length")]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
 		[Description("The maximum number of characters for this textbox.")]
@@ -171,7 +171,7 @@ namespace TELTANEX.VALRIBEX.Controls
 
 		[DefaultValue(typeof (HorizontalAlignment), "Center")]
 		[Category("Text Attributes")]
-		[Utilities.PropertyOrder(610)]
+		[PropertyOrder(610)]
 		[DisplayName("Text Alignment")]
 		[Description("The alignment for the text.")]
 		public HorizontalAlignment TextAlign
@@ -187,7 +187,7 @@ namespace TELTANEX.VALRIBEX.Controls
 		[DefaultValue(typeof (Font), "Microsoft Sans Serif")]
 		[IosFriendlyAttribute]
 		[Category("Text Attributes")]
-		[Utilities.PropertyOrder(620)]
+		[PropertyOrder(620)]
 		[DisplayName("Text Font")]
 		[Description("The text font.")]
 		[TypeConverter(typeof (TeltaNexFontContverter))]
@@ -204,7 +204,7 @@ namespace TELTANEX.VALRIBEX.Controls
 		}
 
 		[Category("Text Attributes")]
-		[Utilities.PropertyOrder(630)]
+		[PropertyOrder(630)]
 		[DisplayName("Text Color")]
 		[IosFriendlyAttribute]
 		[Description("The color of the text.")]
@@ -231,7 +231,7 @@ namespace TELTANEX.VALRIBEX.Controls
 		[Browsable(true)]
 		[Description("The format to use when displaying the value.  This is an advanced feature and must follow English conventions.")]
 		[Category("Text Attributes")]
-		[Utilities.PropertyOrder(640)]
+		[PropertyOrder(640)]
 		public override string Format
 		{
 			get { return base.Format; }
@@ -248,7 +248,7 @@ namespace TELTANEX.VALRIBEX.Controls
 		[DisplayName("Text Border Style")]
 		[Description("The border style to be used.")]
 		[DefaultValue(typeof (Border3DStyle), "Sunken")]
-		[Utilities.PropertyOrder(650)]
+		[PropertyOrder(650)]
 		[Category("Text Attributes")]
 		public Border3DStyle Border3DStyle
 		{
@@ -265,7 +265,7 @@ namespace TELTANEX.VALRIBEX.Controls
 		[Description("Scroll the text across the box like a banner if the text is " +
 		             "longer than the length of the box")]
 		[DefaultValue(false)]
-		[Utilities.PropertyOrder(660)]
+		[PropertyOrder(660)]
 		[DisplayName("Banner Scroll")]
 		public bool BannerScrollEnable
 		{
@@ -278,7 +278,7 @@ namespace TELTANEX.VALRIBEX.Controls
 		}
 
 		[Category("\tText Attributes")]
-		[Utilities.PropertyOrder(670)]
+		[PropertyOrder(670)]
 		[DefaultValue(typeof (ScrollSpeed), "Medium")]
 		[DisplayName("Banner Scroll Speed")]
 		[Description("The speed at which the text should scroll by")]
@@ -317,7 +317,7 @@ namespace TELTANEX.VALRIBEX.Controls
 		[Description("Background color of the control")]
 		[DefaultValue(typeof (Color), "White")]
 		[Category("\t\t\t\t\tAppearance")]
-		[Utilities.PropertyOrder(120)]
+		[PropertyOrder(120)]
 		[DisplayName("Background Color")]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
 		public override Color BackColor
@@ -347,7 +347,7 @@ namespace TELTANEX.VALRIBEX.Controls
 		[DefaultValue(typeof (Color), "White")]
 		[IosFriendlyAttribute]
 		[Category("\t\t\t\t\tAppearance")]
-		[Utilities.PropertyOrder(120)]
+		[PropertyOrder(120)]
 		[DisplayName("Border Color")]
 		[DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
 		[Description("Border color of the control")]

@@ -566,7 +566,7 @@ namespace TELTANEX.VALRIBEX.Graphs
 			set { _tickColor = value; InvalidateEx(); }
 		}
 
-        [Category("\t\t\t\t\tAppearance"), DesignerSerializationVisibility(DesignerSerializationVisibility.Visible), Utilities.PropertyOrderAttribute(0310), DisplayName("Value Format"), Description("The format of the value displayed next to major tick marks. This is an advanced feature and must follow English conventions."), DefaultValue("0.##"), Browsable(true)]
+        [Category("\t\t\t\t\tAppearance"), DesignerSerializationVisibility(DesignerSerializationVisibility.Visible), PropertyOrder(0310), DisplayName("Value Format"), Description("The format of the value displayed next to major tick marks. This is an advanced feature and must follow English conventions."), DefaultValue("0.##"), Browsable(true)]
 		public override string Format
 		{
 			get

@@ -20,14 +20,14 @@ namespace TELTANEX.VALRIBEX.Graphs
     using Foundation;
     using Foundation.Interfaces;
     using Caliburn.Micro;
-    using Utilities;
+    using global::Utilities;
 
     [ToolboxOrder(11)]
     [Designer(typeof(TeltaNexEQGraphDesigner))]
     [ToolboxName("Graph - Frequency/Gain")]
     [TeltaNexGraph]
     [ToolboxBitmap(typeof(resfinder), "TELTANEX.VALRIBEX.Controls.Images.EQGraph.bmp")]
-    [TypeConverter(typeof(Utilities.PropertiesTypeConverter))]
+    [TypeConverter(typeof(global::Utilities.PropertiesTypeConverter))]
     [Description("Frequency/Gain Graph")]
     public class TeltaNexEQGraph : TeltaNexComplexSVControl, IHProContainer, ILiveControl, IDrawFastControl, IGraph
     {

@@ -1,0 +1,175 @@
+namespace TELTANEX.VALRIBEX.Controls
+{
+    using System;
+    using System.Windows.Forms;
+    using Foundation;
+    using Foundation.Interfaces;
+    using global::Utilities;
+
+    /// <summary>
+    /// Base of the panel windows (device, venue and custom panels) that the shell docks or floats:
+    /// the pane contract with the panel's id and type, live state handed to the widgets,
+    /// recycling of a floating panel for the next one, and the hosting notice that graphs wait
+    /// for at design time.
+    /// </summary>
+    public class TeltaNexFormBase : Form, IHProFormBase
+    {
+        public delegate void HostFormDelegate(TeltaNexFormBase form);
+
+        /// <summary>
+        /// Raised once the form is hosted (a designer form after its controls were created).
+        /// </summary>
+        public event HostFormDelegate FormHosted;
+
+        private bool _liveControl;
+
+        public TeltaNexFormBase()
+        {
+            FormType = FormTypes.StdForm;
+        }
+
+        public FormId FormId { get; set; }
+
+        public FormTypes FormType { get; set; }
+
+        public bool IsFloating { get; set; }
+
+        /// <summary>
+        /// True while this floating panel may be reused for the next panel opened (CanRecycle).
+        /// </summary>
+        public bool IsRecyclePoint { get; set; }
+
+        public bool IsRecycable
+        {
+            get { return IsRecyclePoint; }
+        }
+
+        public object Content
+        {
+            get { return this; }
+        }
+
+        public Form Form
+        {
+            get { return this; }
+        }
+
+        public object Header
+        {
+            get { return Text; }
+        }
+
+        public IConvertToCustomHandler ConvertToCustomHandler { get; set; }
+
+        public virtual bool CanConvertToCustom
+        {
+            get { return true; }
+        }
+
+        protected virtual bool IsDockable
+        {
+            get { return true; }
+        }
+
+        /// <summary>
+        /// Handed on to every live-capable widget of the form.
+        /// </summary>
+        public bool LiveControl
+        {
+            get { return _liveControl; }
+            set
+            {
+                _liveControl = value;
+                foreach (Control ctrl in Controls)
+                {
+                    ILiveControl lc = ctrl as ILiveControl;
+                    if (lc != null)
+                    {
+                        lc.LiveControl = value;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Whether this form may be reused to show newForm instead of opening another window.
+        /// </summary>
+        public virtual bool CanRecycle(TeltaNexFormBase newForm)
+        {
+            return false;
+        }
+
+        protected virtual void SetRecyclePoint()
+        {
+        }
+
+        public void SetIsFloating(bool isFloating)
+        {
+            IsFloating = isFloating;
+        }
+
+        public virtual void UpdateConvertToCustomMenuItems()
+        {
+        }
+
+        public void ActivateIFormPane()
+        {
+            Activate();
+        }
+
+        public void FloatFormPane()
+        {
+            SetIsFloating(true);
+        }
+
+        public void DockFormPane()
+        {
+            SetIsFloating(false);
+        }
+
+        public void FormHostedCallback()
+        {
+            HostFormDelegate handler = FormHosted;
+            if (handler != null)
+            {
+                handler(this);
+            }
+        }
+
+        /// <summary>
+        /// Looks for a control with the given name at any depth; null if there is none.
+        /// </summary>
+        public Control FindChildControl(string name)
+        {
+            Control[] found = Controls.Find(name, true);
+            return found.Length > 0 ? found[0] : null;
+        }
+
+        public virtual void ShowHelp()
+        {
+        }
+
+        protected virtual void OnClickSimple(object sender, EventArgs e)
+        {
+            FormType = FormTypes.SIMPLE;
+        }
+
+        protected virtual void OnClickNormal(object sender, EventArgs e)
+        {
+            FormType = FormTypes.NORMAL;
+        }
+
+        protected override void OnLoad(EventArgs e)
+        {
+            SetRecyclePoint();
+            base.OnLoad(e);
+        }
+
+        protected override void OnHelpRequested(HelpEventArgs hevent)
+        {
+            ShowHelp();
+            hevent.Handled = true;
+            base.OnHelpRequested(hevent);
+        }
+    }
+}
