@@ -1,6 +1,9 @@
+using Foundation.Interfaces;
+
 namespace Foundation
 {
-    public interface IHiQnetObject
+    public interface IHiQnetObject : IHaveKey<IVenueElementKey>
     {
+        uint Address { get; }
     }
 }

@@ -220,12 +220,12 @@ namespace Foundation
             return po != null && po.PoType != null && po.PoType.ID == (uint)type;
         }
 
-        public static uint GetStartingAddressExt(this ProcessingObjectType type)
+        public static uint GetStartingAddressExt(this IProcessingObjectType type)
         {
             return GetStartingAddress(type.ID);
         }
 
-        public static uint GetMaximumAddressExt(this ProcessingObjectType type)
+        public static uint GetMaximumAddressExt(this IProcessingObjectType type)
         {
             return GetMaximumAddress(type.ID);
         }

@@ -77,7 +77,7 @@ namespace Foundation
         /// Union of all item bounds. An empty or null sequence gives an empty Rect. Example: bounds
         /// (0,0,10,10) and (5,5,10,10) give (0,0,15,15).
         /// </summary>
-        public static Rect GetBoundingBox(this IEnumerable<ISelectable> items)
+        public static Rect GetBoundingBox(this IEnumerable<IVenueObject> items)
         {
             if (items == null || items.Count() == 0)
             {

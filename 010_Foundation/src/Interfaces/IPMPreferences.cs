@@ -1,6 +1,6 @@
 namespace Foundation.Interfaces
 {
-    public interface IPMPreferences
+    public interface IPMPreferences : IPreferences
     {
     }
 }

@@ -32,7 +32,7 @@ namespace Foundation.Interfaces
         bool PoPropertiesConsistent(bool showWarnings);
         bool SampleRate48KOnly { get; }
         List<IQSurfaceDynamicMeterModel> PinnedDynamicMetersModelList { get; set; }
-        List<ICobraCAD.GenericControlPort.IGenericControlPortConfiguration> ControlPortConfigurations { get; }
+        List<IGenericControlPortConfiguration> ControlPortConfigurations { get; }
         IIOCardConfiguration IOCards { get;  }
         /// <summary>
         /// Replacing the card set returns a list of processing objects, so callers must handle what
@@ -70,7 +70,7 @@ namespace Foundation.Interfaces
         Utilities.ErrorStatus GetErrorCondition();
         Utilities.ErrorStatus ValidateName(string name);
 
-        ControlsDesigner.Utilities.FormId LondonNodeFormId { get; set; }
+        Utilities.FormId LondonNodeFormId { get; set; }
 
         IDesignerPanel DevicePanel { get; set; }
 

@@ -37,6 +37,8 @@ namespace TELTANEX.VALRIBEX.Storage
 
         public Object Parent { get; set; }
 
+        ISVObject IDeviceStateVariable.Parent { get { return Parent as ISVObject; } }
+
         public IVenueElementKey Key { get; protected set; }
 
         public HiQnetThingType HiQnetThingType
