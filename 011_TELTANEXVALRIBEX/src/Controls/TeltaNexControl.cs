@@ -16,7 +16,7 @@ namespace TELTANEX.VALRIBEX.Controls
     /// ControlProperties element of name/value pairs from WriteProperties, and ComplexProperties
     /// blocks tagged by the class that wrote them).
     /// </summary>
-    public class TeltaNexControl : GraphControl, IXMLSerializableControl, IControlInfo, IHiddenProperties, IImageInfoItem, IDrawControl
+    public class TeltaNexControl : GraphControl, IXMLSerializableControl, IControlInfo, IHiddenProperties, IImageInfoItem, IDrawControl, IAlignable<Point>
     {
         // Property-grid category prefixes; more tabs sort a group higher.
         protected const string generalCat = "\t\t\t";
@@ -285,6 +285,47 @@ namespace TELTANEX.VALRIBEX.Controls
             {
                 return fallback;
             }
+        }
+
+        #endregion
+
+        #region Layout
+
+        /// <summary>
+        /// Orders this control against another for the designer's align and spacing commands;
+        /// with anchor points the designer's primary selection comes first.
+        /// </summary>
+        public int Compare(IAlignable<Point> other, LayoutAxis axis, LayoutOrder order, bool useAnchorPoints)
+        {
+            ISelectionService sel = useAnchorPoints ? GetService(typeof(ISelectionService)) as ISelectionService : null;
+            if (sel != null)
+            {
+                return SelectionCompare(sel.PrimarySelection, this, other, axis, order);
+            }
+            return PointCompare(Location, other.Location, axis, order);
+        }
+
+        /// <summary>
+        /// The primary selection comes before any other element; the rest are ordered by place.
+        /// </summary>
+        public static int SelectionCompare(object primarySelection, IAlignable<Point> element, IAlignable<Point> other, LayoutAxis axis, LayoutOrder order)
+        {
+            if (element == other)
+                return 0;
+            if (primarySelection != null && primarySelection == element)
+                return -1;
+            if (primarySelection != null && primarySelection == other)
+                return 1;
+            return PointCompare(element.Location, other.Location, axis, order);
+        }
+
+        /// <summary>
+        /// Horizontally by X and then Y, vertically by Y; from the end the order is reversed.
+        /// </summary>
+        public static int PointCompare(Point a, Point b, LayoutAxis axis, LayoutOrder order)
+        {
+            int result = axis == LayoutAxis.Horizontal && a.X != b.X ? a.X.CompareTo(b.X) : a.Y.CompareTo(b.Y);
+            return order == LayoutOrder.BeginToEnd ? result : -result;
         }
 
         #endregion
