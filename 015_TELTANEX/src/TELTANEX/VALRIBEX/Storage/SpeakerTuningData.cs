@@ -13,7 +13,7 @@ namespace TELTANEX.VALRIBEX.Storage
     using System.Windows;
     using System.Xml;
     using System.Xml.Linq;
-    using Utilities;
+    using global::Utilities;
 
     public class SpeakerTuningData : NotificationBase, ILinqXml, System.IDisposable, IBlockMouseCapture
     {

@@ -1,0 +1,12 @@
+namespace TELTANEX.VALRIBEX.Storage.Interfaces
+{
+    /// <summary>
+    /// Venue presets: the venue's recall collection, and recalling one of them.
+    /// </summary>
+    public interface IVenuePresetRecall
+    {
+        MasterVenueRecallCollection GetVenuePresetCollection();
+        void Initialize();
+        void RecallVenuePreset(ushort presetIndex);
+    }
+}
