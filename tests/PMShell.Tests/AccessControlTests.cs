@@ -1,5 +1,13 @@
+using System;
+using System.IO;
 using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Xml;
 using AccessControl;
+using Caliburn.Micro;
+using Foundation;
+using Foundation.Interfaces;
+using Moq;
 using NUnit.Framework;
 using PMAccessControl;
 
@@ -132,6 +140,163 @@ namespace PMShell.Tests
 
             panels.SetCustomPanelModify("3", false);
             Assert.That(panels.GetCustomPanelAccess("3"), Is.False);
+        }
+
+        private class SessionChanges : IHandle<SessionChangedMessage>
+        {
+            public int Count;
+            public void Handle(SessionChangedMessage message) { Count++; }
+        }
+
+        private static XmlTextReader DataAccessControl(string version, params AccessControlUserInfo[] users)
+        {
+            var stream = new MemoryStream();
+            new BinaryFormatter().Serialize(stream, users);
+            string xml = string.Format("<DataAccessControl Version=\"{0}\"><AccessControlData>{1}</AccessControlData></DataAccessControl>",
+                version, Convert.ToBase64String(stream.ToArray()));
+            var reader = new XmlTextReader(new StringReader(xml));
+            reader.MoveToContent();
+            return reader;
+        }
+
+        private static Session NewSession()
+        {
+            AccessControlManager.DestroyInstance();
+            AccessControlManager.CreateInstance(null, null);
+            return AccessControlManager.CurrentSession;
+        }
+
+        [Test]
+        public void ANewSessionAllowsEverythingUntilTheAdminHasAPassword()
+        {
+            var session = NewSession();
+            var guest = new SessionUser();
+            guest.SetGuiFunction(GuiFunctionIndexes.FileSave, false);
+            session.UserList.Add(guest);
+            session.CurrentUser = guest;
+
+            Assert.That(session.IsAccessControlEnabled, Is.False);
+            Assert.That(CheckPoint.IsAllowedGuiFunction(GuiFunctionIndexes.FileSave), Is.True);
+
+            session.AdminUser.UserPassword.SetPassword("venue");
+
+            Assert.That(CheckPoint.IsAccessControlEnabled(), Is.True);
+            Assert.That(session.IsAllowedGuiFunction(GuiFunctionIndexes.FileSave), Is.False);
+            Assert.That(session.IsAllowedGuiFunction(GuiFunctionIndexes.FileOpen), Is.True);
+            session.CurrentUser = null;
+            Assert.That(session.IsAllowedGuiFunction(GuiFunctionIndexes.FileOpen), Is.False);
+            session.CurrentUser = session.AdminUser;
+            Assert.That(session.IsAllowedCustomPanelModify("12"), Is.True);
+
+            AccessControlManager.Instance.RevertToDefault();
+            Assert.That(CheckPoint.IsAccessControlEnabled(), Is.False);
+        }
+
+        [Test]
+        public void TheUsersRoleOnANodeDecidesReadingWritingAndDeviceFunctions()
+        {
+            var session = NewSession();
+            session.AdminUser.UserPassword.SetPassword("venue");
+            var guest = new SessionUser("op", "op");
+            guest.SetRoleIndex(5, RoleIndex.Role2);
+            guest.SetRoleIndex(6, RoleIndex.RoleAdmin);
+            session.UserList.Add(guest);
+            session.CurrentUser = guest;
+            var manager = AccessControlManager.Instance;
+
+            Assert.That(session.IsReadable(5, (byte)(RoleIndex.Role1 | RoleIndex.Role2)), Is.True);
+            Assert.That(session.IsWritable(5, (byte)RoleIndex.Role1), Is.False);
+            Assert.That(session.IsReadable(7, 0xFF), Is.False);
+            Assert.That(manager.IsAllowedDeviceFunction(5, eNmPermissions.EmplaceNodeAddresser), Is.False);
+            Assert.That(CheckPoint.IsAllowedDeviceFunction(6, eNmPermissions.EmplaceNodeAddresser), Is.True);
+
+            var node = new Mock<INode>();
+            node.SetupGet(n => n.Address).Returns(5);
+            manager.UpdateOnlinePasswordFromOfflinePassword(node.Object);
+            Assert.That(guest.GetAuthenticatedRoleIndex(5), Is.EqualTo(RoleIndex.Role2));
+            Assert.That(guest.GetAuthenticatedRoleIndex(6), Is.EqualTo(RoleIndex.Invalid));
+        }
+
+        [Test]
+        public void AVenueSessionIsReadWithItsUsersAndOnlyTheDefaultUserIsLoggedOn()
+        {
+            NewSession();
+            var events = new EventAggregator();
+            var changes = new SessionChanges();
+            events.Subscribe(changes);
+            AccessControlManager.DestroyInstance();
+            AccessControlManager.CreateInstance(events, null);
+            var admin = new AccessControlUserInfo { userName = "Admin", passwordHash = MD5HashPassword.hashPassword("venue") };
+            var guest = new AccessControlUserInfo
+            {
+                userName = "foh", passwordHash = MD5HashPassword.hashPassword("foh"), IsDefaultUser = true,
+                guiFunctions = new[] { true, false },
+                deviceRoles = new[] { new RoleNodeInfo { node = 3, role = RoleIndex.Role1 } }
+            };
+
+            Assert.That(AccessControlManager.FromXml(DataAccessControl("1.0.0.1", admin, guest)), Is.True);
+
+            var session = AccessControlManager.CurrentSession;
+            Assert.That(session.UserList.Select(u => u.UserName), Is.EqualTo(new[] { "Admin", "foh" }));
+            Assert.That(session.CurrentUser.UserName, Is.EqualTo("foh"));
+            Assert.That(AccessControlManager.HasDefaultUser, Is.True);
+            Assert.That(session.IsAllowedGuiFunction(GuiFunctionIndexes.SETUP_MODE), Is.False);
+            Assert.That(session.CurrentUser.GetRoleIndex(3), Is.EqualTo(RoleIndex.Role1));
+            Assert.That(changes.Count, Is.EqualTo(2));
+
+            Assert.That(AccessControlManager.FromXml(DataAccessControl("0.9", admin)), Is.False);
+            Assert.That(AccessControlManager.CurrentSession, Is.SameAs(session));
+        }
+
+        [Test]
+        public void TheFourUsersAndTheLoggedOnUserComeBackFromTheVenueFile()
+        {
+            PMAccessControlManager.DestroyInstance();
+            PMAccessControlManager.CreateInstance();
+            var manager = PMAccessControlManager.Instance;
+            manager.SystemEngineer = new PMUser(PMUserType.SystemEngineer, MD5HashPassword.hashPassword("se"))
+            {
+                UserPermissions = new PMUserAccessPermissions().SetDefaultPermissions()
+            };
+            manager.Guest1 = new PMUser(PMUserType.Guest1, MD5HashPassword.hashPassword("g1"));
+            manager.CurrentUser = manager.Guest1;
+
+            var text = new StringWriter();
+            var writer = new XmlTextWriter(text);
+            PMAccessControlManager.ToXml(writer);
+            writer.Flush();
+            manager.CreateNewSession();
+            Assert.That(manager.IsAccessControlEnabled, Is.False);
+
+            Assert.That(PMAccessControlManager.FromXml(new XmlTextReader(new StringReader(text.ToString()))), Is.True);
+
+            manager = PMAccessControlManager.Instance;
+            Assert.That(manager.AccessControlStatus, Is.EqualTo("Access Control (Enabled)"));
+            Assert.That(manager.SystemEngineer.Password, Is.EqualTo(MD5HashPassword.hashPassword("se")));
+            Assert.That(manager.FoHEngineer, Is.Null);
+            Assert.That(manager.CurrentUser.UserType, Is.EqualTo(PMUserType.Guest1));
+            Assert.That(manager.SystemEngineer.UserPermissions.IsPermissionAllowed(PMAccessFunctions.SaveFile), Is.True);
+        }
+
+        [Test]
+        public void AGuiFunctionIsAllowedWithNoUserAndOtherwiseOnlyByTheUsersPermissions()
+        {
+            PMAccessControlManager.DestroyInstance();
+            PMAccessControlManager.CreateInstance();
+            var manager = PMAccessControlManager.Instance;
+            Assert.That(PMAccessControlHelper.IsGUIFunctionAllowed(PMAccessFunctions.SaveFile), Is.True);
+
+            manager.SystemEngineer = new PMUser(PMUserType.SystemEngineer, null);
+            manager.CurrentUser = manager.SystemEngineer;
+            Assert.That(PMAccessControlHelper.IsGUIFunctionAllowed(PMAccessFunctions.SaveFile), Is.False);
+
+            manager.SystemEngineer.UserPermissions = DefaultsInDesignerTree();
+            Find(manager.SystemEngineer.UserPermissions.Root, "Save File").IsChecked = false;
+            Assert.That(PMAccessControlHelper.IsGUIFunctionAllowed(PMAccessFunctions.FileItemSave), Is.False);
+            Assert.That(PMAccessControlHelper.IsGUIFunctionAllowed(PMAccessFunctions.FileItemODF), Is.True);
+
+            manager.SystemEngineer = null;
+            Assert.That(manager.FoHEngineer, Is.Null);
         }
     }
 }
