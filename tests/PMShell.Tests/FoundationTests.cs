@@ -115,5 +115,232 @@ namespace PMShell.Tests
             Assert.IsFalse(TimeCode.TryParse("x1 00:00:10.05", out tc));
             Assert.IsFalse(TimeCode.TryParse("no time here", out tc));
         }
+
+        private class Step : ICommand, IDisposable
+        {
+            private readonly List<string> _log;
+            private readonly string _name;
+            public bool Fails;
+            public bool Disposed;
+            public Step(List<string> log, string name) { _log = log; _name = name; }
+            public bool Execute() { _log.Add("do " + _name); return !Fails; }
+            public bool Unexecute() { _log.Add("undo " + _name); return !Fails; }
+            public void Dispose() { Disposed = true; }
+        }
+
+        private class CleanStep : Step, IDontSetDirtyFlag
+        {
+            public CleanStep(List<string> log, string name) : base(log, name) { }
+        }
+
+        /// <summary>Cancels an earlier toggle of the same target instead of stacking on it.</summary>
+        private class Toggle : Step, IModifyTheUndoStackWhenAdded, IDontSetDirtyFlag
+        {
+            private readonly string _target;
+            public Toggle(List<string> log, string target) : base(log, "toggle " + target) { _target = target; }
+            public bool ShouldTheUndoStackBeModified(IModifyTheUndoStackWhenAdded other, out ICommand replacement)
+            {
+                replacement = null;
+                var toggle = other as Toggle;
+                return toggle != null && toggle._target == _target;
+            }
+        }
+
+        private static Caretaker FreshCaretaker()
+        {
+            var caretaker = Caretaker.Instance;
+            caretaker.Clear();
+            return caretaker;
+        }
+
+        [Test]
+        public void Caretaker_UndoAndRedoRunTheCommandsInStackOrder()
+        {
+            var log = new List<string>();
+            var caretaker = FreshCaretaker();
+            Assert.IsTrue(caretaker.AddExecute(new Step(log, "a")));
+            Assert.IsTrue(caretaker.ExecuteAdd(new Step(log, "b")));
+
+            caretaker.Undo();
+            caretaker.Undo();
+            caretaker.Undo();
+            caretaker.Redo();
+
+            CollectionAssert.AreEqual(new[] { "do a", "do b", "undo b", "undo a", "do a" }, log);
+            Assert.AreEqual(1, caretaker.UndoCount);
+            Assert.AreEqual(1, caretaker.RedoCount);
+
+            var dropped = (Step)caretaker.Peek(false);
+            caretaker.AddExecute(new Step(log, "c"));
+            Assert.IsFalse(caretaker.CanRedo, "a new edit drops the redo history");
+            Assert.IsTrue(dropped.Disposed);
+        }
+
+        [Test]
+        public void Caretaker_FailedCommandsLeaveNoEntry()
+        {
+            var log = new List<string>();
+            var caretaker = FreshCaretaker();
+            var failing = new Step(log, "x") { Fails = true };
+            Assert.IsFalse(caretaker.AddExecute(failing));
+            Assert.IsTrue(failing.Disposed);
+            var failingToo = new Step(log, "y") { Fails = true };
+            Assert.IsFalse(caretaker.ExecuteAdd(failingToo));
+            Assert.IsTrue(failingToo.Disposed);
+            Assert.AreEqual(0, caretaker.UndoCount);
+
+            // An undo that fails drops the command and the redo history.
+            var good = new Step(log, "z");
+            caretaker.AddExecute(good);
+            good.Fails = true;
+            caretaker.Undo();
+            Assert.AreEqual(0, caretaker.UndoCount);
+            Assert.AreEqual(0, caretaker.RedoCount);
+            Assert.IsTrue(good.Disposed);
+        }
+
+        [Test]
+        public void Caretaker_DirtyStateFollowsTheSavePoint()
+        {
+            var log = new List<string>();
+            var caretaker = FreshCaretaker();
+            Assert.IsFalse(caretaker.IsDirty);
+            caretaker.AddExecute(new CleanStep(log, "select"));
+            Assert.IsFalse(caretaker.IsDirty, "commands that do not set the dirty flag leave the venue clean");
+
+            caretaker.AddExecute(new Step(log, "move"));
+            Assert.IsTrue(caretaker.IsDirty);
+            caretaker.Save();
+            Assert.IsFalse(caretaker.IsDirty);
+
+            caretaker.AddExecute(new CleanStep(log, "select again"));
+            Assert.IsFalse(caretaker.IsDirty);
+            caretaker.Undo();
+            caretaker.Undo();
+            Assert.IsTrue(caretaker.IsDirty, "the saved command was undone");
+            caretaker.Redo();
+            Assert.IsFalse(caretaker.IsDirty);
+
+            caretaker.Undo();
+            caretaker.AddExecute(new CleanStep(log, "select elsewhere"));
+            Assert.IsTrue(caretaker.IsDirty, "the saved state can no longer be reached");
+
+            caretaker.SetIsDirtyManually();
+            caretaker.Clear();
+            Assert.IsFalse(caretaker.IsDirty);
+        }
+
+        [Test]
+        public void Caretaker_AutoCompositingGroupsCommandsIntoOneStep()
+        {
+            var log = new List<string>();
+            var caretaker = FreshCaretaker();
+            caretaker.IsAutoCompositing = true;
+            caretaker.IsAutoCompositing = true;
+            caretaker.AddExecute(new Step(log, "a"));
+            caretaker.IsAutoCompositing = false;
+            caretaker.AddExecute(new Step(log, "b"));
+            caretaker.IsAutoCompositing = false;
+            caretaker.AddExecute(new Step(log, "c"));
+
+            Assert.AreEqual(2, caretaker.UndoCount);
+            caretaker.Undo();
+            caretaker.Undo();
+            CollectionAssert.AreEqual(new[] { "do a", "do b", "do c", "undo c", "undo b", "undo a" }, log);
+
+            caretaker.IsAutoCompositing = true;
+            caretaker.IsAutoCompositing = false;
+            Assert.AreEqual(0, caretaker.UndoCount, "a scope that recorded nothing leaves no step");
+        }
+
+        [Test]
+        public void Caretaker_ACancellingCommandRemovesItsCounterpartAndWhatLiesAboveIt()
+        {
+            var log = new List<string>();
+            var caretaker = FreshCaretaker();
+            caretaker.AddExecute(new Step(log, "move"));
+            caretaker.AddExecute(new Toggle(log, "panel"));
+            caretaker.AddExecute(new CleanStep(log, "select"));
+            caretaker.Add(new Toggle(log, "panel"));
+            Assert.AreEqual(1, caretaker.UndoCount);
+
+            caretaker.AddExecute(new Toggle(log, "panel"));
+            caretaker.AddExecute(new Step(log, "resize"));
+            caretaker.Add(new Toggle(log, "panel"));
+            Assert.AreEqual(4, caretaker.UndoCount, "a dirtying command in between stops the cancel");
+        }
+
+        [Test]
+        public void SuspendAction_CountsNestedScopesAndFinishesOnce()
+        {
+            var type = SuspendAction.SuspendActionType.SELECTION_REFRESH;
+            int runs = 0;
+            Action refresh = () => runs++;
+            using (new GenericFinalRefreshSuspendAction(type))
+            {
+                var inner = new GenericFinalRefreshSuspendAction(type);
+                GenericFinalRefreshSuspendAction.DoThisActionOnceSuspendIsDone(type, refresh);
+                GenericFinalRefreshSuspendAction.DoThisActionOnceSuspendIsDone(type, refresh);
+                inner.Dispose();
+                inner.Dispose();
+                Assert.IsTrue(SuspendAction.ActionIsSuspended(type));
+                Assert.AreEqual(0, runs);
+            }
+            Assert.IsFalse(SuspendAction.ActionIsSuspended(type));
+            Assert.AreEqual(1, runs);
+        }
+
+        [Test]
+        public void Caretaker_RecordsNothingWhileAddingIsSuspended()
+        {
+            var log = new List<string>();
+            var caretaker = FreshCaretaker();
+            using (new SuspendAction(SuspendAction.SuspendActionType.ADD_UNDO_ACTION))
+            {
+                caretaker.AddExecute(new Step(log, "a"));
+            }
+            Assert.AreEqual(0, caretaker.UndoCount);
+            CollectionAssert.AreEqual(new[] { "do a" }, log);
+        }
+
+        private static IProductInfo Product(string name, string className, ushort classId, string[] secondaryNames = null, ushort[] secondaryIds = null)
+        {
+            var product = new Moq.Mock<IProductInfo>();
+            product.SetupGet(p => p.ProductName).Returns(name);
+            product.SetupGet(p => p.NodeClassName).Returns(className);
+            product.SetupGet(p => p.NodeClassID).Returns(classId);
+            product.SetupGet(p => p.SecondaryClassNames).Returns(secondaryNames);
+            product.SetupGet(p => p.SecondaryClassIDs).Returns(secondaryIds);
+            return product.Object;
+        }
+
+        [Test]
+        public void ProductInfoCollection_FindsProductsByNameOrClass()
+        {
+            var products = new ProductInfoCollection();
+            var amp = Product("Amp 4x3500 HD", "AMP4", 0x20);
+            var processor = Product("Processor 8D", "PROC8D", 0x30, new[] { "PROC8D-3" }, new ushort[] { 0x31 });
+            products.Add(amp);
+            products.Add(processor);
+
+            Assert.AreSame(amp, products.FindProductClassName("Amp 4x3500 HD"));
+            Assert.AreSame(amp, products.FindProductClassName("AMP4"));
+            Assert.AreSame(processor, products.GetProdInfoFromClassName("PROC8D-3"));
+            Assert.IsNull(products.GetProdInfoFromClassName("Amp 4x3500 HD"));
+            Assert.IsNull(products.FindProductClassName("unknown"));
+
+            Assert.AreEqual("PROC8D", products.GetClassNameFromClassID(0x30));
+            Assert.AreEqual("PROC8D-3", products.GetClassNameFromClassID(0x31));
+            Assert.IsNull(products.GetClassNameFromClassID(0x99));
+
+            Assert.IsTrue(products.IsEquivalentClassName("PROC8D", "PROC8D-3"));
+            Assert.IsTrue(products.IsEquivalentClassName("X", "X"));
+            Assert.IsFalse(products.IsEquivalentClassName("PROC8D", "AMP4"));
+
+            Assert.Throws<ArgumentException>(() => products.Add(Product("Amp 4x3500 HD", "AMP4", 0x20)));
+            products.Remove("Amp 4x3500 HD");
+            Assert.IsFalse(products.Contains("Amp 4x3500 HD"));
+            CollectionAssert.AreEqual(new[] { processor }, products.Collection);
+        }
     }
 }
