@@ -21,6 +21,25 @@ namespace Foundation
             return field == null ? null : field.GetCustomAttributes(typeof(T), false).OfType<T>().FirstOrDefault();
         }
 
+        /// <summary>
+        /// The number the text writes, in hexadecimal or decimal digits. Text that is not a number
+        /// throws when throwOnError is set and gives 0 otherwise.
+        /// </summary>
+        public static int ToInt32(string text, bool isHex, bool throwOnError)
+        {
+            int value;
+            var style = isHex ? System.Globalization.NumberStyles.AllowHexSpecifier : System.Globalization.NumberStyles.Integer;
+            if (int.TryParse(text, style, System.Globalization.CultureInfo.InvariantCulture, out value))
+            {
+                return value;
+            }
+            if (throwOnError)
+            {
+                throw new FormatException(string.Format("'{0}' is not a number.", text));
+            }
+            return 0;
+        }
+
         public static PropertyDescriptor GetPropertyDescriptor(object component, string propertyName)
         {
             return TypeDescriptor.GetProperties(component)[propertyName];

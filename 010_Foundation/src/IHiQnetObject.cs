@@ -1,9 +1,23 @@
+using System.Collections.Generic;
 using Foundation.Interfaces;
 
 namespace Foundation
 {
-    public interface IHiQnetObject : IHaveKey<IVenueElementKey>
+    /// <summary>
+    /// An object of a device on the HiQnet network: its class, address and state variables.
+    /// </summary>
+    public interface IHiQnetObject : ISVObject, INameable
     {
         uint Address { get; }
+
+        ushort ClassID { get; }
+
+        bool CanBeObjectLinked { get; }
+
+        IEnumerable<IDeviceStateVariable> GetStateVariables();
+
+        IEnumerable<ushort> GetStateVariableIds();
+
+        IDeviceStateVariable GetStateVariable(ushort id);
     }
 }

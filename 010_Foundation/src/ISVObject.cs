@@ -6,7 +6,7 @@ namespace Foundation
     /// <summary>
     /// Links a state variable object to its node and network address.
     /// </summary>
-    public interface ISVObject
+    public interface ISVObject : IHaveKey<IVenueElementKey>
     {
         INode INode { get; }
         IQNetAddress IQAddress { get; }

@@ -25,5 +25,6 @@ namespace Foundation
         ProjectMode,
         VisualBuilder,
         Designer,
+        LoadSilverlightData,
 	}
 }

@@ -27,5 +27,6 @@ namespace Foundation
         On,
         Attend,
         OnlineIdle,
+        ActivateDevices,
 	}
 }

@@ -10,5 +10,6 @@ namespace Foundation.Events
         NonAmplified,
         Success,
         Failure,
+        Normal = NonAmplified,
     }
 }

@@ -169,6 +169,7 @@ namespace Foundation.Interfaces
         Both,
         HideWindowOnClose,
         CloseButton,
+        RelyOnClose,
     }
 
     public enum PositionInList
@@ -245,6 +246,7 @@ namespace Foundation.Interfaces
         CREATED,
         Rebuild,
         NAME_CHANGED = NameChanged,
+        UniversalLinkChangeType,
     }
 
     public enum LinkFolderChangeType
@@ -260,6 +262,8 @@ namespace Foundation.Interfaces
         ChangedFolder,
         DELETED = Deleted,
         CREATED,
+        FolderChildRenamed,
+        FolderMoved,
     }
 
     public enum LinkHiQnetThingChangeType

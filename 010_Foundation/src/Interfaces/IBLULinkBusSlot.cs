@@ -13,7 +13,8 @@ namespace Foundation.Interfaces
         TransmitterNotAssigned,
         ReceiverWithTransmitter,    //This is the state achieved when a transmitter is assigned and connected to a receiver
         ReceiverWithoutTransmitter, //This state is acheived when a Transmitter is no longer assigned to an id that a Receiver was connected to
-        TransmitterAndReceiverAssigned  // This is the state acheived when a transmitter is assigned to an id that already has a receiver connected to it
+        TransmitterAndReceiverAssigned,  // This is the state acheived when a transmitter is assigned to an id that already has a receiver connected to it
+        Ready
     }
 
 

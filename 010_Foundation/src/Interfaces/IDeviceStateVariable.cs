@@ -3,8 +3,14 @@ namespace Foundation.Interfaces
     /// <summary>
     /// One value of a device (a state variable) that the program reads, sets and watches.
     /// </summary>
-    public partial interface IDeviceStateVariable
+    public partial interface IDeviceStateVariable : IHaveKey<IVenueElementKey>
     {
+        string Name { get; }
+        eSvValueTypes DataType { get; }
+        SVFLAGS2 Flags2 { get; }
+        object Min { get; }
+        object Max { get; }
+        bool IsDeveloperOnly { get; }
         ushort ID { get; }
         object Value { get; }
         void SetValue(object sender, object value);

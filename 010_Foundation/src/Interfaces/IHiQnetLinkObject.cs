@@ -15,6 +15,11 @@ namespace Foundation.Interfaces
         HiQnetThingType SupportedHQThingType { get; set; }
 
         /// <summary>
+        /// The link virtual device that holds this link.
+        /// </summary>
+        IHiQnetObject Parent { get; }
+
+        /// <summary>
         /// The link's own on or off state variable.
         /// </summary>
         IDeviceStateVariable LinkingOnOffSV { get; }

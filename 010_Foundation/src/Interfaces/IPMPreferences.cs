@@ -1,6 +1,9 @@
 namespace Foundation.Interfaces
 {
-    public interface IPMPreferences : IPreferences
+    public interface IPMPreferences : IPreferences, IPMMiscPrefs
     {
+        bool SpecifyHiQnetAddOnAutoAmp { get; set; }
+
+        bool IsMeasurementTabEnabled { get; set; }
     }
 }

@@ -1,6 +1,7 @@
 namespace Foundation.Interfaces
 {
-    public interface IRoomModel
+    public interface IRoomModel : IVenueItem
     {
+        RoomContainerType RoomContainerType { get; }
     }
 }

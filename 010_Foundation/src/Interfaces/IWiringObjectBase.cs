@@ -1,6 +1,6 @@
 namespace Foundation.Interfaces
 {
-    public interface IWiringObjectBase
+    public interface IWiringObjectBase : IHaveKey<IVenueElementKey>
     {
     }
 }
