@@ -1,7 +1,6 @@
 using Caliburn.Micro;
 using Foundation;
 using Foundation.Extensions;
-using Foundation.Factories;
 using Foundation.Interfaces;
 using Foundation.Interfaces.Application;
 using Foundation.Interfaces.Factories;

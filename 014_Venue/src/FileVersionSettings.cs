@@ -5,11 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
-using Foundation.Interfaces.Extensions;
 using System.Xml;
-using Foundation.Interfaces.TriadTimers;
-using Foundation.Timers;
-using Foundation.MVVMBase;
 using System.Text.RegularExpressions;
 
 namespace Venue

@@ -1,5 +1,4 @@
 using Caliburn.Micro;
-using Utilities.Extensions;
 using Foundation.Interfaces;
 
 using System;

@@ -1,5 +1,4 @@
 using Caliburn.Micro;
-using HiQnetServerMonitor;
 
 namespace Venue.ViewModels
 {

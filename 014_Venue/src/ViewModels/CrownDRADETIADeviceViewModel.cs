@@ -14,7 +14,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using Foundation.Interfaces.Application;
 using Foundation.Interfaces.Factories;
-using Foundation.Interfaces.Keys.Layouts;
 
 namespace Venue.ViewModels
 {

@@ -22,8 +22,6 @@ namespace Venue.ViewModels
     using Foundation;
     using TELTANEX.VALRIBEX.Controls;
     using Foundation.Attributes;
-    using Foundation.Assets;
-    using Foundation.Controls;
     using Foundation.Events;
     using Foundation.Interfaces;
     using Foundation.Interfaces.Controls;
@@ -40,10 +38,8 @@ namespace Venue.ViewModels
     using Storage.Interfaces;
     using Storage.Models;
     using Storage.RackBuilder;
-    using Storage.Utility;
 
     using Utilities;
-    using Utilities.Interfaces;
     using Utilities.ViewModels;
 
     using Venue.Views;

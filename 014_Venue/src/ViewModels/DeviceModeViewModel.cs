@@ -10,7 +10,6 @@ namespace Venue.ViewModels
     using Foundation.Interfaces.Device;
     using Foundation.Interfaces.Factories;
     using Foundation.Interfaces.Venue;
-    using TELTANEX.VALRIBEX.AccessControl;
     using TELTANEX.VALRIBEX.Storage;
     using Utilities;
     using Utilities.ViewModels;

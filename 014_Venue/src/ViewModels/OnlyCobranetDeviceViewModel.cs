@@ -5,7 +5,6 @@ namespace Venue.ViewModels
     using Foundation.Attributes;
     using PMComponents;
     using Foundation.Interfaces;
-    using Foundation.Interfaces.Component;
     using Foundation.Interfaces.Factories;
     using Foundation.Interfaces.Venue;
     using System.ComponentModel;

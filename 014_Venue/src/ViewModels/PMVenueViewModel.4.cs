@@ -2,18 +2,14 @@ namespace Venue.ViewModels
 {
     using Caliburn.Micro;
     using ControlPanels;
-    using ControlPanels.Interfaces;
     using EventLog;
     using Foundation;
-    using Foundation.Controls;
     using Foundation.Events;
     using Foundation.Extensions;
     using Foundation.Interfaces;
     using TELTANEX.VALRIBEX.Storage;
-    using TELTANEX.VALRIBEX.Storage.Export;
     using Infragistics.Windows.DockManager.Events;
     using PMComponents.Interfaces;
-    using PMComponents.Services;
     using PMComponents.ViewModels;
     using System;
     using System.Collections.Generic;

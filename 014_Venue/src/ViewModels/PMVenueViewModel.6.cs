@@ -10,14 +10,12 @@ using System.Windows.Media;
 using AccessControl;
 using Caliburn.Micro;
 using Controls.Views;
-using Controls.Views.TreeViews;
 using EventLog;
 using Foundation;
 using Foundation.Enumerations;
 using Foundation.Events;
 using Foundation.Extensions;
 using Foundation.Interfaces;
-using Foundation.Interfaces.Control;
 using TELTANEX.VALRIBEX.Storage;
 using TELTANEX.VALRIBEX.Storage.Interfaces;
 using Infragistics.Windows.DockManager;
@@ -29,7 +27,6 @@ using PMComponents.Interfaces;
 using PMComponents.ViewModels;
 using Utilities;
 using Utilities.ViewModels;
-using IAmplifiableVenueItemWithAmpSettings = Foundation.Interfaces.IAmplifiableVenueItemWithAmpSettings;
 
 namespace Venue.ViewModels
 {

@@ -24,7 +24,6 @@ namespace Venue.ViewModels
     using Utilities.ViewModels;
 
     using Exception = System.Exception;
-    using IStateMachine = Foundation.IStateMachine;
 
     public partial class PMVenueViewModel : Surface<IVenueObject>, IPMVenueViewModel, IVenueViewInfo
     {

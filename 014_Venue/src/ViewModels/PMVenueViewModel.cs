@@ -12,25 +12,16 @@ using Foundation;
 using Foundation.Enumerations;
 using Foundation.Events;
 using Foundation.Extensions;
-using Foundation.Preferences;
 using Infragistics.Windows.DockManager;
 using NetworkSynchronization;
-using NetworkSynchronization.Mediator;
-using PMComponents.Events;
 using PMComponents.Interfaces;
 using PMComponents.ViewModels;
-using PMComponents.Helpers;
-using PMComponents.Database;
 using TELTANEX.VALRIBEX.Storage;
 using Foundation.Interfaces;
 using Utilities.ViewModels;
 using Utilities.Canvases;
-using Controls.Venue.Properties;
-using Controls.Views.Modal;
 using Utilities;
-using PMComponents.UndoCommands;
 using AccessControl;
-using Foundation.AccessControl;
 
 namespace Venue.ViewModels
 {

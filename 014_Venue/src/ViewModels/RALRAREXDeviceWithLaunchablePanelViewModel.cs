@@ -8,9 +8,7 @@ using Foundation.Interfaces.Factories;
 using Foundation.Interfaces;
 using Utilities;
 using Utilities.ViewModels;
-using Utilities.Security;
 using NetworkSynchronization;
-using Utilities.Framework;
 using System.ComponentModel;
 
 namespace Venue.ViewModels

@@ -18,10 +18,8 @@ namespace Venue.ViewModels {
     using Foundation.Interfaces.Application;
     using Foundation.Interfaces.Factories;
     using Foundation.Interfaces.Venue;
-    using Foundation.Matching;
 
     using Utilities;
-    using Utilities.UserQueryExtensionMethods;
     using Utilities.ViewModels;
     #endregion
 

@@ -7,9 +7,7 @@ using Utilities;
 using EventLog;
 
 using Foundation;
-using Foundation.CommandParameters;
 using Foundation.Interfaces;
-using Foundation.Interfaces.PreductStrategy;
 using Foundation.Interfaces.Venue;
 using System.Runtime.CompilerServices;
 

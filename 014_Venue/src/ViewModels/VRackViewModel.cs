@@ -14,7 +14,6 @@ using Utilities.ViewModels;
 using ControlPanels;
 
 using Foundation;
-using Foundation.Controls;
 using Foundation.Interfaces;
 using Foundation.Interfaces.Controls;
 using Foundation.Interfaces.Venue;

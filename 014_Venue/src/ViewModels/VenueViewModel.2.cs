@@ -1,19 +1,9 @@
 using Caliburn.Micro;
 using Foundation;
-using Foundation.AVB;
 using Foundation.Events;
 using Foundation.Extensions;
-using Foundation.Global;
 using Foundation.Interfaces;
 using Foundation.Interfaces.VELROVEL;
-using Foundation.Interfaces.AVBI;
-using Foundation.Interfaces.Dialog;
-using Foundation.Interfaces.EDE;
-using Foundation.Interfaces.EDE.Catalogs;
-using Foundation.Interfaces.LongOperations;
-using Foundation.Interfaces.Matrix;
-using Foundation.Interfaces.ModeMachine.Venue;
-using Foundation.Interfaces.Nodes;
 using Foundation.Interfaces.Venue;
 using TELTANEX.VALRIBEX.Storage;
 using System;
@@ -25,9 +15,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Utilities;
 using Utilities.Canvases;
-using Utilities.Clipboards;
-using Utilities.Controls.Manipulators;
-using Utilities.VenueElementsPlacement;
 using Utilities.ViewModels;
 
 namespace Venue.ViewModels

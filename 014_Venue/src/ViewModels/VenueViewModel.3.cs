@@ -12,18 +12,13 @@ using Foundation;
 using Foundation.Events;
 using Foundation.Extensions;
 using Foundation.Interfaces;
-using Foundation.Serialization;
-using Foundation.Storage;
 using TELTANEX.VALRIBEX.Storage.AVB;
-using TELTANEX.VALRIBEX.Storage.HiQnet;
 using Utilities;
 using Utilities.Adorners;
 using Utilities.Canvases;
 using Utilities.ViewModels;
 using Rectangle = System.Drawing.Rectangle;
 using Point = System.Windows.Point;
-using TELTANEX.Shared.Infrastructure.Serialization;
-using Utilities.WPF;
 
 namespace Venue.ViewModels
 {

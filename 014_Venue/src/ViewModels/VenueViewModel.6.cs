@@ -14,35 +14,21 @@ using System.Windows.Controls;
 using Caliburn.Micro;
 using Utilities;
 using Utilities.Canvases;
-using Utilities.Print;
 using Utilities.Tools;
 using Utilities.ViewModels;
 using Foundation;
 using Foundation.Events;
 using Foundation.Extensions;
 using Foundation.Interfaces;
+using Foundation.Interfaces.Venue;
 using Venue.Interfaces;
 using Foundation.Interfaces.VELROVEL;
-using DragEventArgs = Foundation.DragEventArgs;
-using VenueMenu = Foundation.VenueMenu;
-using Foundation.DockingPane;
 using TELTANEX.VALRIBEX.Storage;
-using Foundation.Lib;
 using RALRAREX.Common;
 using Object = TELTANEX.VALRIBEX.Storage.Object;
 using System.Reflection;
 using System.Xml;
 using System.Text.RegularExpressions;
-using Utilities.Serialization;
-using IO = Utilities.IO;
-using Utilities.Windows;
-using Foundation.AccessControl;
-using Foundation.Licensing;
-using Utilities.Messaging;
-using Foundation.Storage;
-using Foundation.Interfaces.AccessControl;
-using Foundation.Security;
-using Foundation.Memento;
 
 
 
@@ -51,7 +37,7 @@ using Foundation.Memento;
 
 namespace Venue.ViewModels
 {
-    public partial class VenueViewModel : Surface<IVenueObject>, IVenueViewModel, IVenueViewModelUndo
+    public partial class VenueViewModel : Surface<IVenueObject>, IVenueViewModel, IVenueViewModelUndo, ISearchCollection, ISearchSettings
     {
         #region Methods
 

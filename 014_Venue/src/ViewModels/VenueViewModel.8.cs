@@ -5,7 +5,6 @@ using Foundation;
 using Foundation.Extensions;
 using Foundation.Interfaces;
 using Foundation.Interfaces.Venue;
-using Foundation.Port;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;

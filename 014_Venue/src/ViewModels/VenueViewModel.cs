@@ -17,18 +17,10 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using Utilities;
 using Utilities.ViewModels;
-using Utilities.Messages;
 using EventLog;
 using Storage;
-using Utilities.Extensions;
-using Utilities.Enumerations;
-using Infragistics.Windows.Docking.Events;
 using System.Windows.Controls.Primitives;
-using PM.Components;
-using Foundation.Interfaces.NCM;
-using Foundation.Events.BLURoutedAudio;
 using System.Net.Sockets;
-using Foundation.Events.AVBRoutedAudio;
 
 namespace Venue.ViewModels
 {

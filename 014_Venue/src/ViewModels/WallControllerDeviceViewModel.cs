@@ -5,11 +5,8 @@ using Caliburn.Micro;
 using Foundation;
 using Foundation.Attributes;
 using Foundation.Extensions;
-using Foundation.Factories;
-using Foundation.HiQnetRoutingProtocol;
 using Foundation.Interfaces;
 using Foundation.Interfaces.Factories;
-using Foundation.Interfaces.Onboarding;
 using Utilities;
 using Control = System.Windows.Forms.Control;
 

@@ -5,16 +5,13 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using Foundation;
-using Foundation.Core.Sound.Racking;
 using Foundation.Interfaces;
-using Foundation.Service;
 using TELTANEX.VALRIBEX.Storage;
 using PMComponents.Interfaces;
 using PMComponents.ViewModels;
 using PMComponents.Views;
 using Point = System.Windows.Point;
 using Utilities;
-using Device = Foundation.Interfaces.Factories.Device;
 using Venue.ViewModels;
 
 namespace Venue.Views

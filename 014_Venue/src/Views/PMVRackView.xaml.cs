@@ -11,7 +11,6 @@ using PMComponents.ViewModels;
 using PMComponents.Views;
 using Utilities;
 using Venue.ViewModels;
-using Device = Foundation.Interfaces.Factories.Device;
 using Path = System.IO.Path;
 using Point = System.Windows.Point;
 
