@@ -1,5 +1,4 @@
 using Caliburn.Micro;
-using Foundation.Constants;
 using Foundation.Interfaces;
 using PMComponents.Controls;
 using System;

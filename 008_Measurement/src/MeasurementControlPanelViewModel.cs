@@ -8,7 +8,6 @@ using ICommand = System.Windows.Input.ICommand;
 using System.Windows.Media;
 using Caliburn.Micro;
 using Foundation;
-using Foundation.Assertions;
 using Foundation.Events;
 using Foundation.Interfaces;
 using Measurement.Messages;
@@ -16,7 +15,6 @@ using Utilities;
 using Controls;
 using TELTANEX.VALRIBEX.Controls;
 using Infragistics.Windows.DockManager;
-using Foundation.Classes;
 using PMComponents.Interfaces;
 using PMComponents.ViewModels;
 

@@ -8,7 +8,6 @@ namespace Measurement
     using System.Windows.Input;
     using Caliburn.Micro;
     using Foundation;
-    using Infragistics.Controls.Charts;
     using Foundation.Events;
     using Foundation.Interfaces;
     using Measurement.Messages;
@@ -17,7 +16,6 @@ namespace Measurement
     using static Utilities.WPFMessageBox;
     using PMComponents.ViewModels;
     using System.Linq;
-    using Foundation.DataPointContainers;
     using System.Timers;
     using PMComponents.Controls;
     using System.Collections.Concurrent;

@@ -1,7 +1,5 @@
 using Caliburn.Micro;
 using Foundation;
-using Foundation.Actions.Files;
-using Foundation.Actions.Settings;
 using Foundation.Events;
 using Foundation.Interfaces;
 using Measurement.Messages;
