@@ -1,6 +1,5 @@
 using Foundation;
 using Foundation.Interfaces;
-using TeltaNex.Utilities;
 using System.Windows;
 using Windows = System.Windows;
 

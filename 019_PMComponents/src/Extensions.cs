@@ -1,7 +1,6 @@
 using Foundation;
 using TELTANEX.VALRIBEX.Storage;
 using static TELTANEX.VALRIBEX.Storage.LACDataHelper;
-using TELTANEX.VALRIBEX.Storage.LookupData;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -11,7 +11,6 @@ using Foundation.Events;
 using Foundation.Interfaces;
 using TELTANEX.VALRIBEX.Storage;
 using TELTANEX.VALRIBEX.Storage.Interfaces;
-using TELTANEX.VALRIBEX.Storage.Interfaces.DeviceBaseViewModelInterfaces;
 using static TELTANEX.VALRIBEX.Storage.LACDataHelper;
 using JBLLAC;
 using Utilities;

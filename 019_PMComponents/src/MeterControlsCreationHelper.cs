@@ -5,8 +5,6 @@ using PMComponents.Interfaces;
 using PMComponents.Views;
 using Foundation;
 using Foundation.Interfaces;
-using TeltaNex.VenueDesigner;
-using TeltaNex.VenueDesigner.Entities;
 using Caliburn.Micro;
 using Controls;
 using TELTANEX.VALRIBEX.Storage;
@@ -14,9 +12,7 @@ using Foundation.Events;
 using Components;
 using Infragistics.Windows.DockManager;
 using ControlPanels;
-using TeltaNexControlLibrary;
 using Utilities;
-using DRADETIA.Venue;
 
 namespace PMComponents
 {

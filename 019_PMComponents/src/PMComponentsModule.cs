@@ -7,8 +7,6 @@ using Ninject.Modules;
 using Controls;
 using Foundation.Events;
 using Caliburn.Micro;
-using TeltaNexControlLibrary;
-using AccessControl.Interfaces;
 using PMComponents.ViewModels;
 
 namespace PMComponents

@@ -9,7 +9,6 @@ using Caliburn.Micro;
 using Foundation;
 using Foundation.Events;
 using Foundation.Interfaces;
-using Foundation.Service;
 using TELTANEX.VALRIBEX.Storage;
 using Storage.Database;
 using Utilities;

@@ -1,5 +1,4 @@
 using Foundation.Interfaces;
-using Storage.Version0;
 
 namespace PMComponents
 {

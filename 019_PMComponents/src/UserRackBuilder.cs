@@ -4,7 +4,6 @@ using Foundation;
 using Foundation.Interfaces;
 using Foundation.Interfaces.PMComponents;
 using TELTANEX.VALRIBEX.Storage;
-using TELTANEX.VALRIBEX.Storage.Devices;
 using TELTANEX.VALRIBEX.Storage.Interfaces;
 using PMComponents.Interfaces;
 using Storage.Models;

@@ -10,7 +10,6 @@ using TELTANEX.VALRIBEX.Storage.Interfaces;
 using PMComponents.Interfaces;
 using Utilities;
 using System.Windows;
-using Foundation.DataUtils;
 using System.Windows.Input;
 using ICommand = System.Windows.Input.ICommand;
 using Infragistics.Windows.OutlookBar;

@@ -4,7 +4,6 @@ using Caliburn.Micro;
 using Foundation.Interfaces;
 using Foundation;
 using Foundation.Extensions;
-using Controls.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -18,7 +17,6 @@ using System.Xml.Linq;
 using Controls;
 using Infragistics.Windows.DockManager;
 using PMComponents.Interfaces;
-using AccessControl.Interfaces;
 
 namespace PMComponents.ViewModels
 {

@@ -9,7 +9,6 @@ using System.Windows.Media;
 using Caliburn.Micro;
 
 using Foundation;
-using Foundation.Controls;
 using Foundation.Events;
 using Foundation.Interfaces;
 using Foundation.Interfaces.PMComponents;

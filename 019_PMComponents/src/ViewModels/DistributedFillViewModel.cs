@@ -14,7 +14,6 @@ using Foundation;
 using Foundation.Enumerations;
 using Foundation.Interfaces;
 using TELTANEX.VALRIBEX.Storage;
-using TELTANEX.VALRIBEX.Storage.EventArgs;
 using TELTANEX.VALRIBEX.Storage.Interfaces;
 using PMComponents.Interfaces;
 using Utilities;

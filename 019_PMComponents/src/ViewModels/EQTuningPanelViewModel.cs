@@ -19,7 +19,6 @@ using PMComponents.Controls;
 using PMComponents.Interfaces;
 using PMComponents.Views;
 using Storage.Band;
-using StateMachineDiagram;
 using System.Windows;
 using System.Windows.Controls;
 using Utilities;

@@ -8,7 +8,6 @@ using System.Xml;
 using Caliburn.Micro;
 using Foundation;
 using Foundation.Interfaces;
-using TELTANEX.AMX;
 using TELTANEX.VALRIBEX.Storage;
 using TELTANEX.VALRIBEX.Graphs;
 using TELTANEX.VALRIBEX.Controls;

@@ -14,7 +14,6 @@ using Caliburn.Micro;
 using Foundation;
 using Foundation.Extensions;
 using Foundation.Interfaces;
-using TELTANEX.VALRIBEX.Render.Interfaces;
 using TELTANEX.VALRIBEX.Storage;
 using TELTANEX.VALRIBEX.Storage.Interfaces;
 using PMComponents.Interfaces;

@@ -8,7 +8,6 @@ using Foundation.Interfaces;
 using TELTANEX.VALRIBEX.Storage;
 using TELTANEX.VALRIBEX.Storage.Interfaces;
 using PMComponents.Interfaces;
-using TELTANEX.VALRIBEX.PMControlLibrary;
 using Utilities;
 using Action = System.Action;
 

@@ -11,7 +11,6 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
 using System.Windows.Markup;
-using Foundation.Settings;
 using Point = System.Drawing.Point;
 
 namespace PMComponents.ViewModels

@@ -3,11 +3,8 @@ using System.Windows;
 using System.Windows.Controls;
 using Utilities;
 
-using Foundation.Controls;
 using Foundation.Interfaces;
 using TELTANEX.VALRIBEX.Storage.Interfaces;
-using PMControlLibrary;
-using Foundation.Controls.ControlPanels;
 using TELTANEX.VALRIBEX.Storage;
 
 namespace PMComponents.ViewModels

@@ -11,7 +11,6 @@ using TELTANEX.VALRIBEX.Controls;
 using PMComponents.Interfaces;
 using PMComponents.Views;
 using Utilities;
-using Composition.Hierarchy;
 
 namespace PMComponents.ViewModels
 {
