@@ -446,6 +446,29 @@ namespace PMComponents.ViewModels
             }
         }
 
+        public void Select()
+        {
+            IsSelected = true;
+        }
+
+        public void Unselect()
+        {
+            IsSelected = false;
+        }
+
+        public bool IsElementAtOffsetSelected(Point pointOffset)
+        {
+            return IsSelected;
+        }
+
+        /// <summary>
+        /// A bandpass has no nested elements to select.
+        /// </summary>
+        public UIElement GetDesiredSelection(Point point)
+        {
+            return null;
+        }
+
         /// <summary>
         /// Gets/sets selected indicator, can be overridden on derived classes.
         /// </summary>
