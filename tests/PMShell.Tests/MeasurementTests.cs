@@ -1,7 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using Caliburn.Micro;
 using Foundation;
+using Foundation.Events;
+using Foundation.Interfaces;
 using Measurement;
+using Measurement.Messages;
+using Moq;
 using NUnit.Framework;
 
 namespace PMShell.Tests
@@ -126,6 +133,180 @@ namespace PMShell.Tests
             }
             Assert.IsInstanceOf<SAPICmdMeasGetStatus>(SAPIMsgFactory.Create((int)SAPI_CMDS.sapiCmdMeasGetStatus));
             Assert.AreEqual(-1, ((SAPIMsg)SAPIMsgFactory.Create(999)).CommandID);
+        }
+
+        private class Session
+        {
+            public readonly List<object> Published = new List<object>();
+            public readonly List<Tuple<int, ISAPIMsg>> Sent = new List<Tuple<int, ISAPIMsg>>();
+            public readonly Mock<ISAPIConnectionManager> Comm = new Mock<ISAPIConnectionManager>();
+            public readonly Mock<IStateMachine> Modes = new Mock<IStateMachine>();
+            public readonly MeasurementSettingsModel Settings;
+            public readonly MeasurementMessageManager Manager;
+
+            public Session(params Enum[] activeModes)
+            {
+                var events = new Mock<IEventAggregator>();
+                events.Setup(e => e.Publish(It.IsAny<object>())).Callback<object>(Published.Add);
+                events.Setup(e => e.Publish(It.IsAny<object>(), It.IsAny<Action<System.Action>>())).Callback<object, Action<System.Action>>((m, a) => Published.Add(m));
+                Comm.Setup(c => c.SendSmaartRequest(It.IsAny<int>(), It.IsAny<ISAPIMsg>(), It.IsAny<bool>()))
+                    .Callback<int, ISAPIMsg, bool>((id, msg, forced) => { lock (Sent) Sent.Add(Tuple.Create(id, msg)); }).Returns(true);
+                Modes.Setup(m => m.IsInMode(It.IsAny<Enum>())).Returns<Enum>(m => activeModes.Contains(m));
+                Settings = new MeasurementSettingsModel(events.Object);
+                Manager = new MeasurementMessageManager(events.Object, Comm.Object, Settings, Modes.Object);
+            }
+
+            public List<T> SentOf<T>()
+            {
+                lock (Sent) return Sent.Select(t => t.Item2).OfType<T>().ToList();
+            }
+        }
+
+        [Test]
+        public void MessageManager_GroupsAndChannelsAreUniqueByName_AndOnlyRealAdditionsAreAnnounced()
+        {
+            var s = new Session();
+            var m = s.Manager;
+            var front = m.CreateMeasurementGroup("Front");
+            front.GroupType = SAPI_GROUP_TYPE.Spec;
+
+            Assert.IsTrue(m.AddMeasurementGroup(front));
+            Assert.IsFalse(m.AddMeasurementGroup(m.CreateMeasurementGroup("Front")));
+            Assert.IsFalse(m.AddMeasurementGroup(m.CreateMeasurementGroup(" ")));
+            Assert.IsFalse(m.AddMeasurementGroup(null));
+            Assert.AreEqual(1, s.Published.OfType<MeasurementGroupAdded>().Count());
+
+            var mic = m.CreateMeasurementParam("Mic 1");
+            Assert.IsFalse(m.AddMeasurementChannel("Rear", mic));
+            Assert.IsTrue(m.AddMeasurementChannel(" Front ", mic));
+            Assert.IsFalse(m.AddMeasurementChannel("Front", m.CreateMeasurementParam("Mic 1")));
+            Assert.AreEqual("Front", mic.GroupName);
+            Assert.AreEqual(SAPI_GROUP_TYPE.Spec, mic.GroupType);
+            Assert.AreSame(mic, s.Published.OfType<MeasurementChannelAdded>().Single().MsrmtChannel);
+
+            Assert.IsFalse(m.SetRunningMeasurementChannel("Front", "Mic 2", true));
+            Assert.IsTrue(m.SetRunningMeasurementChannel("Front", "Mic 1", true));
+            Assert.IsTrue(s.Published.OfType<MsrmtRunningStatusChangedEvent>().Single().IsPlaying);
+
+            Assert.IsTrue(m.RemoveGroupChannels("Front"));
+            Assert.IsFalse(m.RemoveGroupChannels("Front"));
+            Assert.Throws<NullReferenceException>(() => m.FindGroupByName(null, out front));
+        }
+
+        [Test]
+        public void MessageManager_ActiveGroupMustBeAKnownGroup()
+        {
+            var s = new Session();
+            var m = s.Manager;
+            m.AddMeasurementGroup(m.CreateMeasurementGroup("Front"));
+
+            Assert.IsFalse(m.UpdateActiveSpecGroup("Rear"));
+            Assert.IsFalse(m.UpdateActiveXferGroup(null));
+            Assert.IsNull(m.ActiveSpecGroup);
+            Assert.IsTrue(m.UpdateActiveXferGroup("Front"));
+            Assert.AreEqual("Front", m.ActiveXferGroup.Name);
+            Assert.IsNull(m.ActiveSpecGroup);
+            Assert.IsFalse(s.Published.OfType<MsrmtActiveGroupChanged>().Single().IsSpec);
+
+            Assert.IsFalse(m.SetActiveMeasGroup(SAPI_GROUP_TYPE.Spec, ""));
+            Assert.IsTrue(m.SetActiveMeasGroup(SAPI_GROUP_TYPE.Spec, "Front"));
+            Assert.AreEqual("Front", s.SentOf<SAPICmdGroupSetCurrent>().Single().CurrentGroupNameInOut);
+        }
+
+        [Test]
+        public void MessageManager_GroupRequestsFollowTheMeasurementMode()
+        {
+            var spectrum = new Session(PMMeasurementShow.Spectrum);
+            spectrum.Manager.RequestMeasurementGroups();
+            Assert.AreEqual(SAPI_GROUP_TYPE.Spec, spectrum.SentOf<SAPICmdGroupGetNames>().Single().GroupTypeInput);
+            Assert.AreEqual(100, spectrum.Sent.Single().Item1);
+
+            var reverse = new Session(PMMeasurementShow.ReverseXfer);
+            reverse.Manager.RequestMeasurementGroups();
+            Assert.AreEqual(SAPI_GROUP_TYPE.Xfer, reverse.SentOf<SAPICmdGroupGetNames>().Single().GroupTypeInput);
+            Assert.AreEqual(SAPI_DATA_TYPE.Dependent, reverse.Manager.TransferDataInput);
+            Assert.AreEqual(SAPI_DATA_TYPE.Independent, spectrum.Manager.TransferDataInput);
+
+            // Status is asked for every known group, and for none when there is none.
+            Assert.IsFalse(reverse.Manager.RequestAllGroupStatus());
+            reverse.Manager.AddMeasurementGroup(reverse.Manager.CreateMeasurementGroup("A"));
+            reverse.Manager.AddMeasurementGroup(reverse.Manager.CreateMeasurementGroup("B"));
+            Assert.IsTrue(reverse.Manager.RequestAllGroupStatus());
+            CollectionAssert.AreEqual(new[] { "A", "B" }, reverse.SentOf<SAPICmdGroupGetStatus>().Select(r => r.GroupNameInput));
+        }
+
+        [Test]
+        public void MessageManager_AveragingIsSentAndAnnouncedOnlyWhenItChanges()
+        {
+            var s = new Session();
+            var m = s.Manager;
+            var group = m.CreateMeasurementGroup("Front");
+            var current = m.Averaging;
+
+            m.SendAverageVal(group, "Mic 1", current);
+            m.SendAverageVal(null, "Mic 1", SAPI_AVERAGE.sapiAvgFIFO8);
+            Assert.IsEmpty(s.Sent);
+            m.SendAverageVal(group, "Mic 1", SAPI_AVERAGE.sapiAvgFIFO8);
+            Assert.AreEqual(SAPI_AVERAGE.sapiAvgFIFO8, s.SentOf<SAPICmdAvgSet>().Single().AverageVal);
+
+            m.SetAverageVal(SAPI_GROUP_TYPE.Spec, SAPI_AVERAGE.sapiAvgFIFO8);
+            m.SetAverageVal(SAPI_GROUP_TYPE.Spec, SAPI_AVERAGE.sapiAvgFIFO8);
+            Assert.AreEqual(1, s.Published.OfType<MeasurementAveragingChanged>().Count());
+            m.SendAverageVal(group, "Mic 1", SAPI_AVERAGE.sapiAvgFIFO8);
+            Assert.AreEqual(1, s.Sent.Count);
+        }
+
+        [Test]
+        public void MessageManager_ConnectsOnlyToAKnownApplication_AndLeavingMeasurementResetsTheSession()
+        {
+            var s = new Session();
+            var m = s.Manager;
+            s.Comm.Setup(c => c.OpenSmaartComm(It.IsAny<IPAddress>(), It.IsAny<int>(), It.IsAny<int>())).Returns(true);
+
+            Assert.IsFalse(m.ConnectAndStartCommunication());
+            s.Comm.Verify(c => c.OpenSmaartComm(It.IsAny<IPAddress>(), It.IsAny<int>(), It.IsAny<int>()), Times.Never());
+            s.Settings.IsConnectionClosed = true;
+            m.GetSmaartDefualtData();
+            s.Modes.Verify(x => x.ChangeMode(It.IsAny<Enum>()), Times.Never());
+
+            s.Settings.AppEndPoint = new IPEndPoint(IPAddress.Loopback, 4000);
+            Assert.IsTrue(m.ConnectAndStartCommunication());
+            s.Comm.Verify(c => c.OpenSmaartComm(IPAddress.Loopback, 4000, 40));
+            Assert.IsFalse(s.Settings.IsConnectionClosed);
+            m.GetSmaartDefualtData();
+            s.Modes.Verify(x => x.ChangeMode(PMMsrmtConnectionStatus.Connected));
+            m.AddMeasurementGroup(m.CreateMeasurementGroup("Front"));
+            m.UpdateActiveSpecGroup("Front");
+
+            var leaveOther = new Mock<IModeLeavingMessage>();
+            leaveOther.Setup(x => x.CallingMode).Returns(PMMainWorkflow.Tuning);
+            m.Handle(leaveOther.Object);
+            s.Comm.Verify(c => c.CloseSmaartComm(), Times.Never());
+
+            var leave = new Mock<IModeLeavingMessage>();
+            leave.Setup(x => x.CallingMode).Returns(PMMainWorkflow.Measurement);
+            m.Handle(leave.Object);
+            s.Comm.Verify(c => c.CloseSmaartComm(), Times.Once());
+            Assert.IsTrue(s.Settings.IsConnectionClosed);
+            CollectionAssert.IsEmpty(m.MsrmtGroups);
+            Assert.IsNull(m.ActiveSpecGroup);
+            Assert.IsTrue(s.Published.OfType<ResetMsrmtControlPanel>().Single().IsExitingMsrmtMode);
+        }
+
+        [Test]
+        public void SettingsModel_FileClearForgetsTheApplicationEndPoint_NullIsIgnored()
+        {
+            var settings = new MeasurementSettingsModel(new EventAggregator());
+            var endPoint = new IPEndPoint(IPAddress.Loopback, 4000);
+            settings.AppEndPoint = endPoint;
+            settings.AppEndPoint = null;
+            Assert.AreSame(endPoint, settings.AppEndPoint);
+            settings.StoredAppEndPoint = endPoint;
+
+            settings.Handle(new FileClearEvent());
+            Assert.AreEqual(new IPAddress(0), settings.AppEndPoint.Address);
+            Assert.AreEqual(0, settings.AppEndPoint.Port);
+            Assert.IsNull(settings.StoredAppEndPoint);
         }
     }
 }
