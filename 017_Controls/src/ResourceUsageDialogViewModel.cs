@@ -7,7 +7,6 @@ namespace Controls
 
     using Foundation;
     using Foundation.Events;
-    using Foundation.Factories;
     using Foundation.Interfaces;
 
     /// <summary>

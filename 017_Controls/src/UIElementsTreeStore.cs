@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Data;
-using FoundationUIElements= Foundation.Interfaces.Controls.UIElements;
 
 namespace Controls
 {

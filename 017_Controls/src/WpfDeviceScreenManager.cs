@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Foundation;
-using Foundation.VELROVEL;
 using Foundation.Interfaces;
 using Foundation.Interfaces.VELROVEL;
 using Utilities;

@@ -6,7 +6,6 @@ using System.Windows;
 using Caliburn.Micro;
 using Explorer.Models;
 using Foundation;
-using Foundation.Assets.SoundwebLondon.v1_3.Generated;
 using System.Windows.Input;
 using Utilities;
 using Foundation.Interfaces;

@@ -13,7 +13,6 @@ using EventLog;
 using Foundation;
 using Foundation.Interfaces;
 using Infragistics.Windows.DockManager;
-using Networking;
 using Utilities;
 
 namespace Explorer.ViewModels

@@ -1,7 +1,6 @@
 using Caliburn.Micro;
 using Foundation;
 using Foundation.Interfaces;
-using Foundation.Presets;
 using System.Drawing;
 using System.Windows.Input;
 using Utilities;

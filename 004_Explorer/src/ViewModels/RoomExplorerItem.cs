@@ -5,7 +5,6 @@ using System.Windows.Input;
 
 using Foundation;
 using Foundation.Interfaces;
-using Foundation.Networking.Commands;
 
 
 

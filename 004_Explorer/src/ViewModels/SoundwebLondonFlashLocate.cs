@@ -1,6 +1,5 @@
 using Foundation;
 using Foundation.Interfaces;
-using Foundation.Networking;
 using System;
 using System.Windows;
 using System.Windows.Forms;

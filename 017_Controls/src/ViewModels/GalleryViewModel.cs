@@ -3,7 +3,6 @@ using Foundation.Interfaces;
 using System.Collections.Generic;
 using Caliburn.Micro;
 using Utilities;
-using Utilities.Sync;
 
 namespace Controls.ViewModels
 {

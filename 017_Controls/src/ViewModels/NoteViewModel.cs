@@ -7,7 +7,6 @@ namespace Controls.ViewModels
     using Caliburn.Micro;
 
     using Foundation;
-    using Foundation.Factories;
     using Foundation.Interfaces;
 
     using Utilities;

@@ -3,7 +3,6 @@ namespace Controls.ViewModels
     using Caliburn.Micro;
     using Foundation;
     using Foundation.Interfaces;
-    using Foundation.Factories;
     using System.Collections.Generic;
     using System.ComponentModel;
     using System.ComponentModel.Design;
