@@ -2,5 +2,6 @@ namespace Foundation
 {
     public interface IAVBStreamInfo
     {
+        string StreamIDWithType { get; }
     }
 }

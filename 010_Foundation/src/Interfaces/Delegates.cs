@@ -219,6 +219,7 @@ namespace Foundation.Interfaces
     public delegate void ElementNameChangedDelegate(IVenueItem item, string oldName, string newName);
     public delegate void FitToGridChangedDelegate(bool fitToGrid);
     public delegate void DeviceStateChangedHandler(ushort nodeAddress, enDeviceState deviceState);
+    public delegate void CustomAttributeReceivedHandler(ushort deviceAddress, string className, ushort classID, ushort attributeID, byte hiQnetDatatype, object value);
     public delegate void GuiFunctionAccessChangedEventHandler(object sender, IGuiFunctionAccessChangedMessage e);
     public delegate void GalleryItemAddedDelegate(IGalleryItemModel galleryItemModel);
     public delegate void GalleryItemRemovedDelegate(IGalleryItemModel galleryItemModel);

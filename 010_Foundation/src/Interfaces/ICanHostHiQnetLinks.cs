@@ -11,5 +11,7 @@ namespace Foundation.Interfaces
         /// Checks the thing type before a link is created.
         /// </summary>
         bool CanAcceptLinkForHiQnetThingType(HiQnetThingType type);
+
+        void PickNewMarker(string reason);
     }
 }

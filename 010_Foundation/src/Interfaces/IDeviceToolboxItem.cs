@@ -2,5 +2,8 @@ namespace Foundation.Interfaces
 {
     public interface IDeviceToolboxItem
     {
+        string ProductName { get; }
+
+        ushort Order { get; }
     }
 }

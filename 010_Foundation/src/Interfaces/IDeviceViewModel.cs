@@ -8,6 +8,10 @@ namespace Foundation.Interfaces
     /// </summary>
     public interface IDeviceViewModel : IVenueObject, IHaveDataModel<IVenueDevice>
     {
+        int ImageHeight { get; }
+
+        int ImageWidth { get; }
+
         /// <summary>
         /// The display options this device follows in place of the venue's, such as those of the
         /// rack that holds it.

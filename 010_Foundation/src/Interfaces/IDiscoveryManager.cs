@@ -8,5 +8,8 @@ namespace Foundation.Interfaces
         void LocateDevice(ushort nodeAddress, bool locate, bool checkAutoLocate);
         void ChangeDeviceState(ushort nodeAddress, enDeviceState state);
         void ReaddressDevice(ushort addressOld, ushort addressNew);
+        event NameChangedHandler NameChanged;
+        event DeviceStateChangedHandler DeviceStateChanged;
+        event CustomAttributeReceivedHandler CustomAttributeReceived;
     }
 }

@@ -2,5 +2,8 @@ namespace Foundation.Interfaces
 {
     public interface IDragSource
     {
+        bool IsDragSource { get; }
+
+        object ProvideDataObject();
     }
 }

@@ -9,6 +9,8 @@ namespace Foundation.Interfaces
 
         void Stop();
 
+        Utilities.IQNetAddress MyAddress { get; }
+
         bool IsThrottlingSVs { get; set; }
 
         bool IsGoingOnlineSubscribeAll { get; set; }

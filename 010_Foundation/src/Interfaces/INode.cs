@@ -42,6 +42,8 @@ namespace Foundation.Interfaces
         IDisposable, ICanBeExported, IStreamXml, IParameterDatabaseDebug, IBasicDeviceInfo, IHaveVenueData, INodeOperations, INotifyPropertyChanged,
         IQueryFromXmlReason, NodeAddressAccessor, ISupportBLULink, ISupportLoadSaveDeviceFile, IHiQnetThing, IHaveKey<IVenueElementKey>, IHaveChildrenThatNeedSafeCutCheck
     {
+        IProductInfo ProductInfo { get; }
+
 
         /// <summary>
         /// Used in Version Locking VenueFiles to enforce devices to be the same model.

@@ -7,7 +7,7 @@ namespace Foundation.Interfaces
 	/// <summary>
 	/// Colour settings that can be saved; RoomColorChanged is raised when they change.
 	/// </summary>
-	public interface IRoomColorSettings : IHaveDefaultState, IDependency, IStreamXml, IDeclone
+	public interface IRoomColorSettings : IHaveDefaultState, IDependency, IStreamXml, IDeclone, System.ICloneable
 	{
 		event RoomColorChangedHandler RoomColorChanged;
 

@@ -1,6 +1,7 @@
 namespace Foundation.Interfaces
 {
-    public interface ITrace
+    public interface ITrace : IMeasurementChannelBase
     {
+        System.DateTime Timestamp { get; }
     }
 }

@@ -7,7 +7,7 @@ namespace Foundation.Interfaces
     /// An item of an explorer tree: its place in the tree, its model, and its selection,
     /// expansion and filter state.
     /// </summary>
-    public interface ITreeViewItem : IComparable
+    public interface ITreeViewItem : IComparable, IDragSource
     {
         ITreeViewItem Parent { get; set; }
         IObservableCollection<ITreeViewItem> Children { get; }

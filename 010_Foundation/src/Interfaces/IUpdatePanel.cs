@@ -2,5 +2,6 @@ namespace Foundation.Interfaces
 {
     public interface IUpdatePanel
     {
+        void UpdatePanels();
     }
 }

@@ -2,5 +2,6 @@ namespace Foundation.Interfaces
 {
     public interface IVenueFile
     {
+        PMShell.IVenueFileIO FileIO { get; }
     }
 }
