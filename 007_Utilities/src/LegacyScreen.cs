@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
 using Caliburn.Micro;
+using Foundation.Interfaces;
 
 namespace Utilities
 {
@@ -71,6 +72,12 @@ namespace Utilities
 
         [Browsable(false)]
         public bool IsNotifying { get; set; }
+
+        /// <summary>
+        /// How the window manager first shows this form: by default a selected document pane.
+        /// </summary>
+        [Browsable(false)]
+        public virtual DockManagerSettings DefaultDisplaySettings { get; set; } = new DockManagerSettings(true);
 
         void IActivate.Activate()
         {

@@ -15,7 +15,7 @@ namespace NetworkUtils
         #region Attributes
 
         private INode _node;
-        private ILanraVelServerDevice _lanraVelServer;
+        private IHiQnetServerDevice _lanraVelServer;
         private IIQMessaging _messaging;
 
         bool _eventRequested;
@@ -29,7 +29,7 @@ namespace NetworkUtils
             UInt16 nodeID, IPAddress ftpServer, ISynchronizeInvoke sync, INode node) : base(ftpClientFactory, nodeID, ftpServer, sync)
         {
             _node = node;
-            _lanraVelServer = _node as ILanraVelServerDevice;
+            _lanraVelServer = _node as IHiQnetServerDevice;
             IDiscoveryManager DiscoveryManager = IoC.Get<IDiscoveryManager>();
             _messaging = DiscoveryManager.NetMessaging;
 

@@ -360,6 +360,13 @@ namespace Infragistics.Windows.Ribbon
         public ImageSource SmallImage { get { return (ImageSource)GetValue(ToolContent.SmallImageProperty); } set { SetValue(ToolContent.SmallImageProperty, value); } }
     }
 
+    public class CheckBoxTool : CheckBox
+    {
+        public string Caption { get { return (string)GetValue(ToolContent.CaptionProperty); } set { SetValue(ToolContent.CaptionProperty, value); } }
+        public ImageSource LargeImage { get { return (ImageSource)GetValue(ToolContent.LargeImageProperty); } set { SetValue(ToolContent.LargeImageProperty, value); } }
+        public ImageSource SmallImage { get { return (ImageSource)GetValue(ToolContent.SmallImageProperty); } set { SetValue(ToolContent.SmallImageProperty, value); } }
+    }
+
     /// <summary>A tool that drops down a menu of items.</summary>
     public class MenuToolBase : MenuItem
     {

@@ -404,6 +404,19 @@ namespace Utilities.ViewModels
             UnselectOnly(items.Cast<ISelectable>().ToList());
         }
 
+        public virtual bool CanSelectAll
+        {
+            get { return !_isKioskModeActive && GetActiveLayerItems().Any(); }
+        }
+
+        /// <summary>
+        /// Selects every item of the layer being edited.
+        /// </summary>
+        public virtual void SelectAll()
+        {
+            SelectOnly(GetActiveLayerItems().Cast<ISelectable>().ToList());
+        }
+
         public void UnselectAll()
         {
             UnselectOnly(_items.Where(i => i.IsSelected).Cast<ISelectable>().ToList());
