@@ -29,6 +29,44 @@ namespace PMShell.Tests
         }
 
         [Test]
+        public void DefinitionsFillTheLookupsTheImportNamesItsRowsFrom()
+        {
+            var defs = new BSSEventLogDefReader();
+            defs.ReadDefinitions(new[]
+            {
+                "# classes, types and events",
+                "Class\t2\tHardware",
+                "Type\t1\tWarning",
+                "",
+                "Event\t1A\t1\t2\tFan\tFan stopped\tCheck the fan",
+                "Event\t1B\t1\t2\tPSU",
+            });
+            List<IBSSEventLogRow> rows;
+            using (var stream = new MemoryStream(Encoding.UTF8.GetBytes("<Log><Events><E ID=\"1A\" C=\"2\" P=\"1\"/></Events></Log>")))
+            {
+                rows = new ImportRALRAREXEventLog(defs).Import(stream).ToList();
+            }
+
+            Assert.That(defs.EventTypes[1], Is.EqualTo("Warning"));
+            Assert.That(defs.EventTemplates[0x1B].Description, Is.Empty);
+            Assert.That(new[] { rows[0].Name, rows[0].Description, rows[0].HelpString, rows[0].ClassString },
+                Is.EqualTo(new[] { "Fan", "Fan stopped", "Check the fan", "Hardware" }));
+        }
+
+        [Test]
+        public void DefinitionsReadAgainReplaceTheOldOnesAndABadLineIsNamedByItsNumber()
+        {
+            var defs = new BSSEventLogDefReader();
+            defs.ReadDefinitions(new[] { "Class\t2\tHardware" });
+            defs.ReadDefinitions(new[] { "Class\t3\tNetwork" });
+            Assert.That(defs.EventClasses.Keys, Is.EqualTo(new[] { 3 }));
+
+            var bad = Assert.Throws<FormatException>(() => defs.ReadDefinitions(new[] { "Class\t2\tHardware", "Event\tZZ\t1\t2\tFan" }));
+            Assert.That(bad.Message, Does.Contain("line 2"));
+            Assert.Throws<FormatException>(() => defs.ReadDefinitions(new[] { "Colour\t2\tRed" }));
+        }
+
+        [Test]
         public void ImportTurnsEventsIntoRowsFilledFromTheirTemplates()
         {
             var row = Import("<Log><Events><E ID=\"1A\" C=\"2\" P=\"3\" I=\"Rack 4\" D=\"01/02/2020\" T=\"9:5:3\"/></Events></Log>").Single();

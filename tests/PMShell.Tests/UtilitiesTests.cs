@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
+using System.Linq;
 using NUnit.Framework;
 using Utilities;
 using Utilities.Tools;
@@ -12,6 +13,111 @@ namespace PMShell.Tests
     [TestFixture]
     public class UtilitiesTests
     {
+        class Item : ICompositable
+        {
+            public Guid CompositeGuid { get; } = Guid.NewGuid();
+            public IEnumerable<ICompositable> GetItems() { return new[] { this }; }
+        }
+
+        [Test]
+        public void GroupsFlattenNestedGroupsAndAnEmptiedGroupIsDropped()
+        {
+            var a = new Item();
+            var b = new Item();
+            var c = new Item();
+            try
+            {
+                Composite inner = Composite.MakeComposite(new ICompositable[] { a, b });
+                Composite outer = Composite.MakeComposite(new ICompositable[] { inner, b, c });
+
+                Assert.That(outer.DirectChildren, Is.EqualTo(new ICompositable[] { a, b, c }));
+                Assert.That(outer.Name, Is.EqualTo("Group of 3 items"));
+                Assert.That(Composite.GetAliasedItems(a), Is.EqualTo(new ICompositable[] { a, b, a, b, c }));
+
+                Composite.RemoveFromVisibleComposites(a);
+                Composite.RemoveFromVisibleComposites(b);
+                Assert.That(Composite.VisibleCompositesList, Is.EqualTo(new[] { outer }));
+                Assert.That(Composite.GetAliasedItemsOrSelf(a), Is.EqualTo(new ICompositable[] { a }));
+            }
+            finally
+            {
+                Composite.VisibleCompositesList.ToList().ForEach(Composite.RemoveFromVisibleComposites);
+            }
+        }
+
+        [Test]
+        public void IndexGeneratorTakesTheFirstFreeIndexInItsDirectionAndReusesReleasedOnes()
+        {
+            var up = UniqueDirectedIndexGenerator.CreateUniqueSmallestIndexGenerator(0, 3);
+            Assert.That(new[] { up.TakeNextAvailableIndex(), up.TakeNextAvailableIndex() }, Is.EqualTo(new[] { 0, 1 }));
+            Assert.That(up.TryTakeIndex(3), Is.True);
+            Assert.That(up.NextAvailableIndex, Is.EqualTo(2));
+            up.ReleaseIndex(0);
+            Assert.That(up.NextAvailableIndex, Is.EqualTo(0));
+            Assert.That(up.TryTakeIndices(new[] { 0, 1 }), Is.False, "1 is taken, so 0 is not taken either");
+            Assert.That(up.NextAvailableIndex, Is.EqualTo(0));
+
+            var back = UniqueDirectedIndexGenerator.CreateUniqueSmallestIndexGenerator(up.ToXml());
+            Assert.That(new[] { back.TakeNextAvailableIndex(), back.TakeNextAvailableIndex() }, Is.EqualTo(new[] { 0, 2 }));
+            Assert.That(back.IsFull, Is.True);
+            Assert.That(back.TryTakeNextAvailableIndex(out int _), Is.False);
+            Assert.Throws(Is.InstanceOf<Exception>(), () => back.TakeNextAvailableIndex());
+
+            var down = UniqueDirectedIndexGenerator.CreateUniqueSmallestIndexGenerator(5, 7, System.ComponentModel.ListSortDirection.Descending);
+            Assert.That(new[] { down.TakeNextAvailableIndex(), down.TakeNextAvailableIndex() }, Is.EqualTo(new[] { 7, 6 }));
+        }
+
+        [Test]
+        public void ACopyReadGetsNewIdentitiesThatLaterReferencesAndBreadcrumbsFollow()
+        {
+            Assert.That(DeserializationGlobalService.IsDeserializationInProgress(), Is.False);
+            Assert.That(DeserializationGlobalService.Coordinator.CreatingCopy, Is.False);
+
+            var copy = new DeserializationCoordinator(true);
+            var events = new List<string>();
+            using (DeserializationGlobalService.SetCoordinator(copy))
+            {
+                Assert.That(DeserializationGlobalService.Coordinator, Is.SameAs(copy));
+                copy.LeaveBreadcrumbForIdentityChange<Item, int>(1, id => events.Add("moved to " + id));
+                copy.SubscribeForDeserializationCompletion(() => events.Add("complete"));
+                copy.AllCallbacksFinished += () => events.Add("finished");
+
+                int newId = copy.AutoAssignIdentity<Item, int>(1, () => 11);
+                Assert.That(newId, Is.EqualTo(11));
+                Assert.That(copy.FindChangedIdentity<Item, int>(1), Is.EqualTo(11));
+                Assert.That(copy.FindChangedIdentity<Item, int>(2), Is.EqualTo(2));
+                Assert.That(copy.HasSomeoneChangedTo<Item, int>(11), Is.True);
+                Assert.That(copy.HasSomeoneChangedFrom<Composite, int>(1), Is.False, "changes are kept per host type");
+
+                using (DeserializationGlobalService.SetCoordinator(copy))
+                {
+                }
+                Assert.That(events, Is.EqualTo(new[] { "moved to 11" }), "a coordinator set again inside its read does not complete it");
+            }
+            Assert.That(events, Is.EqualTo(new[] { "moved to 11", "complete", "finished" }));
+            Assert.That(DeserializationGlobalService.IsDeserializationInProgress(), Is.False);
+
+            var plain = new DeserializationCoordinator(false);
+            Assert.That(plain.AutoAssignIdentity<Item, int>(1, () => 11), Is.EqualTo(1));
+            Assert.That(plain.HasSomeoneChangedFrom<Item, int>(1), Is.False);
+        }
+
+        [Test]
+        public void PlacesSnapToTheShiftedGridLinesAndDistancesToWholeSteps()
+        {
+            var grid = new GridInfo { GridSize = 50 };
+            grid.ProvideWithSurfaceOffset(new System.Windows.Vector(110, 0));
+
+            var place = Utilities.Canvases.SnapToGrid.SnapPointToGrid(new System.Windows.Point(34, 26), grid, Utilities.Canvases.SnapType.Coordinate);
+            var distance = Utilities.Canvases.SnapToGrid.SnapPointToGrid(new System.Windows.Point(34, -26), grid);
+            grid.Enabled = false;
+            var free = Utilities.Canvases.SnapToGrid.SnapPointToGrid(new System.Windows.Point(34, 26), grid, Utilities.Canvases.SnapType.Coordinate);
+
+            Assert.That(new[] { place.X, place.Y }, Is.EqualTo(new[] { 10.0, 50.0 }));
+            Assert.That(new[] { distance.X, distance.Y }, Is.EqualTo(new[] { 50.0, -50.0 }));
+            Assert.That(new[] { free.X, free.Y }, Is.EqualTo(new[] { 34.0, 26.0 }));
+        }
+
         [Test]
         public void VenueFileIndexRecordsKeepTheirFixedSizesAndValues()
         {
