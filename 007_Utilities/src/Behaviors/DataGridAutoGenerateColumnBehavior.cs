@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Interactivity;
 using System.ComponentModel;
 using Foundation;
+using Foundation.Attributes;
 
 namespace Utilities.Behaviors
 {

@@ -5,6 +5,7 @@ using System.Windows.Input;
 using System.Windows.Interactivity;
 using Foundation;
 using Foundation.Interfaces;
+using Utilities.Canvases;
 
 namespace Utilities.Behaviors
 {
