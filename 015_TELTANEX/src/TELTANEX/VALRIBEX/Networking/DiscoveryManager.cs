@@ -1,0 +1,221 @@
+// Stands in for the HiQnet discovery engine. The devices on the network are not rebuilt: discovery
+// starts and stops the messaging, and the list of online devices holds only the devices that
+// discovery reports, which here is none.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Net;
+using Foundation;
+using Foundation.Interfaces;
+using Utilities;
+
+namespace TELTANEX.VALRIBEX.Networking
+{
+    public delegate void AdminPassordChangedHandler(ushort nodeAddress, byte[] adminPassword);
+
+    /// <summary>
+    /// Finds the devices on the network and keeps the list of those online; owns the messaging
+    /// the application talks to them through.
+    /// </summary>
+    public class DiscoveryManager : IDiscoveryManager
+    {
+        public delegate void ProxyConnectionResultHandler(bool success, string proxyName, NetworkException failureReason);
+        public delegate void NodeAddressConflictHandler(ushort nodeAddress);
+
+        /// <summary>
+        /// A network start-up problem: what failed, and the text to log and show.
+        /// </summary>
+        public class NetworkErrorInfo
+        {
+            public string StatusString { get; set; }
+            public string AdditionalInfo { get; set; }
+            public Exception Exception { get; set; }
+        }
+
+        /// <summary>
+        /// Collects the problems met while networking starts.
+        /// </summary>
+        public class NetworkErrorInfoListWrapper
+        {
+            public NetworkErrorInfoListWrapper()
+            {
+                NetworkErrorInfoList = new List<NetworkErrorInfo>();
+            }
+
+            public List<NetworkErrorInfo> NetworkErrorInfoList { get; private set; }
+        }
+
+        private readonly INetworkPreferences _networkPrefs;
+        private readonly IQueryDeviceInfo _queryDeviceInfo;
+        private readonly List<OnlineNode> _onlineNodes = new List<OnlineNode>();
+
+        public DiscoveryManager(INetworkPreferences networkPrefs, IQueryDeviceInfo queryDeviceInfo)
+        {
+            _networkPrefs = networkPrefs;
+            _queryDeviceInfo = queryDeviceInfo;
+        }
+
+        public IQMessaging Messaging { get; private set; }
+
+        public IIQMessaging NetMessaging
+        {
+            get { return Messaging; }
+        }
+
+        public bool NetworkingStarted { get; private set; }
+
+        public IEnumerable<IDetectedNode> OnlineNodeList
+        {
+            get { return _onlineNodes.ToList(); }
+        }
+
+        public event NodeOnlineOfflineHandler NodeOffline;
+        public event OnlineNodeAddressChangedHandler AddressChanged;
+        public event DeviceStateChangedHandler DeviceStateChanged;
+        public event Foundation.Interfaces.NameChangedHandler NameChanged;
+#pragma warning disable 67 // raised by answers of devices and proxies
+        public event NodeOnlineOfflineHandler NodeOnline;
+        public event NodeAddressConflictHandler NodeAddressConflict;
+        public event AdminPassordChangedHandler AdminPasswordChanged;
+        public event ProxyConnectionResultHandler ProxyConnectionResult;
+#pragma warning restore 67
+
+        /// <summary>
+        /// Creates the messaging at this application's address without starting discovery.
+        /// </summary>
+        public bool CreateJustMessagingAndRouter(ISynchronizeInvoke synchronizer)
+        {
+            if (Messaging == null)
+            {
+                Messaging = new IQMessaging(new IQNetAddress(_networkPrefs.AppIQNetAddrInfo));
+            }
+            return true;
+        }
+
+        public void InitializeRouterAndMessaging(ISynchronizeInvoke synchronizer)
+        {
+            CreateJustMessagingAndRouter(synchronizer);
+        }
+
+        public void CleanupRouterAndMessaging()
+        {
+            if (Messaging != null)
+            {
+                Messaging.Stop();
+                Messaging = null;
+            }
+        }
+
+        /// <summary>
+        /// Starts the messaging and discovery; problems are added to the list, and false is returned
+        /// when networking could not start.
+        /// </summary>
+        public bool Startup(NetworkErrorInfoListWrapper errorList)
+        {
+            if (Messaging == null)
+            {
+                errorList.NetworkErrorInfoList.Add(new NetworkErrorInfo
+                {
+                    StatusString = "Network Error",
+                    AdditionalInfo = "The messaging was not created before networking started."
+                });
+                return false;
+            }
+            Messaging.Start(0);
+            NetworkingStarted = true;
+            return true;
+        }
+
+        /// <summary>
+        /// Stops discovery and the messaging; every online device goes offline.
+        /// </summary>
+        public bool Shutdown()
+        {
+            foreach (var node in _onlineNodes.ToList())
+            {
+                _onlineNodes.Remove(node);
+                var offline = NodeOffline;
+                if (offline != null) offline(node);
+            }
+            CleanupRouterAndMessaging();
+            NetworkingStarted = false;
+            return true;
+        }
+
+        public IDetectedNode GetOnlineNode(ushort nodeAddress)
+        {
+            return FindOnlineNode(nodeAddress);
+        }
+
+        /// <summary>
+        /// The IP address of an online device, or null when it is offline or not on IP.
+        /// </summary>
+        public IPAddress GetIPAddress(ushort nodeAddress)
+        {
+            return null;
+        }
+
+        public void SubscribeToDevice(IDetectedNode node, bool subscribe)
+        {
+            if (Messaging == null || node == null) return;
+            var device = new IQNetAddress(node.NodeAddress);
+            if (subscribe)
+                Messaging.SendSvSubscribeAll(device, 1, 0, true, device, Messaging.MyAddress, FLAGS.IQMSGFLAG_GUARANTEED);
+            else
+                Messaging.SendSvUnSubscribeAll(device, 1, device, Messaging.MyAddress, FLAGS.IQMSGFLAG_GUARANTEED);
+        }
+
+        public void LocateDevice(ushort nodeAddress, bool locate, bool checkAutoLocate)
+        {
+        }
+
+        public void ChangeDeviceState(ushort nodeAddress, enDeviceState state)
+        {
+            var node = FindOnlineNode(nodeAddress);
+            if (node == null) return;
+            node.DeviceState = state;
+            var changed = DeviceStateChanged;
+            if (changed != null) changed(nodeAddress, state);
+        }
+
+        public void ReaddressDevice(ushort addressOld, ushort addressNew)
+        {
+            var node = FindOnlineNode(addressOld);
+            if (node == null) return;
+            node.NodeAddress = addressNew;
+            var changed = AddressChanged;
+            if (changed != null) changed(addressOld, addressNew);
+        }
+
+        public void ChangeName(ushort nodeAddress, string name)
+        {
+            var node = FindOnlineNode(nodeAddress);
+            if (node == null) return;
+            node.Name = name;
+            if (Messaging != null)
+            {
+                Messaging.SendSetAttributes(new[] { new ATTRIB_DATA(eNmAttributes.IQV22NODE_NAME, eSvValueTypes.ASCIIZSTRING, name) },
+                    new IQNetAddress(nodeAddress));
+            }
+            var changed = NameChanged;
+            if (changed != null) changed(nodeAddress, name);
+        }
+
+        /// <summary>
+        /// Clears the venue data the device holds; false when the device is not online.
+        /// </summary>
+        public bool ResetVenueData(ushort nodeAddress)
+        {
+            var node = FindOnlineNode(nodeAddress);
+            if (node == null) return false;
+            node.VenueData = null;
+            return true;
+        }
+
+        private OnlineNode FindOnlineNode(ushort nodeAddress)
+        {
+            return _onlineNodes.FirstOrDefault(n => n.NodeAddress == nodeAddress);
+        }
+    }
+}
