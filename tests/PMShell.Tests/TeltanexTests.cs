@@ -284,5 +284,30 @@ namespace PMShell.Tests
          Assert.That(table[2, eChannelType.Input], Is.Null);
          Assert.That(new ChannelData(null, table[2, eChannelType.Output]).ChannelNumber, Is.EqualTo(2));
       }
+      [Test]
+      public void PhysicsCircuiting_FewestCircuitsWithTheBoxesSpreadEvenlyFullestFirst()
+      {
+         var pc = new TELTANEX.VALRIBEX.Storage.PhysicsCircuiting.PhysicsCircuiting();
+
+         Assert.That(pc.FindCircuiting(3, 7), Is.EqualTo(new[] { 3, 2, 2 }));
+         Assert.That(pc.FindCircuiting(3, 6), Is.EqualTo(new[] { 3, 3 }));
+         Assert.That(pc.FindCircuiting(4, 9), Is.EqualTo(new[] { 3, 3, 3 }));
+         Assert.That(pc.FindCircuiting(2, 1), Is.EqualTo(new[] { 1 }));
+         Assert.That(pc.FindCircuiting(0, 5), Is.Empty);
+      }
+
+      [Test]
+      public void UserMessageTracker_RemembersEachMessagePerDevice()
+      {
+         var tracker = new UserMessageTracker();
+         tracker.SetShownMessageState(5, UserMessageTracker.UMT_Messages.MESSAGE_FLASH, true);
+
+         Assert.That(tracker.WasMessageShown(5, UserMessageTracker.UMT_Messages.MESSAGE_FLASH), Is.True);
+         Assert.That(tracker.WasMessageShown(5, UserMessageTracker.UMT_Messages.MESSAGE_REBOOT), Is.False);
+         Assert.That(tracker.WasMessageShown(6, UserMessageTracker.UMT_Messages.MESSAGE_FLASH), Is.False);
+
+         tracker.SetShownMessageState(5, UserMessageTracker.UMT_Messages.MESSAGE_FLASH, false);
+         Assert.That(tracker.WasMessageShown(5, UserMessageTracker.UMT_Messages.MESSAGE_FLASH), Is.False);
+      }
 }
 }

@@ -1,6 +1,7 @@
 using Foundation;
 using Foundation.Interfaces;
 
+using TELTANEX.VALRIBEX.Networking;
 using TELTANEX.VALRIBEX.Storage;
 
 using Caliburn.Micro;

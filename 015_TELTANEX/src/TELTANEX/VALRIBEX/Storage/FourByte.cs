@@ -6,7 +6,7 @@ namespace TELTANEX.VALRIBEX.Storage
     /// A 32-bit value and its four bytes over the same memory: b0 is the lowest byte.
     /// </summary>
     [StructLayout(LayoutKind.Explicit)]
-    public struct FourByte
+    public class FourByte
     {
         [FieldOffset(0)] public uint uval;
         [FieldOffset(0)] public byte b0;

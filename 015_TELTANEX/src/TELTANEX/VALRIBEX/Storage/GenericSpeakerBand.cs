@@ -93,7 +93,7 @@ namespace TELTANEX.VALRIBEX.Storage
             }
         }
 
-        public ICommand BrowseForFileCommand
+        public System.Windows.Input.ICommand BrowseForFileCommand
         {
             get
             {

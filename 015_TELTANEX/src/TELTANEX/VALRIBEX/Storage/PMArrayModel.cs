@@ -5,7 +5,6 @@ namespace TELTANEX.VALRIBEX.Storage
     using TELTANEX.VALRIBEX.Storage.Interfaces;
     using System.Collections.Generic;
     using System.Linq;
-    using Utilities.DeviceListing;
     using Utilities;
 
     /// <summary>

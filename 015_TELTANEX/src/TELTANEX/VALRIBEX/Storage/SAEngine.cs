@@ -4,6 +4,7 @@ using System.IO;
 using Foundation.Interfaces;
 using AccessControl;
 using Foundation;
+using TELTANEX.VALRIBEX.Networking;
 
 namespace TELTANEX.VALRIBEX.Storage
 {

@@ -104,7 +104,7 @@ namespace TELTANEX.VALRIBEX.Storage
             var speakers = this.GNCSpeakerModels[column];
             if (IsStackedOnEnd)
             {
-                if (!newModel.IsSub || newModel.Model == Utilities.DeviceListing.Model.VTX_F18S)
+                if (!newModel.IsSub || newModel.Model == Model.VTX_F18S)
                 {
                     return false;
                 }
@@ -134,8 +134,8 @@ namespace TELTANEX.VALRIBEX.Storage
             // The CSX x35 models may not be placed onto a ground stack.
             if (SpeakerContainers.GroundStack == containerOfSpeaker)
             {
-                if(newModel.Model == Utilities.DeviceListing.Model.CSX_F35_64 
-                    || newModel.Model == Utilities.DeviceListing.Model.CSX_F35_95)
+                if(newModel.Model == Model.CSX_F35_64 
+                    || newModel.Model == Model.CSX_F35_95)
                 {
                     return false;
                 }
@@ -202,14 +202,14 @@ namespace TELTANEX.VALRIBEX.Storage
         /// Because of some limitations in some older speaker models, we need to make some
         /// special checks here.
         /// </summary>
-        private bool CheckForValidV20Rules(SpeakerModel[] speakers, Utilities.DeviceListing.Model newSpeaker, int countOfDevicesToAdd)
+        private bool CheckForValidV20Rules(SpeakerModel[] speakers, Model newSpeaker, int countOfDevicesToAdd)
         {
             // First, fill out the rules and their conditions.
-            var model = Utilities.DeviceListing.Model.VTX_V20;
-            var v25s = new List<Utilities.DeviceListing.Model> { Utilities.DeviceListing.Model.VTX_V25, Utilities.DeviceListing.Model.VTX_V25_CS,
-                Utilities.DeviceListing.Model.VTX_V25_II, Utilities.DeviceListing.Model.VTX_V25_II_CS};
+            var model = Model.VTX_V20;
+            var v25s = new List<Model> { Model.VTX_V25, Model.VTX_V25_CS,
+                Model.VTX_V25_II, Model.VTX_V25_II_CS};
 
-            var newSpeakerIsV20 = newSpeaker == Utilities.DeviceListing.Model.VTX_V20;
+            var newSpeakerIsV20 = newSpeaker == Model.VTX_V20;
             bool isValid = v25s.Contains(newSpeaker) || newSpeakerIsV20;
             if (speakers.All(s => s == null) || !isValid)
             {
@@ -244,10 +244,10 @@ namespace TELTANEX.VALRIBEX.Storage
                 return true;
             }
 
-            var v25IIs = new List<Utilities.DeviceListing.Model> { Utilities.DeviceListing.Model.VTX_V25_II, Utilities.DeviceListing.Model.VTX_V25_II_CS };
+            var v25IIs = new List<Model> { Model.VTX_V25_II, Model.VTX_V25_II_CS };
 
             // Rule #3
-            if (newSpeaker != Utilities.DeviceListing.Model.VTX_V20 && v25IIs.Contains(newSpeaker))
+            if (newSpeaker != Model.VTX_V20 && v25IIs.Contains(newSpeaker))
             {
                 // A V25 II being added only needs the V20s already present to be 6 or fewer.
                 return numV20s <= 6;
