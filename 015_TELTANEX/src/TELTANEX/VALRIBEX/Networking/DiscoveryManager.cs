@@ -79,6 +79,7 @@ namespace TELTANEX.VALRIBEX.Networking
         public event NodeAddressConflictHandler NodeAddressConflict;
         public event AdminPassordChangedHandler AdminPasswordChanged;
         public event ProxyConnectionResultHandler ProxyConnectionResult;
+        public event CustomAttributeReceivedHandler CustomAttributeReceived;
 #pragma warning restore 67
 
         /// <summary>
