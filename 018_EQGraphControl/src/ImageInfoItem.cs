@@ -10,11 +10,18 @@ namespace TELTANEX.VALRIBEX.Controls
     public class ImageInfoItem
     {
         public const int        BogusHandle = -1;
-        private readonly int    _handle;
+        private int             _handle;
         private Image           _image;
         private Image           _imageFlipped;
         private readonly ResType _resType;
         private readonly string _resourceName;
+
+        // A button state's indication keeps its label, colours and image place with its image.
+        public string LabelText;
+        public Color LabelColor;
+        public Color BackingColor;
+        public string StateName;
+        public string Location;
 
         public ImageInfoItem()
         {
@@ -58,6 +65,16 @@ namespace TELTANEX.VALRIBEX.Controls
         public int Handle
         {
             get { return _handle; }
+            // A handle already in the library brings its image with it.
+            set
+            {
+                _handle = value;
+                Image libraryImage = ImageLibrarian.Instance.GetImage(value, false);
+                if (libraryImage != null)
+                {
+                    _image = libraryImage;
+                }
+            }
         }
 
         [DefaultValue(null)]

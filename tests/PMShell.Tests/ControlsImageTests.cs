@@ -76,5 +76,32 @@ namespace PMShell.Tests
             Assert.AreNotEqual(green, existingGreen);
             Assert.AreEqual(existingGreen, lib.GetForwardingHandle(green));
         }
+
+        [Test]
+        public void AButtonStateCopyKeepsItsLabelColoursAndLibraryImage()
+        {
+            var lib = ImageLibrarian.Instance;
+            lib.Clear();
+            var red = lib.LookupResource(Swatch(Color.Red), ResType.FILE);
+            var on = new StateIndicationItem
+            {
+                BackingImageHandle = red.Handle,
+                LabelText = "On",
+                LabelColor = Color.White,
+                BackingColor = Color.Green,
+                BackingImageLocation = "2"
+            };
+
+            var copy = new StateIndicationItem(on);
+            on.LabelText = "changed";
+
+            Assert.AreEqual(red.Handle, copy.BackingImageHandle);
+            Assert.AreSame(red.Image, copy.BackingImage);
+            Assert.AreEqual("On", copy.LabelText);
+            Assert.AreEqual(Color.White, copy.LabelColor);
+            Assert.AreEqual(Color.Green, copy.BackingColor);
+            Assert.AreEqual("2", copy.BackingImageLocation);
+            Assert.AreEqual("On", new IHProStateIndicationConverter().ConvertToString(copy));
+        }
     }
 }

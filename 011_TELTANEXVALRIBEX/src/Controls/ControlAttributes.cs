@@ -90,7 +90,15 @@ namespace TELTANEX.VALRIBEX.Controls
             Value = value;
         }
 
+        /// <summary>allowsNone: the property may also be left without a value.</summary>
+        public TeltaNexDefaultValueStringAttribute(string value, bool allowsNone)
+        {
+            Value = value;
+            AllowsNone = allowsNone;
+        }
+
         public string Value { get; }
+        public bool AllowsNone { get; }
     }
 
     /// <summary>Whether "paste visual properties" copies this property to another control.</summary>
@@ -120,5 +128,17 @@ namespace TELTANEX.VALRIBEX.Controls
         public bool SameTypeOnly { get; }
 
         public Type Type { get; }
+    }
+
+    /// <summary>The kind of value a property takes, as an example for whoever sets it from outside.</summary>
+    [AttributeUsage(AttributeTargets.Property)]
+    public class ExampleValueAttribute : Attribute
+    {
+        public ExampleValueAttribute(string value)
+        {
+            Value = value;
+        }
+
+        public string Value { get; }
     }
 }
