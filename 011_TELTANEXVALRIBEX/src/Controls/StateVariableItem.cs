@@ -3,6 +3,7 @@ namespace TELTANEX.VALRIBEX.Controls
     using System.Globalization;
     using System.Xml;
     using System.Xml.Linq;
+    using Foundation;
     using Foundation.Interfaces;
     using TELTANEX.VALRIBEX.Storage;
     using global::Utilities;
@@ -91,6 +92,38 @@ namespace TELTANEX.VALRIBEX.Controls
         {
             get { return _iAddr; }
             set { _iAddr = value ?? new IQNetAddress(); }
+        }
+
+        public eControlCompatibility ControlCompatibility
+        {
+            get { return ComputeControlCompatibility(SV); }
+        }
+
+        /// <summary>
+        /// Text for string values, numeric for the rest, and read-only as well when the variable
+        /// cannot be written; none without a variable.
+        /// </summary>
+        public static eControlCompatibility ComputeControlCompatibility(StateVariable sv)
+        {
+            if (sv == null)
+            {
+                return eControlCompatibility.None;
+            }
+            eControlCompatibility kind;
+            switch (sv.DataType)
+            {
+                case eSvValueTypes.String:
+                case eSvValueTypes.ASCIIZSTRING:
+                case eSvValueTypes.Unicode:
+                case eSvValueTypes.SVVT_ENCODED_STRING:
+                case eSvValueTypes.ATTRIB_TYPE_STRING:
+                    kind = eControlCompatibility.Text;
+                    break;
+                default:
+                    kind = eControlCompatibility.Numeric;
+                    break;
+            }
+            return sv.IsWriteable ? kind : kind | eControlCompatibility.ReadOnly;
         }
 
         public ushort NodeAddr

@@ -565,11 +565,11 @@ namespace TELTANEX.VALRIBEX.Controls
         /// <summary>
         /// If local ValueArray parameters are receieved then attempt to update local variables (local than server)
         /// </summary>
-        public override void SvChanged(object sender, StateVariable sv, Foundation.eSvChangeType type)
+        public override void SvChanged(object sender, StateVariable sv, Foundation.Interfaces.eSvChangeType type)
         {
             // Only local version changes reload the list. After reloading, the stored value is
             // rewritten from the selected entry so the value and the list cannot disagree.
-            if (type == Foundation.eSvChangeType.SvVersionLocal)
+            if (type == Foundation.Interfaces.eSvChangeType.SvVersionLocal)
             {
                 LoadList();
 

@@ -9,7 +9,7 @@ using System.Collections.Generic;
 using System.Xml;
 
 using TELTANEX.VALRIBEX.Storage;
-using TELTANEX.VALRIBEX.EventLog;
+using EventLog;
 using Foundation.Attributes;
 using Foundation;
 

@@ -71,6 +71,15 @@ namespace TELTANEX.VALRIBEX.Controls
             set { _toolTipText = value ?? ""; }
         }
 
+        /// <summary>The kinds of state variable (numeric, text, read-only) the widget can show.</summary>
+        protected eControlCompatibility _controlType = eControlCompatibility.None;
+
+        [Browsable(false)]
+        public eControlCompatibility ControlType
+        {
+            get { return _controlType; }
+        }
+
         /// <summary>Whether the control may be docked in its parent.</summary>
         protected virtual bool IsDockable
         {

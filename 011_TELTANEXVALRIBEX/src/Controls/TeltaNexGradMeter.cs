@@ -10,6 +10,7 @@ using System.Xml;
 using Utilities;
 using TELTANEX.VALRIBEX.Storage;
 using Foundation;
+using Foundation.Interfaces;
 
 namespace TELTANEX.VALRIBEX.Controls
 {
@@ -52,7 +53,7 @@ namespace TELTANEX.VALRIBEX.Controls
 		protected bool m_DisplayScale = false;
 		protected int m_ScaleSpace = 20;
 		protected ScaleLoc m_ScaleLoc;
-		protected TELTANEX.VALRIBEX.Storage.TickData[] m_ScaleData;
+		protected TickData[] m_ScaleData;
 		protected int m_TickCount = 0;
 		protected CustomScaleMode m_customScaleMode;
 		//</POR_64> add peak alg selection

@@ -1,5 +1,5 @@
-using TELTANEX.VALRIBEX.Foundation;
-using TELTANEX.VALRIBEX.Foundation.Interfaces;
+using Foundation;
+using Foundation.Interfaces;
 using TELTANEX.VALRIBEX.Storage;
 using System;
 using System.ComponentModel;

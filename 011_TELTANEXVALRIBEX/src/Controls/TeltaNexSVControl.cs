@@ -14,7 +14,7 @@ namespace TELTANEX.VALRIBEX.Controls
     /// items, attaches them to the live variables, and passes the variables' changes on to the
     /// hooks the widgets override.
     /// </summary>
-    public class TeltaNexSVControl : TeltaNexControl
+    public class TeltaNexSVControl : TeltaNexControl, IHProSVControl, IHProAddressBumpable, IHProReaddressable
     {
         private StateVariableItem[] _stateVariableItems = new StateVariableItem[0];
 
@@ -45,6 +45,16 @@ namespace TELTANEX.VALRIBEX.Controls
             get { return false; }
         }
 
+        /// <summary>
+        /// Whether sv may be attached: the widget shows every kind the variable is (a read-only
+        /// variable only on a widget that shows read-only ones); a variable of no kind fits any.
+        /// </summary>
+        public virtual bool SVIsCompatable(StateVariable sv)
+        {
+            eControlCompatibility svComp = StateVariableItem.ComputeControlCompatibility(sv);
+            return (svComp & ControlType) == svComp;
+        }
+
         public virtual StateVariableItem GetPrimarySVItem()
         {
             return _stateVariableItems.FirstOrDefault();
@@ -72,6 +82,34 @@ namespace TELTANEX.VALRIBEX.Controls
             StateVariableItems = svs.ToArray();
             Attach();
         }
+
+        public void Attach(StateVariableItem[] svs)
+        {
+            Attach(new List<StateVariableItem>(svs ?? new StateVariableItem[0]));
+        }
+
+        /// <summary>
+        /// Points the items at the state variables of obj (same ids, obj's address) and attaches
+        /// them.
+        /// </summary>
+        public virtual void Attach(Object obj)
+        {
+            Detach();
+            foreach (StateVariableItem svi in _stateVariableItems)
+            {
+                if (svi == null)
+                    continue;
+                svi.OBJ = obj;
+                if (obj != null)
+                    svi.iAddr = new IQNetAddress(obj.IQAddress);
+            }
+            Attach();
+        }
+
+        /// <summary>Whether the widget is on a running panel rather than in the designer.</summary>
+        [Browsable(false)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public virtual bool LiveControl { get; set; }
 
         /// <summary>
         /// Looks up each item's variable, listens to its changes, then lets the widget show them.

@@ -7,8 +7,8 @@ using System.Windows.Forms;
 
 using TELTANEX.VALRIBEX.Controls;
 using TELTANEX.VALRIBEX.Storage;
-using TELTANEX.VALRIBEX.Utilities;
 using Foundation;
+using Foundation.Interfaces;
 
 namespace TELTANEX.VALRIBEX.Controls
 {
@@ -381,7 +381,7 @@ namespace TELTANEX.VALRIBEX.Controls
                 {
                     if (this.DesignMode)
                     {
-                        new TELTANEX.VALRIBEX.Utilities.Dialog<TELTANEX.VALRIBEX.Utilities.Answer>(TELTANEX.VALRIBEX.Utilities.DialogType.WarningOkCancel, "Error: Invalid string format", e.Message, TELTANEX.VALRIBEX.Utilities.Answer.Cancel );
+                        new global::Utilities.Dialog<global::Utilities.Answer>(global::Utilities.DialogType.WarningOkCancel, "Error: Invalid string format", e.Message, global::Utilities.Answer.Cancel );
                     }
                     else
                     {
@@ -444,7 +444,7 @@ namespace TELTANEX.VALRIBEX.Controls
                 {
                     if (this.DesignMode)
                     {
-                        new TELTANEX.VALRIBEX.Utilities.Dialog<TELTANEX.VALRIBEX.Utilities.Answer>(TELTANEX.VALRIBEX.Utilities.DialogType.WarningOkCancel, "Error: Invalid string format", e.Message, TELTANEX.VALRIBEX.Utilities.Answer.Cancel );
+                        new global::Utilities.Dialog<global::Utilities.Answer>(global::Utilities.DialogType.WarningOkCancel, "Error: Invalid string format", e.Message, global::Utilities.Answer.Cancel );
                     }
                     else
                     {

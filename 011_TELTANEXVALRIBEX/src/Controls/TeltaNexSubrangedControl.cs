@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Foundation;
 using Foundation.Attributes;
+using Foundation.Interfaces;
 using TELTANEX.VALRIBEX.Storage;
 using Utilities;
 using EventLog;
