@@ -84,5 +84,18 @@ namespace PMShell.Tests
 
             Assert.AreEqual(fresh.BackColor, copy.BackColor);
         }
+
+        [Test]
+        public void ThePropertyGridShowsFractionsAsPercentagesAndReadsThemBack()
+        {
+            var percent = new PercentDblConverter();
+            var labels = new StringArrayConverter();
+
+            Assert.AreEqual("62.5%", percent.ConvertToString(null, System.Globalization.CultureInfo.InvariantCulture, 0.625));
+            Assert.AreEqual(0.3, (double)percent.ConvertFromString(null, System.Globalization.CultureInfo.InvariantCulture, " 30 %"), 1e-9);
+            Assert.AreEqual(0.3, (double)percent.ConvertFromString(null, System.Globalization.CultureInfo.InvariantCulture, "30"), 1e-9);
+            Assert.AreEqual(new[] { "-inf", "0", "10" }, labels.ConvertFromString("-inf, 0,10"));
+            Assert.AreEqual("(none)", new ImageInfoConverter().ConvertToString(new ImageInfoItem()));
+        }
     }
 }
