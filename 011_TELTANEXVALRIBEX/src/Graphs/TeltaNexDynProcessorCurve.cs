@@ -5,7 +5,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-using TELTANEX.VALRIBEX.Foundation;
+using Foundation.Interfaces;
 using TELTANEX.VALRIBEX.Controls;
 using TELTANEX.VALRIBEX.Storage;
 

@@ -1428,7 +1428,7 @@ namespace TELTANEX.VALRIBEX.Graphs
         [Category("\t\t\t\t\t\t\tParameters")]
 		[Description("Graph parameter information and the device wizard.")]
 		[TypeConverter(typeof(DynProcessorGraphConverter))]
-		[Foundation.Interfaces.TeltaNexRefreshPropertyGridOnChanged]
+		[TeltaNexRefreshPropertyGridOnChanged]
 		[PropertyOrder(100)]
 		[DisplayName("Addresses")]
 		[Editor("TELTANEX.VALRIBEX.Graphs.DynProcessorGraphEditor", typeof(UITypeEditor))]
