@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
@@ -297,6 +299,75 @@ namespace PMShell.Tests
 
             manager.SystemEngineer = null;
             Assert.That(manager.FoHEngineer, Is.Null);
+        }
+
+        private static readonly HashSet<Enum> OnlineModes = new HashSet<Enum> { MainWorkflow.ONLINE, Online.PLAY, Online.REHEARSAL };
+
+        /// <summary>An enforcer over a state machine whose one active mode is mode[0].</summary>
+        private static ValidModeEnforcer Enforcer(Enum[] mode, List<Enum> changes, List<IVenueDevice> devices, Mock<IGoOnlineGatekeeper> gatekeeper, bool fileLoading)
+        {
+            var stateMachine = new Mock<IStateMachine>();
+            stateMachine.Setup(s => s.IsInMode(It.IsAny<Enum>())).Returns<Enum>(m =>
+                m.Equals(mode[0]) || (m.Equals(MainWorkflow.ONLINE) && OnlineModes.Contains(mode[0])) || (m.Equals(MainWorkflow.OFFLINE) && !OnlineModes.Contains(mode[0])));
+            stateMachine.SetupGet(s => s.ActiveModes).Returns(() => new ObservableCollection<Enum> { mode[0] });
+            stateMachine.Setup(s => s.ChangeMode(It.IsAny<Enum>())).Callback<Enum>(m => { changes.Add(m); mode[0] = m; });
+            var navigator = new Mock<IStateMachineNavigator>();
+            navigator.Setup(n => n.GetChildrenSet(MainWorkflow.ONLINE, true)).Returns(OnlineModes);
+            var root = new Mock<INodeCollection>();
+            root.SetupGet(r => r.AllVenueDevices).Returns(devices);
+            var nodes = new Mock<INodeAggregator>();
+            nodes.SetupGet(n => n.Root).Returns(root.Object);
+            var fileLoad = new Mock<IFileLoadNotifier>();
+            fileLoad.SetupGet(f => f.IsFileLoading).Returns(fileLoading);
+            return new ValidModeEnforcer(stateMachine.Object, new EventAggregator(), nodes.Object, gatekeeper.Object, navigator.Object, fileLoad.Object);
+        }
+
+        private static SessionUser LoggedOnOperator(params GuiFunctionIndexes[] denied)
+        {
+            var session = NewSession();
+            AccessControlProvider.Manager = AccessControlManager.Instance;
+            session.AdminUser.UserPassword.SetPassword("venue");
+            var user = new SessionUser("op", "op");
+            foreach (var function in denied)
+                user.SetGuiFunction(function, false);
+            session.UserList.Add(user);
+            session.CurrentUser = user;
+            return user;
+        }
+
+        [Test]
+        public void AUserWhoMayNotBeOnlineIsTakenToTheFirstOfflineModeAllowedAndTheDevicesGoOffline()
+        {
+            LoggedOnOperator(GuiFunctionIndexes.ONLINE_VALIDATION, GuiFunctionIndexes.RUN_MODE);
+            var changes = new List<Enum>();
+            var device = new Mock<IVenueDevice>();
+            device.As<INodeOperations>().SetupProperty(d => d.Online, true);
+            var enforcer = Enforcer(new Enum[] { Online.PLAY }, changes, new List<IVenueDevice> { device.Object }, new Mock<IGoOnlineGatekeeper>(), false);
+
+            enforcer.Handle(new SessionChangedMessage());
+
+            Assert.That(changes, Is.EqualTo(new Enum[] { Offline.SETUP }));
+            Assert.That(((INodeOperations)device.Object).Online, Is.False);
+
+            enforcer.Handle(new SessionChangedMessage());
+            Assert.That(changes.Count, Is.EqualTo(1));
+        }
+
+        [Test]
+        public void GoingOnlineIsCheckedByTheGatekeeperExceptDuringAFileLoadWhenTheSessionDecides()
+        {
+            var user = LoggedOnOperator(GuiFunctionIndexes.RUN_MODE, GuiFunctionIndexes.SETUP_MODE, GuiFunctionIndexes.REHEARSAL_MODE,
+                GuiFunctionIndexes.SERVICE_MODE, GuiFunctionIndexes.MAINTENANCE_MODE);
+            var gatekeeper = new Mock<IGoOnlineGatekeeper>();
+            gatekeeper.Setup(g => g.DoGoOnlineChecks(true, false)).Returns(false);
+            var none = new List<IVenueDevice>();
+
+            Assert.That(Enforcer(new Enum[] { Offline.PLAY }, new List<Enum>(), none, gatekeeper, false).DoOnlineValidation(user), Is.False);
+            Assert.That(Enforcer(new Enum[] { Offline.PLAY }, new List<Enum>(), none, gatekeeper, true).DoOnlineValidation(user), Is.True);
+
+            user.SetGuiFunction(GuiFunctionIndexes.ONLINE_VALIDATION, false);
+            Assert.That(Enforcer(new Enum[] { Offline.PLAY }, new List<Enum>(), none, gatekeeper, true).DoOnlineValidation(user), Is.False);
+            gatekeeper.Verify(g => g.DoGoOnlineChecks(true, false), Times.Once());
         }
     }
 }
