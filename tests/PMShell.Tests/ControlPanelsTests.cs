@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Caliburn.Micro;
 using System.ComponentModel.Design;
 using System.Drawing.Design;
 using System.Linq;
@@ -164,6 +165,38 @@ namespace PMShell.Tests
             Assert.That(manager.MasterPanelIds, Is.Empty);
             Assert.That(manager.FormIds, Is.Empty);
             Assert.That(MasterControlPanelManager.Instance, Is.SameAs(manager));
+        }
+
+        private static IPanelAssignmentModel Panel(string name, bool selected)
+        {
+            var panel = new Mock<IPanelAssignmentModel>();
+            panel.SetupProperty(p => p.Name, name);
+            panel.SetupProperty(p => p.IsSelected, selected);
+            return panel.Object;
+        }
+
+        [Test]
+        public void UndoingAPanelSelectionRestoresOnlyTheNamedPanelsAndRefreshesTheContainer()
+        {
+            var lobby = Panel("Lobby", false);
+            var stage = Panel("Stage", true);
+            var amps = Panel("Amps", false);
+            var associate = new Mock<IAssociatePanels>();
+            associate.SetupGet(a => a.AutoPanels).Returns(new BindableCollection<IPanelAssignmentModel> { amps });
+            associate.SetupGet(a => a.CustomPanels).Returns(new BindableCollection<IPanelAssignmentModel> { lobby, stage });
+            associate.SetupGet(a => a.MasterPanels).Returns(new BindableCollection<IPanelAssignmentModel>());
+            var container = new Mock<IUpdatePanel>();
+            var none = new Dictionary<string, bool>();
+            var undo = new UndoPanelSelection(associate.Object, container.Object,
+                none, new Dictionary<string, bool> { { "Lobby", false } }, none,
+                new Dictionary<string, bool> { { "Amps", true } }, new Dictionary<string, bool> { { "Lobby", true }, { "Gone", true } }, none);
+
+            undo.Execute();
+            Assert.That(new[] { lobby.IsSelected, stage.IsSelected, amps.IsSelected }, Is.EqualTo(new[] { true, true, true }));
+
+            undo.Unexecute();
+            Assert.That(new[] { lobby.IsSelected, stage.IsSelected, amps.IsSelected }, Is.EqualTo(new[] { false, true, true }));
+            container.Verify(c => c.UpdatePanels(), Times.Exactly(2));
         }
     }
 }
