@@ -1,8 +1,14 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Xml;
+using Caliburn.Micro;
+using Foundation;
 using Foundation.Interfaces;
 using Moq;
 using NUnit.Framework;
+using Venue;
 using Venue.Models;
 
 namespace PMShell.Tests
@@ -91,6 +97,207 @@ namespace PMShell.Tests
 
             Assert.AreSame(item, elements.Find(keys.MakeKeyFromString(key.ToXmlAttributeString(), VenueElementKeyType.Node)));
             Assert.IsNull(elements.Find(keys.MakeNewKey(VenueElementKeyType.Node)));
+        }
+    }
+
+    [TestFixture]
+    public class DeviceStateMediatorTests
+    {
+        private const ushort Address = 7;
+        private Mock<INode> _node;
+        private Mock<INodeEvents> _nodeEvents;
+        private Mock<IDiscoveryManager> _discovery;
+        private Mock<IStateMachine> _modes;
+        private ProductInfoCollection _products;
+        private IDetectedNode _onlineNode;
+        private Enum _mode;
+
+        [SetUp]
+        public void SetUp()
+        {
+            _node = new Mock<INode>();
+            _node.SetupGet(n => n.Address).Returns(Address);
+            _node.SetupGet(n => n.ClassName).Returns("AmpA");
+            _nodeEvents = new Mock<INodeEvents>();
+            _discovery = new Mock<IDiscoveryManager>();
+            _discovery.Setup(d => d.GetOnlineNode(Address)).Returns(() => _onlineNode);
+            _modes = new Mock<IStateMachine>();
+            _modes.Setup(m => m.IsInMode(It.IsAny<Enum>())).Returns((Enum m) =>
+                m.Equals(_mode) || (_mode is Online && m.Equals(MainWorkflow.Online)) || (_mode is Offline && m.Equals(MainWorkflow.Offline)));
+            _products = new ProductInfoCollection();
+            _onlineNode = null;
+            DeviceLEDState.Instance.IsShowingMatchedLEDs = false;
+            DeviceLEDState.Instance.IsShowingUnmatchedLEDs = false;
+        }
+
+        [TearDown]
+        public void TearDown()
+        {
+            DeviceLEDState.Instance.IsShowingMatchedLEDs = false;
+            DeviceLEDState.Instance.IsShowingUnmatchedLEDs = false;
+        }
+
+        private static IDetectedNode Detected(string className)
+        {
+            var detected = new Mock<IDetectedNode>();
+            detected.SetupGet(d => d.NodeAddress).Returns(Address);
+            detected.SetupGet(d => d.ClassName).Returns(className);
+            return detected.Object;
+        }
+
+        private DeviceStateMediator Mediator(Enum mode)
+        {
+            var aggregator = new Mock<INodeAggregator>();
+            aggregator.Setup(a => a.GetByHiQnetAddress(Address)).Returns(_node.Object);
+            var mediator = new DeviceStateMediator(aggregator.Object, _nodeEvents.Object, _discovery.Object,
+                new Mock<IEventAggregator>().Object, _modes.Object, _products);
+            mediator.NodeAddress = Address;
+            EnterMode(mediator, mode);
+            return mediator;
+        }
+
+        private void EnterMode(DeviceStateMediator mediator, Enum mode)
+        {
+            _mode = mode;
+            var message = new Mock<IModeEnteredMessage>();
+            message.SetupGet(m => m.CallingMode).Returns(mode);
+            mediator.Handle(message.Object);
+        }
+
+        [Test]
+        public void RunVenue_ADeviceLostAfterSyncFlashesDarkRedUntilAcknowledged()
+        {
+            _onlineNode = Detected("AmpA");
+            _node.SetupGet(n => n.Online).Returns(true);
+            _node.SetupGet(n => n.IsMatched).Returns(true);
+            var mediator = Mediator(Online.RunVenueMode);
+
+            _node.SetupGet(n => n.Online).Returns(false);
+            _onlineNode = null;
+            _discovery.Raise(d => d.NodeOffline += null, Detected("AmpA"));
+
+            Assert.AreEqual("OFFLINE", mediator.DeviceStateText);
+            Assert.AreEqual(DeviceStateEnabledType.FlashingWasOnline, mediator.DeviceStateEnabled);
+            Assert.AreEqual(Color.DarkRed, mediator.DeviceStateColor);
+
+            mediator.ClearFlashingState();
+
+            Assert.AreEqual(DeviceStateType.Offline, mediator.DeviceState);
+            Assert.AreEqual(DeviceStateEnabledType.MatchedOnly, mediator.DeviceStateEnabled);
+            Assert.AreEqual(Color.Transparent, mediator.DeviceStateColor, "an acknowledged state is hidden");
+        }
+
+        [Test]
+        public void RunVenue_AFlaggedSyncedDeviceShowsTheColourOfItsError_TheOfflineWorkflowIgnoresDeviceStates()
+        {
+            _onlineNode = Detected("AmpA");
+            _node.SetupGet(n => n.Online).Returns(true);
+            var mediator = Mediator(Online.RunVenueMode);
+
+            var state = enDeviceState.DeviceDirtyBit | enDeviceState.AudioClientError;
+            _node.SetupGet(n => n.CurrentDeviceState).Returns(() => state);
+            _nodeEvents.Raise(e => e.DeviceStateChanged += null, Address, state);
+            Assert.IsTrue(mediator.IsDeviceStateVisible);
+            Assert.AreEqual(DeviceStateType.JobError, mediator.DeviceState);
+            Assert.AreEqual(Color.Yellow, mediator.DeviceStateColor);
+
+            state = enDeviceState.DeviceDirtyBit | enDeviceState.leDeviceOffline;
+            _nodeEvents.Raise(e => e.DeviceStateChanged += null, Address, state);
+            Assert.AreEqual(Color.DarkRed, mediator.DeviceStateColor);
+
+            state = enDeviceState.None;
+            _nodeEvents.Raise(e => e.DeviceStateChanged += null, Address, state);
+            Assert.IsFalse(mediator.IsDeviceStateVisible);
+
+            EnterMode(mediator, MainWorkflow.Offline);
+            state = enDeviceState.DeviceDirtyBit;
+            _nodeEvents.Raise(e => e.DeviceStateChanged += null, Address, state);
+            Assert.IsFalse(mediator.IsDeviceStateVisible);
+        }
+
+        [Test]
+        public void AnotherProductAtTheAddressIsAConflict_AnEquivalentClassIsNot()
+        {
+            _onlineNode = Detected("AmpB");
+            var conflicting = Mediator(MainWorkflow.Online);
+            Assert.AreEqual(DeviceStateType.Conflict, conflicting.DeviceState);
+            Assert.AreEqual("CONFLICT", conflicting.DeviceStateText);
+
+            var product = new Mock<IProductInfo>();
+            product.SetupGet(p => p.ProductName).Returns("Amp");
+            product.SetupGet(p => p.NodeClassName).Returns("AmpA");
+            product.SetupGet(p => p.SecondaryClassNames).Returns(new[] { "AmpB" });
+            _products.Add(product.Object);
+            var equivalent = Mediator(MainWorkflow.Online);
+
+            Assert.AreEqual(DeviceStateType.Discovered, equivalent.DeviceState, "no row fits: the default row of a device on the network");
+        }
+
+        [Test]
+        public void MatchedDevicesMode_AnUnmatchedDeviceOnTheNetworkIsUnmatched_NoRowFitsADeviceOffIt()
+        {
+            _onlineNode = Detected("AmpA");
+            var mediator = Mediator(Online.OfflineConfigurationMode);
+            Assert.AreEqual("UNMATCHED", mediator.DeviceStateText);
+
+            _onlineNode = null;
+            var absent = Mediator(MainWorkflow.Online);
+            Assert.AreEqual(DeviceStateType.NotConnected, absent.DeviceState);
+            Assert.AreEqual("Uninitialized", absent.DeviceStateText);
+        }
+
+        [Test]
+        public void OfflineWorkflow_AnOnlineNodeCountsAsMatched()
+        {
+            var mediator = Mediator(MainWorkflow.Offline);
+            Assert.AreEqual(DeviceStateType.UnMatched, mediator.DeviceState);
+
+            _node.SetupGet(n => n.Online).Returns(true);
+            Assert.AreEqual(DeviceStateType.Matched, mediator.DeviceState);
+        }
+
+        [Test]
+        public void TheLedFollowsTheMatchedFlagAndWhichLedsAreShown()
+        {
+            _node.SetupGet(n => n.IsMatched).Returns(true);
+            var matched = Mediator(Online.OfflineConfigurationMode);
+            Assert.AreEqual(DeviceStateLEDType.Green, matched.DeviceStateLED);
+            matched.IsShowingMatchedLEDs = true;
+            Assert.AreEqual(DeviceStateLEDType.BlinkingGreen, matched.DeviceStateLED);
+
+            _node.SetupGet(n => n.IsMatched).Returns(false);
+            var unmatched = Mediator(Online.OfflineConfigurationMode);
+            Assert.AreEqual(DeviceStateLEDType.Green, unmatched.DeviceStateLED, "showing matched LEDs leaves an unmatched one green");
+            unmatched.IsShowingUnmatchedLEDs = true;
+            Assert.AreEqual(DeviceStateLEDType.Red, unmatched.DeviceStateLED);
+        }
+
+        [Test]
+        public void ADeviceOutsideTheControlNetworkIsDisabledOfflineAndWhileBrowsing()
+        {
+            var modes = new HashSet<Enum>();
+            _modes.Setup(m => m.IsInMode(It.IsAny<Enum>())).Returns((Enum m) => modes.Contains(m));
+            var mediator = new NonHiQnetDeviceStateMediator(new Mock<IEventAggregator>().Object, _modes.Object);
+            var entered = new Mock<IModeEnteredMessage>().Object;
+            var left = new Mock<IModeLeftMessage>();
+
+            modes.Add(MainWorkflow.Offline);
+            mediator.Handle(entered);
+            Assert.AreEqual(DeviceStateEnabledType.Disabled, mediator.DeviceStateEnabled);
+
+            modes.Clear();
+            modes.Add(MainWorkflow.Online);
+            left.SetupGet(m => m.CallingMode).Returns(MainWorkflow.Offline);
+            mediator.Handle(left.Object);
+            Assert.AreEqual(DeviceStateEnabledType.Online, mediator.DeviceStateEnabled);
+
+            modes.Add(Offline.Browse);
+            mediator.Handle(entered);
+            Assert.AreEqual(DeviceStateEnabledType.Disabled, mediator.DeviceStateEnabled);
+
+            left.SetupGet(m => m.CallingMode).Returns(Online.RunVenueMode);
+            mediator.Handle(left.Object);
+            Assert.AreEqual(DeviceStateEnabledType.Disabled, mediator.DeviceStateEnabled, "leaving another mode changes nothing");
         }
     }
 }

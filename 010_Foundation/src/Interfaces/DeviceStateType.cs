@@ -21,5 +21,6 @@ namespace Foundation.Interfaces
         Syncing,
         Discovering,
         Running,
+        NotConnected = Uninitialized,
     }
 }

@@ -8,6 +8,7 @@ using Foundation.Interfaces.Application;
 using Foundation.Interfaces.Factories;
 using Foundation.Interfaces.Venue;
 using Utilities;
+using TELTANEX.VALRIBEX.Controls;
 using GPXLEDEditorProperty = Utilities.GPXLEDEditorProperty;
 
 namespace Venue.ViewModels

@@ -9,6 +9,7 @@ using Foundation.Interfaces;
 using NetworkSynchronization;
 using PMComponents.Interfaces;
 using Utilities;
+using TELTANEX.VALRIBEX.Controls;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -22,6 +22,8 @@ using Foundation.Interfaces.Factories;
 using TELTANEX.VALRIBEX.Storage;
 
 using Utilities;
+
+using TELTANEX.VALRIBEX.Controls;
 using Utilities.ViewModels;
 
 using Canvases = Utilities.Canvases;

@@ -27,7 +27,7 @@ namespace Venue.ViewModels
             IRouteAudioDeviceHelper routeAudioDeviceHelper,
             ProductInfoCollection prodInfo,
             INodeAggregator nodeAggregator,
-            Factories.IFormFactory formFactory,
+            Foundation.Interfaces.Factories.IFormFactory formFactory,
             IStateMachine stateMachine,
             INodeEvents ncmEvents,
             IFTPClientFactory ftpClientFactory,

@@ -12,6 +12,7 @@ namespace Venue.ViewModels
 	using Foundation.Interfaces.Application;
 	using Foundation.Interfaces.Factories;
 	using Utilities;
+	using TELTANEX.VALRIBEX.Controls;
 
 	/// <summary>
 	/// Implementation of Device View Model for a Transcend Device

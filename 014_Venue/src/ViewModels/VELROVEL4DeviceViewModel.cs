@@ -15,6 +15,7 @@ namespace Venue.ViewModels
     using Foundation.Interfaces.Application;
     using Foundation.Interfaces.Factories;
     using Utilities;
+    using TELTANEX.VALRIBEX.Controls;
 
     [UseView("DeviceView")]
     public class VELROVEL4DeviceViewModel : DeviceViewModel, IAKG4DeviceViewModel,
