@@ -9,6 +9,7 @@ using EventLog;
 using Foundation;
 using Foundation.Interfaces;
 using Foundation.Interfaces.Venue;
+using PMComponents;
 using System.Runtime.CompilerServices;
 
 namespace Venue.ViewModels
