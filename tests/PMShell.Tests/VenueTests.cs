@@ -299,5 +299,40 @@ namespace PMShell.Tests
             mediator.Handle(left.Object);
             Assert.AreEqual(DeviceStateEnabledType.Disabled, mediator.DeviceStateEnabled, "leaving another mode changes nothing");
         }
+
+        [Test]
+        public void PMDevice_OfflineDevicesModeShowsMatchingOrPreviousSync_OutsideItAFaultySyncedDeviceIsYellow()
+        {
+            var modes = new HashSet<Enum> { PMPreShowWorkflow.OfflineDevices };
+            _modes.Setup(m => m.IsInMode(It.IsAny<Enum>())).Returns((Enum m) => modes.Contains(m));
+            var aggregator = new Mock<INodeAggregator>();
+            aggregator.Setup(a => a.GetByHiQnetAddress(Address)).Returns(_node.Object);
+            var mediator = new PMDeviceStateMediator(aggregator.Object, _nodeEvents.Object, _discovery.Object,
+                new Mock<IEventAggregator>().Object, _modes.Object, _products);
+            var matched = false;
+            _node.SetupGet(n => n.IsMatched).Returns(() => matched);
+            mediator.NodeAddress = Address;
+            Assert.AreEqual(DeviceStateType.Previous_Sync, mediator.DeviceState);
+
+            matched = true;
+            _nodeEvents.Raise(e => e.IsMatchedChanged += null, _node.Object);
+            Assert.AreEqual(DeviceStateType.Matching, mediator.DeviceState);
+            Assert.AreEqual(DeviceStateEnabledType.SyncNoToggle, mediator.DeviceStateEnabled);
+
+            modes.Clear();
+            var left = new Mock<IModeLeftMessage>();
+            left.SetupGet(m => m.CallingMode).Returns(PMPreShowWorkflow.OfflineDevices);
+            mediator.Handle(left.Object);
+            matched = false;
+            _nodeEvents.Raise(e => e.IsMatchedChanged += null, _node.Object);
+            Assert.AreEqual("OFFLINE", mediator.DeviceStateText);
+            Assert.AreEqual(DeviceStateEnabledType.Disabled, mediator.DeviceStateEnabled);
+
+            _node.SetupGet(n => n.Online).Returns(true);
+            _node.SetupGet(n => n.CurrentDeviceState).Returns(enDeviceState.Fault);
+            _nodeEvents.Raise(e => e.DeviceStateChanged += null, Address, enDeviceState.Fault);
+            Assert.AreEqual(DeviceStateType.Error, mediator.DeviceState);
+            Assert.AreEqual(Color.Yellow, mediator.DeviceStateColor);
+        }
     }
 }
