@@ -9,6 +9,7 @@ using Foundation.Interfaces;
 using Moq;
 using NUnit.Framework;
 using Venue;
+using Venue.IFNetwork.Extensions;
 using Venue.Models;
 
 namespace PMShell.Tests
@@ -97,6 +98,57 @@ namespace PMShell.Tests
 
             Assert.AreSame(item, elements.Find(keys.MakeKeyFromString(key.ToXmlAttributeString(), VenueElementKeyType.Node)));
             Assert.IsNull(elements.Find(keys.MakeNewKey(VenueElementKeyType.Node)));
+        }
+
+        private static string Write(TimeZoneSettings settings)
+        {
+            var s = new StringWriter();
+            using (var w = new XmlTextWriter(s))
+            {
+                settings.ToXml(w);
+            }
+            return s.ToString();
+        }
+
+        [Test]
+        public void TimeZoneSettings_RoundTripThroughTheVenueFile()
+        {
+            var saved = new TimeZoneSettings();
+            saved.SetDefaults(DSTType.USA_Legacy);
+            saved.StartHour = 3;
+            saved.EndMinute = 30;
+            saved.SerializedStandardTimeZone = "Zone;60;Zone;Zone;Zone;;";
+
+            var loaded = new TimeZoneSettings();
+            loaded.FromXml(ReaderOn(Write(saved), "TimeZoneInformation"));
+
+            Assert.AreEqual(saved, loaded);
+            Assert.AreEqual(DSTType.US, loaded.DSTType);
+            Assert.AreNotEqual(new TimeZoneSettings(), loaded);
+        }
+
+        [Test]
+        public void TimeZoneSettings_UnreadableValuesReadAsZero_AMissingSerializedZoneKeepsTheCurrentOne()
+        {
+            var settings = new TimeZoneSettings();
+            var utc = settings.SerializedStandardTimeZone;
+
+            settings.FromXml(ReaderOn("<TimeZoneInformation StartHour=\"two\" StartMonth=\"Marchember\" EndHour=\"4\"/>", "TimeZoneInformation"));
+
+            Assert.AreEqual(0, settings.StartHour);
+            Assert.AreEqual((MonthOfYear)0, settings.StartMonth);
+            Assert.AreEqual(4, settings.EndHour);
+            Assert.AreEqual(utc, settings.SerializedStandardTimeZone);
+        }
+
+        [Test]
+        public void TimeZoneSettings_TheDeviceGetsTheRuleAsSeventeenBytes()
+        {
+            var settings = new TimeZoneSettings();
+
+            CollectionAssert.AreEqual(
+                new byte[] { 1, 1, 3, 1, 11, 1, 5, 0, 0, 2, 0, 2, 0, 0, 0, 0, 0 },
+                settings.ToByteAray());
         }
     }
 
