@@ -100,6 +100,27 @@ namespace PMShell.Tests
             Assert.IsNull(elements.Find(keys.MakeNewKey(VenueElementKeyType.Node)));
         }
 
+        [Test]
+        public void GeneralVenueOptions_FitToGridGoesThroughTheVenueFileAndIsAnnounced_AMissingValueChangesNothing()
+        {
+            var s = new StringWriter();
+            using (var w = new XmlTextWriter(s))
+            {
+                w.WriteStartElement("General");
+                new GeneralVenueOptions { FitToGrid = true }.ToXml(w);
+                w.WriteEndElement();
+            }
+            var loaded = new GeneralVenueOptions();
+            var announced = new List<bool>();
+            loaded.FitToGridChanged += v => announced.Add(v);
+
+            loaded.FromXml(ReaderOn(s.ToString(), "General"));
+            loaded.FromXml(ReaderOn("<General/>", "General"));
+
+            Assert.IsTrue(loaded.FitToGrid);
+            CollectionAssert.AreEqual(new[] { true }, announced);
+        }
+
         private static string Write(TimeZoneSettings settings)
         {
             var s = new StringWriter();
