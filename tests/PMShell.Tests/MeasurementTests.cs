@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
 using Caliburn.Micro;
 using Foundation;
 using Foundation.Events;
@@ -307,6 +310,121 @@ namespace PMShell.Tests
             Assert.AreEqual(new IPAddress(0), settings.AppEndPoint.Address);
             Assert.AreEqual(0, settings.AppEndPoint.Port);
             Assert.IsNull(settings.StoredAppEndPoint);
+        }
+
+        private static byte[] ReadPacket(NetworkStream stream)
+        {
+            var header = ReadExactly(stream, 8);
+            Assert.AreEqual(0x4164616D, BitConverter.ToInt32(header, 0));
+            return ReadExactly(stream, BitConverter.ToInt32(header, 4));
+        }
+
+        private static byte[] ReadExactly(NetworkStream stream, int count)
+        {
+            var data = new byte[count];
+            for (int read = 0; read < count;)
+            {
+                int n = stream.Read(data, read, count - read);
+                Assert.Greater(n, 0, "the connection closed");
+                read += n;
+            }
+            return data;
+        }
+
+        private static byte[] Reply(int commandId, string parameters, int blockCount, params Tuple<int, float[]>[] blocks)
+        {
+            var body = new List<byte>();
+            var text = Encoding.UTF8.GetBytes(parameters);
+            foreach (var field in new[] { 1, 1, 7, commandId, 0, text.Length })
+                body.AddRange(BitConverter.GetBytes(field));
+            body.AddRange(text);
+            if (blockCount > 0)
+                body.AddRange(BitConverter.GetBytes(blockCount));
+            foreach (var block in blocks)
+            {
+                body.AddRange(BitConverter.GetBytes(block.Item1));
+                body.AddRange(BitConverter.GetBytes(block.Item2.Length * 4));
+                foreach (var value in block.Item2)
+                    body.AddRange(BitConverter.GetBytes(value));
+            }
+            var packet = new List<byte>(BitConverter.GetBytes(0x4164616D));
+            packet.AddRange(BitConverter.GetBytes(body.Count));
+            packet.AddRange(body);
+            return packet.ToArray();
+        }
+
+        [Test]
+        public void ConnectionManager_FramesRequestsOneAtATime_DecodesRepliesWithTheirDataBlocks_AndResendsAfterATruncatedReply()
+        {
+            var published = new List<object>();
+            var events = new Mock<IEventAggregator>();
+            events.Setup(e => e.Publish(It.IsAny<object>())).Callback<object>(m => { lock (published) published.Add(m); });
+            Func<List<MsrmtMsgReceived>> received = () => { lock (published) return published.OfType<MsrmtMsgReceived>().ToList(); };
+
+            var application = new TcpListener(IPAddress.Loopback, 0);
+            application.Start();
+            var manager = new SAPIConnectionManager(events.Object);
+            try
+            {
+                Assert.IsTrue(manager.OpenSmaartComm(IPAddress.Loopback, ((IPEndPoint)application.LocalEndpoint).Port, 20));
+                using (var client = application.AcceptTcpClient())
+                {
+                    var stream = client.GetStream();
+                    stream.ReadTimeout = 5000;
+
+                    // The session opens with an echo: header version, API version, message id,
+                    // command, error, parameter size with its terminating zero, parameters.
+                    var echo = ReadPacket(stream);
+                    CollectionAssert.AreEqual(new[] { 1, 1, 0, (int)SAPI_CMDS.sapiCmdEcho, 0, 10 }, Enumerable.Range(0, 6).Select(i => BitConverter.ToInt32(echo, 4 * i)));
+                    Assert.AreEqual("test:test\0", Encoding.UTF8.GetString(echo, 24, echo.Length - 24));
+
+                    // The next request waits until the application has replied.
+                    manager.SendSmaartRequest((int)SAPI_CMDS.sapiCmdGroupGetNames, new SAPICmdGroupGetNames { GroupTypeInput = SAPI_GROUP_TYPE.Spec });
+                    Thread.Sleep(300);
+                    Assert.IsFalse(stream.DataAvailable);
+
+                    var reply = Reply((int)SAPI_CMDS.sapiCmdMeasGetData, "Group:G\nNum:1\nMeas:Ch1\nType:E_LIVE_SPEC\nFFT:1024\nAvg:2\nSR:48000\0", 2,
+                        Tuple.Create((int)SAPI_DATA_TYPE.sapiDataFreq, new[] { 100f, 1000f }),
+                        Tuple.Create((int)SAPI_DATA_TYPE.sapiDataMag, new[] { -3f, 0.5f }));
+                    stream.Write(reply, 0, reply.Length);
+
+                    var request = ReadPacket(stream);
+                    Assert.AreEqual(1, BitConverter.ToInt32(request, 8));
+                    Assert.AreEqual((int)SAPI_CMDS.sapiCmdGroupGetNames, BitConverter.ToInt32(request, 12));
+                    var data = (SAPICmdMeasGetData)received().Single().Message;
+                    Assert.IsInstanceOf<LiveSpecMeasData>(data.MeaDataOutput);
+                    CollectionAssert.AreEqual(new[] { SAPI_DATA_TYPE.sapiDataFreq, SAPI_DATA_TYPE.sapiDataMag }, data.OutputBlocks.Select(b => b.DataType));
+                    CollectionAssert.AreEqual(new[] { -3f, 0.5f }, data.OutputBlocks[1].Data);
+
+                    // A reply whose blocks run past its end is dropped and the last request goes again.
+                    var truncated = Reply((int)SAPI_CMDS.sapiCmdGroupGetNames, "Type:1\nNum:1\nMembers:A\0", 1);
+                    stream.Write(truncated, 0, truncated.Length);
+                    var resent = ReadPacket(stream);
+                    Assert.AreEqual(2, BitConverter.ToInt32(resent, 8));
+                    Assert.AreEqual((int)SAPI_CMDS.sapiCmdGroupGetNames, BitConverter.ToInt32(resent, 12));
+
+                    // Values between zero and 1e-5 make the whole reply invalid; an unknown command too.
+                    var tiny = Reply((int)SAPI_CMDS.sapiCmdMeasGetData, "Group:G\nNum:1\nMeas:Ch1\nType:E_LIVE_SPEC\nFFT:1024\nAvg:2\nSR:48000\0", 1,
+                        Tuple.Create((int)SAPI_DATA_TYPE.sapiDataMag, new[] { 0.000001f }));
+                    stream.Write(tiny, 0, tiny.Length);
+                    var unknown = Reply(999, "\0", 0);
+                    stream.Write(unknown, 0, unknown.Length);
+                    var names = Reply((int)SAPI_CMDS.sapiCmdGroupGetNames, "Type:1\nNum:1\nMembers:\"Front\"\0", 0);
+                    Thread.Sleep(300);
+                    stream.Write(names, 0, names.Length);
+                    for (int wait = 0; wait < 100 && received().Count < 2; wait++)
+                        Thread.Sleep(50);
+                    CollectionAssert.AreEqual(new[] { "Front" }, ((SAPICmdGroupGetNames)received().Last().Message).GroupNamesOutput);
+                    Assert.AreEqual(2, received().Count);
+                }
+            }
+            finally
+            {
+                manager.CloseSmaartComm();
+                application.Stop();
+            }
+            lock (published)
+                Assert.IsFalse(published.OfType<PMMsrmtConnectionStatusMsg>().Single().IsConnected);
         }
     }
 }
