@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using Foundation;
 using Foundation.Interfaces;
 using System.Collections;
+using PMComponents;
 
 namespace Components.ViewModels
 {
@@ -144,6 +145,26 @@ namespace Components.ViewModels
         #endregion
 
         #region ISelectable Members
+        public void Select()
+        {
+            throw new NotImplementedException();
+        }
+
+        public void Unselect()
+        {
+            throw new NotImplementedException();
+        }
+
+        public bool IsElementAtOffsetSelected(Point pointOffset)
+        {
+            throw new NotImplementedException();
+        }
+
+        public UIElement GetDesiredSelection(Point point)
+        {
+            throw new NotImplementedException();
+        }
+
         public bool IsSelectable
         {
             get { throw new NotImplementedException(); }

@@ -77,7 +77,7 @@ namespace Components.ViewModels
         [ColorEditorType(ColorEditorTypeAttribute.EditorTypes.SolidColorBrush)]
         [DisplayName("On Color"),
         Description("The color of the system LED in the on state."),
-        Editor(typeof(ColorEditor), typeof(UITypeEditor))]
+        Editor(typeof(Foundation.ColorEditor), typeof(UITypeEditor))]
         public Brush OnColor
         {
             get
@@ -100,7 +100,7 @@ namespace Components.ViewModels
         [Category("Appearance")]
         [DisplayName("Off Color"),
         Description("The color of the system LED in the off state."),
-        Editor(typeof(ColorEditor), typeof(UITypeEditor))]
+        Editor(typeof(Foundation.ColorEditor), typeof(UITypeEditor))]
         public Brush OffColor
         {
             get

@@ -9,6 +9,7 @@ namespace Controls.ViewModels
     using Foundation;
     using Foundation.Interfaces;
 
+    using TELTANEX.VALRIBEX.Controls;
     using Utilities;
 
     /// <summary>

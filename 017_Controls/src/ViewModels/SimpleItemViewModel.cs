@@ -9,6 +9,7 @@ namespace Controls.ViewModels
     using System.Drawing.Design;
     using System.Windows;
     using System.Windows.Media;
+    using TELTANEX.VALRIBEX.Controls;
     using Utilities;
     using Utilities.ViewModels;
     using Colors = System.Windows.Media.Colors;
@@ -64,7 +65,7 @@ namespace Controls.ViewModels
         [Category("General")]
         [PropertyOrder(0)]
         [DisplayName("Background")]
-        [Editor(typeof(ColorEditor), typeof(UITypeEditor))]
+        [Editor(typeof(Foundation.ColorEditor), typeof(UITypeEditor))]
         [ColorEditorType(ColorEditorTypeAttribute.EditorTypes.COMPLETE)]
         public Brush Background
         {

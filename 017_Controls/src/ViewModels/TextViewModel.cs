@@ -7,6 +7,7 @@ namespace Controls.ViewModels
     using System.ComponentModel.Design;
     using System.Drawing.Design;
     using System.Windows.Media;
+    using TELTANEX.VALRIBEX.Controls;
     using Utilities;
     using Foundation;
 
@@ -50,7 +51,7 @@ namespace Controls.ViewModels
         [TypeConverter(typeof(BrushToButtonStringConverter))]
         [PropertyOrder(1)]
         [DisplayName("Foreground")]
-        [Editor(typeof(ColorEditor), typeof(UITypeEditor))]
+        [Editor(typeof(Foundation.ColorEditor), typeof(UITypeEditor))]
         [ColorEditorType(ColorEditorTypeAttribute.EditorTypes.COMPLETE)]
         [Description("The color of the text.")]
         public Brush Foreground
