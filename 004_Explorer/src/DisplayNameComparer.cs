@@ -22,7 +22,7 @@ namespace Explorer
 
                 // if for some reason it fails, we don't care just try to deal with something
                 short.TryParse(arr[0], out retVal);
-                tmp += retVal.ToString("\tX4");
+                tmp += "\t" + retVal.ToString("X4");
             }
             return tmp;
         }

@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using Caliburn.Micro;
 using Foundation;
 using Foundation.Interfaces;
+using Foundation.Extensions;
 using Utilities;
 using System.Collections.ObjectModel;
 using System.Windows.Forms;
