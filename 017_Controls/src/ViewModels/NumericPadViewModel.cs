@@ -94,7 +94,7 @@ namespace Controls.ViewModels
             base.OnViewLoaded(view);
             _numericPadView = view as NumericPadView;
             Window window = _numericPadView;
-            foreach (var button in window.FindVisualChildren<RadioButton>())
+            foreach (var button in VisualTreeUtility.FindVisualChildren<RadioButton>(window))
             {
                 // Buttons above MaxCount are disabled; e.g. with MaxCount 8, a button labelled 12
                 // cannot be picked.
