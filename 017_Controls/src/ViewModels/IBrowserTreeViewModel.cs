@@ -1,0 +1,9 @@
+namespace Controls.ViewModels
+{
+    /// <summary>
+    /// The docked media-file browser.
+    /// </summary>
+    public interface IBrowserTreeViewModel
+    {
+    }
+}
