@@ -1,6 +1,10 @@
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
+using Controls;
 using Controls.ViewModels;
+using Foundation.Interfaces;
+using Moq;
 using NUnit.Framework;
 
 namespace PMShell.Tests
@@ -100,6 +104,78 @@ namespace PMShell.Tests
             Assert.That(first, Is.EqualTo(second));
             Assert.That(first.GetHashCode(), Is.EqualTo(second.GetHashCode()));
             Assert.That(first, Is.Not.EqualTo(new GenericSortingItem<string>("y", "one")));
+        }
+        static Mock<ITypeBrowserTreeItem> Entry(string name, bool isDirectory = true, bool isDrive = false, params ITypeBrowserTreeItem[] children)
+        {
+            var entry = new Mock<ITypeBrowserTreeItem>();
+            entry.SetupAllProperties();
+            entry.Setup(i => i.Name).Returns(name);
+            entry.Setup(i => i.IsDirectory).Returns(isDirectory);
+            entry.Setup(i => i.IsDrive).Returns(isDrive);
+            entry.Setup(i => i.Children).Returns(children.ToList());
+            return entry;
+        }
+
+        static void SetExpanded(Mock<ITypeBrowserTreeItem> entry, bool expanded)
+        {
+            entry.Object.IsExpanded = expanded;
+            entry.Raise(i => i.PropertyChanged += null, entry.Object, new PropertyChangedEventArgs("IsExpanded"));
+        }
+
+        static string[] Names(TypeBrowserTreeStore store)
+        {
+            return store.Items.Select(i => new string(' ', i.Level) + i.Name).ToArray();
+        }
+
+        [Test]
+        public void ExpandingABrowserFolderListsItsChildrenBelowItAndCollapsingRemovesThem()
+        {
+            var song = Entry("song.wav", isDirectory: false);
+            var music = Entry("Music", true, false, song.Object);
+            var drive = Entry("C:", true, true, music.Object);
+            var other = Entry("D:", true, true);
+            var store = new TypeBrowserTreeStore();
+            store.AddRootItems(new[] { drive.Object, other.Object });
+
+            SetExpanded(drive, true);
+            SetExpanded(music, true);
+            SetExpanded(drive, true);
+
+            Assert.That(Names(store), Is.EqualTo(new[] { "C:", " Music", "  song.wav", "D:" }));
+
+            song.Object.IsSelected = true;
+            SetExpanded(drive, false);
+
+            Assert.That(Names(store), Is.EqualTo(new[] { "C:", "D:" }));
+            Assert.That(song.Object.IsSelected, Is.False);
+        }
+
+        [Test]
+        public void SortedBrowserRootsKeepOnlyDrivesInNameOrder()
+        {
+            var store = new TypeBrowserTreeStore();
+            store.AddRootItem(Entry("E:", true, true).Object);
+            store.AddRootItem(Entry("Network").Object);
+            store.AddRootItem(Entry("C:", true, true).Object, sort: true);
+
+            Assert.That(Names(store), Is.EqualTo(new[] { "C:", "E:" }));
+        }
+
+        [Test]
+        public void RepopulatingAFileCollapsesItAndRemovingAFolderTakesItsChildren()
+        {
+            var song = Entry("song.wav", isDirectory: false);
+            var drive = Entry("C:", true, true, song.Object);
+            var store = new TypeBrowserTreeStore();
+            store.AddRootItem(drive.Object);
+            SetExpanded(drive, true);
+            song.Object.IsExpanded = true;
+
+            store.RepopulateChildren(song.Object);
+            Assert.That(song.Object.IsExpanded, Is.False);
+
+            store.RemoveNode(drive.Object);
+            Assert.That(store.Items, Is.Empty);
         }
     }
 }

@@ -6,7 +6,6 @@ using TELTANEX.VALRIBEX.Storage;
 using TELTANEX.VALRIBEX.Controls;
 using Foundation;
 using Foundation.Interfaces;
-using Foundation.Networking.Interfaces;
 
 namespace Components.ViewModels
 {
