@@ -6,7 +6,7 @@ namespace Foundation
     /// <summary>
     /// An object of a device on the HiQnet network: its class, address and state variables.
     /// </summary>
-    public interface IHiQnetObject : ISVObject, INameable
+    public interface IHiQnetObject : ISVObject, INameable, IHiQnetThing
     {
         uint Address { get; }
 

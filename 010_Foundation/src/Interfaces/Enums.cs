@@ -518,6 +518,7 @@ namespace Foundation.Interfaces
         Server,
         technical,
         general,
+        Internal,
     }
 
     public enum LogType
@@ -537,6 +538,7 @@ namespace Foundation.Interfaces
         High,
         Medium,
         Low,
+        Critical,
     }
 
     /// <summary>

@@ -9,8 +9,8 @@ namespace Foundation.Interfaces
     {
         /// <summary>
         /// Builds a remote around a view model that is created on demand, and shuts it with the
-        /// given way to close.
+        /// given way to close (by default, its window is closed).
         /// </summary>
-        IWindowRemote CreateRemote(Func<IWindowViewModel> viewModelFactory, WaysToDisappear preferredWayToClose);
+        IWindowRemote CreateRemote(Func<IWindowViewModel> viewModelFactory, WaysToDisappear preferredWayToClose = WaysToDisappear.Close);
     }
 }

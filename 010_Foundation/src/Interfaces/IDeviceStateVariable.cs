@@ -3,7 +3,7 @@ namespace Foundation.Interfaces
     /// <summary>
     /// One value of a device (a state variable) that the program reads, sets and watches.
     /// </summary>
-    public partial interface IDeviceStateVariable : IHaveKey<IVenueElementKey>
+    public partial interface IDeviceStateVariable : IHiQnetThing
     {
         string Name { get; }
         eSvValueTypes DataType { get; }

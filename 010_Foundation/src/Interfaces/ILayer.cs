@@ -5,7 +5,7 @@ namespace Foundation.Interfaces
     /// <summary>
     /// A level of the venue (the root, a building, a room) that the layer conductor shows one at a time.
     /// </summary>
-    public interface ILayer : IScreen, IHaveKey<IVenueElementKey>
+    public interface ILayer : IScreen, IHaveKey<IVenueElementKey>, IKioskView
     {
     }
 }

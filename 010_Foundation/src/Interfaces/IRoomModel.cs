@@ -1,6 +1,6 @@
 namespace Foundation.Interfaces
 {
-    public interface IRoomModel : IVenueItem
+    public interface IRoomModel : INodeCollection
     {
         RoomContainerType RoomContainerType { get; }
     }
