@@ -34,7 +34,7 @@ namespace TELTANEX.VALRIBEX.Storage
 			// A null key is logged and rejected, because the dictionary would throw on it.
 			if (hiQnetStateVariable.Key == null)
 			{
-				TelnetLog.Fail("HiQnetParameter key is null --> Name: {0}, Address: {1}, Type: {2}", hiQnetStateVariable.Name, hiQnetStateVariable.Address.ToString(), hiQnetStateVariable.GetType().ToString());
+				TelnetLog.Fail("HiQnetParameter key is null --> Name: {0}, Address: {1}, Type: {2}", hiQnetStateVariable.Name, hiQnetStateVariable.ID.ToString(), hiQnetStateVariable.GetType().ToString());
 				return false;
 			}
 

@@ -67,6 +67,30 @@ namespace TELTANEX.VALRIBEX.Storage
         }
 
         /// <summary>
+        /// Whether whole objects of this kind may be linked to each other; the device kinds that
+        /// allow it override this.
+        /// </summary>
+        public virtual bool CanBeObjectLinked
+        {
+            get { return false; }
+        }
+
+        public IEnumerable<IDeviceStateVariable> GetStateVariables()
+        {
+            return StateVariables.Collection.Cast<IDeviceStateVariable>();
+        }
+
+        public IEnumerable<ushort> GetStateVariableIds()
+        {
+            return StateVariables.Collection.Select(sv => sv.ID);
+        }
+
+        public IDeviceStateVariable GetStateVariable(ushort id)
+        {
+            return StateVariables[id];
+        }
+
+        /// <summary>
         /// The virtual device this object sits in (itself for a virtual device).
         /// </summary>
         public VirtualDevice VirtualDevice
