@@ -119,6 +119,37 @@ namespace PMShell.Tests
         }
 
         [Test]
+        public void VenueFileEntriesReadBackAsWrittenAndAnEntryOutsideTheFileIsRefused()
+        {
+            string path = System.IO.Path.GetTempFileName();
+            try
+            {
+                var toc = new List<VenueFileEntry>();
+                using (var venue = new System.IO.FileStream(path, System.IO.FileMode.Create, System.IO.FileAccess.ReadWrite))
+                {
+                    foreach (string text in new[] { "<Recalls/>", "<Node a='1'/>", "<Node a='2'/>" })
+                    {
+                        var data = new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetBytes(text + "left over"));
+                        data.Position = text.Length;
+                        FileHelper.CreateVenueFileEntry(text.StartsWith("<Node") ? EntryType.NodeCollection : EntryType.VenueRecalls, data, true, venue, toc);
+                    }
+
+                    Func<System.IO.MemoryStream, string> read = m => System.Text.Encoding.UTF8.GetString(m.ToArray());
+                    Assert.That(read(FileHelper.GetStreamFromEntry(EntryType.VenueRecalls, venue, toc)), Is.EqualTo("<Recalls/>"));
+                    Assert.That(FileHelper.GetStreamsFromEntry(EntryType.NodeCollection, venue, toc).Select(read), Is.EqualTo(new[] { "<Node a='1'/>", "<Node a='2'/>" }));
+                    Assert.That(FileHelper.GetStreamFromEntry(EntryType.AccessControl, venue, toc), Is.Null);
+
+                    var outside = new VenueFileEntry(EntryType.VenueRecalls) { DataIndex = toc[2].DataIndex, DataSize = toc[2].DataSize + 1 };
+                    Assert.Throws<System.IO.InvalidDataException>(() => FileHelper.DecompressVenueFileEntry(outside, venue));
+                }
+            }
+            finally
+            {
+                System.IO.File.Delete(path);
+            }
+        }
+
+        [Test]
         public void VenueFileIndexRecordsKeepTheirFixedSizesAndValues()
         {
             var header = new PMVenueFileHeader(3, 4.0f, 0xDEADBEEF);
