@@ -697,11 +697,11 @@ namespace TELTANEX.VALRIBEX.Components
 
     #endregion
 
-    public override DocumentOrderOptions DockOrder
+    public DocumentOrderOptions DockOrder
     {
       get { return DocumentOrderOptions.CUSTOMPANEL_SVATTACH; }
     }
-    public override bool ReplacesViewsOfSameOrder
+    public bool ReplacesViewsOfSameOrder
     {
       get { return false; }
     }
@@ -709,6 +709,26 @@ namespace TELTANEX.VALRIBEX.Components
     {
       get { return _displaySettings; }
       set { _displaySettings = value; }
+    }
+
+    private IWindowRemote _remote;
+
+    /// <summary>
+    /// The window host hands the designer its remote when it hosts it.
+    /// </summary>
+    public void SetRemote(object remote)
+    {
+      _remote = remote as IWindowRemote;
+    }
+
+    public IWindowRemote Remote
+    {
+      get { return _remote; }
+    }
+
+    public IVenueElementKey AssociatedElementKey
+    {
+      get { return null; }
     }
 
     public FormId FormIdOfPanelBeingDesigned

@@ -19,6 +19,7 @@ using TELTANEX.VALRIBEX.Controls;
 using TELTANEX.VALRIBEX.Controls.UtilityForms;
 using TELTANEX.VALRIBEX.Storage;
 using TELTANEX.VALRIBEX.Storage.Interfaces;
+using Utilities;
 
 
 

@@ -168,7 +168,7 @@ namespace TELTANEX.VALRIBEX.Components
         {
             private List<Control> _ctrls;
             private List<int> order = new List<int>();
-            private Utilities.FormId formId;
+            private global::Utilities.FormId formId;
             private string xmlCtrls;
 
             #region Constructor
