@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Foundation.Controls;
 using Utilities;
 
 namespace ControlPanels.Views
