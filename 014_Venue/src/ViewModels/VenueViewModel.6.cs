@@ -25,7 +25,6 @@ using Venue.Interfaces;
 using Foundation.Interfaces.VELROVEL;
 using TELTANEX.VALRIBEX.Storage;
 using RALRAREX.Common;
-using Object = TELTANEX.VALRIBEX.Storage.Object;
 using System.Reflection;
 using System.Xml;
 using System.Text.RegularExpressions;
