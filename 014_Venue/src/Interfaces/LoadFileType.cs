@@ -7,6 +7,7 @@ namespace Venue
     {
         Unknown,
         AudioArchitect,
-        Panel
+        Panel,
+        Device
     }
 }
