@@ -75,12 +75,12 @@ namespace Measurement
 
             // The icons are frozen so the one shared instance can be reused on every status
             // change.
-            _connStatusOnLargeIcon = new BitmapImage(new Uri(@"pack://application:,,,/PerformanceManager;component/Resources/LargeIcons/Connected.png"));
-            _connStatusOnSmallIcon = new BitmapImage(new Uri(@"pack://application:,,,/PerformanceManager;component/Resources/SmallIcons/Connected.png"));
+            _connStatusOnLargeIcon = new BitmapImage(new Uri(@"pack://application:,,,/PMShell;component/Resources/LargeIcons/Connected.png"));
+            _connStatusOnSmallIcon = new BitmapImage(new Uri(@"pack://application:,,,/PMShell;component/Resources/SmallIcons/Connected.png"));
             _connStatusOnLargeIcon.Freeze();
             _connStatusOnSmallIcon.Freeze();
-            _connStatusOffLargeIcon = new BitmapImage(new Uri(@"pack://application:,,,/PerformanceManager;component/Resources/LargeIcons/Disconnected.png"));
-            _connStatusOffSmallIcon = new BitmapImage(new Uri(@"pack://application:,,,/PerformanceManager;component/Resources/SmallIcons/Disconnected.png"));
+            _connStatusOffLargeIcon = new BitmapImage(new Uri(@"pack://application:,,,/PMShell;component/Resources/LargeIcons/Disconnected.png"));
+            _connStatusOffSmallIcon = new BitmapImage(new Uri(@"pack://application:,,,/PMShell;component/Resources/SmallIcons/Disconnected.png"));
             _connStatusOffLargeIcon.Freeze();
             _connStatusOffSmallIcon.Freeze();
             _stateMachine.Subscribe(this, PMMainWorkflow.Measurement);
