@@ -75,7 +75,7 @@ namespace Explorer.ViewModels
 		public string ClassName
 		{
 			get {
-                return Model.Name;
+                return _model.Name;
 			}
 		}
 
@@ -96,9 +96,9 @@ namespace Explorer.ViewModels
                 }
 
                 if (containerId == 0)
-				    return Model.Name;
+				    return _model.Name;
                 else
-                    return string.Format("{0} {1}", containerId, Model.Name);
+                    return string.Format("{0} {1}", containerId, _model.Name);
 			}
 		}
 
