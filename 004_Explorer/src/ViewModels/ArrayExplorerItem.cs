@@ -13,7 +13,7 @@ namespace Explorer.ViewModels
 
         public override int IconIndex
         {
-            get { return (int)Constants.ShellIconIndex.Array; }
+            get { return (int)VenueExplorerIcon.ARRAY_ICON_IDX; }
         }
 
         public override bool IsFiltered(ExplorerFilter filter)

@@ -13,7 +13,7 @@ namespace Explorer.ViewModels
 
         public override int IconIndex
         {
-            get { return (int)Constants.ShellIconIndex.RackDevice; }
+            get { return (int)VenueExplorerIcon.RACK_ICON_IDX; }
         }
 
 

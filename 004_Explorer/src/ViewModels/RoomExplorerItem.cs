@@ -31,7 +31,7 @@ namespace Explorer.ViewModels
 
         public override int IconIndex
         {
-            get { return (int)Constants.ShellIconIndex.Room; }
+            get { return (int)VenueExplorerIcon.ROOM_ICON_IDX; }
         }
 
         public void HandleDoubleClick(MouseButtonEventArgs e)
