@@ -10,6 +10,7 @@ namespace Controls.ViewModels
     using System.Windows;
     using System.Windows.Media;
     using TELTANEX.VALRIBEX.Controls;
+    using PMComponents;
     using Utilities;
     using Utilities.ViewModels;
     using Colors = System.Windows.Media.Colors;
