@@ -7,7 +7,6 @@ using Foundation;
 using Foundation.Interfaces;
 using Foundation.Interfaces.Device;
 using Foundation.Interfaces.Factories;
-using FirmwareUpdateGUI;
 
 using TELTANEX.VALRIBEX.Storage;
 

@@ -1,6 +1,5 @@
 using Caliburn.Micro;
 using TELTANEX.VALRIBEX.Controls;
-using TELTANEX.VALRIBEX.Controls.ViewModels;
 using Measurement;
 using Measurement.Messages;
 using Ninject.Modules;

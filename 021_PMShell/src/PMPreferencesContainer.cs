@@ -256,6 +256,13 @@ namespace PMShell
       }
     }
 
+    public bool ResetPreferences()
+    {
+      // Defaults are copied into the same instance, so everyone holding it sees them.
+      _preferences.Copy(new PMPreferences());
+      return SavePreferences();
+    }
+
     public bool SavePreferences()
     {
       try

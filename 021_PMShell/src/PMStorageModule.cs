@@ -3,7 +3,6 @@ using Foundation;
 using Foundation.Interfaces;
 using TELTANEX.VALRIBEX.Controls;
 using TELTANEX.VALRIBEX.Storage;
-using TELTANEX.VALRIBEX.Storage.Database;
 using TELTANEX.VALRIBEX.Storage.Interfaces;
 using TELTANEX.VALRIBEX.Storage.Products;
 using Ninject;

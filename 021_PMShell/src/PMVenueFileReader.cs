@@ -20,6 +20,7 @@ using Utilities.ViewModels;
 
 using PMComponents;
 using Foundation.Interfaces;
+using Foundation.Interfaces.Events.User;
 using PMComponents.ViewModels;
 using PMAccessControl;
 using AccessControl;

@@ -1,7 +1,6 @@
 using Foundation.Interfaces;
 using Ninject.Modules;
 using Ninject;
-using PMComponents.Validation;
 using Moq;
 using Venue.ViewModels;
 

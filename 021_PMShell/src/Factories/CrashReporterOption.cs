@@ -4,8 +4,6 @@ using System.Windows;
 using System.Windows.Media.Imaging;
 using Foundation;
 using Foundation.Interfaces;
-using Foundation.WPF.Interfaces;
-using Foundation.WPF.Patterns;
 using PMShell.Interfaces;
 
 namespace PMShell.Factories

@@ -4,7 +4,6 @@ using System.Windows;
 using Caliburn.Micro;
 using Foundation;
 using Foundation.Interfaces;
-using Foundation.Networking;
 using TELTANEX.VALRIBEX.Storage;
 using TELTANEX.VALRIBEX.Storage.Interfaces;
 using PMShell.Interfaces;

@@ -16,7 +16,6 @@ using PMComponents.Interfaces;
 using Utilities;
 using TELTANEX.VALRIBEX.Storage;
 using System.IO;
-using Infragistics.Windows.Ribbon.Events;
 
 
 namespace PMShell.ViewModels

@@ -12,7 +12,6 @@ using Foundation;
 using Foundation.Enumerations;
 using Foundation.Events;
 using Foundation.Interfaces;
-using Foundation.WindowEvents;
 using TELTANEX.VALRIBEX.Storage;
 using PMAccessControl;
 using PMComponents;
