@@ -97,5 +97,33 @@ namespace PMShell.Tests
             Assert.AreEqual(new[] { "-inf", "0", "10" }, labels.ConvertFromString("-inf, 0,10"));
             Assert.AreEqual("(none)", new ImageInfoConverter().ConvertToString(new ImageInfoItem()));
         }
+
+        private class LiveWidget : System.Windows.Forms.Control, Foundation.Interfaces.ILiveControl
+        {
+            public bool LiveControl { get; set; }
+        }
+
+        [Test]
+        public void APanelWindowGoesLiveWithItsWidgetsAndFindsANestedOneByName()
+        {
+            var form = new TeltaNexFormBase();
+            var widget = new LiveWidget();
+            var group = new System.Windows.Forms.Panel();
+            var nested = new TeltaNexControl { Name = "Gain" };
+            group.Controls.Add(nested);
+            form.Controls.Add(widget);
+            form.Controls.Add(group);
+            TeltaNexFormBase hosted = null;
+            form.FormHosted += f => hosted = f;
+
+            form.LiveControl = true;
+            form.FormHostedCallback();
+
+            Assert.IsTrue(widget.LiveControl);
+            Assert.AreSame(nested, form.FindChildControl("Gain"));
+            Assert.IsNull(form.FindChildControl("Trim"));
+            Assert.AreSame(form, hosted);
+            Assert.IsFalse(form.CanRecycle(new TeltaNexFormBase()));
+        }
     }
 }
