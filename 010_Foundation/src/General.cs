@@ -40,6 +40,17 @@ namespace Foundation
             return 0;
         }
 
+        /// <summary>
+        /// True when both are TCP network infos with the same MAC address.
+        /// </summary>
+        public static bool AreSameMacAddress(Foundation.Interfaces.INetInfo first, Foundation.Interfaces.INetInfo second)
+        {
+            var firstTcp = first as Foundation.Interfaces.ITCPNetInfo;
+            var secondTcp = second as Foundation.Interfaces.ITCPNetInfo;
+            return firstTcp != null && secondTcp != null && firstTcp.MacAddr != null && secondTcp.MacAddr != null
+                && firstTcp.MacAddr.SequenceEqual(secondTcp.MacAddr);
+        }
+
         public static PropertyDescriptor GetPropertyDescriptor(object component, string propertyName)
         {
             return TypeDescriptor.GetProperties(component)[propertyName];

@@ -1,6 +1,9 @@
 namespace Foundation.Interfaces
 {
-    public interface ITCPNetInfo
+    public interface ITCPNetInfo : INetInfo
     {
+        byte[] MacAddr { get; }
+
+        System.Net.IPAddress IpAddress { get; }
     }
 }
