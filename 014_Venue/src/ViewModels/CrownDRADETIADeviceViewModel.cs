@@ -9,12 +9,12 @@ using Foundation.Interfaces;
 using NetworkSynchronization;
 using PMComponents.Interfaces;
 using Utilities;
+using TELTANEX.VALRIBEX.Controls;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using Foundation.Interfaces.Application;
 using Foundation.Interfaces.Factories;
-using Foundation.Interfaces.Keys.Layouts;
 
 namespace Venue.ViewModels
 {

@@ -7,10 +7,9 @@ using Utilities;
 using EventLog;
 
 using Foundation;
-using Foundation.CommandParameters;
 using Foundation.Interfaces;
-using Foundation.Interfaces.PreductStrategy;
 using Foundation.Interfaces.Venue;
+using PMComponents;
 using System.Runtime.CompilerServices;
 
 namespace Venue.ViewModels

@@ -7,9 +7,9 @@ namespace Controls.ViewModels
     using Caliburn.Micro;
 
     using Foundation;
-    using Foundation.Factories;
     using Foundation.Interfaces;
 
+    using TELTANEX.VALRIBEX.Controls;
     using Utilities;
 
     /// <summary>
