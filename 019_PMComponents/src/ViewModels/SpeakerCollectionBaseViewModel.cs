@@ -16,6 +16,7 @@ using Foundation.Events;
 using Foundation.Interfaces;
 using Foundation.Interfaces.Controls;
 using Foundation.Interfaces.PMComponents;
+using TELTANEX.VALRIBEX.Controls;
 using TELTANEX.VALRIBEX.Storage;
 using TELTANEX.VALRIBEX.Storage.Interfaces;
 using PMComponents.Interfaces;
