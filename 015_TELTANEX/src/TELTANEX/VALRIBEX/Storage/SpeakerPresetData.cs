@@ -29,7 +29,7 @@ namespace TELTANEX.VALRIBEX.Storage
             set
             {
                 _file = value;
-                OnPropertyChanged(o => o.File);
+                this.OnPropertyChanged(o => o.File);
             }
         }
 
@@ -47,7 +47,7 @@ namespace TELTANEX.VALRIBEX.Storage
                     if (!value.Equals(_presetModel))
                     {
                         _presetModel = value;
-                        OnPropertyChanged(o => o.PresetModel);
+                        this.OnPropertyChanged(o => o.PresetModel);
                     }
                 }
             }
@@ -62,7 +62,7 @@ namespace TELTANEX.VALRIBEX.Storage
             set
             {
                 _channel = value;
-                OnPropertyChanged(o => o.Channel);
+                this.OnPropertyChanged(o => o.Channel);
             }
         }
 
