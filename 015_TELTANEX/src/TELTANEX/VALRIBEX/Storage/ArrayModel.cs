@@ -9,7 +9,7 @@ namespace TELTANEX.VALRIBEX.Storage
 
     using Infragistics.Win;
 
-    using Storage.Models;
+    using global::Storage.Models;
     /// <summary>
     /// Container class that represents a speaker array
     /// </summary>
