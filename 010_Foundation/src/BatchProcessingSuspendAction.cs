@@ -31,12 +31,12 @@ namespace Foundation
             base(SuspendActionType.BATCH_PROCESSING)
         {
             _localType = type;
-            _actionIndex[(int)_localType]++;
+            foreach (int index in Indexes(_localType)) _actionIndex[index]++;
         }
 
         public override void Dispose()
         {
-            _actionIndex[(int)_localType]--;
+            foreach (int index in Indexes(_localType)) _actionIndex[index]--;
             base.Dispose();
         }
 

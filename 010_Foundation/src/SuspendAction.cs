@@ -9,7 +9,7 @@ namespace Foundation
     /// </summary>
     public class SuspendAction : System.IDisposable
     {
-        public enum SuspendActionType
+        public enum SuspendActionType : long
         {
             INVALID,
             CIRCUIT_UPDATING,
@@ -102,114 +102,66 @@ namespace Foundation
             AddPastedItems,
             AccessControl,
             AccessControlLogOff,
-            Actions,
             AllClicks,
             AllDockingNotifications,
             AllEvents,
             AllExceptScreenRedraw,
             AllNodeMessageSends,
             AutoSaveOps,
-            AutoZoom,
-            BatchProcessingSuspend,
             BatchProcessingSuspended,
-            BeingSerialized,
             COLLECTION_ITEM_DELETE,
-            Canvas,
-            CanvasSelection,
-            ChangingWorkspaceEvents,
             CheckLicense,
             CircuitContainerRefresh,
             CircuitContainerSizeRefresh,
-            CloseVenue,
-            CoalescedDimmingCurveCalculation,
             Constructor,
             ContainerAddingControls,
-            ContentsChanged,
-            ContextRecalc,
             ControlPropertyChanged,
             CopyAndPaste,
-            CrossoverSlopePreferenceDropDownSaving,
-            CrossoverTypePreferenceDropDownSaving,
-            CtxMenu,
-            CursorAnimate,
             DELETION_OF_ELEMENTS,
             DeleteActionsSuspended,
             DeletingEverything,
             Deserialization,
             DeviceCountProcessing,
             DeviceRefresh,
-            DeviceSettingsRequest,
-            DimmingCurveCalculation,
             DirtyFlag,
             DuringBufferMerge,
-            DuringDeserializationProcess,
             EQParametric,
-            EditCommands,
-            EventPublication,
-            EventWiring,
-            ExceptionTracker,
             FileLoadBatchProcessing,
             FileLoading,
             FirmwareUpgrade,
             FolderClick,
             GENERATING_NEW_VENUE,
-            GarbageCollectionSuspend,
-            GrabBar,
-            HighpassSlopePreferenceDropDownSaving,
-            HistoryRecord,
             InitSiteInProgress,
-            InteractivelyMoving,
-            Keyboard,
             LaunchValueEditPopupNoDrag,
             LinkStoreQuickClip,
             Loading,
-            LowpassSlopePreferenceDropDownSaving,
-            MakeDirtyWarningDialog,
-            ModelUpdateRequests,
             Muting,
             NameNormalization,
-            NodeInitialization,
-            PROPERTY_GRID,
             PresetLoad,
             Processing,
             ProcessingOfHiQnetLinkEvents,
             PromptToSave,
-            PropertyChanged,
-            PropertyChanging,
             PropertyUpdates,
-            ROUTING,
             RebuildingFile,
-            RedBack,
             Refresh,
             ResetAllSV,
             ResetGraphOnClear,
             RevertRecovery,
-            RibbonStateChanged,
             RunBlockActionsSuspended,
-            SELECTION,
             SKIP_CAN_MATCH_ON_ADD,
             START_STOP_NETWORK,
             SVLinking,
-            ScreenSelection,
             Selection,
-            SelectionEvents,
             SelectionSuspended,
-            SelectionSynchronizationAndChangeIndication,
             SerializeAll,
-            SettingLightingDuringModeChange,
-            SettingsChanged,
             SpeakerCollectionViewerRefresh,
-            StateMachine,
             SubscriptionServices,
-            SurfaceConfigurationWriteToFileExplorerBroadcast,
             SuspendFocusChange,
             SwapControlFromToHidden,
             Throw,
-            UNMATCHED,
             UndoRedo,
             UndoSuspended,
             UpdateLinkActionsSuspended,
-            VALIDATION,
             VENUE_DEVICE_DELETION,
             VenueActiveItemChanged,
             VenueExplorerSaving,
@@ -218,40 +170,122 @@ namespace Foundation
             VenueViewDeviceFilling,
             VenueViewUpdateProcessing,
             ViewModelDeviceCountChanged,
-            WIRE_GROUP,
             WindowControlManagerMessages,
-            // Other spellings of the members above; placed last so the counters stay numbered 0 to N-1.
+            // Members that callers combine with | are single bits above the numbered ones.
+            Actions = 1L << 8,
+            AutoZoom = 1L << 9,
+            BatchProcessingSuspend = 1L << 10,
+            BeingSerialized = 1L << 11,
+            Canvas = 1L << 12,
+            CanvasSelection = 1L << 13,
+            ChangingWorkspaceEvents = 1L << 14,
+            CloseVenue = 1L << 15,
+            CoalescedDimmingCurveCalculation = 1L << 16,
+            ContentsChanged = 1L << 17,
+            ContextRecalc = 1L << 18,
+            CrossoverSlopePreferenceDropDownSaving = 1L << 19,
+            CrossoverTypePreferenceDropDownSaving = 1L << 20,
+            CtxMenu = 1L << 21,
+            CursorAnimate = 1L << 22,
+            DeviceSettingsRequest = 1L << 23,
+            DimmingCurveCalculation = 1L << 24,
+            DuringDeserializationProcess = 1L << 54,
+            EditCommands = 1L << 25,
+            EventPublication = 1L << 26,
+            EventWiring = 1L << 27,
+            ExceptionTracker = 1L << 28,
+            GarbageCollectionSuspend = 1L << 29,
+            GrabBar = 1L << 56,
+            HighpassSlopePreferenceDropDownSaving = 1L << 30,
+            HistoryRecord = 1L << 31,
+            InteractivelyMoving = 1L << 32,
+            Keyboard = 1L << 33,
+            LowpassSlopePreferenceDropDownSaving = 1L << 34,
+            MakeDirtyWarningDialog = 1L << 35,
+            ModelUpdateRequests = 1L << 36,
+            NodeInitialization = 1L << 37,
+            PROPERTY_GRID = 1L << 38,
+            PropertyChanged = 1L << 39,
+            PropertyChanging = 1L << 40,
+            ROUTING = 1L << 41,
+            RedBack = 1L << 42,
+            RibbonStateChanged = 1L << 43,
+            SELECTION = 1L << 44,
+            ScreenSelection = 1L << 45,
+            SelectionEvents = 1L << 46,
+            SelectionSynchronizationAndChangeIndication = 1L << 47,
+            SettingLightingDuringModeChange = 1L << 48,
+            SettingsChanged = 1L << 49,
+            StateMachine = 1L << 50,
+            SurfaceConfigurationWriteToFileExplorerBroadcast = 1L << 51,
+            UNMATCHED = 1L << 52,
+            VALIDATION = 1L << 55,
+            WIRE_GROUP = 1L << 53,
+            // Other spellings of the members above.
             CompileReport = COMPILER_REPORT,
         }
 
         static SuspendAction()
         {
-            // There is one counter per enum member, indexed by the member's value. Members must
-            // therefore stay numbered 0 to N-1, without explicit values.
-            _actionIndex = new int[System.Enum.GetValues(typeof(SuspendAction.SuspendActionType)).Length];
+            // One counter per numbered member (values below 0x100) and one per single-bit member.
+            _actionIndex = new int[0x100 + 64];
         }
-        
+
+        /// <summary>
+        /// The counters a type stands for: its numbered member, and one for each bit member that
+        /// a combination (A | B) holds.
+        /// </summary>
+        protected static IEnumerable<int> Indexes(SuspendActionType type)
+        {
+            long value = (long)type;
+            if (value < 0x100)
+            {
+                yield return (int)value;
+                yield break;
+            }
+            if ((value & 0xFF) != 0)
+            {
+                yield return (int)(value & 0xFF);
+            }
+            for (int bit = 8; bit < 64; bit++)
+            {
+                if ((value & (1L << bit)) != 0)
+                {
+                    yield return 0x100 + bit;
+                }
+            }
+        }
+
         public SuspendAction(SuspendAction.SuspendActionType actionToSuspend)
         {
-            _actionIndex[(int)actionToSuspend]++;
+            foreach (int index in Indexes(actionToSuspend))
+            {
+                _actionIndex[index]++;
+            }
             _actionType = actionToSuspend;
         }
 
         public virtual void Dispose()
         {
-            // A second Dispose finds INVALID and returns, so each instance decrements its counter
+            // A second Dispose finds INVALID and returns, so each instance decrements its counters
             // at most once.
             if (SuspendAction.SuspendActionType.INVALID == _actionType)
             {
                 return;
             }
 
-            _actionIndex[(int)_actionType]--;
-
-            // Only the instance that brings its count to zero triggers FinalDispose. For example,
+            // FinalDispose runs when a counter of this instance comes back to zero. For example,
             // two nested holds take the count to 1 and then 2. The inner Dispose leaves 1, and the
             // outer one reaches 0 and runs FinalDispose.
-            if (0 == _actionIndex[(int)_actionType])
+            bool released = false;
+            foreach (int index in Indexes(_actionType))
+            {
+                if (0 == --_actionIndex[index])
+                {
+                    released = true;
+                }
+            }
+            if (released)
             {
                 FinalDispose();
             }
@@ -261,7 +295,14 @@ namespace Foundation
 
         public static bool ActionIsSuspended(SuspendActionType actionType)
         {
-            return (_actionIndex[(int)actionType] != 0);
+            foreach (int index in Indexes(actionType))
+            {
+                if (_actionIndex[index] == 0)
+                {
+                    return false;
+                }
+            }
+            return true;
         }
 
         public static void DebugSuspend()

@@ -1132,23 +1132,24 @@ namespace Foundation
         And,
         [Description("Any On")]
         Or,
-        average = Average,
-        max,
-        min,
-        maxAbsolute,
         Default,
-        Min = min,
-        Max = max,
-        MaxAbs,
-        LogicAnd,
-        LogicOr,
         MaximumPositive,
         Sum,
         Single,
         Direct,
         BitSelect,
         DIV_BY,
+        // Other spellings of the members above.
         None = none,
+        average = Average,
+        max = Maximum,
+        Max = Maximum,
+        min = Minimum,
+        Min = Minimum,
+        maxAbsolute = MaxAbsValue,
+        MaxAbs = MaxAbsValue,
+        LogicAnd = And,
+        LogicOr = Or,
     }
     public enum VenueModes
     {

@@ -291,6 +291,35 @@ namespace PMShell.Tests
         }
 
         [Test]
+        public void SuspendAction_CombinedTypesSuspendEachOfThem()
+        {
+            var combined = SuspendAction.SuspendActionType.BeingSerialized | SuspendAction.SuspendActionType.InteractivelyMoving;
+            using (new SuspendAction(SuspendAction.SuspendActionType.InteractivelyMoving))
+            {
+                using (new SuspendAction(combined))
+                {
+                    Assert.IsTrue(SuspendAction.ActionIsSuspended(SuspendAction.SuspendActionType.BeingSerialized));
+                    Assert.IsTrue(SuspendAction.ActionIsSuspended(combined));
+                    Assert.IsFalse(SuspendAction.ActionIsSuspended(SuspendAction.SuspendActionType.CursorAnimate));
+                }
+                Assert.IsFalse(SuspendAction.ActionIsSuspended(SuspendAction.SuspendActionType.BeingSerialized));
+                Assert.IsTrue(SuspendAction.ActionIsSuspended(SuspendAction.SuspendActionType.InteractivelyMoving));
+            }
+            Assert.IsFalse(SuspendAction.ActionIsSuspended(SuspendAction.SuspendActionType.InteractivelyMoving));
+        }
+
+        [Test]
+        public void VEQSelect_EverySpellingOfAnEquationIsOneValue()
+        {
+            Assert.AreEqual(VEQSelect.Minimum, VEQSelect.Min);
+            Assert.AreEqual(VEQSelect.Maximum, VEQSelect.max);
+            Assert.AreEqual(VEQSelect.MaxAbsValue, VEQSelect.MaxAbs);
+            Assert.AreEqual(VEQSelect.And, VEQSelect.LogicAnd);
+            Assert.AreNotEqual(VEQSelect.And, VEQSelect.min);
+            Assert.AreNotEqual(VEQSelect.MaxAbsValue, VEQSelect.Default);
+        }
+
+        [Test]
         public void Caretaker_RecordsNothingWhileAddingIsSuspended()
         {
             var log = new List<string>();

@@ -7,10 +7,9 @@ namespace Foundation.Interfaces
     /// An element of the venue (device, container, simple object), found by its key, placed in
     /// its parent at LocationHint.
     /// </summary>
-    public interface IVenueItem : IHaveKey<IVenueElementKey>, INameable, IDisposable
+    public interface IVenueItem : ISimpleVenueItem, INameable, IDisposable
     {
         IVenueItem Parent { get; }
-        Point LocationHint { get; set; }
         string Path { get; }
         string FolderPath { get; }
     }
