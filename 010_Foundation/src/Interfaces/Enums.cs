@@ -158,7 +158,7 @@ namespace Foundation.Interfaces
     {
         Collapse, // the item collapses to make way for the screen, and does not disappear per se
         Close,     // the item's window is 'Close()'d and then deleted
-        Closed,
+        Closed = Close,
         Hidden,
         X,
         DoNothing,

@@ -1,0 +1,7 @@
+namespace Foundation.Interfaces
+{
+    public interface ISometimesAllMyPropertiesAreReadonly
+    {
+        bool AreAllMyPropertiesReadonly { get; }
+    }
+}
