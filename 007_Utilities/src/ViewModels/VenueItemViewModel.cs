@@ -154,8 +154,19 @@ namespace Utilities.ViewModels
             return newLocation;
         }
 
+        /// <summary>
+        /// A resizable model gives its own size; other view models give theirs.
+        /// </summary>
         [Browsable(false)]
-        public abstract Rect RectangleBounds { get; }
+        public virtual Rect RectangleBounds
+        {
+            get
+            {
+                var resizable = _model as IResizableModel;
+                return resizable == null ? new Rect(Location, new Size())
+                    : new Rect(Location, new Size(resizable.ItemWidth, resizable.ItemHeight));
+            }
+        }
 
         [Browsable(false)]
         public virtual Rect ExtendedRectangleBounds
