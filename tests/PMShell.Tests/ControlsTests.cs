@@ -125,5 +125,16 @@ namespace PMShell.Tests
             Assert.AreSame(form, hosted);
             Assert.IsFalse(form.CanRecycle(new TeltaNexFormBase()));
         }
+
+        [Test]
+        public void TheTextCacheCrcIsTheStandardCrc32AndTellsTextsApart()
+        {
+            var crc = new Crc32();
+            uint check = 0, other = 0;
+            crc.StringCrc32("123456789", ref check);
+            crc.StringCrc32("123456780", ref other);
+            Assert.AreEqual(0xCBF43926u, check);
+            Assert.AreNotEqual(check, other);
+        }
     }
 }
