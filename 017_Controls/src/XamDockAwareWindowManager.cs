@@ -285,9 +285,8 @@ namespace Controls
       // The default settings dock on the left, disallow closing and floating, and keep the pane
       // out of the document host.
       if ( settings == null )
-        settings = new DockManagerSettings( floatable: true, initialLocation: PaneLocation.DockedLeft, allowMaximizingToFullWindow: true,
-                                            allowMinimizingMaximized: true, allowWindowsFormsHosting: false, allowClose: false,
-                                            allowFloating: false, allowInDocumentHost: false, floatingSize: null );
+        settings = new DockManagerSettings( selectWhenShown: true, initialLocation: PaneLocation.DockedLeft, allowClose: false,
+                                            allowFloating: false, allowInDocumentHost: false );
 
       IMobilePane mobilePane = FindOrCreateView( viewModel, context, settings );
       Dock( mobilePane, settings );
@@ -302,9 +301,8 @@ namespace Controls
     public void ShowFloatingWindow( IWindowViewModel viewModel, object context, DockManagerSettings settings = null )
     {
       if ( settings == null )
-        settings = new DockManagerSettings( floatable: true, initialLocation: PaneLocation.DockedLeft, allowMaximizingToFullWindow: true,
-                                            allowMinimizingMaximized: true, allowWindowsFormsHosting: false, allowClose: false,
-                                            allowFloating: false, allowInDocumentHost: false, floatingSize: null );
+        settings = new DockManagerSettings( selectWhenShown: true, initialLocation: PaneLocation.DockedLeft, allowClose: false,
+                                            allowFloating: false, allowInDocumentHost: false );
       
       IMobilePane mobilePane = FindOrCreateView( viewModel, context, settings );
       Float( mobilePane, settings );
@@ -319,9 +317,8 @@ namespace Controls
     public void ShowDocumentWindow( IWindowViewModel viewModel, object context, DockManagerSettings settings = null )
     {
       if ( settings == null )
-        settings = new DockManagerSettings( floatable: true, initialLocation: PaneLocation.DockedLeft, allowMaximizingToFullWindow: true,
-                                            allowMinimizingMaximized: true, allowWindowsFormsHosting: false, allowClose: false,
-                                            allowFloating: false, allowInDocumentHost: false, floatingSize: null );
+        settings = new DockManagerSettings( selectWhenShown: true, initialLocation: PaneLocation.DockedLeft, allowClose: false,
+                                            allowFloating: false, allowInDocumentHost: false );
 
       IMobilePane mobilePane = FindOrCreateView( viewModel, context, settings );
       DockInDocumentWindow( mobilePane, settings );
@@ -348,9 +345,8 @@ namespace Controls
     public void ShowDockedWindow( Winforms.Control content, DockManagerSettings settings = null )
     {
       if (settings == null)
-        settings = new DockManagerSettings( floatable: true, initialLocation: PaneLocation.DockedLeft, allowMaximizingToFullWindow: true,
-                                            allowMinimizingMaximized: true, allowWindowsFormsHosting: false, allowClose: false,
-                                            allowFloating: false, allowInDocumentHost: false, floatingSize: null );
+        settings = new DockManagerSettings( selectWhenShown: true, initialLocation: PaneLocation.DockedLeft, allowClose: false,
+                                            allowFloating: false, allowInDocumentHost: false );
       
       var mobilePane = FindOrCreate( content );
       Dock( mobilePane, settings );
@@ -364,9 +360,8 @@ namespace Controls
     public void ShowFloatingWindow( Winforms.Control content, DockManagerSettings settings = null )
     {
       if ( settings == null )
-        settings = new DockManagerSettings( floatable: true, initialLocation: PaneLocation.DockedLeft, allowMaximizingToFullWindow: true,
-                                            allowMinimizingMaximized: true, allowWindowsFormsHosting: false, allowClose: false,
-                                            allowFloating: false, allowInDocumentHost: false, floatingSize: null );
+        settings = new DockManagerSettings( selectWhenShown: true, initialLocation: PaneLocation.DockedLeft, allowClose: false,
+                                            allowFloating: false, allowInDocumentHost: false );
 
       var mobilePane = FindOrCreate( content );
       Float( mobilePane, settings );
@@ -380,9 +375,8 @@ namespace Controls
     public void ShowDocumentWindow( Winforms.Control content, DockManagerSettings settings = null )
     {
       if (settings == null)
-        settings = new DockManagerSettings( floatable: true, initialLocation: PaneLocation.DockedLeft, allowMaximizingToFullWindow: true,
-                                            allowMinimizingMaximized: true, allowWindowsFormsHosting: false, allowClose: false,
-                                            allowFloating: false, allowInDocumentHost: false, floatingSize: null );
+        settings = new DockManagerSettings( selectWhenShown: true, initialLocation: PaneLocation.DockedLeft, allowClose: false,
+                                            allowFloating: false, allowInDocumentHost: false );
 
       var mobilePane = FindOrCreate( content );
       DockInDocumentWindow( mobilePane, settings );
