@@ -408,4 +408,100 @@ namespace PMShell.Tests
             Assert.AreEqual(Color.Yellow, mediator.DeviceStateColor);
         }
     }
+
+    [TestFixture]
+    public class NodeMementoTests
+    {
+        public class MementoTestDevice : IVenueDevice, IStreamXml
+        {
+            public IVenueElementKey Key { get; set; }
+            public string Name { get; set; }
+            public IVenueItem Parent { get; set; }
+            public Point LocationHint { get; set; }
+            public string Path { get { return Name; } }
+            public string FolderPath { get { return string.Empty; } }
+            public string ClassName { get { return "TestDevice"; } }
+            public string ParentPath { get { return string.Empty; } }
+            public bool DimBluLinkDevice { get { return false; } }
+            public void Dispose() { }
+            public void ToXml(XmlTextWriter w) { w.WriteElementString("Device", Name); }
+            public void FromXml(XmlTextReader r) { }
+        }
+
+        private static MementoTestDevice DeviceInRack(out IVenueElementKey rackKey)
+        {
+            rackKey = new VenueElementKey("rack-1", VenueElementKeyType.CollectionKey);
+            var rack = new Mock<IVenueItem>();
+            rack.Setup(x => x.Key).Returns(rackKey);
+            return new MementoTestDevice { Name = "Amp A", Parent = rack.Object };
+        }
+
+        [Test]
+        public void NodeMemento_RebuildsTheDeviceFromItsSnapshot_AtANewAddressOnlyWhenCopying()
+        {
+            IVenueElementKey rackKey;
+            var device = DeviceInRack(out rackKey);
+            var aggregator = new Mock<INodeAggregator>();
+            aggregator.Setup(x => x.GetNewNodeAddress()).Returns(40);
+            var ids = new List<ushort>();
+            string snapshot = null;
+            var factory = new Mock<IProductFactory>();
+            factory.Setup(x => x.CreateProduct(typeof(MementoTestDevice).Assembly, typeof(MementoTestDevice), It.IsAny<ushort>(), It.IsAny<Stream>()))
+                .Returns((System.Reflection.Assembly a, Type t, ushort id, Stream s) =>
+                {
+                    ids.Add(id);
+                    snapshot = new StreamReader(s).ReadToEnd();
+                    return new MementoTestDevice();
+                });
+
+            var memento = new NodeMemento(device, aggregator.Object, factory.Object);
+            try
+            {
+                Assert.AreEqual(typeof(MementoTestDevice), memento.NodeType);
+                StringAssert.Contains("<Device>Amp A</Device>", File.ReadAllText(memento.FilePath));
+
+                // An undo (no copy) keeps the address (none here) and the parent.
+                memento.GetState();
+                Assert.AreEqual(rackKey, memento.ParentKey);
+                StringAssert.Contains("Amp A", snapshot);
+
+                // A paste makes a copy: a new address, and the parent's new key once it was copied.
+                var copiedRackKey = new VenueElementKey("rack-2", VenueElementKeyType.CollectionKey);
+                using (Utilities.DeserializationGlobalService.SetCoordinator(new Utilities.DeserializationCoordinator(true)))
+                {
+                    Utilities.DeserializationGlobalService.Coordinator.RecordIdentityChange<INodeCollection, IVenueElementKey>(rackKey, copiedRackKey);
+                    memento.GetState();
+                    Assert.AreEqual(copiedRackKey, memento.ParentKey);
+                }
+                CollectionAssert.AreEqual(new ushort[] { 0, 40 }, ids);
+            }
+            finally
+            {
+                File.Delete(memento.FilePath);
+            }
+        }
+
+        [Test]
+        public void NodeMemento_CrossesTheClipboardWithItsFileTypeAndParent()
+        {
+            IVenueElementKey rackKey;
+            var memento = new NodeMemento(DeviceInRack(out rackKey));
+            try
+            {
+                var stream = new MemoryStream();
+                new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(stream, memento);
+                stream.Position = 0;
+                var read = (INodeMemento)new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(stream);
+
+                Assert.AreEqual(memento.FilePath, read.FilePath);
+                Assert.AreEqual(typeof(MementoTestDevice), read.NodeType);
+                Assert.AreEqual(rackKey, read.ParentKey);
+                CollectionAssert.AreEqual(new[] { memento.FilePath }, read.FilePaths);
+            }
+            finally
+            {
+                File.Delete(memento.FilePath);
+            }
+        }
+    }
 }
