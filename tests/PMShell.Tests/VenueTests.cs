@@ -423,6 +423,9 @@ namespace PMShell.Tests
             public string ClassName { get { return "TestDevice"; } }
             public string ParentPath { get { return string.Empty; } }
             public bool DimBluLinkDevice { get { return false; } }
+            public DeviceContainerType ContainerType { get { return DeviceContainerType.None; } }
+            public int ItemWidth { get { return 0; } }
+            public int ItemHeight { get { return 0; } }
             public void Dispose() { }
             public void ToXml(XmlTextWriter w) { w.WriteElementString("Device", Name); }
             public void FromXml(XmlTextReader r) { }
