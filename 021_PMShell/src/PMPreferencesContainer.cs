@@ -36,7 +36,7 @@ namespace PMShell
     private bool _saveNWActiveState;
     private bool _saveOkToStartNetworking;
     private bool _networkDisabled;
-    Mutex _firstPM;
+    IDisposable _firstPM;
 
     #endregion
 
