@@ -7,6 +7,7 @@ using Foundation;
 using Foundation.Interfaces;
 using Foundation.Interfaces.Device;
 using Foundation.Interfaces.Factories;
+using FirmwareUpdateGUI;
 
 using TELTANEX.VALRIBEX.Storage;
 

@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using Foundation.Interfaces;
 using ModeManager;
+using Moq;
 using NUnit.Framework;
+using PMShell.ViewModels;
 
 namespace PMShell.Tests
 {
@@ -58,6 +60,41 @@ namespace PMShell.Tests
             aggregator.Publish(new RestrictionChangedMessage(TestMode.Off, true));
 
             CollectionAssert.AreEqual(new[] { false }, handler.CanEnter);
+        }
+        private class CountReceiver : IReceiveDeviceCountUpdates
+        {
+            public readonly List<string> Heard = new List<string>();
+            public void DeviceCountChanged(DeviceState deviceState, int newCount) { Heard.Add(deviceState + " " + newCount); }
+        }
+
+        [Test]
+        public void InfoBar_HearsItsCountSources_AndPassesEachCountOnceToTheSubscribersOfThatCount()
+        {
+            var venueSource = new Mock<INotifyOfVenueDeviceCount>();
+            var discoveredSource = new Mock<INotifyOfDiscoveredDeviceCount>();
+            var aggregator = new Mock<INodeAggregator>();
+            aggregator.Setup(a => a.OnlineDeviceCount).Returns(5);
+
+            // The venue view model's interface names WPF types, which Mono cannot load: without it
+            // the matched count has no source.
+            var infoBar = new PMShellInfoBar(aggregator.Object, Mock.Of<INodeEvents>(), venueSource.Object, discoveredSource.Object, null);
+            venueSource.Verify(s => s.SubscribeForVenueCount(infoBar));
+            discoveredSource.Verify(s => s.SubscribeForDiscoveredCount(infoBar));
+
+            var all = new CountReceiver();
+            var syncedOnly = new CountReceiver();
+            infoBar.SubscribeForAll(all);
+            infoBar.SubscribeForAll(all);
+            infoBar.SubscribeForSyncedCount(syncedOnly);
+
+            infoBar.DeviceCountChanged(DeviceState.Venue, 3);
+            // A node going on- or offline recounts the synced devices from the aggregator.
+            infoBar.NodeOnlineHandler(Mock.Of<INode>());
+
+            CollectionAssert.AreEqual(new[] { "Venue 3", "Synced 5" }, all.Heard);
+            CollectionAssert.AreEqual(new[] { "Synced 5" }, syncedOnly.Heard);
+            Assert.AreEqual(3, infoBar.VenueDeviceCount);
+            Assert.AreEqual(5, infoBar.SyncedDeviceCount);
         }
     }
 }

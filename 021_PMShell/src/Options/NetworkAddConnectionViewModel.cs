@@ -1,7 +1,10 @@
 using Caliburn.Micro;
 using Foundation;
 using Foundation.Interfaces;
+using Foundation.Networking;
 using TELTANEX.VALRIBEX.Networking;
+using OnlineInterface;
+using PerformanceManager;
 using System;
 using System.Linq;
 using System.Collections;

@@ -10,7 +10,7 @@ namespace PMShell.ViewModels
     /// Subscribers are held by WeakReference, so subscribing does not keep a receiver alive; a
     /// receiver must be referenced elsewhere to keep getting updates.
     /// </summary>
-    public class PMShellInfoBar : INotifyOfDeviceCount
+    public class PMShellInfoBar : INotifyOfDeviceCount, IReceiveDeviceCountUpdates
     {
         private readonly INodeEvents _nodeEvents;
         private readonly INodeAggregator _nodeAggregator;
