@@ -96,5 +96,26 @@ namespace PMShell.Tests
             Assert.AreEqual(3, infoBar.VenueDeviceCount);
             Assert.AreEqual(5, infoBar.SyncedDeviceCount);
         }
+        [Test]
+        public void FileLoadNotifier_CallsItsSubscribersWhenALoadEnds_LowestPriorityValueFirst()
+        {
+            var notifier = new FileLoadNotifier();
+            var heard = new List<string>();
+            Action linking = () => heard.Add("linking");
+            Action circuits = () => heard.Add("circuits");
+            Action gone = () => heard.Add("gone");
+            notifier.Subscribe(linking, int.MaxValue);
+            notifier.Subscribe(circuits, 0);
+            notifier.Subscribe(gone, 1);
+            notifier.Unsubscribe(gone);
+
+            notifier.IsFileLoading = false;
+            notifier.IsFileLoading = true;
+            Assert.IsTrue(notifier.IsFileLoading);
+            CollectionAssert.IsEmpty(heard);
+
+            notifier.IsFileLoading = false;
+            CollectionAssert.AreEqual(new[] { "circuits", "linking" }, heard);
+        }
     }
 }
