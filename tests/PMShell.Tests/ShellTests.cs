@@ -117,5 +117,38 @@ namespace PMShell.Tests
             notifier.IsFileLoading = false;
             CollectionAssert.AreEqual(new[] { "circuits", "linking" }, heard);
         }
+        private class TestContext : IGlobalContext
+        {
+            public readonly string Name;
+            public TestContext(string name) { Name = name; }
+            public bool IsDisposed { get; private set; }
+            public void Dispose() { IsDisposed = true; }
+        }
+
+        [Test]
+        public void GlobalContextTracker_TheInnermostDeclarationIsCurrent_AndSubscribersHearItsStartAndEnd()
+        {
+            var tracker = new GlobalContextTracker();
+            var heard = new List<string>();
+            Action<TestContext> started = c => heard.Add("start " + c.Name);
+            Action<TestContext> ended = c => heard.Add("end " + c.Name);
+            tracker.SubscribeForContextNotification(started, ended);
+
+            var outer = new TestContext("outer");
+            using (tracker.DeclareContext(outer))
+            {
+                using (tracker.DeclareContext(new TestContext("inner")))
+                {
+                    Assert.AreEqual("inner", tracker.GetCurrentContextOfType<TestContext>().Name);
+                }
+                Assert.AreSame(outer, tracker.GetCurrentContextOfType<TestContext>());
+                tracker.UnSubscribeForContextNotification(started, ended);
+            }
+
+            Assert.IsTrue(outer.IsDisposed);
+            Assert.IsFalse(tracker.IsContextActive<TestContext>());
+            Assert.IsNull(tracker.GetCurrentContextOfType<TestContext>());
+            CollectionAssert.AreEqual(new[] { "start outer", "start inner", "end inner" }, heard);
+        }
     }
 }
