@@ -21,13 +21,16 @@ namespace PMShell
             foreach(var subscriber in ListOf(_subscribers, typeof(ContextType)).ToList())
                 ((Action<ContextType>)subscriber.Item1)(context);
 
-            return new Declaration(() =>
-            {
-                _contexts[typeof(ContextType)].Remove(context);
-                context.Dispose();
-                foreach(var subscriber in ListOf(_subscribers, typeof(ContextType)).ToList())
-                    ((Action<ContextType>)subscriber.Item2)(context);
-            });
+            return new Declaration<ContextType>(this, context);
+        }
+
+        private void End<ContextType>(ContextType context) where ContextType : class, IGlobalContext
+        {
+            // A declaration disposed twice ends its context once.
+            if(!_contexts[typeof(ContextType)].Remove(context)) return;
+            context.Dispose();
+            foreach(var subscriber in ListOf(_subscribers, typeof(ContextType)).ToList())
+                ((Action<ContextType>)subscriber.Item2)(context);
         }
 
         public ContextType GetCurrentContextOfType<ContextType>()
@@ -59,21 +62,20 @@ namespace PMShell
             return list;
         }
 
-        private class Declaration : IDisposable
+        private class Declaration<ContextType> : IDisposable where ContextType : class, IGlobalContext
         {
-            private Action _end;
+            private readonly GlobalContextTracker _tracker;
+            private readonly ContextType _context;
 
-            public Declaration(Action end)
+            public Declaration(GlobalContextTracker tracker, ContextType context)
             {
-                _end = end;
+                _tracker = tracker;
+                _context = context;
             }
 
             public void Dispose()
             {
-                // Ends the context once, however often the declaration is disposed.
-                var end = _end;
-                _end = null;
-                end?.Invoke();
+                _tracker.End(_context);
             }
         }
     }
