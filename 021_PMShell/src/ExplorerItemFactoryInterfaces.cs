@@ -1,5 +1,6 @@
 namespace PMShell
 {
+    using Foundation;
     using Foundation.Interfaces;
     using Explorer.Models;
 
