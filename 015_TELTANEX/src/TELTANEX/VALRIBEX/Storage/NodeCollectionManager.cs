@@ -19,7 +19,6 @@ using EventLog;
 using Foundation;
 using Foundation.Interfaces;
 using TELTANEX.VALRIBEX.Networking;
-using TELTANEX.VALRIBEX.Networking.Router;
 using TELTANEX.VALRIBEX.Storage.Exceptions;
 using Utilities;
 
