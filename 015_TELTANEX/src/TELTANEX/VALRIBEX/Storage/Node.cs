@@ -38,6 +38,11 @@ namespace TELTANEX.VALRIBEX.Storage
 
         public bool Online { get; set; }
 
+        /// <summary>
+        /// The device's AVB interface; null for a device without AVB. Device kinds with AVB set it.
+        /// </summary>
+        public TELTANEX.VALRIBEX.Storage.Interfaces.IEthernetAVB EthernetAVB { get; protected set; }
+
         [Browsable(false)]
         public IQMessaging Messaging { get; private set; }
 
