@@ -2,5 +2,7 @@ namespace Foundation.Interfaces
 {
     public interface IAVBMeterSupport
     {
+        bool IsAVBMeterVisible { get; }
+        double AVBPercentageValue { get; }
     }
 }

@@ -9,5 +9,6 @@ namespace Foundation.Interfaces
     {
         void RevertToDefault();
         bool FileVersionEnabled { get; set; }
+        int CurrentFileVersion { get; }
     }
 }

@@ -2,5 +2,6 @@ namespace Foundation.Interfaces
 {
     public interface IUniqueIdCreationBehavior<T>
     {
+        T CreateUniqueId(ITreeViewItem item);
     }
 }
