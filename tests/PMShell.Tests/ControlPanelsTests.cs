@@ -198,5 +198,42 @@ namespace PMShell.Tests
             Assert.That(new[] { lobby.IsSelected, stage.IsSelected, amps.IsSelected }, Is.EqualTo(new[] { false, true, true }));
             container.Verify(c => c.UpdatePanels(), Times.Exactly(2));
         }
+
+        [Test]
+        public void UndoingADeviceChangeOnAMasterPanelTakesTheDevicesOffAgain()
+        {
+            var manager = new MasterControlPanelManager();
+            manager.AddPanel(new MasterControlPanelItem("C", "D", "Amps", null, PanelGenus.CONTROL));
+            var amp = Key();
+            var add = new UndoMasterPanelDevice("Amps", new List<IVenueElementKey> { amp });
+            var remove = new UndoMasterPanelRemove(new Dictionary<string, List<IVenueElementKey>> { { "Amps", new List<IVenueElementKey> { amp } } });
+
+            add.Execute();
+            Assert.That(manager.GetPanel("Amps").Nodes.Select(n => n.Key), Is.EqualTo(new[] { amp }));
+            remove.Execute();
+            Assert.That(manager.GetPanel("Amps").Nodes, Is.Empty);
+            remove.Unexecute();
+            add.Unexecute();
+            Assert.That(manager.GetPanel("Amps").Nodes, Is.Empty);
+            Assert.Throws<System.ArgumentNullException>(() => new UndoMasterPanelDevice("Amps", null));
+        }
+
+        [Test]
+        public void APanelWithoutAWindowIsNotActivatedAndRenamingByFormIdRenamesTheModel()
+        {
+            var manager = new MasterControlPanelManager();
+            FormId formId = manager.AddPanel(new MasterControlPanelItem("NoSuchPanel", "D", "[Auto]Lobby - Amp", null, PanelGenus.CONTROL));
+            var presenter = MasterPanelPresenter.Instance;
+
+            Assert.That(presenter.ActivatePanel("[Auto]Lobby - Amp"), Is.False);
+            Assert.That(presenter.IsPanelActivated("[Auto]Lobby - Amp"), Is.False);
+            presenter.RenamePanel(formId, "[Auto]Lobby - Amp", "[Auto]Hall - Amp");
+            Assert.That(presenter.GetPanelName(formId), Is.EqualTo("[Auto]Hall - Amp"));
+            presenter.RemovePanel("[Auto]Hall - Amp");
+            Assert.That(presenter.Contains("[Auto]Hall - Amp"), Is.False);
+
+            var type = presenter.GetTypeFromPanelClass("CrownVRack.VRProductForm");
+            Assert.That(new[] { type.DllName, type.Name, type.AssemblyClassName }, Is.EqualTo(new[] { "CrownVRack", "VRProductForm", "CrownVRack.VRProductForm" }));
+        }
     }
 }
