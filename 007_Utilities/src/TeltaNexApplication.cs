@@ -30,9 +30,15 @@ namespace Utilities
 
         #region Names, files and folders
 
+        private static string _appName;
+
+        /// <summary>
+        /// The name the composition root gives the program; unless set, the product name.
+        /// </summary>
         public static string AppName
         {
-            get { return Application.ProductName; }
+            get { return _appName ?? Application.ProductName; }
+            set { _appName = value; }
         }
 
         private static string _helpNameSpace;

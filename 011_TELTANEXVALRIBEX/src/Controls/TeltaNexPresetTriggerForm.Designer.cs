@@ -6,7 +6,7 @@ namespace TELTANEX.VALRIBEX.Controls
         /// Required designer variable.
         /// </summary>
         private System.ComponentModel.IContainer components = null;
-        private Utilities.TeltaNexBackground teltaNexBackground1;
+        private global::Utilities.TeltaNexBackground teltaNexBackground1;
         private System.Windows.Forms.Button DisableButton;
         private System.Windows.Forms.GroupBox groupBox4;
         private System.Windows.Forms.Label RangeLabel;
@@ -112,7 +112,7 @@ namespace TELTANEX.VALRIBEX.Controls
         private void InitializeComponent()
         {
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(TeltaNexPresetTriggerForm));
-            this.teltaNexBackground1 = new Utilities.TeltaNexBackground();
+            this.teltaNexBackground1 = new global::Utilities.TeltaNexBackground();
             this.wizardLogicRun = new Gui.Wizard.Wizard();
             this.wizardPageActionSelection = new Gui.Wizard.WizardPage();
             this.label19 = new System.Windows.Forms.Label();

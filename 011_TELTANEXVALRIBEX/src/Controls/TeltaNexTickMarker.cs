@@ -296,7 +296,7 @@ namespace TELTANEX.VALRIBEX.Controls
 		#region Text
 		[Description("The labels for the major tick marks.")]
 		[DisplayName("Major Tick Labels")]
-		[Editor(typeof(Utilities.MultiUserTextEditor),typeof(System.Drawing.Design.UITypeEditor))]
+		[Editor(typeof(global::Utilities.MultiUserTextEditor),typeof(System.Drawing.Design.UITypeEditor))]
 		[TypeConverter(typeof(StringArrayConverter))]
 		[Category("Tick Labels")]
 		public string[] TickLabels 

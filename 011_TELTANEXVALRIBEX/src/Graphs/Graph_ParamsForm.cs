@@ -770,7 +770,7 @@ namespace TELTANEX.VALRIBEX.Graphs
       this.label3 = new System.Windows.Forms.Label();
       this.curveCombo = new System.Windows.Forms.ComboBox();
       this.setupCurveButton = new System.Windows.Forms.Button();
-      this.teltaNexBackground1 = new Utilities.TeltaNexBackground();
+      this.teltaNexBackground1 = new global::Utilities.TeltaNexBackground();
       this.groupBox1 = new System.Windows.Forms.GroupBox();
       this.teltaNexBackground1.SuspendLayout();
       this.groupBox1.SuspendLayout();

@@ -29,7 +29,7 @@ namespace TELTANEX.VALRIBEX.Graphs
 		private WidgetCollaborationType _collaborationType;
 
 		private StringBuilder sb = new StringBuilder(64);
-		private Utilities.TeltaNexBackground teltaNexBackground1;
+		private global::Utilities.TeltaNexBackground teltaNexBackground1;
 
 	
 		public WidgetAssignmentForm()
@@ -96,7 +96,7 @@ namespace TELTANEX.VALRIBEX.Graphs
             this.label1 = new System.Windows.Forms.Label();
             this.OK = new System.Windows.Forms.Button();
             this.CANCEL = new System.Windows.Forms.Button();
-            this.teltaNexBackground1 = new Utilities.TeltaNexBackground();
+            this.teltaNexBackground1 = new global::Utilities.TeltaNexBackground();
             this.teltaNexBackground1.SuspendLayout();
             this.SuspendLayout();
             // 
