@@ -9,6 +9,7 @@ using System.Windows;
 using System.Xml;
 using System.Xml.Linq;
 using Utilities;
+using Utilities.Extensions;
 using Color = System.Drawing.Color;
 
 namespace Venue
