@@ -177,5 +177,19 @@ namespace PMShell.Tests
             store.RemoveNode(drive.Object);
             Assert.That(store.Items, Is.Empty);
         }
+
+        [Test]
+        public void FileNodeHandsItsPathToADragOnlyWhileTheFileExists()
+        {
+            string path = System.IO.Path.GetTempFileName();
+            var node = new Controls.Models.TypeBrowserTreeItemModel(path, new Mock<Foundation.Interfaces.Controls.ITypeBrowserTreeStore>().Object, false);
+
+            Assert.That(node.ProvideDataObject(), Is.EqualTo(path));
+
+            System.IO.File.Delete(path);
+
+            Assert.That(node.ProvideDataObject(), Is.Null);
+            Assert.That(node.FileNotPresent, Is.True);
+        }
     }
 }
