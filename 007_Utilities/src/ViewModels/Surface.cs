@@ -306,6 +306,11 @@ namespace Utilities.ViewModels
             get { return !_isKioskModeActive && SelectedLeafItems.Any(i => i.CanDelete); }
         }
 
+        public virtual bool CanCut
+        {
+            get { return CanCopy && CanDelete; }
+        }
+
         public virtual void Copy()
         {
             if (CanCopy)
@@ -316,6 +321,24 @@ namespace Utilities.ViewModels
         {
             if (CanCopy && CanDelete && _clipboard.Cut(this))
                 RemoveElements(SelectedLeafItems.Where(i => i.CanCutAndCopy && i.CanDelete).ToList());
+        }
+
+        /// <summary>
+        /// Called by the clipboard with the models of a cut: their view models leave the surface.
+        /// </summary>
+        public virtual void RemoveCutItems(ICollection<ISerializable> itemsToRemove)
+        {
+            RemoveElements(_items.Where(i => itemsToRemove.Contains(GetModel(i))).ToList());
+        }
+
+        /// <summary>
+        /// A surface shows the navigation pane when it becomes the workspace.
+        /// </summary>
+        public virtual void SetPaneVisibility(IWindowGovernor governor, IWindowViewModel navigationViewModel)
+        {
+            var pane = governor.Find(navigationViewModel);
+            if (pane != null)
+                pane.Visibility = Visibility.Visible;
         }
 
         public virtual void Paste()
@@ -368,6 +391,7 @@ namespace Utilities.ViewModels
         {
             NotifyOfPropertyChange(() => CanCopy);
             NotifyOfPropertyChange(() => CanDelete);
+            NotifyOfPropertyChange(() => CanCut);
             NotifyOfPropertyChange(() => CanPaste);
         }
 
