@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using Foundation.Interfaces;
 using ModeManager;
+using Moq;
 using NUnit.Framework;
+using PMShell.ViewModels;
 
 namespace PMShell.Tests
 {
@@ -58,6 +60,95 @@ namespace PMShell.Tests
             aggregator.Publish(new RestrictionChangedMessage(TestMode.Off, true));
 
             CollectionAssert.AreEqual(new[] { false }, handler.CanEnter);
+        }
+        private class CountReceiver : IReceiveDeviceCountUpdates
+        {
+            public readonly List<string> Heard = new List<string>();
+            public void DeviceCountChanged(DeviceState deviceState, int newCount) { Heard.Add(deviceState + " " + newCount); }
+        }
+
+        [Test]
+        public void InfoBar_HearsItsCountSources_AndPassesEachCountOnceToTheSubscribersOfThatCount()
+        {
+            var venueSource = new Mock<INotifyOfVenueDeviceCount>();
+            var discoveredSource = new Mock<INotifyOfDiscoveredDeviceCount>();
+            var aggregator = new Mock<INodeAggregator>();
+            aggregator.Setup(a => a.OnlineDeviceCount).Returns(5);
+
+            // The venue view model's interface names WPF types, which Mono cannot load: without it
+            // the matched count has no source.
+            var infoBar = new PMShellInfoBar(aggregator.Object, Mock.Of<INodeEvents>(), venueSource.Object, discoveredSource.Object, null);
+            venueSource.Verify(s => s.SubscribeForVenueCount(infoBar));
+            discoveredSource.Verify(s => s.SubscribeForDiscoveredCount(infoBar));
+
+            var all = new CountReceiver();
+            var syncedOnly = new CountReceiver();
+            infoBar.SubscribeForAll(all);
+            infoBar.SubscribeForAll(all);
+            infoBar.SubscribeForSyncedCount(syncedOnly);
+
+            infoBar.DeviceCountChanged(DeviceState.Venue, 3);
+            // A node going on- or offline recounts the synced devices from the aggregator.
+            infoBar.NodeOnlineHandler(Mock.Of<INode>());
+
+            CollectionAssert.AreEqual(new[] { "Venue 3", "Synced 5" }, all.Heard);
+            CollectionAssert.AreEqual(new[] { "Synced 5" }, syncedOnly.Heard);
+            Assert.AreEqual(3, infoBar.VenueDeviceCount);
+            Assert.AreEqual(5, infoBar.SyncedDeviceCount);
+        }
+        [Test]
+        public void FileLoadNotifier_CallsItsSubscribersWhenALoadEnds_LowestPriorityValueFirst()
+        {
+            var notifier = new FileLoadNotifier();
+            var heard = new List<string>();
+            Action linking = () => heard.Add("linking");
+            Action circuits = () => heard.Add("circuits");
+            Action gone = () => heard.Add("gone");
+            notifier.Subscribe(linking, int.MaxValue);
+            notifier.Subscribe(circuits, 0);
+            notifier.Subscribe(gone, 1);
+            notifier.Unsubscribe(gone);
+
+            notifier.IsFileLoading = false;
+            notifier.IsFileLoading = true;
+            Assert.IsTrue(notifier.IsFileLoading);
+            CollectionAssert.IsEmpty(heard);
+
+            notifier.IsFileLoading = false;
+            CollectionAssert.AreEqual(new[] { "circuits", "linking" }, heard);
+        }
+        private class TestContext : IGlobalContext
+        {
+            public readonly string Name;
+            public TestContext(string name) { Name = name; }
+            public bool IsDisposed { get; private set; }
+            public void Dispose() { IsDisposed = true; }
+        }
+
+        [Test]
+        public void GlobalContextTracker_TheInnermostDeclarationIsCurrent_AndSubscribersHearItsStartAndEnd()
+        {
+            var tracker = new GlobalContextTracker();
+            var heard = new List<string>();
+            Action<TestContext> started = c => heard.Add("start " + c.Name);
+            Action<TestContext> ended = c => heard.Add("end " + c.Name);
+            tracker.SubscribeForContextNotification(started, ended);
+
+            var outer = new TestContext("outer");
+            using (tracker.DeclareContext(outer))
+            {
+                using (tracker.DeclareContext(new TestContext("inner")))
+                {
+                    Assert.AreEqual("inner", tracker.GetCurrentContextOfType<TestContext>().Name);
+                }
+                Assert.AreSame(outer, tracker.GetCurrentContextOfType<TestContext>());
+                tracker.UnSubscribeForContextNotification(started, ended);
+            }
+
+            Assert.IsTrue(outer.IsDisposed);
+            Assert.IsFalse(tracker.IsContextActive<TestContext>());
+            Assert.IsNull(tracker.GetCurrentContextOfType<TestContext>());
+            CollectionAssert.AreEqual(new[] { "start outer", "start inner", "end inner" }, heard);
         }
     }
 }
