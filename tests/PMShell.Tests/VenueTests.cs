@@ -410,7 +410,7 @@ namespace PMShell.Tests
     }
 
     [TestFixture]
-    public class NodeMementoTests
+    public class VenueModelTests
     {
         public class MementoTestDevice : IVenueDevice, IStreamXml
         {
@@ -437,6 +437,38 @@ namespace PMShell.Tests
             var rack = new Mock<IVenueItem>();
             rack.Setup(x => x.Key).Returns(rackKey);
             return new MementoTestDevice { Name = "Amp A", Parent = rack.Object };
+        }
+
+
+        [Test]
+        public void VenueModel_AddsContainersByKeyAndMovesThemToANewKey()
+        {
+            var collectionFactory = new Mock<INodeCollectionFactory>();
+            collectionFactory.Setup(x => x.Create(DeviceContainerType.Rack, It.IsAny<string>(), It.IsAny<IVenueElementKey>()))
+                .Returns((DeviceContainerType t, string name, IVenueElementKey key) =>
+                {
+                    var rack = new Mock<INodeCollection>();
+                    rack.Setup(x => x.Key).Returns(key);
+                    rack.Setup(x => x.Name).Returns(name);
+                    return rack.Object;
+                });
+            var aggregator = new Mock<INodeAggregator>();
+            var model = new VenueModel(new Mock<IProductFactory>().Object, collectionFactory.Object,
+                new Mock<INodeWindowHelper>().Object, aggregator.Object, new Mock<IEventAggregator>().Object,
+                new Mock<INodeEvents>().Object, new Mock<IExplorer>().Object, new VenueElementCollection());
+
+            var oldKey = new VenueElementKey("rack-1", VenueElementKeyType.CollectionKey);
+            var newKey = new VenueElementKey("rack-2", VenueElementKeyType.CollectionKey);
+            var created = model.CreateAndAdd(DeviceContainerType.Rack, oldKey);
+
+            Assert.AreEqual("Rack 1", created.Name);
+            Assert.AreSame(created, model.Find(oldKey));
+            aggregator.Verify(x => x.AddCollection(created));
+
+            Assert.IsTrue(model.ChangeElementKey(oldKey, newKey));
+            Assert.AreSame(created, model.Find(newKey));
+            Assert.IsNull(model.Find(oldKey));
+            Assert.IsFalse(model.ChangeElementKey(oldKey, newKey));
         }
 
         [Test]
