@@ -1,6 +1,7 @@
 namespace Foundation.Interfaces
 {
-    public interface IRoomViewModel
+    public interface IRoomViewModel : IVenueObject
     {
+        INodeCollection Model { get; }
     }
 }

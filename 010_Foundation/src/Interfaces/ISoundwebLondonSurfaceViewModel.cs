@@ -1,6 +1,6 @@
 namespace Foundation.Interfaces
 {
-    public interface ISoundwebLondonSurfaceViewModel
+    public interface ISoundwebLondonSurfaceViewModel : IAmASoundwebLondonSurface
     {
     }
 }

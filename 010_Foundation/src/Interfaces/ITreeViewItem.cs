@@ -26,5 +26,9 @@ namespace Foundation.Interfaces
         /// </summary>
         bool IsFiltered(ExplorerFilter filter);
         void Expand();
+        void ExpandAll(bool isExpand);
+        bool IsAlreadyExpanded { get; }
+        void ApplyCriteria(string criteria, System.Collections.Generic.Stack<ITreeViewItem> ancestors, ExplorerFilter filter);
+        void ApplyCriteriaOnObject(string criteria, System.Collections.Generic.Stack<ITreeViewItem> ancestors, ExplorerFilter filter, bool matched);
     }
 }

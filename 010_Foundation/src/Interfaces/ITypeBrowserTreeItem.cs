@@ -18,5 +18,7 @@ namespace Foundation.Interfaces
         ICollection<ITypeBrowserTreeItem> Children { get; }
         void UpdateFilePresenceStatus();
         void AddFilesToList(IList<object> fileList);
+        void CreateChildren();
+        void RemoveChildren();
     }
 }
