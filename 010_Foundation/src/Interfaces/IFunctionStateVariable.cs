@@ -9,7 +9,7 @@ namespace Foundation.Interfaces
     /// A state variable whose value drives an attached list of functions and which serialises
     /// itself to XML.
     /// </summary>
-    public interface IFunctionStateVariable : IDeviceStateVariable, IStreamXml
+    public interface IFunctionStateVariable : IDeviceStateVariable, IStreamXml, System.IDisposable
     {
         /// <summary>
         /// Returns false when the new ID cannot be applied.
