@@ -1,0 +1,6 @@
+namespace Foundation.Interfaces
+{
+    public interface IAudioChannel
+    {
+    }
+}
