@@ -9,6 +9,7 @@ namespace Storage.Models
 
     using Foundation;
     using Foundation.Interfaces;
+    using ControlPanels;
 
     using TELTANEX.VALRIBEX.Storage;
 

@@ -13,7 +13,6 @@ namespace Storage.Models
     using Foundation.Interfaces;
     using TELTANEX.VALRIBEX.Storage;
     using TELTANEX.VALRIBEX.Storage.Interfaces;
-    using Storage.Extensions;
     using Storage.Interfaces;
     using Storage.RackBuilder;
     using Utilities;
@@ -68,7 +67,6 @@ namespace Storage.Models
         private static readonly IntPair[] CircsAndChans = new IntPair[]
         { new IntPair(0, 0), new IntPair(1, 0), new IntPair(2, 0), new IntPair(0, 1), new IntPair(1, 1), new IntPair(2, 1) };
 
-        private string _productName;
         private readonly Dictionary<IVenueElementKey, RackCircuit> _circuits = new Dictionary<IVenueElementKey, RackCircuit>();
         private IRackTemplate _template;
         private VRackOutputWiringModes _outputWiringMode;
@@ -802,7 +800,7 @@ namespace Storage.Models
             NotifyOfPropertyChange(() => CircuitingChanged);
         }
 
-        public virtual void ReInitializeCircuiting()
+        public override void ReInitializeCircuiting()
         {
             foreach (Node node in AllNodes)
             {

@@ -28,7 +28,7 @@ namespace TELTANEX.VALRIBEX.Storage
 
         protected string _name;
         private readonly List<IVenueItem> _items = new List<IVenueItem>();
-        private IVenueElementKey _key;
+        protected IVenueElementKey _key;
         private Size _size;
         private double _scale = 1.0;
         private Point _scrollPos;

@@ -12,7 +12,7 @@ namespace TELTANEX.VALRIBEX.Storage
     /// A rack grid where each column holds one device width. A device of RackWidthUnits w fills a
     /// column of 1/w rows; for example, w = 0.5 gives 2 rows.
     /// </summary>
-    public class RackModel : ContainerPanelModel
+    public class RackModel : Rack
     {
         public RackModel(string name, IVenueElementKey key = null)
             : base(name, key)
