@@ -337,5 +337,18 @@ namespace PMShell.Tests
             TeltaNexCommon.InsertionSort(items, (x, y) => x[0].CompareTo(y[0]));
             Assert.That(items, Is.EqualTo(new[] { "a1", "a2", "a3", "b1", "b2", "c1" }));
         }
+
+        [Test]
+        public void AddingARangeTellsObserversOnceWithAReset()
+        {
+            var routes = new LazyObservableCollection<string>();
+            var actions = new List<System.Collections.Specialized.NotifyCollectionChangedAction>();
+            routes.CollectionChanged += (s, e) => actions.Add(e.Action);
+
+            routes.AddRange(new[] { "a", "b", "c" });
+
+            Assert.That(routes, Is.EqualTo(new[] { "a", "b", "c" }));
+            Assert.That(actions, Is.EqualTo(new[] { System.Collections.Specialized.NotifyCollectionChangedAction.Reset }));
+        }
     }
 }
