@@ -24,5 +24,15 @@ namespace Foundation.Interfaces
         bool ChangeElementKey(IVenueElementKey oldKey, IVenueElementKey newKey);
 
         void ExportToXml(IList<ISimpleVenueItem> elementList, XmlTextWriter w);
+
+        INodeCollection CreateAndAdd(DeviceContainerType type, IVenueElementKey key = null, IVenueElementKey parentKey = null, string name = null);
+
+        INodeCollection CreateAndAdd(RoomTypes roomType, IVenueElementKey key = null);
+
+        IRoomCollectionModel CreateAndAddRoomCollection(RoomTypes roomType, IVenueElementKey key = null);
+
+        IBuildingModel CreateAndAddBuilding(RoomTypes type, int gridSize, IVenueElementKey key = null);
+
+        void Add(INodeCollection container);
     }
 }

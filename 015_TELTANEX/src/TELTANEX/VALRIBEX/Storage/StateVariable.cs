@@ -231,6 +231,45 @@ namespace TELTANEX.VALRIBEX.Storage
             return min + (max - min) * Math.Max(0.0, Math.Min(1.0, position));
         }
 
+        public double UnitPosition
+        {
+            get { return UnitValToPos(UnitValue); }
+            set { UnitValue = UnitPosToUnitVal(value); }
+        }
+
+        /// <summary>
+        /// The value at a position, in the variable's own data type.
+        /// </summary>
+        public object UnitPosToVal(double position)
+        {
+            return UnitValueToValue(UnitPosToUnitVal(position));
+        }
+
+        public double UnitStringToPosition(string text, eSvUnits units)
+        {
+            return UnitValToPos(UnitStringToUnitValueAttributed(text, units));
+        }
+
+        /// <summary>
+        /// The unit value the given number of steps away from the current one, kept within Min
+        /// and Max: an enumerated variable steps from entry to entry, any other by whole units.
+        /// </summary>
+        public double UnitBumpToUnitValue(double amount)
+        {
+            double unitValue = UnitValue + amount;
+            if (UnitValues != null && UnitValues.Length > 0)
+            {
+                int index = Math.Max(0, Math.Min(UnitValues.Length - 1, IndexOfUnitValue(UnitValue) + (int)Math.Round(amount)));
+                unitValue = UnitValues[index];
+            }
+            return UnitPosToUnitVal(UnitValToPos(unitValue));
+        }
+
+        public double DeprecatedUnitStringToValue(string text)
+        {
+            return DeprecatedUnitStringToValueAttributed(text, UnitType);
+        }
+
         /// <summary>
         /// An enumerated variable shows the text of its value, any other the number.
         /// </summary>
