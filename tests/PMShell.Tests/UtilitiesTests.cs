@@ -350,5 +350,23 @@ namespace PMShell.Tests
             Assert.That(routes, Is.EqualTo(new[] { "a", "b", "c" }));
             Assert.That(actions, Is.EqualTo(new[] { System.Collections.Specialized.NotifyCollectionChangedAction.Reset }));
         }
+
+        [Test]
+        public void VenueServerHelper_RefusesASecondContrioServerOnly()
+        {
+            ServiceLocator.UnitTesting_ResetServiceLocator();
+            var aggregator = new Moq.Mock<Foundation.Interfaces.INodeAggregator>();
+            aggregator.Setup(a => a.VenueNodes).Returns(new List<Foundation.Interfaces.INode>());
+            ServiceLocator.Instance.AddService<Foundation.Interfaces.INodeAggregator>(aggregator.Object);
+            var helper = VenueServerHelper.Instance;
+            ushort contrio = (ushort)Foundation.RALRAREXNodeClassID.Contrio15;
+            Assert.That(helper.ValidateAndShowServerAddWarning(contrio, false), Is.True);
+
+            aggregator.Object.VenueNodes.Add(new Moq.Mock<Foundation.Interfaces.IHiQnetServerDevice>().Object);
+            Assert.That(helper.GetVenueServerCount(), Is.EqualTo(1));
+            Assert.That(helper.ValidateAndShowServerAddWarning(contrio, false), Is.False);
+            Assert.That(helper.ValidateAndShowServerAddWarning((ushort)Foundation.RALRAREXNodeClassID.BLULink824, false), Is.True);
+            ServiceLocator.UnitTesting_ResetServiceLocator();
+        }
     }
 }
