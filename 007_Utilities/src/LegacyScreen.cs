@@ -11,7 +11,7 @@ namespace Utilities
     /// A WinForms form that the shell conducts like its other screens: activated and deactivated
     /// by its conductor, closed through it, its caption the screen's display name.
     /// </summary>
-    public partial class LegacyScreen : Form, IScreen, IChild
+    public partial class LegacyScreen : Form, IScreen, IChild, IWindowViewModel
     {
         private bool _isActive;
 
@@ -78,6 +78,33 @@ namespace Utilities
         /// </summary>
         [Browsable(false)]
         public virtual DockManagerSettings DefaultDisplaySettings { get; set; } = new DockManagerSettings(true);
+
+        /// <summary>
+        /// The remote the window framework contacts for this form; none unless a subclass has one.
+        /// </summary>
+        [Browsable(false)]
+        public virtual IWindowRemote Remote
+        {
+            get { return null; }
+        }
+
+        [Browsable(false)]
+        public virtual DocumentOrderOptions DockOrder
+        {
+            get { return DocumentOrderOptions.DontCare; }
+        }
+
+        [Browsable(false)]
+        public virtual bool ReplacesViewsOfSameOrder
+        {
+            get { return false; }
+        }
+
+        [Browsable(false)]
+        public virtual IVenueElementKey AssociatedElementKey
+        {
+            get { return null; }
+        }
 
         void IActivate.Activate()
         {
