@@ -697,11 +697,11 @@ namespace TELTANEX.VALRIBEX.Components
 
     #endregion
 
-    public DocumentOrderOptions DockOrder
+    public override DocumentOrderOptions DockOrder
     {
       get { return DocumentOrderOptions.CUSTOMPANEL_SVATTACH; }
     }
-    public bool ReplacesViewsOfSameOrder
+    public override bool ReplacesViewsOfSameOrder
     {
       get { return false; }
     }
@@ -721,12 +721,12 @@ namespace TELTANEX.VALRIBEX.Components
       _remote = remote as IWindowRemote;
     }
 
-    public IWindowRemote Remote
+    public override IWindowRemote Remote
     {
       get { return _remote; }
     }
 
-    public IVenueElementKey AssociatedElementKey
+    public override IVenueElementKey AssociatedElementKey
     {
       get { return null; }
     }
