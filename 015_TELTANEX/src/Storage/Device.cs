@@ -11,7 +11,6 @@ using System.Xml.Linq;
 using Foundation;
 using Foundation.Interfaces;
 
-using Foundation.Interfaces.HiQNet;
 using Foundation.Interfaces.Storage;
 using EventLog;
 
@@ -24,7 +23,7 @@ namespace Storage
     protected IVenueElementKey _key = null;
     private NodeCollection _parent = null;
     private string _name;
-    public event NameChangedHandler NameChanged;
+    public event Foundation.Interfaces.Storage.NameChangedHandler NameChanged;
     private readonly UInt16 CLASSID = 8001;
     protected Point _locationHint = new Point(0, 0);
     protected IProductInfo productInfo = new ProductInfo(string.Empty, 0, string.Empty);

@@ -133,5 +133,19 @@ namespace TELTANEX.VALRIBEX.Storage
         {
             return Name ?? Address.ToString();
         }
+
+        /// <summary>
+        /// A product's images, loaded once per product and shared by its devices.
+        /// </summary>
+        public class ImageCacher
+        {
+            public System.Drawing.Image system;
+            public System.Drawing.Image wire;
+            public System.Drawing.Image tree;
+            public System.Drawing.Image alternate;
+            public System.Windows.Media.ImageSource systemBitmapSource;
+            public System.Windows.Media.ImageSource alternateBitmapSource;
+            public System.Windows.Media.ImageSource rotatedBitmapSource;
+        }
     }
 }

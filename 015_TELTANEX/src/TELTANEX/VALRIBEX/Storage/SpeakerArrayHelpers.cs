@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using EventLog;
-using FirmwareUpdate.ChannelTypes;
 using Foundation;
 using Foundation.Interfaces;
 using TELTANEX.VALRIBEX.Storage;
@@ -10,7 +9,6 @@ using TELTANEX.VALRIBEX.Storage.Interfaces;
 using Storage.Models;
 using Storage.RackBuilder;
 using Utilities;
-using IChannelType = Foundation.Interfaces.IChannelType;
 
 namespace TELTANEX.VALRIBEX.Storage
 {
