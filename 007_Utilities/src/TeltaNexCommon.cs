@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using Foundation.Interfaces;
 
 namespace Utilities
 {
@@ -39,6 +40,16 @@ namespace Utilities
                 }
             }
             return false;
+        }
+
+        /// <summary>
+        /// What a drag onto a container carries: surface items being moved, or a product from the
+        /// toolbox (each null when the drag holds none).
+        /// </summary>
+        public static void GetDragDropInfoForRacks(out List<IMovable> movables, out QuantityItem<IProductInfo> product, DragEventArgs e)
+        {
+            movables = e.Data.GetData(typeof(List<IMovable>)) as List<IMovable>;
+            product = e.Data.GetData(typeof(QuantityItem<IProductInfo>)) as QuantityItem<IProductInfo>;
         }
 
         /// <summary>

@@ -175,7 +175,7 @@ namespace PMComponents
                 var collection = surface.CollectionModel(key, DeviceContainerType.Rack, null, null, dropPoint);
 
                 // Add the rack
-                var rack = surface.CollectionViewModel(key, collection, dropPoint) as CollectionViewModel;
+                var rack = surface.CollectionViewModel(key, collection, dropPoint) as ContainerViewModel;
 
                 if (rack == null)
                 {

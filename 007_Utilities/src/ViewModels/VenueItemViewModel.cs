@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows;
@@ -17,10 +18,17 @@ namespace Utilities.ViewModels
     /// session and the modes of the state machine. Derived view models give the size.
     /// </summary>
     public abstract class VenueItemViewModel<T> : Screen, IVenueObject, IHaveDataModel<T>, IHaveExtendedRectangleBounds,
-        IHandle<ISessionChangedMessage>, IHandleModeChanged<IModeChangedMessage>
+        IHandle<ISessionChangedMessage>, IHandleModeChanged<IModeChangedMessage>, IHaveContextMenu
         where T : class, IVenueItem
     {
         #region Fields
+
+        /// <summary>
+        /// The view models by the key of their model, so that undo steps that hold only a key find
+        /// the view model that shows the element now.
+        /// </summary>
+        protected static readonly Dictionary<IVenueElementKey, VenueItemViewModel<T>> UndoableViewModels =
+            new Dictionary<IVenueElementKey, VenueItemViewModel<T>>();
 
         protected readonly T _model;
         protected readonly ISurface _parent;

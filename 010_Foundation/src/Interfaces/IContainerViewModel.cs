@@ -6,6 +6,6 @@ namespace Foundation.Interfaces
     public interface IContainerViewModel
     {
         DeviceContainerType ContainerType { get; }
-        System.Collections.IEnumerable Children { get; }
+        System.Collections.Generic.IEnumerable<IContainerChild> Children { get; }
     }
 }

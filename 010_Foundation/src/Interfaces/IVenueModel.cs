@@ -13,6 +13,12 @@ namespace Foundation.Interfaces
 
         IVenueItem Find(IVenueElementKey key);
 
+        /// <summary>
+        /// Makes a device of the product and puts it into the parent (the venue when null).
+        /// </summary>
+        IVenueDevice CreateAndInsertDevice(IProductInfo productInfo, IVenueElementKey parentKey = null, Point? location = null,
+            ushort nodeAddr = 0, string name = null, IDeviceCreationSettings initialConfiguration = null);
+
         void InsertDevice(IVenueDevice model, IVenueElementKey parentKey = null, Point? location = null);
 
         bool RemoveAndDeleteDevice(IVenueElementKey deviceKey);

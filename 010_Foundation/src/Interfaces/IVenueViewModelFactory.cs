@@ -6,6 +6,11 @@ namespace Foundation.Interfaces
     /// </summary>
     public interface IVenueViewModelFactory
     {
+        /// <summary>
+        /// The view model that shows the venue item on the surface.
+        /// </summary>
+        IVenueObject Create(IVenueItem model, ISurface parent);
+
         void Release(IVenueObject instance);
     }
 }

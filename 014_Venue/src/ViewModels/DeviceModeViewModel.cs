@@ -617,12 +617,12 @@ namespace Venue.ViewModels
         /// <summary>
         /// The GetSortableItems
         /// </summary>
-        /// <returns>The <see cref="List{CollectionViewModel}"/></returns>
-        private List<CollectionViewModel> GetSortableItems()
+        /// <returns>The <see cref="List{ContainerViewModel}"/></returns>
+        private List<ContainerViewModel> GetSortableItems()
         {
-            List<CollectionViewModel> selectedContainers = new List<CollectionViewModel>();
+            List<ContainerViewModel> selectedContainers = new List<ContainerViewModel>();
 
-            foreach (var cvm in _selectedItems.OfType<CollectionViewModel>())
+            foreach (var cvm in _selectedItems.OfType<ContainerViewModel>())
             {
                 // Empty racks are left out, so their keys are never passed to the undo command.
                 if (cvm != null && cvm.Items != null && cvm.Items.Count > 0 && cvm.ContainerType.Equals(DeviceContainerType.ContainerRack))
@@ -642,7 +642,7 @@ namespace Venue.ViewModels
         {
             var selectedContainers = GetSortableItems();
 
-            // Only RackViewModel instances are sorted; other CollectionViewModel racks take part
+            // Only RackViewModel instances are sorted; other ContainerViewModel racks take part
             // in reselection but are not reordered.
             foreach (var cvm in selectedContainers.OfType<RackViewModel>())
             {

@@ -114,7 +114,7 @@ namespace Venue.ViewModels
 
                             TelnetLog.Assert(nodeCollectionList.Count > 0);
                             // to add subsequent r racks in v rack
-                            dropPoint = GetNextAvailablePositionForVRack(nodeCollectionList[nodeCollectionList.Count - 1] as CollectionViewModel);
+                            dropPoint = GetNextAvailablePositionForVRack(nodeCollectionList[nodeCollectionList.Count - 1] as ContainerViewModel);
                         }
                         return nodeCollectionList;
                     }

@@ -514,7 +514,7 @@ namespace Venue.ViewModels
         private IList<IMovable> ProcessIndividualDrops(DragEventArgs e, List<Object> droppedItems)
         {
             var addedDevices = new List<IMovable>();
-            var tempCollectionList = new List<CollectionViewModel>();
+            var tempCollectionList = new List<ContainerViewModel>();
             foreach (var discoveredDevice in droppedItems.OfType<IDiscoveredDeviceModel>())
             {
                 if (!DragAllowed(e))
@@ -558,7 +558,7 @@ namespace Venue.ViewModels
                 {
                     if (containerVenueItem == null)
                     {
-                        var collectionViewModel = Find(discoveredDeviceViewModel.Model.Parent.Key) as CollectionViewModel;
+                        var collectionViewModel = Find(discoveredDeviceViewModel.Model.Parent.Key) as ContainerViewModel;
                         if (collectionViewModel != null)
                         {
                             tempCollectionList.Add(collectionViewModel);
@@ -578,9 +578,9 @@ namespace Venue.ViewModels
             return addedDevices;
         }
 
-        private CollectionViewModel FindCollectionForDevice(List<CollectionViewModel> collections, IDiscoveredDeviceModel item)
+        private ContainerViewModel FindCollectionForDevice(List<ContainerViewModel> collections, IDiscoveredDeviceModel item)
         {
-            foreach (CollectionViewModel vm in collections)
+            foreach (ContainerViewModel vm in collections)
             {
                 // A collection holding MAX_COLLECTION_SIZE items or more is full and is skipped.
                 if (item.ProductInfo.ContainerType.Equals(vm.ContainerType) && vm.Items.Count < MAX_COLLECTION_SIZE)
@@ -602,7 +602,7 @@ namespace Venue.ViewModels
 
             if (venueNode != null)
             {
-                CollectionViewModel.MatchAddressableDevicePreserveName(_nodeAggregator, venueNode);
+                ContainerViewModel.MatchAddressableDevicePreserveName(_nodeAggregator, venueNode);
             }
         }
 
@@ -675,7 +675,7 @@ namespace Venue.ViewModels
 
         private IEnumerable<IDiscoveredDeviceModel> GetDiscoveredDeviceModelsFromCollectionModel(IDiscoveredCollectionModel collectionModel)
         {
-            return CollectionViewModel.GetDiscoveredDeviceModelsFromCollectionModel(collectionModel);
+            return ContainerViewModel.GetDiscoveredDeviceModelsFromCollectionModel(collectionModel);
         }
 
         private bool FromToolBox(DragEventArgs dragEventArgs, QuantityItem<IProductInfo> toolboxItem)

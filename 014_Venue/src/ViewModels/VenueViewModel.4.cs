@@ -154,7 +154,7 @@ namespace Venue.ViewModels
                                 qtItem, ref creationSettings);
                             // Each further copy of a composite goes to the next free rack position
                             // after the last container, so copies do not stack at the drop point.
-                            dropPoint = GetNextAvailablePositionForVRack(collectionViewModelList[collectionViewModelList.Count - 1] as CollectionViewModel);
+                            dropPoint = GetNextAvailablePositionForVRack(collectionViewModelList[collectionViewModelList.Count - 1] as ContainerViewModel);
                         }
 
                         return collectionViewModelList;
