@@ -424,6 +424,7 @@ namespace PMShell.Tests
             public string ParentPath { get { return string.Empty; } }
             public bool DimBluLinkDevice { get { return false; } }
             public DeviceContainerType ContainerType { get { return DeviceContainerType.None; } }
+            public IProductInfo ProductInfo { get { return null; } }
             public int ItemWidth { get { return 0; } }
             public int ItemHeight { get { return 0; } }
             public void Dispose() { }

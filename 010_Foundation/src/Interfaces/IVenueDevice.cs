@@ -5,5 +5,6 @@ namespace Foundation.Interfaces
         string ClassName { get; }
         string ParentPath { get; }
         bool DimBluLinkDevice { get; }
+        IProductInfo ProductInfo { get; }
     }
 }
