@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Foundation;
+using Foundation.Interfaces;
 
 namespace AccessControl
 {
@@ -20,6 +21,9 @@ namespace AccessControl
         public DeviceRole(IDeviceRole inRole)
         {
             _index = inRole.Index;
+            RoleName = inRole.RoleName;
+            RolePassword = inRole.RolePassword;
+            DevicePermissions = inRole.DevicePermissions;
             var other = inRole as DeviceRole;
             if (other != null)
             {
@@ -30,6 +34,12 @@ namespace AccessControl
         public RoleIndex Index { get => _index; set => _index = value; }
 
         public bool Enabled => _index != RoleIndex.Invalid;
+
+        public string RoleName { get; set; } = string.Empty;
+
+        public IMD5HashPassword RolePassword { get; set; } = new MD5HashPassword(string.Empty);
+
+        public uint DevicePermissions { get; set; }
 
         public void AddUser(ISessionUser user)
         {

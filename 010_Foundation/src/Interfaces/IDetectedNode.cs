@@ -46,5 +46,11 @@ namespace Foundation.Interfaces
 
 		bool IsAccessControlled { get;}
 
+		/// <summary>
+		/// The card type in each IO card slot as the device reports it (null for an empty
+		/// slot); null when the device has no IO cards.
+		/// </summary>
+		KnownProcessingObjectTypes?[] GetIOCardData();
+
 	}
 }

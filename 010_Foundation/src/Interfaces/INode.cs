@@ -42,7 +42,6 @@ namespace Foundation.Interfaces
         IDisposable, ICanBeExported, IStreamXml, IParameterDatabaseDebug, IBasicDeviceInfo, IHaveVenueData, INodeOperations, INotifyPropertyChanged,
         IQueryFromXmlReason, NodeAddressAccessor, ISupportBLULink, ISupportLoadSaveDeviceFile, IHiQnetThing, IHaveKey<IVenueElementKey>, IHaveChildrenThatNeedSafeCutCheck
     {
-        IProductInfo ProductInfo { get; }
 
 
         /// <summary>

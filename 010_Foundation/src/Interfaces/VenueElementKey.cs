@@ -50,7 +50,15 @@ namespace Foundation.Interfaces
             {
                 type = VenueElementKeyType.NULL_KEY;
             }
-            return new VenueElementKey(id.Value, type);
+            return Make(id.Value, type);
+        }
+
+        /// <summary>
+        /// A collection's key is a VenueCollectionKey, so that it can be told from a device's.
+        /// </summary>
+        internal static VenueElementKey Make(string id, VenueElementKeyType type)
+        {
+            return type == VenueElementKeyType.CollectionKey ? new VenueCollectionKey(id) : new VenueElementKey(id, type);
         }
 
         public override bool Equals(object obj)
@@ -97,12 +105,12 @@ namespace Foundation.Interfaces
 
         public IVenueElementKey MakeNewKey(VenueElementKeyType type)
         {
-            return new VenueElementKey(Guid.NewGuid().ToString(), type);
+            return VenueElementKey.Make(Guid.NewGuid().ToString(), type);
         }
 
         public IVenueElementKey MakeKeyFromString(string keyString, VenueElementKeyType type = VenueElementKeyType.NULL_KEY)
         {
-            return new VenueElementKey(keyString, type);
+            return VenueElementKey.Make(keyString, type);
         }
 
         public IVenueElementKey MakeKeyFromXml(XElement xml)

@@ -18,7 +18,7 @@ using TELTANEX.VALRIBEX.Networking;
 using TELTANEX.VALRIBEX.Storage;
 namespace Storage
 {
-  public class Device : BaseModel, IDeviceWithBitmaps
+  public class Device : BaseModel, IDeviceWithBitmaps, IVenueDevice, IBasicDeviceInfo, ICanCutAndCopy, ICanBeExported, IStreamXml, ILinqXml, IHaveVenueData
   {
     protected IVenueElementKey _key = null;
     private NodeCollection _parent = null;
@@ -533,7 +533,7 @@ namespace Storage
     #region IReadonly
     public virtual bool IsReadonly
     {
-      get { return !StateMachine.IsInMode(Offline.Locked) || Parent is VRackModel; }
+      get { return !StateMachine.IsInMode(Offline.Locked) || Parent is Models.PMVRackModel; }
     }
     #endregion
 
@@ -547,7 +547,7 @@ namespace Storage
     #region IStreamXml
     public void ToXml(XmlTextWriter w)
     {
-      Utilities.LegacyXmlHelpers.ToXml(this, w);
+      ToXml().WriteTo(w);
     }
 
     public virtual XElement ToXml()

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using Foundation;
 using Foundation.Interfaces;
+using TELTANEX.VALRIBEX.Networking;
 using TELTANEX.VALRIBEX.Storage;
 using Storage.Models;
 using System.Linq;
@@ -214,7 +215,7 @@ namespace Storage
             var i = 0;
             foreach (var bundle in bundles)
             {
-                var bi = (FirmwareUpdate.BundleInfo)bundle;
+                var bi = bundle;
                 versions[i++] = bi.version;
             }
 

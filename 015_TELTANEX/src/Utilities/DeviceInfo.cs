@@ -402,7 +402,7 @@ namespace Utilities
         {
             var d = new DeviceInfo
             {
-                Brand = GenericSpeakerStrings.GenericBrandName,
+                Brand = TELTANEX.VALRIBEX.Storage.GenericSpeakerHelpers.GenericBrandName,
                 Family = "Generic Speakers",
                 ContainerType = DeviceContainerType.None,
                 CustomType = CustomDeviceType.Passive,

@@ -38,6 +38,16 @@ namespace TELTANEX.VALRIBEX.Networking
         public int ContainerNumLowDigit { get; set; }
         public bool IsAccessControlled { get; set; }
 
+        /// <summary>
+        /// The IO card types the device reported; null until it reports any.
+        /// </summary>
+        public KnownProcessingObjectTypes?[] IOCardData { get; set; }
+
+        public KnownProcessingObjectTypes?[] GetIOCardData()
+        {
+            return IOCardData;
+        }
+
         public IEnumerable<ATTRIB_DATA> Attributes
         {
             get { return _attributes; }

@@ -20,7 +20,7 @@ namespace TELTANEX.VALRIBEX.Storage
     /// </summary>
     public class Bandpass : IBandpass, IDisposable
     {
-        protected readonly static IEnumDescConverterCache _enumDescrCache = Utilities.ServiceLocator.Instance.GetService<IEnumDescConverterCache>();
+        protected readonly static IEnumDescConverterCache _enumDescrCache = global::Utilities.ServiceLocator.Instance.GetService<IEnumDescConverterCache>();
 
         protected StateVariable PolaritySv;
 

@@ -24,7 +24,7 @@ namespace TELTANEX.VALRIBEX.Storage
     /// instance when boxes are ganged on one circuit. Linked mirror arrays in AliasedArrays receive
     /// every mode and template change made here.
     /// </summary>
-    public class CircuitableGriddedNodeCollection : GriddedNodeCollection, IInitializeCircuitAssociations, IAmplifiableVenueItemContainer, ICircuitableVenueItemContainer, Interfaces.IHaveICircuits, IHaveAssociatedRackOrientation, ISupportRearFiringVenueItems, ISpeakerTuningData, ISendSpeakerTuning
+    public class CircuitableGriddedNodeCollection : GriddedNodeCollection, IInitializeCircuitAssociations, IAmplifiableVenueItemContainer, ICircuitableVenueItemContainer, Interfaces.IHaveICircuits, IHaveAssociatedRackOrientation, ISupportRearFiringVenueItems, ISpeakerTuningData, ISendSpeakerTuning, Interfaces.INodeCollectionId
     {
         /// <summary>
         /// Callback used while traversing a column: it gets the boxes-per-circuit count, the grid
@@ -58,6 +58,11 @@ namespace TELTANEX.VALRIBEX.Storage
         /// for that column. It is resized together with _circuits.
         /// </summary>
         private ColumnLACData[] _lacColumns;
+
+        /// <summary>
+        /// The container's number, unique among the venue's containers.
+        /// </summary>
+        public ushort ID { get; set; }
 
         public CircuitableGriddedNodeCollection(string name, bool invertYAxis = true, IVenueElementKey key = null)
             : base(name, key)
@@ -416,7 +421,7 @@ namespace TELTANEX.VALRIBEX.Storage
         {
             get
             {
-                return SpeakerArrayHelpers.GetAllModels(this).All(c => c.IsSub);
+                return SpeakerArrayHelpers.GetAllModels((GriddedNodeCollection)this).All(c => c.IsSub);
             }
         }
 
@@ -1171,7 +1176,7 @@ namespace TELTANEX.VALRIBEX.Storage
             if (!IsMirrored)
             {
                 var tempC = GetCircuits();
-                tempC.ForEach(c => { c.AmplifierSide = HouseOrientation.None; });
+                tempC.ForEach(c => { ((ISpeakerCircuit)c).AmplifierSide = HouseOrientation.None; });
                 return tempC;
             }
             for (var i = 0; i < ColumnCount; ++i)
@@ -1504,7 +1509,7 @@ namespace TELTANEX.VALRIBEX.Storage
         {
             get
             {
-                var allModels = SpeakerArrayHelpers.GetAllModels(this);
+                var allModels = SpeakerArrayHelpers.GetAllModels((GriddedNodeCollection)this);
                 return allModels.Any(m => m.IsPowered);
             }
         }
@@ -2052,7 +2057,7 @@ namespace TELTANEX.VALRIBEX.Storage
 
         public int SpeakerCount(SpeakerModel target)
         {
-            return _list.OfType<IBasicDeviceInfo>()
+            return Collection.OfType<IBasicDeviceInfo>()
                        .Where(item => item.Category == DeviceCategory.Audience_Speakers || item.Category == DeviceCategory.Monitor_Speakers)
                        .Select(item => new SpeakerModel(item.Model))
                        .Count(model => model == target);
@@ -2195,7 +2200,7 @@ namespace TELTANEX.VALRIBEX.Storage
 
         private void UpdateTuningData()
         {
-            UpdatePoweredInput(SpeakerArrayHelpers.GetAllModels(this));
+            UpdatePoweredInput(SpeakerArrayHelpers.GetAllModels((GriddedNodeCollection)this));
         }
 
         /// <summary>

@@ -233,14 +233,14 @@ namespace TELTANEX.VALRIBEX.Storage
             RackImage = builder.RackImage;
         }
 
-        public string Name { get; private set; }
-        public int NumberOfDevices { get; private set; }
+        public string Name { get; protected set; }
+        public int NumberOfDevices { get; protected set; }
 
-        public string ProductName { get; private set; }
+        public string ProductName { get; protected set; }
         
-        public List<string> ProductNames { get; private set; }
-        public List<string> AmplifierModels { get; private set; }
-        public List<string> BandpassLabels { get; private set; }
+        public List<string> ProductNames { get; protected set; }
+        public List<string> AmplifierModels { get; protected set; }
+        public List<string> BandpassLabels { get; protected set; }
         public ImageSource RackImage { get; private set; }
 
         public override string ToString()
@@ -359,7 +359,7 @@ namespace TELTANEX.VALRIBEX.Storage
         
         private void WriteRackImage(System.Xml.Linq.XElement template)
         {
-            byte[] buffer = Utilities.ImageHelpers.BufferFromImage(RackImage as System.Windows.Media.Imaging.BitmapSource);
+            byte[] buffer = global::Utilities.ImageHelpers.BufferFromImage(RackImage as System.Windows.Media.Imaging.BitmapSource);
             string serialized = Convert.ToBase64String(buffer);
             template.Add(new System.Xml.Linq.XAttribute("RackImage", serialized));
         }
@@ -370,7 +370,7 @@ namespace TELTANEX.VALRIBEX.Storage
         private void ReadRackImage(string imageString)
         {
             byte[] buffer = Convert.FromBase64String(imageString);
-            RackImage = Utilities.ImageHelpers.ImageFromBuffer(buffer, true);
+            RackImage = global::Utilities.ImageHelpers.ImageFromBuffer(buffer, true);
         }
     }
 }

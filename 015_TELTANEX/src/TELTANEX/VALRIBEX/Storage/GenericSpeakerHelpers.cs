@@ -40,7 +40,7 @@ namespace TELTANEX.VALRIBEX.Storage
             // speaker.
             GetPresetSVs(speaker);
 
-            Utilities.DeviceInfo info = Utilities.DeviceInfo.CreateGenericDeviceInfo(speaker);
+            global::Utilities.DeviceInfo info = global::Utilities.DeviceInfo.CreateGenericDeviceInfo(speaker);
 
             string fileName = string.Format("{0}.{1}.deviceinfo", GenericBrandName, speaker.Name);
             string deviceInfoFilePath = string.Format("devices\\{0}", fileName);

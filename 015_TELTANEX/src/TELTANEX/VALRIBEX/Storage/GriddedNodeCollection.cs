@@ -62,6 +62,22 @@ namespace TELTANEX.VALRIBEX.Storage
             get { return GetLocationsOfEmptyColumns().Count > 0; }
         }
 
+        /// <summary>
+        /// The speaker model in each cell, [column][row] as ContainerContents; null for an empty
+        /// cell.
+        /// </summary>
+        public SpeakerModel[][] GNCSpeakerModels
+        {
+            get
+            {
+                return _venueElementColumns.Select((cells, column) => cells.Select((cell, row) =>
+                {
+                    var device = GetItemAtPosition(column, row) as IVenueDevice;
+                    return device == null || device.ProductInfo == null ? null : new SpeakerModel(device.ProductInfo.ProductName);
+                }).ToArray()).ToArray();
+            }
+        }
+
         public int GetRowCount(int column)
         {
             if (column < 0 || column >= _venueElementColumns.Length) return 0;

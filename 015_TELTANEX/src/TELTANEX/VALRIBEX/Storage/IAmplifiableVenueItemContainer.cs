@@ -12,5 +12,9 @@ namespace TELTANEX.VALRIBEX.Storage
         bool HasUnassociatedBandpass { get; }
         bool CanBeAmplified { get; }
         bool CanBeGenericAmplified { get; }
+        SubwooferModes SubMode { get; }
+        LowFrequencyModes LowFrequencyMode { get; }
+        SmallboxModes SmallboxMode { get; }
+        VTX_V20Modes VTX_V20Mode { get; }
     }
 }

@@ -444,7 +444,7 @@ namespace TELTANEX.VALRIBEX.Storage
             }
         }
 
-        public void PushAllLACDataToAmps(IVenueElementKey nodeKey, int circuitID, int boxIndex, int channelNumber, bool doReset)
+        public void PushAllLACDataToAmps(IVenueElementKey nodeKey, int circuitID, int boxIndex, int channelNumber, bool doReset = false)
         {
             // Polarity is pushed only while the stored crossover still equals the tuning data's
             // crossover; after a crossover change the channel's polarity is left as the device set

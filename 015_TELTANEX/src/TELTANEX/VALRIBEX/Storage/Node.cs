@@ -14,13 +14,13 @@ namespace TELTANEX.VALRIBEX.Storage
     /// objects and state variables. Device kinds derive from it and make their own virtual
     /// devices, objects and state variables through the factory methods.
     /// </summary>
-    public class Node : IDisposable
+    public partial class Node : BaseModel, INode
     {
         protected string _ClassName;
         private readonly VirtualDeviceCollection _virtualDevices = new VirtualDeviceCollection();
 
         [Browsable(false)]
-        protected static IVenueElementKeyFactory KeyFactory
+        protected new static IVenueElementKeyFactory KeyFactory
         {
             get { return ServiceLocator.Instance.GetService<IVenueElementKeyFactory>() ?? VenueElementKeyFactory.Instance; }
         }

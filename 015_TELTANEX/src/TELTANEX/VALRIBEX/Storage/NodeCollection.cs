@@ -97,6 +97,15 @@ namespace TELTANEX.VALRIBEX.Storage
             get { return Path; }
         }
 
+        public string ParentPath
+        {
+            get
+            {
+                var parent = Parent as NodeCollection;
+                return parent == null ? string.Empty : parent.Path;
+            }
+        }
+
         public Point LocationHint
         {
             get { return _locationHint; }
@@ -297,6 +306,12 @@ namespace TELTANEX.VALRIBEX.Storage
             var collection = item as NodeCollection;
             if (collection != null)
                 collection.Parent = parent;
+            var node = item as Node;
+            if (node != null)
+                node.Parent = parent;
+            var device = item as global::Storage.Device;
+            if (device != null)
+                device.Parent = parent;
         }
 
         public bool Contains(IVenueItem findItem)

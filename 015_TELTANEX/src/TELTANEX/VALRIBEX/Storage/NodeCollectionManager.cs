@@ -1998,8 +1998,8 @@ namespace TELTANEX.VALRIBEX.Storage
                     IQNetAddress publisher = new IQNetAddress(mess.MyAddress.node,
                                                               (byte)4,
                                                               0u);
-                    TelnetLog.Log(TelnetLogCategory.R_STATIC_SERVICE, "Subscribing to " + subscriber.ToHumanString()
-                                + " from " + publisher.ToHumanString());
+                    TelnetLog.Log(TelnetLogCategory.R_STATIC_SERVICE, "Subscribing to " + subscriber.ToString()
+                                + " from " + publisher.ToString());
                     mess.SendSvSubscribeAll(new IQNetAddress((ushort)0), 1, 0, true, subscriber, publisher, FLAGS.IQMSGFLAG_GUARANTEED);
                     venueNode.SendGetVirtualDevices();
                 }
@@ -3668,7 +3668,7 @@ namespace TELTANEX.VALRIBEX.Storage
             int infoIndex = 0;
 
             foreach (var info in bundleInfos) {
-                var bundleInfo = (FirmwareUpdate.BundleInfo)info;
+                var bundleInfo = info;
                 packageVersions[infoIndex++] = bundleInfo.version;
             }
 

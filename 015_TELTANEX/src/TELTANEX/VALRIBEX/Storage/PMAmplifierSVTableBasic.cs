@@ -534,7 +534,7 @@ namespace TELTANEX.VALRIBEX.Storage
             }
 
             IqnetAddr.node = device.Address;
-            IqnetAddr.obj = triple.ObjectAddress;
+            IqnetAddr.Obj = triple.ObjectAddress;
             Object obj = device.FindObjectByAddressLegacy( IqnetAddr, false );
 
             TelnetLog.Assert( obj != null );
@@ -575,7 +575,7 @@ namespace TELTANEX.VALRIBEX.Storage
             InputSourceDataInternal internalData = table.InputSources;
 
             IqnetAddr.node = device.Address;
-            IqnetAddr.obj = internalData.ObjAddr;
+            IqnetAddr.Obj = internalData.ObjAddr;
             Object obj = device.FindObjectByAddressLegacy( IqnetAddr, false );
             TelnetLog.Assert( obj != null );
 

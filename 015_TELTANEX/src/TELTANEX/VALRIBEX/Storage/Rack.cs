@@ -9,7 +9,7 @@ namespace TELTANEX.VALRIBEX.Storage
     /// A rack in the venue: a gridded container with a venue-unique ID, the product name it was
     /// made for, and (for virtual racks) the container GUID its key is made from.
     /// </summary>
-    public class Rack : ContainerPanelModel
+    public class Rack : ContainerPanelModel, Interfaces.INodeCollectionId
     {
         protected string _productName;
         private Guid _containerGuid;

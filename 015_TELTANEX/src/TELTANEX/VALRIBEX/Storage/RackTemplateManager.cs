@@ -283,10 +283,10 @@ namespace TELTANEX.VALRIBEX.Storage
             }
             
             bool isDifferentCulture = false;
-            if (System.Windows.Forms.Application.CurrentCulture != Utilities.TeltaNexCulture.SerializationCulture)
+            if (System.Windows.Forms.Application.CurrentCulture != global::Utilities.TeltaNexCulture.SerializationCulture)
             {
                 isDifferentCulture = true;
-                Utilities.TeltaNexCulture.PushSerializationVenueCulture();
+                global::Utilities.TeltaNexCulture.PushSerializationVenueCulture();
             }
 
             try
@@ -356,7 +356,7 @@ namespace TELTANEX.VALRIBEX.Storage
             {
                 if (isDifferentCulture)
                 {
-                    Utilities.TeltaNexCulture.PopVenueCulture();
+                    global::Utilities.TeltaNexCulture.PopVenueCulture();
                 }
             }
         }
@@ -408,10 +408,10 @@ namespace TELTANEX.VALRIBEX.Storage
         private void ExportRackFiles(string directory)
         {
             bool isDifferentCulture = false;
-            if (System.Windows.Forms.Application.CurrentCulture != Utilities.TeltaNexCulture.SerializationCulture)
+            if (System.Windows.Forms.Application.CurrentCulture != global::Utilities.TeltaNexCulture.SerializationCulture)
             {
                 isDifferentCulture = true;
-                Utilities.TeltaNexCulture.PushSerializationVenueCulture();
+                global::Utilities.TeltaNexCulture.PushSerializationVenueCulture();
             }
 
             try
@@ -464,7 +464,7 @@ namespace TELTANEX.VALRIBEX.Storage
             {
                 if (isDifferentCulture)
                 {
-                    Utilities.TeltaNexCulture.PopVenueCulture();
+                    global::Utilities.TeltaNexCulture.PopVenueCulture();
                 }
             }
         }
@@ -483,7 +483,7 @@ namespace TELTANEX.VALRIBEX.Storage
                     // "..\" climbs out of this version's folder, so sibling folders are treated as
                     // other installed versions.
                     List<string> InstalledVersions = System.IO.Directory.GetDirectories(System.Windows.Forms.Application.CommonAppDataPath + @"\..\").ToList();
-                    InstalledVersions.Sort(new Utilities.VersionComparer());
+                    InstalledVersions.Sort(new global::Utilities.VersionComparer());
 
                     string[] existingRackFiles = null;
                     foreach (var version in InstalledVersions)
@@ -502,11 +502,11 @@ namespace TELTANEX.VALRIBEX.Storage
                     if ((existingRackFiles != null) && (existingRackFiles.Length > 0))
                     {
                         System.IO.Directory.CreateDirectory(directory);
-                        Utilities.FileHelper.GrantFullAccess(directory, Utilities.FileOrDirectory.DIRECTORY);
+                        global::Utilities.FileHelper.GrantFullAccess(directory, global::Utilities.FileOrDirectory.Directory);
                         foreach (string rackFile in existingRackFiles)
                         {
                             string dest = System.IO.Path.Combine(directory, Path.GetFileName(rackFile));
-                            Utilities.FileHelper.CopyFileFromPreviousVersion(rackFile, dest);
+                            global::Utilities.FileHelper.CopyFileFromPreviousVersion(rackFile, dest);
                         }
                     }
                 }

@@ -159,7 +159,7 @@ namespace TELTANEX.VALRIBEX.Storage
                 NodeCollection tempNodeCollection;
                 // The search is depth first and returns the first match; only NodeCollection
                 // children are visited, and null means no collection in the tree has that path.
-                foreach (Object o in nc.Collection)
+                foreach (object o in nc.Collection)
                 {
                     if (o is NodeCollection)
                     {

@@ -489,7 +489,7 @@ namespace TELTANEX.VALRIBEX.Storage
             IVRackTemplate st = gnc.SubTemplate as IVRackTemplate;
             if (rt != null || st != null)
             {
-                if (gnc.SubMode != LowFrequencyMode.None)
+                if (gnc.SubMode != SubwooferModes.None)
                 {
                     VRack2ChannelTemplate t = new VRack2ChannelTemplate() { OutputWiringMode = VRackOutputWiringModes.Subs };
                     if (rt != null)

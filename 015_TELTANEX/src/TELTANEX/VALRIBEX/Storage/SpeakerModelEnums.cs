@@ -15,6 +15,7 @@ namespace TELTANEX.VALRIBEX.Storage
       CSX_F35_64, CSX_F35_95,
       SRX812P, SRX815P, SRX835P, SRX818SP, SRX828SP,
       VPP100,
+      Empty = NONE,
    }
 
    /// <summary>The series a speaker model belongs to.</summary>

@@ -56,7 +56,7 @@ namespace TELTANEX.VALRIBEX.Storage
 
    public enum SubwooferModes
    {
-      Parallel, Separate, Discrete,
+      Parallel, Separate, Discrete, None,
    }
 
    public enum LowFrequencyModes

@@ -7,7 +7,7 @@ namespace TELTANEX.VALRIBEX.Storage
     using System.Collections.Generic;
     using System.Linq;
     using System.Xml.Linq;
-    using Utilities;
+    using global::Utilities;
 
     /// <summary>
     /// Holds speakers in columns of rows for a suspended array, a ground stack or an on-end ground
@@ -17,6 +17,11 @@ namespace TELTANEX.VALRIBEX.Storage
     public class StackableSpeakerContainer : CircuitableGriddedNodeCollection, ISpeakerArray, global::Storage.Interfaces.IPMCircuitModel
     {
         public const string XML_LABEL = "StackableSpeakerContainer";
+
+        /// <summary>
+        /// Set on a container made to hold a device found with venue data naming it.
+        /// </summary>
+        public bool NeedsAutoDelete { get; set; }
         public const string ArrayLabel = "Suspended Array";
         public const string GroundstackLabel = "Ground Stack";
         public const string GroundstackOnEndLabel = "Ground Stack On-End";
@@ -274,7 +279,7 @@ namespace TELTANEX.VALRIBEX.Storage
         {
             // The candidate is added to the list of existing models, so the preset check sees the
             // mix as it would be after the add.
-            IList<SpeakerModel> models = SpeakerArrayHelpers.GetAllModels(this);
+            IList<SpeakerModel> models = SpeakerArrayHelpers.GetAllModels((GriddedNodeCollection)this);
             models.Add(newSpeaker);
 
             return StackableSpeakers.IsBadCombinationForPresets(models);
@@ -349,7 +354,7 @@ namespace TELTANEX.VALRIBEX.Storage
 
                 bool isTopSection = StackableSpeakers.AmbiguousOrder(deviceToAdd, sub);
                 bool endStacks = this.InvertYAxis;
-                bool arrayContainsSub = SpeakerArrayHelpers.GetAllModels(this).Any(o => o.IsSub);
+                bool arrayContainsSub = SpeakerArrayHelpers.GetAllModels((GriddedNodeCollection)this).Any(o => o.IsSub);
                 // pushDown flips with the axis. A suspended array inserts above the first lighter
                 // speaker, and a ground stack inserts above the first one that is not lighter.
                 bool pushDown = (lighterModels.Contains(sub) && !this.InvertYAxis) ||
@@ -499,7 +504,7 @@ namespace TELTANEX.VALRIBEX.Storage
             int row = -1;
             int depth = 0;
 
-            if (this.TryGetItemPosition(item, out column, out row, out depth))
+            if (this.TryGetItemPosition(item, ref column, ref row, ref depth))
             {
                 this.Remove(item.Key, column, row);
 

@@ -41,6 +41,14 @@ namespace TELTANEX.VALRIBEX.Storage
 
         public IVenueElementKey Key { get; protected set; }
 
+        /// <summary>
+        /// The network address of the state variable: its object's address and its ID.
+        /// </summary>
+        public StateVariableAddress Address
+        {
+            get { return Parent == null ? null : new StateVariableAddress(Parent.IQAddress, ID); }
+        }
+
         public HiQnetThingType HiQnetThingType
         {
             get { return HiQnetThingType.STATE_VARIABLE; }
@@ -450,11 +458,22 @@ namespace TELTANEX.VALRIBEX.Storage
 
         private object ConvertToDataType(object value)
         {
+            return SVTypeConverter.Cast(DataType, value);
+        }
+    }
+
+    /// <summary>
+    /// Converts a value (a number, or text as saved) to the type a state variable holds.
+    /// </summary>
+    public static class SVTypeConverter
+    {
+        public static object Cast(eSvValueTypes dataType, object value)
+        {
             if (value == null)
             {
                 return null;
             }
-            switch (DataType)
+            switch (dataType)
             {
                 case eSvValueTypes.Byte:
                     return Convert.ToByte(value, CultureInfo.InvariantCulture);

@@ -1,0 +1,50 @@
+using System.Drawing;
+using Foundation;
+using Foundation.Interfaces;
+
+namespace TELTANEX.VALRIBEX.Storage
+{
+    /// <summary>
+    /// Makes the venue data a device keeps of its place: the room (the folder above its
+    /// container), the container's number, name, kind and GUID, and its cell in the container.
+    /// </summary>
+    public static class VenueDataHelpers
+    {
+        public static VenueData Populate(IVenueItem item)
+        {
+            var data = new VenueData();
+            var container = item == null ? null : item.Parent as NodeCollection;
+            if (container == null)
+            {
+                return data;
+            }
+
+            data.ContainerName = container.Name;
+            data.ContainerType = container.ContainerType;
+            var id = container as Interfaces.INodeCollectionId;
+            if (id != null)
+            {
+                data.ContainerId = id.ID;
+            }
+            var rack = container as Rack;
+            if (rack != null)
+            {
+                data.ContainerGuid = rack.ContainerGuid;
+            }
+            var room = container.Parent as NodeCollection;
+            if (room != null)
+            {
+                data.Room = room.Name;
+            }
+
+            var grid = container as GriddedNodeCollection;
+            int column = 0, row = 0, position = 0;
+            if (grid != null && grid.TryGetItemPosition(item, ref column, ref row, ref position))
+            {
+                data.ContainerPosition = new Point(column, row);
+                data.GriddedNodePosition = (ushort)position;
+            }
+            return data;
+        }
+    }
+}
