@@ -19,6 +19,10 @@ namespace Foundation.Interfaces
         /// Whether the item matches the current search.
         /// </summary>
         bool IsMatch { get; set; }
+        /// <summary>
+        /// Whether the item is matched to a device on the network.
+        /// </summary>
+        bool IsMatched { get; set; }
         bool NeedsFilter { get; set; }
         bool AreChildrenSorted { get; }
         /// <summary>

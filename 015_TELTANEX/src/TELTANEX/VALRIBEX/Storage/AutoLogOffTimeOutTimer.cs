@@ -111,7 +111,7 @@ namespace TELTANEX.VALRIBEX.Storage
                     {
                         Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                           {
-                              Utilities.TeltaNexApplication.SystemFunctions.AutoLogoutUser(Foundation.AccessControlLogOutReason.TimeoutExpired);
+                              global::Utilities.TeltaNexApplication.SystemFunctions.AutoLogoutUser(Foundation.AccessControlLogOutReason.TimeoutExpired);
                           }));
                     }
                     return;

@@ -4,7 +4,7 @@ namespace TELTANEX.VALRIBEX.Storage
     using Explorer.ViewModels;
     using Foundation;
     using Foundation.Interfaces;
-    using Utilities;
+    using global::Utilities;
 
     /// <summary>
     /// An explorer item class that is only allowed to be shown in certain circumstances.

@@ -37,6 +37,14 @@ namespace TELTANEX.VALRIBEX.Storage
         private HiQnetThingType _supportedHQThingType;
 
         /// <summary>
+        /// The link virtual device that holds this link.
+        /// </summary>
+        public new IHiQnetObject Parent
+        {
+            get { return base.Parent as IHiQnetObject; }
+        }
+
+        /// <summary>
         /// The key is filled in by the base class; a new one is made only when none was given and
         /// the file being loaded is older than version 16, since those files carry no link key.
         /// </summary>
