@@ -136,5 +136,122 @@ namespace PMShell.Tests
             Assert.AreEqual(0xCBF43926u, check);
             Assert.AreNotEqual(check, other);
         }
+
+        private static TextBoxComp EditBox(string text, int maxLength = 32767)
+        {
+            var box = new TextBoxComp(new System.Windows.Forms.Control(), 2) { Size = new Size(200, 24), MaxLength = maxLength };
+            box.Text = text;
+            return box;
+        }
+
+        private static void Type(TextBoxComp box, string keys)
+        {
+            foreach (char c in keys)
+                box.OnKeyPress(new System.Windows.Forms.KeyPressEventArgs(c));
+        }
+
+        [Test]
+        public void TypingInTheTextBoxReplacesTheSelectionAndStopsAtMaxLength()
+        {
+            var box = EditBox("Gain 10");
+            box.OnEnter(System.EventArgs.Empty);
+            Type(box, "Trim");
+            Assert.AreEqual("Trim", box.Text);
+
+            box = EditBox("abcd", 6);
+            Type(box, "efgh");
+            Assert.AreEqual("abcdef", box.Text);
+            Type(box, "\b\b");
+            Assert.AreEqual("abcd", box.Text);
+        }
+
+        [Test]
+        public void ArrowKeysMoveTheCaretAndShiftSelectsWhatDeleteRemoves()
+        {
+            var box = EditBox("level");
+            Assert.IsTrue(box.ProcessDialogKey(System.Windows.Forms.Keys.Home));
+            box.ProcessDialogKey(System.Windows.Forms.Keys.Right | System.Windows.Forms.Keys.Shift);
+            box.ProcessDialogKey(System.Windows.Forms.Keys.Right | System.Windows.Forms.Keys.Shift);
+            Assert.AreEqual(0, box.SelectionStart);
+            Assert.AreEqual(2, box.SelectionLength);
+            Assert.IsTrue(box.ProcessDialogKey(System.Windows.Forms.Keys.Delete));
+            Assert.AreEqual("vel", box.Text);
+            Assert.IsFalse(box.ProcessDialogKey(System.Windows.Forms.Keys.Tab));
+        }
+
+        [Test]
+        public void AReadOnlyTextBoxTakesNoTyping()
+        {
+            var box = EditBox("fixed");
+            box.IsWriteable = false;
+            var press = new System.Windows.Forms.KeyPressEventArgs('x');
+            box.OnKeyPress(press);
+            Assert.IsFalse(press.Handled);
+            Assert.IsFalse(box.ProcessDialogKey(System.Windows.Forms.Keys.Delete));
+            Assert.AreEqual("fixed", box.Text);
+        }
+
+        [Test]
+        public void EnterIsLeftToTheWidgetThatCommitsTheValue()
+        {
+            var box = EditBox("12");
+            var enter = new System.Windows.Forms.KeyPressEventArgs('\r');
+            box.OnKeyPress(enter);
+            Assert.IsFalse(enter.Handled);
+            Assert.AreEqual("12", box.Text);
+        }
+
+        private class ListOwner : System.Windows.Forms.Control, IHProHasListBoxComp
+        {
+            public ListBoxComp List;
+            public int Chosen = -1;
+
+            public int SelectedIndex
+            {
+                get { return List.SelectedIndex; }
+                set { Chosen = value; List.SelectedIndex = value; }
+            }
+        }
+
+        private static ListOwner ListOf(int count)
+        {
+            var owner = new ListOwner();
+            owner.List = new ListBoxComp(owner, 2, 15) { Size = new Size(120, 4 + 5 * (System.Windows.Forms.Control.DefaultFont.Height + 2)) };
+            var items = new System.Collections.Generic.List<DiscreteItem>();
+            for (int i = 0; i < count; i++)
+                items.Add(new DiscreteItem("Item " + i, i.ToString()));
+            owner.List.Items = items;
+            return owner;
+        }
+
+        [Test]
+        public void ClickingARowChoosesItThroughTheOwner()
+        {
+            var owner = ListOf(3);
+            int row = owner.List.ItemHeight;
+            owner.List.OnMouseDown(new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.Left, 1, 10, 2 + row + row / 2, 0));
+            Assert.AreEqual(1, owner.Chosen);
+            Assert.AreEqual(1, owner.List.SelectedIndex);
+            Assert.AreEqual(-1, owner.List.IndexFromPoint(new Point(10, 2 + 4 * row)));
+        }
+
+        [Test]
+        public void KeysAndTheWheelKeepTheSelectionInViewAndInRange()
+        {
+            var owner = ListOf(20);
+            Assert.AreEqual(5, owner.List.VisibleRows);
+            owner.List.ProcessDialogKey(System.Windows.Forms.Keys.End);
+            Assert.AreEqual(19, owner.Chosen);
+            Assert.AreEqual(15, owner.List.TopIndex);
+            owner.List.ProcessDialogKey(System.Windows.Forms.Keys.Down);
+            Assert.AreEqual(19, owner.List.SelectedIndex);
+            owner.List.OnMouseWheel(new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.None, 0, 0, 0, 120));
+            Assert.AreEqual(12, owner.List.TopIndex);
+            owner.List.SelectedIndex = 2;
+            Assert.AreEqual(2, owner.List.TopIndex);
+            owner.List.Items = new System.Collections.Generic.List<DiscreteItem>();
+            Assert.AreEqual(-1, owner.List.SelectedIndex);
+            Assert.IsFalse(owner.List.ProcessDialogKey(System.Windows.Forms.Keys.Down));
+        }
     }
 }
