@@ -253,5 +253,82 @@ namespace PMShell.Tests
             Assert.AreEqual(-1, owner.List.SelectedIndex);
             Assert.IsFalse(owner.List.ProcessDialogKey(System.Windows.Forms.Keys.Down));
         }
+            [Test]
+        public void RuleTextsGiveTheNumberTheyBeginWith()
+        {
+            Assert.AreEqual(12, TELTANEX.VALRIBEX.Controls.SystemControlFunctions.SystemFunction.ParseUShortFromString("12 : Amp : Class"));
+            Assert.AreEqual(3, TELTANEX.VALRIBEX.Controls.SystemControlFunctions.SystemFunction.ParseUShortFromString(" 3 - Preset"));
+            Assert.AreEqual(0, TELTANEX.VALRIBEX.Controls.SystemControlFunctions.SystemFunction.ParseUShortFromString("Lobby 2"));
+            Assert.AreEqual(0, TELTANEX.VALRIBEX.Controls.SystemControlFunctions.SystemFunction.ParseUShortFromString("70000"));
+        }
+
+        private static readonly System.Collections.Generic.List<string> s_masterPanels = new System.Collections.Generic.List<string>();
+
+        private static Moq.Mock<Foundation.Interfaces.IMasterPanelNotification> MasterPanels()
+        {
+            if (Utilities.ServiceLocator.Instance.GetService<Foundation.Interfaces.IMasterPanelNamesAndIDs>() == null)
+            {
+                var names = new Moq.Mock<Foundation.Interfaces.IMasterPanelNamesAndIDs>();
+                names.Setup(n => n.GetMasterPanelNames()).Returns(() => new System.Collections.Generic.List<string>(s_masterPanels));
+                names.Setup(n => n.GetMasterPanelFormId(Moq.It.IsAny<string>())).Returns((string name) => new Utilities.FormId(0, 0, (uint)s_masterPanels.IndexOf(name) + 1));
+                Utilities.ServiceLocator.Instance.AddService<Foundation.Interfaces.IMasterPanelNamesAndIDs>(names.Object);
+            }
+            s_masterPanels.Clear();
+            var notification = new Moq.Mock<Foundation.Interfaces.IMasterPanelNotification>();
+            Utilities.TeltaNexApplication.MasterPanelNotification = notification.Object;
+            return notification;
+        }
+
+        [Test]
+        public void APanelFunctionIsReadBackFromThePanelFileAsItsKind()
+        {
+            MasterPanels();
+            var function = new TELTANEX.VALRIBEX.Controls.SystemControlFunctions.LaunchMasterPanelFunction("Stage") { IsOnFunction = false };
+            var sw = new StringWriter();
+            var w = new XmlTextWriter(sw) { Formatting = Formatting.Indented };
+            w.WriteStartElement("SystemFunction");
+            function.ToXml(w);
+            w.WriteEndElement();
+            w.Flush();
+
+            var r = new XmlTextReader(new StringReader(sw.ToString()));
+            r.MoveToContent();
+            r.Read();
+            var read = new TELTANEX.VALRIBEX.Controls.SystemControlFunctions.SystemFunction().FromXml(r, null);
+
+            Assert.IsInstanceOf<TELTANEX.VALRIBEX.Controls.SystemControlFunctions.LaunchMasterPanelFunction>(read);
+            Assert.AreEqual("Stage", read.PanelName);
+            Assert.IsFalse(read.IsOnFunction);
+            var unknown = new XmlTextReader(new StringReader("<Function Type=\"Reboot\" />"));
+            Assert.IsNull(new TELTANEX.VALRIBEX.Controls.SystemControlFunctions.SystemFunction().FromXml(unknown, null));
+        }
+
+        [Test]
+        public void AMasterPanelFunctionOpensItsPanelOnlyWhileThePanelExistsAndFollowsARename()
+        {
+            var notification = MasterPanels();
+            var display = new Moq.Mock<Utilities.IDisplayPanel>();
+            Utilities.TeltaNexApplication.IDisplayPanel = display.Object;
+            var function = new TELTANEX.VALRIBEX.Controls.SystemControlFunctions.LaunchMasterPanelFunction("Stage");
+            var changes = new System.Collections.Generic.List<bool>();
+            function.ConnectionChanged += changes.Add;
+
+            function.Execute();
+            display.Verify(d => d.DisplayPanel(Moq.It.IsAny<Utilities.FormId>(), Moq.It.IsAny<bool>()), Moq.Times.Never());
+
+            s_masterPanels.Add("Stage");
+            notification.Raise(n => n.PanelAdded += null, "Stage");
+            function.Execute();
+            display.Verify(d => d.DisplayPanel(Moq.It.Is<Utilities.FormId>(id => id.Obj == 1), false), Moq.Times.Once());
+
+            s_masterPanels[0] = "Main";
+            notification.Raise(n => n.PanelRenamed += null, "Stage", "Main");
+            Assert.AreEqual("Main", function.PanelName);
+            Assert.IsTrue(function.IsConnected);
+
+            s_masterPanels.Clear();
+            notification.Raise(n => n.PanelRemoved += null, "Main");
+            Assert.AreEqual(new[] { true, false }, changes);
+        }
     }
 }
