@@ -164,12 +164,13 @@ namespace TELTANEX.VALRIBEX.Controls
         }
 
         /// <summary>
-        /// Looks the variable up by the item's address: the node, its object, then the SV id.
+        /// Looks the variable up by the item's address through the link manager: the object,
+        /// then the SV id.
         /// </summary>
         public void Attach()
         {
-            Node node = NodeCollectionManager.Instance.GetNodeByAddress(_iAddr.node);
-            OBJ = node == null ? null : node.FindObjectByAddressLegacy(_iAddr);
+            ControlLinkManager clm = ControlLinkManager.Instance;
+            OBJ = clm == null ? null : clm.Object(_iAddr);
             SV = OBJ == null ? null : OBJ.StateVariables[svID];
         }
 

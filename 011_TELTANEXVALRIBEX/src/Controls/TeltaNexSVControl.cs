@@ -14,7 +14,7 @@ namespace TELTANEX.VALRIBEX.Controls
     /// items, attaches them to the live variables, and passes the variables' changes on to the
     /// hooks the widgets override.
     /// </summary>
-    public class TeltaNexSVControl : TeltaNexControl, IHProSVControl, IHProAddressBumpable, IHProReaddressable
+    public class TeltaNexSVControl : TeltaNexControl, IHProSVControl, IHProAddressBumpable, IHProReaddressable, IObjectChangedControl
     {
         private StateVariableItem[] _stateVariableItems = new StateVariableItem[0];
 
