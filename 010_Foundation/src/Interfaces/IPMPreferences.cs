@@ -6,9 +6,12 @@ namespace Foundation.Interfaces
 
         bool IsMeasurementTabEnabled { get; set; }
 
-        /// <summary>
-        /// The one default rack that both the venue view and the miscellaneous preferences name.
-        /// </summary>
         new string DefaultRack { get; set; }
+
+        new bool ShowDeviceNames { get; set; }
+
+        new bool ShowContainerNames { get; set; }
+
+        new bool AutomaticZoomFitEnabled { get; set; }
     }
 }
