@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using Foundation.Interfaces;
 using TELTANEX.VALRIBEX.Storage;
 
 namespace Storage.RackBuilder
@@ -17,7 +18,7 @@ namespace Storage.RackBuilder
     /// <summary>
     /// A virtual rack of three amplifiers whose channel bandpasses follow from the output wiring
     /// mode: two-channel amplifiers give six channels, four-channel ones twelve. The labels are
-    /// the speakers' bandpass names, in channel order.
+    /// the bandpass type names, in channel order.
     /// </summary>
     public abstract class VRackTemplate : RackTemplate, IVRackTemplate, INotifyPropertyChanged
     {
@@ -101,14 +102,14 @@ namespace Storage.RackBuilder
         }
 
         private const string Unassigned = "";
-        private static readonly string[] Sub = { "S1 + S2" };
-        private static readonly string[] OneWay = { "L M H" };
-        private static readonly string[] TwoWay = { "2W L", "2W MH" };
-        private static readonly string[] ThreeWay = { "L1 + L2", "M", "H" };
+        private static readonly string[] Sub = { BandpassChannelTypes.S1S2.ToString() };
+        private static readonly string[] OneWay = { BandpassChannelTypes.LMH.ToString() };
+        private static readonly string[] TwoWay = { BandpassChannelTypes.TwoWayL.ToString(), BandpassChannelTypes.TwoWayMH.ToString() };
+        private static readonly string[] ThreeWay = { BandpassChannelTypes.L1L2.ToString(), BandpassChannelTypes.M.ToString(), BandpassChannelTypes.H.ToString() };
 
         /// <summary>
-        /// The bands of one set of the mode's speakers, named as the speakers' bandpasses are
-        /// (BandpassFactory) and read from the mode's name: one-way passive, two-way, three-way
+        /// The bands of one set of the mode's speakers, by the names of the bandpass types the
+        /// speakers' bands are (BandpassFactory), read from the mode's name: one-way passive, two-way, three-way
         /// and subwoofers, joined for the "plus" modes; the power-amplifier modes drive high (HF),
         /// low (LF), full range (F) or bi-amped (B) ways. Auto-match and custom modes leave the
         /// channels unassigned.

@@ -53,6 +53,17 @@ namespace TELTANEX.VALRIBEX.Storage
         }
 
         /// <summary>
+        /// Saves the rack's number, kind and (for a virtual rack) its container GUID.
+        /// </summary>
+        protected override void AddUniqueXmlData(System.Xml.Linq.XElement element)
+        {
+            base.AddUniqueXmlData(element);
+            element.SetAttributeValue("ID", ID);
+            element.SetAttributeValue("ContainerType", ContainerType);
+            element.SetAttributeValue("ContainerGuid", _containerGuid == Guid.Empty ? string.Empty : _containerGuid.ToString());
+        }
+
+        /// <summary>
         /// A plain rack keeps no circuits; circuit-keeping racks rebuild theirs here.
         /// </summary>
         public virtual void ReInitializeCircuiting()
