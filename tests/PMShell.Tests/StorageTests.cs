@@ -3,6 +3,7 @@ using System.Linq;
 using System.Xml.Linq;
 using Foundation;
 using Foundation.Interfaces;
+using Moq;
 using NUnit.Framework;
 using Storage.Models;
 using TELTANEX.VALRIBEX.Storage;
@@ -147,6 +148,40 @@ namespace PMShell.Tests
          node.AddressSetAndFireNotification = 14;
          Assert.That(root.FindByAddress(14), Is.SameAs(node));
          Assert.That(root.FindByAddress(12), Is.Null);
+      }
+
+      [Test]
+      public void NodeCollectionManager_FindsNodesByAddressAndKeyAndReaddressesThem()
+      {
+         var sync = new Mock<System.ComponentModel.ISynchronizeInvoke>();
+         NodeCollectionManager.CreateInstance(new NodeAggregatorArgs
+         {
+            products = new ProductInfoCollection(),
+            networkPrefs = new Mock<INetworkPreferences>().Object,
+            FirmwareBundleHelper = new Mock<IFirmwareUpdateBundle>().Object,
+            synchronizeInvoke = sync.Object,
+            syncPrefs = new SyncPreferences(),
+         });
+         try
+         {
+            var manager = NodeCollectionManager.Instance;
+            var node = new Node(12, false, null, VenueElementKeyFactory.Instance.MakeNewKey(VenueElementKeyType.DeviceKey));
+            node.VirtualDevices.Add(node.VirtualDeviceFactory(0));
+            manager.AddNode(node, "\\", false, SyncReasonType.None, FileLoadReasonSubtype.None);
+
+            Assert.That(manager.GetNodeByAddress(12), Is.SameAs(node));
+            Assert.That(manager.GetNodeByKey(node.Key), Is.SameAs(node));
+            Assert.That(manager.RootNodeCollection.Contains(node), Is.True);
+
+            Assert.That(manager.PMUpdateVenueNodeAddress(12, 20), Is.True);
+            Assert.That(manager.GetNodeByAddress(20), Is.SameAs(node));
+            Assert.That(manager.GetNodeByAddress(12), Is.Null);
+            Assert.That(manager.PMUpdateVenueNodeAddress(30, 20), Is.False, "the address is taken");
+         }
+         finally
+         {
+            NodeCollectionManager.DestroyInstance();
+         }
       }
    }
 }
