@@ -19,5 +19,7 @@ namespace Foundation
         IEnumerable<ushort> GetStateVariableIds();
 
         IDeviceStateVariable GetStateVariable(ushort id);
+
+        bool ContainsSVID(ushort id);
     }
 }

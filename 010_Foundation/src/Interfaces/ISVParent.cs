@@ -1,6 +1,9 @@
 namespace Foundation.Interfaces
 {
-    public interface ISVParent
+    /// <summary>
+    /// An object that holds state variables (the object a control's state variable items attach to).
+    /// </summary>
+    public interface ISVParent : IHiQnetObject
     {
     }
 }

@@ -90,6 +90,11 @@ namespace TELTANEX.VALRIBEX.Storage
             return StateVariables[id];
         }
 
+        public bool ContainsSVID(ushort id)
+        {
+            return StateVariables.Contains(id);
+        }
+
         /// <summary>
         /// The virtual device this object sits in (itself for a virtual device).
         /// </summary>
