@@ -235,5 +235,74 @@ namespace PMShell.Tests
             var type = presenter.GetTypeFromPanelClass("CrownVRack.VRProductForm");
             Assert.That(new[] { type.DllName, type.Name, type.AssemblyClassName }, Is.EqualTo(new[] { "CrownVRack", "VRProductForm", "CrownVRack.VRProductForm" }));
         }
+
+        private class GroupableControl : IDiscreetGroupable, TELTANEX.VALRIBEX.Controls.IAlignable<System.Drawing.Point>
+        {
+            public GroupableControl(int x, int y) { Location = new System.Drawing.Point(x, y); }
+            public System.Guid ParentGuid { get; set; }
+            public IEnumerable<IGroupable> GetDiscreteItems() { return new[] { this }; }
+            public List<IGroupable> Ungroup() { return new List<IGroupable>(); }
+            public System.Drawing.Point Location { get; set; }
+            public int Width { get { return 10; } }
+            public int Height { get { return 5; } }
+            public int Compare(TELTANEX.VALRIBEX.Controls.IAlignable<System.Drawing.Point> other, TELTANEX.VALRIBEX.Controls.LayoutAxis axis, TELTANEX.VALRIBEX.Controls.LayoutOrder order, bool useAnchorPoints) { return 0; }
+        }
+
+        [Test]
+        public void GroupsNestAndUngroupingHandsTheMembersToTheEnclosingGroup()
+        {
+            var a = new GroupableControl(0, 0);
+            var b = new GroupableControl(20, 0);
+            var c = new GroupableControl(40, 0);
+            var inner = GroupOwner.MakeNewGroup(new List<IGroupable> { a, b });
+            Assert.That(GroupOwner.GetGroupOwnersForSet(new IGroupable[] { a, b, c }), Is.EqualTo(new IGroupable[] { inner, c }));
+
+            var outer = GroupOwner.MakeNewGroup(GroupOwner.GetGroupOwnersForSet(new IGroupable[] { a, c }));
+            Assert.That(GroupOwner.GetGroupOwnersForSet(new IGroupable[] { b }), Is.EqualTo(new IGroupable[] { outer }));
+            Assert.That(outer.GetDiscreteItems(), Is.EquivalentTo(new IGroupable[] { a, b, c }));
+
+            Assert.That(inner.Ungroup(), Is.EqualTo(new IGroupable[] { a, b }));
+            Assert.That(a.ParentGuid, Is.EqualTo(outer.Guid));
+            Assert.That(outer.Children, Is.EquivalentTo(new IGroupable[] { a, b, c }));
+
+            Assert.That(outer.Ungroup(), Is.EquivalentTo(new IGroupable[] { a, b, c }));
+            Assert.That(GroupOwner.GetGroupOwnersForSet(new IGroupable[] { a, b }), Is.EqualTo(new IGroupable[] { a, b }));
+            Assert.That(c.ParentGuid, Is.EqualTo(System.Guid.Empty));
+        }
+
+        [Test]
+        public void CopiedControlsFormACopiedGroupOfTheirOwnAndTheOriginalKeepsItsControls()
+        {
+            var a = new GroupableControl(0, 0);
+            var b = new GroupableControl(20, 0);
+            var group = GroupOwner.MakeNewGroup(new List<IGroupable> { a, b });
+            var a2 = new GroupableControl(0, 30) { ParentGuid = a.ParentGuid };
+            var b2 = new GroupableControl(20, 30) { ParentGuid = b.ParentGuid };
+
+            var copies = GroupOwner.DuplicateGroupStructure(GroupOwner.GetGroupOwnersForSet(new IGroupable[] { a, b })).ToList();
+            Assert.That(copies.Count, Is.EqualTo(1));
+            GroupOwner.InsertDiscreetItemsIntoGroupStructure(copies[0], a2);
+            GroupOwner.InsertDiscreetItemsIntoGroupStructure(copies[0], b2);
+            GroupOwner.GenerateNewGuidsForGroupingTree(copies[0]);
+
+            Assert.That(a2.ParentGuid, Is.Not.EqualTo(a.ParentGuid));
+            Assert.That(GroupOwner.GetGroupOwnersForSet(new IGroupable[] { a2 }), Is.EqualTo(new[] { copies[0] }));
+            Assert.That(copies[0].GetDiscreteItems(), Is.EqualTo(new IGroupable[] { a2, b2 }));
+            Assert.That(group.GetDiscreteItems(), Is.EqualTo(new IGroupable[] { a, b }));
+        }
+
+        [Test]
+        public void MovingAGroupMovesEachOfItsControlsByTheSameAmount()
+        {
+            var a = new GroupableControl(10, 40);
+            var b = new GroupableControl(30, 20);
+            var group = GroupOwner.MakeNewGroup(new List<IGroupable> { a, b });
+            Assert.That(group.Location, Is.EqualTo(new System.Drawing.Point(10, 20)));
+            Assert.That(new[] { group.Width, group.Height }, Is.EqualTo(new[] { 30, 25 }));
+
+            group.Location = new System.Drawing.Point(0, 0);
+            Assert.That(a.Location, Is.EqualTo(new System.Drawing.Point(0, 20)));
+            Assert.That(b.Location, Is.EqualTo(new System.Drawing.Point(20, 0)));
+        }
     }
 }

@@ -25,7 +25,6 @@ using TELTANEX.VALRIBEX.Components.Interfaces;
 using TELTANEX.VALRIBEX.Controls.Graphs;
 using Caliburn.Micro;
 using FlagList = System.Collections.Generic.Dictionary<Utilities.FormId, System.Collections.Generic.HashSet<System.Windows.Forms.Control>>;
-using TELTANEX.VALRIBEX.Controls.Filtering;
 
 namespace TELTANEX.VALRIBEX.Components
 {

@@ -15,7 +15,6 @@ using Caliburn.Micro;
 using ControlPanels;
 using Foundation;
 using Foundation.Events;
-using Foundation.Helper;
 using Foundation.Interfaces;
 using TELTANEX.VALRIBEX.Components;
 using TELTANEX.VALRIBEX.Components.Interfaces;
@@ -28,7 +27,6 @@ using TELTANEX.VALRIBEX.Storage.Interfaces;
 using Storage;
 using Storage.CcpStatusMessages;
 using Utilities;
-using Factory = TELTANEX.VALRIBEX.Components.Services.Factory;
 
 #endregion
 

@@ -16,7 +16,6 @@ using Foundation.Interfaces;
 
 using TELTANEX.VALRIBEX.Components.Interfaces;
 using TELTANEX.VALRIBEX.Controls;
-using TELTANEX.VALRIBEX.Controls.UtilityForms;
 using TELTANEX.VALRIBEX.Storage;
 using TELTANEX.VALRIBEX.Storage.Interfaces;
 using Utilities;
