@@ -29,6 +29,11 @@ namespace Foundation.Interfaces
       double Height { get; set; }
       double Width { get; set; }
 
+      /// <summary>
+      /// The object's place and size on the surface.
+      /// </summary>
+      Rect RectangleBounds { get; }
+
 		/// <summary>
 		/// Defines the minimum height to which an object can shrink through the user interface.
 		/// </summary>

@@ -2,5 +2,6 @@ namespace Foundation.Interfaces
 {
     public interface ISimpleObject
     {
+        IResizableModel Model { get; }
     }
 }
