@@ -77,6 +77,11 @@ namespace Components.ViewModels
             get { throw new NotImplementedException(); }
         }
 
+        public Rect RectangleBounds
+        {
+            get { return new Rect(Size); }
+        }
+
         public bool CanResize
         {
             get { throw new NotImplementedException(); }
