@@ -11,6 +11,15 @@ namespace PMComponents
 	public class AmpChannelInfoUtility
 	{
 		/// <summary>
+		/// Front panel display types sent by the device tools refresh commands, in the order of
+		/// their menu entries; the speaker tuning labels are type 3, SendParameters' default.
+		/// </summary>
+		public const byte D2_REFRESH = 0;
+		public const byte D2_NTB_REFRESH = 1;
+		public const byte D2_TEMP_REFRESH = 2;
+		public const byte D2_SPEAKERTUNING_REFRESH = 3;
+
+		/// <summary>
 		/// An oid of zero selects the node manager's own state variables; any other oid is looked
 		/// up among the objects of the node's first virtual device.
 		/// </summary>

@@ -537,7 +537,7 @@ namespace PMComponents
             // Reset to None first; each branch below sets Move only after every check passes.
             e.Effects = DragDropEffects.None;
 
-            List<object> dataList = e.Data.GetData(typeof(List<Object>)) as List<Object>;
+            List<object> dataList = e.Data.GetData(typeof(List<object>)) as List<object>;
             bool areOutputChannelsPresent = false;
             bool areDeviceOutputChannelsPresent = false;
             AreChannelsPresent(dataList, out areOutputChannelsPresent, out areDeviceOutputChannelsPresent);
@@ -562,7 +562,7 @@ namespace PMComponents
             }
         }
 
-        private void HandleDragOverChannels(DragEventArgs e, List<Object> dataList, bool areOutputChannelsPresent, bool areDeviceOutputChannelsPresent)
+        private void HandleDragOverChannels(DragEventArgs e, List<object> dataList, bool areOutputChannelsPresent, bool areDeviceOutputChannelsPresent)
         {
             if (areOutputChannelsPresent)
             {
@@ -924,7 +924,7 @@ namespace PMComponents
             List<DataRecord> outputChannelRecordList = e.Data.GetData("OutputChannelMapping") as List<DataRecord>;
             List<DataRecord> deviceOutputChannelRecordList = e.Data.GetData("DeviceOutputChannelMapping") as List<DataRecord>;
             List<IBandpass> bandpassList = e.Data.GetData("BandpassMapping") as List<IBandpass>;
-            List<object> dataList = e.Data.GetData(typeof(List<Object>)) as List<Object>;
+            List<object> dataList = e.Data.GetData(typeof(List<object>)) as List<object>;
 
             // These collect rack models to switch to custom wiring, and the previous rack channel
             // types, so a declined association can be rolled back.

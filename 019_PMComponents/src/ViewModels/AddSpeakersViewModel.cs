@@ -74,7 +74,7 @@ namespace PMComponents.ViewModels
         #endregion
 
         #region UI Events/Methods
-        protected override void OnViewLoaded(Object view)
+        protected override void OnViewLoaded(object view)
         {
             base.OnViewLoaded(view);
 
@@ -108,7 +108,7 @@ namespace PMComponents.ViewModels
             }
         }
 
-        private void GenericSpeakersListView_MouseWheel(Object sender, RoutedEventArgs e)
+        private void GenericSpeakersListView_MouseWheel(object sender, RoutedEventArgs e)
         {
             if (_genericSpeakersScrollViewer != null)
             {
@@ -148,7 +148,7 @@ namespace PMComponents.ViewModels
             _genericSpeakerManager.UserCreatedDevices.ForEach(x => GenericSpeakers.Add(MakeDroppable(x as DeviceInfo)));
         }
 
-        public void DeleteGenericSpeakerButton_Click(Object sender, RoutedEventArgs e)
+        public void DeleteGenericSpeakerButton_Click(object sender, RoutedEventArgs e)
         {
             FrameworkElement fe = sender as FrameworkElement;
 
@@ -360,7 +360,7 @@ namespace PMComponents.ViewModels
             }
         }
 
-        public Object ProvideDataObject()
+        public object ProvideDataObject()
         {
             // Uses the result of FindProductClassName without a null check, so Model has to name a
             // known product class.

@@ -519,7 +519,7 @@ namespace PMComponents.ViewModels
             View._graphButtons.SetData(EQGraph, _eqBandData, new Dictionary<int, GraphParamBase[]>(GetParameters(data.GuidId)), data.GuidId);
         }
 
-        public void MasterEnableClick(Object sender, RoutedEventArgs e)
+        public void MasterEnableClick(object sender, RoutedEventArgs e)
         {
             MasterEnableOn = !MasterEnableOn;
         }
