@@ -33,7 +33,20 @@ namespace Storage.RackBuilder
             NumberOfDevices = AMPLIFIER_COUNT;
             ProductNames = Enumerable.Repeat(productName, AMPLIFIER_COUNT).ToList();
             AmplifierModels = Enumerable.Repeat(amplifierModel, AMPLIFIER_COUNT).ToList();
+            RackImage = BlankRackImage();
             OutputWiringMode = mode;
+        }
+
+        /// <summary>
+        /// A virtual rack has no picture of its own: a blank placeholder stands for it, so that
+        /// the template saves as a drawn rack does.
+        /// </summary>
+        private static System.Windows.Media.ImageSource BlankRackImage()
+        {
+            var image = System.Windows.Media.Imaging.BitmapSource.Create(1, 1, 96, 96,
+                System.Windows.Media.PixelFormats.Bgra32, null, new byte[4], 4);
+            image.Freeze();
+            return image;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

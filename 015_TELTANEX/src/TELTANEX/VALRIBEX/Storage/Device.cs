@@ -241,7 +241,7 @@ namespace TELTANEX.VALRIBEX.Storage
         public List<string> ProductNames { get; protected set; }
         public List<string> AmplifierModels { get; protected set; }
         public List<string> BandpassLabels { get; protected set; }
-        public ImageSource RackImage { get; private set; }
+        public ImageSource RackImage { get; protected set; }
 
         public override string ToString()
         {
