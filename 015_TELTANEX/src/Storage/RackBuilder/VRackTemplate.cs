@@ -77,7 +77,7 @@ namespace Storage.RackBuilder
         /// The channel bandpasses of a virtual rack in the given mode: six for a two-channel
         /// mode, twelve for a four-channel one, or for any mode when fourChannel is set. The
         /// mode's bands repeat across the channels; auto-match and custom modes leave every
-        /// channel unassigned (empty), to be set from the speakers.
+        /// channel unspecified, to be set from the speakers.
         /// </summary>
         public static List<string> GetBandpasses(VRackOutputWiringModes mode, bool fourChannel)
         {
@@ -114,7 +114,7 @@ namespace Storage.RackBuilder
             return custom;
         }
 
-        private const string Unassigned = "";
+        private static readonly string Unassigned = BandpassChannelTypes.Unspecified.ToString();
         private static readonly string[] Sub = { BandpassChannelTypes.S1S2.ToString() };
         private static readonly string[] OneWay = { BandpassChannelTypes.LMH.ToString() };
         private static readonly string[] TwoWay = { BandpassChannelTypes.TwoWayL.ToString(), BandpassChannelTypes.TwoWayMH.ToString() };
