@@ -1,5 +1,5 @@
 using System;
-using Foundation.Interfaces;
+using TELTANEX.VALRIBEX.Storage;
 
 namespace Utilities
 {
@@ -11,8 +11,8 @@ namespace Utilities
         /// </summary>
         public static bool IsMotionControl(ushort classID)
         {
-            var products = ServiceLocator.Instance.GetService<ProductInfoCollection>();
-            string className = products == null ? null : products.GetClassNameFromClassID(classID);
+            var manager = NodeCollectionManager.Instance;
+            string className = manager == null || manager.Products == null ? null : manager.Products.GetClassNameFromClassID(classID);
             return className != null && className.Replace(" ", string.Empty).IndexOf("MotionControl", StringComparison.OrdinalIgnoreCase) >= 0;
         }
     }
