@@ -6,5 +6,10 @@ namespace Foundation.Interfaces
         /// The object of the device that holds this value.
         /// </summary>
         ISVObject Parent { get; }
+
+        /// <summary>
+        /// The object address and SV ID of this value.
+        /// </summary>
+        StateVariableAddress Address { get; }
     }
 }

@@ -15,6 +15,11 @@ namespace Foundation.Interfaces
         /// Returns false when the new ID cannot be applied.
         /// </summary>
         bool ChangeID(ushort newID);
+
+        /// <summary>
+        /// A function state variable can be renamed, unlike a device's.
+        /// </summary>
+        new string Name { get; set; }
         ReadOnlyCollection<ISVFunction> Functions { get; }
 
         /// <summary>

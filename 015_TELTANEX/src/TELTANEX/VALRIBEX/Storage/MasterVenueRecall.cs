@@ -7,7 +7,7 @@ namespace TELTANEX.VALRIBEX.Storage
    /// One venue preset (recall) of the venue: its number and name. The collection that holds it
    /// subscribes for changes and is told when either changes.
    /// </summary>
-   public class MasterVenueRecall
+   public class MasterVenueRecall : System.IDisposable
    {
       private string _name;
       private ushort _uVenueRecall;
@@ -48,6 +48,14 @@ namespace TELTANEX.VALRIBEX.Storage
       public void SubscribeForChanges(IObserveVenueRecalls observer)
       {
          _observer = observer;
+      }
+
+      /// <summary>
+      /// Stops telling the collection of changes.
+      /// </summary>
+      public void Dispose()
+      {
+         _observer = null;
       }
 
       /// <summary>Writes the element that MasterVenueRecallCollection.FromXml reads back.</summary>

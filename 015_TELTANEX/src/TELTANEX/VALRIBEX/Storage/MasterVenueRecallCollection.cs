@@ -13,7 +13,7 @@ namespace TELTANEX.VALRIBEX.Storage
     using System.Xml.Linq;
 
     using Interfaces;
-    using Utilities;
+    using global::Utilities;
 
     using Caliburn.Micro;
 
@@ -631,7 +631,7 @@ namespace TELTANEX.VALRIBEX.Storage
             // disconnect preset service
             PresetServiceProvider.Instance.Unsubscribe(this);
 
-            foreach (VenueRecall v in _Collection)
+            foreach (MasterVenueRecall v in _Collection)
             {
                 v.Dispose();
             }
