@@ -40,7 +40,7 @@ namespace Storage.Band
         public BandGroupIndex(ChannelData c)
         {
             DeviceKey = c.DeviceKey;
-            ChannelNumber = c.Number;
+            ChannelNumber = c.ChannelNumber;
         }
 
         public BandGroupIndex(IVenueElementKey deviceKey, int channel)
