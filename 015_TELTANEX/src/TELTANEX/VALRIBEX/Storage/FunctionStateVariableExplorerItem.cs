@@ -3,7 +3,7 @@ namespace TELTANEX.VALRIBEX.Storage
     using System;
     using Foundation;
     using Foundation.Interfaces;
-    using Utilities;
+    using global::Utilities;
 
     /// <summary>
     /// Explorer item for the functional state variables (readable/writable, not sensor)

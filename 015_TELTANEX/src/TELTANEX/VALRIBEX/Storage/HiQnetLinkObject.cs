@@ -55,7 +55,7 @@ namespace TELTANEX.VALRIBEX.Storage
 
             if (Key == null && VenueFileHeader.loadingVersion < 16.0f)
             {
-                IVenueElementKey newKey = KeyFactory.MakeNewKey(VenueElementKeyType.HiQnetLink);
+                IVenueElementKey newKey = VenueElementKeyFactory.Instance.MakeNewKey(VenueElementKeyType.HiQnetLink);
 
                 AssignNewKey(newKey);
             }

@@ -8,7 +8,7 @@ namespace TELTANEX.VALRIBEX.Storage
     using Explorer.ViewModels;
     using Foundation;
     using Foundation.Interfaces;
-    using Utilities;
+    using global::Utilities;
 
     /// <summary>
     /// Explorer item for the a StateVariable
