@@ -15,14 +15,11 @@ namespace Foundation.Interfaces
         string DisplayName { get; }
         bool IsSelected { get; set; }
         bool IsExpanded { get; set; }
+        bool IsMatched { get; }
         /// <summary>
         /// Whether the item matches the current search.
         /// </summary>
         bool IsMatch { get; set; }
-        /// <summary>
-        /// Whether the item is matched to a device on the network.
-        /// </summary>
-        bool IsMatched { get; set; }
         bool NeedsFilter { get; set; }
         bool AreChildrenSorted { get; }
         /// <summary>
