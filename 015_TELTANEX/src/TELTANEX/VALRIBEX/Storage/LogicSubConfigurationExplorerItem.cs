@@ -4,8 +4,6 @@ using System.Windows;
 using System.Windows.Input;
 using Explorer.ViewModels;
 using Foundation;
-using Foundation.EventExtensions;
-using Foundation.GUI;
 using Foundation.Interfaces;
 using Foundation.Interfaces.Venue;
 using TELTANEX.VALRIBEX.Storage.Interfaces;

@@ -9,11 +9,8 @@ using System.Windows.Input;
 using Caliburn.Micro;
 using Explorer.ViewModels;
 using Foundation;
-using Foundation.EventExtensions;
 using Foundation.Events;
-using Foundation.GUI;
 using Foundation.Interfaces;
-using TELTANEX.VALRIBEX.Storage.Serialization;
 using Utilities;
 
 namespace TELTANEX.VALRIBEX.Storage

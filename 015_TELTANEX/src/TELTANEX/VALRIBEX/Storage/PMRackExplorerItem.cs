@@ -2,9 +2,7 @@ using System;
 using System.Linq;
 using Caliburn.Micro;
 using Foundation;
-using Foundation.EventExtensions;
 using Foundation.Events;
-using Foundation.GUI;
 using Foundation.Interfaces;
 
 namespace TELTANEX.VALRIBEX.Storage
