@@ -29,7 +29,6 @@ using Utilities.ViewModels;
 using Utilities.ViewModels.Panels;
 using Venue.ViewModels;
 using PMComponents.Interfaces;
-using VEIfc = Foundation.Interfaces.IVenueElement;
 using PMComponents.ViewModels;
 using PMAccessControl;
 

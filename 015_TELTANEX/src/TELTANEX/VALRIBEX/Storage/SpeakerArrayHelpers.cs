@@ -10,7 +10,6 @@ using TELTANEX.VALRIBEX.Storage.Interfaces;
 using Storage.Models;
 using Storage.RackBuilder;
 using Utilities;
-using IChannelType = Foundation.Interfaces.IChannelType;
 
 namespace TELTANEX.VALRIBEX.Storage
 {
