@@ -3,12 +3,12 @@ namespace Foundation
     public enum ControlType
     {
         Numeric,
-        Discrete,
+        Discrete = Numeric,
         Range,
         Sensor,
         BinarySensor,
         BinarySensory = BinarySensor,
-        CountSensory,
+        CountSensory = Sensor,
         String,
         FunctionSingleFire,
         FunctionMultipleFire,

@@ -11,6 +11,7 @@ namespace Foundation.Interfaces
         object Min { get; }
         object Max { get; }
         bool IsDeveloperOnly { get; }
+        bool IsReadOnly { get; }
         ushort ID { get; }
         object Value { get; }
         void SetValue(object sender, object value);
