@@ -1,6 +1,10 @@
 namespace Foundation.Interfaces
 {
-    public interface ISVParent
+    /// <summary>
+    /// An object of a device that holds state variables.
+    /// </summary>
+    public interface ISVParent : IHiQnetObject
     {
+        bool ContainsSVID(ushort id);
     }
 }
