@@ -2,5 +2,6 @@ namespace Foundation.Interfaces
 {
     public interface IDisplayEventLog
     {
+        void Display(IWindowGovernor windowGovernor);
     }
 }

@@ -1,6 +1,8 @@
 namespace Foundation.Interfaces
 {
-    public interface IPassiveDeviceViewModel
+    public interface IPassiveDeviceViewModel : Caliburn.Micro.INotifyPropertyChangedEx
     {
+        bool HasRotatedImage { get; set; }
+        void SetupImage();
     }
 }

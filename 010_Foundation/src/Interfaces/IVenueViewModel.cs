@@ -5,5 +5,9 @@ namespace Foundation.Interfaces
     public interface IVenueViewModel
     {
         void RemoveElements(List<IVenueObject> items);
+        bool CanOpenDeviceFile { get; }
+        bool CanSaveDeviceFile { get; }
+        void OpenDeviceFile();
+        void SaveDeviceFile();
     }
 }
