@@ -369,4 +369,55 @@ namespace PMShell.Tests
             ServiceLocator.UnitTesting_ResetServiceLocator();
         }
     }
+
+    [TestFixture]
+    public class LinkItemHelpersTests
+    {
+        private static Foundation.Interfaces.IDeviceStateVariable Sv(object min, object max,
+            Foundation.SVFLAGS2 flags = Foundation.SVFLAGS2.None, Foundation.eSvValueTypes type = Foundation.eSvValueTypes.Integer)
+        {
+            var sv = new Moq.Mock<Foundation.Interfaces.IDeviceStateVariable>();
+            sv.SetupGet(x => x.Min).Returns(min);
+            sv.SetupGet(x => x.Max).Returns(max);
+            sv.SetupGet(x => x.Flags2).Returns(flags);
+            sv.SetupGet(x => x.DataType).Returns(type);
+            return sv.Object;
+        }
+
+        [Test]
+        public void RangesOfOtherIntegerTypesMatchWhenTheirBoundsAgree()
+        {
+            var byteRange = Sv((byte)0, (byte)255);
+
+            Assert.That(LinkItemHelpers.CheckParameterRange(byteRange, new[] { Sv(0, 255) }), Is.True);
+            Assert.That(LinkItemHelpers.CheckParameterRange(byteRange, new[] { Sv(0, 255), Sv(0, 100) }), Is.False);
+            Assert.That(LinkItemHelpers.CheckParameterRange(byteRange, new[] { Sv((byte)0, (byte)100) }), Is.False);
+        }
+
+        [Test]
+        public void FloatingRangesOfOtherTypesLinkOnlyOnAServer()
+        {
+            var doubleRange = Sv(0.0, 1.0);
+            var floatRange = new[] { Sv(0f, 1f) };
+
+            Assert.That(LinkItemHelpers.CheckParameterRange(doubleRange, floatRange), Is.False);
+            Assert.That(LinkItemHelpers.CheckParameterRange(doubleRange, floatRange, true), Is.True);
+        }
+
+        [Test]
+        public void SensorsAndBinaryVariablesAreToldFromFadersAndText()
+        {
+            var button = Sv(0, 1);
+            var led = Sv(0, 1, Foundation.SVFLAGS2.AllowSensorLink);
+            var meter = Sv(0, 100, Foundation.SVFLAGS2.AllowSensorLink);
+            var fader = Sv(0, 100);
+            var text = Sv(null, null, type: Foundation.eSvValueTypes.String);
+
+            Assert.That(LinkItemHelpers.GetSensorStateVariablesCount(new[] { button, led, meter, fader }), Is.EqualTo(2));
+            Assert.That(LinkItemHelpers.AreBinaryStateVariables(new Foundation.Interfaces.IHiQnetThing[] { button, led }), Is.True);
+            Assert.That(LinkItemHelpers.AreBinaryStateVariables(new Foundation.Interfaces.IHiQnetThing[] { button, fader }), Is.False);
+            Assert.That(LinkItemHelpers.ContainsStringStateVariables(new object[] { "not a state variable", fader }), Is.False);
+            Assert.That(LinkItemHelpers.ContainsStringStateVariables(new object[] { fader, text }), Is.True);
+        }
+    }
 }
