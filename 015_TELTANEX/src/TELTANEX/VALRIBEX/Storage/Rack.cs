@@ -9,7 +9,7 @@ namespace TELTANEX.VALRIBEX.Storage
     /// A rack in the venue: a gridded container with a venue-unique ID, the product name it was
     /// made for, and (for virtual racks) the container GUID its key is made from.
     /// </summary>
-    public class Rack : ContainerPanelModel
+    public class Rack : ContainerPanelModel, Interfaces.INodeCollectionId
     {
         protected string _productName;
         private Guid _containerGuid;
@@ -50,6 +50,17 @@ namespace TELTANEX.VALRIBEX.Storage
                 InsertColumn(ColumnCount);
             }
             ResizeColumn(column, rows);
+        }
+
+        /// <summary>
+        /// Saves the rack's number, kind and (for a virtual rack) its container GUID.
+        /// </summary>
+        protected override void AddUniqueXmlData(System.Xml.Linq.XElement element)
+        {
+            base.AddUniqueXmlData(element);
+            element.SetAttributeValue("ID", ID);
+            element.SetAttributeValue("ContainerType", ContainerType);
+            element.SetAttributeValue("ContainerGuid", _containerGuid == Guid.Empty ? string.Empty : _containerGuid.ToString());
         }
 
         /// <summary>
