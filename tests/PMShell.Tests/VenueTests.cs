@@ -425,7 +425,6 @@ namespace PMShell.Tests
             public bool DimBluLinkDevice { get { return false; } }
             public DeviceContainerType ContainerType { get { return DeviceContainerType.None; } }
             public IProductInfo ProductInfo { get { return null; } }
-            public System.Drawing.Image ItemImage { get { return null; } }
             public int ItemWidth { get { return 0; } }
             public int ItemHeight { get { return 0; } }
             public void Dispose() { }

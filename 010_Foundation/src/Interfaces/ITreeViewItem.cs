@@ -15,7 +15,6 @@ namespace Foundation.Interfaces
         string DisplayName { get; }
         bool IsSelected { get; set; }
         bool IsExpanded { get; set; }
-        bool IsMatched { get; }
         /// <summary>
         /// Whether the item matches the current search.
         /// </summary>

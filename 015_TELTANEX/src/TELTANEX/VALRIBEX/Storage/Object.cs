@@ -85,11 +85,6 @@ namespace TELTANEX.VALRIBEX.Storage
             return StateVariables.Collection.Select(sv => sv.ID);
         }
 
-        public bool ContainsSVID(ushort id)
-        {
-            return GetStateVariableIds().Contains(id);
-        }
-
         public IDeviceStateVariable GetStateVariable(ushort id)
         {
             return StateVariables[id];
