@@ -330,5 +330,165 @@ namespace PMShell.Tests
             notification.Raise(n => n.PanelRemoved += null, "Main");
             Assert.AreEqual(new[] { true, false }, changes);
         }
+            private static Moq.Mock<Foundation.Interfaces.INode> Device(ushort address, Foundation.enDeviceState state, bool online = true)
+        {
+            var node = new Moq.Mock<Foundation.Interfaces.INode>();
+            node.SetupGet(n => n.CurrentDeviceState).Returns(state);
+            node.As<Foundation.Interfaces.IAddressableDevice>().SetupGet(n => n.IsDiscovered).Returns(online);
+            node.As<Foundation.Interfaces.IAddressableDevice>().SetupGet(n => n.Address).Returns(address);
+            return node;
+        }
+
+        private static void Venue(params Moq.Mock<Foundation.Interfaces.INode>[] nodes)
+        {
+            Utilities.ServiceLocator.UnitTesting_ResetServiceLocator();
+            var aggregator = new Moq.Mock<Foundation.Interfaces.INodeAggregator>();
+            foreach (var node in nodes)
+            {
+                ushort address = ((Foundation.Interfaces.IAddressableDevice)node.Object).Address;
+                aggregator.Setup(a => a.GetByHiQnetAddress(address)).Returns(node.Object);
+            }
+            Utilities.ServiceLocator.Instance.AddService<Foundation.Interfaces.INodeAggregator>(aggregator.Object);
+        }
+
+        private static DeviceStateLogic Logic(string logic, params string[] events)
+        {
+            var l = new DeviceStateLogic { Logic = logic };
+            l.Nodes.AddRange(new[] { "1:Amp A:5", "2:Amp B:5", "3:Amp C:5" });
+            l.NodeEventList.AddRange(events);
+            return l;
+        }
+
+        [Test]
+        public void AStateLogicCountsTheDevicesInOneOfItsConditionsAgainstAllOneOrAShare()
+        {
+            Venue(Device(1, Foundation.enDeviceState.Fault), Device(2, Foundation.enDeviceState.Warning), Device(3, Foundation.enDeviceState.REGULAR));
+            try
+            {
+                Assert.IsFalse(Logic("all", DeviceStateLogic.FAULT_STR, DeviceStateLogic.WARNING_STR).Evaluate());
+                Assert.IsTrue(Logic("one", DeviceStateLogic.FAULT_STR).Evaluate());
+                Assert.IsTrue(Logic("60%", DeviceStateLogic.FAULT_STR, DeviceStateLogic.WARNING_STR).Evaluate());
+                Assert.IsFalse(Logic("70%", DeviceStateLogic.FAULT_STR, DeviceStateLogic.WARNING_STR).Evaluate());
+                Assert.IsTrue(Logic("all", DeviceStateLogic.ONLINE_STR).Evaluate());
+                Assert.IsFalse(Logic("one").Evaluate());
+
+                var missing = Logic("one", DeviceStateLogic.OFFLINE_STR);
+                Assert.IsFalse(missing.IsAnyNodeMissing());
+                missing.Nodes.Add("4:Gone:5");
+                Assert.IsTrue(missing.IsAnyNodeMissing());
+                Assert.IsFalse(missing.Evaluate());
+                CollectionAssert.AreEqual(new[] { false }, missing.GetDeviceState("4:Gone:5").ConvertAll(d => d.State));
+            }
+            finally
+            {
+                Utilities.ServiceLocator.UnitTesting_ResetServiceLocator();
+            }
+        }
+
+        [Test]
+        public void AnActiveStateLogicTellsOnlyWhenItsOutcomeChanges()
+        {
+            var amp = Device(1, Foundation.enDeviceState.REGULAR);
+            Venue(amp, Device(2, Foundation.enDeviceState.REGULAR), Device(3, Foundation.enDeviceState.REGULAR));
+            var events = new Moq.Mock<Foundation.Interfaces.INodeEvents>();
+            Utilities.ServiceLocator.Instance.AddService<Foundation.Interfaces.INodeEvents>(events.Object);
+            try
+            {
+                var logic = Logic("one", DeviceStateLogic.FAULT_STR);
+                int told = 0;
+                logic.DeviceStateChanged += () => told++;
+                logic.GoActive();
+
+                amp.SetupGet(n => n.CurrentDeviceState).Returns(Foundation.enDeviceState.Fault);
+                events.Raise(e => e.DeviceStateChanged += null, (ushort)9, Foundation.enDeviceState.Fault);
+                Assert.AreEqual(0, told);
+                events.Raise(e => e.DeviceStateChanged += null, (ushort)1, Foundation.enDeviceState.Fault);
+                events.Raise(e => e.DeviceStateChanged += null, (ushort)1, Foundation.enDeviceState.Fault);
+                Assert.AreEqual(1, told);
+
+                logic.Deactivate();
+                amp.SetupGet(n => n.CurrentDeviceState).Returns(Foundation.enDeviceState.REGULAR);
+                events.Raise(e => e.DeviceStateChanged += null, (ushort)1, Foundation.enDeviceState.REGULAR);
+                Assert.AreEqual(1, told);
+            }
+            finally
+            {
+                Utilities.ServiceLocator.UnitTesting_ResetServiceLocator();
+            }
+        }
+
+        [Test]
+        public void AStateLogicIsReadBackFromTheElementThatHoldsIt()
+        {
+            var logic = Logic("75%", DeviceStateLogic.CLIP_STR, DeviceStateLogic.LOCATE_STR);
+            logic.EnableActivePresets = true;
+            logic.ActivePreset.Event = "Device Preset";
+            logic.ActivePreset.Qualifier = "1:Amp A:5";
+            logic.ActivePreset.Action = "3";
+            var holder = new System.Xml.Linq.XElement("OnStateLogic", logic.ToXml());
+
+            var read = new DeviceStateLogic();
+            read.FromXml(holder);
+
+            Assert.AreEqual("75%", read.Logic);
+            CollectionAssert.AreEqual(logic.Nodes, read.Nodes);
+            CollectionAssert.AreEqual(logic.NodeEventList, read.NodeEventList);
+            Assert.IsTrue(read.EnableActivePresets);
+            Assert.AreEqual("3", read.ActivePreset.Action);
+            Assert.AreEqual("", read.InactivePreset.Action);
+            Assert.IsTrue(read.AreDeviceStatesStandard());
+            read.NodeEventList.Add("Mute");
+            Assert.IsFalse(read.AreDeviceStatesStandard());
+        }
+
+        [Test]
+        public void ANodeStringGivesItsAddressAndClassIdEvenWhenTheNameHasColons()
+        {
+            Assert.AreEqual(12, DeviceStateLogic.GetAddressFromNodeString("12:Amp: Left:261"));
+            Assert.AreEqual(261, DeviceStateLogic.GetClassIDFromNodeString("12:Amp: Left:261"));
+            Assert.AreEqual(0, DeviceStateLogic.GetAddressFromNodeString("Amp"));
+            Assert.AreEqual(0, DeviceStateLogic.GetClassIDFromNodeString("12:Amp"));
+        }
+
+        private class DeviceWidget : TeltaNexControl, IObjectChangedControl
+        {
+            public System.Collections.Generic.List<ulong> Changes = new System.Collections.Generic.List<ulong>();
+
+            public void ObjectChanged(object sender, TELTANEX.VALRIBEX.Storage.Object obj, ulong type)
+            {
+                Changes.Add(type);
+            }
+        }
+
+        [Test]
+        public void ALinkedControlHearsOfItsDeviceComingOnlineUntilItIsRemoved()
+        {
+            Venue();
+            var events = new Moq.Mock<Foundation.Interfaces.INodeEvents>();
+            try
+            {
+                ControlLinkManager.CreateInstance(events.Object);
+                var clm = ControlLinkManager.Instance;
+                var widget = new DeviceWidget();
+                clm.AddControl(new Utilities.IQNetAddress(5, 0, 0), widget);
+                var online = new Moq.Mock<Foundation.Interfaces.IDetectedNode>();
+
+                online.SetupGet(n => n.NodeAddress).Returns((ushort)6);
+                events.Raise(e => e.NodeOnline += null, online.Object);
+                Assert.IsEmpty(widget.Changes);
+                online.SetupGet(n => n.NodeAddress).Returns((ushort)5);
+                events.Raise(e => e.NodeOnline += null, online.Object);
+                CollectionAssert.AreEqual(new[] { ControlLinkManager.NodeChanged }, widget.Changes);
+                Assert.IsNull(clm.StateVariable(new Utilities.IQNetAddress(5, 0, 0), 1));
+
+                clm.RemoveControl(widget);
+                events.Raise(e => e.NodeOffline += null, online.Object);
+                Assert.AreEqual(1, widget.Changes.Count);
+            }
+            finally
+            {
+                Utilities.ServiceLocator.UnitTesting_ResetServiceLocator();
+            }
+        }
     }
 }

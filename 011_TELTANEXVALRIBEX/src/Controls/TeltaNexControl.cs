@@ -338,5 +338,53 @@ namespace TELTANEX.VALRIBEX.Controls
         }
 
         #endregion
+            /// <summary>Whether the widget is being designed in the device-panel authoring mode.</summary>
+        [Browsable(false)]
+        public bool InDevStudioMode
+        {
+            get { return DesignMode && global::Utilities.TeltaNexApplication.InCodeDom; }
+        }
+
+        #region Routed mouse events
+
+        // A container routes the mouse events of a control drawn over this one (a region button
+        // lying on top) to it through these.
+
+        internal virtual void OnMouseDownBackdoor(System.Windows.Forms.MouseEventArgs e)
+        {
+            OnMouseDown(e);
+        }
+
+        internal virtual void OnMouseUpBackdoor(System.Windows.Forms.MouseEventArgs e)
+        {
+            OnMouseUp(e);
+        }
+
+        internal virtual void OnMouseMoveBackdoor(System.Windows.Forms.MouseEventArgs e)
+        {
+            OnMouseMove(e);
+        }
+
+        internal virtual void OnMouseClickBackdoor(System.Windows.Forms.MouseEventArgs e)
+        {
+            OnMouseClick(e);
+        }
+
+        internal virtual void OnMouseDoubleClickBackdoor(System.Windows.Forms.MouseEventArgs e)
+        {
+            OnMouseDoubleClick(e);
+        }
+
+        internal virtual void OnMouseEnterBackdoor(EventArgs e)
+        {
+            OnMouseEnter(e);
+        }
+
+        internal virtual void OnMouseLeaveBackdoor(EventArgs e)
+        {
+            OnMouseLeave(e);
+        }
+
+        #endregion
     }
 }

@@ -5,9 +5,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.ComponentModel;
 using TELTANEX.VALRIBEX.Controls.Keypad;
-using TELTANEX.VALRIBEX.BDControls;
-using TELTANEX.VALRIBEX.UDT;
-using TELTANEX.VALRIBEX.Controls.LocalServer;
 
 namespace TELTANEX.VALRIBEX.Controls
 {

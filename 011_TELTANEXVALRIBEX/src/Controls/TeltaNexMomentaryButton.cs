@@ -10,9 +10,7 @@ using TELTANEX.VALRIBEX.Storage;
 using Foundation;
 using Foundation.Interfaces;
 using Foundation.Attributes;
-using TELTANEX.VALRIBEX.Controls.Forms;
 using Utilities.ViewModels;
-using Utilities.Interfaces;
 using EventLog;
 using Utilities;
 using System.Reflection;
@@ -531,7 +529,7 @@ namespace TELTANEX.VALRIBEX.Controls
 		/// Timeout path: clears the pressed flag and writes the off value. Unlike mouse-up, it
 		/// writes it in bump mode and when the off value is empty, and it leaves m_state alone.
 		/// </summary>
-		public override void TimeTimerEvent(Object Sender, System.Timers.ElapsedEventArgs e)
+		public override void TimeTimerEvent(object Sender, System.Timers.ElapsedEventArgs e)
 		{
 			base.StopTimeTimer();
 

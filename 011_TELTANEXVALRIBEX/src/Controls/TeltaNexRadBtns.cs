@@ -9,7 +9,6 @@ using System.Drawing.Design;
 using System.Drawing.Text;
 using System.Globalization;
 using System.Reflection;
-using TELTANEX.VALRIBEX.Controls.Properties;
 
 using Utilities;
 

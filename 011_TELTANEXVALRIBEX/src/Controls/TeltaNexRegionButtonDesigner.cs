@@ -8,7 +8,6 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
 using Utilities;
-using Utilities.Miscellaneous;
 
 namespace TELTANEX.VALRIBEX.Controls
 {

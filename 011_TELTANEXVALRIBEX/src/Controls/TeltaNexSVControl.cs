@@ -16,19 +16,69 @@ namespace TELTANEX.VALRIBEX.Controls
     /// </summary>
     public class TeltaNexSVControl : TeltaNexControl, IHProSVControl, IHProAddressBumpable, IHProReaddressable, IObjectChangedControl
     {
-        private StateVariableItem[] _stateVariableItems = new StateVariableItem[0];
+        protected List<StateVariableItem> _StateVariableItems = new List<StateVariableItem>();
+        private string _valueUnit = "";
+        private bool _displayUnits = true;
 
         [Browsable(false)]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public virtual StateVariableItem[] StateVariableItems
         {
-            get { return _stateVariableItems; }
-            set { _stateVariableItems = value ?? new StateVariableItem[0]; }
+            get { return _StateVariableItems.ToArray(); }
+            set { _StateVariableItems = new List<StateVariableItem>(value ?? new StateVariableItem[0]); }
         }
 
         protected virtual bool HasStateVariables
         {
-            get { return _stateVariableItems.Length > 0; }
+            get { return _StateVariableItems.Count > 0; }
+        }
+
+        /// <summary>
+        /// The unit the widget shows its variables in, by name; empty for each variable's own.
+        /// </summary>
+        [DefaultValue("")]
+        [Category("Parameters")]
+        [DisplayName("Value Units")]
+        [Description("When specified, this determines the unit type for the control.")]
+        public virtual string ValueUnit
+        {
+            get { return _valueUnit; }
+            set
+            {
+                _valueUnit = value ?? "";
+                ValueUnitChanged();
+            }
+        }
+
+        /// <summary>Whether values are shown with their unit's symbol.</summary>
+        [DefaultValue(true)]
+        [Category("Parameters")]
+        [DisplayName("Display Units")]
+        [Description("Shows the unit after the value.")]
+        public virtual bool DisplayUnits
+        {
+            get { return _displayUnits; }
+            set
+            {
+                _displayUnits = value;
+                InvalidateEx();
+            }
+        }
+
+        /// <summary>The units sv is shown in: ValueUnit when it names a unit, else the variable's own.</summary>
+        public eSvUnits GetSVUnits(StateVariable sv)
+        {
+            eSvUnits units;
+            if (!string.IsNullOrEmpty(_valueUnit) && System.Enum.TryParse(_valueUnit, true, out units))
+                return units;
+            return sv == null ? eSvUnits.NoUnits : sv.UnitsSet;
+        }
+
+        /// <summary>The units the primary variable is shown in.</summary>
+        [Browsable(false)]
+        public eSvUnits SVUnits
+        {
+            get { return GetSVUnits(GetPrimarySV()); }
         }
 
         /// <summary>
@@ -57,7 +107,7 @@ namespace TELTANEX.VALRIBEX.Controls
 
         public virtual StateVariableItem GetPrimarySVItem()
         {
-            return _stateVariableItems.FirstOrDefault();
+            return _StateVariableItems.FirstOrDefault();
         }
 
         public virtual StateVariable GetPrimarySV()
@@ -68,7 +118,7 @@ namespace TELTANEX.VALRIBEX.Controls
 
         public virtual List<StateVariableItem> GetSVIList()
         {
-            return new List<StateVariableItem>(_stateVariableItems);
+            return new List<StateVariableItem>(_StateVariableItems);
         }
 
         public void Attach(StateVariableItem svi)
@@ -95,7 +145,7 @@ namespace TELTANEX.VALRIBEX.Controls
         public virtual void Attach(Object obj)
         {
             Detach();
-            foreach (StateVariableItem svi in _stateVariableItems)
+            foreach (StateVariableItem svi in _StateVariableItems)
             {
                 if (svi == null)
                     continue;
@@ -116,7 +166,7 @@ namespace TELTANEX.VALRIBEX.Controls
         /// </summary>
         public virtual void Attach()
         {
-            foreach (StateVariableItem svi in _stateVariableItems)
+            foreach (StateVariableItem svi in _StateVariableItems)
             {
                 if (svi == null)
                     continue;
@@ -133,7 +183,7 @@ namespace TELTANEX.VALRIBEX.Controls
         /// </summary>
         public virtual void Attached()
         {
-            foreach (StateVariableItem svi in _stateVariableItems)
+            foreach (StateVariableItem svi in _StateVariableItems)
             {
                 if (svi != null && svi.SV != null)
                     StateVariableValueChanged(svi.SV.Parent, svi.svID);
@@ -142,7 +192,7 @@ namespace TELTANEX.VALRIBEX.Controls
 
         public virtual void Detach()
         {
-            foreach (StateVariableItem svi in _stateVariableItems)
+            foreach (StateVariableItem svi in _StateVariableItems)
             {
                 if (svi == null)
                     continue;
@@ -240,7 +290,7 @@ namespace TELTANEX.VALRIBEX.Controls
         public virtual void BumpAddress(int bumpAmount, BumpType type)
         {
             Detach();
-            foreach (StateVariableItem svi in _stateVariableItems)
+            foreach (StateVariableItem svi in _StateVariableItems)
             {
                 if (svi == null)
                     continue;
@@ -258,7 +308,7 @@ namespace TELTANEX.VALRIBEX.Controls
         public virtual void Readdress(Dictionary<IQNetAddress, IQNetAddress> addressMap)
         {
             Detach();
-            foreach (StateVariableItem svi in _stateVariableItems)
+            foreach (StateVariableItem svi in _StateVariableItems)
             {
                 IQNetAddress to;
                 if (svi != null && addressMap.TryGetValue(svi.iAddr, out to))
@@ -270,7 +320,7 @@ namespace TELTANEX.VALRIBEX.Controls
         public virtual void Readdress(Dictionary<ushort, ushort> addressMap)
         {
             Detach();
-            foreach (StateVariableItem svi in _stateVariableItems)
+            foreach (StateVariableItem svi in _StateVariableItems)
             {
                 ushort to;
                 if (svi != null && addressMap.TryGetValue(svi.NodeAddr, out to))
@@ -287,7 +337,7 @@ namespace TELTANEX.VALRIBEX.Controls
         public virtual HashSet<IVenueElementKey> GetReaddressableDeviceKeys()
         {
             var keys = new HashSet<IVenueElementKey>();
-            foreach (StateVariableItem svi in _stateVariableItems)
+            foreach (StateVariableItem svi in _StateVariableItems)
             {
                 if (svi != null && svi.OBJ != null && svi.OBJ.Node != null && svi.OBJ.Node.Key != null)
                     keys.Add(svi.OBJ.Node.Key);
@@ -298,7 +348,7 @@ namespace TELTANEX.VALRIBEX.Controls
         public virtual HashSet<IVenueElementKey> GetReaddressableSubconfigKeys()
         {
             var keys = new HashSet<IVenueElementKey>();
-            foreach (StateVariableItem svi in _stateVariableItems)
+            foreach (StateVariableItem svi in _StateVariableItems)
             {
                 if (svi != null && svi.OBJ != null && svi.OBJ.Key != null)
                     keys.Add(svi.OBJ.Key);
@@ -308,7 +358,7 @@ namespace TELTANEX.VALRIBEX.Controls
 
         public virtual ushort GetClassIDFromAddress(ushort addr)
         {
-            StateVariableItem svi = _stateVariableItems.FirstOrDefault(s => s != null && s.NodeAddr == addr);
+            StateVariableItem svi = _StateVariableItems.FirstOrDefault(s => s != null && s.NodeAddr == addr);
             return svi == null ? (ushort)0 : svi.nodeClassID;
         }
 
