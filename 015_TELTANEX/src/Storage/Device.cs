@@ -11,7 +11,6 @@ using System.Xml.Linq;
 using Foundation;
 using Foundation.Interfaces;
 
-using Foundation.Interfaces.HiQNet;
 using Foundation.Interfaces.Storage;
 using EventLog;
 
@@ -19,12 +18,12 @@ using TELTANEX.VALRIBEX.Networking;
 using TELTANEX.VALRIBEX.Storage;
 namespace Storage
 {
-  public class Device : BaseModel, IDeviceWithBitmaps
+  public class Device : BaseModel, IDeviceWithBitmaps, IVenueDevice, IBasicDeviceInfo, ICanCutAndCopy, ICanBeExported, IStreamXml, ILinqXml, IHaveVenueData
   {
     protected IVenueElementKey _key = null;
     private NodeCollection _parent = null;
     private string _name;
-    public event NameChangedHandler NameChanged;
+    public event Foundation.Interfaces.Storage.NameChangedHandler NameChanged;
     private readonly UInt16 CLASSID = 8001;
     protected Point _locationHint = new Point(0, 0);
     protected IProductInfo productInfo = new ProductInfo(string.Empty, 0, string.Empty);
@@ -534,7 +533,7 @@ namespace Storage
     #region IReadonly
     public virtual bool IsReadonly
     {
-      get { return !StateMachine.IsInMode(Offline.Locked) || Parent is VRackModel; }
+      get { return !StateMachine.IsInMode(Offline.Locked) || Parent is Models.PMVRackModel; }
     }
     #endregion
 
@@ -548,7 +547,7 @@ namespace Storage
     #region IStreamXml
     public void ToXml(XmlTextWriter w)
     {
-      Utilities.LegacyXmlHelpers.ToXml(this, w);
+      ToXml().WriteTo(w);
     }
 
     public virtual XElement ToXml()
