@@ -490,5 +490,46 @@ namespace PMShell.Tests
                 Utilities.ServiceLocator.UnitTesting_ResetServiceLocator();
             }
         }
+            private static TELTANEX.VALRIBEX.Storage.StateVariable GainVariable()
+        {
+            return new TELTANEX.VALRIBEX.Storage.StateVariable(0x100, 4, null) { DataType = Foundation.eSvValueTypes.Int, Min = -100, Max = 12, UnitType = Foundation.eSvUnits.Gain_dB };
+        }
+
+        [Test]
+        public void AWidgetWritesTypedTextToEachOfItsParametersAndShowsTheFirstInItsUnits()
+        {
+            var left = GainVariable();
+            var right = GainVariable();
+            var widget = new TeltaNexSVControl { Format = "0" };
+            widget.StateVariableItems = new[] { new StateVariableItem(left), new StateVariableItem(right) };
+
+            widget.SVString = "-6 dB";
+
+            Assert.AreEqual(-6.0, left.UnitValue);
+            Assert.AreEqual(-6.0, right.UnitValue);
+            Assert.AreEqual("-6 dB", widget.SVString);
+            widget.DisplayUnits = false;
+            Assert.AreEqual("-6", widget.SVString);
+            Assert.IsTrue(widget.HasMultipleParameters);
+        }
+
+        [Test]
+        public void AWidgetTakesNoInputForASensorAndShowsNothingItMayNotRead()
+        {
+            var widget = new TeltaNexSVControl();
+            Assert.IsTrue(widget.IsReadable);
+            Assert.IsFalse(widget.IsWriteable);
+            Assert.IsFalse(widget.Greyed);
+
+            var meter = GainVariable();
+            meter.Flags = Foundation.SVFLAGS.Sensor;
+            widget.StateVariableItems = new[] { new StateVariableItem(meter) };
+            Assert.IsFalse(widget.IsWriteable);
+            Assert.IsTrue(widget.Greyed);
+
+            meter.Flags = Foundation.SVFLAGS.svNoReadAccess;
+            Assert.IsFalse(widget.IsReadable);
+            Assert.IsTrue(widget.IsWriteable);
+        }
     }
 }

@@ -338,7 +338,122 @@ namespace TELTANEX.VALRIBEX.Controls
         }
 
         #endregion
-            /// <summary>Whether the widget is being designed in the device-panel authoring mode.</summary>
+            #region Attach state and alerts
+
+        private static readonly Image s_blankIcon = new Bitmap(12, 12);
+
+        /// <summary>How the control stands to the devices it controls; widgets set it when they assess it.</summary>
+        protected ControlAttachMode _controlAttachMode = ControlAttachMode.Unattached;
+
+        /// <summary>The icon drawn on a control whose device is only partly reachable (blank placeholder).</summary>
+        protected static Image AlertIcon
+        {
+            get { return s_blankIcon; }
+        }
+
+        /// <summary>The icon drawn on a control whose device is missing (blank placeholder).</summary>
+        protected static Image AlertIconRed
+        {
+            get { return s_blankIcon; }
+        }
+
+        /// <summary>The icon drawn on a control whose parameters hold different values (blank placeholder).</summary>
+        protected static Image AlertIconMixed
+        {
+            get { return s_blankIcon; }
+        }
+
+        /// <summary>Why the control is not attached, shown as its tool tip; empty when it is.</summary>
+        [Browsable(false)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public string AlertString { get; set; }
+
+        /// <summary>Set to leave the alert icons off the control.</summary>
+        [Browsable(false)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public bool OverrideAlert { get; set; }
+
+        [Browsable(false)]
+        public ControlAttachMode AttachMode
+        {
+            get { return _controlAttachMode; }
+        }
+
+        #endregion
+
+        #region Mouse state and context menu
+
+        /// <summary>The control's context menu; SetupContextMenu fills it before it opens.</summary>
+        protected System.Windows.Forms.ContextMenuStrip _contexMenuStrip = new System.Windows.Forms.ContextMenuStrip();
+
+        /// <summary>The widget kinds this one can be turned into.</summary>
+        protected Type[] _SupportedMorphTypes = new Type[0];
+
+        /// <summary>Whether the pointer is over the control.</summary>
+        [Browsable(false)]
+        public bool MouseHovering { get; private set; }
+
+        protected override void OnMouseEnter(EventArgs e)
+        {
+            base.OnMouseEnter(e);
+            MouseHovering = true;
+            InvalidateEx();
+        }
+
+        protected override void OnMouseLeave(EventArgs e)
+        {
+            base.OnMouseLeave(e);
+            MouseHovering = false;
+            InvalidateEx();
+        }
+
+        /// <summary>Whether Ctrl is held, so a left click selects the control instead of working it.</summary>
+        protected bool IsControlLeftClicked()
+        {
+            return (ModifierKeys & System.Windows.Forms.Keys.Control) == System.Windows.Forms.Keys.Control;
+        }
+
+        #endregion
+
+        #region Background drawing
+
+        /// <summary>Fills the bitmap with what shows behind the control: its back colour, or its parent's where it is transparent.</summary>
+        protected void DrawBackground(Bitmap img, Graphics dc)
+        {
+            Color back = BackColor.A == 0 && Parent != null ? Parent.BackColor : BackColor;
+            using (var brush = new SolidBrush(back))
+                dc.FillRectangle(brush, 0, 0, img.Width, img.Height);
+        }
+
+        /// <summary>Fills the control with its back colour unless that is transparent.</summary>
+        protected void DrawFastBackground(Graphics dc)
+        {
+            if (BackColor.A == 0)
+                return;
+            using (var brush = new SolidBrush(BackColor))
+                dc.FillRectangle(brush, ClientRectangle);
+        }
+
+        /// <summary>Fills the control with its back colour lightened by the share given (0 to 1).</summary>
+        protected void DrawFastBackgroundHighlighted(Graphics dc, float amount)
+        {
+            Color c = BackColor.A == 0 && Parent != null ? Parent.BackColor : BackColor;
+            Color light = Color.FromArgb(c.A == 0 ? (int)(255 * amount) : c.A,
+                c.R + (int)((255 - c.R) * amount), c.G + (int)((255 - c.G) * amount), c.B + (int)((255 - c.B) * amount));
+            using (var brush = new SolidBrush(light))
+                dc.FillRectangle(brush, ClientRectangle);
+        }
+
+        /// <summary>Draws the composed image again through the highlight colours while the control is highlighted.</summary>
+        protected void DrawHighlightImage(Graphics dc, Bitmap img, Rectangle rect)
+        {
+            if (Highlight)
+                dc.DrawImage(img, rect, 0, 0, img.Width, img.Height, GraphicsUnit.Pixel, highlightAttr);
+        }
+
+        #endregion
+
+        /// <summary>Whether the widget is being designed in the device-panel authoring mode.</summary>
         [Browsable(false)]
         public bool InDevStudioMode
         {

@@ -81,6 +81,80 @@ namespace TELTANEX.VALRIBEX.Controls
             get { return GetSVUnits(GetPrimarySV()); }
         }
 
+        /// <summary>The primary variable.</summary>
+        [Browsable(false)]
+        public StateVariable SV
+        {
+            get { return GetPrimarySV(); }
+        }
+
+        [Browsable(false)]
+        public bool HasMultipleParameters
+        {
+            get { return _StateVariableItems.Count > 1; }
+        }
+
+        /// <summary>
+        /// Whether the widget shows its variable's value: one without a variable shows its own,
+        /// one whose variable denies reading shows none.
+        /// </summary>
+        [Browsable(false)]
+        public virtual bool IsReadable
+        {
+            get
+            {
+                StateVariable sv = GetPrimarySV();
+                return sv == null || sv.IsReadable;
+            }
+        }
+
+        /// <summary>Whether the user may change the value: an attached variable that takes writes and is no sensor reading.</summary>
+        [Browsable(false)]
+        public virtual bool IsWriteable
+        {
+            get
+            {
+                StateVariable sv = GetPrimarySV();
+                return sv != null && sv.IsWriteable && !sv.IsSensor;
+            }
+        }
+
+        /// <summary>Whether the widget is drawn greyed: it has a variable the user may not change.</summary>
+        [Browsable(false)]
+        public virtual bool Greyed
+        {
+            get { return GetPrimarySV() != null && !IsWriteable; }
+        }
+
+        /// <summary>
+        /// The primary variable's value as text in the widget's units and format; setting it
+        /// writes the text to every attached variable.
+        /// </summary>
+        [Browsable(false)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public virtual string SVString
+        {
+            get
+            {
+                StateVariable sv = GetPrimarySV();
+                return sv == null ? "" : sv.GetUnitString(GetSVUnits(sv), Format, DisplayUnits);
+            }
+            set
+            {
+                foreach (StateVariableItem svi in _StateVariableItems)
+                {
+                    StateVariable sv = svi == null ? null : svi.SV;
+                    if (sv == null)
+                        continue;
+                    eSvUnits units = GetSVUnits(sv);
+                    if (sv.DataType == eSvValueTypes.String || sv.DataType == eSvValueTypes.Unicode || sv.DataType == eSvValueTypes.ASCIIZSTRING)
+                        sv.SetUnitString(units, value);
+                    else
+                        sv.UnitValue = sv.UnitStringToUnitValueAttributed(value, units);
+                }
+            }
+        }
+
         /// <summary>
         /// The value a state cache holds before the first change arrives.
         /// </summary>
