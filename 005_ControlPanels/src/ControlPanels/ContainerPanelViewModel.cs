@@ -15,6 +15,7 @@ using Foundation;
 using System.Collections.ObjectModel;
 using TELTANEX.VALRIBEX.Controls;
 using Foundation.Interfaces.Controls;
+using AccessControl;
 
 
 namespace ControlPanels
