@@ -6,5 +6,10 @@ namespace Foundation.Interfaces
         /// The object of the device that holds this value.
         /// </summary>
         ISVObject Parent { get; }
+
+        /// <summary>
+        /// A raw value of this variable (Min, Max, a stored value) in its units.
+        /// </summary>
+        double ValueToUnitValue(object value);
     }
 }
