@@ -82,6 +82,11 @@ namespace Components.ViewModels
             get { throw new NotImplementedException(); }
         }
 
+        public Rect RectangleBounds
+        {
+            get { return new Rect(Size); }
+        }
+
         public bool CanResize
         {
             get { throw new NotImplementedException(); }
