@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using TELTANEX.VALRIBEX.Controls;
 
 namespace ControlPanels
 {
@@ -8,5 +7,5 @@ namespace ControlPanels
     /// </summary>
     /// <param name="panelName">Name of the panel.</param>
     /// <returns>The master panels.</returns>
-    public delegate List<MasterControlPanel> GetMasterPanelsDelegate(string panelName);
+    public delegate List<MasterControlPanelItem> GetMasterPanelsDelegate(string panelName);
 }

@@ -25,11 +25,6 @@ namespace Components.ViewModels
             set { Size = new Size(value, Size.Height); }
         }
 
-        public Rect RectangleBounds
-        {
-            get { return new Rect(Location, Size); }
-        }
-
         public void Select()
         {
             IsSelected = true;

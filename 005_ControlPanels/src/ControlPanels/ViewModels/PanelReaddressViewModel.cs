@@ -10,6 +10,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows;
 using TELTANEX.VALRIBEX.Controls;
+using Infragistics.Windows.DockManager;
 
 namespace ControlPanels.ViewModels
 {
