@@ -304,5 +304,18 @@ namespace PMShell.Tests
             Assert.That(a.Location, Is.EqualTo(new System.Drawing.Point(0, 20)));
             Assert.That(b.Location, Is.EqualTo(new System.Drawing.Point(20, 0)));
         }
+
+        [Test]
+        public void AMasterPanelCannotBeRenamedToAnotherPanelsNameOrToNothing()
+        {
+            var manager = new MasterControlPanelManager();
+            manager.AddPanel(new MasterControlPanelItem("C", "D", "Stage", null, PanelGenus.CONTROL));
+            var gallery = new MasterPanelGalleryViewModel(new Mock<IEventAggregator>().Object, null, null, null);
+
+            Assert.That(gallery.Validate("Lobby", "Stage"), Is.EqualTo(StringValidationStatus.DuplicateName));
+            Assert.That(gallery.Validate("Stage", "Stage"), Is.EqualTo(StringValidationStatus.Valid));
+            Assert.That(gallery.Validate("Stage", "Foyer"), Is.EqualTo(StringValidationStatus.Valid));
+            Assert.That(gallery.Validate("Stage", " "), Is.EqualTo(StringValidationStatus.NoValidationAvailable));
+        }
     }
 }
