@@ -11,5 +11,10 @@ namespace Foundation.Interfaces
         /// A raw value of this variable (Min, Max, a stored value) in its units.
         /// </summary>
         double ValueToUnitValue(object value);
+
+        /// <summary>
+        /// The object address and SV ID of this value.
+        /// </summary>
+        StateVariableAddress Address { get; }
     }
 }

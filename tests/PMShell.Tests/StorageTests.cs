@@ -1,0 +1,429 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using System.Xml.Linq;
+using System.Xml.Serialization;
+using Foundation;
+using Foundation.Interfaces;
+using Moq;
+using NUnit.Framework;
+using Storage.Models;
+using TELTANEX.VALRIBEX.Storage;
+using TELTANEX.VALRIBEX.Storage.Interfaces;
+using FormId = Utilities.FormId;
+using IQNetAddress = Utilities.IQNetAddress;
+
+namespace PMShell.Tests
+{
+   /// <summary>
+   /// The storage models of part 015: rack templates and racks, speaker bandpass rules,
+   /// stacking rules, venue keys, IO cards and node addressing.
+   /// </summary>
+   [TestFixture]
+   public class StorageTests
+   {
+      [Test]
+      public void SpeakerCircuit_PairsFreeBandpassesOfItsTypeAndSurvivesXml()
+      {
+         if (Utilities.ServiceLocator.Instance.GetService<IEnumDescConverterCache>() == null)
+            Utilities.ServiceLocator.Instance.AddService<IEnumDescConverterCache>(new global::Storage.EnumDescConverterCache());
+         var circuit = new SpeakerCircuit(null, 3, new SpeakerModel(Model.VT4889), null, new[] { "L1 + L2", "M", "H" }, null, null);
+         Assert.That(circuit.Bandpasses.Select(b => b.Type), Is.EqualTo(new[] { BandpassChannelTypes.L1L2, BandpassChannelTypes.M, BandpassChannelTypes.H }));
+
+         var mid = new SpeakerBandpass(null, 9, 0, "M", null, null);
+         Assert.That(circuit.Associate(mid), Is.SameAs(circuit.GetBandpass(1)));
+         Assert.That(circuit.HasUnassociatedType(BandpassChannelTypes.M), Is.False);
+         Assert.That(circuit.Associate(new SpeakerBandpass(null, 9, 1, "M", null, null)), Is.Null, "no free bandpass of that type is left");
+         Assert.That(circuit.Associate(2, new SpeakerBandpass(null, 9, 2, "L1L2", null, null)), Is.Null, "the bandpass at 2 is of another type");
+         Assert.That(circuit.IndexOf(mid), Is.EqualTo(-1));
+
+         circuit.RemoveAssociation(1);
+         Assert.That(circuit.HasAssociatedBandpass, Is.False);
+
+         var copy = SpeakerCircuit.FromXml(circuit.ToXml(), null, null, null);
+         Assert.That(copy.Id, Is.EqualTo(3));
+         Assert.That(copy.SpeakerModel, Is.EqualTo(new SpeakerModel(Model.VT4889)));
+         Assert.That(copy.Bandpasses.Select(b => b.Type), Is.EqualTo(circuit.Bandpasses.Select(b => b.Type)));
+      }
+
+      [Test]
+      public void BandpassFactory_BandsFollowTheModelAndTheArrayModes()
+      {
+         var passive = new SpeakerModel(Model.VT4889);
+         Assert.That(BandpassFactory.Make(passive, SubwooferModes.Parallel, LowFrequencyModes.Discrete, SmallboxModes.Passive, VTX_V20Modes.ThreeWay),
+            Is.EqualTo(new[] { "L1", "L2", "M", "H" }));
+         Assert.That(BandpassFactory.Make(passive, SubwooferModes.Parallel, LowFrequencyModes.SingleModel, SmallboxModes.Passive, VTX_V20Modes.ThreeWay),
+            Is.EqualTo(new[] { "L1 + L2", "M", "H" }));
+         Assert.That(BandpassFactory.Make(new SpeakerModel(Model.VT4889, PoweredInput.DPDA), SubwooferModes.Discrete, LowFrequencyModes.Discrete, SmallboxModes.Passive, VTX_V20Modes.ThreeWay),
+            Is.EqualTo(new[] { "L", "M", "H" }), "a powered box ignores the array's modes");
+         Assert.That(BandpassFactory.Make(new SpeakerModel(Model.VRX932LA_1), SubwooferModes.Parallel, LowFrequencyModes.Discrete, SmallboxModes.TwoWay, VTX_V20Modes.ThreeWay),
+            Is.EqualTo(new[] { "2W L", "2W MH" }));
+         Assert.That(BandpassFactory.Make(new SpeakerModel(Model.VT4880), SubwooferModes.Discrete, LowFrequencyModes.Discrete, SmallboxModes.Passive, VTX_V20Modes.ThreeWay),
+            Is.EqualTo(new[] { "S1", "S2" }));
+      }
+
+      [Test]
+      public void BandpassLabels_SpeakerLabelsAndRackNamesAreOneBandpassType()
+      {
+         var cache = new global::Storage.EnumDescConverterCache();
+         Assert.That(cache.StringToEnum<BandpassChannelTypes>("L1 + L2"), Is.EqualTo(BandpassChannelTypes.L1L2));
+         Assert.That(cache.StringToEnum<BandpassChannelTypes>("L1L2"), Is.EqualTo(BandpassChannelTypes.L1L2));
+         Assert.That(cache.StringToEnum<BandpassChannelTypes>("2W MH"), Is.EqualTo(BandpassChannelTypes.TwoWayMH));
+         Assert.That(BandpassTypesTests.IsCompatible("SUB", "S1S2"), Is.True);
+         Assert.That(BandpassTypesTests.IsCompatible("S1S2", "SUB"), Is.False);
+      }
+
+      [Test]
+      public void StackableSpeakers_OnlyLighterBoxesOfTheFamilyHangBelow()
+      {
+         var sub = new SpeakerModel(Model.VT4880);
+         var top = new SpeakerModel(Model.VT4889);
+         var downfill = new SpeakerModel(Model.VT4886);
+
+         Assert.That(StackableSpeakers.GetLighterModels(sub), Does.Contain(top).And.Contain(downfill));
+         Assert.That(StackableSpeakers.GetLighterModels(top), Does.Contain(downfill).And.Not.Contain(sub));
+         Assert.That(StackableSpeakers.GetLighterModels(sub), Has.None.Matches<SpeakerModel>(m => m.Family != Family.VerTec));
+         Assert.That(StackableSpeakers.AmbiguousOrder(top, new SpeakerModel(Model.VT4888)), Is.True);
+         Assert.That(StackableSpeakers.IsSpeakerCombinationBuildable(new[] { top, new SpeakerModel(Model.VTX_V25) }), Is.False);
+      }
+
+      [Test]
+      public void StackableSpeakers_SubsBelongAtTheHeavyEndAndPresetsTakeOneModelOfEach()
+      {
+         var sub = new SpeakerModel(Model.VT4880);
+         var top = new SpeakerModel(Model.VT4889);
+
+         Assert.That(StackableSpeakers.CombinationFollowsSubRules(new[] { sub, top, top }, false), Is.True);
+         Assert.That(StackableSpeakers.CombinationFollowsSubRules(new[] { top, sub }, false), Is.False);
+         Assert.That(StackableSpeakers.CombinationFollowsSubRules(new[] { top, sub }, true), Is.True, "a ground stack stands on its subs");
+         Assert.That(StackableSpeakers.IsBadCombinationForPresets(new[] { sub, top, top }), Is.False);
+         Assert.That(StackableSpeakers.IsBadCombinationForPresets(new[] { top, new SpeakerModel(Model.VT4888) }), Is.True);
+      }
+
+      [Test]
+      public void VenueKeys_CollectionKeysAreVenueCollectionKeysEqualById()
+      {
+         IVenueElementKey key = VenueElementKeyFactory.Instance.MakeNewKey(VenueElementKeyType.CollectionKey);
+         Assert.That(key, Is.InstanceOf<VenueCollectionKey>());
+         Assert.That(VenueElementKeyFactory.Instance.MakeNewKey(VenueElementKeyType.DeviceKey), Is.Not.InstanceOf<VenueCollectionKey>());
+
+         var saved = new XElement("VenueCollectionKey", new XAttribute("Value", key.ToXmlAttributeString()));
+         Assert.That(new VenueCollectionKey(saved), Is.EqualTo(key));
+         Assert.That(VenueElementKeyFactory.Instance.MakeKeyFromXml(key.ToXml()), Is.InstanceOf<VenueCollectionKey>());
+      }
+
+      [Test]
+      public void IOCardConfiguration_XmlRoundTripKeepsCardsAndKeys()
+      {
+         var cards = new IOCardConfiguration(new KnownProcessingObjectTypes?[] { KnownProcessingObjectTypes.InputCard, null });
+         cards.CreateKeysForCurrentDevice();
+         Assert.That(cards.Keys[0], Is.Not.Null);
+         Assert.That(cards.Keys[1], Is.Null, "an empty slot has no keys");
+
+         var copy = new IOCardConfiguration(null);
+         copy.FromXml(cards.ToXml());
+
+         Assert.That(copy.TypesAreEqual(cards), Is.True);
+         Assert.That(copy.Keys, Is.EqualTo(cards.Keys));
+         Assert.That(copy.BuddyKeys, Is.EqualTo(cards.BuddyKeys));
+         Assert.That(new IOCardConfiguration(new KnownProcessingObjectTypes?[] { null, null }).TypesAreEqual(cards), Is.False);
+      }
+
+      [Test]
+      public void Node_IsFoundByAddressAndRenamedInItsFolder()
+      {
+         var root = new RootNodeCollection();
+         var hall = new NodeCollection { Name = "Hall" };
+         root.Add(hall);
+         var node = new Node(12, false, null);
+         hall.Add(node);
+
+         var renames = new List<string>();
+         node.NodeNameChanged += (n, oldName, newName) => renames.Add(oldName + ">" + newName);
+         node.SetName("Amp 1", false);
+         node.SetName("Amp 1", false);
+
+         Assert.That(renames, Is.EqualTo(new[] { ">Amp 1" }));
+         Assert.That(node.Parent, Is.SameAs(hall));
+         Assert.That(node.Path, Is.EqualTo("\\Hall\\Amp 1"));
+         Assert.That(NodeCollectionManager.GetName(node.Path), Is.EqualTo("Amp 1"));
+         Assert.That(root.FindByAddress(12), Is.SameAs(node));
+
+         node.AddressSetAndFireNotification = 14;
+         Assert.That(root.FindByAddress(14), Is.SameAs(node));
+         Assert.That(root.FindByAddress(12), Is.Null);
+      }
+
+      [Test]
+      public void NodeCollectionManager_FindsNodesByAddressAndKeyAndReaddressesThem()
+      {
+         var sync = new Mock<System.ComponentModel.ISynchronizeInvoke>();
+         NodeCollectionManager.CreateInstance(new NodeAggregatorArgs
+         {
+            products = new ProductInfoCollection(),
+            networkPrefs = new Mock<INetworkPreferences>().Object,
+            FirmwareBundleHelper = new Mock<IFirmwareUpdateBundle>().Object,
+            synchronizeInvoke = sync.Object,
+            syncPrefs = new SyncPreferences(),
+         });
+         try
+         {
+            var manager = NodeCollectionManager.Instance;
+            var node = new Node(12, false, null, VenueElementKeyFactory.Instance.MakeNewKey(VenueElementKeyType.DeviceKey));
+            node.VirtualDevices.Add(node.VirtualDeviceFactory(0));
+            manager.AddNode(node, "\\", false, SyncReasonType.None, FileLoadReasonSubtype.None);
+
+            Assert.That(manager.GetNodeByAddress(12), Is.SameAs(node));
+            Assert.That(manager.GetNodeByKey(node.Key), Is.SameAs(node));
+            Assert.That(manager.RootNodeCollection.Contains(node), Is.True);
+
+            Assert.That(manager.PMUpdateVenueNodeAddress(12, 20), Is.True);
+            Assert.That(manager.GetNodeByAddress(20), Is.SameAs(node));
+            Assert.That(manager.GetNodeByAddress(12), Is.Null);
+            Assert.That(manager.PMUpdateVenueNodeAddress(30, 20), Is.False, "the address is taken");
+         }
+         finally
+         {
+            NodeCollectionManager.DestroyInstance();
+         }
+      }
+   }
+
+   #region Preferences (spk8)
+
+   [TestFixture]
+   public class PMPreferencesTests
+   {
+      private static PMPreferences SaveAndLoad(PMPreferences prefs)
+      {
+         // The preferences file is written and read with this serializer.
+         var serializer = new XmlSerializer(typeof(PMPreferences), new System.Type[] { });
+         var writer = new StringWriter();
+         serializer.Serialize(writer, prefs);
+         return (PMPreferences)serializer.Deserialize(new StringReader(writer.ToString()));
+      }
+
+      [Test]
+      public void SavedPreferencesLoadBackIntoTheLiveObject()
+      {
+         var prefs = new PMPreferences();
+         prefs.DPDAVersion = 7;
+         prefs.DefaultRack = "Rack A";
+         prefs.MeterSubscriptionRate = 250;
+         prefs.EthernetInfo.Add("All Adapters");
+         prefs.LogPrefs.DiagnosticsLevel = 4;
+         prefs.SaveToDeviceNetwork = false;
+         prefs.DevicePanel_DefaultMode = Foundation.FormTypes.BASIC_DEVICE_PANEL;
+         prefs.WindowSize = new System.Drawing.Size(1024, 768);
+
+         var live = new PMPreferences();
+         live.Copy(SaveAndLoad(prefs));
+
+         Assert.AreEqual(7, live.DPDAVersion);
+         Assert.AreEqual("Rack A", live.DefaultRack);
+         Assert.AreEqual(250, live.MeterSubscriptionRate);
+         CollectionAssert.AreEqual(new[] { "All Adapters" }, live.EthernetInfo);
+         Assert.AreEqual(4, live.LogPrefs.DiagnosticsLevel);
+         Assert.AreEqual(false, live.SaveToDeviceNetwork);
+         Assert.AreEqual(Foundation.FormTypes.BASIC_DEVICE_PANEL, live.DevicePanel_DefaultMode);
+         Assert.AreEqual(new System.Drawing.Size(1024, 768), live.WindowSize);
+      }
+
+      [Test]
+      public void ProxiesAndStaticRoutesAreNotWrittenToThePreferencesFile()
+      {
+         var prefs = new PMPreferences();
+         prefs.ProxyInfo.Add(new Mock<IProxyInfo>().Object);
+
+         var loaded = SaveAndLoad(prefs);
+
+         Assert.AreEqual(0, loaded.ProxyInfo.Count);
+      }
+
+      [Test]
+      public void CopyTurnsHexDisplayOffAndKeepsItsOwnLists()
+      {
+         var source = new PMPreferences();
+         source.DisplayAddressesInHex = true;
+         source.DisplayMessageInHex = true;
+         source.QATItems.Add("Save");
+
+         var copy = new PMPreferences();
+         copy.Copy(source);
+         source.QATItems.Add("Open");
+
+         Assert.IsFalse(copy.DisplayAddressesInHex);
+         Assert.IsFalse(copy.DisplayMessageInHex);
+         // The options dialog compares its working copy with the live lists.
+         CollectionAssert.AreEqual(new[] { "Save" }, copy.QATItems);
+      }
+
+      [Test]
+      public void DeviceNamesStayOffWhateverIsStored()
+      {
+         var prefs = new PMPreferences();
+         prefs.ShowDeviceNames = true;
+
+         Assert.IsFalse(SaveAndLoad(prefs).ShowDeviceNames);
+         Assert.IsFalse(prefs.ShowDeviceNames);
+      }
+
+      [Test]
+      public void RemovingAVendorProductVersionKeepsTheListsInStep()
+      {
+         var prefs = new PMPreferences();
+         prefs.AddVendorProductVersion("V1", "P1", "1.0");
+         prefs.AddVendorProductVersion("V2", "P2", "2.0");
+         prefs.AddVendorProductVersion("V1", "P1", "1.1");
+
+         prefs.RemoveVendorProductVersion("V1", "P1", "1.0");
+
+         CollectionAssert.AreEqual(new[] { "V2", "V1" }, prefs.USB20VendorID);
+         CollectionAssert.AreEqual(new[] { "P2", "P1" }, prefs.USB20ProductID);
+         CollectionAssert.AreEqual(new[] { "2.0", "1.1" }, prefs.USB20VersionNumber);
+      }
+   }
+
+   [TestFixture]
+   public class VenuePresetStoreTests
+   {
+      private static MasterVenueRecallCollection NewCollection()
+      {
+         return new MasterVenueRecallCollection(new Mock<IFunctionStateVariableFactory>().Object, new Mock<ISVFunctionFactory>().Object,
+            new Mock<IControlLinkManager>().Object, new Mock<Caliburn.Micro.IEventAggregator>().Object);
+      }
+
+      [TearDown]
+      public void TearDown()
+      {
+         Presets.VenuePresetRecall = null;
+      }
+
+      [Test]
+      public void ParameterPresetChoicesAreSavedAndLoadedWithTheVenue()
+      {
+         var saved = NewCollection();
+         saved.SetSelectedParameterPreset(3, "Mixer", "Loud");
+         saved.SetSelectedParameterPreset(5, "Mixer", "Quiet");
+         var text = new StringWriter();
+         using (var w = new XmlTextWriter(text))
+         {
+            saved.ToXml(w);
+         }
+
+         var loaded = NewCollection();
+         var r = new XmlTextReader(new StringReader(text.ToString()));
+         r.MoveToContent();
+         loaded.FromXml(r);
+
+         Assert.AreEqual("Loud", loaded.GetSelectedParameterPreset(3, "Mixer"));
+         Assert.AreEqual("Quiet", loaded.GetSelectedParameterPreset(5, "Mixer"));
+         Assert.AreEqual(string.Empty, loaded.GetSelectedParameterPreset(4, "Mixer"));
+      }
+
+      [Test]
+      public void ChoosingAgainForAVenuePresetReplacesTheEarlierChoice()
+      {
+         var recalls = NewCollection();
+         recalls.SetSelectedParameterPreset(3, "Mixer", "Loud");
+         recalls.SetSelectedParameterPreset(3, "Mixer", "Soft");
+
+         Assert.AreEqual(1, recalls.ParameterPresetStore["Mixer"].Count);
+         Assert.AreEqual("Soft", recalls.GetSelectedParameterPreset(3, "Mixer"));
+      }
+
+      [Test]
+      public void RenamingAPresetGroupKeepsItsChoices()
+      {
+         var recalls = NewCollection();
+         recalls.SetSelectedParameterPreset(3, "Mixer", "Loud");
+
+         recalls.HandleGroupNameChanged(new Mock<IRalrarexPresetKey>().Object, "Desk", "Mixer");
+
+         Assert.AreEqual("Loud", recalls.GetSelectedParameterPreset(3, "Desk"));
+         Assert.IsFalse(recalls.ParameterPresetStore.ContainsKey("Mixer"));
+      }
+
+      [Test]
+      public void UndoingARemovedColumnPutsThePresetChoiceBack()
+      {
+         var recalls = NewCollection();
+         var recall = new Mock<IVenuePresetRecall>();
+         recall.Setup(x => x.GetVenuePresetCollection()).Returns(recalls);
+         Presets.VenuePresetRecall = recall.Object;
+         var key = new Mock<IRalrarexPresetKey>().Object;
+         recalls.SetSelectedParameterPreset(3, "Mixer", "Loud", key);
+         var undo = new UndoVenueParameterPresetRemoval("Mixer", key, "Loud", 3);
+
+         recalls.HandlePresetDeleted(key);
+         Assert.AreEqual("None", recalls.GetSelectedParameterPreset(3, "Mixer"));
+
+         Assert.IsTrue(undo.Unexecute());
+         Assert.AreEqual("Loud", recalls.GetSelectedParameterPreset(3, "Mixer"));
+         Assert.AreSame(key, recalls.ParameterPresetStore["Mixer"].Single().PresetKey);
+
+         Assert.IsTrue(undo.Execute());
+         Assert.AreEqual("None", recalls.GetSelectedParameterPreset(3, "Mixer"));
+      }
+   }
+
+   [TestFixture]
+   public class PanelPresetTests
+   {
+      private static PanelPreset Preset(FormId panel, int number, string value)
+      {
+         return new PanelPreset(panel, number, "Scene " + number, "Panel " + panel.Obj,
+            new[] { new PanelPreset.PresetItem(new IQNetAddress(7, 1, 3), value) });
+      }
+
+      [Test]
+      public void APresetIsFoundByPanelAndNumber()
+      {
+         var presets = new PresetCollection();
+         presets.Add(Preset(new FormId(1, 4, 1), 1, "0"));
+         presets.Add(Preset(new FormId(1, 4, 2), 1, "1"));
+
+         Assert.AreEqual("1", presets.GetPreset(new FormId(1, 4, 2), 1).Single().Value);
+         Assert.IsNull(presets.GetPreset(new FormId(1, 4, 2), 2));
+      }
+
+      [Test]
+      public void PresetsAreSeparatedPerPanelInTheOrderPanelsFirstAppear()
+      {
+         var presets = new PresetCollection();
+         presets.Add(Preset(new FormId(1, 4, 2), 1, "0"));
+         presets.Add(Preset(new FormId(1, 4, 1), 1, "0"));
+         presets.Add(Preset(new FormId(1, 4, 2), 2, "0"));
+
+         var separated = presets.SeparateById();
+
+         Assert.AreEqual(2, separated.Count);
+         CollectionAssert.AreEqual(new[] { 1, 2 }, separated[0].Select(p => p.Number));
+         Assert.AreEqual(new FormId(1, 4, 1), separated[1].Single().PanelId);
+      }
+
+      [Test]
+      public void ADevicePresetDiffersWhenAValueDiffers()
+      {
+         var model = Preset(new FormId(1, 4, 1), 1, "0");
+
+         Assert.AreEqual(model, Preset(new FormId(1, 4, 1), 1, "0"));
+         Assert.AreNotEqual(model, Preset(new FormId(1, 4, 1), 1, "5"));
+      }
+
+      [Test]
+      public void ACopyMovedToANewPanelLeavesTheOriginal()
+      {
+         var original = Preset(new FormId(1, 4, 1), 1, "0");
+
+         var copy = new PanelPreset(original);
+         copy.PanelId = new FormId(1, 4, 9);
+
+         Assert.AreEqual(new FormId(1, 4, 1), original.PanelId);
+         CollectionAssert.AreEqual(original.ToList(), copy.ToList());
+      }
+   }
+
+   #endregion
+}
