@@ -8,6 +8,11 @@ namespace Foundation.Interfaces
         ISVObject Parent { get; }
 
         /// <summary>
+        /// A raw value of this variable (Min, Max, a stored value) in its units.
+        /// </summary>
+        double ValueToUnitValue(object value);
+
+        /// <summary>
         /// The object address and SV ID of this value.
         /// </summary>
         StateVariableAddress Address { get; }
