@@ -49,6 +49,7 @@ namespace PMComponents
     public enum MuteStates
     {
         UnMuted = 0,
+        Unmuted = UnMuted,
         Muted = 1,
         Mixed = 2,
     }

@@ -10,7 +10,7 @@ namespace PMComponents
 
     public interface ISelectable : ISimpleSelectable
     {
-        bool IsSelected { get; }
+        bool IsSelected { get; set; }
         /// <summary>
         /// Offset is relative to the element, not to the canvas.
         /// </summary>

@@ -25,7 +25,7 @@ namespace PMComponents.ViewModels
             if(_fileLoadNotifier==null)
             {
                 _fileLoadNotifier = ServiceLocator.Instance.GetService<IFileLoadNotifier>();
-                _fileLoadNotifier.Subscribe(() => UpdateCircuitingForContainer(collection));
+                _fileLoadNotifier.Subscribe(() => UpdateCircuitingForContainer(collection), 0);
             }
 
             if (!_fileLoadNotifier.IsFileLoading)
@@ -44,7 +44,7 @@ namespace PMComponents.ViewModels
             var c = collection as ICompositable;
             if(c!=null)
             {
-                var toInit = c.GetAliasedItemsOrSelf().OfType<IInitializeCircuitAssociations>();
+                var toInit = Composite.GetAliasedItemsOrSelf(c).OfType<IInitializeCircuitAssociations>();
                 foreach (var i in toInit)
                 {
                     i.ReInitializeCircuiting();

@@ -292,15 +292,12 @@ namespace PMComponents.ViewModels
             get
             {
                 return new DockManagerSettings(
-                    floating: false,
-                    location: Infragistics.Windows.DockManager.PaneLocation.DockedTop,
+                    selectWhenShown: false,
+                    initialLocation: Infragistics.Windows.DockManager.PaneLocation.DockedTop,
                     allowClose: false,
                     allowDocking: false,
-                    allowMaximize: false,
-                    allowMinimize: false,
-                    allowPin: false,
-                    allowTabbing: false,
-                    floatingWindowSize: null);
+                    allowFloating: false,
+                    allowInDocumentHost: false);
             }
         }
 

@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows;
 using Foundation;
+using Foundation.Extensions;
 
 
 namespace PMComponents.ViewModels
