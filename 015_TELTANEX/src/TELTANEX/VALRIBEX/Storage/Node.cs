@@ -14,13 +14,13 @@ namespace TELTANEX.VALRIBEX.Storage
     /// objects and state variables. Device kinds derive from it and make their own virtual
     /// devices, objects and state variables through the factory methods.
     /// </summary>
-    public class Node : IDisposable
+    public partial class Node : BaseModel, INode
     {
         protected string _ClassName;
         private readonly VirtualDeviceCollection _virtualDevices = new VirtualDeviceCollection();
 
         [Browsable(false)]
-        protected static IVenueElementKeyFactory KeyFactory
+        protected new static IVenueElementKeyFactory KeyFactory
         {
             get { return ServiceLocator.Instance.GetService<IVenueElementKeyFactory>() ?? VenueElementKeyFactory.Instance; }
         }
@@ -132,6 +132,20 @@ namespace TELTANEX.VALRIBEX.Storage
         public override string ToString()
         {
             return Name ?? Address.ToString();
+        }
+
+        /// <summary>
+        /// A product's images, loaded once per product and shared by its devices.
+        /// </summary>
+        public class ImageCacher
+        {
+            public System.Drawing.Image system;
+            public System.Drawing.Image wire;
+            public System.Drawing.Image tree;
+            public System.Drawing.Image alternate;
+            public System.Windows.Media.ImageSource systemBitmapSource;
+            public System.Windows.Media.ImageSource alternateBitmapSource;
+            public System.Windows.Media.ImageSource rotatedBitmapSource;
         }
     }
 }
