@@ -72,11 +72,16 @@ namespace Infragistics.Windows.Ribbon
             get { return (bool)GetValue(IsMinimizedProperty); }
             set
             {
+                if (value && !AllowMinimize)
+                    return;
                 SetValue(IsMinimizedProperty, value);
                 foreach(var tab in Tabs)
                     tab.ShowGroups = !value;
             }
         }
+
+        /// <summary>Whether the ribbon may be minimized; while false, IsMinimized cannot be set.</summary>
+        public bool AllowMinimize { get; set; } = true;
 
         public ApplicationMenu ApplicationMenu
         {

@@ -74,13 +74,20 @@ namespace Controls.ViewModels
 
                 var previous = _selectedCard;
                 SetSelectedCardNoEvents(value);
+                UpdateCardSelection();
                 CustomCardConfigUpdated?.Invoke(Name, previous, value);
             }
         }
 
+        /// <summary>Sets the card without telling anyone; UpdateCardSelection announces it later.</summary>
         public void SetSelectedCardNoEvents(KnownProcessingObjectTypes? card)
         {
             _selectedCard = card;
+        }
+
+        /// <summary>Shows the card set by SetSelectedCardNoEvents.</summary>
+        public void UpdateCardSelection()
+        {
             NotifyOfPropertyChange(() => SelectedCard);
         }
     }
