@@ -285,10 +285,10 @@ namespace Venue.ViewModels
                 var response = new Dialog<Answer>(DialogType.Question,
                                                     defaultAnswer: Answer.No,
                                                     title: TeltaNexStrings.APP_NAME,
-                                                    content: "Opening a large number of panels at once may take a while." +
+                                                    message: "Opening a large number of panels at once may take a while." +
                                                             System.Environment.NewLine +
                                                             "Do you want to continue?",
-                                                    answerChoices: new[] { Answer.Yes, Answer.No });
+                                                    answers: new[] { Answer.Yes, Answer.No });
                 // Only an explicit No cancels; any other response goes ahead with opening.
                 if (response.GivenResponse == Answer.No) return;
             }

@@ -1,6 +1,7 @@
 using Caliburn.Micro;
 using Foundation;
 using Foundation.Enumerations;
+using Foundation.Extensions;
 using Foundation.Interfaces;
 using System;
 using System.Collections.Generic;

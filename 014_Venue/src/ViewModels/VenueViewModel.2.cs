@@ -213,7 +213,7 @@ namespace Venue.ViewModels
             }
             else
             {
-                using (new BatchProcessingSuspendAction(SuspendActionType.All))
+                using (new BatchProcessingSuspendAction(SuspendAction.SuspendActionType.All))
                 {
                     DeleteSelectedSurfaceItems(SelectedLeafItems);
                 }

@@ -24,6 +24,7 @@ namespace Venue.ViewModels
     using Point = System.Windows.Point;
     using Size = System.Windows.Size;
     using Vector = System.Windows.Vector;
+    using HiQnetAddress = System.UInt16;
 
     public partial class VenueViewModel : Surface<IVenueObject>, IVenueViewModel
     {

@@ -146,7 +146,7 @@ namespace Venue.ViewModels
             }
 
             // Pasting runs inside one batch suspension so the added items are processed together.
-            using (BatchProcessingSuspendAction suspension = new BatchProcessingSuspendAction(SuspendActionType.AddPastedItems))
+            using (BatchProcessingSuspendAction suspension = new BatchProcessingSuspendAction(SuspendAction.SuspendActionType.AddPastedItems))
             {
                 // Captured before the paste so the mode switches to zone painting only when this
                 // paste creates the first venue building while the root layer is active.

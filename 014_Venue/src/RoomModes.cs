@@ -1,0 +1,10 @@
+namespace Venue
+{
+    /// <summary>
+    /// Room modes; in the room designer products may be dropped on any layer.
+    /// </summary>
+    public enum RoomModes
+    {
+        RoomDesigner,
+    }
+}
