@@ -191,5 +191,26 @@ namespace PMShell.Tests
             Assert.That(node.ProvideDataObject(), Is.Null);
             Assert.That(node.FileNotPresent, Is.True);
         }
+
+        [Test]
+        public void AnIOCardSlotAnnouncesAChosenCard_ACardSetQuietlyShowsOnlyWhenTheSelectionIsUpdated()
+        {
+            var slot = new CustomIOCardData("Card A", 0, null, new List<IOCardData>());
+            var changes = new List<string>();
+            var updates = new List<string>();
+            slot.PropertyChanged += (s, e) => changes.Add(e.PropertyName);
+            slot.CustomCardConfigUpdated += (name, previous, chosen) => updates.Add(name + ":" + previous + ">" + chosen);
+
+            slot.SelectedCard = KnownProcessingObjectTypes.Input;
+            Assert.That(updates, Is.EqualTo(new[] { "Card A:>Input" }));
+            Assert.That(changes, Is.EqualTo(new[] { "SelectedCard" }));
+
+            slot.SetSelectedCardNoEvents(KnownProcessingObjectTypes.Output);
+            Assert.That(changes.Count, Is.EqualTo(1));
+            slot.UpdateCardSelection();
+            Assert.That(slot.SelectedCard, Is.EqualTo(KnownProcessingObjectTypes.Output));
+            Assert.That(changes.Count, Is.EqualTo(2));
+            Assert.That(updates.Count, Is.EqualTo(1));
+        }
     }
 }
