@@ -278,7 +278,7 @@ namespace Venue.ViewModels
         /// </summary>
         /// <param name="point"></param>
         /// <returns></returns>
-        private Adorners.TypeOfAdorner DetermineTypeOfAdorner(System.Windows.Point point)
+        private Venue.Adorners.TypeOfAdorner DetermineTypeOfAdorner(System.Windows.Point point)
         {
             // note that full size won't show up visually because we don't have positions calculated
             // slots do not understand their position in the rack UI yet

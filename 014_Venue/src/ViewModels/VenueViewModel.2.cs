@@ -47,6 +47,18 @@ namespace Venue.ViewModels
 		IVenueViewModelUndo,
 		IHandle<HUBSelectionChangedEvent>
 	{
+        /// <summary>
+        /// Modes of the venue surface: Offline and Online (design and live), and Setup and Start,
+        /// in which device files may be opened.
+        /// </summary>
+        public enum Venue
+        {
+            Offline,
+            Online,
+            Setup,
+            Start,
+        }
+
         HashSet<IVenueObject> PasteDevices(IList<IDeviceViewModel> devices)
         {
             // Devices are grouped by container type. Types in SUPPORTED_CONTAINERS are pasted
