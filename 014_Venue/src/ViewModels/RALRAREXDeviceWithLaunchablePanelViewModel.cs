@@ -126,8 +126,8 @@ namespace Venue.ViewModels
                 // than Offline, or while Offline is combined with Online.Void or Online.Wait.
                 return IsDeviceAccessEnabled && IsOnlyThisDeviceSelected
                     && (!_stateMachine.IsInMode(MainWorkflow.Offline)
-                        || _stateMachine.IsInMode(Online.Void)
-                        || _stateMachine.IsInMode(Online.Wait));
+                        || _stateMachine.IsInMode(Foundation.Online.Void)
+                        || _stateMachine.IsInMode(Foundation.Online.Wait));
             }
         }
         #endregion
