@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using Foundation.Interfaces;
 using TELTANEX.VALRIBEX.Storage;
 
 namespace Storage.RackBuilder
@@ -17,7 +18,7 @@ namespace Storage.RackBuilder
     /// <summary>
     /// A virtual rack of three amplifiers whose channel bandpasses follow from the output wiring
     /// mode: two-channel amplifiers give six channels, four-channel ones twelve. The labels are
-    /// the speakers' bandpass names, in channel order.
+    /// the bandpass type names, in channel order.
     /// </summary>
     public abstract class VRackTemplate : RackTemplate, IVRackTemplate, INotifyPropertyChanged
     {
@@ -32,7 +33,20 @@ namespace Storage.RackBuilder
             NumberOfDevices = AMPLIFIER_COUNT;
             ProductNames = Enumerable.Repeat(productName, AMPLIFIER_COUNT).ToList();
             AmplifierModels = Enumerable.Repeat(amplifierModel, AMPLIFIER_COUNT).ToList();
+            RackImage = BlankRackImage();
             OutputWiringMode = mode;
+        }
+
+        /// <summary>
+        /// A virtual rack has no picture of its own: a blank placeholder stands for it, so that
+        /// the template saves as a drawn rack does.
+        /// </summary>
+        private static System.Windows.Media.ImageSource BlankRackImage()
+        {
+            var image = System.Windows.Media.Imaging.BitmapSource.Create(1, 1, 96, 96,
+                System.Windows.Media.PixelFormats.Bgra32, null, new byte[4], 4);
+            image.Freeze();
+            return image;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
@@ -101,14 +115,14 @@ namespace Storage.RackBuilder
         }
 
         private const string Unassigned = "";
-        private static readonly string[] Sub = { "S1 + S2" };
-        private static readonly string[] OneWay = { "L M H" };
-        private static readonly string[] TwoWay = { "2W L", "2W MH" };
-        private static readonly string[] ThreeWay = { "L1 + L2", "M", "H" };
+        private static readonly string[] Sub = { BandpassChannelTypes.S1S2.ToString() };
+        private static readonly string[] OneWay = { BandpassChannelTypes.LMH.ToString() };
+        private static readonly string[] TwoWay = { BandpassChannelTypes.TwoWayL.ToString(), BandpassChannelTypes.TwoWayMH.ToString() };
+        private static readonly string[] ThreeWay = { BandpassChannelTypes.L1L2.ToString(), BandpassChannelTypes.M.ToString(), BandpassChannelTypes.H.ToString() };
 
         /// <summary>
-        /// The bands of one set of the mode's speakers, named as the speakers' bandpasses are
-        /// (BandpassFactory) and read from the mode's name: one-way passive, two-way, three-way
+        /// The bands of one set of the mode's speakers, by the names of the bandpass types the
+        /// speakers' bands are (BandpassFactory), read from the mode's name: one-way passive, two-way, three-way
         /// and subwoofers, joined for the "plus" modes; the power-amplifier modes drive high (HF),
         /// low (LF), full range (F) or bi-amped (B) ways. Auto-match and custom modes leave the
         /// channels unassigned.

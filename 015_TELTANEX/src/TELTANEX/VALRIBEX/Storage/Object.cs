@@ -85,14 +85,14 @@ namespace TELTANEX.VALRIBEX.Storage
             return StateVariables.Collection.Select(sv => sv.ID);
         }
 
-        public bool ContainsSVID(ushort id)
-        {
-            return GetStateVariableIds().Contains(id);
-        }
-
         public IDeviceStateVariable GetStateVariable(ushort id)
         {
             return StateVariables[id];
+        }
+
+        public bool ContainsSVID(ushort id)
+        {
+            return StateVariables.Contains(id);
         }
 
         /// <summary>
