@@ -1,7 +1,7 @@
 namespace Foundation.Interfaces
 {
     /// <summary>
-    /// An object of a device that holds state variables.
+    /// An object that holds state variables (the object a control's state variable items attach to).
     /// </summary>
     public interface ISVParent : IHiQnetObject
     {
