@@ -74,7 +74,7 @@ namespace PMShell
             var venueDevice = venueItem as IVenueDevice;
             var collection = venueItem as INodeCollection;
             var resizable = venueItem as IResizableModel;
-            INetworkSynchronization netSyncVM;
+            object netSyncVM;
             IVenueExplorerItem parent;
 
             // Devices are handled first; a model that is both a device and a collection becomes a

@@ -5,6 +5,7 @@ namespace PMShell
     using System.Linq;
     using System.Text;
     using System.Diagnostics;
+    using AccessControl;
     using Foundation;
     using Foundation.Interfaces;
     using Interfaces;

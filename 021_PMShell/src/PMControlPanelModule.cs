@@ -41,8 +41,7 @@ namespace PMShell
             var mockPanelDesignerFactory = new Mock<IPanelDesignerFactory>();
             Bind<IPanelDesignerFactory>().ToMethod(x => mockPanelDesignerFactory.Object).InSingletonScope();
 
-            var mockMasterPanelPresenter = new Mock<IMasterPanelPresenter>();
-            Bind<IMasterPanelPresenter>().ToMethod(x => mockMasterPanelPresenter.Object).InSingletonScope();
+            Bind<IMasterPanelPresenter>().ToMethod(x => MasterPanelPresenter.Instance).InSingletonScope();
 
             var mockCreateLinkToPanel = new Mock<ICreateLinkToPanel>();
             Bind<ICreateLinkToPanel>().ToMethod(x => mockCreateLinkToPanel.Object).InSingletonScope();

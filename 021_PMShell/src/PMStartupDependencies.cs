@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 
 using Venue;
-using TeltaNexControlLibrary;
 using TELTANEX.VALRIBEX.Networking;
 using TELTANEX.VALRIBEX.Storage;
 using TELTANEX.VALRIBEX.Storage.Products;

@@ -1,3 +1,4 @@
+using AccessControl;
 using Caliburn.Micro;
 using Foundation;
 using Foundation.Interfaces;
@@ -85,6 +86,8 @@ namespace PMShell
             // registered in another module loaded earlier.
             var ea = Kernel.Get<IEventAggregator>();
             AccessControlManager.CreateInstance(ea, NodeCollectionManager.Instance);
+            AccessControlProvider.Manager = AccessControlManager.Instance;
+            Bind<IAccessControlManager>().ToMethod(ctx => AccessControlManager.Instance).InSingletonScope();
 
             // The node collection manager singleton backs four interfaces, so they share one
             // state.

@@ -87,6 +87,7 @@ namespace PMShell.Modules
             Bind<IDeviceCount>().ToMethod(x => mockDeviceCount.Object).InSingletonScope();
             Bind<IContainerPanelFactory>().To<PMContainerPanelFactory>().InSingletonScope();
             Bind<IFTPClientFactory>().To<FTPClientFactory>().InTransientScope();
+            Bind<IBSSEventLogDefReader>().To<BSSEventLogDefReader>().InSingletonScope();
             Bind<IPMApplicationMenuViewModel>().To<PMApplicationMenuViewModel>().InSingletonScope();
             Bind<IAlign>().To<PMToolsRibbonViewModel>().InSingletonScope();
             Bind<IHaveDefaultState>().To<PMCleanupDependencies>().InSingletonScope();
@@ -139,8 +140,7 @@ namespace PMShell.Modules
             Bind<INavigationElement>().To<PMNavigationBarViewModel>().InSingletonScope();
             Bind<ILayerConductor>().To<LayerConductor>().InSingletonScope();
             Bind<IGridInfo>().To<GridInfo>().InTransientScope();
-            var mockViewModelUndoStore = new Mock<IViewModelUndoStore>();
-            Bind<IViewModelUndoStore>().ToMethod(x => mockViewModelUndoStore.Object).InSingletonScope();
+            Bind<IViewModelUndoStore>().To<ViewModelUndoStore>().InSingletonScope();
             Bind<IVenueFile>().To<VenueFile>().InSingletonScope();
             Bind<IVenueFileIO>().To<PMVenueFileIO>().InSingletonScope();
             Bind<IFileDialog>().To<FileDialog>().InSingletonScope();

@@ -1,10 +1,7 @@
 using Caliburn.Micro;
 using Foundation;
 using Foundation.Interfaces;
-using Foundation.Networking;
 using TELTANEX.VALRIBEX.Networking;
-using OnlineInterface;
-using PerformanceManager;
 using System;
 using System.Linq;
 using System.Collections;

@@ -649,7 +649,7 @@ namespace PMShell.ViewModels
             }
         }
 
-        private static bool SelectionIsVRack(List<Object> selectedItems)
+        private static bool SelectionIsVRack(List<object> selectedItems)
         {
             bool result = false;
             if (selectedItems != null && selectedItems.Count == 1)

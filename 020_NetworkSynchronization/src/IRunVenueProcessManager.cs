@@ -1,0 +1,10 @@
+namespace NetworkSynchronization
+{
+    /// <summary>
+    /// Registered with the network synchronization services; nothing in the program asks it for
+    /// anything.
+    /// </summary>
+    public interface IRunVenueProcessManager
+    {
+    }
+}
