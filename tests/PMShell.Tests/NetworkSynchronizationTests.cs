@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Caliburn.Micro;
+using Foundation;
 using Foundation.Interfaces;
 using Moq;
 using NetworkSynchronization;
@@ -78,6 +79,84 @@ namespace PMShell.Tests
                     Is.EqualTo(new[] { DeviceStateEnum.NEEDS_PARAMETER_SYNC, DeviceStateEnum.NEEDS_PARAMETER_SYNC }));
             }
             Assert.Throws<ArgumentNullException>(() => new CheckDeviceState(null));
+        }
+
+        static PMNetworkSynchronizationMediator Mediator(Mock<INodeAggregator> nodes)
+        {
+            return new PMNetworkSynchronizationMediator(new EventAggregator(), new Mock<IStateMachine>().Object,
+                nodes.Object, new Mock<INodeEvents>().Object);
+        }
+
+        static void Online(PMNetworkSynchronizationMediator mediator, bool online)
+        {
+            if (online)
+                mediator.Handle(Mock.Of<IModeEnteredMessage>(m => m.CallingMode == (Enum)PMPreShowWorkflow.Online));
+            else
+                mediator.Handle(Mock.Of<IModeLeftMessage>(m => m.CallingMode == (Enum)PMPreShowWorkflow.Online));
+        }
+
+        [Test]
+        public void AMatchedDeviceNeedsSynchronizingOnlyWhileTheProgramIsOnline()
+        {
+            var nodes = new Mock<INodeAggregator>();
+            nodes.Setup(n => n.IsMatched((ushort)5)).Returns(true);
+            var mediator = Mediator(nodes);
+            var matched = mediator.FindOrCreateDeviceStateMachine(5);
+            var unmatched = mediator.FindOrCreateDeviceStateMachine(6);
+
+            Assert.That(matched.CurrentStateSync.Value, Is.EqualTo(SynchronizationState.Uninitialized));
+            Assert.That(matched.CanSendSync.Value, Is.False);
+
+            Online(mediator, true);
+            Assert.That(matched.CurrentStateSync.Value, Is.EqualTo(SynchronizationState.NeedsSynchronizing));
+            Assert.That(matched.CanSendSync.Value && matched.CanReceiveSync.Value && matched.ReadyForActionSync.Value, Is.True);
+            Assert.That(unmatched.CurrentStateSync.Value, Is.EqualTo(SynchronizationState.Uninitialized));
+            Assert.That(mediator.FindOrCreateDeviceStateMachine(7).CurrentStateSync.Value, Is.EqualTo(SynchronizationState.Uninitialized));
+
+            Online(mediator, false);
+            Assert.That(matched.CurrentStateSync.Value, Is.EqualTo(SynchronizationState.Uninitialized));
+        }
+
+        [Test]
+        public void ADeviceSentToThroughItsViewModelIsBusyUntilTheSynchronizationIsCancelled()
+        {
+            var nodes = new Mock<INodeAggregator>();
+            nodes.Setup(n => n.IsMatched((ushort)5)).Returns(true);
+            var mediator = Mediator(nodes);
+            Online(mediator, true);
+            var viewModel = (ISynchronizeDevices)new StateMachineViewModelFactory(mediator).CreateNodeSynchronization(5, NetworkSynchronizationType.None);
+
+            viewModel.Send();
+            var machine = mediator.FindDeviceStateMachine(5);
+            Assert.That(machine.CurrentStateSync.Value, Is.EqualTo(SynchronizationState.Sending));
+            Assert.That(machine.IsProgressIndeterminateSync.Value, Is.True);
+            Assert.That(machine.CanSendSync.Value || machine.CanReceiveSync.Value, Is.False);
+            Assert.That(mediator.IsAnyoneSyncing, Is.True);
+
+            Assert.That(mediator.CancelSynchronization(), Is.True);
+            Assert.That(machine.CurrentStateSync.Value, Is.EqualTo(SynchronizationState.NeedsSynchronizing));
+            Assert.That(mediator.IsAnyoneSyncing, Is.False);
+        }
+
+        [Test]
+        public void CollectionsAndDevicesOffTheNetworkHaveNothingToExchangeAndANewSessionDropsEveryMachine()
+        {
+            var mediator = Mediator(new Mock<INodeAggregator>());
+            Online(mediator, true);
+            var key = new VenueElementKey("rack", VenueElementKeyType.NULL_KEY);
+            var collection = mediator.FindOrCreateCollectionStateMachine(key);
+
+            collection.Send();
+            collection.Receive();
+            Assert.That(collection.CurrentStateSync.Value, Is.EqualTo(SynchronizationState.Synchronized));
+            Assert.That(collection.CanSendSync.Value || collection.CanReceiveSync.Value || collection.CanLoadSync.Value, Is.False);
+            Assert.That(mediator.FindCollectionStateMachine(key), Is.SameAs(collection));
+            Assert.That(mediator.FindNonNetworkStateMachine(key), Is.Null);
+            mediator.FindOrCreateDeviceStateMachine(5);
+
+            mediator.Handle(new Mock<ISessionChangedMessage>().Object);
+            Assert.That(mediator.FindCollectionStateMachine(key), Is.Null);
+            Assert.That(mediator.FindDeviceStateMachine(5), Is.Null);
         }
     }
 }

@@ -1,0 +1,221 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Caliburn.Micro;
+using Foundation;
+using Foundation.Interfaces;
+using TELTANEX.VALRIBEX.Storage;
+
+namespace NetworkSynchronization
+{
+    /// <summary>
+    /// Keeps one synchronization state machine per device address, per collection and per device
+    /// off the network. While the program is online a matched device needs synchronizing, and its
+    /// send and receive requests go to the device sync queue; offline, or unmatched, its machine is
+    /// uninitialized. A new session drops every machine, since addresses and keys then name other
+    /// elements.
+    /// </summary>
+    public class PMNetworkSynchronizationMediator : INetworkSynchronizationMediator
+    {
+        private readonly IEventAggregator _events;
+        private readonly IStateMachine _stateMachine;
+        private readonly INodeAggregator _nodeAggregator;
+        private readonly INodeEvents _nodeEvents;
+        private readonly Dictionary<ushort, SynchronizationStateMachine> _devices = new Dictionary<ushort, SynchronizationStateMachine>();
+        private readonly Dictionary<IVenueElementKey, SynchronizationStateMachine> _collections = new Dictionary<IVenueElementKey, SynchronizationStateMachine>();
+        private readonly Dictionary<IVenueElementKey, SynchronizationStateMachine> _nonNetwork = new Dictionary<IVenueElementKey, SynchronizationStateMachine>();
+        private bool _online;
+
+        public PMNetworkSynchronizationMediator(IEventAggregator events, IStateMachine stateMachine, INodeAggregator nodeAggregator, INodeEvents nodeEvents)
+        {
+            _events = events;
+            _stateMachine = stateMachine;
+            _nodeAggregator = nodeAggregator;
+            _nodeEvents = nodeEvents;
+
+            _events.Subscribe(this);
+            _stateMachine.Subscribe(this, PMPreShowWorkflow.Online);
+            _nodeEvents.IsMatchedChanged += OnIsMatchedChanged;
+        }
+
+        public ISynchronizationBasedStateMachine FindDeviceStateMachine(ushort address)
+        {
+            lock (_devices)
+            {
+                SynchronizationStateMachine machine;
+                return _devices.TryGetValue(address, out machine) ? machine : null;
+            }
+        }
+
+        public ISynchronizationBasedStateMachine FindOrCreateDeviceStateMachine(ushort address)
+        {
+            lock (_devices)
+            {
+                SynchronizationStateMachine machine;
+                if (!_devices.TryGetValue(address, out machine))
+                {
+                    machine = new SynchronizationStateMachine(request => QueueRequest(address, request), DeviceState(address));
+                    _devices.Add(address, machine);
+                }
+                return machine;
+            }
+        }
+
+        public ISynchronizationBasedStateMachine FindCollectionStateMachine(IVenueElementKey collectionKey)
+        {
+            return Find(_collections, collectionKey);
+        }
+
+        public ISynchronizationBasedStateMachine FindOrCreateCollectionStateMachine(IVenueElementKey collectionKey)
+        {
+            return FindOrCreate(_collections, collectionKey);
+        }
+
+        public ISynchronizationBasedStateMachine FindNonNetworkStateMachine(IVenueElementKey key)
+        {
+            return Find(_nonNetwork, key);
+        }
+
+        public ISynchronizationBasedStateMachine FindOrCreateNonNetworkStateMachine(IVenueElementKey key)
+        {
+            return FindOrCreate(_nonNetwork, key);
+        }
+
+        /// <summary>
+        /// Every machine still sending, receiving or loading goes back to the state its device is
+        /// in; the requests already queued are dropped with the queue when the program goes offline.
+        /// </summary>
+        public bool CancelSynchronization()
+        {
+            foreach (var pair in DeviceMachines().Where(p => p.Value.IsBusy))
+            {
+                pair.Value.State = DeviceState(pair.Key);
+            }
+            return true;
+        }
+
+        public bool ReportOngoingFailedCompileStates(bool showDialog)
+        {
+            return CompileStatesOngoingFailed.Any();
+        }
+
+        /// <summary>
+        /// No element of this program compiles a design, so none is ever compiling or failed.
+        /// </summary>
+        public IEnumerable<IHaveCompilerInformation> CompileStatesOngoingFailed
+        {
+            get { return Enumerable.Empty<IHaveCompilerInformation>(); }
+        }
+
+        public bool IsAnyoneSyncing
+        {
+            get { return DeviceMachines().Any(p => p.Value.IsBusy); }
+        }
+
+        public void Handle(IModeEnteredMessage message)
+        {
+            if (message.CallingMode.Equals(PMPreShowWorkflow.Online))
+            {
+                SetOnline(true);
+            }
+        }
+
+        public void Handle(IModeLeftMessage message)
+        {
+            if (message.CallingMode.Equals(PMPreShowWorkflow.Online))
+            {
+                SetOnline(false);
+            }
+        }
+
+        public void Handle(ISessionChangedMessage message)
+        {
+            lock (_devices)
+            {
+                _devices.Clear();
+            }
+            lock (_collections)
+            {
+                _collections.Clear();
+            }
+            lock (_nonNetwork)
+            {
+                _nonNetwork.Clear();
+            }
+        }
+
+        public void Dispose()
+        {
+            _events.Unsubscribe(this);
+            _stateMachine.Unsubscribe(this, PMPreShowWorkflow.Online);
+            _nodeEvents.IsMatchedChanged -= OnIsMatchedChanged;
+        }
+
+        private void SetOnline(bool online)
+        {
+            _online = online;
+            foreach (var pair in DeviceMachines())
+            {
+                pair.Value.State = DeviceState(pair.Key);
+            }
+        }
+
+        private void OnIsMatchedChanged(IAddressableDevice node)
+        {
+            var machine = FindDeviceStateMachine(node.Address) as SynchronizationStateMachine;
+            if (machine != null && !machine.IsBusy)
+            {
+                machine.State = DeviceState(node.Address);
+            }
+        }
+
+        private SynchronizationState DeviceState(ushort address)
+        {
+            return _online && _nodeAggregator.IsMatched(address) ? SynchronizationState.NeedsSynchronizing : SynchronizationState.Uninitialized;
+        }
+
+        private List<KeyValuePair<ushort, SynchronizationStateMachine>> DeviceMachines()
+        {
+            lock (_devices)
+            {
+                return _devices.ToList();
+            }
+        }
+
+        /// <summary>
+        /// The device sync queue is the node collection manager's, when it is the venue's node
+        /// aggregator.
+        /// </summary>
+        private void QueueRequest(ushort address, SyncRequestType request)
+        {
+            var nodeCollectionManager = _nodeAggregator as NodeCollectionManager;
+            if (nodeCollectionManager != null)
+            {
+                nodeCollectionManager.SyncRequest.Add(new SyncItem(address, request, SyncReasonType.NotSpecified, FileLoadReasonSubtype.None));
+            }
+        }
+
+        private static ISynchronizationBasedStateMachine Find(Dictionary<IVenueElementKey, SynchronizationStateMachine> machines, IVenueElementKey key)
+        {
+            lock (machines)
+            {
+                SynchronizationStateMachine machine;
+                return machines.TryGetValue(key, out machine) ? machine : null;
+            }
+        }
+
+        private static ISynchronizationBasedStateMachine FindOrCreate(Dictionary<IVenueElementKey, SynchronizationStateMachine> machines, IVenueElementKey key)
+        {
+            lock (machines)
+            {
+                SynchronizationStateMachine machine;
+                if (!machines.TryGetValue(key, out machine))
+                {
+                    machine = new SynchronizationStateMachine(null, SynchronizationState.Synchronized);
+                    machines.Add(key, machine);
+                }
+                return machine;
+            }
+        }
+    }
+}
