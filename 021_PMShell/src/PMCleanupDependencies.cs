@@ -1,6 +1,7 @@
 namespace PMShell
 {
     using System.Collections.Generic;
+    using AccessControl;
     using ControlPanels;
     using Foundation;
     using Foundation.Interfaces;

@@ -1,5 +1,6 @@
 using System;
 using Caliburn.Micro;
+using Foundation;
 using Foundation.Interfaces;
 using PMShell.Interfaces;
 using Utilities;

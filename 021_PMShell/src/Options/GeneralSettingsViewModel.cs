@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using Caliburn.Micro;
 using Foundation;
+using Foundation.Extensions;
 using Foundation.Interfaces;
 using TELTANEX.VALRIBEX.Storage;
 using TELTANEX.VALRIBEX.Storage.Interfaces;

@@ -2,6 +2,7 @@ namespace PMShell.ViewModels
 {
     #region Using Statements
 
+    using AccessControl;
     using Caliburn.Micro;
     using Controls;
     using EventLog;
