@@ -909,10 +909,10 @@ namespace PMShell.ViewModels
         {
             if (!ActiveItem.Equals(message.Workspace))
             {
-                ChangeActiveItem(message.Workspace, false);
+                ChangeActiveItem(message.Workspace as IScreen, false);
             }
 
-            if (!_activeDocumentTracker.ActiveDocument.Equals(message.Workspace) && !(message.Workspace is IAuxiliaryScreen) && IsDocumentViewModel(message.Workspace))
+            if (!_activeDocumentTracker.ActiveDocument.Equals(message.Workspace) && !(message.Workspace is IAuxiliaryScreen) && IsDocumentViewModel(message.Workspace as IScreen))
             {
                 _activeDocumentTracker.ActiveDocument = message.Workspace as IWindowViewModel;
             }
