@@ -150,5 +150,27 @@ namespace PMShell.Tests
             Assert.IsNull(tracker.GetCurrentContextOfType<TestContext>());
             CollectionAssert.AreEqual(new[] { "start outer", "start inner", "end inner" }, heard);
         }
+
+        [Test]
+        public void AnObjectsDisposalIsToldOnlyToWhoeverStillListensToItsAddress()
+        {
+            var provider = new ObjectNotificationProvider();
+            var address = new Utilities.IQNetAddress(3, 1, 7);
+            var heard = new List<string>();
+            HandleObjectDisposing disposing = a => heard.Add("disposing " + a.node);
+            HandleObjectDisposed disposed = a => heard.Add("disposed " + a.node);
+            provider.SubscribeForObjectDisposingNotification(address, disposing);
+            provider.SubscribeForObjectDisposedNotification(new Utilities.IQNetAddress(3, 1, 7), disposed);
+            var obj = Mock.Of<Foundation.ISVObject>(o => o.IQAddress == new Utilities.IQNetAddress(3, 1, 7));
+            var other = Mock.Of<Foundation.ISVObject>(o => o.IQAddress == new Utilities.IQNetAddress(4, 1, 7));
+
+            provider.ObjectDisposing(obj);
+            provider.ObjectDisposed(obj);
+            provider.ObjectDisposing(other);
+            provider.UnubscribeFromObjectDisposingNotification(address, disposing);
+            provider.ObjectDisposing(obj);
+
+            Assert.That(heard, Is.EqualTo(new[] { "disposing 3", "disposed 3" }));
+        }
     }
 }
