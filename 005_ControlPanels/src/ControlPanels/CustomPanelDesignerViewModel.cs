@@ -20,7 +20,6 @@ namespace ControlPanels
     using System.Xml.Linq;
     using Utilities;
     using Utilities.Extensions;
-    using Utilities.Sync;
     
     public class CustomPanelDesignerViewModel :  PropertyChangedBase, ICustomPanelDesignerViewModel, IClipboardCommands, IEdit, IDelete, IHaveSelectedItems, IGalleryHandle, INeedInitialize, IDisposable, IWindowRemote, IHaveCustomPanelType, IHandle<ISessionChangedMessage>, IHandleModeChanged<IModeEnteredMessage>, IHandleModeChanged<IModeLeftMessage>, IHandle<NotifyClipboardMessages>, IHandle
     {
