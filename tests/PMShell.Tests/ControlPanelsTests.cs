@@ -317,5 +317,47 @@ namespace PMShell.Tests
             Assert.That(gallery.Validate("Stage", "Foyer"), Is.EqualTo(StringValidationStatus.Valid));
             Assert.That(gallery.Validate("Stage", " "), Is.EqualTo(StringValidationStatus.NoValidationAvailable));
         }
+
+        [Test]
+        public void UndoingAChannelPanelChangeBringsBackTheChannelsItShowed()
+        {
+            TELTANEX.VALRIBEX.Storage.NodeCollectionManager.CreateInstance(new TELTANEX.VALRIBEX.Storage.NodeAggregatorArgs
+            {
+                products = new ProductInfoCollection(),
+                networkPrefs = new Mock<INetworkPreferences>().Object,
+                FirmwareBundleHelper = new Mock<IFirmwareUpdateBundle>().Object,
+                synchronizeInvoke = new Mock<System.ComponentModel.ISynchronizeInvoke>().Object,
+                syncPrefs = new SyncPreferences(),
+            });
+            ServiceLocator.UnitTesting_ResetServiceLocator();
+            try
+            {
+                var ncm = TELTANEX.VALRIBEX.Storage.NodeCollectionManager.Instance;
+                var node = new TELTANEX.VALRIBEX.Storage.Node(12, false, null, VenueElementKeyFactory.Instance.MakeNewKey(VenueElementKeyType.DeviceKey));
+                node.VirtualDevices.Add(node.VirtualDeviceFactory(0));
+                ncm.AddNode(node, "\\", false, SyncReasonType.None, FileLoadReasonSubtype.None);
+                ServiceLocator.Instance.AddService<INodeAggregator>(ncm);
+                var output1 = new TELTANEX.VALRIBEX.Storage.Channel(1, TELTANEX.VALRIBEX.Storage.eChannelType.Output);
+                var panel = new MasterChannelPanelItem("C", "D", "Outputs", new List<PanelNode> { new PanelNodeChannel(node.Key, new List<TELTANEX.VALRIBEX.Storage.Channel> { output1 }) }, PanelGenus.CONTROL);
+                new MasterControlPanelManager().AddPanel(panel);
+
+                var undo = new UndoMasterPanelChannels("Outputs");
+                undo.SnapshotBefore();
+                ((PanelNodeChannel)panel.Nodes[0]).Channels.Add(new TELTANEX.VALRIBEX.Storage.Channel(2, TELTANEX.VALRIBEX.Storage.eChannelType.Output));
+                undo.SnapshotAfter();
+                Assert.That(undo.HasChanged, Is.True);
+
+                undo.Unexecute();
+                Assert.That(((PanelNodeChannel)panel.Nodes.Single()).Channels.Select(c => c.Number), Is.EqualTo(new[] { 1 }));
+                undo.Execute();
+                Assert.That(((PanelNodeChannel)panel.Nodes.Single()).Channels.Select(c => c.Number), Is.EqualTo(new[] { 1, 2 }));
+                Assert.That(((PanelNodeChannel)panel.Nodes.Single()).Key, Is.EqualTo(node.Key));
+            }
+            finally
+            {
+                TELTANEX.VALRIBEX.Storage.NodeCollectionManager.DestroyInstance();
+                ServiceLocator.UnitTesting_ResetServiceLocator();
+            }
+        }
     }
 }
