@@ -5,5 +5,6 @@ namespace Foundation.Interfaces
     /// </summary>
     public interface ISVParent : IHiQnetObject
     {
+        bool ContainsSVID(ushort id);
     }
 }
