@@ -5,5 +5,13 @@ namespace Foundation.Interfaces
         void HighlightTheseRooms(System.Collections.Generic.IEnumerable<IVenueElementKey> roomKeys);
 
         void RemoveHighlighting();
+
+        void DeselectEverythingOnSurface();
+
+        void HighlightOnlyUngroupedRooms();
+
+        void HighlightUngroupedRoomsAndThese(System.Collections.Generic.IEnumerable<IVenueElementKey> roomKeys);
+
+        void SelectTheseRoomsOnSurface(System.Collections.Generic.IEnumerable<IVenueElementKey> roomKeys);
     }
 }

@@ -605,10 +605,10 @@ namespace Venue.ViewModels
         {
             // Kiosk mode forces names, HiQnet addresses and container names on whatever the
             // preference holds; IP addresses are not forced.
-            get { return TeltaNexApplication.Preferences.VenueView_ShowNames || IsKioskModeActive; }
+            get { return TeltaNexApplication.Preferences.ShowDeviceNames || IsKioskModeActive; }
             set
             {
-                TeltaNexApplication.Preferences.VenueView_ShowNames = value;
+                TeltaNexApplication.Preferences.ShowDeviceNames = value;
                 NotifyOfPropertyChange(() => IsShowingDeviceNames);
 
                 PublishDisplayOptionsChangedMessage(VenueDisplayOptionsMessage.DISPLAY_OPTION_CHANGED.SHOW_DEVICE_NAMES);
@@ -641,10 +641,10 @@ namespace Venue.ViewModels
 
         public bool IsShowingContainerNames
         {
-            get { return TeltaNexApplication.Preferences.VenueView_ShowContainerNames || IsKioskModeActive; }
+            get { return TeltaNexApplication.Preferences.ShowContainerNames || IsKioskModeActive; }
             set
             {
-                TeltaNexApplication.Preferences.VenueView_ShowContainerNames = value;
+                TeltaNexApplication.Preferences.ShowContainerNames = value;
                 NotifyOfPropertyChange(() => IsShowingContainerNames);
                 PublishDisplayOptionsChangedMessage(VenueDisplayOptionsMessage.DISPLAY_OPTION_CHANGED.SHOW_CONTAINER_NAMES);
             }
