@@ -26,5 +26,6 @@ namespace Foundation.Interfaces
         void ShowDeviceView();
         void RaiseIsMatchedChanged();
         void RaiseNameChanged();
+        void ChangeKey(global::Venue.VenueModelKeyChangedMessage message);
     }
 }
