@@ -420,4 +420,36 @@ namespace PMShell.Tests
             Assert.That(LinkItemHelpers.ContainsStringStateVariables(new object[] { fader, text }), Is.True);
         }
     }
+
+    [TestFixture]
+    public class WindowSetsTests
+    {
+        [Test]
+        public void OpenedWindowSetsReadBackInOrderAndSkipFormsWithoutAnId()
+        {
+            var first = new FormStateCollection("Window Set 1") { Caption = "Show" };
+            first.Add(new Foundation.Interfaces.Panels.FormState(new FormId(3, 1, 70000), Foundation.FormTypes.Custom)
+            {
+                LoadInDesigner = true, WindowState = System.Windows.Forms.FormWindowState.Maximized,
+                Location = new Point(-40, 25), IsFloating = true
+            });
+            first.Add(new Foundation.Interfaces.Panels.FormState(new FormId(4, 0, 1), Foundation.FormTypes.StdForm) { IsRecyclePoint = true });
+            var empty = new FormStateCollection("Window Set 2");
+
+            var xml = WindowSets.ToXml(new List<FormStateCollection> { first, empty });
+            xml.Element("WindowSet").Add(new System.Xml.Linq.XElement("Form", new System.Xml.Linq.XAttribute("FormId", "not an id")));
+            var sets = WindowSets.FromXml(System.Xml.Linq.XElement.Parse(xml.ToString()));
+
+            Assert.That(sets.Select(x => x.Name), Is.EqualTo(new[] { "Window Set 1", "Window Set 2" }));
+            Assert.That(sets[0].Caption, Is.EqualTo("Show"));
+            Assert.That(sets[0].Select(f => f.FormId.ToString()), Is.EqualTo(new[] { "3.1.70000", "4.0.1" }));
+            var custom = sets[0][0];
+            Assert.That(custom.FormType, Is.EqualTo(Foundation.FormTypes.Custom));
+            Assert.That(custom.LoadInDesigner && custom.IsFloating && !custom.IsRecyclePoint, Is.True);
+            Assert.That(custom.WindowState, Is.EqualTo(System.Windows.Forms.FormWindowState.Maximized));
+            Assert.That(custom.Location, Is.EqualTo(new Point(-40, 25)));
+            Assert.That(sets[0][1].IsRecyclePoint, Is.True);
+            Assert.That(sets[1], Is.Empty);
+        }
+    }
 }
