@@ -16,19 +16,143 @@ namespace TELTANEX.VALRIBEX.Controls
     /// </summary>
     public class TeltaNexSVControl : TeltaNexControl, IHProSVControl, IHProAddressBumpable, IHProReaddressable, IObjectChangedControl
     {
-        private StateVariableItem[] _stateVariableItems = new StateVariableItem[0];
+        protected List<StateVariableItem> _StateVariableItems = new List<StateVariableItem>();
+        private string _valueUnit = "";
+        private bool _displayUnits = true;
 
         [Browsable(false)]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public virtual StateVariableItem[] StateVariableItems
         {
-            get { return _stateVariableItems; }
-            set { _stateVariableItems = value ?? new StateVariableItem[0]; }
+            get { return _StateVariableItems.ToArray(); }
+            set { _StateVariableItems = new List<StateVariableItem>(value ?? new StateVariableItem[0]); }
         }
 
         protected virtual bool HasStateVariables
         {
-            get { return _stateVariableItems.Length > 0; }
+            get { return _StateVariableItems.Count > 0; }
+        }
+
+        /// <summary>
+        /// The unit the widget shows its variables in, by name; empty for each variable's own.
+        /// </summary>
+        [DefaultValue("")]
+        [Category("Parameters")]
+        [DisplayName("Value Units")]
+        [Description("When specified, this determines the unit type for the control.")]
+        public virtual string ValueUnit
+        {
+            get { return _valueUnit; }
+            set
+            {
+                _valueUnit = value ?? "";
+                ValueUnitChanged();
+            }
+        }
+
+        /// <summary>Whether values are shown with their unit's symbol.</summary>
+        [DefaultValue(true)]
+        [Category("Parameters")]
+        [DisplayName("Display Units")]
+        [Description("Shows the unit after the value.")]
+        public virtual bool DisplayUnits
+        {
+            get { return _displayUnits; }
+            set
+            {
+                _displayUnits = value;
+                InvalidateEx();
+            }
+        }
+
+        /// <summary>The units sv is shown in: ValueUnit when it names a unit, else the variable's own.</summary>
+        public eSvUnits GetSVUnits(StateVariable sv)
+        {
+            eSvUnits units;
+            if (!string.IsNullOrEmpty(_valueUnit) && System.Enum.TryParse(_valueUnit, true, out units))
+                return units;
+            return sv == null ? eSvUnits.NoUnits : sv.UnitsSet;
+        }
+
+        /// <summary>The units the primary variable is shown in.</summary>
+        [Browsable(false)]
+        public eSvUnits SVUnits
+        {
+            get { return GetSVUnits(GetPrimarySV()); }
+        }
+
+        /// <summary>The primary variable.</summary>
+        [Browsable(false)]
+        public StateVariable SV
+        {
+            get { return GetPrimarySV(); }
+        }
+
+        [Browsable(false)]
+        public bool HasMultipleParameters
+        {
+            get { return _StateVariableItems.Count > 1; }
+        }
+
+        /// <summary>
+        /// Whether the widget shows its variable's value: one without a variable shows its own,
+        /// one whose variable denies reading shows none.
+        /// </summary>
+        [Browsable(false)]
+        public virtual bool IsReadable
+        {
+            get
+            {
+                StateVariable sv = GetPrimarySV();
+                return sv == null || sv.IsReadable;
+            }
+        }
+
+        /// <summary>Whether the user may change the value: an attached variable that takes writes and is no sensor reading.</summary>
+        [Browsable(false)]
+        public virtual bool IsWriteable
+        {
+            get
+            {
+                StateVariable sv = GetPrimarySV();
+                return sv != null && sv.IsWriteable && !sv.IsSensor;
+            }
+        }
+
+        /// <summary>Whether the widget is drawn greyed: it has a variable the user may not change.</summary>
+        [Browsable(false)]
+        public virtual bool Greyed
+        {
+            get { return GetPrimarySV() != null && !IsWriteable; }
+        }
+
+        /// <summary>
+        /// The primary variable's value as text in the widget's units and format; setting it
+        /// writes the text to every attached variable.
+        /// </summary>
+        [Browsable(false)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public virtual string SVString
+        {
+            get
+            {
+                StateVariable sv = GetPrimarySV();
+                return sv == null ? "" : sv.GetUnitString(GetSVUnits(sv), Format, DisplayUnits);
+            }
+            set
+            {
+                foreach (StateVariableItem svi in _StateVariableItems)
+                {
+                    StateVariable sv = svi == null ? null : svi.SV;
+                    if (sv == null)
+                        continue;
+                    eSvUnits units = GetSVUnits(sv);
+                    if (sv.DataType == eSvValueTypes.String || sv.DataType == eSvValueTypes.Unicode || sv.DataType == eSvValueTypes.ASCIIZSTRING)
+                        sv.SetUnitString(units, value);
+                    else
+                        sv.UnitValue = sv.UnitStringToUnitValueAttributed(value, units);
+                }
+            }
         }
 
         /// <summary>
@@ -57,7 +181,7 @@ namespace TELTANEX.VALRIBEX.Controls
 
         public virtual StateVariableItem GetPrimarySVItem()
         {
-            return _stateVariableItems.FirstOrDefault();
+            return _StateVariableItems.FirstOrDefault();
         }
 
         public virtual StateVariable GetPrimarySV()
@@ -68,7 +192,7 @@ namespace TELTANEX.VALRIBEX.Controls
 
         public virtual List<StateVariableItem> GetSVIList()
         {
-            return new List<StateVariableItem>(_stateVariableItems);
+            return new List<StateVariableItem>(_StateVariableItems);
         }
 
         public void Attach(StateVariableItem svi)
@@ -95,7 +219,7 @@ namespace TELTANEX.VALRIBEX.Controls
         public virtual void Attach(Object obj)
         {
             Detach();
-            foreach (StateVariableItem svi in _stateVariableItems)
+            foreach (StateVariableItem svi in _StateVariableItems)
             {
                 if (svi == null)
                     continue;
@@ -116,7 +240,7 @@ namespace TELTANEX.VALRIBEX.Controls
         /// </summary>
         public virtual void Attach()
         {
-            foreach (StateVariableItem svi in _stateVariableItems)
+            foreach (StateVariableItem svi in _StateVariableItems)
             {
                 if (svi == null)
                     continue;
@@ -133,7 +257,7 @@ namespace TELTANEX.VALRIBEX.Controls
         /// </summary>
         public virtual void Attached()
         {
-            foreach (StateVariableItem svi in _stateVariableItems)
+            foreach (StateVariableItem svi in _StateVariableItems)
             {
                 if (svi != null && svi.SV != null)
                     StateVariableValueChanged(svi.SV.Parent, svi.svID);
@@ -142,7 +266,7 @@ namespace TELTANEX.VALRIBEX.Controls
 
         public virtual void Detach()
         {
-            foreach (StateVariableItem svi in _stateVariableItems)
+            foreach (StateVariableItem svi in _StateVariableItems)
             {
                 if (svi == null)
                     continue;
@@ -240,7 +364,7 @@ namespace TELTANEX.VALRIBEX.Controls
         public virtual void BumpAddress(int bumpAmount, BumpType type)
         {
             Detach();
-            foreach (StateVariableItem svi in _stateVariableItems)
+            foreach (StateVariableItem svi in _StateVariableItems)
             {
                 if (svi == null)
                     continue;
@@ -258,7 +382,7 @@ namespace TELTANEX.VALRIBEX.Controls
         public virtual void Readdress(Dictionary<IQNetAddress, IQNetAddress> addressMap)
         {
             Detach();
-            foreach (StateVariableItem svi in _stateVariableItems)
+            foreach (StateVariableItem svi in _StateVariableItems)
             {
                 IQNetAddress to;
                 if (svi != null && addressMap.TryGetValue(svi.iAddr, out to))
@@ -270,7 +394,7 @@ namespace TELTANEX.VALRIBEX.Controls
         public virtual void Readdress(Dictionary<ushort, ushort> addressMap)
         {
             Detach();
-            foreach (StateVariableItem svi in _stateVariableItems)
+            foreach (StateVariableItem svi in _StateVariableItems)
             {
                 ushort to;
                 if (svi != null && addressMap.TryGetValue(svi.NodeAddr, out to))
@@ -287,7 +411,7 @@ namespace TELTANEX.VALRIBEX.Controls
         public virtual HashSet<IVenueElementKey> GetReaddressableDeviceKeys()
         {
             var keys = new HashSet<IVenueElementKey>();
-            foreach (StateVariableItem svi in _stateVariableItems)
+            foreach (StateVariableItem svi in _StateVariableItems)
             {
                 if (svi != null && svi.OBJ != null && svi.OBJ.Node != null && svi.OBJ.Node.Key != null)
                     keys.Add(svi.OBJ.Node.Key);
@@ -298,7 +422,7 @@ namespace TELTANEX.VALRIBEX.Controls
         public virtual HashSet<IVenueElementKey> GetReaddressableSubconfigKeys()
         {
             var keys = new HashSet<IVenueElementKey>();
-            foreach (StateVariableItem svi in _stateVariableItems)
+            foreach (StateVariableItem svi in _StateVariableItems)
             {
                 if (svi != null && svi.OBJ != null && svi.OBJ.Key != null)
                     keys.Add(svi.OBJ.Key);
@@ -308,7 +432,7 @@ namespace TELTANEX.VALRIBEX.Controls
 
         public virtual ushort GetClassIDFromAddress(ushort addr)
         {
-            StateVariableItem svi = _stateVariableItems.FirstOrDefault(s => s != null && s.NodeAddr == addr);
+            StateVariableItem svi = _StateVariableItems.FirstOrDefault(s => s != null && s.NodeAddr == addr);
             return svi == null ? (ushort)0 : svi.nodeClassID;
         }
 
