@@ -19,6 +19,15 @@ namespace PMComponents
 		public const byte D2_TEMP_REFRESH = 2;
 		public const byte D2_SPEAKERTUNING_REFRESH = 3;
 
+		public static class ParameterOptions
+		{
+			/// <summary>
+			/// The normal display (type 0), where the amplifiers show their mute and temperature
+			/// state instead of channel labels.
+			/// </summary>
+			public const byte ShowMuteAndTemperatureStateVariables = D2_REFRESH;
+		}
+
 		/// <summary>
 		/// An oid of zero selects the node manager's own state variables; any other oid is looked
 		/// up among the objects of the node's first virtual device.

@@ -71,7 +71,7 @@ namespace PMComponents
       // so the parent container lays out with the new visibility.
       if (IsLoaded && (bool)e.NewValue)
       {
-        var speakerControl = this.TryFindParent<CircuitContainer>();
+        var speakerControl = VisualTreeUtility.TryFindParent<CircuitContainer>(this);
         if (speakerControl != null)
         {
           Dispatcher.BeginInvoke(new Action(speakerControl.Refresh));

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Windows;
 using TELTANEX.VALRIBEX.Storage;
 using TELTANEX.VALRIBEX.Storage.Interfaces;
 
@@ -24,5 +25,8 @@ namespace PMComponents.Interfaces
         bool IsEmpty { get; }
         bool HasIllegalCircuitingConfiguration { get; }
         bool HasRearFiringSpeakers { get; }
+        Point Location { get; }
+        int Height { get; }
+        Vector SuggestedRackOffset { get; }
     }
 }

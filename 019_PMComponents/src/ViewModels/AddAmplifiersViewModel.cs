@@ -5,6 +5,7 @@ using Controls;
 using Foundation;
 using Foundation.Events;
 using Foundation.Interfaces;
+using Foundation.Extensions;
 using TELTANEX.VALRIBEX.Storage;
 using TELTANEX.VALRIBEX.Storage.Interfaces;
 using PMComponents.Interfaces;
@@ -152,7 +153,7 @@ namespace PMComponents.ViewModels
             RackTemplateManager.Instance.Templates.ForEach(x =>
                                        {
                                            // VRackTemplate entries are not listed in this toolbox.
-                                           if (!(x is PMComponents.Storage.RackBuilder.VRackTemplate))
+                                           if (!(x is Storage.RackBuilder.VRackTemplate))
                                            {
                                                RackTemplates.Add(MakeDroppable(x));
                                            }

@@ -21,7 +21,7 @@ using PMComponents.Interfaces;
 namespace PMComponents.ViewModels
 {
     [UseView("PMComponents.Views.AddArrayTemplatesView",true)]
-    class AddArrayTemplatesViewModel : AuxiliaryScreen, IAddArrayTemplatesViewModel, IHandle<FileNewEvent>
+    class AddArrayTemplatesViewModel : AuxiliaryScreen, IAddArrayTemplatesViewModel, IWindowViewModel, IHandle<FileNewEvent>
     {
         /// <summary>
         /// Matches the default LineArrayItem sets in its constructor, so a new file resets stack

@@ -2,6 +2,7 @@ using Caliburn.Micro;
 using Foundation;
 using Foundation.Events;
 using Foundation.Interfaces;
+using Foundation.Extensions;
 using TELTANEX.VALRIBEX.Storage;
 using Infragistics.Windows.OutlookBar;
 using System;

@@ -78,8 +78,8 @@ namespace PMComponents.ViewModels
 			List<IGroupingItemModel> groups = FindAllEQRelatedGroupsOfArrayKey(cgnc);
 			// This must run before CircuitsWithLacEQs, which reads the LAC data it fills in.
 			cgnc.PopulateLacData();
-			List<ICircuit> lacCircuits = cgnc.CircuitsWithLacEQs();
-			bool hasDelayGain = cgnc.HasDelayOrGainSettings();
+			List<ICircuit> lacCircuits = cgnc.CircuitsWithLacEQs(-1);
+			bool hasDelayGain = cgnc.HasDelayOrGainSettings(-1);
 
 			// The prompt is skipped only when there is nothing to lose: no EQ-related groups, no
 			// LAC EQ circuits and no delay or gain.
@@ -117,7 +117,7 @@ namespace PMComponents.ViewModels
 		public static List<IGroupingItemModel> FindAllEQRelatedGroupsOfArrayKey(CircuitableGriddedNodeCollection cgnc)
 		{
 			List<IGroupingItemModel> groups = GroupsRelatedToArrayKey(cgnc.Key);
-			List<ICircuit> lacCircuits = cgnc.CircuitsWithLacEQs();
+			List<ICircuit> lacCircuits = cgnc.CircuitsWithLacEQs(-1);
 			// This is the same list instance as groups. Iterating over a ToList copy lets items be
 			// removed during the loop.
 			List<IGroupingItemModel> itemsToRemove = groups;
@@ -1624,14 +1624,8 @@ namespace PMComponents.ViewModels
 		public IWindowRemote Remote => _remote;
 		public DockManagerSettings DefaultDisplaySettings => new DockManagerSettings
 		(
-		allowDrag: true,
-		defaultLocation: Infragistics.Windows.DockManager.PaneLocation.DockedLeft,
-		considerAllowDockingLeft: true,
-		considerAllowDockingRight: true,
-		considerAllowDockingBottom: false,
-		considerAllowDockingTop: false,
-		focusDefault: false,
-		focusOnActivationDefault: false
+		selectWhenShown: false,
+		initialLocation: Infragistics.Windows.DockManager.PaneLocation.DockedLeft
 		);
 
 	    public DocumentOrderOptions DockOrder => DocumentOrderOptions.None;
