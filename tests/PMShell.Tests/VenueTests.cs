@@ -427,6 +427,8 @@ namespace PMShell.Tests
             public IProductInfo ProductInfo { get { return null; } }
             public int ItemWidth { get { return 0; } }
             public int ItemHeight { get { return 0; } }
+            public bool IsVisible { get; set; }
+            public int ZIndex { get; set; }
             public void Dispose() { }
             public void ToXml(XmlTextWriter w) { w.WriteElementString("Device", Name); }
             public void FromXml(XmlTextReader r) { }

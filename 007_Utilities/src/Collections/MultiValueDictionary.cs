@@ -32,5 +32,11 @@ namespace Utilities
             }
             return true;
         }
+
+        public bool ContainsValue(TKey key, TValue value)
+        {
+            HashSet<TValue> values;
+            return TryGetValue(key, out values) && values.Contains(value);
+        }
     }
 }

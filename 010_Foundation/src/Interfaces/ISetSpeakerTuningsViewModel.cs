@@ -2,5 +2,6 @@ namespace Foundation.Interfaces
 {
     public interface ISetSpeakerTuningsViewModel
     {
+        Foundation.Enumerations.CircuitIndications SpeakerCircuitTypeShown { get; set; }
     }
 }

@@ -916,7 +916,7 @@ namespace TELTANEX.VALRIBEX.Storage
             return null;
         }
 
-        public static bool IsGenericSpeaker(string modelName)
+        public static bool IsGenericSpeaker(this string modelName)
         {
             if (string.IsNullOrEmpty(modelName))
             {
@@ -926,7 +926,7 @@ namespace TELTANEX.VALRIBEX.Storage
             return product != null && product.IsGeneric;
         }
 
-        public static IGenericSpeaker IsGenericSpeaker(IVenueItem container)
+        public static IGenericSpeaker IsGenericSpeaker(this IVenueItem container)
         {
             DistributedFill speaker = container as DistributedFill;
             if (speaker != null && IsGenericSpeaker(speaker.ProductName))
