@@ -452,4 +452,69 @@ namespace PMShell.Tests
             Assert.That(sets[1], Is.Empty);
         }
     }
+    #region util9: address display, value conversions, link bookkeeping
+
+    [TestFixture]
+    public class AddressDisplayTests
+    {
+        [Test]
+        public void AddressesFollowTheHexPreferenceAndTypedAddressesAreReadBack()
+        {
+            var saved = TeltaNexApplication.PMPreferences;
+            try
+            {
+                TeltaNexApplication.PMPreferences = null;
+                Assert.That(HexOrDecimalAddressConverter.ConvertNodeAddress(26u, false), Is.EqualTo("26"));
+                Assert.That(HexOrDecimalAddressConverter.ConvertHiQnetNodeAddressChange("26", "0x1B"), Is.EqualTo(Tuple.Create((ushort)26, (ushort)27)));
+                Assert.That(HexOrDecimalAddressConverter.ConvertHiQnetNodeAddressChange("26", "1B").Item2, Is.EqualTo(0));
+
+                var prefs = new TELTANEX.VALRIBEX.Storage.PMPreferences();
+                prefs.DisplayAddressesInHex = true;
+                TeltaNexApplication.PMPreferences = prefs;
+                Assert.That(HexOrDecimalAddressConverter.ConvertNodeAddress(26u, false), Is.EqualTo("0x1A"));
+                Assert.That(HexOrDecimalAddressConverter.ConvertObjectAddress(new IQNetAddress(26, 1, 42), true), Is.EqualTo("0x001A.0x01.0x00002A"));
+                Assert.That(new NameAndAddress(26, "Amp").FormattedName, Is.EqualTo("Amp (0x1A)"));
+                Assert.That(NameAndAddress.Empty.FormattedName, Is.EqualTo(string.Empty));
+                // Typed text is read as the addresses are shown; the broadcast address and text
+                // that is no number give 0 (no readdress).
+                Assert.That(HexOrDecimalAddressConverter.ConvertHiQnetNodeAddressChange("0x1A", "1B"), Is.EqualTo(Tuple.Create((ushort)26, (ushort)27)));
+                Assert.That(HexOrDecimalAddressConverter.ConvertHiQnetNodeAddressChange("0x1A", "FFFF").Item2, Is.EqualTo(0));
+                Assert.That(HexOrDecimalAddressConverter.ConvertHiQnetNodeAddressChange("0x1A", "node").Item2, Is.EqualTo(0));
+            }
+            finally
+            {
+                TeltaNexApplication.PMPreferences = saved;
+            }
+        }
+    }
+
+    [TestFixture]
+    public class LinkValueTests
+    {
+        [Test]
+        public void SignedAndUnsignedValuesKeepTheirBitsBothWays()
+        {
+            Assert.That(IntConversion.ToUInt32(-1), Is.EqualTo(uint.MaxValue));
+            Assert.That(IntConversion.ToInt32(IntConversion.ToUInt32(-5)), Is.EqualTo(-5));
+            Assert.That(IntConversion.ConvertToUInt32((object)(-2)), Is.EqualTo(uint.MaxValue - 1));
+            Assert.That(((object)uint.MaxValue).ToInt(), Is.EqualTo(-1));
+            Assert.That(((object)7.0).ToInt(), Is.EqualTo(7));
+        }
+
+        [Test]
+        public void FirstFreeIndexFillsTheLowestGapAndSubscriptionsAreFoundPerKey()
+        {
+            Assert.That(CollectionHelper.GetFirstAvailableIndex(new List<ushort> { 0, 1, 3 }, 5), Is.EqualTo(2));
+            Assert.That(CollectionHelper.GetFirstAvailableIndex(new List<ushort> { 0, 1, 2 }, 3), Is.EqualTo(3));
+
+            var subscribed = new MultiValueDictionary<string, int>();
+            subscribed.Add("object", 1);
+            Assert.That(subscribed.ContainsValue("object", 1), Is.True);
+            Assert.That(subscribed.ContainsValue("object", 2), Is.False);
+            subscribed.RemoveValue("object", 1);
+            Assert.That(subscribed.ContainsValue("object", 1), Is.False);
+        }
+    }
+
+    #endregion
 }
