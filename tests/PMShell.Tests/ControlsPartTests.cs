@@ -212,5 +212,55 @@ namespace PMShell.Tests
             Assert.That(changes.Count, Is.EqualTo(2));
             Assert.That(updates.Count, Is.EqualTo(1));
         }
+
+        static NetworkFileViewModel NetworkFiles(Mock<IVenueFile> venueFile, Mock<Caliburn.Micro.IEventAggregator> events)
+        {
+            return new NetworkFileViewModel(new Mock<INetworkVenueCollector>().Object, new Mock<INetworkVenueFileReader>().Object,
+                new Mock<INetworkVenueFileDeleter>().Object, venueFile.Object, new Mock<IAutoSave>().Object,
+                new Mock<IPreferences>().Object, events.Object);
+        }
+
+        [Test]
+        public void ADesignFetchedFromTheNetworkIsCopiedToALocalFileAndOpenedAsATemplateUnderItsNetworkName()
+        {
+            var venueFile = new Mock<IVenueFile>();
+            var events = new Mock<Caliburn.Micro.IEventAggregator>();
+            string loadedText = null;
+            venueFile.Setup(f => f.Load(It.IsAny<string>(), true))
+                     .Callback<string, bool>((path, template) => loadedText = System.IO.File.ReadAllText(path))
+                     .Returns(true);
+            var files = NetworkFiles(venueFile, events);
+            var design = new NetworkDesignFileInfo { Name = "Hall" };
+            files.Handle(new LoadVenueFileListFromNetworkResponse
+            {
+                DesignFiles = new List<NetworkDesignFileInfo> { design },
+                BackupDesignFiles = new Dictionary<string, List<NetworkDesignFileInfo>>(),
+            });
+            files.SelectedDesignFile = design;
+
+            var stream = new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetBytes("<Venue/>"));
+            stream.Position = 3;
+            files.Handle(new LoadVenueFileFromNetworkResponse { DesignFile = stream, DesignFileName = "Hall" });
+
+            Assert.That(files.DesignFiles, Is.EqualTo(new[] { design }));
+            Assert.That(loadedText, Is.EqualTo("<Venue/>"));
+            events.Verify(e => e.Publish(It.Is<NetworkFileLoadedMessage>(m => m.FileName == "Hall"), null), Times.Once);
+        }
+
+        [Test]
+        public void AFileListWithoutItsBackupMapEmptiesTheList()
+        {
+            var files = NetworkFiles(new Mock<IVenueFile>(), new Mock<Caliburn.Micro.IEventAggregator>());
+            var design = new NetworkDesignFileInfo { Name = "Hall" };
+            files.Handle(new LoadVenueFileListFromNetworkResponse
+            {
+                DesignFiles = new List<NetworkDesignFileInfo> { design },
+                BackupDesignFiles = new Dictionary<string, List<NetworkDesignFileInfo>>(),
+            });
+
+            files.Handle(new LoadVenueFileListFromNetworkResponse { DesignFiles = new List<NetworkDesignFileInfo> { design } });
+
+            Assert.That(files.DesignFiles, Is.Empty);
+        }
     }
 }
