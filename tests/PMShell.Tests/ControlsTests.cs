@@ -531,5 +531,36 @@ namespace PMShell.Tests
             Assert.IsFalse(widget.IsReadable);
             Assert.IsTrue(widget.IsWriteable);
         }
+    
+        private class LocalWidget : TeltaNexControl
+        {
+            public bool Needs { get { return NeedsLocalization; } }
+
+            public string Unit(string text) { return LocalizeUnitString(text); }
+
+            public string Number(string text) { return FormatInCurrentLocale(text); }
+        }
+
+        [Test]
+        public void PanelFileNumbersAreShownWithTheUsersDecimalSeparator()
+        {
+            var saved = System.Threading.Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                var widget = new LocalWidget();
+                Assert.IsTrue(widget.Needs);
+                Assert.AreEqual("-6,5 dB", widget.Unit("-6.5 dB"));
+                Assert.AreEqual("0,25", widget.Number("0.25"));
+                Assert.AreEqual("Off", widget.Unit("Off"));
+                Assert.AreEqual("Low", widget.Number("Low"));
+                System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
+                Assert.IsFalse(widget.Needs);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = saved;
+            }
+        }
     }
 }

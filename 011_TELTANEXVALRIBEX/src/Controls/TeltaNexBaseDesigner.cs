@@ -10,6 +10,9 @@ namespace TELTANEX.VALRIBEX.Controls
     /// </summary>
     public class TeltaNexBaseDesigner : ControlDesigner
     {
+        /// <summary>Set while the control is selected and unlocked, so its handles can be dragged.</summary>
+        protected bool EditMode { get; set; }
+
         protected override void PostFilterProperties(IDictionary properties)
         {
             base.PostFilterProperties(properties);

@@ -453,6 +453,37 @@ namespace TELTANEX.VALRIBEX.Controls
 
         #endregion
 
+        #region Localization
+
+        /// <summary>
+        /// Whether numbers written in the panel file's English form read otherwise here: the
+        /// user's decimal separator is not '.'.
+        /// </summary>
+        protected bool NeedsLocalization
+        {
+            get { return System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator != "."; }
+        }
+
+        /// <summary>A number in English form in the user's form; any other text as it is.</summary>
+        protected string FormatInCurrentLocale(string text)
+        {
+            double value;
+            if (text != null && double.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value))
+                return value.ToString(System.Globalization.CultureInfo.CurrentCulture);
+            return text;
+        }
+
+        /// <summary>A value with its unit (such as "-6.5 dB") with the number in the user's form.</summary>
+        protected string LocalizeUnitString(string text)
+        {
+            if (text == null)
+                return null;
+            var match = System.Text.RegularExpressions.Regex.Match(text, @"^(\s*)([-+]?(\d+\.?\d*|\.\d+)([eE][-+]?\d+)?)(.*)$", System.Text.RegularExpressions.RegexOptions.Singleline);
+            return match.Success ? match.Groups[1].Value + FormatInCurrentLocale(match.Groups[2].Value) + match.Groups[5].Value : text;
+        }
+
+        #endregion
+
         /// <summary>Whether the widget is being designed in the device-panel authoring mode.</summary>
         [Browsable(false)]
         public bool InDevStudioMode
