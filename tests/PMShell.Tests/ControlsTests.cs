@@ -562,5 +562,18 @@ namespace PMShell.Tests
                 System.Threading.Thread.CurrentThread.CurrentCulture = saved;
             }
         }
+    
+
+        [Test]
+        public void AWidgetPlacesATypedThresholdInItsVariablesRange()
+        {
+            var widget = new TeltaNexSVControl();
+            Assert.AreEqual("x", widget.SVStringValidate("x"));
+            Assert.AreEqual(0.0, widget.SVValToPos(widget.SVStrToVal("-44 dB")));
+
+            widget.StateVariableItems = new[] { new StateVariableItem(GainVariable()) };
+            Assert.AreEqual("12 dB", widget.SVStringValidate("20 dB"));
+            Assert.AreEqual(0.5, widget.SVValToPos(widget.SVStrToVal("-44 dB")), 1e-9);
+        }
     }
 }

@@ -374,9 +374,42 @@ namespace TELTANEX.VALRIBEX.Controls
         public bool OverrideAlert { get; set; }
 
         [Browsable(false)]
-        public ControlAttachMode AttachMode
+        public ControlAttachMode ControlAttachMode
         {
             get { return _controlAttachMode; }
+        }
+
+        /// <summary>Set on a control placed on a custom control panel.</summary>
+        [Browsable(false)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public bool InCustomControlPanel { get; set; }
+
+        /// <summary>Holds back layout while a panel file sets the control's properties.</summary>
+        public void BeginInit()
+        {
+            SuspendLayout();
+        }
+
+        public void EndInit()
+        {
+            ResumeLayout();
+            InvalidateEx();
+        }
+
+        /// <summary>Tells the designer that a property changed, so the property grid shows its new value.</summary>
+        protected void RefreshPropertyGrid(string propertyName)
+        {
+            var changes = GetService(typeof(IComponentChangeService)) as IComponentChangeService;
+            if (changes == null)
+                return;
+            PropertyDescriptor property = propertyName == null ? null : TypeDescriptor.GetProperties(this)[propertyName];
+            changes.OnComponentChanged(this, property, null, null);
+        }
+
+        /// <summary>Tells the designer that the control changed as a whole.</summary>
+        protected void RefreshPropertyGrid()
+        {
+            RefreshPropertyGrid(null);
         }
 
         #endregion

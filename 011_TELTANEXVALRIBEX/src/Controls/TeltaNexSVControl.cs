@@ -155,6 +155,38 @@ namespace TELTANEX.VALRIBEX.Controls
             }
         }
 
+        /// <summary>The position (0 to 1 of its range) of a unit value of the primary variable; 0 without one.</summary>
+        public double SVValToPos(double unitValue)
+        {
+            StateVariable sv = GetPrimarySV();
+            return sv == null ? 0 : sv.UnitValToPos(unitValue);
+        }
+
+        /// <summary>The unit value of a text in the widget's units for the primary variable; 0 without one.</summary>
+        public double SVStrToVal(string text)
+        {
+            StateVariable sv = GetPrimarySV();
+            return sv == null ? 0 : sv.UnitStringToUnitValueAttributed(text, GetSVUnits(sv));
+        }
+
+        /// <summary>A text for the primary variable brought into its range and the widget's format; as given without one.</summary>
+        public string SVStringValidate(string text)
+        {
+            StateVariable sv = GetPrimarySV();
+            return sv == null ? text : sv.ValidateUnitString(text, GetSVUnits(sv), Format);
+        }
+
+        /// <summary>The primary variable's position in its range (0 to 1).</summary>
+        [Browsable(false)]
+        public double SVPosition
+        {
+            get
+            {
+                StateVariable sv = GetPrimarySV();
+                return sv == null ? 0 : sv.UnitPosition;
+            }
+        }
+
         /// <summary>
         /// The value a state cache holds before the first change arrives.
         /// </summary>
