@@ -807,7 +807,7 @@ namespace TELTANEX.VALRIBEX.Controls
 			h.Add("RightMargin", m_RightMargin.ToString());
             h.Add("CheckBoxStyle", m_CheckBoxStyle.ToString());
 			h.Add("LabelSep", m_LabSep.ToString());
-            h.Add("Font", Utilities.Safe.FromFont(base.Font));
+            h.Add("Font", global::Utilities.Safe.FromFont(base.Font));
             h.Add("Version", Version.ToString());
             return;
 		}

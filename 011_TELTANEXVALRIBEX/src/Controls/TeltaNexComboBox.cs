@@ -926,7 +926,7 @@ namespace TELTANEX.VALRIBEX.Controls
             // must stay unique across the hierarchy.
             h.Add("Style", DropDownStyle.ToString());
             h.Add("Version", Version.ToString());
-            h.Add("SelectedItemColor", Utilities.Safe.FromColor(SelectedItemColor));
+            h.Add("SelectedItemColor", global::Utilities.Safe.FromColor(SelectedItemColor));
         }
 
         public override void ReadProperties(System.Collections.Hashtable h)
@@ -934,8 +934,8 @@ namespace TELTANEX.VALRIBEX.Controls
             base.ReadProperties(h);
             // Missing or bad stored values fall back to the current style and color. The color is
             // set through the field, so no repaint is requested.
-            DropDownStyle = (System.Windows.Forms.ComboBoxStyle)Utilities.Safe.ToEnum(typeof(System.Windows.Forms.ComboBoxStyle), h["Style"], DropDownStyle);
-            _selectedItemColor = Utilities.Safe.ToColor(h["SelectedItemColor"], _selectedItemColor);
+            DropDownStyle = (System.Windows.Forms.ComboBoxStyle)global::Utilities.Safe.ToEnum(typeof(System.Windows.Forms.ComboBoxStyle), h["Style"], DropDownStyle);
+            _selectedItemColor = global::Utilities.Safe.ToColor(h["SelectedItemColor"], _selectedItemColor);
         }
 
         /// <summary>

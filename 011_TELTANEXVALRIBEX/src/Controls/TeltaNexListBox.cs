@@ -564,15 +564,15 @@ namespace TELTANEX.VALRIBEX.Controls
 			base.WriteProperties (h);
 			h.Add("Version", Version.ToString());
 			h.Add("BorderStyle", _borderStyle.ToString());
-			h.Add("SelectedItemColor", Utilities.Safe.FromColor(this.SelectedItemColor));
+			h.Add("SelectedItemColor", global::Utilities.Safe.FromColor(this.SelectedItemColor));
 		}
 
 		public override void ReadProperties(Hashtable h)
 		{
 			base.ReadProperties (h);
 			// Missing or unparsable values fall back to the current field values.
-			_borderStyle = (Border3DStyle)Utilities.Safe.ToEnum(typeof(Border3DStyle), h["BorderStyle"], _borderStyle);
-			_selectedItemColor = Utilities.Safe.ToColor(h["SelectedItemColor"], _selectedItemColor);
+			_borderStyle = (Border3DStyle)global::Utilities.Safe.ToEnum(typeof(Border3DStyle), h["BorderStyle"], _borderStyle);
+			_selectedItemColor = global::Utilities.Safe.ToColor(h["SelectedItemColor"], _selectedItemColor);
 			// The list is rebuilt after loading, because the base class may have changed the item
 			// list or the access state.
 			RefreshCtrlList();

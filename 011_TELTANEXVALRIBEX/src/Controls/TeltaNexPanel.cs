@@ -1006,7 +1006,7 @@ namespace TELTANEX.VALRIBEX.Controls
 		{
 			get
 			{
-				return DesignMode && Utilities.TeltaNexApplication.InCodeDom;
+				return DesignMode && global::Utilities.TeltaNexApplication.InCodeDom;
 			}
 		}
 
@@ -1095,7 +1095,7 @@ namespace TELTANEX.VALRIBEX.Controls
 		/// <param name="e">Some event arguements</param>
 		private void ControlHelp(object sender, EventArgs e)
 		{
-			System.Windows.Forms.Help.ShowHelp(this, Utilities.TeltaNexApplication.HelpNameSpace, _helpLink);
+			System.Windows.Forms.Help.ShowHelp(this, global::Utilities.TeltaNexApplication.HelpNameSpace, _helpLink);
 		}
 
 		protected override void OnVisibleChanged(EventArgs e)

@@ -419,9 +419,9 @@ namespace TELTANEX.VALRIBEX.Controls
         protected void RefreshPropertyGrid(string pname, object component = null)
         {
             if (component == null) component = this;
-            if (Utilities.TeltaNexApplication.PropertyGrid != null)
+            if (global::Utilities.TeltaNexApplication.PropertyGrid != null)
             {
-                Utilities.TeltaNexApplication.PropertyGrid.RefreshProperty(component, pname);
+                global::Utilities.TeltaNexApplication.PropertyGrid.RefreshProperty(component, pname);
             }
         }
 

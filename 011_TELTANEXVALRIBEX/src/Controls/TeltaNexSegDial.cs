@@ -385,7 +385,7 @@ namespace TELTANEX.VALRIBEX.Controls
                     }
                     else
                     {
-                        TELTANEX.VALRIBEX.EventLog.TeltaNexLog.Log( 0, TELTANEX.VALRIBEX.EventLog.logType.Error, TELTANEX.VALRIBEX.EventLog.logCategory.UserInterface, TELTANEX.VALRIBEX.EventLog.logPriority.Normal, 
+                        global::EventLog.TeltaNexLog.Log( 0, global::EventLog.logType.Error, global::EventLog.logCategory.UserInterface, global::EventLog.logPriority.Normal, 
                             DateTime.Now, "SegMeter HighThresh Set Error", e.Message );
                     }
                     // An invalid string leaves both the stored text and the threshold fraction
@@ -448,7 +448,7 @@ namespace TELTANEX.VALRIBEX.Controls
                     }
                     else
                     {
-                        TELTANEX.VALRIBEX.EventLog.TeltaNexLog.Log( 0, TELTANEX.VALRIBEX.EventLog.logType.Error, TELTANEX.VALRIBEX.EventLog.logCategory.UserInterface, TELTANEX.VALRIBEX.EventLog.logPriority.Normal, 
+                        global::EventLog.TeltaNexLog.Log( 0, global::EventLog.logType.Error, global::EventLog.logCategory.UserInterface, global::EventLog.logPriority.Normal, 
                             DateTime.Now, "SegMeter MidThresh Set Error", e.Message );
                     }
                     return;
@@ -812,12 +812,12 @@ namespace TELTANEX.VALRIBEX.Controls
 			h.Add("SegAngle", m_guts.SegAngle.ToString() );
 			h.Add("NumSegs", m_guts.NumSegs.ToString());
 			
-			h.Add("OffColor", Utilities.Safe.FromColor( m_guts.OffColor ) );
-			h.Add("SegBorder", Utilities.Safe.FromColor( m_guts.SegBorderColor ) );
+			h.Add("OffColor", global::Utilities.Safe.FromColor( m_guts.OffColor ) );
+			h.Add("SegBorder", global::Utilities.Safe.FromColor( m_guts.SegBorderColor ) );
 
-			h.Add("Sec1Color", Utilities.Safe.FromColor( m_guts.Sec1Color) );
-			h.Add("Sec2Color", Utilities.Safe.FromColor( m_guts.Sec2Color ) );
-			h.Add("Sec3Color", Utilities.Safe.FromColor( m_guts.Sec3Color ) );
+			h.Add("Sec1Color", global::Utilities.Safe.FromColor( m_guts.Sec1Color) );
+			h.Add("Sec2Color", global::Utilities.Safe.FromColor( m_guts.Sec2Color ) );
+			h.Add("Sec3Color", global::Utilities.Safe.FromColor( m_guts.Sec3Color ) );
 			
 			h.Add("Sec2Threshold", FormatInCurrentLocale( m_Sec2ThValue ) );
 			h.Add("Sec3Threshold", FormatInCurrentLocale( m_Sec3ThValue ) );
@@ -835,26 +835,26 @@ namespace TELTANEX.VALRIBEX.Controls
 		{
             base.ReadProperties(h);
 
-			m_guts.OuterRadius = Utilities.Safe.ToDouble(h[ "OuterRadius"], m_guts.OuterRadius);
-			m_guts.InnerRadius = Utilities.Safe.ToDouble(h[ "InnerRadius"], m_guts.InnerRadius);
-			m_guts.StartAngle = Utilities.Safe.ToDouble(h[ "StartAngle"], m_guts.StartAngle);
-			m_guts.SepAngle = Utilities.Safe.ToDouble(h[ "SepAngle"], m_guts.SepAngle);
-			m_guts.SegAngle = Utilities.Safe.ToDouble(h[ "SegAngle"], m_guts.SegAngle);
-			m_guts.NumSegs = Utilities.Safe.ToInt(h[ "NumSegs"], m_guts.NumSegs);
+			m_guts.OuterRadius = global::Utilities.Safe.ToDouble(h[ "OuterRadius"], m_guts.OuterRadius);
+			m_guts.InnerRadius = global::Utilities.Safe.ToDouble(h[ "InnerRadius"], m_guts.InnerRadius);
+			m_guts.StartAngle = global::Utilities.Safe.ToDouble(h[ "StartAngle"], m_guts.StartAngle);
+			m_guts.SepAngle = global::Utilities.Safe.ToDouble(h[ "SepAngle"], m_guts.SepAngle);
+			m_guts.SegAngle = global::Utilities.Safe.ToDouble(h[ "SegAngle"], m_guts.SegAngle);
+			m_guts.NumSegs = global::Utilities.Safe.ToInt(h[ "NumSegs"], m_guts.NumSegs);
 			
-			m_guts.OffColor = Utilities.Safe.ToColor(h[ "OffColor"], m_guts.OffColor);
-			m_guts.SegBorderColor = Utilities.Safe.ToColor(h[ "SegBorder"], m_guts.SegBorderColor);
+			m_guts.OffColor = global::Utilities.Safe.ToColor(h[ "OffColor"], m_guts.OffColor);
+			m_guts.SegBorderColor = global::Utilities.Safe.ToColor(h[ "SegBorder"], m_guts.SegBorderColor);
 
-			m_guts.Sec1Color = Utilities.Safe.ToColor(h[ "Sec1Color" ], m_guts.Sec1Color);
-			m_guts.Sec2Color = Utilities.Safe.ToColor(h[ "Sec2Color" ], m_guts.Sec2Color);
-			m_guts.Sec3Color = Utilities.Safe.ToColor(h[ "Sec3Color" ], m_guts.Sec3Color);
+			m_guts.Sec1Color = global::Utilities.Safe.ToColor(h[ "Sec1Color" ], m_guts.Sec1Color);
+			m_guts.Sec2Color = global::Utilities.Safe.ToColor(h[ "Sec2Color" ], m_guts.Sec2Color);
+			m_guts.Sec3Color = global::Utilities.Safe.ToColor(h[ "Sec3Color" ], m_guts.Sec3Color);
 
 			// Only the threshold text is restored here. The fractions are recomputed later, when
 			// the min and max are applied.
-			m_Sec2ThValue = Utilities.Safe.ToString( h["Sec2Threshold"], m_Sec2ThValue);
-			m_Sec3ThValue = Utilities.Safe.ToString( h["Sec3Threshold"], m_Sec3ThValue);
+			m_Sec2ThValue = global::Utilities.Safe.ToString( h["Sec2Threshold"], m_Sec2ThValue);
+			m_Sec3ThValue = global::Utilities.Safe.ToString( h["Sec3Threshold"], m_Sec3ThValue);
 
-			m_antiAliasing = Utilities.Safe.ToBool(h[ "AntiAliasing"], m_antiAliasing);
+			m_antiAliasing = global::Utilities.Safe.ToBool(h[ "AntiAliasing"], m_antiAliasing);
 		}
 
         /// <summary>

@@ -5103,13 +5103,13 @@ namespace TELTANEX.VALRIBEX.Graphs
 
             h.Add("MarginWidth", _marginWidth.ToString());
             h.Add("MarginHeight", _marginHeight.ToString());
-            h.Add("GridColor", Utilities.Safe.FromColor(_gridColor));
-            h.Add("TickColor", Utilities.Safe.FromColor(_tickColor));
-            h.Add("CenterlineColor", Utilities.Safe.FromColor(_centerlineColor));
+            h.Add("GridColor", global::Utilities.Safe.FromColor(_gridColor));
+            h.Add("TickColor", global::Utilities.Safe.FromColor(_tickColor));
+            h.Add("CenterlineColor", global::Utilities.Safe.FromColor(_centerlineColor));
             h.Add("PeqFillStyle", _peqFillStyle.ToString());
             h.Add("PeqLabelCurves", _peqLabelCurves.ToString());
             h.Add("BpLabelCurves", _bpLabelCurves.ToString());
-            h.Add("CurveFont", Utilities.Safe.FromFont(_curveFont));
+            h.Add("CurveFont", global::Utilities.Safe.FromFont(_curveFont));
             h.Add("NubDiameter", _nubDiameter.ToString());
             h.Add("NubDiameterEx", _nubDiameterEx.ToString());
             h.Add("NubDrawPeqWhen", _nubDrawPeqWhen.ToString());
@@ -5134,7 +5134,7 @@ namespace TELTANEX.VALRIBEX.Graphs
             h.Add("ShowBlocks", _showBlocks.ToString());
             h.Add("BlockHeight", _blockHeight.ToString());
             h.Add("BlockWidth", _blockWidth.ToString());
-            h.Add("BlockFont", Utilities.Safe.FromFont(_blockFont));
+            h.Add("BlockFont", global::Utilities.Safe.FromFont(_blockFont));
             h.Add("ChannelCount", _channels.Length.ToString());
             h.Add("ParametricPerChannel", _numParametricCurvesPerChannel.ToString());
             h.Add("CrossoverPerChannel", _numCrossoverCurvesPerChannel.ToString());
@@ -5147,8 +5147,8 @@ namespace TELTANEX.VALRIBEX.Graphs
             h.Add("ShowCompositeCurve", _showCompositeCurve.ToString());
             h.Add("SumCurveThickness", _sumCurveThickness.ToString());
             h.Add("CompositeCurveThickness", _compositeCurveThickness.ToString());
-            h.Add("SumCurveColor", Utilities.Safe.FromColor(_sumCurveColor));
-            h.Add("CompositeCurveColor", Utilities.Safe.FromColor(_compositeCurveColor));
+            h.Add("SumCurveColor", global::Utilities.Safe.FromColor(_sumCurveColor));
+            h.Add("CompositeCurveColor", global::Utilities.Safe.FromColor(_compositeCurveColor));
             h.Add("SampleRate", _sampleRate.ToString());
             h.Add("InteractionDisabled", _interactionDisabled.ToString());
             h.Add("SelChannel", SelectedChannelNumber.ToString());
@@ -5165,7 +5165,7 @@ namespace TELTANEX.VALRIBEX.Graphs
             for (int x = 0; x < count; x++)
             {
                 string name = "Color" + x.ToString();
-                w.WriteAttributeString(name, Utilities.Safe.FromColor(_curveColors[x]));
+                w.WriteAttributeString(name, global::Utilities.Safe.FromColor(_curveColors[x]));
             }
             w.WriteEndElement();
 
@@ -5193,90 +5193,90 @@ namespace TELTANEX.VALRIBEX.Graphs
         {
             base.ReadProperties(h);
 
-            SelectorPanelName = Utilities.Safe.ToString(h["SelectorPanelName"]);
-            ChannelSelectorName = Utilities.Safe.ToString(h["ChannelSelectorName"]);
-            WidgetPanelName = Utilities.Safe.ToString(h["WidgetPanelName"]);
-            WidgetPanelBName = Utilities.Safe.ToString(h["WidgetPanelBName"]);
+            SelectorPanelName = global::Utilities.Safe.ToString(h["SelectorPanelName"]);
+            ChannelSelectorName = global::Utilities.Safe.ToString(h["ChannelSelectorName"]);
+            WidgetPanelName = global::Utilities.Safe.ToString(h["WidgetPanelName"]);
+            WidgetPanelBName = global::Utilities.Safe.ToString(h["WidgetPanelBName"]);
             // Margins and block sizes are read into the fields directly, bypassing the setters'
             // range checks and the propagation that PropagateMargins or PropagateBlockSize would
             // do.
-            _marginWidth = Utilities.Safe.ToInt(h["MarginWidth"], _marginWidth);
-            _marginHeight = Utilities.Safe.ToInt(h["MarginHeight"], _marginHeight);
-            GridColor = Utilities.Safe.ToColor(h["GridColor"], _gridColor);
-            TickColor = Utilities.Safe.ToColor(h["TickColor"], _tickColor);
-            CenterlineColor = Utilities.Safe.ToColor(h["CenterlineColor"], _centerlineColor);
-            _peqFillStyle = (CurveFillStyle)Utilities.Safe.ToEnum(typeof(CurveFillStyle), h["PeqFillStyle"], _peqFillStyle);
-            _peqLabelCurves = Utilities.Safe.ToBool(h["PeqLabelCurves"], _peqLabelCurves);
-            _bpLabelCurves = Utilities.Safe.ToBool(h["BpLabelCurves"], _bpLabelCurves);
-            _curveFont = Utilities.Safe.ToFont(h["CurveFont"], _curveFont);
-            _nubDiameter = Utilities.Safe.ToFloat(h["NubDiameter"], _nubDiameter);
+            _marginWidth = global::Utilities.Safe.ToInt(h["MarginWidth"], _marginWidth);
+            _marginHeight = global::Utilities.Safe.ToInt(h["MarginHeight"], _marginHeight);
+            GridColor = global::Utilities.Safe.ToColor(h["GridColor"], _gridColor);
+            TickColor = global::Utilities.Safe.ToColor(h["TickColor"], _tickColor);
+            CenterlineColor = global::Utilities.Safe.ToColor(h["CenterlineColor"], _centerlineColor);
+            _peqFillStyle = (CurveFillStyle)global::Utilities.Safe.ToEnum(typeof(CurveFillStyle), h["PeqFillStyle"], _peqFillStyle);
+            _peqLabelCurves = global::Utilities.Safe.ToBool(h["PeqLabelCurves"], _peqLabelCurves);
+            _bpLabelCurves = global::Utilities.Safe.ToBool(h["BpLabelCurves"], _bpLabelCurves);
+            _curveFont = global::Utilities.Safe.ToFont(h["CurveFont"], _curveFont);
+            _nubDiameter = global::Utilities.Safe.ToFloat(h["NubDiameter"], _nubDiameter);
             // A missing NubDiameterEx falls back to the nub diameter, not to the current extended
             // diameter.
-            _nubDiameterEx = Utilities.Safe.ToFloat(h["NubDiameterEx"], _nubDiameter);
-            _nubDrawPeqWhen = (NubDrawWhen)Utilities.Safe.ToEnum(typeof(NubDrawWhen), h["NubDrawPeqWhen"], _nubDrawPeqWhen);
-            _nubDrawPeqWhich = (NubDrawWhich)Utilities.Safe.ToEnum(typeof(NubDrawWhich), h["NubDrawPeqWhich"], _nubDrawPeqWhich);
-            _nubDrawStylePeqPrimary = (NubDrawStyle)Utilities.Safe.ToEnum(typeof(NubDrawStyle), h["NubPrimrayPeqStyle"], _nubDrawStylePeqPrimary);
-            _nubDrawStylePeqSecondary = (NubDrawStyle)Utilities.Safe.ToEnum(typeof(NubDrawStyle), h["NubSecondaryPeqStyle"], _nubDrawStylePeqSecondary);
-            _nubDrawBpWhen = (NubDrawWhen)Utilities.Safe.ToEnum(typeof(NubDrawWhen), h["NubDrawBpWhen"], _nubDrawBpWhen);
-            _nubDrawBpWhich = (NubDrawWhich)Utilities.Safe.ToEnum(typeof(NubDrawWhich), h["NubDrawBpWhich"], _nubDrawBpWhich);
-            _nubDrawStyleBpPrimary = (NubDrawStyle)Utilities.Safe.ToEnum(typeof(NubDrawStyle), h["NubPrimrayBpStyle"], _nubDrawStyleBpPrimary);
-            _nubDrawStyleBpSecondary = (NubDrawStyle)Utilities.Safe.ToEnum(typeof(NubDrawStyle), h["NubSecondaryBpStyle"], _nubDrawStyleBpSecondary);
-            _nubDrawDeWhen = (NubDrawWhen)Utilities.Safe.ToEnum(typeof(NubDrawWhen), h["NubDrawDeWhen"], _nubDrawDeWhen);
-            _nubDrawStyleDePrimary = (NubDrawStyle)Utilities.Safe.ToEnum(typeof(NubDrawStyle), h["NubPrimaryDeStype"], _nubDrawStyleDePrimary);
-            _showGrid = Utilities.Safe.ToBool(h["ShowGrid"], _showGrid);
+            _nubDiameterEx = global::Utilities.Safe.ToFloat(h["NubDiameterEx"], _nubDiameter);
+            _nubDrawPeqWhen = (NubDrawWhen)global::Utilities.Safe.ToEnum(typeof(NubDrawWhen), h["NubDrawPeqWhen"], _nubDrawPeqWhen);
+            _nubDrawPeqWhich = (NubDrawWhich)global::Utilities.Safe.ToEnum(typeof(NubDrawWhich), h["NubDrawPeqWhich"], _nubDrawPeqWhich);
+            _nubDrawStylePeqPrimary = (NubDrawStyle)global::Utilities.Safe.ToEnum(typeof(NubDrawStyle), h["NubPrimrayPeqStyle"], _nubDrawStylePeqPrimary);
+            _nubDrawStylePeqSecondary = (NubDrawStyle)global::Utilities.Safe.ToEnum(typeof(NubDrawStyle), h["NubSecondaryPeqStyle"], _nubDrawStylePeqSecondary);
+            _nubDrawBpWhen = (NubDrawWhen)global::Utilities.Safe.ToEnum(typeof(NubDrawWhen), h["NubDrawBpWhen"], _nubDrawBpWhen);
+            _nubDrawBpWhich = (NubDrawWhich)global::Utilities.Safe.ToEnum(typeof(NubDrawWhich), h["NubDrawBpWhich"], _nubDrawBpWhich);
+            _nubDrawStyleBpPrimary = (NubDrawStyle)global::Utilities.Safe.ToEnum(typeof(NubDrawStyle), h["NubPrimrayBpStyle"], _nubDrawStyleBpPrimary);
+            _nubDrawStyleBpSecondary = (NubDrawStyle)global::Utilities.Safe.ToEnum(typeof(NubDrawStyle), h["NubSecondaryBpStyle"], _nubDrawStyleBpSecondary);
+            _nubDrawDeWhen = (NubDrawWhen)global::Utilities.Safe.ToEnum(typeof(NubDrawWhen), h["NubDrawDeWhen"], _nubDrawDeWhen);
+            _nubDrawStyleDePrimary = (NubDrawStyle)global::Utilities.Safe.ToEnum(typeof(NubDrawStyle), h["NubPrimaryDeStype"], _nubDrawStyleDePrimary);
+            _showGrid = global::Utilities.Safe.ToBool(h["ShowGrid"], _showGrid);
             // Frequency and gain limits are read without the ordering and range checks their
             // setters apply.
-            _minFreq = Utilities.Safe.ToDouble(h["MinFreq"], _minFreq);
-            _maxFreq = Utilities.Safe.ToDouble(h["MaxFreq"], _maxFreq);
-            _minGain = Utilities.Safe.ToDouble(h["MinGain"], _minGain);
-            _maxGain = Utilities.Safe.ToDouble(h["MaxGain"], _maxGain);
-            this.VertGridsPerPow = Utilities.Safe.ToDouble(h["VertGrids"], _vertGridsPerPow);
-            this.VertTicksPerPow = Utilities.Safe.ToDouble(h["VertTicks"], _vertTicksPerPow);
-            this.HorizGridEachDb = Utilities.Safe.ToDouble(h["HorizGrids"], _horizGridEachDb);
-            this.HorizTickEachDb = Utilities.Safe.ToDouble(h["HorizTicks"], _horizTickEachDb);
-            _showBlocks = Utilities.Safe.ToBool(h["ShowBlocks"], _showBlocks);
-            _blockWidth = Utilities.Safe.ToInt(h["BlockWidth"], _blockWidth);
-            _blockHeight = Utilities.Safe.ToInt(h["BlockHeight"], _blockHeight);
-            _blockFont = Utilities.Safe.ToFont(h["BlockFont"], _blockFont);
-            _numChannels = Utilities.Safe.ToInt(h["ChannelCount"], _numChannels);
-            _numParametricCurvesPerChannel = Utilities.Safe.ToInt(h["ParametricPerChannel"], _numParametricCurvesPerChannel);
-            _numCrossoverCurvesPerChannel = Utilities.Safe.ToInt(h["CrossoverPerChannel"], _numCrossoverCurvesPerChannel);
-            _numDeEsserCurvesPerChannel = Utilities.Safe.ToInt(h["DeEsserPerChannel"], _numDeEsserCurvesPerChannel);
-            _numFIRCurvesPerChannel = Utilities.Safe.ToInt(h["FIRPerChannel"], _numFIRCurvesPerChannel);
-            _bandpassInSelector = Utilities.Safe.ToBool(h["BandpassInSelector"], _bandpassInSelector);
-            _curveColorScheme = (CurveColorScheme)Utilities.Safe.ToEnum(typeof(CurveColorScheme), h["ColorScheme"], _curveColorScheme);
-            this.ChannelVisibility = (ChannelVisibility)Utilities.Safe.ToEnum(typeof(ChannelVisibility), h["ChannelVisibility"], _channelVisibility);
-            _showSumCurves = Utilities.Safe.ToBool(h["ShowSumCurve"], _showSumCurves);
-            _showCompositeCurve = Utilities.Safe.ToBool(h["ShowCompositeCurve"], _showCompositeCurve);
-            _sumCurveThickness = Utilities.Safe.ToFloat(h["SumCurveThickness"], _sumCurveThickness);
-            _compositeCurveThickness = Utilities.Safe.ToFloat(h["CompositeCurveThickness"], _compositeCurveThickness);
-            _sumCurveColor = Utilities.Safe.ToColor(h["SumCurveColor"], _sumCurveColor);
-            _compositeCurveColor = Utilities.Safe.ToColor(h["CompositeCurveColor"], _compositeCurveColor);
-            _sampleRate = Utilities.Safe.ToInt(h["SampleRate"], _sampleRate);
-            _interactionDisabled = Utilities.Safe.ToBool(h["InteractionDisabled"], _interactionDisabled);
+            _minFreq = global::Utilities.Safe.ToDouble(h["MinFreq"], _minFreq);
+            _maxFreq = global::Utilities.Safe.ToDouble(h["MaxFreq"], _maxFreq);
+            _minGain = global::Utilities.Safe.ToDouble(h["MinGain"], _minGain);
+            _maxGain = global::Utilities.Safe.ToDouble(h["MaxGain"], _maxGain);
+            this.VertGridsPerPow = global::Utilities.Safe.ToDouble(h["VertGrids"], _vertGridsPerPow);
+            this.VertTicksPerPow = global::Utilities.Safe.ToDouble(h["VertTicks"], _vertTicksPerPow);
+            this.HorizGridEachDb = global::Utilities.Safe.ToDouble(h["HorizGrids"], _horizGridEachDb);
+            this.HorizTickEachDb = global::Utilities.Safe.ToDouble(h["HorizTicks"], _horizTickEachDb);
+            _showBlocks = global::Utilities.Safe.ToBool(h["ShowBlocks"], _showBlocks);
+            _blockWidth = global::Utilities.Safe.ToInt(h["BlockWidth"], _blockWidth);
+            _blockHeight = global::Utilities.Safe.ToInt(h["BlockHeight"], _blockHeight);
+            _blockFont = global::Utilities.Safe.ToFont(h["BlockFont"], _blockFont);
+            _numChannels = global::Utilities.Safe.ToInt(h["ChannelCount"], _numChannels);
+            _numParametricCurvesPerChannel = global::Utilities.Safe.ToInt(h["ParametricPerChannel"], _numParametricCurvesPerChannel);
+            _numCrossoverCurvesPerChannel = global::Utilities.Safe.ToInt(h["CrossoverPerChannel"], _numCrossoverCurvesPerChannel);
+            _numDeEsserCurvesPerChannel = global::Utilities.Safe.ToInt(h["DeEsserPerChannel"], _numDeEsserCurvesPerChannel);
+            _numFIRCurvesPerChannel = global::Utilities.Safe.ToInt(h["FIRPerChannel"], _numFIRCurvesPerChannel);
+            _bandpassInSelector = global::Utilities.Safe.ToBool(h["BandpassInSelector"], _bandpassInSelector);
+            _curveColorScheme = (CurveColorScheme)global::Utilities.Safe.ToEnum(typeof(CurveColorScheme), h["ColorScheme"], _curveColorScheme);
+            this.ChannelVisibility = (ChannelVisibility)global::Utilities.Safe.ToEnum(typeof(ChannelVisibility), h["ChannelVisibility"], _channelVisibility);
+            _showSumCurves = global::Utilities.Safe.ToBool(h["ShowSumCurve"], _showSumCurves);
+            _showCompositeCurve = global::Utilities.Safe.ToBool(h["ShowCompositeCurve"], _showCompositeCurve);
+            _sumCurveThickness = global::Utilities.Safe.ToFloat(h["SumCurveThickness"], _sumCurveThickness);
+            _compositeCurveThickness = global::Utilities.Safe.ToFloat(h["CompositeCurveThickness"], _compositeCurveThickness);
+            _sumCurveColor = global::Utilities.Safe.ToColor(h["SumCurveColor"], _sumCurveColor);
+            _compositeCurveColor = global::Utilities.Safe.ToColor(h["CompositeCurveColor"], _compositeCurveColor);
+            _sampleRate = global::Utilities.Safe.ToInt(h["SampleRate"], _sampleRate);
+            _interactionDisabled = global::Utilities.Safe.ToBool(h["InteractionDisabled"], _interactionDisabled);
             // Assigning through the property selects and notifies right away, using the channels
             // present at this point.
-            SelectedChannelNumber = Utilities.Safe.ToInt(h["SelChannel"], SelectedChannelNumber);
-            _ParentID = Utilities.Safe.ToGuid(h["ParentID"], _ParentID);
+            SelectedChannelNumber = global::Utilities.Safe.ToInt(h["SelChannel"], SelectedChannelNumber);
+            _ParentID = global::Utilities.Safe.ToGuid(h["ParentID"], _ParentID);
         }
 
         public override void ReadComplexProperties(XmlTextReader r, string tag)
         {
             if (tag == "CustomColors")
             {
-                int count = Utilities.Safe.ToInt(r.GetAttribute("Count"), 0);
+                int count = global::Utilities.Safe.ToInt(r.GetAttribute("Count"), 0);
                 _curveColors = new Color[count];
                 for (int x = 0; x < count; x++)
                 {
                     string name = "Color" + x.ToString();
-                    _curveColors[x] = Utilities.Safe.ToColor(r.GetAttribute(name));
+                    _curveColors[x] = global::Utilities.Safe.ToColor(r.GetAttribute(name));
                 }
             }
             else if (tag == "Channels")
             {
                 // The channel array is sized from the stored count. Each "Control" element becomes
                 // a channel, which reads its own XML and attaches.
-                _numChannels = Utilities.Safe.ToInt(r.GetAttribute("ChannelCount"), 0);
+                _numChannels = global::Utilities.Safe.ToInt(r.GetAttribute("ChannelCount"), 0);
                 _channels = new EQChannel[_numChannels];
                 int currentChannel = 0;
                 while (r.Read())
