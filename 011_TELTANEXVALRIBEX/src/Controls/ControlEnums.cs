@@ -244,4 +244,18 @@ namespace TELTANEX.VALRIBEX.Controls
         BackingColor,
         ImageLocation
     }
+
+    /// <summary>The kind of widget the mixed-state popup makes for each parameter.</summary>
+    public enum PreferredControl
+    {
+        FADER,
+        METER,
+        TEXTBOX,
+        COMBO,
+        SPINNER,
+        ON_OFF,
+        MULTI_BUTTON,
+        LED,
+        COLORLED
+    }
 }
