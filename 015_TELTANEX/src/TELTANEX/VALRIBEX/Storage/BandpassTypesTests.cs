@@ -21,7 +21,7 @@ namespace TELTANEX.VALRIBEX.Storage
         /// <returns>
         /// True if they can be associated, false otherwise.
         /// </returns>
-        public static bool IsCompatible(BandpassChannelTypes speakerBandpass, BandpassChannelTypes rackBandpass)
+        public static bool IsCompatible(this BandpassChannelTypes speakerBandpass, BandpassChannelTypes rackBandpass)
         {
             // A MakeupFilterMa12 rack band pairs with any speaker band. Otherwise the types must
             // match, or the speaker band is FrloSubAll and the rack band is one of subwoofer bands
@@ -61,7 +61,7 @@ namespace TELTANEX.VALRIBEX.Storage
         /// </summary>
         /// <param name="bp">The bp.</param>
         /// <returns>True if the bandpass is a subwoofer type, false otherwise.</returns>
-        public static bool IsSub(BandpassChannelTypes bp)
+        public static bool IsSub(this BandpassChannelTypes bp)
         {
             return bp == BandpassChannelTypes.SubWooferBp6 || bp == BandpassChannelTypes.SubWooferBp7 ||
                 bp == BandpassChannelTypes.SubWooferBp8 || bp == BandpassChannelTypes.FrloSubAll;

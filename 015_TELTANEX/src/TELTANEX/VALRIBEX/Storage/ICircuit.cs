@@ -20,7 +20,7 @@ namespace TELTANEX.VALRIBEX.Storage
         int NumberOfBandpasses { get; }
         bool HasAssociatedBandpass { get; }
         bool HasUnassociatedBandpass { get; }
-        bool IsSelected { get; }
+        bool IsSelected { get; set; }
 
         IBandpass Associate(IBandpass bandpass);
         IBandpass Associate(int index, IBandpass bandpass);

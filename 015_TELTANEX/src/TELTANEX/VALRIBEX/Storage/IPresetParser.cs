@@ -19,6 +19,16 @@ namespace TELTANEX.VALRIBEX.Storage
         bool PresetIsLocked(ushort presetNumber);
 
         /// <summary>
+        /// The names of the amplifier's preset slots, the current (recalled) slot, and storing the
+        /// amplifier's state into a slot under a name, with the slot's colour.
+        /// </summary>
+        string[] GetPresetNames();
+        ushort CurrentPresetNumber { get; }
+        void StorePreset(int presetNumber, string presetName);
+        void UpdateColorFromPM(ushort slot, byte color);
+        bool SpeakerTuningProtectionEnabled { get; set; }
+
+        /// <summary>
         /// Called before and after the channel presets of one amplifier are sent.
         /// </summary>
         void PMPresets_PreSendPreset();

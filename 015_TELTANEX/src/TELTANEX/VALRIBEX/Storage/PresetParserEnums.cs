@@ -77,5 +77,10 @@ namespace TELTANEX.VALRIBEX.Storage
         Presets_Vertec,
         Presets_VRX,
         Presets_VTX_F,
+        DPDA = Presets_DPDA,
+        VTX = Presets_VTX,
+        Vertec = Presets_Vertec,
+        VRX = Presets_VRX,
+        VTX_F = Presets_VTX_F,
     }
 }

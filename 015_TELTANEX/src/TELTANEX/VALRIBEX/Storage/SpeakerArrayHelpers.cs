@@ -109,7 +109,7 @@ namespace TELTANEX.VALRIBEX.Storage
             return !speakerBandposses.ExceptBandpassCompatible(rackBandpasses).Any();
         }
 
-        public static bool CanUseSpareAmplifierChannels(CircuitableGriddedNodeCollection cgnc, bool rackTemplatesForAllSpeakers = false)
+        public static bool CanUseSpareAmplifierChannels(this CircuitableGriddedNodeCollection cgnc, bool rackTemplatesForAllSpeakers = false)
         {
             if (cgnc == null || !(cgnc.UseSpareChannels) )
             {
@@ -169,7 +169,7 @@ namespace TELTANEX.VALRIBEX.Storage
             return models;
         }
 
-        public static IList<SpeakerModel> GetAllModels(IHaveICircuits container)
+        public static IList<SpeakerModel> GetAllModels(this IHaveICircuits container)
         {
             return
                 container.GetCircuits().OfType<ISpeakerCircuit>().Select(sp => sp.SpeakerModel).Distinct().ToList();
@@ -182,17 +182,17 @@ namespace TELTANEX.VALRIBEX.Storage
                     sp => sp.LACCompatible);
         }
 
-        public static bool HasVRXSmallboxes(IHaveICircuits container)
+        public static bool HasVRXSmallboxes(this IHaveICircuits container)
         {
             return container.GetCircuits().OfType<SpeakerCircuit>().Select(c => c.SpeakerModel).Distinct().Any(sp => sp.IsVRXSeries && !sp.IsSub);
         }
 
-        public static bool HasVTX_M20Smallboxes(IHaveICircuits container)
+        public static bool HasVTX_M20Smallboxes(this IHaveICircuits container)
         {
             return container.GetCircuits().OfType<SpeakerCircuit>().Select(c => c.SpeakerModel).Distinct().Any(sp => sp.IsVTX_MSeries && !sp.IsSub);
         }
 
-        public static bool HasVTX_V20(IHaveICircuits container)
+        public static bool HasVTX_V20(this IHaveICircuits container)
         {
             return container.GetCircuits().OfType<SpeakerCircuit>().Select(c => c.SpeakerModel).Distinct().Any(sp => sp == SpeakerModels.VTX_V20);
         }
@@ -364,7 +364,7 @@ namespace TELTANEX.VALRIBEX.Storage
             return sorted[0].Key;
         }
 
-        public static List<IRackTemplate> GetNewRackTemplates(CircuitableGriddedNodeCollection model, bool rackTemplatesForAllSpeakers = false)
+        public static List<IRackTemplate> GetNewRackTemplates(this CircuitableGriddedNodeCollection model, bool rackTemplatesForAllSpeakers = false)
         {
             bool useVRackSubs;
             return GetNewRackTemplates(model, null, out useVRackSubs, rackTemplatesForAllSpeakers);
@@ -901,12 +901,12 @@ namespace TELTANEX.VALRIBEX.Storage
             return matchList.Count;
         }
 
-        public static bool HasUnassociatedBandpasses(IHaveICircuits container)
+        public static bool HasUnassociatedBandpasses(this IHaveICircuits container)
         {
             return container.GetCircuits().Any(circuit => circuit.HasUnassociatedBandpass);
         }
 
-        public static IGenericSpeaker GetGenericSpeaker(CircuitableGriddedNodeCollection gnc)
+        public static IGenericSpeaker GetGenericSpeaker(this CircuitableGriddedNodeCollection gnc)
         {
             IPMNodeCollectionManager pmNCM = ServiceLocator.Instance.GetService<IPMNodeCollectionManager>();
             if (gnc.IsDistributedFill && gnc.IsGeneric)
@@ -916,7 +916,7 @@ namespace TELTANEX.VALRIBEX.Storage
             return null;
         }
 
-        public static bool IsGenericSpeaker(string modelName)
+        public static bool IsGenericSpeaker(this string modelName)
         {
             if (string.IsNullOrEmpty(modelName))
             {
@@ -926,7 +926,7 @@ namespace TELTANEX.VALRIBEX.Storage
             return product != null && product.IsGeneric;
         }
 
-        public static IGenericSpeaker IsGenericSpeaker(IVenueItem container)
+        public static IGenericSpeaker IsGenericSpeaker(this IVenueItem container)
         {
             DistributedFill speaker = container as DistributedFill;
             if (speaker != null && IsGenericSpeaker(speaker.ProductName))

@@ -16,6 +16,9 @@ namespace TELTANEX.VALRIBEX.Storage
       SRX812P, SRX815P, SRX835P, SRX818SP, SRX828SP,
       VPP100,
       Empty = NONE,
+      Invalid = NONE,
+      // Series names the preset sending compares a speaker with.
+      F_SERIES, CS_SERIES, VTX_A, VTX_F, VERTEC,
    }
 
    /// <summary>The series a speaker model belongs to.</summary>

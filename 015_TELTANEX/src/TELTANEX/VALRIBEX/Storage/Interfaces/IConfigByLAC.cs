@@ -12,11 +12,16 @@ namespace TELTANEX.VALRIBEX.Storage.Interfaces
     public interface IConfigByLAC : IHaveICircuits
     {
         LACDataHelper LACHelper { get; }
-        List<byte> LACData { get; }
+        List<byte> LACData { get; set; }
         int Count { get; }
         List<IVenueDevice> AllVenueDevices { get; }
         string DisplayName { get; }
         IVenueElementKey Path { get; }
+        int ColumnNumber { get; set; }
+        bool IsStackedOnEnd { get; }
+        bool InvertYAxis { get; }
+        bool IsMirrored { get; }
+        bool HasPoweredSpeakers { get; }
 
         IVenueDevice GetDeviceAtPosition(Point pt);
         List<SpeakerModel> DevicesInOtherColumns(int thisCol);
@@ -27,5 +32,6 @@ namespace TELTANEX.VALRIBEX.Storage.Interfaces
         int GetIndexOf(IVenueItem item);
         List<IConfigByLAC> GetAliasedItemsAndSelf();
         bool CanPositionSpeakers(string boxAbove, string boxBelow);
+        bool DeviceIsRearFiring(int deviceIndex);
     }
 }
