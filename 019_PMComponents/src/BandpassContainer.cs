@@ -4,6 +4,7 @@ using Foundation;
 using Foundation.Enumerations;
 using Foundation.Events;
 using Foundation.Interfaces;
+using TELTANEX.VALRIBEX.Networking;
 using TELTANEX.VALRIBEX.Storage;
 using TELTANEX.VALRIBEX.Storage.Interfaces;
 using Storage.Models;

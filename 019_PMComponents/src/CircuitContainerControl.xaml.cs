@@ -15,6 +15,7 @@ using Foundation.Enumerations;
 using Foundation.Extensions;
 using Foundation.Interfaces;
 using TELTANEX.VALRIBEX.Controls;
+using TELTANEX.VALRIBEX.Networking;
 using TELTANEX.VALRIBEX.Storage;
 using PMComponents.Controls;
 using PMComponents.Interfaces;

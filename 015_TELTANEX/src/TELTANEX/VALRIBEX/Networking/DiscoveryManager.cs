@@ -20,6 +20,12 @@ namespace TELTANEX.VALRIBEX.Networking
     /// </summary>
     public class DiscoveryManager : IDiscoveryManager
     {
+        /// <summary>
+        /// Circuit displays draw their meters into one shared meter map rather than one meter
+        /// control per bandpass.
+        /// </summary>
+        public const bool TestDriverUseMeterMap = true;
+
         public delegate void ProxyConnectionResultHandler(bool success, string proxyName, NetworkException failureReason);
         public delegate void NodeAddressConflictHandler(ushort nodeAddress);
 

@@ -54,6 +54,12 @@ namespace TELTANEX.VALRIBEX.Networking
             ShowPropagateToPanelWarning = true;
         }
 
+        /// <summary>
+        /// A debugging choice kept for the session only (not saved): when false, bandpass
+        /// containers hide the bandpasses of amplifiers that are offline.
+        /// </summary>
+        public static bool ShowOfflineBandpasses { get; set; }
+
         public LogPrefs LogPrefs { get; set; }
         public SyncPreferences SyncPrefs { get; set; }
         public string BLUBusDisplayGridLayout { get; set; }
