@@ -426,4 +426,45 @@ namespace PMShell.Tests
    }
 
    #endregion
+   #region Speaker, preset-table and array-calculator names (spkr9)
+
+   /// <summary>
+   /// The names the preset and array-calculator code give the stored speaker, table and tuning
+   /// values.
+   /// </summary>
+   [TestFixture]
+   public class SpeakerNameTests
+   {
+      [Test]
+      public void EachSpellingOfAStoredValueIsThatValue()
+      {
+         // The preset tables are stored by ID: the short names the sending code uses are those IDs.
+         Assert.AreEqual(ParserValueTable.Presets_VTX_F, ParserValueTable.VTX_F);
+         Assert.AreEqual(ParserValueTable.Presets_Vertec, ParserValueTable.Vertec);
+         Assert.AreEqual(Throw.ST, Throw.ShortThrow);
+         Assert.AreEqual(Crossover.None, Crossover.CNone);
+         // The names added for the array calculator are new values after the stored ones, the
+         // two choices of one calculator mode (Bw6_1, Bw6_2) included.
+         foreach (var added in new[] { Throw.Wide, Throw.Fixed, Throw.Custom, Throw.Subwoofer })
+            Assert.Greater((int)added, (int)Throw.LT3x);
+         foreach (var added in new[] { Crossover.Bu12, Crossover.Bw6_1, Crossover.Bw6_2, Crossover.CUnknown, Crossover.KF2 })
+            Assert.Greater((int)added, (int)Crossover.Natural);
+         Assert.AreNotEqual(Crossover.Bw6_1, Crossover.Bw6_2);
+      }
+
+      [Test]
+      public void AnUnknownProductNameIsAnInvalidSpeakerAndKnownHashesKeepTheirModel()
+      {
+         Assert.AreEqual(Model.Invalid, new SpeakerModel("NoSuchBox").Model);
+         Assert.AreNotEqual(Model.Invalid, new SpeakerModel("VTX_V25_II").Model);
+
+         // Speaker hashes stored before the series names came keep naming the same model.
+         var stored = new SpeakerModel(Model.VPP100).GetHashCode();
+         Assert.AreEqual(Model.VPP100, new SpeakerModel(stored).Model);
+         foreach (var added in new[] { Model.F_SERIES, Model.VTX_A, Model.VERTEC })
+            Assert.Greater((int)added, (int)Model.VPP100);
+      }
+   }
+
+   #endregion
 }

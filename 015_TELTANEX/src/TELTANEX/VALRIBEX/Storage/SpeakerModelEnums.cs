@@ -15,10 +15,10 @@ namespace TELTANEX.VALRIBEX.Storage
       CSX_F35_64, CSX_F35_95,
       SRX812P, SRX815P, SRX835P, SRX818SP, SRX828SP,
       VPP100,
-      Empty = NONE,
-      Invalid = NONE,
       // Series names the preset sending compares a speaker with.
       F_SERIES, CS_SERIES, VTX_A, VTX_F, VERTEC,
+      Empty = NONE,
+      Invalid = NONE,
    }
 
    /// <summary>The series a speaker model belongs to.</summary>

@@ -13,7 +13,7 @@ namespace TELTANEX.VALRIBEX.Storage
       ST1x, ST1X = ST1x, ST2x, ST2X = ST2x, ST3x, ST3X = ST3x,
       LT1x, LT1X = LT1x, LT2x, LT2X = LT2x, LT3x, LT3X = LT3x,
       // The array calculator's throws.
-      Wide, ShortThrow = ST, Fixed, Tiltable, Tight, Custom, Subwoofer,
+      Wide, Fixed, Tiltable, Tight, Custom, Subwoofer, ShortThrow = ST,
    }
 
    public enum Crossover
@@ -30,10 +30,10 @@ namespace TELTANEX.VALRIBEX.Storage
       CsCrossover_VT4886CS_80_56, CsCrossover_VT4886CS_90_56, CsCrossover_VT4886CS_90_3366,
       Natural,
       // The array calculator's crossover modes (Bw6_1 and Bw6_2 are two choices of one mode).
-      Bu12, Bu18, Bu6_Mirror, Bw12, Bw18, Bw24, Lr12, Bw6_1, Bw6_2, Lr24, CLast, CNone = None, CUnknown,
+      Bu12, Bu18, Bu6_Mirror, Bw12, Bw18, Bw24, Lr12, Bw6_1, Bw6_2, Lr24, CLast, CUnknown,
       Bw24_Mirror, Bw12_Mirror, Lr24_Mirror, Lr12_Mirror, Bw18_Mirror, Ln36_Mirror,
       Bypass, System, Mode12dB, Mode12dB_ZeroDegree, Mode12dB_Delta, Mode24dB, Mode24dB_AdjLinear,
-      Mode24dB_Butterworth, Mode48dB, GLL, KF1, KF2,
+      Mode24dB_Butterworth, Mode48dB, GLL, KF1, KF2, CNone = None,
    }
 
    public enum Cardioid
