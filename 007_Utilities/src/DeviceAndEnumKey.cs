@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Foundation.Interfaces;
 
 namespace Utilities
@@ -22,6 +23,14 @@ namespace Utilities
         public IVenueElementKey DeviceKey { get; private set; }
 
         public AssortedThingsThatCanAssociateWithADevice EnumKey { get; private set; }
+
+        /// <summary>
+        /// The device key and the kind, so a partial key of the device alone finds all its screens.
+        /// </summary>
+        public HashSet<object> Keys
+        {
+            get { return new HashSet<object> { DeviceKey, EnumKey }; }
+        }
 
         public override bool Equals(object obj)
         {

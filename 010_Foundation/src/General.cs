@@ -56,12 +56,12 @@ namespace Foundation
             return TypeDescriptor.GetProperties(component)[propertyName];
         }
 
-        public static System.Windows.Point ToWindowsPoint(System.Drawing.Point point)
+        public static System.Windows.Point ToWindowsPoint(this System.Drawing.Point point)
         {
             return new System.Windows.Point(point.X, point.Y);
         }
 
-        public static System.Drawing.Point ToDrawingPoint(System.Windows.Point point)
+        public static System.Drawing.Point ToDrawingPoint(this System.Windows.Point point)
         {
             return new System.Drawing.Point((int)Math.Round(point.X), (int)Math.Round(point.Y));
         }
@@ -69,6 +69,11 @@ namespace Foundation
         public static System.Drawing.Color ToDrawingColor(System.Windows.Media.Color color)
         {
             return System.Drawing.Color.FromArgb(color.A, color.R, color.G, color.B);
+        }
+
+        public static System.Windows.Media.Color ToMediaColor(this System.Drawing.Color color)
+        {
+            return System.Windows.Media.Color.FromArgb(color.A, color.R, color.G, color.B);
         }
     }
 }

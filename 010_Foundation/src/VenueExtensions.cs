@@ -29,6 +29,22 @@ namespace Foundation
         }
 
         /// <summary>
+        /// The text without its last occurrence of value when the text ends with it (compared as
+        /// comparison says); otherwise the text as it is.
+        /// </summary>
+        public static string RemoveLast(this string source, string value, StringComparison comparison)
+        {
+            if (source == null || string.IsNullOrEmpty(value) || !source.EndsWith(value, comparison))
+                return source;
+            return source.Substring(0, source.Length - value.Length);
+        }
+
+        public static bool IsNonNull(this IEnumerable<IVenueItem> items)
+        {
+            return items != null;
+        }
+
+        /// <summary>
         /// Matches a device view model by address first, then by name. Items that are not device
         /// view models never match.
         /// </summary>

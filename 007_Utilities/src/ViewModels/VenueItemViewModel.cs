@@ -18,7 +18,8 @@ namespace Utilities.ViewModels
     /// session and the modes of the state machine. Derived view models give the size.
     /// </summary>
     public abstract class VenueItemViewModel<T> : Screen, IVenueObject, IHaveDataModel<T>, IHaveExtendedRectangleBounds,
-        IHandle<ISessionChangedMessage>, IHandleModeChanged<IModeChangedMessage>, IHaveContextMenu
+        IHandle<ISessionChangedMessage>, IHandleModeChanged<IModeChangedMessage>, IHaveContextMenu,
+        IHiddenProperties, IEquatable<IVenueObject>
         where T : class, IVenueItem
     {
         #region Fields
@@ -359,6 +360,48 @@ namespace Utilities.ViewModels
         public virtual void Dispose()
         {
             _events.Unsubscribe(this);
+        }
+
+        #region Hidden properties
+
+        private readonly System.Collections.ArrayList _hiddenProperties = new System.Collections.ArrayList();
+
+        /// <summary>
+        /// The properties this item hides in the property editor; derived view models add to it.
+        /// </summary>
+        [Browsable(false)]
+        public System.Collections.ArrayList HiddenProperties
+        {
+            get { return _hiddenProperties; }
+        }
+
+        [Browsable(false)]
+        public virtual System.Collections.ArrayList FactoryHiddenProperties
+        {
+            get { return new System.Collections.ArrayList(); }
+        }
+
+        /// <summary>Properties hidden by the item's current state.</summary>
+        [Browsable(false)]
+        public virtual System.Collections.ArrayList DynamicHiddenProperties
+        {
+            get { return new System.Collections.ArrayList(); }
+        }
+
+        public bool IsHiddenProperty(string propertyName)
+        {
+            return HiddenProperties.Contains(propertyName) || FactoryHiddenProperties.Contains(propertyName)
+                || DynamicHiddenProperties.Contains(propertyName);
+        }
+
+        #endregion
+
+        /// <summary>
+        /// Two venue objects are equal when they show the same venue element.
+        /// </summary>
+        public bool Equals(IVenueObject other)
+        {
+            return other != null && Key != null && Key.Equals(other.Key);
         }
 
         /// <summary>

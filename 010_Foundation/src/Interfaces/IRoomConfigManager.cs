@@ -5,7 +5,7 @@ using Foundation.Events;
 
 namespace Foundation.Interfaces
 {
-	public delegate void HandleActiveGroupChanged();
+	public delegate void HandleActiveGroupChanged(IVenueElementKey combinableGroupKey, int activeGroupIndex);
 
    /// <summary>
    /// Manages room configurations and active groups for combinable groups; it clears on a file

@@ -1,6 +1,6 @@
 namespace Foundation.Interfaces
 {
-    public interface ISimpleObject
+    public interface ISimpleObject : IResizableObject
     {
         IResizableModel Model { get; }
     }

@@ -1,6 +1,6 @@
 namespace Foundation.Interfaces
 {
-    public interface IVenueElementMultiKey
+    public interface IVenueElementMultiKey : IMultiKey
     {
     }
 }

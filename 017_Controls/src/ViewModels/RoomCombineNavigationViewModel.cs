@@ -382,8 +382,7 @@ namespace Controls.ViewModels
                         {
                             // The active index is sent as is; the "None" entry at 0 lines up with
                             // the device value 0.
-                            stateVariable.Value = SelectedActiveIndex;
-                            stateVariable.FireChangeNotification(this);
+                            stateVariable.SetValue(this, SelectedActiveIndex);
                         }
                     }
                 }
