@@ -639,12 +639,6 @@ namespace Utilities.ViewModels
             }
         }
 
-        public void ResetContextMenu()
-        {
-            SetupContextMenu();
-            NotifyOfPropertyChange(() => ContextMenuItems);
-        }
-
         #endregion
 
         #region Selection and scale

@@ -243,9 +243,24 @@ namespace Utilities.ViewModels
             return AcceptedModelTypes.Any(t => t.IsAssignableFrom(type));
         }
 
-        protected abstract ISerializable GetModel(T viewModel);
+        /// <summary>
+        /// The model to copy for a view model: the model of a simple object (label, shape); derived
+        /// surfaces give the models of their other view models.
+        /// </summary>
+        protected virtual ISerializable GetModel(T viewModel)
+        {
+            var simple = viewModel as ISimpleObject;
+            return simple == null ? null : simple.Model as ISerializable;
+        }
 
-        protected abstract T MakeViewModel(ISerializable model);
+        /// <summary>
+        /// The view model of a simple object's model, made by the surface factory; null for other models.
+        /// </summary>
+        protected virtual T MakeViewModel(ISerializable model)
+        {
+            var simple = model as IResizableModel;
+            return simple == null ? null : _surfaceFactory.Create(simple, this) as T;
+        }
 
         /// <summary>
         /// Called with a model dropped or created for this surface; makes its view model and adds it.

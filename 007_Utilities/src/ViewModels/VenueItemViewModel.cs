@@ -325,6 +325,12 @@ namespace Utilities.ViewModels
 
         #region Context menu
 
+        public void ResetContextMenu()
+        {
+            SetupContextMenu();
+            NotifyOfPropertyChange(() => ContextMenuItems);
+        }
+
         [Browsable(false)]
         public virtual ReadOnlyObservableCollection<IMenuItemViewModel> ContextMenuItems
         {

@@ -7,7 +7,7 @@ namespace Foundation.Interfaces
     /// <summary>
     /// View model for one building canvas window.
     /// </summary>
-    public interface IBuildingCanvasViewModel : IWindowViewModel
+    public interface IBuildingCanvasViewModel : IWindowViewModel, IHaveClipboardReadyItems
     {
         /// <summary>
         /// Call this after floors are added, removed or reordered so the canvas rebuilds.

@@ -7,5 +7,9 @@ namespace Foundation.Interfaces
     /// </summary>
     public interface ILayer : IScreen, IHaveKey<IVenueElementKey>, IKioskView
     {
+        /// <summary>
+        /// The venue items that stand on this layer.
+        /// </summary>
+        System.Collections.Generic.IEnumerable<IVenueItem> Items { get; }
     }
 }

@@ -7,7 +7,8 @@ namespace Foundation.Interfaces
 	/// </summary>
 	public interface IQSurfacePartitionButtonViewModel: 
 		IQSurfaceControlViewModel,
-		IDoRoomCombineHighlight
+		IDoRoomCombineHighlight,
+		IVenueObject
 	{
       /// <summary>
       /// Sets the name even when another object already uses it.

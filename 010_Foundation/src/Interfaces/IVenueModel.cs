@@ -7,7 +7,7 @@ namespace Foundation.Interfaces
     /// <summary>
     /// The venue's elements by key: finds, inserts, moves and removes devices and containers.
     /// </summary>
-    public interface IVenueModel
+    public interface IVenueModel : ISupportSimpleModels
     {
         int MatchedDeviceCount { get; }
 
@@ -24,6 +24,10 @@ namespace Foundation.Interfaces
         bool RemoveAndDeleteDevice(IVenueElementKey deviceKey);
 
         void MoveToContainer(IVenueElementKey itemKey, IVenueElementKey parentKey, Point insertPosition, bool needsUndo = true);
+        /// <summary>
+        /// Moves the item to the end of the container, with undo.
+        /// </summary>
+        void MoveToContainer(IVenueElementKey itemKey, IVenueElementKey parentKey);
 
         void Remove(IVenueElementKey key);
 

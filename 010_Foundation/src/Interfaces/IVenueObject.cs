@@ -11,5 +11,9 @@ namespace Foundation.Interfaces
         string Name { get; }
         Rect RectangleBounds { get; }
         IVenueDisplayOptions DisplayOptions { get; }
+        /// <summary>
+        /// Builds the context menu again, e.g. after the object moved to another parent.
+        /// </summary>
+        void ResetContextMenu();
     }
 }

@@ -795,6 +795,12 @@ namespace Venue.Models
 			}
 		}
 
+		public void MoveToContainer(IVenueElementKey itemKey, IVenueElementKey parentKey)
+		{
+			var container = Find(parentKey) as INodeCollection;
+			MoveToContainer(itemKey, parentKey, new Point(0, container == null ? 0 : container.Count));
+		}
+
 		public IEnumerable<INodeCollection> FindSuitableParentsForItem(IVenueItem adoptee)
 		{
 			// Candidates are collections of exactly the adoptee's current parent type, excluding
