@@ -8,6 +8,8 @@ namespace Foundation.Interfaces
     /// </summary>
     public interface IBuildingViewModel : IResizableObject, IParentSelectable, IHaveDataModel<IBuildingModel>, IDoubleClickAction, IHaveVenueObjectChildren, IExport, IEquatable<IVenueObject>, IHiddenProperties, IHandleModeChanged<IModeChangedMessage>, IHaveExtendedRectangleBounds, ICanDefySnapping, ISupportCollectionSearch
     {
+        new System.Windows.Rect RectangleBounds { get; }
+
         /// <summary>
         /// Recomputes the scale from the model, so call it after RoomScaleFactor changes.
         /// </summary>

@@ -1,6 +1,6 @@
 namespace Foundation.Interfaces
 {
-    public interface ICrownDRADETIADeviceViewModel
+    public interface ICrownDRADETIADeviceViewModel : IDeviceViewModel
     {
     }
 }

@@ -1,6 +1,6 @@
 namespace Foundation.Interfaces
 {
-    public interface IPMProcessorDeviceViewModel
+    public interface IPMProcessorDeviceViewModel : IDeviceViewModel
     {
     }
 }

@@ -1,6 +1,6 @@
 namespace Foundation.Interfaces
 {
-    public interface IPassiveDeviceViewModel : Caliburn.Micro.INotifyPropertyChangedEx
+    public interface IPassiveDeviceViewModel : Caliburn.Micro.INotifyPropertyChangedEx, IDeviceViewModel
     {
         bool HasRotatedImage { get; set; }
         void SetupImage();

@@ -10,6 +10,10 @@ namespace Foundation.Interfaces
 		IDoRoomCombineHighlight,
 		IVenueObject
 	{
+      new IResizableModel Model { get; }
+
+      new System.Windows.Rect RectangleBounds { get; }
+
       /// <summary>
       /// Sets the name even when another object already uses it.
       /// </summary>
