@@ -7,8 +7,13 @@ namespace Foundation.Interfaces
 	/// </summary>
 	public interface IQSurfacePartitionButtonViewModel: 
 		IQSurfaceControlViewModel,
-		IDoRoomCombineHighlight
+		IDoRoomCombineHighlight,
+		IVenueObject
 	{
+      new IResizableModel Model { get; }
+
+      new System.Windows.Rect RectangleBounds { get; }
+
       /// <summary>
       /// Sets the name even when another object already uses it.
       /// </summary>
