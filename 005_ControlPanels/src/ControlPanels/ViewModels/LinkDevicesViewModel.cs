@@ -128,16 +128,16 @@ namespace ControlPanels.ViewModels
             {
                 // Meaningful for Device only
                 case ExplorerSortDescriptions.Alphabetical:
-                    this._comparer = new NameOrderClass();
+                    this._comparer = new NodeCollectionManager.NameOrderClass();
                     break;
 
                 case ExplorerSortDescriptions.Numeric:
-                    this._comparer = new IdOrderClass();
+                    this._comparer = new NodeCollectionManager.AddressOrderClass();
                     break;
 
                 // Meaningful for Nodes only
                 case ExplorerSortDescriptions.PriorityName:
-                    this._comparer = new PrioritizedNameOrderClass();
+                    this._comparer = new NodeCollectionManager.PrioritizedNameOrderClass();
                     break;
             }
 

@@ -36,6 +36,11 @@ namespace TELTANEX.VALRIBEX.Storage
         public event NodeDeviceLoadRequestHandler NodeDeviceLoadEvent;
         public event INodeOnlineStatusChangedHandler INodeOnlineStatusChanged;
 
+        /// <summary>
+        /// Raised after the node's address was changed through AddressSetAndFireNotification.
+        /// </summary>
+        public event NodeEventDelegate NodeAddressChanged;
+
         #region Product
 
         [Browsable(false)]
@@ -202,6 +207,8 @@ namespace TELTANEX.VALRIBEX.Storage
             {
                 Address = value;
                 NotifyOfPropertyChange("Address");
+                var changed = NodeAddressChanged;
+                if (changed != null) changed(this);
             }
         }
 

@@ -77,6 +77,15 @@ namespace TELTANEX.VALRIBEX.Storage
             get { return _virtualDevices[0] as NodeManager; }
         }
 
+        /// <summary>
+        /// The faults the device kind can report, as its NodeFault attributes declare them.
+        /// </summary>
+        [Browsable(false)]
+        public NodeFaultAttribute[] Faults
+        {
+            get { return (NodeFaultAttribute[])GetType().GetCustomAttributes(typeof(NodeFaultAttribute), true); }
+        }
+
         public IQNetAddress IQAddress
         {
             get { return new IQNetAddress(Address); }

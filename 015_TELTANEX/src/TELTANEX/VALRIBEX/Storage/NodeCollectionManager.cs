@@ -541,6 +541,28 @@ namespace TELTANEX.VALRIBEX.Storage
         }
 
         /// <summary>
+        /// Sorts nodes that carry a sort priority first, lower priority first; nodes of equal or
+        /// no priority by name.
+        /// </summary>
+        public class PrioritizedNameOrderClass : IComparer
+        {
+            private readonly IComparer _byName = new NameOrderClass();
+
+            int IComparer.Compare(object x, object y)
+            {
+                var xPriority = x as IHaveSortPriority;
+                var yPriority = y as IHaveSortPriority;
+
+                if (xPriority != null && yPriority == null) { return -1; }
+                if (xPriority == null && yPriority != null) { return 1; }
+                if (xPriority != null && xPriority.SortPriority != yPriority.SortPriority) {
+                    return xPriority.SortPriority.CompareTo(yPriority.SortPriority);
+                }
+                return _byName.Compare(x, y);
+            }
+        }
+
+        /// <summary>
         /// A simple and convenient comparer to sort the list of nodes by address.
         /// </summary>
         public class AddressOrderClass : IComparer

@@ -136,10 +136,23 @@ namespace TELTANEX.VALRIBEX.Storage
         /// </summary>
         public bool AccessDenied { get; set; }
 
+        /// <summary>
+        /// Setting stores the value as given and notifies nobody; the caller fires the change
+        /// notification (SetValue does both).
+        /// </summary>
         public object Value
         {
             get { return _value ?? DefaultValue; }
+            set { _value = value; }
         }
+
+        /// <summary>
+        /// Icon index of the variable in the explorer strip; the explorer's default icon unless
+        /// the device kind gives another.
+        /// </summary>
+        public int ExplorerIcon { get; set; } = DEFAULT_EXPLORER_ICON;
+
+        private const int DEFAULT_EXPLORER_ICON = 28;
 
         /// <summary>
         /// Stores the value in the variable's own data type; listeners hear of it only when it

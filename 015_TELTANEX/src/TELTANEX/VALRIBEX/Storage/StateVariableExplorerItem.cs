@@ -189,19 +189,19 @@ namespace TELTANEX.VALRIBEX.Storage
                 {
                     // Each flag check tests one bit of Flags2, and several set flags must all
                     // match together.
-                    bool isSettableChecked = (_model.Flags2 & 0x40) == 0x40;
+                    bool isSettableChecked = ((int)_model.Flags2 & 0x40) == 0x40;
                     isFiltered &= isSettableChecked;
                 }
 
                 if (filter.HasFlag(ExplorerFilter.GettableStateVariable))
                 {
-                    bool isGettableChecked = (_model.Flags2 & 0x02) == 0x02;
+                    bool isGettableChecked = ((int)_model.Flags2 & 0x02) == 0x02;
                     isFiltered &= isGettableChecked;
                 }
 
                 if (filter.HasFlag(ExplorerFilter.SensorStateVariable))
                 {
-                    bool isSensorChecked = (_model.Flags2 & 0x01) == 0x01;
+                    bool isSensorChecked = ((int)_model.Flags2 & 0x01) == 0x01;
                     isFiltered &= isSensorChecked;
                 }
 
