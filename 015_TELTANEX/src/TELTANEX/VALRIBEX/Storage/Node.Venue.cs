@@ -41,6 +41,11 @@ namespace TELTANEX.VALRIBEX.Storage
         /// </summary>
         public event NodeEventDelegate NodeAddressChanged;
 
+        /// <summary>
+        /// Raised with INodeOnlineStatusChanged, for listeners that take the node as a Node.
+        /// </summary>
+        public event NodeEventDelegate NodeOnlineStatusChanged;
+
         #region Product
 
         [Browsable(false)]
@@ -253,6 +258,8 @@ namespace TELTANEX.VALRIBEX.Storage
                 NotifyOfPropertyChange("IsMatched");
                 var changed = INodeOnlineStatusChanged;
                 if (changed != null) changed(this);
+                var nodeChanged = NodeOnlineStatusChanged;
+                if (nodeChanged != null) nodeChanged(this);
             }
         }
 
@@ -326,6 +333,7 @@ namespace TELTANEX.VALRIBEX.Storage
         public virtual void Mute() { }
         public virtual void UnMute() { }
         public virtual void ParameterDatabaseDebug() { }
+        public virtual void FixLimiterEnable() { }
 
         public virtual string GetDefaultFTPUsername() { return string.Empty; }
         public virtual string GetDefaultFTPPassword() { return string.Empty; }
@@ -367,6 +375,15 @@ namespace TELTANEX.VALRIBEX.Storage
         private static System.Collections.Generic.IEnumerable<StateVariable> AllStateVariables(Object o)
         {
             return o.StateVariables.IDOrderedCollection.Concat(o.Objects.AddressOrderedCollection.SelectMany(AllStateVariables));
+        }
+
+        /// <summary>
+        /// The device's output channels (the ones that drive speakers) from the node manager's
+        /// channel table, in table order.
+        /// </summary>
+        public System.Collections.Generic.IEnumerable<Channel> GetDeviceChannels()
+        {
+            return NodeManager == null ? Enumerable.Empty<Channel>() : NodeManager.ChannelTable.Where(c => c.Type == eChannelType.Output);
         }
 
         public IEnumerator GetCutEnumerator()
