@@ -155,8 +155,10 @@ namespace PMShell.Tests
          Assert.That(root.FindByAddress(12), Is.Null);
       }
 
-      [Test]
-      public void NodeCollectionManager_FindsNodesByAddressAndKeyAndReaddressesThem()
+      /// <summary>
+      /// Creates the node collection manager with node 12 added at the root.
+      /// </summary>
+      internal static Node CreateManagerWithNode12()
       {
          var sync = new Mock<System.ComponentModel.ISynchronizeInvoke>();
          NodeCollectionManager.CreateInstance(new NodeAggregatorArgs
@@ -167,12 +169,19 @@ namespace PMShell.Tests
             synchronizeInvoke = sync.Object,
             syncPrefs = new SyncPreferences(),
          });
+         var node = new Node(12, false, null, VenueElementKeyFactory.Instance.MakeNewKey(VenueElementKeyType.DeviceKey));
+         node.VirtualDevices.Add(node.VirtualDeviceFactory(0));
+         NodeCollectionManager.Instance.AddNode(node, "\\", false, SyncReasonType.None, FileLoadReasonSubtype.None);
+         return node;
+      }
+
+      [Test]
+      public void NodeCollectionManager_FindsNodesByAddressAndKeyAndReaddressesThem()
+      {
+         var node = StorageTests.CreateManagerWithNode12();
          try
          {
             var manager = NodeCollectionManager.Instance;
-            var node = new Node(12, false, null, VenueElementKeyFactory.Instance.MakeNewKey(VenueElementKeyType.DeviceKey));
-            node.VirtualDevices.Add(node.VirtualDeviceFactory(0));
-            manager.AddNode(node, "\\", false, SyncReasonType.None, FileLoadReasonSubtype.None);
 
             Assert.That(manager.GetNodeByAddress(12), Is.SameAs(node));
             Assert.That(manager.GetNodeByKey(node.Key), Is.SameAs(node));
@@ -422,6 +431,74 @@ namespace PMShell.Tests
 
          Assert.AreEqual(new FormId(1, 4, 1), original.PanelId);
          CollectionAssert.AreEqual(original.ToList(), copy.ToList());
+      }
+   }
+
+   #endregion
+
+   #region Node members (node9)
+
+   [TestFixture]
+   public class NodeMemberTests
+   {
+      [NodeFault("Fan"), NodeFault("Over Temperature")]
+      private class PrioritizedNode : Node, IHaveSortPriority
+      {
+         public PrioritizedNode(ushort address, int priority) : base(address, false, null) { SortPriority = priority; }
+
+         public int SortPriority { get; private set; }
+      }
+
+      private static Node Named(Node node, string name)
+      {
+         node.SetName(name, true);
+         return node;
+      }
+
+      [Test]
+      public void PrioritizedNameOrder_PutsPrioritizedNodesFirstByPriorityThenTheRestByName()
+      {
+         var nodes = new System.Collections.ArrayList
+         {
+            Named(new Node(1, false, null), "Zeta"),
+            Named(new PrioritizedNode(2, 5), "Beta"),
+            Named(new Node(3, false, null), "Alpha"),
+            Named(new PrioritizedNode(4, 1), "Omega"),
+            Named(new PrioritizedNode(5, 5), "Alpha"),
+         };
+
+         nodes.Sort(new NodeCollectionManager.PrioritizedNameOrderClass());
+
+         Assert.That(nodes.Cast<Node>().Select(n => n.Name), Is.EqualTo(new[] { "Omega", "Alpha", "Beta", "Alpha", "Zeta" }));
+         Assert.That(nodes.Cast<Node>().Select(n => n.Address), Is.EqualTo(new ushort[] { 4, 5, 2, 3, 1 }));
+      }
+
+      [Test]
+      public void Node_ListsTheFaultsItsKindDeclares()
+      {
+         Assert.That(new PrioritizedNode(1, 0).Faults.Select(f => f.Name), Is.EquivalentTo(new[] { "Fan", "Over Temperature" }));
+         Assert.That(new Node(1, false, null).Faults, Is.Empty);
+      }
+
+      [Test]
+      public void ReaddressingAVenueNode_TellsTheNodesListeners()
+      {
+         var node = StorageTests.CreateManagerWithNode12();
+         try
+         {
+            var manager = NodeCollectionManager.Instance;
+            var heard = new List<ushort>();
+            node.NodeAddressChanged += n => heard.Add(n.Address);
+
+            manager.PMUpdateVenueNodeAddress(12, 20);
+            manager.PMUpdateVenueNodeAddress(30, 20);
+
+            Assert.That(heard, Is.EqualTo(new ushort[] { 20 }));
+         }
+         finally
+         {
+            NodeCollectionManager.DestroyInstance();
+         }
       }
    }
 
