@@ -136,6 +136,32 @@ namespace TELTANEX.VALRIBEX.Storage
             }
         }
 
+        private static readonly System.Collections.Generic.Dictionary<string, ImageCacher> s_imageCache = new System.Collections.Generic.Dictionary<string, ImageCacher>();
+
+        /// <summary>
+        /// The product's venue view image, loaded once per product; a blank image where the
+        /// product has none.
+        /// </summary>
+        [Browsable(false)]
+        public Image ItemImage
+        {
+            get
+            {
+                if (_productInfo == null) return new Bitmap(200, 50);
+                lock (s_imageCache)
+                {
+                    ImageCacher cache;
+                    if (!s_imageCache.TryGetValue(ProductName, out cache))
+                    {
+                        cache = new ImageCacher();
+                        if (File.Exists(_productInfo.VenueViewImage)) cache.system = Image.FromFile(_productInfo.VenueViewImage);
+                        s_imageCache.Add(ProductName, cache);
+                    }
+                    return cache.system ?? (cache.system = new Bitmap(200, 50));
+                }
+            }
+        }
+
         public HiQnetThingType HiQnetThingType
         {
             get { return HiQnetThingType.NodeThing; }
