@@ -374,9 +374,42 @@ namespace TELTANEX.VALRIBEX.Controls
         public bool OverrideAlert { get; set; }
 
         [Browsable(false)]
-        public ControlAttachMode AttachMode
+        public ControlAttachMode ControlAttachMode
         {
             get { return _controlAttachMode; }
+        }
+
+        /// <summary>Set on a control placed on a custom control panel.</summary>
+        [Browsable(false)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public bool InCustomControlPanel { get; set; }
+
+        /// <summary>Holds back layout while a panel file sets the control's properties.</summary>
+        public void BeginInit()
+        {
+            SuspendLayout();
+        }
+
+        public void EndInit()
+        {
+            ResumeLayout();
+            InvalidateEx();
+        }
+
+        /// <summary>Tells the designer that a property changed, so the property grid shows its new value.</summary>
+        protected void RefreshPropertyGrid(string propertyName)
+        {
+            var changes = GetService(typeof(IComponentChangeService)) as IComponentChangeService;
+            if (changes == null)
+                return;
+            PropertyDescriptor property = propertyName == null ? null : TypeDescriptor.GetProperties(this)[propertyName];
+            changes.OnComponentChanged(this, property, null, null);
+        }
+
+        /// <summary>Tells the designer that the control changed as a whole.</summary>
+        protected void RefreshPropertyGrid()
+        {
+            RefreshPropertyGrid(null);
         }
 
         #endregion
@@ -449,6 +482,37 @@ namespace TELTANEX.VALRIBEX.Controls
         {
             if (Highlight)
                 dc.DrawImage(img, rect, 0, 0, img.Width, img.Height, GraphicsUnit.Pixel, highlightAttr);
+        }
+
+        #endregion
+
+        #region Localization
+
+        /// <summary>
+        /// Whether numbers written in the panel file's English form read otherwise here: the
+        /// user's decimal separator is not '.'.
+        /// </summary>
+        protected bool NeedsLocalization
+        {
+            get { return System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator != "."; }
+        }
+
+        /// <summary>A number in English form in the user's form; any other text as it is.</summary>
+        protected string FormatInCurrentLocale(string text)
+        {
+            double value;
+            if (text != null && double.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value))
+                return value.ToString(System.Globalization.CultureInfo.CurrentCulture);
+            return text;
+        }
+
+        /// <summary>A value with its unit (such as "-6.5 dB") with the number in the user's form.</summary>
+        protected string LocalizeUnitString(string text)
+        {
+            if (text == null)
+                return null;
+            var match = System.Text.RegularExpressions.Regex.Match(text, @"^(\s*)([-+]?(\d+\.?\d*|\.\d+)([eE][-+]?\d+)?)(.*)$", System.Text.RegularExpressions.RegexOptions.Singleline);
+            return match.Success ? match.Groups[1].Value + FormatInCurrentLocale(match.Groups[2].Value) + match.Groups[5].Value : text;
         }
 
         #endregion
