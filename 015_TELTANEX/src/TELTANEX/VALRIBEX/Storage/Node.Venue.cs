@@ -36,6 +36,16 @@ namespace TELTANEX.VALRIBEX.Storage
         public event NodeDeviceLoadRequestHandler NodeDeviceLoadEvent;
         public event INodeOnlineStatusChangedHandler INodeOnlineStatusChanged;
 
+        /// <summary>
+        /// Raised after the node's address was changed through AddressSetAndFireNotification.
+        /// </summary>
+        public event NodeEventDelegate NodeAddressChanged;
+
+        /// <summary>
+        /// Raised with INodeOnlineStatusChanged, for listeners that take the node as a Node.
+        /// </summary>
+        public event NodeEventDelegate NodeOnlineStatusChanged;
+
         #region Product
 
         [Browsable(false)]
@@ -126,6 +136,32 @@ namespace TELTANEX.VALRIBEX.Storage
             }
         }
 
+        private static readonly System.Collections.Generic.Dictionary<string, ImageCacher> s_imageCache = new System.Collections.Generic.Dictionary<string, ImageCacher>();
+
+        /// <summary>
+        /// The product's venue view image, loaded once per product; a blank image where the
+        /// product has none.
+        /// </summary>
+        [Browsable(false)]
+        public Image ItemImage
+        {
+            get
+            {
+                if (_productInfo == null) return new Bitmap(200, 50);
+                lock (s_imageCache)
+                {
+                    ImageCacher cache;
+                    if (!s_imageCache.TryGetValue(ProductName, out cache))
+                    {
+                        cache = new ImageCacher();
+                        if (File.Exists(_productInfo.VenueViewImage)) cache.system = Image.FromFile(_productInfo.VenueViewImage);
+                        s_imageCache.Add(ProductName, cache);
+                    }
+                    return cache.system ?? (cache.system = new Bitmap(200, 50));
+                }
+            }
+        }
+
         public HiQnetThingType HiQnetThingType
         {
             get { return HiQnetThingType.NodeThing; }
@@ -202,6 +238,8 @@ namespace TELTANEX.VALRIBEX.Storage
             {
                 Address = value;
                 NotifyOfPropertyChange("Address");
+                var changed = NodeAddressChanged;
+                if (changed != null) changed(this);
             }
         }
 
@@ -246,6 +284,8 @@ namespace TELTANEX.VALRIBEX.Storage
                 NotifyOfPropertyChange("IsMatched");
                 var changed = INodeOnlineStatusChanged;
                 if (changed != null) changed(this);
+                var nodeChanged = NodeOnlineStatusChanged;
+                if (nodeChanged != null) nodeChanged(this);
             }
         }
 
@@ -319,6 +359,7 @@ namespace TELTANEX.VALRIBEX.Storage
         public virtual void Mute() { }
         public virtual void UnMute() { }
         public virtual void ParameterDatabaseDebug() { }
+        public virtual void FixLimiterEnable() { }
 
         public virtual string GetDefaultFTPUsername() { return string.Empty; }
         public virtual string GetDefaultFTPPassword() { return string.Empty; }
@@ -360,6 +401,15 @@ namespace TELTANEX.VALRIBEX.Storage
         private static System.Collections.Generic.IEnumerable<StateVariable> AllStateVariables(Object o)
         {
             return o.StateVariables.IDOrderedCollection.Concat(o.Objects.AddressOrderedCollection.SelectMany(AllStateVariables));
+        }
+
+        /// <summary>
+        /// The device's output channels (the ones that drive speakers) from the node manager's
+        /// channel table, in table order.
+        /// </summary>
+        public System.Collections.Generic.IEnumerable<Channel> GetDeviceChannels()
+        {
+            return NodeManager == null ? Enumerable.Empty<Channel>() : NodeManager.ChannelTable.Where(c => c.Type == eChannelType.Output);
         }
 
         public IEnumerator GetCutEnumerator()
