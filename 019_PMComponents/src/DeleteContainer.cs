@@ -339,15 +339,16 @@ namespace PMComponents
                 {
                     continue;
                 }
-                Point loc = ContainerCollection.PositionOf(device.Model.Key);
+                int column = 0, row = 0;
+                var griddedCol = device.Model.Parent as IGriddedNodeCollection;
                 ICompositable compositeCol = device.Model.Parent as ICompositable;
 
-                if(compositeCol != null)
+                if(compositeCol != null && griddedCol != null && griddedCol.TryGetItemPosition(device.Model.Key, ref column, ref row))
                 {
-                    foreach (IVenueItem aliasItem in Composite.GetAliasedItems(compositeCol).OfType<IVenueItem>().Where(x => x != device.Model.Parent && x is ContainerCollection))
+                    foreach (IVenueItem aliasItem in Composite.GetAliasedItems(compositeCol).OfType<IVenueItem>().Where(x => x != device.Model.Parent && x is IGriddedNodeCollection))
                     {
                         // If the alias device is also in the selection, remove it from the list
-                        IVenueObject aliasDevice = elements.Find(e => e == ((ContainerCollection)aliasItem).GetDeviceAtPosition(loc));
+                        IVenueObject aliasDevice = elements.Find(e => e == ((IGriddedNodeCollection)aliasItem).GetItemAtPosition(column, row));
                         if (aliasDevice != null)
                         {
                             elementList.Remove(aliasDevice);

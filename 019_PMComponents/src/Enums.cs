@@ -73,4 +73,40 @@ namespace PMComponents
         Normal,
         Rotated,
     }
+
+    /// <summary>
+    /// Column of each field in a preset CSV row. The parser's error message counts the same
+    /// fields from 1 (colCounter).
+    /// </summary>
+    public enum ControlTypes
+    {
+        SPEAKER,
+        SUB,
+        THROW,
+        CROSSOVER,
+        CARDIOID,
+        BANDPASS,
+        PRESETNUM,
+        PRODUCTNAME,
+        EQ_FILE
+    }
+
+    /// <summary>
+    /// Slots of a channel's row in PMAmplifierSVTableBasic.GetFilterTypeParams that the preset
+    /// cleanup resets by name.
+    /// </summary>
+    public enum FilterSlope
+    {
+        lpf = 0,
+        hpf = 2,
+        frequency = 4
+    }
+
+    /// <summary>
+    /// Values the preset cleanup writes to an amplifier's limiter status variables.
+    /// </summary>
+    public enum InitAmpValues : ushort
+    {
+        OFF = 0
+    }
 }

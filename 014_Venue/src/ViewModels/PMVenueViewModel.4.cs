@@ -31,7 +31,7 @@ namespace Venue.ViewModels
                                     IHandleDrop, IReapOnlyOnApplicationClose, IHandle<ExplorerItemIsMatchChangedMessage>,
                                     IFindDevice, IHandle<PMAmplifyEvent>, IHandle<FileNewEvent>,
                                     IHandle<CustomCircuitChangedEvent>, IHandle<ISessionChangedMessage>,
-                                    IHandleModeChanged<IModeEnteredMessage>
+                                    IHandleModeChanged<IModeEnteredMessage>, PMComponents.IHaveAllBandpasses
     {
         #region Fields
 
