@@ -1614,7 +1614,7 @@ namespace PMComponents
             }
             else
             {                                
-                VirtualDeviceCollection vdc = n.VirtualDevices[0];
+                VirtualDevice vdc = n.VirtualDevices[0];
                 TELTANEX.VALRIBEX.Storage.Object obj = vdc.Objects[objAddr];
                 sv = obj.StateVariables[SVID];
             }
