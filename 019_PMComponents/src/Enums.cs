@@ -35,12 +35,15 @@ namespace PMComponents
         Peak = 0,
         RMS = 1,
         GainReduction = 2,
+        DevicesMeterAttribute = 3,
     }
 
     public enum MeterTypes
     {
         Output = 0,
         Input = 1,
+        OutputMeterType = Output,
+        InputMeterType = Input,
     }
 
     /// <summary>

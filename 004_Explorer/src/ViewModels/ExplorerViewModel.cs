@@ -16,6 +16,7 @@ namespace Explorer.ViewModels
     {
         private readonly ITreeItemStore _store;
         private readonly BindableCollection<ITreeViewItem> _items = new BindableCollection<ITreeViewItem>();
+        private readonly BindableCollection<ITreeViewItem> _discovered = new BindableCollection<ITreeViewItem>();
         private ExplorerFilter _filter = ExplorerFilter.None;
 
         public ExplorerViewModel(ITreeItemStore store)
@@ -25,6 +26,7 @@ namespace Explorer.ViewModels
 
             foreach (TreeItemType type in Enum.GetValues(typeof(TreeItemType)))
                 _store.SubscribeItemsToUpdate(type, _items);
+            _store.SubscribeItemsToUpdate(TreeItemType.Discovered, _discovered);
         }
 
         /// <summary>The top items of every tree, as the view shows them.</summary>
@@ -70,6 +72,18 @@ namespace Explorer.ViewModels
         public IVenueExplorerItem FindVenueItemByKey(IVenueElementKey key)
         {
             return _store.FindVenueItemByKey(key);
+        }
+
+        /// <summary>The item of the discovered tree of the given type and name, or null.</summary>
+        public IVenueExplorerItem FindDiscoveredByName(string name, Type type)
+        {
+            return AllItems(_discovered).OfType<IVenueExplorerItem>()
+                .FirstOrDefault(item => type.IsInstanceOfType(item) && item.DisplayName == name);
+        }
+
+        public IVenueExplorerItem FindDiscoveredByKey(IVenueElementKey key)
+        {
+            return _store.FindItemByKey(key, TreeItemType.Discovered) as IVenueExplorerItem;
         }
 
         public ITreeViewItem FindRootByType(TreeItemType type)

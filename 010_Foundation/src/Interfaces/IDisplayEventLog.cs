@@ -1,6 +1,6 @@
 namespace Foundation.Interfaces
 {
-    public interface IDisplayEventLog
+    public interface IDisplayEventLog : IDependency
     {
         void Display(IWindowGovernor windowGovernor);
     }

@@ -14,6 +14,8 @@ namespace Foundation.Interfaces
 
         ITreeViewItem FindItemByKey(IVenueElementKey key, TreeItemType type);
         IVenueExplorerItem FindVenueItemByKey(IVenueElementKey key);
+        IVenueExplorerItem FindDiscoveredByName(string name, Type type);
+        IVenueExplorerItem FindDiscoveredByKey(IVenueElementKey key);
         ITreeViewItem FindRootByType(TreeItemType type);
         void AddItemToStore(ITreeViewItem item, TreeItemType type, bool sort, bool refreshFilter);
         void RemoveItemFromStore(ITreeViewItem item, TreeItemType type, bool sort, bool refreshFilter);

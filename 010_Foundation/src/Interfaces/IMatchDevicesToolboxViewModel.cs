@@ -7,7 +7,7 @@ namespace Foundation.Interfaces
     /// <summary>
     /// Toolbox for matching devices, which follows device discovery messages.
     /// </summary>
-    public interface IMatchDevicesToolboxViewModel : IWindowViewModel,
+    public interface IMatchDevicesToolboxViewModel : IWindowViewModel, IViewAware,
                                                      IHandle<ExplorerItemDiscoveredMessage>,
                                                      IHandle<ExplorerDiscoveredItemRemovedMessage>,
                                                      IHandle<ExplorerItemDeviceStateChangedMessage>,

@@ -1,13 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using Caliburn.Micro;
 
 namespace Foundation.Interfaces
 {
     /// <summary>
     /// Control panel for measurement channels, the signal generator and traces.
     /// </summary>
-    public interface IMeasurementControlPanelViewModel : IWindowViewModel, IDisposable
+    public interface IMeasurementControlPanelViewModel : IWindowViewModel, IViewAware, IDisposable
     {
         void ClearChannels();
         SAPI_SMOOTH SelectedSmooth { get; set; }

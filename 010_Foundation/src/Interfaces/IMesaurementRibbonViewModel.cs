@@ -1,6 +1,6 @@
 namespace Foundation.Interfaces
 {
-    public interface IMesaurementRibbonViewModel
+    public interface IMesaurementRibbonViewModel : IDependency
     {
     }
 }

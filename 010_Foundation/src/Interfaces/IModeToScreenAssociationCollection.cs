@@ -10,6 +10,7 @@ namespace Foundation.Interfaces
     /// </summary>
     public interface IModeToScreenAssociationCollection : IHaveDefaultState, IDependency
     {
+        void AddAssociation(Enum mode, IViewAware screen);
         void AddAssociation(Enum[] mode, IViewAware screen);
         void AddAssociation(Enum[] mode, IWindowRemote remote);
 

@@ -14,5 +14,8 @@ namespace Foundation.Interfaces
         public T Data { get; private set; }
         public int Quantity { get; set; }
         public ushort StartNodeAddress { get; set; }
+
+        /// <summary>The products the program loaded, set once at start-up.</summary>
+        public static ProductInfoCollection TheProductInfoCollection { get; set; }
     }
 }

@@ -14,7 +14,7 @@ namespace PMComponents.Interfaces
     /// Receives session, mode and user group messages through Caliburn.Micro and is reaped only
     /// when the application closes.
     /// </summary>
-    public interface IEQTuningPanelViewModel : IPluggableWindowViewModel, IReapOnlyOnApplicationClose, IHandle<ISessionChangedMessage>, IHandleModeChanged<IModeEnteredMessage>, IHandle<UserGroupEvent>
+    public interface IEQTuningPanelViewModel : IPluggableWindowViewModel, IViewAware, IReapOnlyOnApplicationClose, IHandle<ISessionChangedMessage>, IHandleModeChanged<IModeEnteredMessage>, IHandle<UserGroupEvent>
     {
         void ClearData();
 
