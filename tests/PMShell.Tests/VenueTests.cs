@@ -427,6 +427,8 @@ namespace PMShell.Tests
             public IProductInfo ProductInfo { get { return null; } }
             public int ItemWidth { get { return 0; } }
             public int ItemHeight { get { return 0; } }
+            public bool IsReadonly { get { return false; } }
+            public System.Drawing.Image ItemImage { get { return null; } }
             public bool IsVisible { get; set; }
             public int ZIndex { get; set; }
             public void Dispose() { }

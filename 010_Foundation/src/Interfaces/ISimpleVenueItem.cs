@@ -10,5 +10,6 @@ namespace Foundation.Interfaces
         Point LocationHint { get; set; }
         int ItemWidth { get; }
         int ItemHeight { get; }
+        bool IsReadonly { get; }
     }
 }

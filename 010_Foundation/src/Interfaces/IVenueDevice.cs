@@ -6,5 +6,6 @@ namespace Foundation.Interfaces
         string ParentPath { get; }
         bool DimBluLinkDevice { get; }
         IProductInfo ProductInfo { get; }
+        System.Drawing.Image ItemImage { get; }
     }
 }

@@ -208,6 +208,14 @@ namespace TELTANEX.VALRIBEX.Storage
             get { return true; }
         }
 
+        /// <summary>
+        /// Readonly outside the locked offline mode, and always inside a virtual rack.
+        /// </summary>
+        public virtual bool IsReadonly
+        {
+            get { return !Caliburn.Micro.IoC.Get<IStateMachine>().IsInMode(Offline.Locked) || Parent is global::Storage.Models.PMVRackModel; }
+        }
+
         public virtual bool CanBeExported
         {
             get { return true; }

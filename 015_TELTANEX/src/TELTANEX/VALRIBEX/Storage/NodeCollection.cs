@@ -169,6 +169,11 @@ namespace TELTANEX.VALRIBEX.Storage
             get { return true; }
         }
 
+        public virtual bool IsReadonly
+        {
+            get { return false; }
+        }
+
         public virtual bool CanCutAndCopy
         {
             get { return true; }
