@@ -43,10 +43,6 @@ namespace Utilities
         WarningMessage = Warning,
         ISSUE = Warning,
         OutsideChance = Warning,
-        ResidualChannel = Warning,
-        UnableToMatch = Warning,
-        UnableToTalk = Warning,
-        WrongDevice = Warning,
         miscretry = Warning,
         WarningOkCancel = Warning,
         Error = 2,
@@ -59,6 +55,10 @@ namespace Utilities
         YesNoNeverStop = Question,
         OkCancel = Question,
         CANCEL = Question,
+        WrongDevice = 4,
+        UnableToMatch = 5,
+        UnableToTalk = 6,
+        ResidualChannel = 7,
     }
 
     /// <summary>

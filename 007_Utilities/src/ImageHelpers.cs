@@ -13,7 +13,7 @@ namespace Utilities
         /// <summary>
         /// A frozen WPF copy of a GDI+ image, or null for null.
         /// </summary>
-        public static ImageSource ImageSourceFromGdiImage(Gdi.Image image)
+        public static ImageSource ImageSourceFromGdiImage(this Gdi.Image image)
         {
             if (image == null)
             {

@@ -17,7 +17,7 @@ namespace Utilities
         /// stand in this program now, so the name of the assembly they once came from is not
         /// needed to find them.
         /// </summary>
-        public static bool DoesIObjectDataImplementInterface(IDataObject data, string interfaceFullName, string assemblyName, out string format)
+        public static bool DoesIObjectDataImplementInterface(this IDataObject data, string interfaceFullName, string assemblyName, out string format)
         {
             format = null;
             if (data == null)

@@ -1195,9 +1195,9 @@ namespace Venue
                     // In a mirrored downstage array, slot Y of a stack maps to the slot counted
                     // from the other end. For example, with 8 slots in the stack and Y = 2, the
                     // mapped slot is 8 - 2 - 1 = 5.
-                    int startingStackPosition = LocationHint.Y;
-                    int mappingStackPosition = associatedSpeakerArray.GetSlotCount(LocationHint.X) - startingStackPosition - 1;
-                    PopulatedSpeakerArrayCellViewModel speakerArrayItem = associatedSpeakerArray.Stacks[LocationHint.X].Items[mappingStackPosition] as PopulatedSpeakerArrayCellViewModel;
+                    int startingStackPosition = Model.LocationHint.Y;
+                    int mappingStackPosition = associatedSpeakerArray.GetSlotCount(Model.LocationHint.X) - startingStackPosition - 1;
+                    PopulatedSpeakerArrayCellViewModel speakerArrayItem = associatedSpeakerArray.Stacks[Model.LocationHint.X].Items[mappingStackPosition] as PopulatedSpeakerArrayCellViewModel;
                     if (speakerArrayItem == null)
                     {
                         return;

@@ -2,5 +2,8 @@ namespace Foundation.Interfaces
 {
     public interface IDeviceWindowHelper
     {
+        IDeviceViewModel GetDevice(IVenueDevice device);
+
+        void ShowDeviceView(IVenueDevice device);
     }
 }

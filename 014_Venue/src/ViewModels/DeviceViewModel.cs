@@ -144,7 +144,7 @@ namespace Venue.ViewModels
                 (model as INode).INodeOnlineStatusChanged += new INodeOnlineStatusChangedHandler(DeviceViewModel_INodeOnlineStatusChanged);
                 _networkSynchronizationViewModel = synchronizationVmFactory.CreateNodeSynchronization((model as INode).Address, NetworkSynchronizationType.EthernetControlFull);
             }
-            else if (model is IDevice)
+            else if (model is global::Storage.Device)
             {
                 _networkSynchronizationViewModel = synchronizationVmFactory.CreateNonNetworkSynchronization(model.Key, NetworkSynchronizationType.EthernetControlFull);
             }

@@ -199,6 +199,11 @@ namespace TELTANEX.VALRIBEX.Storage
             set { _locationHint = value; NotifyOfPropertyChange("LocationHint"); }
         }
 
+        /// <summary>
+        /// The address of the node that takes this node's presets in its place; 0 for none.
+        /// </summary>
+        public ushort PresetProxy { get; set; }
+
         public int ItemWidth { get; protected set; }
 
         public int ItemHeight { get; protected set; }
