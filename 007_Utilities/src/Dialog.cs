@@ -101,7 +101,11 @@ namespace Utilities
         {
             switch (type)
             {
-                case DialogType.Warning: return SystemIcons.Warning;
+                case DialogType.Warning:
+                case DialogType.WrongDevice:
+                case DialogType.UnableToMatch:
+                case DialogType.UnableToTalk:
+                case DialogType.ResidualChannel: return SystemIcons.Warning;
                 case DialogType.Error: return SystemIcons.Error;
                 case DialogType.Question: return SystemIcons.Question;
                 default: return SystemIcons.Information;
