@@ -12,6 +12,7 @@ using Moq;
 using NUnit.Framework;
 using TELTANEX.VALRIBEX.Components;
 using TELTANEX.VALRIBEX.Components.Services;
+using CustomControlPanel = TELTANEX.VALRIBEX.Controls.CustomControlPanel;
 
 namespace PMShell.Tests
 {
@@ -358,6 +359,89 @@ namespace PMShell.Tests
                 TELTANEX.VALRIBEX.Storage.NodeCollectionManager.DestroyInstance();
                 ServiceLocator.UnitTesting_ResetServiceLocator();
             }
+        }
+            private static CustomControlPanel ReadPanel(string xml)
+        {
+            var loaded = new CustomControlPanel();
+            using (var r = new System.Xml.XmlTextReader(new System.IO.StringReader(xml)))
+            {
+                r.WhitespaceHandling = System.Xml.WhitespaceHandling.None;
+                loaded.FromXml(r);
+            }
+            return loaded;
+        }
+
+        [Test]
+        public void APanelFileKeepsThePanelItsWidgetsAndItsPresets()
+        {
+            var panel = new CustomControlPanel { Name = "Lobby", PanelName = "Lobby", FormId = new FormId(0, 0, 3), PanelType = CustomPanelTypes.Windows, IsSoundwebPanel = true, HideCursor = true };
+            var widget = new TELTANEX.VALRIBEX.Controls.TeltaNexControl { Name = "knob1", Location = new System.Drawing.Point(40, 50), BackColor = System.Drawing.Color.Red };
+            panel.Controls.Add(widget);
+            var item = new TELTANEX.VALRIBEX.Storage.PanelPreset.PresetItem(new IQNetAddress(12, 0, 7), "-6");
+            panel.PanelPresets.Add(new TELTANEX.VALRIBEX.Storage.PanelPreset(panel.FormId, 2, "Evening", "Lobby", new[] { item }));
+
+            var text = new System.IO.StringWriter();
+            using (var w = new System.Xml.XmlTextWriter(text))
+            {
+                panel.ToXml(w);
+            }
+            var loaded = ReadPanel(text.ToString());
+
+            Assert.That(loaded.PanelName, Is.EqualTo("Lobby"));
+            Assert.That(loaded.FormId, Is.EqualTo(new FormId(0, 0, 3)));
+            Assert.That(loaded.PanelType, Is.EqualTo(CustomPanelTypes.Windows));
+            Assert.That(loaded.IsSoundwebPanel && loaded.HideCursor && !loaded.IsUneditablePanel, Is.True);
+            var loadedWidget = loaded.Controls.Cast<Control>().Single();
+            Assert.That(loadedWidget.GetType(), Is.EqualTo(typeof(TELTANEX.VALRIBEX.Controls.TeltaNexControl)));
+            Assert.That(loadedWidget.Location, Is.EqualTo(new System.Drawing.Point(40, 50)));
+            Assert.That(loadedWidget.BackColor.ToArgb(), Is.EqualTo(System.Drawing.Color.Red.ToArgb()));
+            var preset = loaded.PanelPresets.GetPreset(new FormId(0, 0, 3), 2);
+            Assert.That(preset.Name, Is.EqualTo("Evening"));
+            Assert.That(preset.Single().Address.ToString(), Is.EqualTo(item.Address.ToString()));
+            Assert.That(preset.Single().Value, Is.EqualTo("-6"));
+        }
+
+        [Test]
+        public void AWidgetOfAnUnknownClassIsLeftOutAndTheRestOfThePanelStillLoads()
+        {
+            var loaded = ReadPanel(
+                "<CustomControlPanel Name=\"P\" PanelType=\"NoSuchKind\"><Controls>" +
+                "<Control InContainer=\"Form\" Name=\"x\" Type=\"No.Such.Widget\" Assembly=\"Nowhere\"><ControlProperties /></Control>" +
+                "<Control InContainer=\"Form\" Name=\"b\" Type=\"TELTANEX.VALRIBEX.Controls.TeltaNexControl\" Location=\"5, 6\" />" +
+                "</Controls><PanelPresets><Preset Number=\"1\" Name=\"Empty\" /></PanelPresets></CustomControlPanel>");
+
+            Assert.That(loaded.Controls.Cast<Control>().Single().Location, Is.EqualTo(new System.Drawing.Point(5, 6)));
+            Assert.That(loaded.PanelType, Is.EqualTo(CustomPanelTypes.Standard));
+            Assert.That(loaded.PanelPresets.Count, Is.EqualTo(1));
+        }
+
+        [Test]
+        public void RenamingWithUpdateNamesThePanelAndItsWindowAndMarksItChanged()
+        {
+            var panel = new CustomControlPanel { Name = "A", PanelName = "A" };
+            panel.PanelNameWithUpdate = "A";
+            Assert.That(panel.PanelChanged, Is.False);
+
+            panel.PanelNameWithUpdate = "Stage";
+
+            Assert.That(new[] { panel.PanelName, panel.Name, panel.Text }, Is.EqualTo(new[] { "Stage", "Stage", "Stage" }));
+            Assert.That(panel.PanelChanged, Is.True);
+        }
+
+        [Test]
+        public void AVisualPasteTakesOnlyTheSelectedAppearanceOfTheSource()
+        {
+            var source = new TELTANEX.VALRIBEX.Controls.TeltaNexControl { BackColor = System.Drawing.Color.Red, ForeColor = System.Drawing.Color.Blue, Location = new System.Drawing.Point(9, 9) };
+            var target = new TELTANEX.VALRIBEX.Controls.TeltaNexControl { BackColor = System.Drawing.Color.White, ForeColor = System.Drawing.Color.Black };
+
+            var props = source.FindPastyProperties();
+            Assert.That(props.Select(p => p.Name), Does.Contain("BackColor").And.Contain("ForeColor").And.Not.Contain("Location"));
+            props.Single(p => p.Name == "ForeColor").IsSelected = false;
+            target.PasteProperties(props, source);
+
+            Assert.That(target.BackColor.ToArgb(), Is.EqualTo(System.Drawing.Color.Red.ToArgb()));
+            Assert.That(target.ForeColor.ToArgb(), Is.EqualTo(System.Drawing.Color.Black.ToArgb()));
+            Assert.That(target.Location, Is.EqualTo(System.Drawing.Point.Empty));
         }
     }
 }

@@ -3,7 +3,6 @@ namespace ControlPanels
     using Caliburn.Micro;
     using TELTANEX.VALRIBEX.Components;
     using TELTANEX.VALRIBEX.Controls;
-    using TELTANEX.VALRIBEX.Controls.AdvancedParameterSearch;
     using TELTANEX.VALRIBEX.Storage;
     using Foundation;
     using Foundation.Enumerations;

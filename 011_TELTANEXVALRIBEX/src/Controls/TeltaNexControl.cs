@@ -564,6 +564,48 @@ namespace TELTANEX.VALRIBEX.Controls
             OnMouseLeave(e);
         }
 
+                #endregion
+
+        #region Copy and paste of visual properties
+
+        /// <summary>
+        /// The appearance properties of this control that a visual copy takes, each marked selected.
+        /// </summary>
+        public System.Collections.Generic.List<CopyPropertiesInfo> FindPastyProperties()
+        {
+            var list = new System.Collections.Generic.List<CopyPropertiesInfo>();
+            foreach (PropertyDescriptor pd in TypeDescriptor.GetProperties(this))
+            {
+                if (!pd.IsReadOnly && pd.IsBrowsable && pd.Category.Trim('\t') == "Appearance")
+                {
+                    list.Add(new CopyPropertiesInfo(pd.Name) { IsSelected = true });
+                }
+            }
+            return list;
+        }
+
+        /// <summary>
+        /// Sets each selected property that this control shares with source to source's value.
+        /// </summary>
+        public void PasteProperties(System.Collections.Generic.IEnumerable<CopyPropertiesInfo> properties, TeltaNexControl source)
+        {
+            if (properties == null || source == null)
+            {
+                return;
+            }
+            PropertyDescriptorCollection sourceProps = TypeDescriptor.GetProperties(source);
+            PropertyDescriptorCollection targetProps = TypeDescriptor.GetProperties(this);
+            foreach (CopyPropertiesInfo info in properties)
+            {
+                PropertyDescriptor from = sourceProps[info.Name];
+                PropertyDescriptor to = targetProps[info.Name];
+                if (info.IsSelected && from != null && to != null && !to.IsReadOnly && to.PropertyType == from.PropertyType)
+                {
+                    to.SetValue(this, from.GetValue(source));
+                }
+            }
+        }
+
         #endregion
     }
 }

@@ -22,7 +22,6 @@ using TELTANEX.VALRIBEX.Storage.Interfaces;
 using TELTANEX.VALRIBEX.Controls.Interfaces;
 using TELTANEX.VALRIBEX.Controls.SystemControlFunctions;
 using TELTANEX.VALRIBEX.Components.Interfaces;
-using TELTANEX.VALRIBEX.Controls.Graphs;
 using Caliburn.Micro;
 using FlagList = System.Collections.Generic.Dictionary<Utilities.FormId, System.Collections.Generic.HashSet<System.Windows.Forms.Control>>;
 

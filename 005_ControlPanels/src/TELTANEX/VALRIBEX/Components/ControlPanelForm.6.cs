@@ -25,7 +25,6 @@ using TELTANEX.VALRIBEX.Graphs;
 using TELTANEX.VALRIBEX.Storage;
 using TELTANEX.VALRIBEX.Storage.Interfaces;
 using Storage;
-using Storage.CcpStatusMessages;
 using Utilities;
 
 #endregion
