@@ -45,6 +45,7 @@ namespace Utilities
         OutsideChance = Warning,
         miscretry = Warning,
         WarningOkCancel = Warning,
+        Warning_OK = Warning,
         Error = 2,
         ERROR = Error,
         ErrorMessage = Error,

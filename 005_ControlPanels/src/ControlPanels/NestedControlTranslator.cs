@@ -1,6 +1,7 @@
 using System.Drawing;
 using System.Windows.Forms;
 using System.Windows.Forms.Design.Behavior;
+using TELTANEX.VALRIBEX.Controls;
 
 namespace ControlPanels
 {
@@ -39,6 +40,31 @@ namespace ControlPanels
                 Rectangle inner = _behaviorService.ControlRectInAdornerWindow(_innerControl);
                 Rectangle view = _behaviorService.ControlRectInAdornerWindow(_panel);
                 return Rectangle.Intersect(inner, view);
+            }
+        }
+            /// <summary>
+        /// Whether the designer may place controls inside the control: a panel window or a
+        /// widget container.
+        /// </summary>
+        public static bool CanBeParent(Control control)
+        {
+            return control is Form || control is IHProContainer;
+        }
+
+        /// <summary>
+        /// The innermost control that can be a parent and lies under location (a point on root),
+        /// and location as a point on that control. With none under it, root itself.
+        /// </summary>
+        public static void GetDeepestParentControlAtPoint(Control root, Point location, out Control parent, out Point point)
+        {
+            parent = root;
+            point = location;
+            Control child = parent.GetChildAtPoint(point, GetChildAtPointSkip.Invisible);
+            while (child != null && CanBeParent(child))
+            {
+                point = child.PointToClient(parent.PointToScreen(point));
+                parent = child;
+                child = parent.GetChildAtPoint(point, GetChildAtPointSkip.Invisible);
             }
         }
     }

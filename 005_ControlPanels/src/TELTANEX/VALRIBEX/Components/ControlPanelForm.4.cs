@@ -241,7 +241,7 @@ namespace TELTANEX.VALRIBEX.Components
 
                         sb.AppendFormat("Unable to change PanelName property.  Exception: " + ex.Message);
 
-                        new Utilities.Dialog<Utilities.Answer>(DialogType.Warning_OK, "Panel Name", sb.ToString(), Utilities.Answer.OK);
+                        new global::Utilities.Dialog<global::Utilities.Answer>(DialogType.Warning_OK, "Panel Name", sb.ToString(), global::Utilities.Answer.OK);
 
                         CustomForm.PanelName = (String)e.OldValue;
                     }
@@ -465,7 +465,7 @@ namespace TELTANEX.VALRIBEX.Components
 
         void OnClickHelp(object sender, EventArgs e)
         {
-            Help.ShowHelp(this, Utilities.TeltaNexApplication.HelpNameSpace, "/Custom_Panels_Operation.htm");
+            Help.ShowHelp(this, global::Utilities.TeltaNexApplication.HelpNameSpace, "/Custom_Panels_Operation.htm");
         }
 
         public void OnSetPanelFocus()
@@ -637,7 +637,7 @@ namespace TELTANEX.VALRIBEX.Components
                         ISelectionService selectionService = (ISelectionService)this.rootDS.GetService(typeof(ISelectionService));
 
                         // Create an array containing the control to select.
-                        Object[] components = new Object[] { ctrl };
+                        object[] components = new object[] { ctrl };
 
                         // Select the new control.
                         selectionService.SetSelectedComponents(components);
@@ -664,7 +664,7 @@ namespace TELTANEX.VALRIBEX.Components
             {
                 // Not allowed.
 
-                new Utilities.Dialog<Utilities.Answer>(DialogType.Warning, "Invalid Drop", res.AggregatedExplanation, Utilities.Answer.OK);
+                new global::Utilities.Dialog<global::Utilities.Answer>(DialogType.Warning, "Invalid Drop", res.AggregatedExplanation, global::Utilities.Answer.OK);
             }
         }
 

@@ -512,7 +512,7 @@ namespace TELTANEX.VALRIBEX.Components
                 bool ctrlFound = true;
                 try
                 {
-                    foreach (Object obj in selComponents)
+                    foreach (object obj in selComponents)
                     {
                         // The panel itself is never moved, even when it is selected.
                         if (obj is Control && !(obj is CustomControlPanel))

@@ -31,9 +31,9 @@ namespace TELTANEX.VALRIBEX.Components
 		private ControlPanelForm(IEventAggregator eventAggregator)
 		{
 			// Builds both context menus and wires their Click handlers and the Closed handler.
-			// EventAggregator is still unset while this runs.
+			// _eventAggregator is still unset while this runs.
 			InitializeComponent();
-			EventAggregator = eventAggregator;
+			_eventAggregator = eventAggregator;
 		}
 	}
 }

@@ -112,7 +112,7 @@ namespace TELTANEX.VALRIBEX.Components
                 {
                     return fi;
                 }
-                if (objType == typeof(Object))
+                if (objType == typeof(object))
                 {
                     return null;
                 }

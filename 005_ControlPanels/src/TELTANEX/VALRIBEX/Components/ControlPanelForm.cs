@@ -682,7 +682,7 @@ namespace TELTANEX.VALRIBEX.Components
                 // only if the dialog is not cancelled.
                 var stateVariableItemCopy = svCtrl.StateVariableItems;
                 ParameterAddressEditorViewModel myVM = new ParameterAddressEditorViewModel(stateVariableItemCopy, svCtrl);
-                ServiceLocator.Instance.GetService<IWindowGovernor>().ShowDialog(myVM, options: (Dictionary<string, Object>)ParameterAddressEditorViewModel.DialogOptions());
+                ServiceLocator.Instance.GetService<IWindowGovernor>().ShowDialog(myVM, options: (Dictionary<string, object>)ParameterAddressEditorViewModel.DialogOptions());
                 if (!myVM.WasCancelled)
                 {
                     // The old value is taken before the result is assigned, so the undo action
