@@ -443,5 +443,36 @@ namespace PMShell.Tests
             Assert.That(target.ForeColor.ToArgb(), Is.EqualTo(System.Drawing.Color.Black.ToArgb()));
             Assert.That(target.Location, Is.EqualTo(System.Drawing.Point.Empty));
         }
+            private class Container : Panel, TELTANEX.VALRIBEX.Controls.IHProContainer
+        {
+            public System.Guid ParentID { get { return System.Guid.Empty; } }
+            public bool LiveControl { get; set; }
+            public void AttachControls(TELTANEX.VALRIBEX.Storage.Object obj) { }
+            public Control FindChildControl(string name) { return null; }
+            public TELTANEX.VALRIBEX.Controls.IHProContainer FindChildContainer(string parentID) { return null; }
+        }
+
+        [Test]
+        public void AControlDroppedOnThePanelGoesIntoTheDeepestContainerUnderThePoint()
+        {
+            using (var panel = new CustomControlPanel { FormBorderStyle = FormBorderStyle.None, ClientSize = new System.Drawing.Size(300, 300) })
+            {
+                var container = new Container { Bounds = new System.Drawing.Rectangle(100, 100, 100, 100) };
+                container.Controls.Add(new Label { Bounds = new System.Drawing.Rectangle(10, 10, 50, 20) });
+                panel.Controls.Add(container);
+                panel.Show();
+                Control parent;
+                System.Drawing.Point point;
+
+                NestedControlTranslator.GetDeepestParentControlAtPoint(panel, new System.Drawing.Point(115, 115), out parent, out point);
+                Assert.That(parent, Is.SameAs(container));
+                Assert.That(point, Is.EqualTo(new System.Drawing.Point(15, 15)));
+
+                NestedControlTranslator.GetDeepestParentControlAtPoint(panel, new System.Drawing.Point(20, 30), out parent, out point);
+                Assert.That(parent, Is.SameAs(panel));
+                Assert.That(point, Is.EqualTo(new System.Drawing.Point(20, 30)));
+                Assert.That(NestedControlTranslator.CanBeParent(container.Controls[0]), Is.False);
+            }
+        }
     }
 }

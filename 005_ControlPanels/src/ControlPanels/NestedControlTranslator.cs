@@ -46,7 +46,7 @@ namespace ControlPanels
         /// Whether the designer may place controls inside the control: a panel window or a
         /// widget container.
         /// </summary>
-        public static bool CanBeParent(Control control)
+        public static bool CanBeParent(object control)
         {
             return control is Form || control is IHProContainer;
         }

@@ -568,6 +568,14 @@ namespace TELTANEX.VALRIBEX.Controls
 
         #region Copy and paste of visual properties
 
+        /// <summary>The panel window the widget lies on; null while it is on none.</summary>
+        [Browsable(false)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public System.Windows.Forms.Form ParentForm
+        {
+            get { return FindForm(); }
+        }
+
         /// <summary>
         /// The appearance properties of this control that a visual copy takes, each marked selected.
         /// </summary>

@@ -10,9 +10,9 @@ namespace TELTANEX.VALRIBEX.Components.Services
 	/// number that no component of the container uses yet. A valid name starts with a letter or
 	/// an underscore and holds only letters, digits and underscores.
 	/// </summary>
-	public class NameCreationService : INameCreationService
+	public class NameCreationService : INameCreationService, IDisposable
 	{
-		private readonly DesignSurface _surface;
+		private DesignSurface _surface;
 
 		public NameCreationService(DesignSurface surface)
 		{
@@ -23,7 +23,7 @@ namespace TELTANEX.VALRIBEX.Components.Services
 		{
 			if (container == null)
 			{
-				IDesignerHost host = (IDesignerHost)_surface.GetService(typeof(IDesignerHost));
+				IDesignerHost host = (IDesignerHost)_surface?.GetService(typeof(IDesignerHost));
 				container = host?.Container;
 			}
 			int number = 1;
@@ -48,6 +48,12 @@ namespace TELTANEX.VALRIBEX.Components.Services
 		{
 			if (!IsValidName(name))
 				throw new ArgumentException("'" + name + "' is not a valid control name.");
+		}
+
+		/// <summary>Lets go of the design surface once the designer closes.</summary>
+		public void Dispose()
+		{
+			_surface = null;
 		}
 	}
 }
