@@ -116,21 +116,21 @@ namespace Utilities
 
         public IExplorerDisplayNameBehavior GetBehaviorFromStore(ExplorerDisplayNameBehaviorType behaviorType)
         {
-            // Uses the implicit conversion to BehaviorType. If the stored behavior does not
+            // The typed enums hold BehaviorType's values. If the stored behavior does not
             // implement the requested interface, the as-cast gives null.
-            BehaviorType t = behaviorType;
+            BehaviorType t = (BehaviorType)behaviorType;
             var ret = GetBehaviorFromStore(t) as IExplorerDisplayNameBehavior;
             return ret;
         }
         public IFSVPathLabelBehavior GetBehaviorFromStore(FSVPathLabelBehaviorType behaviorType)
         {
-            BehaviorType t = behaviorType;
+            BehaviorType t = (BehaviorType)behaviorType;
             var ret = GetBehaviorFromStore(t) as IFSVPathLabelBehavior;
             return ret;
         }
         public IFilterBehavior GetBehaviorFromStore(FilterBehaviorType behaviorType)
         {
-            BehaviorType t = behaviorType;
+            BehaviorType t = (BehaviorType)behaviorType;
             var ret = GetBehaviorFromStore(t) as IFilterBehavior;
             return ret;
         }
@@ -139,7 +139,7 @@ namespace Utilities
         /// </summary>
         public IUniqueIdCreationBehavior<K> GetBehaviorFromStore<K>(IDCreationBehaviorType behaviorType)
         {
-            BehaviorType t = behaviorType;
+            BehaviorType t = (BehaviorType)behaviorType;
             var ret = GetBehaviorFromStore(t) as IUniqueIdCreationBehavior<K>;
             return ret;
         }

@@ -1,7 +1,10 @@
 namespace Foundation.Interfaces
 {
+    /// <summary>
+    /// Each value is the BehaviorType of the behavior it selects.
+    /// </summary>
     public enum FilterBehaviorType
     {
-        Combinable,
+        Combinable = BehaviorType.FilterSelf,
     }
 }
