@@ -3,6 +3,10 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
 using System.Linq;
+using Caliburn.Micro;
+using Foundation;
+using Foundation.Interfaces;
+using Moq;
 using NUnit.Framework;
 using Utilities;
 using Utilities.Tools;
@@ -513,6 +517,129 @@ namespace PMShell.Tests
             Assert.That(subscribed.ContainsValue("object", 2), Is.False);
             subscribed.RemoveValue("object", 1);
             Assert.That(subscribed.ContainsValue("object", 1), Is.False);
+        }
+    }
+
+    [TestFixture]
+    public class BehaviorStoreTests
+    {
+        static BehaviorStore Store()
+        {
+            return new BehaviorStore(new Mock<INodeAggregator>().Object, new Mock<IVenueElementKeyFactory>().Object);
+        }
+
+        static ITreeViewItem Node(ExplorerFilter myFilter, IFilterBehavior behavior, params ITreeViewItem[] children)
+        {
+            var item = new Mock<ITreeViewItem>();
+            item.Setup(i => i.Children).Returns(new BindableCollection<ITreeViewItem>(children));
+            item.Setup(i => i.IsFiltered(It.IsAny<ExplorerFilter>()))
+                .Returns<ExplorerFilter>(filter => behavior.IsFiltered(filter, myFilter, item.Object));
+            return item.Object;
+        }
+
+        static ITreeViewItem ItemOf(object model)
+        {
+            var item = new Mock<ITreeViewItem>();
+            item.Setup(i => i.Model).Returns(model);
+            return item.Object;
+        }
+
+        [Test]
+        public void EveryTypedBehaviorValueFindsOneSharedBehaviorOfItsKind()
+        {
+            var store = Store();
+
+            foreach (FilterBehaviorType type in Enum.GetValues(typeof(FilterBehaviorType)))
+                Assert.That(store.GetBehaviorFromStore(type), Is.Not.Null, type.ToString());
+            foreach (ExplorerDisplayNameBehaviorType type in Enum.GetValues(typeof(ExplorerDisplayNameBehaviorType)))
+                Assert.That(store.GetBehaviorFromStore(type), Is.Not.Null, type.ToString());
+            foreach (FSVPathLabelBehaviorType type in Enum.GetValues(typeof(FSVPathLabelBehaviorType)))
+                Assert.That(store.GetBehaviorFromStore(type), Is.Not.Null, type.ToString());
+            Assert.That(store.GetBehaviorFromStore<Guid>(IDCreationBehaviorType.NewGuidAsID), Is.Not.Null);
+            Assert.That(store.GetBehaviorFromStore<IQNetAddress>(IDCreationBehaviorType.IQNetAddressAsID), Is.Not.Null);
+            Assert.That(store.GetBehaviorFromStore<StateVariableAddress>(IDCreationBehaviorType.SVAddressAsID), Is.Not.Null);
+            Assert.That(store.GetBehaviorFromStore<IVenueElementKey>(IDCreationBehaviorType.KeyAsID), Is.Not.Null);
+
+            Assert.That(store.GetBehaviorFromStore(FilterBehaviorType.Combinable), Is.SameAs(store.GetBehaviorFromStore(FilterBehaviorType.Combinable)));
+            Assert.That(((IBehavior)store.GetBehaviorFromStore(FSVPathLabelBehaviorType.CrownRecallPreset)).BehaviorType, Is.EqualTo(BehaviorType.FSVPathCrownPreset));
+            Assert.That(store.GetBehaviorFromStore(FSVPathLabelBehaviorType.UsePathFromActive), Is.SameAs(store.GetBehaviorFromStore(FSVPathLabelBehaviorType.None)));
+        }
+
+        [Test]
+        public void AnIdBehaviorAskedForAnotherKeyTypeIsNotGiven()
+        {
+            var store = Store();
+
+            Assert.That(store.GetBehaviorFromStore<string>(IDCreationBehaviorType.NewGuidAsID), Is.Null);
+            Assert.That(store.GetBehaviorFromStore<Guid>(IDCreationBehaviorType.NewGuidAsID), Is.Not.Null);
+        }
+
+        [Test]
+        public void FiltersPassAnItemBySelfByChildrenOrByEitherDownTheWholeTree()
+        {
+            var store = Store();
+            IFilterBehavior self = (IFilterBehavior)store.GetBehaviorFromStore(BehaviorType.FilterSelf);
+            IFilterBehavior child = (IFilterBehavior)store.GetBehaviorFromStore(BehaviorType.FilterAtLeastOneChild);
+            IFilterBehavior either = (IFilterBehavior)store.GetBehaviorFromStore(BehaviorType.FilterSelfOrAnyChild);
+
+            var amp = Node(ExplorerFilter.Nodes, self);
+            var discovered = Node(ExplorerFilter.DiscoveredDevice, self);
+            var rack = Node(ExplorerFilter.Racks, either, discovered);
+            var room = Node(ExplorerFilter.Venue, child, amp, rack);
+
+            Assert.That(room.IsFiltered(ExplorerFilter.Nodes), Is.True);
+            Assert.That(rack.IsFiltered(ExplorerFilter.Nodes), Is.False);
+            Assert.That(room.IsFiltered(ExplorerFilter.DiscoveredDevice), Is.True, "a grandchild passes the room");
+            Assert.That(rack.IsFiltered(ExplorerFilter.Racks | ExplorerFilter.Documents), Is.True);
+            Assert.That(room.IsFiltered(ExplorerFilter.Venue), Is.False, "its own filter does not pass a children-only item");
+            Assert.That(Node(ExplorerFilter.Venue, child).IsFiltered(ExplorerFilter.Venue), Is.False);
+            Assert.That(amp.IsFiltered(ExplorerFilter.DiscoveredDevice | ExplorerFilter.Racks), Is.False);
+        }
+
+        [Test]
+        public void IdsComeFromTheModelsKeyOrAddressOrAreNew()
+        {
+            var store = Store();
+            var key = new Mock<IVenueElementKey>().Object;
+            var keyed = new Mock<ISVObject>();
+            keyed.Setup(o => o.Key).Returns(key);
+            keyed.Setup(o => o.IQAddress).Returns(new IQNetAddress(3, 1, 9));
+            var node = new Mock<INode>();
+            node.Setup(n => n.IQAddress).Returns(new IQNetAddress(7));
+            var address = new StateVariableAddress(new IQNetAddress(3, 1, 9), 4);
+            var sv = new Mock<IDeviceStateVariable>();
+            sv.Setup(v => v.Address).Returns(address);
+
+            Assert.That(store.GetBehaviorFromStore<IVenueElementKey>(IDCreationBehaviorType.KeyAsID).CreateUniqueId(ItemOf(keyed.Object)), Is.SameAs(key));
+            var byAddress = store.GetBehaviorFromStore<IQNetAddress>(IDCreationBehaviorType.IQNetAddressAsID);
+            Assert.That(byAddress.CreateUniqueId(ItemOf(node.Object)), Is.EqualTo(new IQNetAddress(7)));
+            Assert.That(byAddress.CreateUniqueId(ItemOf(keyed.Object)), Is.EqualTo(new IQNetAddress(3, 1, 9)));
+            Assert.That(store.GetBehaviorFromStore<StateVariableAddress>(IDCreationBehaviorType.SVAddressAsID).CreateUniqueId(ItemOf(sv.Object)), Is.SameAs(address));
+            var guids = store.GetBehaviorFromStore<Guid>(IDCreationBehaviorType.NewGuidAsID);
+            Assert.That(guids.CreateUniqueId(ItemOf(keyed.Object)), Is.Not.EqualTo(guids.CreateUniqueId(ItemOf(keyed.Object))));
+        }
+
+        [Test]
+        public void ADeviceShowsItsAddressBeforeItsNameAndARenameChangesTheNameOnly()
+        {
+            var names = (IExplorerDisplayNameBehavior)Store().GetBehaviorFromStore(BehaviorType.DisplayNodeAddress);
+            var node = new Mock<INode>();
+            node.SetupProperty(n => n.Name, "Amp");
+            node.Setup(n => n.Address).Returns(26);
+            var saved = TeltaNexApplication.PMPreferences;
+            try
+            {
+                TeltaNexApplication.PMPreferences = null;
+                var item = ItemOf(node.Object);
+                Assert.That(names.GetDisplayName(item), Is.EqualTo("26 : Amp"));
+                names.SetDisplayName(item, "Sub");
+                Assert.That(node.Object.Name, Is.EqualTo("Sub"));
+                Assert.That(names.GetDisplayName(item), Is.EqualTo("26 : Sub"));
+            }
+            finally
+            {
+                TeltaNexApplication.PMPreferences = saved;
+            }
         }
     }
 
