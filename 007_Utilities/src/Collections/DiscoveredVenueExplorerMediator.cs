@@ -128,7 +128,7 @@ namespace Utilities.Collections
         {
             var node = OnlineNode(deviceAddress);
             if (node != null)
-                _events.Publish(new ExplorerCustomAttributesReceivedMessage { Key = node.Key, AttributeID = attributeID, Value = value });
+                _events.Publish(new ExplorerCustomAttributesReceivedMessage { Key = node.Key, ClassID = classID, AttributeID = attributeID, Value = value });
         }
 
         private IDetectedNode OnlineNode(ushort address)

@@ -6,6 +6,7 @@ using Foundation;
 using Foundation.Interfaces;
 using Foundation.Extensions;
 using Utilities;
+using TELTANEX.VALRIBEX.Storage;
 using System.Collections.ObjectModel;
 using System.Windows.Forms;
 
