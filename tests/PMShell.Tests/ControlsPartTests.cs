@@ -213,6 +213,74 @@ namespace PMShell.Tests
             Assert.That(updates.Count, Is.EqualTo(1));
         }
 
+        static List<IOCardData> CardTypes()
+        {
+            return new List<IOCardData>
+            {
+                new IOCardData(KnownProcessingObjectTypes.Input, "Input Card"),
+                new IOCardData(KnownProcessingObjectTypes.SwitcherOutput, "Switcher Output Card"),
+                new IOCardData(KnownProcessingObjectTypes.Output, "Output Card"),
+                new IOCardData(KnownProcessingObjectTypes.SwitcherInput, "Switcher Input Card"),
+            };
+        }
+
+        static KnownProcessingObjectTypes?[] Slots(IOCardDialogViewModel dialog)
+        {
+            return dialog.CustomCardData.Select(c => c.SelectedCard).ToArray();
+        }
+
+        [Test]
+        public void CardCountsLayTheSlotsOutInTheFactoryOrderFromTheLastSlotAndOkStoresThem()
+        {
+            var cards = CardTypes();
+            var dialog = new IOCardDialogViewModel(cards, false, new Mock<IStateMachine>().Object);
+            Assert.That(cards.Select(c => c.Count), Is.EqualTo(new[] { 2, 0, 2, 0 }));
+
+            cards[2].Count = 1;
+            Assert.That(Slots(dialog), Is.EqualTo(new KnownProcessingObjectTypes?[] { null, KnownProcessingObjectTypes.Input, KnownProcessingObjectTypes.Input, KnownProcessingObjectTypes.Output }));
+            cards[0].Count = 1;
+            cards[1].Count = 1;
+            cards[3].Count = 1;
+            Assert.That(Slots(dialog), Is.EqualTo(new KnownProcessingObjectTypes?[] { KnownProcessingObjectTypes.Input, KnownProcessingObjectTypes.SwitcherOutput, KnownProcessingObjectTypes.Output, KnownProcessingObjectTypes.SwitcherInput }));
+            Assert.That(dialog.CustomConfigFitsFactoryStandard(), Is.True);
+
+            dialog.OnOKClicked(null, System.EventArgs.Empty);
+            Assert.That(dialog.Successful, Is.True);
+            Assert.That(dialog.CardConfiguration.Types, Is.EqualTo(Slots(dialog)));
+        }
+
+        [Test]
+        public void MoreThanFourCardsLeaveTheSlotsAsTheyAre()
+        {
+            var cards = CardTypes();
+            var dialog = new IOCardDialogViewModel(cards, false, new Mock<IStateMachine>().Object);
+            var before = Slots(dialog);
+
+            cards[1].Count = 1;
+            Assert.That(dialog.IsValidConfiguration, Is.False);
+            Assert.That(Slots(dialog), Is.EqualTo(before));
+        }
+
+        [Test]
+        public void InCustomModeAChosenSlotMovesTheCountsAndAnOutOfOrderLayoutIsNotStandard()
+        {
+            var cards = CardTypes();
+            var config = new TELTANEX.VALRIBEX.Storage.IOCardConfiguration(new KnownProcessingObjectTypes?[] { KnownProcessingObjectTypes.Input, null, KnownProcessingObjectTypes.Output });
+            var dialog = new IOCardDialogViewModel(cards, false, new Mock<IStateMachine>().Object, config);
+            Assert.That(cards.Select(c => c.Count), Is.EqualTo(new[] { 1, 0, 1, 0 }));
+            Assert.That(dialog.CustomCardData.Select(c => c.Name), Is.EqualTo(new[] { "Card A", "Card B", "Card C" }));
+            Assert.That(dialog.CustomConfigFitsFactoryStandard(), Is.False, "an empty slot after a card");
+
+            dialog.IsInCustomMode = true;
+            dialog.CustomCardData[1].SelectedCard = KnownProcessingObjectTypes.Output;
+            Assert.That(cards.Select(c => c.Count), Is.EqualTo(new[] { 1, 0, 2, 0 }));
+            dialog.CustomCardData[0].SelectedCard = KnownProcessingObjectTypes.Output;
+            dialog.CustomCardData[2].SelectedCard = KnownProcessingObjectTypes.Input;
+            Assert.That(cards.Select(c => c.Count), Is.EqualTo(new[] { 1, 0, 2, 0 }));
+            Assert.That(Slots(dialog), Is.EqualTo(new KnownProcessingObjectTypes?[] { KnownProcessingObjectTypes.Output, KnownProcessingObjectTypes.Output, KnownProcessingObjectTypes.Input }));
+            Assert.That(dialog.CustomConfigFitsFactoryStandard(), Is.False, "an input after an output");
+        }
+
         static NetworkFileViewModel NetworkFiles(Mock<IVenueFile> venueFile, Mock<Caliburn.Micro.IEventAggregator> events)
         {
             return new NetworkFileViewModel(new Mock<INetworkVenueCollector>().Object, new Mock<INetworkVenueFileReader>().Object,

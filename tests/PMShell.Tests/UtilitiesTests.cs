@@ -372,6 +372,13 @@ namespace PMShell.Tests
             Assert.That(helper.ValidateAndShowServerAddWarning((ushort)Foundation.RALRAREXNodeClassID.BLULink824, false), Is.True);
             ServiceLocator.UnitTesting_ResetServiceLocator();
         }
+
+        [Test]
+        public void CardInfoGivesOneByteASlotFromTheTopByteOnlyForDevicesWithCards()
+        {
+            Assert.That(IOCardHelper.GetCardBytes(0x05, 0x01020004u), Is.EqualTo(new byte[] { 1, 2, 0, 4 }));
+            Assert.That(IOCardHelper.GetCardBytes(0x01, 0x01020004u), Is.Empty);
+        }
     }
 
     [TestFixture]
