@@ -59,5 +59,52 @@ namespace PMShell.Tests
             Assert.That(comparer.Compare(PriorityItem("A", 2), PriorityItem("B", 1)), Is.GreaterThan(0));
             Assert.That(comparer.Compare(PriorityItem("A", 1), PriorityItem("B", 1)), Is.LessThan(0));
         }
+
+        static Mock<IDetectedNode> Detected(INetInfo netInfo)
+        {
+            var node = new Mock<IDetectedNode>();
+            node.Setup(n => n.Name).Returns("Amp 1");
+            node.Setup(n => n.NodeAddress).Returns(12);
+            node.Setup(n => n.NetInfo).Returns(netInfo);
+            node.Setup(n => n.SerialNumber).Returns(new GUID_BLOCK_TYPE(new byte[] { 1, 2, 3, 4, 9 }));
+            return node;
+        }
+
+        [Test]
+        public void ADiscoveredDeviceReadsItsNetworkSettingsOnlyFromATcpRecord()
+        {
+            var tcp = new Mock<ITCPNetInfo>();
+            tcp.Setup(t => t.IpAddress).Returns(System.Net.IPAddress.Loopback);
+            tcp.Setup(t => t.UseDHCP).Returns(true);
+            var aggregator = new Mock<INodeAggregator>();
+            aggregator.Setup(a => a.IsMatched((ushort)12)).Returns(true);
+
+            var device = new Explorer.Models.DiscoveredDeviceModel(Detected(tcp.Object).Object, aggregator.Object);
+            Assert.That(device.HasTCPNetInfo && device.UseDHCP, Is.True);
+            Assert.That(device.IpAddress, Is.EqualTo(System.Net.IPAddress.Loopback));
+            Assert.That(device.SerialNo, Is.EqualTo(0x01020304u));
+            Assert.That(device.IsMatched, Is.True);
+
+            var other = new Explorer.Models.DiscoveredDeviceModel(Detected(new Mock<INetInfo>().Object).Object, new Mock<INodeAggregator>().Object);
+            Assert.That(other.HasTCPNetInfo || other.UseDHCP || other.IsMatched, Is.False);
+            Assert.That(other.IpAddress, Is.Null);
+        }
+
+        [Test]
+        public void ADiscoveredRalrarexDeviceGivesANewVenueDeviceItsNameAndReportedCards()
+        {
+            var node = Detected(null);
+            node.Setup(n => n.GetIOCardData()).Returns(new KnownProcessingObjectTypes?[] { KnownProcessingObjectTypes.Input, null });
+            var device = new Explorer.Models.DiscoveredRALRAREXDeviceModel(node.Object, new Mock<INodeAggregator>().Object);
+            device.Name = "Stage rack";
+
+            var settings = (IDeviceIOCardSettings)device.MakeDeviceCreationSettings();
+            Assert.That(settings.Name, Is.EqualTo("Stage rack"));
+            Assert.That(settings.Successful, Is.True);
+            Assert.That(settings.CardConfiguration.Types, Is.EqualTo(new KnownProcessingObjectTypes?[] { KnownProcessingObjectTypes.Input, null }));
+
+            node.Setup(n => n.GetIOCardData()).Returns((KnownProcessingObjectTypes?[])null);
+            Assert.That(device.MakeDeviceCreationSettings().Successful, Is.False);
+        }
     }
 }

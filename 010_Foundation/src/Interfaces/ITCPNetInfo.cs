@@ -5,5 +5,8 @@ namespace Foundation.Interfaces
         byte[] MacAddr { get; }
 
         System.Net.IPAddress IpAddress { get; }
+        System.Net.IPAddress SubnetMask { get; }
+        System.Net.IPAddress Gateway { get; }
+        bool UseDHCP { get; }
     }
 }
