@@ -181,7 +181,7 @@ namespace Components.ViewModels
 
         public static IEnumerable<string> DevicePresets(string device)
         {
-            foreach (string preset in DevicePreset.GetNodePresets(device))
+            foreach (string preset in Presets.DevicePreset.GetNodePresets(device))
             {
                 yield return preset;
             }
@@ -275,7 +275,7 @@ namespace Components.ViewModels
         {
             get
             {
-                foreach (string preset in VenuePresetRecall.GetVenuePresets())
+                foreach (string preset in Presets.VenuePresetRecall.GetVenuePresets())
                 {
                     yield return preset;
                 }

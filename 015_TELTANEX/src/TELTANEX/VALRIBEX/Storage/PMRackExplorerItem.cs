@@ -4,6 +4,7 @@ using Caliburn.Micro;
 using Foundation;
 using Foundation.Events;
 using Foundation.Interfaces;
+using TELTANEX.VALRIBEX.Storage.Interfaces;
 
 namespace TELTANEX.VALRIBEX.Storage
 {

@@ -8,5 +8,9 @@ namespace TELTANEX.VALRIBEX.Storage.Interfaces
    {
       void RecallNodePreset(ushort nodeAddress, ushort presetIndex);
       void GetNodeAddressFromString(string text, out ushort nodeAddress);
+      /// <summary>
+      /// The names of the presets stored on the device named by the text (its address first).
+      /// </summary>
+      string[] GetNodePresets(string device);
    }
 }

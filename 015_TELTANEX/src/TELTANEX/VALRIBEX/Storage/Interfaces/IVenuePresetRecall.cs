@@ -8,5 +8,9 @@ namespace TELTANEX.VALRIBEX.Storage.Interfaces
         MasterVenueRecallCollection GetVenuePresetCollection();
         void Initialize();
         void RecallVenuePreset(ushort presetIndex);
+        /// <summary>
+        /// The names of the venue presets, in recall order.
+        /// </summary>
+        string[] GetVenuePresets();
     }
 }
