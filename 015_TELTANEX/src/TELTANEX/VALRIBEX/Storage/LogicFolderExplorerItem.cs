@@ -44,7 +44,7 @@ namespace TELTANEX.VALRIBEX.Storage
         {
             // Sub configurations become logic entries that share this folder's device parent and
             // services.
-            return new LogicSubConfigurationExplorerItem(new SubConfigurationExplorerItemData(obj as ISubConfiguration, _model),
+            return new LogicSubConfigurationExplorerItem(new SubConfigurationExplorerItemData(obj as ISubConfiguration, (Object)_model),
                                                        _parent as IDeviceExplorerItem,
                                                        _windowGovernor, _preferences, _stateMachine, _deviceWindowHelper);
         }

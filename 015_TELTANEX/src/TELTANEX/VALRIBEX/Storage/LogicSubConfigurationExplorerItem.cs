@@ -7,7 +7,6 @@ using Foundation;
 using Foundation.Interfaces;
 using Foundation.Interfaces.Venue;
 using TELTANEX.VALRIBEX.Storage.Interfaces;
-using TELTANEX.VALRIBEX.Storage.Serialization;
 using Caretaker = Foundation.Caretaker;
 
 namespace TELTANEX.VALRIBEX.Storage

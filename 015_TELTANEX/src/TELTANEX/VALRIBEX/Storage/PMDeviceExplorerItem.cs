@@ -58,6 +58,7 @@ namespace TELTANEX.VALRIBEX.Storage
             _windowGovernor = windowGovernor;
             _preferences = preferences;
             _wpfDeviceScreenManager = wpfDeviceScreenManager;
+            ObjectExplorerItem.WPFDeviceScreenManager = wpfDeviceScreenManager;
             _activeDocumentTracker = activeDocumentTracker;
             _discoveryManager = discoveryManager;
             _nodeAggregator = nodeAggregator;
@@ -296,9 +297,11 @@ namespace TELTANEX.VALRIBEX.Storage
 
             foreach (var virtualDevice in node.VirtualDevices)
             {
-                if (virtualDevice != null)
-                {
+                var item = virtualDevice == null ? null :
                     virtualDevice.MakeExplorerItem(this, _explorer, NodeCollectionManager.Instance, _windowGovernor, _preferences, _stateMachine, _deviceWindowHelper);
+                if (item != null)
+                {
+                    Children.Add(item);
                 }
             }
 
@@ -325,9 +328,11 @@ namespace TELTANEX.VALRIBEX.Storage
             {
                 foreach (var virtualDevice in node.VirtualDevices)
                 {
-                    if (virtualDevice != null)
-                    {
+                    var item = virtualDevice == null ? null :
                         virtualDevice.MakeExplorerItem(this, _explorer, NodeCollectionManager.Instance, _windowGovernor, _preferences, _stateMachine, _deviceWindowHelper);
+                    if (item != null)
+                    {
+                        Children.Add(item);
                     }
                 }
             }

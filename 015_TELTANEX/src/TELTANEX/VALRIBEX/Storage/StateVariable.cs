@@ -37,6 +37,12 @@ namespace TELTANEX.VALRIBEX.Storage
 
         public Object Parent { get; set; }
 
+        /// <summary>
+        /// The state variables of the explorer group this one shows in, shared by all of them
+        /// (null outside a group).
+        /// </summary>
+        public List<WeakReference> GroupStateVariablesWeakReferences { get; set; }
+
         ISVObject IDeviceStateVariable.Parent { get { return Parent as ISVObject; } }
 
         public IVenueElementKey Key { get; protected set; }

@@ -1,3 +1,4 @@
+using Foundation;
 using Foundation.Interfaces;
 
 using TELTANEX.VALRIBEX.Storage.Interfaces;
