@@ -1,14 +1,17 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using NUnit.Framework;
 using Storage.Database;
 using Storage.Database.PresetsDatabaseDataSetTableAdapters;
+using Foundation;
 using Foundation.Interfaces;
 using TELTANEX.VALRIBEX.Storage;
 using TELTANEX.VALRIBEX.Networking;
 using TELTANEX.VALRIBEX.Storage.Interfaces;
 using Moq;
+using StorageObject = TELTANEX.VALRIBEX.Storage.Object;
 
 namespace PMShell.Tests
 {
@@ -308,6 +311,95 @@ namespace PMShell.Tests
 
          tracker.SetShownMessageState(5, UserMessageTracker.UMT_Messages.MESSAGE_FLASH, false);
          Assert.That(tracker.WasMessageShown(5, UserMessageTracker.UMT_Messages.MESSAGE_FLASH), Is.False);
+      }
+      private static FunctionStateVariableFactory MakeFunctionSVFactory(ushort appAddress)
+      {
+         var preferences = new Mock<IPreferences>();
+         preferences.As<INetworkPreferences>().Setup(p => p.AppIQNetAddrInfo).Returns(appAddress);
+         return new FunctionStateVariableFactory(new Mock<IFSVExplorerService>().Object, new Mock<IBehaviorStore>().Object,
+                                                 new Mock<ISVFunctionFactory>().Object, new Mock<IControlLinkManager>().Object,
+                                                 preferences.Object);
+      }
+
+      private static FunctionStateVariable MakeFunctionSV(FunctionStateVariableFactory factory, string name, FunctionSVMode mode, params ISVFunction[] functions)
+      {
+         var key = factory.MakeFunctionSV(5, name, functions.ToList(), mode, FSVPathLabelBehaviorType.UsePathFromActive);
+         return (FunctionStateVariable)factory.FindFSV(key);
+      }
+
+      [Test]
+      public void FunctionStateVariables_SavedWithTheVenueNodeLoadWithTheirKeysNamesAndIds()
+      {
+         var factory = MakeFunctionSVFactory(7);
+         var group = MakeFunctionSV(factory, "Venue Presets", FunctionSVMode.Normal);
+         var recall = MakeFunctionSV(factory, "1 : Stage", FunctionSVMode.RedundancyEnforced);
+         Assert.That(group.ID, Is.Not.EqualTo(recall.ID));
+         Assert.That(group.Address.ObjectAddress.node, Is.EqualTo(7));
+
+         var loaded = MakeFunctionSVFactory(7);
+         loaded.ResetFromXml(factory.ToXml());
+
+         var loadedRecall = loaded.FindFSV(recall.Key);
+         Assert.That(loadedRecall.Name, Is.EqualTo("1 : Stage"));
+         Assert.That(loadedRecall.FunctionMode, Is.EqualTo(FunctionSVMode.RedundancyEnforced));
+         Assert.That(((FunctionStateVariable)loadedRecall).ID, Is.EqualTo(recall.ID));
+         Assert.That(loaded.FindFSV(group.Key).Name, Is.EqualTo("Venue Presets"));
+         Assert.That(loaded.Pre14LegacyFileLoadHelper_FindSVKey(recall.Parent.Address, recall.ID), Is.EqualTo(recall.Key));
+      }
+
+      [Test]
+      public void FunctionStateVariable_ValueRunsItsFunctionsByMode()
+      {
+         var factory = MakeFunctionSVFactory(7);
+         var first = new Mock<ISVFunction>();
+         var second = new Mock<ISVFunction>();
+
+         var normal = MakeFunctionSV(factory, "Group", FunctionSVMode.Normal, first.Object, second.Object);
+         normal.SetValue(this, (byte)1);
+         normal.SetValue(this, (byte)1);
+         normal.SetValueWithoutCallingFunctions(0);
+         second.Verify(f => f.Execute(), Times.Once());
+         first.Verify(f => f.Execute(), Times.Never());
+
+         var redundant = MakeFunctionSV(factory, "Recall", FunctionSVMode.RedundancyEnforced, first.Object);
+         redundant.SetValue(this, (byte)1);
+         redundant.SetValue(this, (byte)1);
+         first.Verify(f => f.Execute(), Times.Exactly(2));
+
+         var calculated = MakeFunctionSV(factory, "Indicator", FunctionSVMode.Calculated, second.Object);
+         calculated.SetValue(this, (byte)0);
+         second.Verify(f => f.Execute(), Times.Once());
+      }
+
+      [Test]
+      public void FunctionStateVariable_ChangeIdRefusesAnIdInUse()
+      {
+         var factory = MakeFunctionSVFactory(7);
+         var a = MakeFunctionSV(factory, "A", FunctionSVMode.Normal);
+         var b = MakeFunctionSV(factory, "B", FunctionSVMode.Normal);
+
+         Assert.That(a.ChangeID(b.ID), Is.False);
+         Assert.That(a.ChangeID(9), Is.True);
+         Assert.That(a.Parent.StateVariables[9], Is.SameAs(a));
+         Assert.That(a.Parent.StateVariables.Count, Is.EqualTo(2));
+      }
+
+      [Test]
+      public void StateVariableUnitDataCacheKey_SharesOneEntryPerClassParentClassAndManagerName()
+      {
+         var node = new Node(3, false, null);
+         var manager = new NodeManager(0x100, node);
+         Func<ushort, StorageObject, string, StateVariable> sv = (classId, parent, name) => new StateVariable(classId, 1, parent) { Name = name };
+         Func<StateVariable, StateVariableUnitDataCacheKey> key = v => new StateVariableUnitDataCacheKey(v);
+
+         Assert.That(key(sv(5, new StorageObject(9, 1, null), "a")), Is.EqualTo(key(sv(5, new StorageObject(9, 2, null), "b"))));
+         Assert.That(key(sv(5, new StorageObject(9, 1, null), "a")), Is.Not.EqualTo(key(sv(5, new StorageObject(8, 1, null), "a"))));
+         Assert.That(key(sv(5, manager, "Gain")), Is.EqualTo(key(sv(5, manager, "Gain"))));
+         Assert.That(key(sv(5, manager, "Gain")), Is.Not.EqualTo(key(sv(5, manager, "Mute"))));
+
+         var wap = (ushort)ClassIDs.IP_Address_UNO_WAP;
+         Assert.That(key(sv(5, new StorageObject(wap, 1, null), "a")).GetHashCode(), Is.EqualTo(5));
+         Assert.That(key(sv(5, new StorageObject(wap, 1, null), "a")), Is.Not.EqualTo(key(sv(5, new StorageObject(9, 1, null), "a"))));
       }
 }
 }

@@ -140,7 +140,7 @@ namespace TELTANEX.VALRIBEX.Storage
                         owner = KeyFactory.MakeKeyFromString(xmlBlock.Attribute("FunctionSVOwner").Value, VenueElementKeyType.Node);
                         break;
                     case FSVOwnerType.ParameterPresetGroup:
-                        owner = RalrarexPresetKeyFactory.MakeKeyFromString(xmlBlock.Attribute("FunctionSVOwner").Value);
+                        owner = RalrarexPresetKeyFactory.MakeKeyFromString(xmlBlock.Attribute("FunctionSVOwner").Value) as IVenueElementKey;
                         break;
                     default:
                         TelnetLog.Fail("Unknown Function Owner Type");
@@ -223,7 +223,7 @@ namespace TELTANEX.VALRIBEX.Storage
                 TelnetLog.Fail("Failed conversion to StateVariable");
             }
 
-            FunctionObject fo = _vd.FindObjectByAddress(fsvtoRemove.Address.ObjectAddress) as FunctionObject;
+            FunctionObject fo = _vd.FindObjectByAddress(fsvtoRemove.Address.ObjectAddress.Obj) as FunctionObject;
             TelnetLog.Assert(fo != null);
 
             // Removes only when the object still holds that SVID, so a second reap of the same
@@ -282,9 +282,9 @@ namespace TELTANEX.VALRIBEX.Storage
             if (ApplicationState.IsServer && FunctionStateVariableFactory.ServerNode != null)
             {
                 ISoundwebLondonObject serverObject = o as ISoundwebLondonObject;
-                if (serverObject != null && serverObject.StateVariables.Contains(index))
+                if (serverObject != null && o.StateVariables.Contains(index))
                 {
-                    return serverObject.StateVariables[index];
+                    return o.StateVariables[index];
                 }
             }
             return base.StateVariableFactory(classID, index, o, key);
