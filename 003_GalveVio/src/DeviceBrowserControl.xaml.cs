@@ -1,3 +1,4 @@
+using TELTANEX.VALRIBEX.Storage;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
