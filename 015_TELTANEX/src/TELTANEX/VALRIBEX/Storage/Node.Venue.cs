@@ -46,6 +46,12 @@ namespace TELTANEX.VALRIBEX.Storage
         /// </summary>
         public event NodeEventDelegate NodeOnlineStatusChanged;
 
+        /// <summary>
+        /// Raised by a device kind when a preset was recalled on the device, whose objects may then
+        /// differ.
+        /// </summary>
+        public event NodeEventDelegate NodePresetRecalled;
+
         #region Product
 
         [Browsable(false)]
