@@ -234,7 +234,7 @@ namespace PMShell.Options
                 // entry.
                 if (!good.Any(x => x.Equals(ipAddr.ToString())))
                 {
-                    foreach (var netInterface in Router.GetNetworkInterfaceData())
+                    foreach (NetworkInfoInterfaceData netInterface in Router.GetNetworkInterfaceData())
                     {
                         TCPIPNetworkInfo netData = netInterface.NetInfo as TCPIPNetworkInfo;
 

@@ -220,6 +220,40 @@ namespace TELTANEX.VALRIBEX.Networking
             return true;
         }
 
+        /// <summary>
+        /// Whether a stored adapter entry (IP address, MAC address, … as tab-separated fields) still
+        /// names an address of this machine. When it does not but an adapter with the entry's MAC
+        /// address is there under another address, that adapter's current entry is added to
+        /// resetList.
+        /// </summary>
+        public static bool IsGoodIPAddress(string[] fields, List<NICItem> resetList)
+        {
+            IPAddress address;
+            if (fields.Length > 0 && IPAddress.TryParse(fields[0], out address) && IQTCP.ActiveIPAddresses.Contains(address))
+            {
+                return true;
+            }
+            if (fields.Length > 1 && resetList != null)
+            {
+                foreach (NetworkInfoInterfaceData data in Router.GetNetworkInterfaceData())
+                {
+                    var netInfo = (TCPIPNetworkInfo)data.NetInfo;
+                    if (MacAddress.ToString(netInfo.MacAddr) == fields[1])
+                    {
+                        resetList.Add(new NICItem
+                        {
+                            IPAddr = netInfo.IPAddr.ToString(),
+                            MACAddr = fields[1],
+                            IsDHCP = netInfo.UseDHCP ? "DHCP" : "Static",
+                            Name = data.Name,
+                            Description = data.Description
+                        });
+                    }
+                }
+            }
+            return false;
+        }
+
         private OnlineNode FindOnlineNode(ushort nodeAddress)
         {
             return _onlineNodes.FirstOrDefault(n => n.NodeAddress == nodeAddress);

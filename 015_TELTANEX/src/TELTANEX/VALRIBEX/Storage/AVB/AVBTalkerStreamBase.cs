@@ -246,7 +246,7 @@ namespace TELTANEX.VALRIBEX.Storage.AVB
             }
             else
             {
-                ListenerNodeKeyObjectKeyMap.Add(listenerNodeKey, objectKey);
+                ListenerNodeKeyObjectKeyMap.Add(listenerNodeKey, new List<IVenueElementKey> { objectKey });
                 SubscribeToTalkerChanges(listenerNodeKey);
 
             }

@@ -325,9 +325,8 @@ namespace TELTANEX.VALRIBEX.Storage.BLULink
         /// <summary>
         /// Handle when the BLU link bus name changes
         /// </summary>
-        /// <param name="sender">the sender</param>
         /// <param name="bluBus">the blu bus</param>
-        private void OnBLuLinkBusNameChanged(object sender, IBLULinkBus bluBus)
+        private void OnBLuLinkBusNameChanged(IBLULinkBus bluBus)
         {
             //we only need to update this view model if it is on the modified blu bus
             if (Bus != null && Bus.Id == bluBus.Id)

@@ -54,5 +54,9 @@ namespace TELTANEX.VALRIBEX.Storage.Interfaces
         AvbStreamMode StreamMode { get; }
         void ResubscribeToTalkerPropertyChange(IAVBTalkerStream talker);
         void UnsubscribeFromTalkerPropertyChange(IAVBTalkerStream talker);
+        /// <summary>
+        /// Unmaps the slot: its output becomes "0".
+        /// </summary>
+        void ClearRoute(int slot);
     }
 }
