@@ -1139,7 +1139,7 @@ namespace PMShell
 			var streamIDs = streamXml.Descendants("StreamIDWithType").ToList();
 			var talkerStreams = streamXml.Descendants("TalkerStream").ToList();
 			
-			var allTalkers = EthernetAVUtilities.GetAllConfiguredHiQnetTalkers();
+			var allTalkers = EthernetAVUtilities.GetAllConfiguredHiQNetTalkers();
 
 			// Relies on NumStreams matching the number of StreamIDWithType and TalkerStream
 			// elements, paired by index.

@@ -739,7 +739,7 @@ namespace PMShell
             {
                 var numStreamsNode = new XElement("NumStreams", talkerStreams.Count);
                 xelmRtn.Add(numStreamsNode);
-                foreach (var talkerStream in talkerStreams)
+                foreach (var talkerStream in talkerStreams.Values)
                 {
                     var idNode = new XElement("StreamIDWithType", talkerStream.StreamIDWithType);
                     XElement talkerNode = talkerStream.ToXml();
