@@ -14,7 +14,7 @@ namespace TELTANEX.VALRIBEX.Storage.AVB
     /// Helpers for the AVB streams of the venue's devices.
     ///
     /// A stream ID with type is the stream's EUI-64, eight hex pairs joined by ':', optionally led by
-    /// its identification style (an AvbStreamMode name) and ':', e.g.
+    /// its identification style (an AvbStreamMode name, in any case) and ':', e.g.
     /// "Direct:00:1C:AB:12:34:56:00:01"; without the style the mode is Unknown. A talker's
     /// configuration string is "stream= {ID with type}@{slot},{slot}… inputs={input},{input}…".
     /// </summary>
@@ -127,7 +127,7 @@ namespace TELTANEX.VALRIBEX.Storage.AVB
             List<string> parts = text.Trim().Split(':').ToList();
             if (parts.Count == 9)
             {
-                if (!Enum.TryParse(parts[0], out mode) || !Enum.IsDefined(typeof(AvbStreamMode), mode))
+                if (!parts[0].All(char.IsLetter) || !Enum.TryParse(parts[0], true, out mode))
                 {
                     return false;
                 }
