@@ -135,6 +135,20 @@ namespace PMShell.Tests
       }
 
       [Test]
+      public void AvbHealthPanel_ListsTheVenueStreamsByStreamId()
+      {
+         StorageTests.CreateManagerWithNode12();
+         NonHiQNetAVBTalkerStreamManager.Instance.TryAddToTPSManager(AVBTalkerStreamFactory.Create("B", "Second", "00:00:00:00:00:00:01:00", new[] { "L" }));
+         NonHiQNetAVBTalkerStreamManager.Instance.TryAddToTPSManager(AVBTalkerStreamFactory.Create("A", "First", "Direct:00:00:00:00:00:00:00:FF", new[] { "L" }));
+         var panel = new EthernetAVBHealthPanelViewModel();
+
+         panel.RefreshStreams();
+         panel.RefreshStreams();
+
+         Assert.That(panel.Streams.Select(s => s.StreamName), Is.EqualTo(new[] { "First", "Second" }));
+      }
+
+      [Test]
       public void AvbCompatibleDevices_AreTheAvbBluLinkDevicesAndProductsWithAvb()
       {
          StorageTests.CreateManagerWithNode12();
