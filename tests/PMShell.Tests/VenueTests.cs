@@ -543,5 +543,63 @@ namespace PMShell.Tests
                 File.Delete(memento.FilePath);
             }
         }
+
+        [Test]
+        public void UnmatchingADeviceIsUndoneByMatchingItAgain_ADeviceGoneFromTheVenueIsLeft()
+        {
+            var key = new Mock<IVenueElementKey>().Object;
+            var device = new Mock<IAddressableDevice>();
+            device.SetupGet(d => d.Key).Returns(key);
+            device.SetupProperty(d => d.IsMatched, true);
+            device.SetupProperty(d => d.WasMatched, true);
+            var venue = new Mock<IVenueModel>();
+            venue.Setup(v => v.Find(key)).Returns(device.Object);
+            var unmatch = new Venue.ViewModels.UndoUnmatchDevice(device.Object, venue.Object);
+
+            Assert.IsTrue(unmatch.Execute());
+            Assert.IsFalse(device.Object.IsMatched);
+            Assert.IsFalse(device.Object.WasMatched, "not matched again by itself when it comes back");
+
+            Assert.IsTrue(unmatch.Unexecute());
+            Assert.IsTrue(device.Object.IsMatched);
+            Assert.IsTrue(device.Object.WasMatched);
+
+            venue.Setup(v => v.Find(key)).Returns((IVenueItem)null);
+            Assert.IsFalse(unmatch.Execute());
+            Assert.IsTrue(device.Object.IsMatched);
+        }
+
+        private static string CM1Version(object reported, out SampleRate rate)
+        {
+            var node = new Mock<IDetectedNode>();
+            var id = (ushort)Explorer.BLU_CUSTOM_ATTRIBUTES.BLU_CM1_SOFTWARE_VERSION_STRING;
+            node.Setup(n => n.GetAttribute(id)).Returns(reported == null ? null : new ATTRIB_DATA { ID = id, Val = reported });
+            return Venue.ViewModels.BLUFirmwareHelper.GetCM1Version(node.Object, out rate);
+        }
+
+        [Test]
+        public void CM1VersionAndSampleRateComeFromTheReportedVersionString()
+        {
+            SampleRate rate;
+            Assert.AreEqual("2.1.7", CM1Version(System.Text.Encoding.BigEndianUnicode.GetBytes("2.1.7.96\0"), out rate));
+            Assert.AreEqual(SampleRate.SR_96, rate);
+
+            Assert.AreEqual("2.1.7", CM1Version("2.1.7.48", out rate));
+            Assert.AreEqual(SampleRate.SR_48, rate);
+        }
+
+        [Test]
+        public void CM1_AnUnknownRateIsNone_AStringOfOtherShapeOrNoneAtAllGivesNoVersion()
+        {
+            SampleRate rate;
+            Assert.AreEqual("2.1.7", CM1Version("2.1.7.44", out rate));
+            Assert.AreEqual(SampleRate.NONE, rate);
+
+            Assert.IsNull(CM1Version("2.1.7", out rate));
+            Assert.AreEqual(SampleRate.NONE, rate);
+
+            Assert.IsNull(CM1Version(null, out rate));
+            Assert.AreEqual(SampleRate.NONE, rate);
+        }
     }
 }

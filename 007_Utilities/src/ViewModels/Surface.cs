@@ -152,18 +152,27 @@ namespace Utilities.ViewModels
         }
 
         /// <summary>
+        /// Adds the items, each at its own location.
+        /// </summary>
+        public virtual void Add(IEnumerable<T> items)
+        {
+            foreach (var item in items.ToList())
+                Add(item);
+        }
+
+        /// <summary>
         /// Adds the items at the drop point. BasedOnValue keeps their places relative to the first
         /// item; otherwise they are set side by side from the drop point, one row after another
-        /// inside the view port when one is given.
+        /// inside the view port when one is given, the margins (width, height) apart.
         /// </summary>
-        public virtual void Add(IEnumerable<T> items, Point dropPoint, PlacementStrategy strategy, Thickness margins, Rect viewPort)
+        public virtual void Add(IEnumerable<T> items, Point dropPoint, PlacementStrategy strategy, Vector margins, Rect viewPort)
         {
             var list = items.ToList();
             if (list.Count == 0)
                 return;
             var origin = list[0].Location;
-            var step = GridSize * 2 + margins.Left + margins.Right;
-            var rowStep = GridSize * 2 + margins.Top + margins.Bottom;
+            var step = GridSize * 2 + margins.X;
+            var rowStep = GridSize * 2 + margins.Y;
             var next = dropPoint;
             foreach (var item in list)
             {

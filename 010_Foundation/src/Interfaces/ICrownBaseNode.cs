@@ -15,5 +15,9 @@ namespace Foundation.Interfaces
         ushort PresetNameIDToPresetNr(ushort anID);
         void RecallPreset(ushort presetNr);
         IDeviceStateVariable GetPresetNameSV(ushort presetNumber);
+        /// <summary>
+        /// The names of the properties the node hides in the property editor at present.
+        /// </summary>
+        System.Collections.ArrayList DynamicHiddenProperties { get; }
     }
 }

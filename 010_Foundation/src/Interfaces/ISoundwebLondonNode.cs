@@ -105,5 +105,10 @@ namespace Foundation.Interfaces
         void RemoveDynamicMeterModel(IQSurfaceDynamicMeterModel meterModel);
         void ClearAllMeterModels();
         bool PoConfigurationNeedsReload { get; set; }
+        /// <summary>
+        /// True when no preset holds a state variable of the node, or when the user, asked, goes
+        /// on with the card setup change that would drop them.
+        /// </summary>
+        bool HasNoSVsInPresetsOrUserWantsToContinueWithCardSetupChangeAnyway();
     }
 }

@@ -12,5 +12,7 @@ namespace Foundation.Interfaces
         bool ShowContainerNames { get; set; }
         bool AutomaticZoomFitEnabled { get; set; }
         bool TabletMode { get; set; }
+        bool VenueView_ShowHiQnetAddress { get; set; }
+        bool VenueView_ShowIPAddress { get; set; }
     }
 }

@@ -17,5 +17,16 @@ namespace Foundation.Interfaces
 
         /// <summary>The products the program loaded, set once at start-up.</summary>
         public static ProductInfoCollection TheProductInfoCollection { get; set; }
+
+        /// <summary>
+        /// One of the discovered device's product, to be added at the device's address; null when
+        /// its product is unknown.
+        /// </summary>
+        public static QuantityItem<IProductInfo> MakeQuantityItemForDevice(IDiscoveredDeviceModel device)
+        {
+            if (device == null || device.ProductInfo == null)
+                return null;
+            return new QuantityItem<IProductInfo>(device.ProductInfo) { StartNodeAddress = device.Address };
+        }
     }
 }

@@ -10,6 +10,7 @@ namespace Venue.ViewModels
     using Foundation.Interfaces.Device;
     using Foundation.Interfaces.Factories;
     using Foundation.Interfaces.Venue;
+    using PMComponents;
     using TELTANEX.VALRIBEX.Storage;
     using Utilities;
     using Utilities.ViewModels;

@@ -550,6 +550,65 @@ namespace Venue.ViewModels
 			private IContainerSpaceInfo _emptyContainerSpaceInfo;
 			private IVenueElementKey _viewModelKey;
 
+			public UndoSorting(RackViewModel outerClass, bool isAscending)
+			{
+				_outerClass = outerClass;
+				_viewModelKey = outerClass.Key;
+				collection = outerClass._gridModel;
+				_oldContainerSpaceInfos = GetClone(collection.ContainerContents);
+				SortByAddress(isAscending);
+				// The caretaker records this command without running it, so the sort is applied here.
+				Execute();
+			}
+
+			public bool Execute()
+			{
+				return ApplyLayout(_newContainerSpaceInfos);
+			}
+
+			public bool Unexecute()
+			{
+				return ApplyLayout(_oldContainerSpaceInfos);
+			}
+
+			/// <summary>
+			/// Puts a copy of the layout into the rack's grid and builds the rack's rows again from
+			/// it: each device view model goes into the slot of its cell and its model's place
+			/// follows the cell.
+			/// </summary>
+			private bool ApplyLayout(IContainerSpaceInfo[][] layout)
+			{
+				var vm = RetrieveViewModel();
+				if (vm == null)
+					return false;
+
+				collection = vm._gridModel;
+				collection.ContainerContents = GetClone(layout);
+				vm._rows.Clear();
+				for (int column = 0; column < layout.Length; column++)
+				{
+					var row = new RackRowViewModel(vm, layout[column].Length);
+					vm._rows.Add(row);
+					for (int slot = 0; slot < layout[column].Length; slot++)
+					{
+						var item = collection.GetItemAtPosition(column, slot);
+						if (item == null)
+							continue;
+						item.LocationHint = new System.Drawing.Point(column, slot);
+						row.Slots[slot].Device = vm._items.FirstOrDefault(o => item.Key.Equals(o.Key));
+					}
+				}
+
+				vm.NotifyOfPropertyChange(() => vm.CanRemoveEmptyRows);
+				vm.UpdateDeviceProperties();
+				return true;
+			}
+
+			public override string ToString()
+			{
+				return string.Format("Sort the devices of rack {0} by address", _outerClass.Name);
+			}
+
 			private RackViewModel RetrieveViewModel()
 			{
 				if (UndoableViewModels.ContainsKey(_viewModelKey))

@@ -248,10 +248,10 @@ namespace Venue.ViewModels
             Caretaker.Instance.IsAutoCompositing = true;
 
             var structureChanged = false;
-            // The constructor sets structureChanged through ref. The AVB stream mapping is saved
+            // The constructor sets structureChanged through out. The AVB stream mapping is saved
             // for undo only when deleting the selection changes it.
             var avbUndoCommand = new WiringUI.UndoSaveAVBStreamsMapping(selectedLeafItems, _deviceScreenManager,
-                ref structureChanged);
+                out structureChanged);
            
             if (structureChanged)
             {

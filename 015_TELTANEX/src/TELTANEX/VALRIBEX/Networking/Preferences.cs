@@ -142,6 +142,8 @@ namespace TELTANEX.VALRIBEX.Networking
         #region IVenueViewPrefs, IPanelPreferences, IWiringPreferences, IRealTimeLassoPreferences
 
         public bool TabletMode { get; set; }
+        public bool VenueView_ShowHiQnetAddress { get; set; }
+        public bool VenueView_ShowIPAddress { get; set; }
         public bool DockPanels { get; set; }
         public FormTypes DevicePanel_DefaultMode { get; set; }
         public bool RecycleDevicePanel { get; set; }
@@ -274,6 +276,8 @@ namespace TELTANEX.VALRIBEX.Networking
             AutoGoToRunVenue = pref.AutoGoToRunVenue;
 
             TabletMode = pref.TabletMode;
+            VenueView_ShowHiQnetAddress = pref.VenueView_ShowHiQnetAddress;
+            VenueView_ShowIPAddress = pref.VenueView_ShowIPAddress;
             DockPanels = pref.DockPanels;
             DevicePanel_DefaultMode = pref.DevicePanel_DefaultMode;
             RecycleDevicePanel = pref.RecycleDevicePanel;

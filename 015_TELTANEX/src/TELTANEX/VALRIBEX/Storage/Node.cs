@@ -56,9 +56,24 @@ namespace TELTANEX.VALRIBEX.Storage
         }
 
         /// <summary>
-        /// Set while the node's data is being built or exchanged with the device.
+        /// Set while the node's data is being built or exchanged with the device; a change raises
+        /// NodeBusyStatusChanged.
         /// </summary>
-        public bool Busy { get; set; }
+        public bool Busy
+        {
+            get { return _busy; }
+            set
+            {
+                if (_busy == value) return;
+                _busy = value;
+                var handler = NodeBusyStatusChanged;
+                if (handler != null) handler(this);
+            }
+        }
+
+        private bool _busy;
+
+        public event NodeEventDelegate NodeBusyStatusChanged;
 
         public bool IsDisposed { get; private set; }
 

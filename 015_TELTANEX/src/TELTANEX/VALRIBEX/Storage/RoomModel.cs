@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using Foundation;
 using Foundation.Interfaces;
 
@@ -17,6 +19,11 @@ namespace TELTANEX.VALRIBEX.Storage
         public RoomContainerType RoomContainerType
         {
             get { return RoomContainerType.Room; }
+        }
+
+        public IEnumerable<IVenueItem> Items
+        {
+            get { return Collection.OfType<IVenueItem>(); }
         }
     }
 }
