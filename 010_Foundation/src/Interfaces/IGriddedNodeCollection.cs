@@ -60,6 +60,11 @@ namespace Foundation.Interfaces
         int GetRowCount(int column);
 
         /// <summary>
+        /// The number of cells of all the columns together.
+        /// </summary>
+        int GetTotalDeviceSlots();
+
+        /// <summary>
         /// Removes all the empty columns
         /// </summary>
         /// <param name="ignoreMinimumColumnCount">True means we should be able to go to 0 columns, False says no, even if empty</param>

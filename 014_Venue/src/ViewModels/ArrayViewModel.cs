@@ -11,6 +11,7 @@ using Foundation.Interfaces;
 using Foundation.Interfaces.Controls;
 
 using ControlPanels;
+using PMComponents;
 
 namespace Venue.ViewModels
 {

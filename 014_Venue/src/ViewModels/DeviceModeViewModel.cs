@@ -456,7 +456,7 @@ namespace Venue.ViewModels
             // twice if it is also selected directly.
             foreach (var item in _selectedItems.OfType<VRackViewModel>())
             {
-                foreach (var item2 in item.Children)
+                foreach (var item2 in item.Children.OfType<IDeviceViewModel>())
                 {
                     _selectedDevices.Add(item2);
                 }

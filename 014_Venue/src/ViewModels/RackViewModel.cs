@@ -63,7 +63,7 @@ namespace Venue.ViewModels
 			// The new view model goes at the end of _items. The grid position comes only from
 			// column and row: the model's column is this view model's row and the model's row is a
 			// slot.
-			var newVm = CheckCreateAndInsertViewModel(item, _items.Count) as IVenueDevice;
+			var newVm = CheckCreateAndInsertViewModel(item, _items.Count) as IDeviceViewModel;
 			var rvm = _rows[column];
 			var slot = rvm.Slots[row];
 			var d = newVm as IDeviceViewModel;
@@ -72,8 +72,8 @@ namespace Venue.ViewModels
 				var pixHeight = rvm.HeightUnits;
 				var deviceHeight = d.RackUnits.Height;
 			}
-			// When the view model created for the item is not an IVenueDevice, this assigns null
-			// and the slot stays empty.
+			// When the view model created for the item is not a device view model, this assigns
+			// null and the slot stays empty.
 			slot.Device = newVm;
 
 			NotifyOfPropertyChange(() => CanRemoveEmptyRows);

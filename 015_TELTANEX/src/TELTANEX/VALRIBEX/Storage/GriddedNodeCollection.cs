@@ -84,6 +84,11 @@ namespace TELTANEX.VALRIBEX.Storage
             return _venueElementColumns[column].Length;
         }
 
+        public int GetTotalDeviceSlots()
+        {
+            return _venueElementColumns.Sum(column => column.Length);
+        }
+
         public bool IsPositionValid(int column, int row)
         {
             return column >= 0 && row >= 0 && column < _venueElementColumns.Length && row < _venueElementColumns[column].Length;
