@@ -4,16 +4,6 @@ using Foundation.Interfaces;
 using Infragistics.Windows.DockManager;
 using TELTANEX.VALRIBEX.Storage.Interfaces;
 
-namespace TELTANEX.VALRIBEX.Storage
-{
-    /// <summary>
-    /// The AVB health panel: the venue's AVB streams with their talker and listeners.
-    /// </summary>
-    public interface IEthernetAVBHealthPanel : IWindowViewModel
-    {
-    }
-}
-
 namespace TELTANEX.VALRIBEX.Storage.AVB
 {
     /// <summary>
