@@ -96,6 +96,17 @@ namespace EQGraphControl
 
         public override double ComputeGainDB(double freq)
         {
+            return Response(_filterType, freq, _centerFreq, _gainDB, _q, _slope);
+        }
+
+        /// <summary>
+        /// The gain in dB at freq of a band of the given type (short label), centre frequency,
+        /// gain, Q and shelf slope.
+        /// </summary>
+        public static double Response(string filterType, double freq, double centerFreq, double gainDB, double q, double slope)
+        {
+            double _centerFreq = centerFreq, _gainDB = gainDB, _q = q, _slope = slope;
+            string _filterType = filterType;
             double w = freq / _centerFreq;
             double w2 = w * w;
             double a = Math.Pow(10.0, _gainDB / 40.0);

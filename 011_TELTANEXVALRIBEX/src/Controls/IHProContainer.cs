@@ -15,5 +15,6 @@ namespace TELTANEX.VALRIBEX.Controls
         void AttachControls(TELTANEX.VALRIBEX.Storage.Object obj);
         Control FindChildControl(string name);
         IHProContainer FindChildContainer(string parentID);
+        void WalkForm(FormWalkerCallback cb, object args);
     }
 }

@@ -56,6 +56,14 @@ namespace TELTANEX.VALRIBEX.Controls
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public string HelpLink { get; protected set; }
 
+        /// <summary>The form the control sits on, or null.</summary>
+        [Browsable(false)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public System.Windows.Forms.Form ParentForm
+        {
+            get { return FindForm(); }
+        }
+
         /// <summary>A locked control cannot be moved or resized in the panel designer.</summary>
         [DefaultValue(false)]
         [DisplayName("Locked")]

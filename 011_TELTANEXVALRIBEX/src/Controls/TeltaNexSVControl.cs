@@ -17,6 +17,9 @@ namespace TELTANEX.VALRIBEX.Controls
     public class TeltaNexSVControl : TeltaNexControl, IHProSVControl, IHProAddressBumpable, IHProReaddressable, IObjectChangedControl
     {
         protected List<StateVariableItem> _StateVariableItems = new List<StateVariableItem>();
+
+        /// <summary>Alert text the parts of a composite control collect while it assesses its attach mode.</summary>
+        protected static readonly System.Text.StringBuilder s_alertBuilder = new System.Text.StringBuilder();
         private string _valueUnit = "";
         private bool _displayUnits = true;
 

@@ -226,7 +226,7 @@ namespace TELTANEX.VALRIBEX.Graphs
         /// <summary>
         /// A Q/bandwidth conversion changes how Q is shown, so the whole graph is repainted.
         /// </summary>
-        private void ConvertingQBandwidth(Object sender)
+        private void ConvertingQBandwidth(object sender)
         {
             InvalidateHelper();
         }

@@ -4332,7 +4332,7 @@ namespace TELTANEX.VALRIBEX.Graphs
 
             public MyBuddyForm(StringBuilder s)
             {
-                this.Owner = IoC.Get<ViewModels.ShellViewModel>().View as Form;
+                this.Owner = (IoC.Get<IPMShell>() as IViewAware)?.GetView() as Form;
                 this.StartPosition = FormStartPosition.CenterParent;
                 this.FormBorderStyle = FormBorderStyle.FixedToolWindow;
 
