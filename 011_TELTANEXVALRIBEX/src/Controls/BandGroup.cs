@@ -52,7 +52,7 @@ namespace TELTANEX.VALRIBEX.Controls
 			if (thisBand != null)
 			{
 				ushort typeClassId = thisBand._FilterTypeSVI.svClassID;
-				return other.All(band => thisBand._FilterTypeSVI.svClassID == typeClassId);
+				return other.All(band => band.PEQCurveParameters != null && band.PEQCurveParameters._FilterTypeSVI.svClassID == typeClassId);
 			}
 			return false;
 		}

@@ -16,7 +16,7 @@ namespace TELTANEX.VALRIBEX.Controls
     /// ControlProperties element of name/value pairs from WriteProperties, and ComplexProperties
     /// blocks tagged by the class that wrote them).
     /// </summary>
-    public class TeltaNexControl : GraphControl, IXMLSerializableControl, IControlInfo, IHiddenProperties, IImageInfoItem, IDrawControl, IAlignable<Point>
+    public class TeltaNexControl : GraphControl, IXMLSerializableControl, IControlInfo, IHiddenProperties, IImageInfoItem, IDrawControl, IAlignable<Point>, ISupportInitialize
     {
         // Property-grid category prefixes; more tabs sort a group higher.
         protected const string generalCat = "\t\t\t";
@@ -55,6 +55,10 @@ namespace TELTANEX.VALRIBEX.Controls
         [Browsable(false)]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public string HelpLink { get; protected set; }
+
+        /// <summary>What a panel's conversion to a custom panel does with the control.</summary>
+        [Browsable(false)]
+        public ControlConvertCustom ConvertToCustomAction { get; set; }
 
         /// <summary>The form the control sits on, or null.</summary>
         [Browsable(false)]

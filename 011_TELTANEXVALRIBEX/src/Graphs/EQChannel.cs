@@ -129,8 +129,6 @@ namespace TELTANEX.VALRIBEX.Graphs
             return (_curves ?? new TeltaNexEQCurve[0]).GetEnumerator();
         }
 
-        public ControlConvertCustom ConvertToCustomAction { get; set; }
-
         public int ChannelNumber
         {
             get { return _channelNumber; }

@@ -1,0 +1,213 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using Foundation;
+using NUnit.Framework;
+using TELTANEX.VALRIBEX.Controls;
+using TELTANEX.VALRIBEX.Graphs;
+using TELTANEX.VALRIBEX.Storage;
+
+namespace PMShell.Tests
+{
+    [TestFixture]
+    public class TELTANEXVALRIBEXTests
+    {
+        private static StateVariable Sv(ushort id, double value, ushort classId = 0)
+        {
+            return new StateVariable(classId, id, null) { DataType = eSvValueTypes.Unknown, Value = value };
+        }
+
+        private static StateVariableItem Item(StateVariable sv)
+        {
+            return new StateVariableItem(sv);
+        }
+
+        private static PEQ_Params Band(double freq, double gain, double q, int type = 0)
+        {
+            return new PEQ_Params
+            {
+                _ActiveSVI = Item(Sv(1, 1)),
+                _FrequencySVI = Item(Sv(2, freq)),
+                _GainSVI = Item(Sv(3, gain)),
+                _QSVI = Item(Sv(4, q)),
+                _SlopeSVI = Item(Sv(5, 1)),
+                _FilterTypeSVI = Item(Sv(6, type))
+            };
+        }
+
+        private static EQChannel Channel(TeltaNexEQGraph graph, params TeltaNexEQCurve[] curves)
+        {
+            var channel = new EQChannel { ChannelLabel = "Ch. 1" };
+            for (int i = 0; i < curves.Length; i++)
+            {
+                curves[i].BandNumber = i;
+                curves[i].ParentGraph = graph;
+                curves[i].ParentChannel = channel;
+                graph.Controls.Add(curves[i]);
+            }
+            channel.Curves = curves;
+            channel.ParentGraph = graph;
+            graph.Channels = new[] { channel };
+            return channel;
+        }
+
+        private static TeltaNexEQGraph Graph()
+        {
+            return new TeltaNexEQGraph { Size = new Size(570, 260) };
+        }
+
+        [Test]
+        public void ABandFollowsItsParameters()
+        {
+            var graph = Graph();
+            var band = new TeltaNexParametricEQCurve();
+            var channel = Channel(graph, band);
+            PEQ_Params p = Band(1000, 6, 1.41);
+
+            band.Parameters = new GraphParamBase[] { p };
+
+            Assert.AreEqual(1000, band.CenterFreq);
+            Assert.AreEqual(6.0, channel.CalcGain(1000), 1e-9);
+            p._GainSVI.SV.SetValue(this, -3.0);
+            Assert.AreEqual(-3.0, band.GainDB);
+            Assert.AreEqual(-3.0, channel.CalcGain(1000), 1e-9);
+            p._ActiveSVI.SV.SetValue(this, 0.0);
+            Assert.IsFalse(band.Active);
+            Assert.AreEqual(0.0, channel.CalcGain(1000));
+        }
+
+        [Test]
+        public void AGroupedBandSendsItsValuesToEverySetAndShowsWhenTheyDiffer()
+        {
+            var graph = Graph();
+            var band = new TeltaNexParametricEQCurve();
+            Channel(graph, band);
+            PEQ_Params first = Band(500, 0, 1), second = Band(500, 0, 1);
+            band.Parameters = new GraphParamBase[] { first, second };
+            Assert.IsFalse(band.MixedState);
+
+            band.GainDB = 4;
+            Assert.AreEqual(0.0, second._GainSVI.SV.UnitValue, "setting the value alone sends nothing");
+            band.UpdateShadowSVs((int)EqParameterType.eqGain);
+            Assert.AreEqual(4.0, first._GainSVI.SV.UnitValue);
+            Assert.AreEqual(4.0, second._GainSVI.SV.UnitValue);
+
+            second._FrequencySVI.SV.SetValue(this, 800.0);
+            Assert.IsTrue(band.MixedState);
+            Assert.AreEqual(500, band.CenterFreq, "the band shows its first set");
+        }
+
+        [Test]
+        public void TheFilterTypeParameterPicksTheResponse()
+        {
+            var graph = Graph();
+            var band = new TeltaNexParametricEQCurve();
+            Channel(graph, band);
+            band.Parameters = new GraphParamBase[] { Band(200, 6, 1, type: 1) };
+
+            Assert.AreEqual("LPSh2", band.FilterTypeLabelShort);
+            Assert.AreEqual(FilterGenus.SHELF, band.CurveGenus);
+            Assert.AreEqual(6.0, band.ComputeGainDB(20), 0.05);
+            Assert.AreEqual(0.0, band.ComputeGainDB(20000), 0.05);
+        }
+
+        [Test]
+        public void ACrossoverPassesItsBandAndFallsOffPastItsCorners()
+        {
+            var graph = Graph();
+            var xover = new TeltaNexCrossoverCurve();
+            Channel(graph, xover);
+            var p = new Bandpass_Params();
+            p.Items[(int)XoverConfigSVs.HighpassFrequency] = Item(Sv(1, 100));
+            p.Items[(int)XoverConfigSVs.HighpassSlope] = Item(Sv(2, 24));
+            p.Items[(int)XoverConfigSVs.LowpassFrequency] = Item(Sv(3, 10000));
+            p.Items[(int)XoverConfigSVs.LowpassSlope] = Item(Sv(4, 12));
+            p.Items[(int)XoverConfigSVs.BandpassGain] = Item(Sv(5, 2));
+            xover.Parameters = new GraphParamBase[] { p };
+
+            Assert.AreEqual(2.0, xover.ComputeGainDB(1000), 0.01);
+            Assert.AreEqual(2.0 - 3.01, xover.ComputeGainDB(100), 0.01);
+            Assert.AreEqual(2.0 - 3.01, xover.ComputeGainDB(10000), 0.01);
+            // two octaves below a 24 dB/octave corner, one octave above a 12 dB/octave one
+            Assert.AreEqual(2.0 - 10 * Math.Log10(1 + Math.Pow(4, 8)), xover.ComputeGainDB(25), 0.01);
+            Assert.AreEqual(2.0 - 10 * Math.Log10(1 + Math.Pow(2, 4)), xover.ComputeGainDB(20000), 0.01);
+            Assert.AreEqual("BW24", xover.HighpassSlopeTypeLabelShort);
+        }
+
+        private class BuddySV : StateVariable, ISVBuddiesBase
+        {
+            public BuddySV(int[] ids) : base(0, 1, null) { BuddySVIDs = ids; }
+            public BuddyType MyBuddyType { get { return BuddyType.SECONDARY; } }
+            public BuddyProcessingGroups MyBuddyGroup { get { return BuddyProcessingGroups.TRIMTONE_BUDDIES; } }
+            public int[] BuddySVIDs { get; private set; }
+        }
+
+        [Test]
+        public void ABuddySetFillsTheBandInOrderAndLeavesTheChannelSwitchOut()
+        {
+            var withPrimary = new BuddySV(new[] { 9, 10, 11, 12, 13, 14, 15 });
+            var band = new PEQ_Params();
+            band.AttachBuddies(withPrimary, null);
+            Assert.AreEqual(10, band._ActiveSVI.svID);
+            Assert.AreEqual(11, band._FrequencySVI.svID);
+            Assert.AreEqual(15, band._FilterTypeSVI.svID);
+
+            var missingSlope = new BuddySV(new[] { 10, 11, 12, 13, 0xFFFF, 15 });
+            band.AttachBuddies(missingSlope, null);
+            Assert.IsNull(band._SlopeSVI);
+            Assert.AreEqual(13, band._QSVI.svID);
+            Assert.IsTrue(missingSlope.HasValidBuddies());
+            Assert.IsFalse(Sv(1, 0).HasValidBuddies());
+        }
+
+        [Test]
+        public void SelectingABandSelectsItsChannelAndRaisesTheSelection()
+        {
+            var graph = Graph();
+            var low = new TeltaNexParametricEQCurve();
+            var locked = new TeltaNexParametricEQCurve { IsSelectable = false };
+            var high = new TeltaNexParametricEQCurve();
+            Channel(graph, low, locked, high);
+            var raised = new List<TeltaNexEQCurve>();
+            graph.OnSelectionChanged += (s, e) => raised.Add(e._curve);
+
+            graph.SetSelectedCurve(2, 0, null);
+            Assert.AreSame(high, graph.SelectedCurve);
+            Assert.IsTrue(high.IsSelected);
+            Assert.AreSame(graph.Channels[0], graph.SelectedChannel);
+
+            graph.SetSelectedCurve(1, 0, null);
+            Assert.AreSame(high, graph.SelectedCurve, "a band that may not be picked keeps the last one");
+            Assert.AreEqual(new[] { high, high }, raised.ToArray());
+
+            graph.SetSelectedCurve(0, 0, graph);
+            Assert.AreSame(high, graph.SelectedCurve, "the graph's own echo is ignored");
+        }
+
+        [Test]
+        public void BandGroupsOfTheSameFilterTypeClassAreCompatible()
+        {
+            Func<ushort, IEqBand> band = classId =>
+            {
+                PEQ_Params p = Band(1000, 0, 1);
+                p._FilterTypeSVI = Item(Sv(6, 0, classId));
+                return new TestBand { PEQCurveParameters = p };
+            };
+            var a = new BandGroup { band(7), band(7) };
+            var same = new BandGroup { band(7) };
+            var other = new BandGroup { band(7), band(8) };
+
+            Assert.IsTrue(a.IsCompatibleWith(same));
+            Assert.IsFalse(a.IsCompatibleWith(other));
+            Assert.IsTrue(a.IsCompatibleWith(new BandGroup()));
+        }
+
+        private class TestBand : IEqBand
+        {
+            public bool IsAvailable { get { return true; } }
+            public bool IsInUse { get { return false; } }
+            public bool IsReserved { get { return false; } }
+            public PEQ_Params PEQCurveParameters { get; set; }
+        }
+    }
+}
