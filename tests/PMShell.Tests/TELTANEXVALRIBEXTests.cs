@@ -202,6 +202,51 @@ namespace PMShell.Tests
             Assert.IsTrue(a.IsCompatibleWith(new BandGroup()));
         }
 
+        private static T Processor<T>(double threshold, double ratio, double knee, double gain, double range = 80) where T : TeltaNexStaticDynCurve, new()
+        {
+            var curve = new T();
+            curve.ParameterList.Add(new DynProcessorGraphParams
+            {
+                ActiveSVI = Item(Sv(1, 1)),
+                ThresholdSVI = Item(Sv(5, threshold)),
+                RatioSVI = Item(Sv(4, ratio)),
+                KneeSVI = Item(Sv(3, knee)),
+                GainSVI = Item(Sv(2, gain)),
+                RangeSVI = Item(Sv(6, range))
+            });
+            curve.AssignParameters();
+            return curve;
+        }
+
+        [Test]
+        public void ACompressorBendsItsCurveAtTheThresholdWithinItsKnee()
+        {
+            var hard = Processor<TeltaNexCompressorCurve>(-20, 4, 0, 3);
+            Assert.AreEqual(-40 + 3, hard.OutputFor(-40), 1e-9);
+            Assert.AreEqual(-20 + 20.0 / 4 + 3, hard.OutputFor(0), 1e-9);
+
+            var soft = Processor<TeltaNexCompressorCurve>(-20, 4, 10, 0);
+            Assert.AreEqual(-20 + (0.25 - 1) * 25 / 20, soft.OutputFor(-20), 1e-9);
+            Assert.AreEqual(-25, soft.OutputFor(-25), 1e-9);
+            Assert.AreEqual(-15 + (0.25 - 1) * 100 / 20, soft.OutputFor(-15), 1e-9);
+
+            hard.ParameterList[0].ActiveSVI.SV.SetValue(this, 0.0);
+            Assert.AreEqual(0, hard.OutputFor(0), "a bypassed processor passes its input");
+        }
+
+        [Test]
+        public void ALimiterHoldsTheThresholdAndAGateStopsAtItsRange()
+        {
+            var limiter = Processor<TeltaNexDynLimiterCurve>(-6, 0, 0, 0);
+            Assert.AreEqual(-6, limiter.OutputFor(10), 1e-9);
+            Assert.AreEqual(-12, limiter.OutputFor(-12), 1e-9);
+
+            var gate = Processor<TeltaNexGateCurve>(-40, 3, 0, 0, range: 30);
+            Assert.AreEqual(-30, gate.OutputFor(-30), 1e-9);
+            Assert.AreEqual(-45 - 10, gate.OutputFor(-45), 1e-9);
+            Assert.AreEqual(-70 - 30, gate.OutputFor(-70), 1e-9);
+        }
+
         private class TestBand : IEqBand
         {
             public bool IsAvailable { get { return true; } }

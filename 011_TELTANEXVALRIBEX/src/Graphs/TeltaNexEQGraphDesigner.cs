@@ -19,7 +19,7 @@ namespace TELTANEX.VALRIBEX.Graphs
         }
     }
 
-    /// <summary>Shows a graph's parameter assignments in the property grid by their count.</summary>
+    /// <summary>Shows a graph's (or any parameter control's) assignments in the property grid by their count.</summary>
     public class ThisEQGraphConverter : TypeConverter
     {
         public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)

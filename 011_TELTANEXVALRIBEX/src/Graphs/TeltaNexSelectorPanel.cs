@@ -87,6 +87,13 @@ namespace TELTANEX.VALRIBEX.Graphs
                         _entries.Add(new Entry { Label = ch.ChannelLabel, Color = ch.ChannelColor, Band = -1, Channel = ch.ChannelNumber });
                 }
             }
+            var dyn = Graph as TeltaNexDynProcessorGraph;
+            if (dyn != null)
+            {
+                _entries.Clear();
+                foreach (TeltaNexDynChannel ch in dyn.Channels)
+                    _entries.Add(new Entry { Label = ch.ChannelLabel, Color = ch.ChannelColor, Band = -1, Channel = ch.ChannelNumber - 1 });
+            }
             Invalidate();
         }
 
@@ -180,6 +187,9 @@ namespace TELTANEX.VALRIBEX.Graphs
                     else
                         eq.SetSelectedChannel(entry.Channel, this);
                 }
+                var dyn = Graph as TeltaNexDynProcessorGraph;
+                if (dyn != null)
+                    dyn.SetSelectedChannel(entry.Channel, this);
                 Invalidate();
                 break;
             }

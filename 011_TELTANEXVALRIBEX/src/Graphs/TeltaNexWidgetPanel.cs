@@ -168,14 +168,25 @@ namespace TELTANEX.VALRIBEX.Graphs
 
         /// <summary>
         /// Attaches every widget to its parameter of the graph's curve: on an EQ graph the
-        /// selected curve when it is of the panel's kind, else the curve with the given index.
+        /// selected curve when it is of the panel's kind, else the curve with the given index; on
+        /// a dynamics graph the processor of the channel with that index.
         /// </summary>
         public void SetActiveCurve(int curveIndex, Control sender)
         {
             if (sender == this)
                 return;
             var form = ParentForm as TeltaNexFormBase;
-            var graph = (form == null || string.IsNullOrEmpty(GraphName)) ? null : form.FindChildControl(GraphName) as TeltaNexEQGraph;
+            Control target = (form == null || string.IsNullOrEmpty(GraphName)) ? null : form.FindChildControl(GraphName);
+            var dyn = target as TeltaNexDynProcessorGraph;
+            if (dyn != null)
+            {
+                // a dynamics graph names the channel; its processor's first parameter set
+                if (curveIndex >= 0 && curveIndex < dyn.Channels.Count && dyn.Channels[curveIndex].Curves.Count > 0 &&
+                    dyn.Channels[curveIndex].Curves[0].ParameterList.Count > 0)
+                    AttachWidgets(nub => Slot(dyn.Channels[curveIndex].Curves[0].ParameterList[0].Items, nub));
+                return;
+            }
+            var graph = target as TeltaNexEQGraph;
             if (graph == null)
                 return;
             TeltaNexEQCurve curve = graph.SelectedCurve;
@@ -187,13 +198,22 @@ namespace TELTANEX.VALRIBEX.Graphs
                         if (c != null && c.CurveIndex == curveIndex)
                             curve = c;
             }
-            if (curve == null)
-                return;
+            if (curve != null)
+                AttachWidgets(nub => curve.GetPrimarySVItem((ushort)nub));
+        }
+
+        private static StateVariableItem Slot(StateVariableItem[] items, uint nub)
+        {
+            return nub < items.Length ? items[nub] : null;
+        }
+
+        private void AttachWidgets(System.Func<uint, StateVariableItem> itemOf)
+        {
             foreach (WidgetAssignment wa in _assignments)
             {
                 if (wa._control == null)
                     continue;
-                StateVariableItem svi = curve.GetPrimarySVItem((ushort)wa._paramNubIdx);
+                StateVariableItem svi = itemOf(wa._paramNubIdx);
                 // a copy of the item: detaching the widget must leave the curve attached
                 if (svi != null && svi.SV != null)
                     wa._control.Attach(new StateVariableItem(svi.SV));
