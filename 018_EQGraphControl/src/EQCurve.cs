@@ -153,18 +153,66 @@ namespace EQGraphControl
         {
             if (ParentGraph == null || !IsWorthDrawing)
                 return;
-            int width = ParentGraph.GraphWidth;
-            var points = new System.Collections.Generic.List<PointF>();
-            for (int x = 0; x < width; x += Math.Max(1, ComputeSampleDelta(x)))
-                points.Add(new PointF(Location.X + x, Location.Y + CurveY(x)));
-            points.Add(new PointF(Location.X + width, Location.Y + CurveY(width)));
-            if (points.Count < 2)
-                return;
+            PointF[] points = ResponsePoints(Location, ParentGraph.GraphWidth, ComputeSampleDelta, CurveY);
             using (var pen = new Pen(_active ? _color : Color.Gray, _isSelected ? 2f : 1f))
             {
                 pen.LineJoin = LineJoin.Round;
-                g.DrawLines(pen, points.ToArray());
+                g.DrawLines(pen, points);
             }
+        }
+
+        /// <summary>
+        /// The points of a response over a plot of the given width: a sample every
+        /// sampleDelta(x) columns and one at the right edge, shifted by the plot origin.
+        /// </summary>
+        public static PointF[] ResponsePoints(Point origin, int width, Func<int, int> sampleDelta, Func<float, float> curveY)
+        {
+            var points = new System.Collections.Generic.List<PointF>();
+            for (int x = 0; x < width; x += Math.Max(1, sampleDelta(x)))
+                points.Add(new PointF(origin.X + x, origin.Y + curveY(x)));
+            points.Add(new PointF(origin.X + width, origin.Y + curveY(width)));
+            return points.ToArray();
+        }
+
+        /// <summary>
+        /// Draws a round, square or pointer nub of diameter d centred on centre, ringed when the
+        /// curve is selected.
+        /// </summary>
+        public static void DrawNubShape(Graphics g, PointF centre, float d, NubDrawStyle style, Color color, bool selected, float ringThickness)
+        {
+            var rect = new RectangleF(centre.X - d / 2, centre.Y - d / 2, d, d);
+            using (var brush = new SolidBrush(color))
+            {
+                switch (style)
+                {
+                    case NubDrawStyle.SQUARE:
+                        g.FillRectangle(brush, rect);
+                        break;
+                    case NubDrawStyle.POINTER:
+                        g.FillPolygon(brush, new[]
+                        {
+                            new PointF(rect.Left, rect.Top), new PointF(rect.Right, rect.Top),
+                            new PointF(rect.Left + d / 2, rect.Bottom)
+                        });
+                        break;
+                    default:
+                        g.FillEllipse(brush, rect);
+                        break;
+                }
+            }
+            if (selected)
+            {
+                using (var pen = new Pen(Color.White, ringThickness))
+                    g.DrawEllipse(pen, rect);
+            }
+        }
+
+        /// <summary>Draws a curve's label centred just above its nub at p.</summary>
+        public static void DrawLabelAbove(Graphics g, string label, Font font, Color color, PointF p, float nubDiameter)
+        {
+            SizeF size = MeasureString(g, label, font);
+            using (var brush = new SolidBrush(color))
+                g.DrawString(label, font, brush, p.X - size.Width / 2, p.Y - nubDiameter / 2 - size.Height - 1, StringFormat.GenericTypographic);
         }
 
         /// <summary>Marks the channel's sum curve stale and repaints the graph.</summary>

@@ -163,9 +163,28 @@ namespace EQGraphControl
         }
 
         /// <summary>Half the bandwidth in octaves that the Q gives.</summary>
-        private double HalfBandwidthOctaves()
+        private static double HalfBandwidthOctaves(double q)
         {
-            return Math.Log(1 / (2 * _q) + Math.Sqrt(1 / (4 * _q * _q) + 1)) / Math.Log(2);
+            return Math.Log(1 / (2 * q) + Math.Sqrt(1 / (4 * q * q) + 1)) / Math.Log(2);
+        }
+
+        /// <summary>The frequency of a band's nub: its centre, or a band edge for a Q nub.</summary>
+        public static double NubFrequency(double centerFreq, double q, SelectedNub nub)
+        {
+            if (nub == SelectedNub.LEFT_Q_NUB)
+                return centerFreq / Math.Pow(2, HalfBandwidthOctaves(q));
+            if (nub == SelectedNub.RIGHT_Q_NUB)
+                return centerFreq * Math.Pow(2, HalfBandwidthOctaves(q));
+            return centerFreq;
+        }
+
+        /// <summary>The Q whose band edge lies at freq, for a band centred at centerFreq.</summary>
+        public static double QForEdge(double freq, double centerFreq)
+        {
+            // the nub sits half the bandwidth away from the centre, in octaves
+            double half = Math.Abs(Math.Log(freq / centerFreq, 2));
+            double bw = Math.Max(2 * half, 0.01);
+            return 1 / (2 * Math.Sinh(Math.Log(2) / 2 * bw));
         }
 
         private double NubGain()
@@ -175,11 +194,7 @@ namespace EQGraphControl
 
         private PointF NubPoint(SelectedNub nub)
         {
-            double f = _centerFreq;
-            if (nub == SelectedNub.LEFT_Q_NUB)
-                f = _centerFreq / Math.Pow(2, HalfBandwidthOctaves());
-            else if (nub == SelectedNub.RIGHT_Q_NUB)
-                f = _centerFreq * Math.Pow(2, HalfBandwidthOctaves());
+            double f = NubFrequency(_centerFreq, _q, nub);
             double gain = nub == SelectedNub.CENTER_NUB ? NubGain() : NubGain() / 2;
             return new PointF(ParentGraph.ConvertFreqToX(f), ParentGraph.ConvertGainToY(gain));
         }
@@ -225,10 +240,7 @@ namespace EQGraphControl
                     break;
                 case SelectedNub.LEFT_Q_NUB:
                 case SelectedNub.RIGHT_Q_NUB:
-                    // the nub sits half the bandwidth away from the centre, in octaves
-                    double half = Math.Abs(Math.Log(ParentGraph.ConvertXToFreq(x) / _centerFreq, 2));
-                    double bw = Math.Max(2 * half, 0.01);
-                    Q = 1 / (2 * Math.Sinh(Math.Log(2) / 2 * bw));
+                    Q = QForEdge(ParentGraph.ConvertXToFreq(x), _centerFreq);
                     break;
             }
         }
@@ -268,31 +280,7 @@ namespace EQGraphControl
 
         private void DrawNub(Graphics g, PointF p, float d, NubDrawStyle style)
         {
-            var rect = new RectangleF(Location.X + p.X - d / 2, Location.Y + p.Y - d / 2, d, d);
-            using (var brush = new SolidBrush(Active ? Color : Color.Gray))
-            {
-                switch (style)
-                {
-                    case NubDrawStyle.SQUARE:
-                        g.FillRectangle(brush, rect);
-                        break;
-                    case NubDrawStyle.POINTER:
-                        g.FillPolygon(brush, new[]
-                        {
-                            new PointF(rect.Left, rect.Top), new PointF(rect.Right, rect.Top),
-                            new PointF(rect.Left + d / 2, rect.Bottom)
-                        });
-                        break;
-                    default:
-                        g.FillEllipse(brush, rect);
-                        break;
-                }
-            }
-            if (IsSelected)
-            {
-                using (var pen = new Pen(Color.White))
-                    g.DrawEllipse(pen, rect);
-            }
+            DrawNubShape(g, new PointF(Location.X + p.X, Location.Y + p.Y), d, style, Active ? Color : Color.Gray, IsSelected, 1f);
         }
 
         public override void DrawLabels(Graphics g)
@@ -302,10 +290,7 @@ namespace EQGraphControl
             string label = CurveLabel ?? (BandNumber + 1).ToString();
             Font font = ParentGraph.CurveFont ?? ParentGraph.Font;
             PointF p = NubPoint(SelectedNub.CENTER_NUB);
-            SizeF size = MeasureString(g, label, font);
-            using (var brush = new SolidBrush(Active ? Color : Color.Gray))
-                g.DrawString(label, font, brush, Location.X + p.X - size.Width / 2,
-                    Location.Y + p.Y - ParentGraph.NubDiameter / 2 - size.Height - 1, StringFormat.GenericTypographic);
+            DrawLabelAbove(g, label, font, Active ? Color : Color.Gray, new PointF(Location.X + p.X, Location.Y + p.Y), ParentGraph.NubDiameter);
         }
     }
 }

@@ -16,7 +16,13 @@ namespace TELTANEX.VALRIBEX.Controls
         protected override void PostFilterProperties(IDictionary properties)
         {
             base.PostFilterProperties(properties);
-            var hider = Control as IHiddenProperties;
+            RemoveHidden(Control, properties);
+        }
+
+        /// <summary>Takes the properties the control lists as hidden out of the designer's list.</summary>
+        internal static void RemoveHidden(object control, IDictionary properties)
+        {
+            var hider = control as IHiddenProperties;
             if (hider == null)
                 return;
             foreach (string name in hider.HiddenProperties)

@@ -5,7 +5,6 @@ namespace TELTANEX.VALRIBEX.Controls
     using System.ComponentModel;
     using System.Globalization;
     using System.Windows.Forms.Design;
-    using Foundation.Interfaces;
 
     /// <summary>
     /// Designer of the container widgets (panels): children can be dropped in them, and the
@@ -16,11 +15,7 @@ namespace TELTANEX.VALRIBEX.Controls
         protected override void PostFilterProperties(IDictionary properties)
         {
             base.PostFilterProperties(properties);
-            var hider = Control as IHiddenProperties;
-            if (hider == null)
-                return;
-            foreach (string name in hider.HiddenProperties)
-                properties.Remove(name);
+            TeltaNexBaseDesigner.RemoveHidden(Control, properties);
         }
     }
 

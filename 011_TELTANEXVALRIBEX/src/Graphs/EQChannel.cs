@@ -568,10 +568,8 @@ namespace TELTANEX.VALRIBEX.Graphs
             var peq = set as PEQ_Params;
             if (peq != null)
                 return new[] { peq._ActiveSVI, peq._FrequencySVI, peq._GainSVI, peq._QSVI, peq._SlopeSVI, peq._FilterTypeSVI };
-            if (set is Bandpass_Params) return ((Bandpass_Params)set).Items;
-            if (set is DeEsser_Params) return ((DeEsser_Params)set).Items;
-            if (set is FIRIIR_Params) return ((FIRIIR_Params)set).Items;
-            return new StateVariableItem[0];
+            var items = set as ItemGraphParams;
+            return items != null ? items.Items : new StateVariableItem[0];
         }
 
         private static GraphParamBase ReadParameterSet(XElement element)

@@ -59,10 +59,15 @@ namespace TELTANEX.VALRIBEX.Graphs
         }
     }
 
-    /// <summary>The items of one crossover (bandpass), in XoverConfigSVs order.</summary>
-    public class Bandpass_Params : BuddyGraphParams
+    /// <summary>A parameter set kept as one array of items, in its group's order.</summary>
+    public abstract class ItemGraphParams : BuddyGraphParams
     {
-        public StateVariableItem[] Items = new StateVariableItem[7];
+        public readonly StateVariableItem[] Items;
+
+        protected ItemGraphParams(int count)
+        {
+            Items = new StateVariableItem[count];
+        }
 
         protected override int SlotCount
         {
@@ -72,38 +77,30 @@ namespace TELTANEX.VALRIBEX.Graphs
         protected override void SetSlot(int slot, StateVariableItem svi)
         {
             Items[slot] = svi;
+        }
+    }
+
+    /// <summary>The items of one crossover (bandpass), in XoverConfigSVs order.</summary>
+    public class Bandpass_Params : ItemGraphParams
+    {
+        public Bandpass_Params() : base(7)
+        {
         }
     }
 
     /// <summary>The items of one de-esser: active, frequency, threshold.</summary>
-    public class DeEsser_Params : BuddyGraphParams
+    public class DeEsser_Params : ItemGraphParams
     {
-        public StateVariableItem[] Items = new StateVariableItem[3];
-
-        protected override int SlotCount
+        public DeEsser_Params() : base(3)
         {
-            get { return Items.Length; }
-        }
-
-        protected override void SetSlot(int slot, StateVariableItem svi)
-        {
-            Items[slot] = svi;
         }
     }
 
     /// <summary>The items of one FIR/IIR filter, in TeltaNexFIRCurve.FirSVs order.</summary>
-    public class FIRIIR_Params : BuddyGraphParams
+    public class FIRIIR_Params : ItemGraphParams
     {
-        public StateVariableItem[] Items = new StateVariableItem[6];
-
-        protected override int SlotCount
+        public FIRIIR_Params() : base(6)
         {
-            get { return Items.Length; }
-        }
-
-        protected override void SetSlot(int slot, StateVariableItem svi)
-        {
-            Items[slot] = svi;
         }
     }
 }

@@ -5,6 +5,7 @@ namespace TELTANEX.VALRIBEX.Graphs
     using System.ComponentModel;
     using System.Drawing;
     using System.Drawing.Drawing2D;
+    using EQGraphControl;
     using TELTANEX.VALRIBEX.Controls;
     using TELTANEX.VALRIBEX.Storage;
 
@@ -359,13 +360,7 @@ namespace TELTANEX.VALRIBEX.Graphs
         {
             if (ParentGraph == null || !IsWorthDrawing)
                 return;
-            int width = ParentGraph.GraphWidth;
-            var points = new List<PointF>();
-            for (int x = 0; x < width; x += Math.Max(1, ComputeSampleDelta(x)))
-                points.Add(new PointF(Location.X + x, Location.Y + CurveY(x)));
-            points.Add(new PointF(Location.X + width, Location.Y + CurveY(width)));
-            if (points.Count < 2)
-                return;
+            PointF[] points = EQCurve.ResponsePoints(Location, ParentGraph.GraphWidth, ComputeSampleDelta, CurveY);
             Color color = _active ? _color : Color.Gray;
             CurveFillStyle? fill = FillStyle;
             if (fill.HasValue)
@@ -375,7 +370,7 @@ namespace TELTANEX.VALRIBEX.Graphs
                 float baseY = Location.Y + (fill.Value == CurveFillStyle.BANDPASS_FILL
                     ? ParentGraph.GraphHeight : ParentGraph.ConvertGainToY(0));
                 var area = new List<PointF>(points);
-                area.Add(new PointF(points[points.Count - 1].X, baseY));
+                area.Add(new PointF(points[points.Length - 1].X, baseY));
                 area.Add(new PointF(points[0].X, baseY));
                 using (var brush = new SolidBrush(Color.FromArgb(_isSelected ? 90 : 50, color)))
                     g.FillPolygon(brush, area.ToArray());
@@ -383,38 +378,22 @@ namespace TELTANEX.VALRIBEX.Graphs
             using (var pen = new Pen(color, _isSelected ? 2f : 1f))
             {
                 pen.LineJoin = LineJoin.Round;
-                g.DrawLines(pen, points.ToArray());
+                g.DrawLines(pen, points);
             }
         }
 
         /// <summary>Draws one round, square or pointer nub centred on the plot point.</summary>
         protected void DrawNub(Graphics g, PointF p, float d, NubDrawStyle style)
         {
-            var rect = new RectangleF(Location.X + p.X - d / 2, Location.Y + p.Y - d / 2, d, d);
-            using (var brush = new SolidBrush(Active ? Color : Color.Gray))
-            {
-                switch (style)
-                {
-                    case NubDrawStyle.SQUARE:
-                        g.FillRectangle(brush, rect);
-                        break;
-                    case NubDrawStyle.POINTER:
-                        g.FillPolygon(brush, new[]
-                        {
-                            new PointF(rect.Left, rect.Top), new PointF(rect.Right, rect.Top),
-                            new PointF(rect.Left + d / 2, rect.Bottom)
-                        });
-                        break;
-                    default:
-                        g.FillEllipse(brush, rect);
-                        break;
-                }
-            }
-            if (IsSelected)
-            {
-                using (var pen = new Pen(Color.White, ParentGraph.NubThickness))
-                    g.DrawEllipse(pen, rect);
-            }
+            EQCurve.DrawNubShape(g, new PointF(Location.X + p.X, Location.Y + p.Y), d, style, Active ? Color : Color.Gray, IsSelected, ParentGraph.NubThickness);
+        }
+
+        /// <summary>Draws the curve's label above its nub at the plot point, when the graph labels curves.</summary>
+        protected void DrawLabel(Graphics g, PointF p)
+        {
+            string label = CurveLabel ?? (BandNumber + 1).ToString();
+            EQCurve.DrawLabelAbove(g, label, ParentGraph.CurveFont ?? ParentGraph.Font, Active ? Color : Color.Gray,
+                new PointF(Location.X + p.X, Location.Y + p.Y), ParentGraph.NubDiameter);
         }
 
         /// <summary>Whether the plot point is within the nub's reach around p.</summary>

@@ -218,12 +218,6 @@ namespace TELTANEX.VALRIBEX.Graphs
             return ParametricEQCurve.Response(FilterTypeLabelShort, freq, _centerFreq, _gainDB, _q, _slope);
         }
 
-        /// <summary>Half the bandwidth in octaves that the Q gives.</summary>
-        private double HalfBandwidthOctaves()
-        {
-            return Math.Log(1 / (2 * _q) + Math.Sqrt(1 / (4 * _q * _q) + 1)) / Math.Log(2);
-        }
-
         private double NubGain()
         {
             return IsFilterUsed && CurveGenus != FilterGenus.PASS ? _gainDB : 0.0;
@@ -231,11 +225,7 @@ namespace TELTANEX.VALRIBEX.Graphs
 
         private PointF NubPoint(SelectedNub nub)
         {
-            double f = _centerFreq;
-            if (nub == SelectedNub.LEFT_Q_NUB)
-                f = _centerFreq / Math.Pow(2, HalfBandwidthOctaves());
-            else if (nub == SelectedNub.RIGHT_Q_NUB)
-                f = _centerFreq * Math.Pow(2, HalfBandwidthOctaves());
+            double f = ParametricEQCurve.NubFrequency(_centerFreq, _q, (ParametricEQCurve.SelectedNub)nub);
             double gain = nub == SelectedNub.CENTER_NUB ? NubGain() : NubGain() / 2;
             return new PointF(ParentGraph.ConvertFreqToX(f), ParentGraph.ConvertGainToY(gain));
         }
@@ -284,10 +274,7 @@ namespace TELTANEX.VALRIBEX.Graphs
                     break;
                 case SelectedNub.LEFT_Q_NUB:
                 case SelectedNub.RIGHT_Q_NUB:
-                    // the nub sits half the bandwidth away from the centre, in octaves
-                    double half = Math.Abs(Math.Log(ParentGraph.ConvertXToFreq(x) / _centerFreq, 2));
-                    double bw = Math.Max(2 * half, 0.01);
-                    Q = 1 / (2 * Math.Sinh(Math.Log(2) / 2 * bw));
+                    Q = ParametricEQCurve.QForEdge(ParentGraph.ConvertXToFreq(x), _centerFreq);
                     break;
             }
         }
@@ -353,13 +340,7 @@ namespace TELTANEX.VALRIBEX.Graphs
         {
             if (ParentGraph == null || !IsWorthDrawing || !ParentGraph.PeqLabelCurves)
                 return;
-            string label = CurveLabel ?? (BandNumber + 1).ToString();
-            Font font = ParentGraph.CurveFont ?? ParentGraph.Font;
-            PointF p = NubPoint(SelectedNub.CENTER_NUB);
-            SizeF size = MeasureString(g, label, font);
-            using (var brush = new SolidBrush(Active ? Color : Color.Gray))
-                g.DrawString(label, font, brush, Location.X + p.X - size.Width / 2,
-                    Location.Y + p.Y - ParentGraph.NubDiameter / 2 - size.Height - 1, StringFormat.GenericTypographic);
+            DrawLabel(g, NubPoint(SelectedNub.CENTER_NUB));
         }
 
         protected override void Dispose(bool disposing)

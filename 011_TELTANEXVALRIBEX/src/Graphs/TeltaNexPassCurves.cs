@@ -217,13 +217,7 @@ namespace TELTANEX.VALRIBEX.Graphs
         {
             if (ParentGraph == null || !IsWorthDrawing || !ParentGraph.BpLabelCurves)
                 return;
-            string label = CurveLabel ?? (BandNumber + 1).ToString();
-            Font font = ParentGraph.CurveFont ?? ParentGraph.Font;
-            PointF p = NubPoint(SelectedNub.BANDPASS_GAIN_NUB);
-            SizeF size = MeasureString(g, label, font);
-            using (var brush = new SolidBrush(Active ? Color : Color.Gray))
-                g.DrawString(label, font, brush, Location.X + p.X - size.Width / 2,
-                    Location.Y + p.Y - ParentGraph.NubDiameter / 2 - size.Height - 1, StringFormat.GenericTypographic);
+            DrawLabel(g, NubPoint(SelectedNub.BANDPASS_GAIN_NUB));
         }
     }
 
