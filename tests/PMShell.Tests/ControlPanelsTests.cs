@@ -450,6 +450,7 @@ namespace PMShell.Tests
             public void AttachControls(TELTANEX.VALRIBEX.Storage.Object obj) { }
             public Control FindChildControl(string name) { return null; }
             public TELTANEX.VALRIBEX.Controls.IHProContainer FindChildContainer(string parentID) { return null; }
+            public void WalkForm(TELTANEX.VALRIBEX.Controls.FormWalkerCallback cb, object args) { }
         }
 
         [Test]
