@@ -38,6 +38,19 @@ namespace TELTANEX.VALRIBEX.Controls
             }
         }
 
+        /// <summary>A copy of rhs pointing at the same parameter; its Tag (Adjunct) stays empty.</summary>
+        public StateVariableItem(StateVariableItem rhs)
+        {
+            _iAddr = new IQNetAddress(rhs.iAddr);
+            OBJ = rhs.OBJ;
+            svID = rhs.svID;
+            svClassID = rhs.svClassID;
+            ObjectClassID = rhs.ObjectClassID;
+            nodeClassID = rhs.nodeClassID;
+            nubIdx = rhs.nubIdx;
+            SV = rhs.SV;
+        }
+
         public StateVariableItem(IQNetAddress addr, ushort svID, ushort nubIdx)
         {
             _iAddr = new IQNetAddress(addr);
@@ -85,6 +98,25 @@ namespace TELTANEX.VALRIBEX.Controls
         /// Free slot for the control that owns the item.
         /// </summary>
         public object Tag { get; set; }
+
+        /// <summary>The owning control's per-item data (a fader's SVAdjunct); the same slot as Tag.</summary>
+        public object Adjunct
+        {
+            get { return Tag; }
+            set { Tag = value; }
+        }
+
+        /// <summary>The parameter's unit value; 0 while it is not found.</summary>
+        public double UnitValue
+        {
+            get { return SV == null ? 0 : SV.UnitValue; }
+        }
+
+        /// <summary>A caption for the item: the parameter's name, or its address while it is not found.</summary>
+        public string InfoLabel
+        {
+            get { return SV != null ? SV.Name : iAddr + " #" + svID; }
+        }
 
         public Object OBJ { get; set; }
 

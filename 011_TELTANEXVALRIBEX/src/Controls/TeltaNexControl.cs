@@ -565,5 +565,30 @@ namespace TELTANEX.VALRIBEX.Controls
         }
 
         #endregion
+
+        #region Focus, drag and input helpers
+
+        /// <summary>Whether the control draws a focus rectangle while it has the focus.</summary>
+        [Browsable(false)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public bool SeeFocus { get; set; }
+
+        /// <summary>Set while a drag-and-drop that started on the control is under way; a mouse move ends it.</summary>
+        protected bool dragDropActive;
+
+        /// <summary>Whether the control stands on screen now: created, and it and all its parents visible.</summary>
+        protected bool IsCurrentlyDisplayed()
+        {
+            return IsHandleCreated && Visible;
+        }
+
+        /// <summary>Whether a typed character starts a number: a digit, a sign or the decimal separator.</summary>
+        protected static bool CharIsNumeric(char c)
+        {
+            return char.IsDigit(c) || c == '-' || c == '+' || c == '.'
+                || System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator.IndexOf(c) >= 0;
+        }
+
+        #endregion
     }
 }

@@ -28,6 +28,36 @@ namespace TELTANEX.VALRIBEX.Controls
     /// </summary>
     public class TeltaNexLEDBase : TeltaNexSVControl
     {
+        /// <summary>How the values of several parameters make the one the LED shows; none uses the primary's.</summary>
+        [System.ComponentModel.Category("\t\t\t\t\t\tParameters")]
+        [System.ComponentModel.DisplayName("Value Equation")]
+        [System.ComponentModel.DefaultValue(Foundation.VEQSelect.none)]
+        public Foundation.VEQSelect ValueEquation { get; set; }
+
+        /// <summary>The value shown: the primary's, or all attached values combined by ValueEquation.</summary>
+        protected double CombinedValue(StateVariable primary)
+        {
+            var values = new System.Collections.Generic.List<double>();
+            foreach (StateVariableItem svi in _StateVariableItems)
+            {
+                if (svi != null && svi.SV != null)
+                    values.Add(svi.SV.UnitValue);
+            }
+            if (values.Count == 0)
+                return primary.UnitValue;
+            switch (ValueEquation)
+            {
+                case Foundation.VEQSelect.Maximum: return System.Linq.Enumerable.Max(values);
+                case Foundation.VEQSelect.Minimum: return System.Linq.Enumerable.Min(values);
+                case Foundation.VEQSelect.Average: return System.Linq.Enumerable.Average(values);
+                case Foundation.VEQSelect.Sum: return System.Linq.Enumerable.Sum(values);
+                case Foundation.VEQSelect.MaxAbsValue: return System.Linq.Enumerable.Max(values, System.Math.Abs);
+                case Foundation.VEQSelect.And: return values.TrueForAll(v => v != 0) ? 1 : 0;
+                case Foundation.VEQSelect.Or: return values.Exists(v => v != 0) ? 1 : 0;
+                default: return primary.UnitValue;
+            }
+        }
+
         public virtual MinMaxItem GetMinMaxItem(int index)
         {
             return null;
@@ -47,7 +77,7 @@ namespace TELTANEX.VALRIBEX.Controls
             StateVariable sv = GetPrimarySV();
             if (sv == null)
                 return;
-            double value = sv.UnitValue;
+            double value = CombinedValue(sv);
             MinMaxItem current = null;
             for (int i = 0; i < GetMinMaxCount() && current == null; i++)
             {

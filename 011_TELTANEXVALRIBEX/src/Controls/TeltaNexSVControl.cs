@@ -176,14 +176,106 @@ namespace TELTANEX.VALRIBEX.Controls
             return sv == null ? text : sv.ValidateUnitString(text, GetSVUnits(sv), Format);
         }
 
-        /// <summary>The primary variable's position in its range (0 to 1).</summary>
+        /// <summary>The primary variable's position in its range (0 to 1); setting it moves every attached variable there.</summary>
         [Browsable(false)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public double SVPosition
         {
             get
             {
                 StateVariable sv = GetPrimarySV();
                 return sv == null ? 0 : sv.UnitPosition;
+            }
+            set
+            {
+                foreach (StateVariableItem svi in _StateVariableItems)
+                {
+                    if (svi != null && svi.SV != null)
+                        svi.SV.UnitPosition = value;
+                }
+            }
+        }
+
+        /// <summary>The primary variable's unit value; setting it writes every attached variable.</summary>
+        [Browsable(false)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public double SVValue
+        {
+            get
+            {
+                StateVariable sv = GetPrimarySV();
+                return sv == null ? 0 : sv.UnitValue;
+            }
+            set
+            {
+                foreach (StateVariableItem svi in _StateVariableItems)
+                {
+                    if (svi != null && svi.SV != null)
+                        svi.SV.UnitValue = value;
+                }
+            }
+        }
+
+        /// <summary>A value text read again and written in the widget's current units and format; as given without a variable.</summary>
+        protected string SVStringConvert(string text)
+        {
+            StateVariable sv = GetPrimarySV();
+            if (sv == null || string.IsNullOrEmpty(text))
+                return text;
+            eSvUnits units = GetSVUnits(sv);
+            return sv.UnitValueToUnitStringAttributed(sv.UnitStringToUnitValueAttributed(text, units), units, Format, DisplayUnits);
+        }
+
+        /// <summary>The primary item's cached value; unused (nothing received yet) or missing gives unusedValue.</summary>
+        protected float GetPrimaryStateCache(float unusedValue)
+        {
+            StateVariableItem svi = GetPrimarySVItem();
+            return svi == null || svi.stateCache == StateCacheUnused ? unusedValue : svi.stateCache;
+        }
+
+        /// <summary>Set by SetSVValue when the variable refused the value, so the entry popup stays open.</summary>
+        [Browsable(false)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public bool ExceptionThrown { get; set; }
+
+        /// <summary>Draws an image, through the grey colours while the widget is greyed.</summary>
+        protected void DrawGreyedImage(System.Drawing.Graphics dc, System.Drawing.Image img, System.Drawing.Rectangle rect)
+        {
+            if (img == null)
+                return;
+            if (!Greyed)
+            {
+                dc.DrawImage(img, rect);
+                return;
+            }
+            using (var attr = new System.Drawing.Imaging.ImageAttributes())
+            {
+                attr.SetColorMatrix(greyMatrix);
+                dc.DrawImage(img, rect, 0, 0, img.Width, img.Height, System.Drawing.GraphicsUnit.Pixel, attr);
+            }
+        }
+
+        /// <summary>
+        /// Draws an image in the widget's state: greyed while greyed, lightened by the share given
+        /// (0 to 1) while the pointer is over it, else as it is.
+        /// </summary>
+        protected void DrawImageUsingDrawState(System.Drawing.Graphics dc, System.Drawing.Image img, System.Drawing.Rectangle rect, float highlightAmount)
+        {
+            if (img == null)
+                return;
+            if (Greyed || !MouseHovering || DesignMode)
+            {
+                DrawGreyedImage(dc, img, rect);
+                return;
+            }
+            var m = new System.Drawing.Imaging.ColorMatrix();
+            m.Matrix40 = highlightAmount;
+            m.Matrix41 = highlightAmount;
+            m.Matrix42 = highlightAmount;
+            using (var attr = new System.Drawing.Imaging.ImageAttributes())
+            {
+                attr.SetColorMatrix(m);
+                dc.DrawImage(img, rect, 0, 0, img.Width, img.Height, System.Drawing.GraphicsUnit.Pixel, attr);
             }
         }
 

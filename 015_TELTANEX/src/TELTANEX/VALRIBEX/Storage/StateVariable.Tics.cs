@@ -1,0 +1,33 @@
+using TELTANEX.VALRIBEX.Controls;
+
+namespace TELTANEX.VALRIBEX.Storage
+{
+    public partial class StateVariable
+    {
+        /// <summary>
+        /// The default scale of a widget: count major ticks spread evenly over the unit values
+        /// min to max, each at its position in the variable's range and labelled with its value
+        /// in the format given, with minorInterval minor ticks between two major ones.
+        /// </summary>
+        public TickData[] UnitTics(int count, int minorInterval, double min, double max, string format)
+        {
+            if (count < 2)
+            {
+                count = 2;
+            }
+            int step = minorInterval + 1;
+            int total = (count - 1) * step + 1;
+            TickData[] ticks = new TickData[total];
+            for (int i = 0; i < total; i++)
+            {
+                double unitValue = min + (max - min) * i / (total - 1);
+                TickData tick = new TickData();
+                tick.major = i % step == 0;
+                tick.position = UnitValToPos(unitValue);
+                tick.label = tick.major ? UnitValueToUnitStringAttributed(unitValue, UnitsSet, format, false) : string.Empty;
+                ticks[i] = tick;
+            }
+            return ticks;
+        }
+    }
+}
