@@ -22,7 +22,7 @@ namespace PMShell
 			Bind<IMuteMediator>().To<PMComponents.MuteMediator>().InSingletonScope();
 			// Device view models are transient, so each request gets a fresh instance.
 			Bind<IDeviceViewModel>().To<DeviceViewModel>().InTransientScope();
-			Bind<ICrownJBLDeviceViewModel>().To<CrownJBLDeviceViewModel>().InTransientScope();
+			Bind<ICrownDRADETIADeviceViewModel>().To<CrownDRADETIADeviceViewModel>().InTransientScope();
 			Bind<IPassiveDeviceViewModel>().To<PassiveDeviceViewModel>().InTransientScope();
 			Bind<IPMProcessorDeviceViewModel>().To<PMProcessorDeviceViewModel>().InTransientScope();
 			// One VenueElementCollection instance serves both interfaces, so writes through

@@ -2,7 +2,7 @@ namespace Foundation.Interfaces
 {
     public interface IFileLoadNotifier
     {
-        bool IsFileLoading { get; }
+        bool IsFileLoading { get; set; }
 
         /// <summary>
         /// The callback runs when a file has loaded; callbacks of a higher priority run later.

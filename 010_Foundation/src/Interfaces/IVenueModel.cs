@@ -7,7 +7,7 @@ namespace Foundation.Interfaces
     /// <summary>
     /// The venue's elements by key: finds, inserts, moves and removes devices and containers.
     /// </summary>
-    public interface IVenueModel : ISupportSimpleModels
+    public interface IVenueModel : ISupportSimpleModels, IStreamXml
     {
         int MatchedDeviceCount { get; }
 
@@ -38,6 +38,11 @@ namespace Foundation.Interfaces
         INodeCollection CreateAndAdd(DeviceContainerType type, IVenueElementKey key = null, IVenueElementKey parentKey = null, string name = null);
 
         INodeCollection CreateAndAdd(RoomTypes roomType, IVenueElementKey key = null);
+
+        /// <summary>
+        /// Makes a room of the type without adding it to the venue.
+        /// </summary>
+        INodeCollection Create(RoomTypes roomType, IVenueElementKey key = null);
 
         IRoomCollectionModel CreateAndAddRoomCollection(RoomTypes roomType, IVenueElementKey key = null);
 

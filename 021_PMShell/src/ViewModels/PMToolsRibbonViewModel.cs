@@ -11,13 +11,11 @@ using Caliburn.Micro;
 using Foundation;
 using Foundation.Events;
 using Foundation.Interfaces;
-using Foundation.Interfaces.Breakaway;
 using Foundation.Interfaces.Device;
 using Foundation.Interfaces.Factories;
 using Foundation.Interfaces.Venue;
 using TELTANEX.VALRIBEX.Controls;
 using TELTANEX.VALRIBEX.Storage;
-using TELTANEX.VALRIBEX.Storage.Extensions;
 using TELTANEX.VALRIBEX.Storage.Interfaces;
 using Infragistics.Windows.Ribbon;
 using PMAccessControl;
@@ -25,7 +23,6 @@ using PMComponents;
 using PMComponents.Interfaces;
 using PMComponents.ViewModels;
 using PMShell.Ribbon.ViewModels;
-using PMShell.Utility;
 using Utilities;
 using Utilities.ViewModels;
 using Venue.ViewModels;
@@ -632,6 +629,22 @@ namespace PMShell.ViewModels
                     // several panels open.
                     System.Windows.Forms.Application.DoEvents();
                 }
+            }
+        }
+
+        /// <summary>
+        /// A selected, named virtual rack opens its container panel, the one panel of all its
+        /// devices; its devices leave the list, so their own panels do not open as well.
+        /// </summary>
+        private void OpenDefaultContainerPanels(ref List<INodeOperations> nodes)
+        {
+            foreach (var rack in _selectedItems.OfType<PMVRackViewModel>())
+            {
+                if (string.IsNullOrEmpty(rack.Model.Name)) continue;
+
+                rack.VRack.LaunchContainerPanel();
+                var rackNodes = rack.Items.OfType<IDeviceViewModel>().Select(d => d.Model).OfType<INodeOperations>().ToList();
+                nodes = nodes.Except(rackNodes).ToList();
             }
         }
 
