@@ -1069,7 +1069,7 @@ namespace PMShell
                 // current venue presets.
                 Foundation.TelnetLog.Assert(presets.Count() == 1);
 
-                ((Foundation.IHavePresetsXMLWriters)presetVM).VenueXMLWriter.ResetFromXElement(presets.ElementAt(0));
+                ((Foundation.Interfaces.IHavePresetsXMLWriters)presetVM).VenueXMLWriter.ResetFromXElement(presets.ElementAt(0));
             }
 		}
 		
