@@ -67,8 +67,8 @@ namespace PMShell
             {
                 item = new DiscoveredDeviceExplorerItem(deviceModel, parent, _eventAggregator, locateHelper);
             }
-            // Only the Flashing bit is tested; other state bits are ignored here.
-            if ((node.DeviceState & DetectedNodeStatusBits.Flashing) == DetectedNodeStatusBits.Flashing)
+            // Only the locate bit (the device flashing) is tested; other state bits are ignored here.
+            if ((node.DeviceState & enDeviceState.enLocateOn) == enDeviceState.enLocateOn)
             {
                 item.IsFlashing = true;
             }
