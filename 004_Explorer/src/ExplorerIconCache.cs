@@ -18,9 +18,9 @@ namespace Explorer
         public ExplorerIconCache(int numberOfIcons)
         {
             // This makes WPF resolve a relative URI into the correct assembly (and in the case
-            // of a library, ensures that we'll load the one from VenueExp.dll rather than some
+            // of a library, ensures that we'll load the one from the program assembly rather than some
             // other Explorer library we happen to be linked into...)
-            string iconUriText = string.Format("pack://application:,,,/VenueExp;component/{0}", ICON_FILE_PATH);
+            string iconUriText = string.Format("pack://application:,,,/PMShell;component/{0}", ICON_FILE_PATH);
             BitmapImage iconImageSource = new BitmapImage(new Uri(iconUriText, UriKind.Absolute));
 
             for (int i = 0; i < numberOfIcons; ++i)

@@ -306,7 +306,7 @@ namespace Venue
                     {
                         string uriString = string.Format(
                                         "{0}/{1}.png",
-                                        "pack://application:,,,/PMComponents;component/Resources/Venue/Rear-Firing Speakers",
+                                        "pack://application:,,,/PMShell;component/Resources/Venue/Rear-Firing Speakers",
                                         modelName);
                         imageSource = new BitmapImage(new Uri(uriString, UriKind.RelativeOrAbsolute));
                         // The bitmap is frozen so one cached instance can be shared across all

@@ -36,7 +36,7 @@ namespace Explorer.ViewModels
                 // The brush is created lazily on first access and reused afterwards.
                 if (_discoveredDeviceImage == null)
                 {
-                    string path = string.Format("pack://application:,,,/VenueExp;component/Resources/{0}", "DiscoveredDevices.png");
+                    string path = string.Format("pack://application:,,,/PMShell;component/Resources/{0}", "DiscoveredDevices.png");
                     BitmapImage archiveBitmapImage = new BitmapImage(new Uri(path, UriKind.Absolute));
                     _discoveredDeviceImage = new ImageBrush(archiveBitmapImage);
                     return _discoveredDeviceImage;

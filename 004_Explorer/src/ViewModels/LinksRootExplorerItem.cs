@@ -43,7 +43,7 @@ namespace Explorer.ViewModels
                 {
                     // A pack URI into the VenueExp assembly; if the resource is absent, loading
                     // the bitmap fails.
-                    string path = string.Format("pack://application:,,,/VenueExp;component/Resources/{0}", "Soundweb London.png");
+                    string path = string.Format("pack://application:,,,/PMShell;component/Resources/{0}", "Soundweb London.png");
                     BitmapImage archiveBitmapImage = new BitmapImage(new Uri(path, UriKind.Absolute));
                     _rootImage = new ImageBrush(archiveBitmapImage);
                     return _rootImage;

@@ -65,7 +65,7 @@ namespace Explorer.ViewModels
         {
             Dictionary<string, object> settings = new Dictionary<string, object>();
             settings.Add("ResizeMode", System.Windows.ResizeMode.NoResize);
-			string path = string.Format("pack://application:,,,/{0};component/Resources/LargeIcons/Options 32.png", "AudioArchitect");
+			string path = string.Format("pack://application:,,,/{0};component/Resources/LargeIcons/Options 32.png", "PMShell");
             System.Windows.Media.Imaging.BitmapImage windowIcon = new System.Windows.Media.Imaging.BitmapImage(
 									new System.Uri(path, System.UriKind.RelativeOrAbsolute));
 			settings.Add("Icon", windowIcon);

@@ -81,7 +81,7 @@ namespace Explorer.ViewModels
                 // The brush is loaded once from the application resources and reused afterwards.
                 if (_rootImage == null)
                 {
-                    Uri u = new Uri(string.Format("pack://application:,,,/VenueExp;component/Resources/{0}",
+                    Uri u = new Uri(string.Format("pack://application:,,,/PMShell;component/Resources/{0}",
                         "Soundweb London.png"), UriKind.Absolute);
                     _rootImage = new ImageBrush(new BitmapImage(u));
                     return _rootImage;

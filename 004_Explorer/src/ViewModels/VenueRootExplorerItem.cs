@@ -70,7 +70,7 @@ namespace Explorer.ViewModels
                 // The brush is created once and cached for later calls.
                 if (_venueImage == null)
                 {
-                    string path = string.Format("pack://application:,,,/VenueExp;component/Resources/{0}", "VenueRoot.png");
+                    string path = string.Format("pack://application:,,,/PMShell;component/Resources/{0}", "VenueRoot.png");
                     BitmapImage archiveBitmapImage = new BitmapImage(new Uri(path, UriKind.Absolute));
                     _venueImage = new ImageBrush(archiveBitmapImage);
                     return _venueImage;

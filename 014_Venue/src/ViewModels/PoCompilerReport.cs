@@ -40,7 +40,7 @@ namespace Venue.ViewModels
             if (_connectionStatusImages != null)
                 return;
 
-            string _resourceUriBase = "pack://application:,,,/Venue;component/Resources/";
+            string _resourceUriBase = "pack://application:,,,/PMShell;component/Resources/";
             _connectionStatusImages = new Dictionary<string,Tuple<string,Media.Imaging.BitmapImage>>();
             
             // Each key is a compiler status string and must match Item1 of incoming records

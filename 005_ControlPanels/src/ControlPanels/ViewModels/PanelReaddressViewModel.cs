@@ -225,7 +225,7 @@ namespace ControlPanels.ViewModels
             dictionary.Add("ResizeMode", ResizeMode.NoResize);
 
             const string uriFormat = "pack://application:,,,/{0};component/Resources/BrandIcons/VALRIBEX 16.png";
-            string uri = string.Format(uriFormat, "AudioArchitect");
+            string uri = string.Format(uriFormat, "PMShell");
             BitmapImage icon = new BitmapImage(new Uri(uri, UriKind.RelativeOrAbsolute));
             dictionary.Add("Icon", icon);
 

@@ -107,7 +107,7 @@ namespace TELTANEX.VALRIBEX.Storage
             if (aString.IndexOf("WPFComponents") == 23) //this happens when the application updates to v2.0
             {
                 int index = aString.LastIndexOf('/') + 1;
-                aString = "pack://application:,,,/PMComponents;component/Resources/Generic Speakers/" + aString.Substring(index);
+                aString = "pack://application:,,,/PMShell;component/Resources/Generic Speakers/" + aString.Substring(index);
             }
             ImagePath = new Uri(aString);
             ImageSource = new BitmapImage(ImagePath);
