@@ -316,14 +316,15 @@ namespace PMShell.Tests
       {
          var preferences = new Mock<IPreferences>();
          preferences.As<INetworkPreferences>().Setup(p => p.AppIQNetAddrInfo).Returns(appAddress);
-         return new FunctionStateVariableFactory(new Mock<IFSVExplorerService>().Object, new Mock<IBehaviorStore>().Object,
+         var behaviors = new Utilities.BehaviorStore(new Mock<INodeAggregator>().Object, VenueElementKeyFactory.Instance);
+         return new FunctionStateVariableFactory(new Mock<IFSVExplorerService>().Object, behaviors,
                                                  new Mock<ISVFunctionFactory>().Object, new Mock<IControlLinkManager>().Object,
                                                  preferences.Object);
       }
 
       private static FunctionStateVariable MakeFunctionSV(FunctionStateVariableFactory factory, string name, FunctionSVMode mode, params ISVFunction[] functions)
       {
-         var key = factory.MakeFunctionSV(5, name, functions.ToList(), mode, FSVPathLabelBehaviorType.UsePathFromActive);
+         var key = factory.MakeFunctionSV(5, name, functions.ToList(), mode, FSVPathLabelBehaviorType.CrownRecallPreset);
          return (FunctionStateVariable)factory.FindFSV(key);
       }
 
@@ -336,8 +337,11 @@ namespace PMShell.Tests
          Assert.That(group.ID, Is.Not.EqualTo(recall.ID));
          Assert.That(group.Address.ObjectAddress.node, Is.EqualTo(7));
 
+         var saved = factory.ToXml();
+         Assert.That(saved.Descendants("FunctionStateVariable").Select(e => e.Attribute("FunctionSVBehaviorType").Value),
+                     Is.All.EqualTo(FSVPathLabelBehaviorType.CrownRecallPreset.ToString()));
          var loaded = MakeFunctionSVFactory(7);
-         loaded.ResetFromXml(factory.ToXml());
+         loaded.ResetFromXml(saved);
 
          var loadedRecall = loaded.FindFSV(recall.Key);
          Assert.That(loadedRecall.Name, Is.EqualTo("1 : Stage"));
