@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using System.Reflection;
 
@@ -26,6 +27,27 @@ namespace Foundation
                     _loaded[fileName] = assembly;
                 }
                 return assembly;
+            }
+        }
+
+        /// <summary>
+        /// The image among the assembly's embedded resources that the name names (the resource name
+        /// ends with it), or null when the assembly holds none.
+        /// </summary>
+        public static Image GetImageFromAssembly(Assembly assembly, string imageName)
+        {
+            if (string.IsNullOrEmpty(imageName)) return null;
+
+            var resource = assembly.GetManifestResourceNames().FirstOrDefault(n =>
+                string.Equals(n, imageName, StringComparison.OrdinalIgnoreCase) ||
+                n.EndsWith("." + imageName, StringComparison.OrdinalIgnoreCase));
+            if (resource == null) return null;
+
+            using (var stream = assembly.GetManifestResourceStream(resource))
+            using (var image = Image.FromStream(stream))
+            {
+                // A copy, as an image read from a stream needs the stream as long as it lives.
+                return new Bitmap(image);
             }
         }
     }
