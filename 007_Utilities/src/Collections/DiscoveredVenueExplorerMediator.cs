@@ -12,7 +12,8 @@ namespace Utilities.Collections
     /// Keeps the explorer's discovered tree in step with the devices found on the network: a
     /// device coming online gets its explorer item and an ExplorerItemDiscoveredMessage, one going
     /// offline is announced (removing, then removed) and taken out; name, state and custom
-    /// attribute changes of a listed device are passed on as explorer messages. It also locates
+    /// attribute changes of a listed device are passed on as explorer messages, and a RALRAREX
+    /// device's custom attributes become info rows under its item. It also locates
     /// the discovered devices selected in the explorer.
     /// </summary>
     public class DiscoveredVenueExplorerMediator : IStartupDependency, ILocateDiscoveredDevices, IDisposable
@@ -127,8 +128,14 @@ namespace Utilities.Collections
         private void OnCustomAttributeReceived(ushort deviceAddress, string className, ushort classID, ushort attributeID, byte hiQnetDatatype, object value)
         {
             var node = OnlineNode(deviceAddress);
-            if (node != null)
-                _events.Publish(new ExplorerCustomAttributesReceivedMessage { Key = node.Key, ClassID = classID, AttributeID = attributeID, Value = value });
+            if (node == null)
+                return;
+
+            var message = new ExplorerCustomAttributesReceivedMessage { Key = node.Key, ClassID = classID, AttributeID = attributeID, Value = value };
+            var item = _explorer.FindItemByKey(node.Key, TreeItemType.Discovered) as IVenueExplorerItem;
+            if (item != null && RALRAREXNodeIDHelpers.IsRALRAREXDevice(classID))
+                Explorer.RALRAREXInfoItemConverter.AddCustomAttributeToRALRAREXInfoItem(message, item);
+            _events.Publish(message);
         }
 
         private IDetectedNode OnlineNode(ushort address)
