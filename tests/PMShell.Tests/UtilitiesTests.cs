@@ -374,6 +374,16 @@ namespace PMShell.Tests
         }
 
         [Test]
+        public void ImportedContainerKeysAreSwappedThroughoutTheModelXml()
+        {
+            var xml = new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetBytes("<Model><Rack Key=\"old-1\"/><Device Parent=\"old-1\" Key=\"keep\"/></Model>"));
+
+            var result = Utilities.ImportExport.VenueSearchReplace.ReplaceDeviceGroupGuids(xml, new Dictionary<string, string> { { "old-1", "new-7" } });
+
+            Assert.That(System.Text.Encoding.UTF8.GetString(result.ToArray()), Is.EqualTo("<Model><Rack Key=\"new-7\"/><Device Parent=\"new-7\" Key=\"keep\"/></Model>"));
+        }
+
+        [Test]
         public void CardInfoGivesOneByteASlotFromTheTopByteOnlyForDevicesWithCards()
         {
             Assert.That(IOCardHelper.GetCardBytes(0x05, 0x01020004u), Is.EqualTo(new byte[] { 1, 2, 0, 4 }));
