@@ -125,8 +125,7 @@ namespace PMShell.Modules
             Bind<ILoToolbox>().ToMethod(x => mockLoToolbox.Object).InSingletonScope();
             var mockGoOnlineDriverFactory = new Mock<IGoOnlineDriverFactory>();
             Bind<IGoOnlineDriverFactory>().ToMethod(x => mockGoOnlineDriverFactory.Object).InTransientScope();
-            var mockBLULinkBusManager = new Mock<IBLULinkBusManager>();
-            Bind<IBLULinkBusManager>().ToMethod(x => mockBLULinkBusManager.Object).InTransientScope();
+            Bind<IBLULinkBusManager>().ToMethod(x => TELTANEX.VALRIBEX.Storage.BLULink.BLULinkBusManager.Instance).InSingletonScope();
             Bind<ICrownFunctionSVStore>().To<CrownFunctionSVStore>().InSingletonScope();
             Bind<IPresetExplorerItemFactory>().To<PresetExplorerItemFactory>().InSingletonScope();
             var mockSVNotificationProvider = new Mock<ISVNotificationProvider>();
@@ -183,7 +182,9 @@ namespace PMShell.Modules
             Bind<IBehaviorStore>().To<BehaviorStore>().InSingletonScope();
             // Transient, giving every consumer a separate logger instance.
             Bind<ILogEvents>().To<LogEvents>().InTransientScope();
-            Bind<INonHiQNetAVBTalkerStreamManager>().To<NonHiQNetAVBTalkerStreamManager>().InSingletonScope();
+            Bind<INonHiQNetAVBTalkerStreamManager>().ToMethod(x => NonHiQNetAVBTalkerStreamManager.Instance).InSingletonScope();
+            Bind<ISignalFollowingEngine>().To<SignalFollowingEngine>().InSingletonScope();
+            Bind<IEthernetAVBHealthPanel>().To<EthernetAVBHealthPanelViewModel>().InSingletonScope();
             Bind<IGenericExplorerItemFactory>().To<GenericExplorerItemFactory>().InSingletonScope();
             Bind<IGoOnlineGatekeeper>().To<GoOnlineGatekeeper>().InSingletonScope();
             Bind<IGlobalContextTracker>().To<GlobalContextTracker>().InSingletonScope();
