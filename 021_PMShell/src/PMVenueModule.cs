@@ -68,6 +68,7 @@ namespace PMShell
 			Bind<IOnScreenKeypadFactory>().To<OnScreenKeypadFactory>().InSingletonScope();
 
 			Bind<IGeneralVenueOptions>().To<Venue.Models.GeneralVenueOptions>().InSingletonScope();
+			Bind<Venue.IAudioVenueOptions>().To<Venue.Models.AudioVenueOptions>().InSingletonScope();
 		}
 	}
 }
