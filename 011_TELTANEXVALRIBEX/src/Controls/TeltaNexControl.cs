@@ -16,7 +16,7 @@ namespace TELTANEX.VALRIBEX.Controls
     /// ControlProperties element of name/value pairs from WriteProperties, and ComplexProperties
     /// blocks tagged by the class that wrote them).
     /// </summary>
-    public class TeltaNexControl : GraphControl, IXMLSerializableControl, IControlInfo, IHiddenProperties, IImageInfoItem, IDrawControl, IAlignable<Point>
+    public class TeltaNexControl : GraphControl, IXMLSerializableControl, IControlInfo, IHiddenProperties, IImageInfoItem, IDrawControl, IAlignable<Point>, ISupportInitialize
     {
         // Property-grid category prefixes; more tabs sort a group higher.
         protected const string generalCat = "\t\t\t";
@@ -55,6 +55,18 @@ namespace TELTANEX.VALRIBEX.Controls
         [Browsable(false)]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public string HelpLink { get; protected set; }
+
+        /// <summary>What a panel's conversion to a custom panel does with the control.</summary>
+        [Browsable(false)]
+        public ControlConvertCustom ConvertToCustomAction { get; set; }
+
+        /// <summary>The form the control sits on, or null.</summary>
+        [Browsable(false)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public System.Windows.Forms.Form ParentForm
+        {
+            get { return FindForm(); }
+        }
 
         /// <summary>A locked control cannot be moved or resized in the panel designer.</summary>
         [DefaultValue(false)]
@@ -562,6 +574,73 @@ namespace TELTANEX.VALRIBEX.Controls
         internal virtual void OnMouseLeaveBackdoor(EventArgs e)
         {
             OnMouseLeave(e);
+        }
+
+                #endregion
+
+        #region Copy and paste of visual properties
+
+        /// <summary>
+        /// The appearance properties of this control that a visual copy takes, each marked selected.
+        /// </summary>
+        public System.Collections.Generic.List<CopyPropertiesInfo> FindPastyProperties()
+        {
+            var list = new System.Collections.Generic.List<CopyPropertiesInfo>();
+            foreach (PropertyDescriptor pd in TypeDescriptor.GetProperties(this))
+            {
+                if (!pd.IsReadOnly && pd.IsBrowsable && pd.Category.Trim('\t') == "Appearance")
+                {
+                    list.Add(new CopyPropertiesInfo(pd.Name) { IsSelected = true });
+                }
+            }
+            return list;
+        }
+
+        /// <summary>
+        /// Sets each selected property that this control shares with source to source's value.
+        /// </summary>
+        public void PasteProperties(System.Collections.Generic.IEnumerable<CopyPropertiesInfo> properties, TeltaNexControl source)
+        {
+            if (properties == null || source == null)
+            {
+                return;
+            }
+            PropertyDescriptorCollection sourceProps = TypeDescriptor.GetProperties(source);
+            PropertyDescriptorCollection targetProps = TypeDescriptor.GetProperties(this);
+            foreach (CopyPropertiesInfo info in properties)
+            {
+                PropertyDescriptor from = sourceProps[info.Name];
+                PropertyDescriptor to = targetProps[info.Name];
+                if (info.IsSelected && from != null && to != null && !to.IsReadOnly && to.PropertyType == from.PropertyType)
+                {
+                    to.SetValue(this, from.GetValue(source));
+                }
+            }
+        }
+
+        #endregion
+
+        #region Focus, drag and input helpers
+
+        /// <summary>Whether the control draws a focus rectangle while it has the focus.</summary>
+        [Browsable(false)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public bool SeeFocus { get; set; }
+
+        /// <summary>Set while a drag-and-drop that started on the control is under way; a mouse move ends it.</summary>
+        protected bool dragDropActive;
+
+        /// <summary>Whether the control stands on screen now: created, and it and all its parents visible.</summary>
+        protected bool IsCurrentlyDisplayed()
+        {
+            return IsHandleCreated && Visible;
+        }
+
+        /// <summary>Whether a typed character starts a number: a digit, a sign or the decimal separator.</summary>
+        protected static bool CharIsNumeric(char c)
+        {
+            return char.IsDigit(c) || c == '-' || c == '+' || c == '.'
+                || System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator.IndexOf(c) >= 0;
         }
 
         #endregion

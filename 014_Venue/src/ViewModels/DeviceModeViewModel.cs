@@ -10,6 +10,7 @@ namespace Venue.ViewModels
     using Foundation.Interfaces.Device;
     using Foundation.Interfaces.Factories;
     using Foundation.Interfaces.Venue;
+    using PMComponents;
     using TELTANEX.VALRIBEX.Storage;
     using Utilities;
     using Utilities.ViewModels;
@@ -455,7 +456,7 @@ namespace Venue.ViewModels
             // twice if it is also selected directly.
             foreach (var item in _selectedItems.OfType<VRackViewModel>())
             {
-                foreach (var item2 in item.Children)
+                foreach (var item2 in item.Children.OfType<IDeviceViewModel>())
                 {
                     _selectedDevices.Add(item2);
                 }

@@ -63,7 +63,7 @@ namespace Venue.ViewModels
 			// The new view model goes at the end of _items. The grid position comes only from
 			// column and row: the model's column is this view model's row and the model's row is a
 			// slot.
-			var newVm = CheckCreateAndInsertViewModel(item, _items.Count) as IVenueDevice;
+			var newVm = CheckCreateAndInsertViewModel(item, _items.Count) as IDeviceViewModel;
 			var rvm = _rows[column];
 			var slot = rvm.Slots[row];
 			var d = newVm as IDeviceViewModel;
@@ -72,8 +72,8 @@ namespace Venue.ViewModels
 				var pixHeight = rvm.HeightUnits;
 				var deviceHeight = d.RackUnits.Height;
 			}
-			// When the view model created for the item is not an IVenueDevice, this assigns null
-			// and the slot stays empty.
+			// When the view model created for the item is not a device view model, this assigns
+			// null and the slot stays empty.
 			slot.Device = newVm;
 
 			NotifyOfPropertyChange(() => CanRemoveEmptyRows);
@@ -549,6 +549,65 @@ namespace Venue.ViewModels
 			private IGriddedNodeCollection collection;
 			private IContainerSpaceInfo _emptyContainerSpaceInfo;
 			private IVenueElementKey _viewModelKey;
+
+			public UndoSorting(RackViewModel outerClass, bool isAscending)
+			{
+				_outerClass = outerClass;
+				_viewModelKey = outerClass.Key;
+				collection = outerClass._gridModel;
+				_oldContainerSpaceInfos = GetClone(collection.ContainerContents);
+				SortByAddress(isAscending);
+				// The caretaker records this command without running it, so the sort is applied here.
+				Execute();
+			}
+
+			public bool Execute()
+			{
+				return ApplyLayout(_newContainerSpaceInfos);
+			}
+
+			public bool Unexecute()
+			{
+				return ApplyLayout(_oldContainerSpaceInfos);
+			}
+
+			/// <summary>
+			/// Puts a copy of the layout into the rack's grid and builds the rack's rows again from
+			/// it: each device view model goes into the slot of its cell and its model's place
+			/// follows the cell.
+			/// </summary>
+			private bool ApplyLayout(IContainerSpaceInfo[][] layout)
+			{
+				var vm = RetrieveViewModel();
+				if (vm == null)
+					return false;
+
+				collection = vm._gridModel;
+				collection.ContainerContents = GetClone(layout);
+				vm._rows.Clear();
+				for (int column = 0; column < layout.Length; column++)
+				{
+					var row = new RackRowViewModel(vm, layout[column].Length);
+					vm._rows.Add(row);
+					for (int slot = 0; slot < layout[column].Length; slot++)
+					{
+						var item = collection.GetItemAtPosition(column, slot);
+						if (item == null)
+							continue;
+						item.LocationHint = new System.Drawing.Point(column, slot);
+						row.Slots[slot].Device = vm._items.FirstOrDefault(o => item.Key.Equals(o.Key));
+					}
+				}
+
+				vm.NotifyOfPropertyChange(() => vm.CanRemoveEmptyRows);
+				vm.UpdateDeviceProperties();
+				return true;
+			}
+
+			public override string ToString()
+			{
+				return string.Format("Sort the devices of rack {0} by address", _outerClass.Name);
+			}
 
 			private RackViewModel RetrieveViewModel()
 			{
