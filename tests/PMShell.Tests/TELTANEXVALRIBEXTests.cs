@@ -202,6 +202,31 @@ namespace PMShell.Tests
             Assert.IsTrue(a.IsCompatibleWith(new BandGroup()));
         }
 
+        [Test]
+        public void AGraphWithAMissingParameterIsDetachedAndNamesTheChannel()
+        {
+            var graph = Graph();
+            var band = new TeltaNexParametricEQCurve();
+            Channel(graph, band);
+            Assert.AreEqual(ControlAttachMode.Unattached, AttachModeAfterAssess(graph));
+
+            band.Parameters = new GraphParamBase[] { Band(1000, 0, 1) };
+            Assert.AreEqual(ControlAttachMode.Attached, AttachModeAfterAssess(graph));
+            Assert.AreEqual("", graph.AlertString);
+
+            PEQ_Params lost = Band(1000, 0, 1);
+            lost._GainSVI = new StateVariableItem { svID = 3 };
+            band.Parameters = new GraphParamBase[] { lost };
+            Assert.AreEqual(ControlAttachMode.Detached, AttachModeAfterAssess(graph));
+            StringAssert.Contains("Ch. 1", graph.AlertString);
+        }
+
+        private static ControlAttachMode AttachModeAfterAssess(TeltaNexEQGraph graph)
+        {
+            graph.AssessControlAttachMode();
+            return graph.ControlAttachMode;
+        }
+
         private static T Processor<T>(double threshold, double ratio, double knee, double gain, double range = 80) where T : TeltaNexStaticDynCurve, new()
         {
             var curve = new T();

@@ -404,6 +404,8 @@ namespace TELTANEX.VALRIBEX.Graphs
             }
             _controlAttachMode = !any ? ControlAttachMode.Unattached
                 : missing ? ControlAttachMode.Detached : ControlAttachMode.Attached;
+            if (missing)
+                s_alertBuilder.AppendLine((_channelLabel ?? "Channel") + ": parameters not found");
         }
 
         public override void Attach(Storage.Object obj)
