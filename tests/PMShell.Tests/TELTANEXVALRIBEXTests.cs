@@ -227,6 +227,34 @@ namespace PMShell.Tests
             return graph.ControlAttachMode;
         }
 
+        [Test]
+        public void TheGraphDrawsEachChannelsSumOfItsBands()
+        {
+            var graph = Graph();
+            graph.ShowCompositeCurve = false;
+            var band = new TeltaNexParametricEQCurve();
+            var xover = new TeltaNexCrossoverCurve();
+            Channel(graph, band, xover);
+            graph.SumCurveColor = Color.FromArgb(255, 0, 255, 0);
+            graph.SumCurveThickness = 3;
+            band.Parameters = new GraphParamBase[] { Band(1000, 9, 2) };
+            graph.SetSelectedCurve(0, 0, null);
+
+            using (var bitmap = new Bitmap(graph.Width, graph.Height))
+            {
+                using (Graphics g = Graphics.FromImage(bitmap))
+                    graph.Draw(g);
+                // beside the peak, where no nub covers the line
+                double f = graph.ConvertXToFreq((int)Math.Round(graph.ConvertFreqToX(1500)));
+                int x = graph.MarginWidth + (int)Math.Round(graph.ConvertFreqToX(f));
+                int y = graph.MarginHeight + (int)Math.Round(graph.ConvertGainToY(graph.Channels[0].CalcGain(f)));
+                bool found = false;
+                for (int dy = -3; dy <= 3 && !found; dy++)
+                    found = bitmap.GetPixel(x, y + dy).ToArgb() == graph.SumCurveColor.ToArgb();
+                Assert.IsTrue(found, "the sum curve passes through the band's response");
+            }
+        }
+
         private static T Processor<T>(double threshold, double ratio, double knee, double gain, double range = 80) where T : TeltaNexStaticDynCurve, new()
         {
             var curve = new T();
