@@ -60,6 +60,14 @@ namespace TELTANEX.VALRIBEX.Controls
         [Browsable(false)]
         public ControlConvertCustom ConvertToCustomAction { get; set; }
 
+        /// <summary>The form the control sits on, or null.</summary>
+        [Browsable(false)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public System.Windows.Forms.Form ParentForm
+        {
+            get { return FindForm(); }
+        }
+
         /// <summary>A locked control cannot be moved or resized in the panel designer.</summary>
         [DefaultValue(false)]
         [DisplayName("Locked")]
@@ -572,14 +580,6 @@ namespace TELTANEX.VALRIBEX.Controls
 
         #region Copy and paste of visual properties
 
-        /// <summary>The panel window the widget lies on; null while it is on none.</summary>
-        [Browsable(false)]
-        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-        public System.Windows.Forms.Form ParentForm
-        {
-            get { return FindForm(); }
-        }
-
         /// <summary>
         /// The appearance properties of this control that a visual copy takes, each marked selected.
         /// </summary>
@@ -616,6 +616,31 @@ namespace TELTANEX.VALRIBEX.Controls
                     to.SetValue(this, from.GetValue(source));
                 }
             }
+        }
+
+        #endregion
+
+        #region Focus, drag and input helpers
+
+        /// <summary>Whether the control draws a focus rectangle while it has the focus.</summary>
+        [Browsable(false)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public bool SeeFocus { get; set; }
+
+        /// <summary>Set while a drag-and-drop that started on the control is under way; a mouse move ends it.</summary>
+        protected bool dragDropActive;
+
+        /// <summary>Whether the control stands on screen now: created, and it and all its parents visible.</summary>
+        protected bool IsCurrentlyDisplayed()
+        {
+            return IsHandleCreated && Visible;
+        }
+
+        /// <summary>Whether a typed character starts a number: a digit, a sign or the decimal separator.</summary>
+        protected static bool CharIsNumeric(char c)
+        {
+            return char.IsDigit(c) || c == '-' || c == '+' || c == '.'
+                || System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator.IndexOf(c) >= 0;
         }
 
         #endregion
