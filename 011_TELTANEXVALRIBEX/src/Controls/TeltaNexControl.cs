@@ -16,7 +16,7 @@ namespace TELTANEX.VALRIBEX.Controls
     /// ControlProperties element of name/value pairs from WriteProperties, and ComplexProperties
     /// blocks tagged by the class that wrote them).
     /// </summary>
-    public class TeltaNexControl : GraphControl, IXMLSerializableControl, IControlInfo, IHiddenProperties, IImageInfoItem, IDrawControl, IAlignable<Point>
+    public class TeltaNexControl : GraphControl, IXMLSerializableControl, IControlInfo, IHiddenProperties, IImageInfoItem, IDrawControl, IAlignable<Point>, IControlAttachMode
     {
         // Property-grid category prefixes; more tabs sort a group higher.
         protected const string generalCat = "\t\t\t";
