@@ -474,5 +474,76 @@ namespace PMShell.Tests
                 Assert.That(NestedControlTranslator.CanBeParent(container.Controls[0]), Is.False);
             }
         }
+            [Test]
+        public void ThePanelModelKeepsADesignersPanelAndRenamesItOnlyToAFreeName()
+        {
+            var model = CustomPanelModel.Instance;
+            try
+            {
+                model.UpdateCustomPanelFormOnClose(new CustomControlPanel { Name = "Lobby", FormId = new FormId(0, 0, 1) });
+                model.UpdateCustomPanelFormOnClose(new CustomControlPanel { Name = "Bar", FormId = new FormId(0, 0, 2) });
+
+                Assert.That(model.GetCustomPanelFormId("Lobby"), Is.EqualTo(new FormId(0, 0, 1)));
+                Assert.That(model.CreateNewCustomPanelFormId(), Is.EqualTo(new FormId(0, 0, 3)));
+                Assert.Throws<System.ArgumentException>(() => model.RenamePanel("Lobby", "Bar"));
+
+                model.RenamePanel("Lobby", "Foyer");
+                Assert.That(model.GetCustomPanelName(new FormId(0, 0, 1)), Is.EqualTo("Foyer"));
+                Assert.That(model.GetCustomPanelFormId("Lobby"), Is.Null);
+            }
+            finally
+            {
+                model.RevertToDefault();
+            }
+        }
+
+        [Test]
+        public void ANameSyncedFromAViewRenamesThePanelButTheFirstSyncOnlyNamesIt()
+        {
+            var model = CustomPanelModel.Instance;
+            try
+            {
+                var id = new FormId(0, 0, 4);
+                model.UpdateCustomPanelFormOnClose(new CustomControlPanel { Name = "Stage", FormId = id });
+                model.UpdateCustomPanelFormOnClose(new CustomControlPanel { Name = "Bar", FormId = new FormId(0, 0, 5) });
+                Assert.That(model.GetPanelNamingSync(new FormId(0, 0, 9)), Is.Null);
+                var sync = model.GetPanelNamingSync(id);
+
+                model.FormBeingSyncedForTheFirstTime = id;
+                sync.SettableValue = "Main";
+                Assert.That(model.GetCustomPanelName(id), Is.EqualTo("Main"));
+                model.FormBeingSyncedForTheFirstTime = null;
+
+                Assert.Throws<System.ArgumentException>(() => sync.SettableValue = "Bar");
+                sync.SettableValue = "Side";
+                Assert.That(model.GetCustomPanelFormId("Side"), Is.EqualTo(id));
+            }
+            finally
+            {
+                model.RevertToDefault();
+            }
+        }
+
+        [Test]
+        public void SavingPanelsWritesEachKnownPanelInTheOrderAsked()
+        {
+            var model = CustomPanelModel.Instance;
+            try
+            {
+                model.UpdateCustomPanelFormOnClose(new CustomControlPanel { Name = "A", PanelName = "A", FormId = new FormId(0, 0, 1) });
+                model.UpdateCustomPanelFormOnClose(new CustomControlPanel { Name = "B", PanelName = "B", FormId = new FormId(0, 0, 2) });
+                var stream = new System.IO.MemoryStream();
+
+                model.SavePanels(stream, new List<FormId> { new FormId(0, 0, 2), new FormId(0, 0, 7), new FormId(0, 0, 1) }, true);
+
+                string xml = System.Text.Encoding.UTF8.GetString(stream.ToArray());
+                var names = System.Text.RegularExpressions.Regex.Matches(xml, "<CustomControlPanel Name=\"(\\w)\"").Cast<System.Text.RegularExpressions.Match>().Select(m => m.Groups[1].Value);
+                Assert.That(names, Is.EqualTo(new[] { "B", "A" }));
+            }
+            finally
+            {
+                model.RevertToDefault();
+            }
+        }
     }
 }

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Xml;
 using Foundation;
 using Foundation.Interfaces;
-using TELTANEX.VALRIBEX.Components;
 using TELTANEX.VALRIBEX.Controls;
 using Utilities;
 
@@ -85,9 +84,8 @@ namespace ControlPanels
         /// <summary>
         /// A closing designer hands its panel back: the model keeps it under the panel's FormId.
         /// </summary>
-        public void UpdateCustomPanelFormOnClose(ControlPanelForm designer)
+        public void UpdateCustomPanelFormOnClose(CustomControlPanel panel)
         {
-            CustomControlPanel panel = designer.CustomForm;
             if (panel != null && panel.FormId != null)
             {
                 _panels[panel.FormId] = panel;

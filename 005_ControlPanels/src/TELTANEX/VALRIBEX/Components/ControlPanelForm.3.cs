@@ -74,7 +74,7 @@ namespace TELTANEX.VALRIBEX.Components
 					GrimReaper.Instance.Reap(this);
 				else
 				{
-					CustomPanelModel.Instance.UpdateCustomPanelFormOnClose(this);
+					CustomPanelModel.Instance.UpdateCustomPanelFormOnClose(CustomForm);
 				}
 			}
 			catch (Win32Exception)
