@@ -44,6 +44,16 @@ namespace Foundation
             return items != null;
         }
 
+        public static bool IsNull(this object value)
+        {
+            return value == null;
+        }
+
+        public static bool IsNotNull(this object value)
+        {
+            return value != null;
+        }
+
         /// <summary>
         /// Matches a device view model by address first, then by name. Items that are not device
         /// view models never match.

@@ -36,6 +36,7 @@ namespace PMComponents
         RMS = 1,
         GainReduction = 2,
         DevicesMeterAttribute = 3,
+        Normal = Peak,
     }
 
     public enum MeterTypes

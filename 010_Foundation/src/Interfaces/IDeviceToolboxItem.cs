@@ -5,5 +5,9 @@ namespace Foundation.Interfaces
         string ProductName { get; }
 
         ushort Order { get; }
+
+        IProductInfo ProductInfo { get; }
+
+        int ProductQuantity { get; }
     }
 }

@@ -8,6 +8,7 @@ namespace Venue
         Unknown,
         AudioArchitect,
         Panel,
-        Device
+        Device,
+        PerformanceManager
     }
 }

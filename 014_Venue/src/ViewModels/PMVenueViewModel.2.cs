@@ -503,7 +503,7 @@ namespace Venue.ViewModels
 
         public void SetNetworkConnections()
         {
-             _prefContainer.Prefs.OpenNetworkAdapter = true;
+             ((IPMSupportOptions)_prefContainer).PMPrefs.OpenNetworkAdapter = true;
           
             // The cast result is used without a null check, so a factory returning another type
             // throws NullReferenceException here.

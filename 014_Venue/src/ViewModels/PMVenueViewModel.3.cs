@@ -11,6 +11,7 @@ using EventLog;
 using Foundation;
 using Foundation.Extensions;
 using Foundation.Interfaces;
+using PMComponents;
 using TELTANEX.VALRIBEX.Storage;
 using Utilities;
 using Utilities.ViewModels;
@@ -367,6 +368,22 @@ namespace Venue.ViewModels
         public void AddControl(IVenueObject obj, Point location = default(Point))
         {
             Items.Add(obj);
+        }
+
+        /// <summary>
+        /// Moves the devices into a new container of the first one's kind, keyed key, in the layer;
+        /// the container is placed at the drop point only when the devices moved.
+        /// </summary>
+        public IVenueObject DoMoveDevicesToNewContainer(IEnumerable<ISimpleVenueItem> items, Point dropPoint, IVenueElementKey key, IVenueElementKey layerKey)
+        {
+            INodeCollection nodeCollectionModel = _model.CreateAndAdd(items.First().ContainerType, key, layerKey);
+            ICollectionViewModel coll = _vmFactory.Create(nodeCollectionModel, this) as ICollectionViewModel;
+            if (coll.MoveDevices(items))
+            {
+                MoveToContainer(nodeCollectionModel, layerKey, dropPoint);
+                Add(coll, dropPoint);
+            }
+            return coll;
         }
 
         private bool MoveDevicesToNewContainer(IEnumerable<IMovable> items, Point dropPoint)

@@ -58,15 +58,15 @@ namespace Venue.ViewModels
             {
                 if (_stateMachine.IsInMode(PMDelayType.Alignment))
                 {
-                    SetCircuitIndication(CircuitIndications.Alignment);
+                    SetCircuitIndication(CircuitIndications.Alignment, RackCircuitTypeShown);
                 }
                 else if (_stateMachine.IsInMode(PMDelayType.PerBand))
                 {
-                    SetCircuitIndication(CircuitIndications.PerBand);
+                    SetCircuitIndication(CircuitIndications.PerBand, RackCircuitTypeShown);
                 }
                 else
                 {
-                    SetCircuitIndication(CircuitIndications.NoYield);
+                    SetCircuitIndication(CircuitIndications.NoYield, RackCircuitTypeShown);
                 }
             }
         }
@@ -538,7 +538,7 @@ namespace Venue.ViewModels
                 var product = new SpeakerModel(productInfo.ProductName);
                 // VTX M-Series and VPP100 always go on a stand and generic products in an ad hoc
                 // container, so neither prompts; every other product asks the user.
-                if (product.IsVTX_MSeries || product.Model == Model.VPP100)    //product is VTX M-Series or VPP100
+                if (product.IsVTX_MSeries || product.Model == TELTANEX.VALRIBEX.Storage.Model.VPP100)    //product is VTX M-Series or VPP100
                 {
                     _collectionFactory.SpeakerContainers = SpeakerContainers.Stand;
                 }

@@ -877,11 +877,11 @@ namespace Venue.ViewModels
                 {
                     if (subscribe)
                     {
-                        node.NodeStatusChangedOnlineEvent += OnNodeOnlineStateChanged;
+                        node.NodeOnlineStatusChanged += OnNodeOnlineStateChanged;
                     }
                     else
                     {
-                        node.NodeStatusChangedOnlineEvent -= OnNodeOnlineStateChanged;
+                        node.NodeOnlineStatusChanged -= OnNodeOnlineStateChanged;
                     }
                 }
             }

@@ -14,6 +14,7 @@ using Foundation.Events;
 using Foundation.Extensions;
 using Infragistics.Windows.DockManager;
 using NetworkSynchronization;
+using PMComponents;
 using PMComponents.Interfaces;
 using PMComponents.ViewModels;
 using TELTANEX.VALRIBEX.Storage;
@@ -26,7 +27,7 @@ using AccessControl;
 namespace Venue.ViewModels
 {
     [UseView("Controls.Views.SurfaceView", true)]
-    public partial class PMVenueViewModel : Surface<IVenueObject>, IPMVenueViewModel, IReapOnlyOnApplicationClose
+    public partial class PMVenueViewModel : Surface<IVenueObject>, IPMVenueViewModel, IReapOnlyOnApplicationClose, Foundation.Interfaces.Venue.IVenueViewModelUndo
     {
         #region constants
 
@@ -461,7 +462,7 @@ namespace Venue.ViewModels
                 }
                 memento.SetState(model);
 
-                IVenueObject deviceViewModel = MakeViewModel(memento);
+                IVenueObject deviceViewModel = MakeViewModel(memento as System.Runtime.Serialization.ISerializable);
                 List<IVenueElementKey> controlKeyList = new List<IVenueElementKey>() { deviceViewModel.Key };
                 // Only device view models get an undo entry; collections are added without one.
                 if (deviceViewModel is IDeviceViewModel)
