@@ -165,7 +165,7 @@ namespace PMComponents
     /// </summary>
     public static void CollectBandData(IBandpass bandpass, Dictionary<BandGroupIndex, BandGroup> eqBandData, AddBandpassMonitoringDataDelegate addBandpassMonitorData)
     {
-      var ChannelData = bandpass.AssociatedBandpass as Foundation.IChannelData;
+      var ChannelData = bandpass.AssociatedBandpass as IChannelData;
 
       if (ChannelData != null)
       {
