@@ -55,7 +55,7 @@ namespace TELTANEX.VALRIBEX.Controls
                     // lastDirectory still updated.
                     if (imgInfoItem.Handle == -1)
                     {
-                        Dialog<Answer> dialog = new Dialog<Answer>(Utilities.DialogType.OK,
+                        Dialog<Answer> dialog = new Dialog<Answer>(DialogType.OK,
                             "Image", "Problem loading specified image file", new Answer[] { Answer.OK });
                     }
                     

@@ -111,6 +111,14 @@ namespace TELTANEX.VALRIBEX.Controls
             get { return this.item.BackingColor; }
             set { this.item.BackingColor = value; }
         }
+        /// <summary>Whether the indication may show a backing image; a secondary indication shows only its label.</summary>
+        [Browsable(false)]
+        public bool CanBackingImage { get; set; } = true;
+
+        /// <summary>Whether the indication may show a backing colour.</summary>
+        [Browsable(false)]
+        public bool CanBackingColor { get; set; } = true;
+
         /// <summary>
         /// The state name for the state indicaiton.
         /// </summary>
@@ -176,6 +184,8 @@ namespace TELTANEX.VALRIBEX.Controls
             this.item.BackingColor = item.BackingColor;
             this.item.StateName = item.StateName;
             this.item.Location = item.BackingImageLocation;
+            this.CanBackingImage = item.CanBackingImage;
+            this.CanBackingColor = item.CanBackingColor;
         }
 
         /// <summary>

@@ -358,19 +358,19 @@ namespace TELTANEX.VALRIBEX.Controls
         protected ControlAttachMode _controlAttachMode = ControlAttachMode.Unattached;
 
         /// <summary>The icon drawn on a control whose device is only partly reachable (blank placeholder).</summary>
-        protected static Image AlertIcon
+        protected Image AlertIcon
         {
             get { return s_blankIcon; }
         }
 
         /// <summary>The icon drawn on a control whose device is missing (blank placeholder).</summary>
-        protected static Image AlertIconRed
+        protected Image AlertIconRed
         {
             get { return s_blankIcon; }
         }
 
         /// <summary>The icon drawn on a control whose parameters hold different values (blank placeholder).</summary>
-        protected static Image AlertIconMixed
+        protected Image AlertIconMixed
         {
             get { return s_blankIcon; }
         }
@@ -391,6 +391,9 @@ namespace TELTANEX.VALRIBEX.Controls
             get { return _controlAttachMode; }
         }
 
+        /// <summary>Set between BeginInit and EndInit, while a panel file sets the control's properties.</summary>
+        protected bool _inInitialization;
+
         /// <summary>Set on a control placed on a custom control panel.</summary>
         [Browsable(false)]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
@@ -399,11 +402,13 @@ namespace TELTANEX.VALRIBEX.Controls
         /// <summary>Holds back layout while a panel file sets the control's properties.</summary>
         public void BeginInit()
         {
+            _inInitialization = true;
             SuspendLayout();
         }
 
         public void EndInit()
         {
+            _inInitialization = false;
             ResumeLayout();
             InvalidateEx();
         }

@@ -9,6 +9,28 @@ namespace TELTANEX.VALRIBEX.Controls
     {
         private readonly ToolTip _toolTip = new ToolTip();
 
+        /// <summary>Points every widget of the form (in containers too) at the parameters of obj and attaches it.</summary>
+        public void AttachControls(TELTANEX.VALRIBEX.Storage.Object obj)
+        {
+            IHProContainerHelper.WalkForm(Controls, (ctrl, args) =>
+            {
+                var sv = ctrl as TeltaNexSVControl;
+                if (sv != null)
+                    sv.Attach(obj);
+            }, null);
+        }
+
+        /// <summary>Has every widget of the form show its parameters' current values again.</summary>
+        public void UpdateControls()
+        {
+            IHProContainerHelper.WalkForm(Controls, (ctrl, args) =>
+            {
+                var sv = ctrl as TeltaNexSVControl;
+                if (sv != null)
+                    sv.Attached();
+            }, null);
+        }
+
         public void SetToolTipText(Control ctrl, string text)
         {
             _toolTip.SetToolTip(ctrl, text);

@@ -338,6 +338,9 @@ namespace TELTANEX.VALRIBEX.Controls
             RefreshCtrlList();
         }
 
+        /// <summary>Called after the user's pick was written to the parameter; a drop-down list shares its combo's.</summary>
+        public EventHandler ValueChanged;
+
         protected void SelectChanged(object sender, EventArgs e)
         {
             // Ignores changes made by StateVariableValueChanged and changes made while the control
@@ -360,6 +363,8 @@ namespace TELTANEX.VALRIBEX.Controls
                     }
 
                     SVString = m_useList[currentIndex].Value;
+                    if (ValueChanged != null)
+                        ValueChanged(this, EventArgs.Empty);
                 }
             }
         }

@@ -39,6 +39,18 @@ namespace TELTANEX.VALRIBEX.Controls
         /// </summary>
         public bool IsRecyclePoint { get; set; }
 
+        /// <summary>The device the form shows; null for a form of no device.</summary>
+        public TELTANEX.VALRIBEX.Storage.Node Node { get; set; }
+
+        /// <summary>Which variants (basic, normal) of the device's form exist; null when unknown.</summary>
+        public global::Utilities.FormsAvailable FormsAvailable { get; set; }
+
+        /// <summary>How much the form grew to make room for its own menu strip.</summary>
+        protected int heightOffset;
+
+        /// <summary>Whether the form's frame shows the button that keeps it for reuse.</summary>
+        public bool DrawRecycleButton { get; set; } = true;
+
         public bool IsRecycable
         {
             get { return IsRecyclePoint; }

@@ -377,7 +377,7 @@ namespace TELTANEX.VALRIBEX.Controls
 					// Show an error dialog.
 					if (this.DesignMode)
 					{
-						new Utilities.Dialog<Utilities.Answer>(DialogType.Error, "Error: Invalid string format", sve.Message, Answer.CLOSE);
+						new Dialog<Answer>(DialogType.Error, "Error: Invalid string format", sve.Message, Answer.CLOSE);
 					}
 					else
 					{
@@ -433,7 +433,7 @@ namespace TELTANEX.VALRIBEX.Controls
 					// Show an error dialog.
 					if (this.DesignMode)
 					{
-						new Utilities.Dialog<Utilities.Answer>(DialogType.Error, "Error: Invalid string format", sve.Message, Answer.CLOSE);
+						new Dialog<Answer>(DialogType.Error, "Error: Invalid string format", sve.Message, Answer.CLOSE);
 					}
 					else
 					{
@@ -1298,7 +1298,7 @@ namespace TELTANEX.VALRIBEX.Controls
 						values[i] = svi.stateCache;	//<POR_222>
 						svi.Tag = false;
 					}
-					Object[] oar = { values };
+					object[] oar = { values };
 					// The value equation receives the cached values of every attached item, in
 					// list order. Its result is a unit value, which is converted to a position
 					// through the primary item.
@@ -1342,7 +1342,7 @@ namespace TELTANEX.VALRIBEX.Controls
 					values[i] = (svi.SV != null) ? svi.SV.UnitValue : 0;
 				}
 
-				Object[] oar = { values };
+				object[] oar = { values };
 				peakVal = (double)m_PeakAssem._method.Invoke(m_PeakAssem._inst, oar);
 				StateVariable pri = this.GetPrimarySV();
 				if (null != pri)
@@ -1641,7 +1641,7 @@ namespace TELTANEX.VALRIBEX.Controls
 		{
 			if (tag == "CustomScale")
 			{
-				List<TELTANEX.VALRIBEX.Storage.TickData> ticks = new List<TELTANEX.VALRIBEX.Storage.TickData>();
+				List<TickData> ticks = new List<TickData>();
 
 				// Ticks are read until the enclosing ComplexProperties end tag, so the reader is
 				// left positioned after this block.
@@ -1649,7 +1649,7 @@ namespace TELTANEX.VALRIBEX.Controls
 				{
 					if (XmlNodeType.Element == r.NodeType && r.Name == "Tick")
 					{
-						TELTANEX.VALRIBEX.Storage.TickData tick = new TELTANEX.VALRIBEX.Storage.TickData();
+						TickData tick = new TickData();
 
 						tick.major = Safe.ToBool(r.GetAttribute("Major"));
 

@@ -28,36 +28,6 @@ namespace TELTANEX.VALRIBEX.Controls
     /// </summary>
     public class TeltaNexLEDBase : TeltaNexSVControl
     {
-        /// <summary>How the values of several parameters make the one the LED shows; none uses the primary's.</summary>
-        [System.ComponentModel.Category("\t\t\t\t\t\tParameters")]
-        [System.ComponentModel.DisplayName("Value Equation")]
-        [System.ComponentModel.DefaultValue(Foundation.VEQSelect.none)]
-        public Foundation.VEQSelect ValueEquation { get; set; }
-
-        /// <summary>The value shown: the primary's, or all attached values combined by ValueEquation.</summary>
-        protected double CombinedValue(StateVariable primary)
-        {
-            var values = new System.Collections.Generic.List<double>();
-            foreach (StateVariableItem svi in _StateVariableItems)
-            {
-                if (svi != null && svi.SV != null)
-                    values.Add(svi.SV.UnitValue);
-            }
-            if (values.Count == 0)
-                return primary.UnitValue;
-            switch (ValueEquation)
-            {
-                case Foundation.VEQSelect.Maximum: return System.Linq.Enumerable.Max(values);
-                case Foundation.VEQSelect.Minimum: return System.Linq.Enumerable.Min(values);
-                case Foundation.VEQSelect.Average: return System.Linq.Enumerable.Average(values);
-                case Foundation.VEQSelect.Sum: return System.Linq.Enumerable.Sum(values);
-                case Foundation.VEQSelect.MaxAbsValue: return System.Linq.Enumerable.Max(values, System.Math.Abs);
-                case Foundation.VEQSelect.And: return values.TrueForAll(v => v != 0) ? 1 : 0;
-                case Foundation.VEQSelect.Or: return values.Exists(v => v != 0) ? 1 : 0;
-                default: return primary.UnitValue;
-            }
-        }
-
         public virtual MinMaxItem GetMinMaxItem(int index)
         {
             return null;
@@ -72,23 +42,44 @@ namespace TELTANEX.VALRIBEX.Controls
         {
         }
 
+        /// <summary>The value shown: the primary's unit value, or the value equation of all attached values.</summary>
+        protected double m_value;
+
         public override void StateVariableValueChanged(Object obj, ushort svid)
+        {
+            if (GetPrimarySV() == null)
+                return;
+            CalculateDisplay();
+            InvalidateEx();
+        }
+
+        /// <summary>
+        /// Works out the value shown and makes current the first range of the table that holds
+        /// it; none when no range holds it.
+        /// </summary>
+        protected void CalculateDisplay()
         {
             StateVariable sv = GetPrimarySV();
             if (sv == null)
                 return;
-            double value = CombinedValue(sv);
+            m_value = sv.UnitValue;
+            if (m_ValueAssem != null)
+            {
+                double[] values = new double[_StateVariableItems.Count];
+                for (int i = 0; i < values.Length; i++)
+                    values[i] = _StateVariableItems[i] == null ? 0 : _StateVariableItems[i].UnitValue;
+                m_value = (double)m_ValueAssem._method.Invoke(m_ValueAssem._inst, new object[] { values });
+            }
             MinMaxItem current = null;
             for (int i = 0; i < GetMinMaxCount() && current == null; i++)
             {
                 MinMaxItem item = GetMinMaxItem(i);
                 if (item != null
-                    && sv.UnitStringToUnitValueAttributed(item.MinString, sv.UnitsSet) <= value
-                    && value <= sv.UnitStringToUnitValueAttributed(item.MaxString, sv.UnitsSet))
+                    && sv.UnitStringToUnitValueAttributed(item.MinString, sv.UnitsSet) <= m_value
+                    && m_value <= sv.UnitStringToUnitValueAttributed(item.MaxString, sv.UnitsSet))
                     current = item;
             }
             SetCurrentItem(current);
-            InvalidateEx();
         }
     }
 }

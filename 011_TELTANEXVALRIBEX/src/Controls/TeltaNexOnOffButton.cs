@@ -637,7 +637,7 @@ namespace TELTANEX.VALRIBEX.Controls
 
         private void ControlHelp( object sender, EventArgs e )
         {
-            Help.ShowHelp( this, TeltaNexApplication.HelpNameSpace, this._helpLink );
+            Help.ShowHelp( this, TeltaNexApplication.HelpNameSpace, this.HelpLink );
         }
 
 

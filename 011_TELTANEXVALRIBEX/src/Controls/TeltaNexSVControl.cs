@@ -122,11 +122,45 @@ namespace TELTANEX.VALRIBEX.Controls
             }
         }
 
-        /// <summary>Whether the widget is drawn greyed: it has a variable the user may not change.</summary>
+        private bool? _greyed;
+
+        /// <summary>
+        /// Whether the widget is drawn greyed: as set (a meter greys itself when its variable
+        /// cannot be read), else when it has a variable the user may not change.
+        /// </summary>
         [Browsable(false)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public virtual bool Greyed
         {
-            get { return GetPrimarySV() != null && !IsWriteable; }
+            get { return _greyed ?? (GetPrimarySV() != null && !IsWriteable); }
+            set
+            {
+                _greyed = value;
+                InvalidateEx();
+            }
+        }
+
+        private string _valueEquation = "";
+
+        /// <summary>The value equation of several parameters (such as Max(P)); null while there is none.</summary>
+        protected ValueEquationAssem m_ValueAssem;
+
+        /// <summary>
+        /// How the values of several parameters make the one the widget shows, as an equation of
+        /// P (Avg(P), Max(P), Min(P), MaxAbsValue(P), Sum(P)); empty shows the primary's.
+        /// </summary>
+        [Category("Parameters")]
+        [DisplayName("Value Equation")]
+        [DefaultValue("")]
+        public string ValueEquation
+        {
+            get { return _valueEquation; }
+            set
+            {
+                _valueEquation = value ?? "";
+                m_ValueAssem = _valueEquation.Length == 0 ? null : ValueEquationCache.Instance.LookupValueEquation(_valueEquation);
+                InvalidateEx();
+            }
         }
 
         /// <summary>
@@ -399,6 +433,16 @@ namespace TELTANEX.VALRIBEX.Controls
                     continue;
                 svi.UnsubscribeSvChangedEvents(OnItemSvChanged);
                 svi.Detach();
+            }
+        }
+
+        /// <summary>Stops listening to the items' changes, leaving them attached (for a popup sharing its owner's items).</summary>
+        protected void DetachBandwidthHandler()
+        {
+            foreach (StateVariableItem svi in _StateVariableItems)
+            {
+                if (svi != null)
+                    svi.UnsubscribeSvChangedEvents(OnItemSvChanged);
             }
         }
 

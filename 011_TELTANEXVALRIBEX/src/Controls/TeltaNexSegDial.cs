@@ -1114,7 +1114,7 @@ namespace TELTANEX.VALRIBEX.Controls
 				
 				if( m_SegBorderColor != Color.Transparent )
 				{
-					brBlack = new SolidBrush( cont.AdjustColor( m_SegBorderColor, TeltaNexControl.greyMatrix ) );
+					brBlack = new SolidBrush( TeltaNexControl.AdjustColor( m_SegBorderColor, TeltaNexControl.greyMatrix ) );
 					penFrame = new Pen( brBlack, 1.0f );
 				}
 

@@ -1,9 +1,13 @@
+using Foundation;
 using TELTANEX.VALRIBEX.Controls;
 
 namespace TELTANEX.VALRIBEX.Storage
 {
     public partial class StateVariable
     {
+        /// <summary>How the variable's value runs over its range; serial device data is sent as it is, with no keypad.</summary>
+        public eSvControlLaw ControlLaw { get; set; } = eSvControlLaw.eLinear;
+
         /// <summary>
         /// The default scale of a widget: count major ticks spread evenly over the unit values
         /// min to max, each at its position in the variable's range and labelled with its value
