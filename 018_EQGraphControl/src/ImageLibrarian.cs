@@ -64,8 +64,10 @@ namespace TELTANEX.VALRIBEX.Controls
                     if (resType == ResType.THIS_DLL)
                     {
                         // The name is resolved relative to the resfinder type's namespace in this
-                        // assembly.
-                        image = new Bitmap(typeof(resfinder), resourceName);
+                        // assembly; an image this build does not carry gets a blank placeholder.
+                        image = typeof(resfinder).Assembly.GetManifestResourceStream(typeof(resfinder), resourceName) != null
+                            ? new Bitmap(typeof(resfinder), resourceName)
+                            : new Bitmap(16, 16);
                     }
                     else if (resType == ResType.FILE)
                     {

@@ -255,4 +255,205 @@ namespace PMShell.Tests
             public PEQ_Params PEQCurveParameters { get; set; }
         }
     }
+
+    /// <summary>The widget library's jobs that run without a screen: value and position mapping, lists, LEDs, meters.</summary>
+    [TestFixture]
+    public class TELTANEXVALRIBEXWidgetTests
+    {
+        private static StateVariable Gain()
+        {
+            return new StateVariable(0x100, 4, null) { DataType = eSvValueTypes.Int, Min = -100, Max = 12, UnitType = eSvUnits.Gain_dB };
+        }
+
+        private static StateVariable Switch()
+        {
+            return new StateVariable(0x100, 5, null) { DataType = eSvValueTypes.Int, Min = 0, Max = 1 };
+        }
+
+        /// <summary>A knob whose nudge buttons can be pressed from a test.</summary>
+        private class TestPot : TeltaNexPot
+        {
+            public void Bump(double multiplier)
+            {
+                BumpControl(multiplier);
+            }
+        }
+
+        private static TestPot PotOn(StateVariable sv, string min, string max)
+        {
+            var pot = new TestPot { Format = "0", DisplayUnits = false };
+            pot.StateVariableItems = new[] { new StateVariableItem(sv) };
+            pot.SVMin = min;
+            pot.SVMax = max;
+            pot.StateVariableMinMaxChanged(Foundation.Interfaces.eSvChangeType.EpMax);
+            pot.StateVariableMinMaxChanged(Foundation.Interfaces.eSvChangeType.EpMin);
+            return pot;
+        }
+
+        [Test]
+        public void AKnobLimitedToPartOfItsRangeMapsItsTravelOntoThatPart()
+        {
+            var sv = Gain();
+            var pot = PotOn(sv, "-50", "0");
+            pot.Attached();
+            Assert.AreEqual(1.0, pot.RelativePos, 1e-6, "attaching shows the value at once");
+
+            pot.RelativePos = 0.5;
+            Assert.AreEqual(-25.0, sv.UnitValue, 1e-9);
+
+            sv.UnitValue = -10;
+            pot.StateVariableValueChanged(null, sv.ID);
+            Assert.AreEqual(0.8, pot.RelativePos, 1e-6);
+
+            sv.UnitValue = 12;
+            pot.StateVariableValueChanged(null, sv.ID);
+            Assert.AreEqual(1.0, pot.RelativePos, 1e-6, "a value past the limit shows at the end");
+        }
+
+        [Test]
+        public void ANudgeStepsByTheIncrementAndStopsAtTheLimits()
+        {
+            var sv = Gain();
+            var pot = PotOn(sv, "-50", "0");
+            pot.InterfaceType = BumpInterface.Value;
+            pot.Increment = 4;
+            sv.UnitValue = -2;
+
+            pot.Bump(1);
+            Assert.AreEqual(0.0, sv.UnitValue);
+            pot.Bump(-1);
+            Assert.AreEqual(-4.0, sv.UnitValue);
+
+            pot.InterfaceType = BumpInterface.Percent;
+            pot.Increment = 10;
+            sv.UnitValue = -25;
+            pot.StateVariableValueChanged(null, sv.ID);
+            pot.Bump(1);
+            Assert.AreEqual(-20.0, sv.UnitValue, 1e-9, "a percent nudge moves a tenth of the limited range");
+        }
+
+        [Test]
+        public void TypedValuesAreKeptWithinTheLimitsAndAMaximumUnderTheMinimumIsRefused()
+        {
+            var sv = Gain();
+            var pot = PotOn(sv, "-50", "0");
+            pot.SetSVValue("6");
+            Assert.AreEqual(0.0, sv.UnitValue);
+            pot.SetSVValue("-80");
+            Assert.AreEqual(-50.0, sv.UnitValue);
+
+            string max = pot.SVMax;
+            pot.SVMax = "-60";
+            Assert.AreEqual(max, pot.SVMax);
+            pot.SetSVValue("6");
+            Assert.AreEqual(0.0, sv.UnitValue);
+        }
+
+        [Test]
+        public void AComboShowsTheEntryOfTheValueAndWritesTheEntryPicked()
+        {
+            var sv = Switch();
+            var combo = new TeltaNexComboBox();
+            combo.StateVariableItems = new[] { new StateVariableItem(sv) };
+            combo.ValueArray = new[] { new DiscreteItem("Off", "0"), new DiscreteItem("On", "1") };
+            int written = 0;
+            combo.ValueChanged = (s, e) => written++;
+
+            sv.UnitValue = 1;
+            combo.StateVariableValueChanged(null, sv.ID);
+            Assert.AreEqual(1, combo.SelectedIndex);
+            Assert.AreEqual(0, written, "a value read from the device is not written back");
+
+            combo.SelectedIndex = 0;
+            Assert.AreEqual(0.0, sv.UnitValue);
+            Assert.AreEqual(1, written);
+
+            combo.StateVariableValueChanged(null, sv.ID);
+            combo.ValueArray = new[] { new DiscreteItem("Low", "5"), new DiscreteItem("High", "9") };
+            combo.StateVariableValueChanged(null, sv.ID);
+            Assert.AreEqual(-1, combo.SelectedIndex, "a value no entry holds selects none");
+        }
+
+        [Test]
+        public void ValueEquationsCombineTheParametersAndUnknownOnesAreRefused()
+        {
+            ValueEquationAssem max = ValueEquationCache.Instance.LookupValueEquation("Max(P)");
+            Assert.AreSame(max, ValueEquationCache.Instance.LookupValueEquation("Max(P)"));
+            double[] p = { -3, 7, -12 };
+            Assert.AreEqual(7.0, (double)max._method.Invoke(max._inst, new object[] { p }));
+            Assert.AreEqual(-8.0 / 3, ValueEquationCache.Instance.LookupValueEquation("Avg(P)").Evaluate(p), 1e-9);
+            Assert.AreEqual(-12.0, ValueEquationCache.Instance.LookupValueEquation("Min (P)").Evaluate(p));
+            Assert.AreEqual(12.0, ValueEquationCache.Instance.LookupValueEquation("MaxAbsValue(P)").Evaluate(p));
+            Assert.IsNull(ValueEquationCache.Instance.LookupValueEquation("Median(P)"));
+            Assert.IsNull(ValueEquationCache.Instance.LookupValueEquation("Max(Q)"));
+        }
+
+        [Test]
+        public void TheDefaultScaleSpreadsLabelledMajorTicksWithMinorOnesBetween()
+        {
+            TickData[] ticks = Gain().UnitTics(3, 1, -50, 0, "0");
+            Assert.AreEqual(5, ticks.Length);
+            CollectionAssert.AreEqual(new[] { true, false, true, false, true }, System.Array.ConvertAll(ticks, t => t.major));
+            Assert.AreEqual(50.0 / 112, ticks[0].position, 1e-9);
+            Assert.AreEqual(100.0 / 112, ticks[4].position, 1e-9);
+            CollectionAssert.AreEqual(new[] { "-50", "", "-25", "", "0" }, System.Array.ConvertAll(ticks, t => t.label));
+        }
+
+        [Test]
+        public void AColourLedLightsTheColourOfTheRangeHoldingItsValue()
+        {
+            var a = Switch();
+            var b = Switch();
+            var led = new TeltaNexLEDColor();
+            led.StateVariableItems = new[] { new StateVariableItem(a), new StateVariableItem(b) };
+            led.MinMaxArray = new[]
+            {
+                new MinMaxColor { MinString = "0", MaxString = "0", Color = Color.Red },
+                new MinMaxColor { MinString = "1", MaxString = "1", Color = Color.Lime },
+            };
+
+            b.UnitValue = 1;
+            led.StateVariableValueChanged(null, b.ID);
+            Assert.AreEqual(Color.Red, led.CurrentColor, "without an equation the primary decides");
+
+            led.ValueEquation = "Max(P)";
+            led.StateVariableValueChanged(null, b.ID);
+            Assert.AreEqual(Color.Lime, led.CurrentColor);
+        }
+
+        [Test]
+        public void ASegmentMeterLightsItsShareOfSegmentsInTheSectionColours()
+        {
+            var meter = new TeltaNexSegMeter { SegmentCount = 20 };
+            Assert.AreEqual(0, meter.LitSegments(-0.2));
+            Assert.AreEqual(10, meter.LitSegments(0.5));
+            Assert.AreEqual(20, meter.LitSegments(1.3));
+            Assert.AreEqual(meter.Section1Color, meter.SectionColor(11));
+            Assert.AreEqual(meter.Section2Color, meter.SectionColor(12));
+            Assert.AreEqual(meter.Section2Color, meter.SectionColor(16));
+            Assert.AreEqual(meter.Section3Color, meter.SectionColor(17));
+        }
+
+        [Test]
+        public void ForcingSetsEveryParameterToTheChosenOnesValue()
+        {
+            var a = Gain();
+            var b = Gain();
+            var c = Gain();
+            a.UnitValue = -10;
+            b.UnitValue = 3;
+            c.UnitValue = -40;
+            var force = new ForceButton { Primary = 1 };
+            force.StateVariableItems = new[] { new StateVariableItem(a), new StateVariableItem(b), new StateVariableItem(c) };
+
+            force.Force();
+            Assert.AreEqual(3.0, a.UnitValue);
+            Assert.AreEqual(3.0, c.UnitValue);
+
+            force.Primary = 3;
+            a.UnitValue = 0;
+            force.Force();
+            Assert.AreEqual(0.0, a.UnitValue, "a column past the list forces nothing");
+        }
+    }
 }
