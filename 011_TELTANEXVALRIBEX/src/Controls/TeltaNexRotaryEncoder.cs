@@ -12,12 +12,9 @@ using System.Windows.Forms;
 using System.Drawing.Imaging;
 
 using Utilities;
-using TELTANEX.VALRIBEX.Controls.Images;
-using TELTANEX.VALRIBEX.Controls.Dialogs;
 using TELTANEX.VALRIBEX.Storage;
 using Foundation;
 using EventLog;
-using html = TELTANEX.VALRIBEX.Controls.HtmlHelper;
 using Foundation.Interfaces;
 
 #endregion //Using Directives

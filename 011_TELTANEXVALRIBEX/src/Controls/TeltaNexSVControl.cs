@@ -102,21 +102,32 @@ namespace TELTANEX.VALRIBEX.Controls
         /// one whose variable denies reading shows none.
         /// </summary>
         [Browsable(false)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public virtual bool IsReadable
         {
             get
             {
+                if (_readable.HasValue)
+                    return _readable.Value;
                 StateVariable sv = GetPrimarySV();
                 return sv == null || sv.IsReadable;
             }
+            set { _readable = value; }
         }
+
+        private bool? _readable;
+        private bool? _writeable;
 
         /// <summary>Whether the user may change the value: an attached variable that takes writes and is no sensor reading.</summary>
         [Browsable(false)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public virtual bool IsWriteable
         {
+            set { _writeable = value; }
             get
             {
+                if (_writeable.HasValue)
+                    return _writeable.Value;
                 StateVariable sv = GetPrimarySV();
                 return sv != null && sv.IsWriteable && !sv.IsSensor;
             }
@@ -296,6 +307,11 @@ namespace TELTANEX.VALRIBEX.Controls
         /// Draws an image in the widget's state: greyed while greyed, lightened by the share given
         /// (0 to 1) while the pointer is over it, else as it is.
         /// </summary>
+        protected void DrawImageUsingDrawState(System.Drawing.Graphics dc, System.Drawing.Image img, System.Drawing.RectangleF rect, float highlightAmount)
+        {
+            DrawImageUsingDrawState(dc, img, System.Drawing.Rectangle.Round(rect), highlightAmount);
+        }
+
         protected void DrawImageUsingDrawState(System.Drawing.Graphics dc, System.Drawing.Image img, System.Drawing.Rectangle rect, float highlightAmount)
         {
             if (img == null)
@@ -349,6 +365,30 @@ namespace TELTANEX.VALRIBEX.Controls
         {
             StateVariableItem svi = GetPrimarySVItem();
             return svi == null ? null : svi.SV;
+        }
+
+        /// <summary>The first item driving a nub (a widget with several roles per item, such as an encoder's rotary and meter).</summary>
+        public StateVariableItem GetPrimarySVItem(ushort nubIdx)
+        {
+            return _StateVariableItems.FirstOrDefault(s => s != null && s.nubIdx == nubIdx);
+        }
+
+        public StateVariable GetPrimarySV(ushort nubIdx)
+        {
+            StateVariableItem svi = GetPrimarySVItem(nubIdx);
+            return svi == null ? null : svi.SV;
+        }
+
+        /// <summary>Gives the other items of svi's nub (its shadows) svi's value.</summary>
+        protected void UpdateShadowSVs(StateVariableItem svi)
+        {
+            if (svi == null || svi.SV == null)
+                return;
+            foreach (StateVariableItem other in _StateVariableItems)
+            {
+                if (other != null && other != svi && other.nubIdx == svi.nubIdx && other.SV != null)
+                    other.SV.SetValue(this, svi.SV.Value);
+            }
         }
 
         public virtual List<StateVariableItem> GetSVIList()
