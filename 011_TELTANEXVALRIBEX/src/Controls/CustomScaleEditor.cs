@@ -82,7 +82,7 @@ namespace TELTANEX.VALRIBEX.Controls
 			ICustomScale _value = (ICustomScale)value;
 			if (C.InDevStudioMode)
 			{
-                Dialog<Answer> d = new Dialog<Answer>(DialogType.ISSUE, "CustomScale not available in DevStudio mode", "Use the StateVariable UnitTics to define ticks", Buttons.OK);
+                Dialog<Answer> d = new Dialog<Answer>(DialogType.ISSUE, "CustomScale not available in DevStudio mode", "Use the StateVariable UnitTics to define ticks", Answer.OK);
             }
 			else
 			{
@@ -92,11 +92,11 @@ namespace TELTANEX.VALRIBEX.Controls
 					StringBuilder sb = new StringBuilder("Modification to the Custom Ticks for ");
 					sb.Append(C.Name);
 					sb.Append(" is not allowed while the control is in a Widget Panel.");
-                    Dialog<Answer> d = new Dialog<Answer>(DialogType.ISSUE, "Custom Tick Assignment", sb.ToString(), Buttons.OK);
+                    Dialog<Answer> d = new Dialog<Answer>(DialogType.ISSUE, "Custom Tick Assignment", sb.ToString(), Answer.OK);
 				}
 				else if (S == null)
 				{
-                    Dialog<Answer> d = new Dialog<Answer>(DialogType.ISSUE, "Parameter", "Must set parameter first.", Buttons.OK);
+                    Dialog<Answer> d = new Dialog<Answer>(DialogType.ISSUE, "Parameter", "Must set parameter first.", Answer.OK);
                 }
 				else
 				{

@@ -9,5 +9,10 @@ namespace TELTANEX.VALRIBEX.Controls
 
         /// <summary>The ticks the control draws when no custom scale is set.</summary>
         TickData[] DefaultTickData { get; }
+
+        /// <summary>The bottom and top of the control's range as text in its units.</summary>
+        string SVMin { get; }
+
+        string SVMax { get; }
     }
 }
