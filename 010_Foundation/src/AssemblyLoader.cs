@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Drawing;
 
 namespace Foundation
 {
@@ -26,6 +27,26 @@ namespace Foundation
                     _loaded[fileName] = assembly;
                 }
                 return assembly;
+            }
+        }
+
+        /// <summary>
+        /// The image embedded in the assembly under the given name (or a path ending in it, e.g.
+        /// "devices\amp.png" finds "Some.Namespace.amp.png"); null where it holds none.
+        /// </summary>
+        public static Image GetImageFromAssembly(Assembly assembly, string imageName)
+        {
+            if (assembly == null || string.IsNullOrEmpty(imageName)) return null;
+            string fileName = imageName.Substring(imageName.LastIndexOfAny(new[] { '\\', '/' }) + 1);
+            string resource = assembly.GetManifestResourceNames().FirstOrDefault(r =>
+                string.Equals(r, imageName, StringComparison.OrdinalIgnoreCase)
+                || r.EndsWith("." + fileName, StringComparison.OrdinalIgnoreCase));
+            if (resource == null) return null;
+            // The bitmap is copied so it stays valid once the stream is closed.
+            using (var stream = assembly.GetManifestResourceStream(resource))
+            using (var image = Image.FromStream(stream))
+            {
+                return new Bitmap(image);
             }
         }
     }

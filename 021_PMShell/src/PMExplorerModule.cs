@@ -18,7 +18,7 @@ namespace PMShell
         {
             Bind<IExplorer>().To<ExplorerViewModel>().InSingletonScope();
             Bind<IExplorerItemFactory>().To<ExplorerItemFactory>().InSingletonScope();
-            Bind<IDiscoveredExplorerItemFactory>().To<DiscoveredExplorerItemFactory>().InSingletonScope();
+            Bind<Foundation.Interfaces.IDiscoveredExplorerItemFactory>().To<DiscoveredExplorerItemFactory>().InSingletonScope();
             // One ExplorerStore singleton serves all three interfaces, so tree storage and both
             // device-count notifications come from the same object.
             Bind<ITreeItemStore, INotifyOfVenueDeviceCount, INotifyOfDiscoveredDeviceCount>().To<ExplorerStore>().InSingletonScope();

@@ -371,5 +371,19 @@ namespace PMShell.Tests
             Assert.IsFalse(products.Contains("Amp 4x3500 HD"));
             CollectionAssert.AreEqual(new[] { processor }, products.Collection);
         }
+
+        [Test]
+        public void AssemblyLoader_FindsADeviceImageByTheFileNameOfItsPathOrGivesNull()
+        {
+            var assembly = typeof(FoundationTests).Assembly;
+
+            using (var image = AssemblyLoader.GetImageFromAssembly(assembly, @"C:\Program\devices\VenueRoot.png"))
+            {
+                Assert.IsNotNull(image);
+                Assert.Greater(image.Width, 0);
+            }
+            Assert.IsNull(AssemblyLoader.GetImageFromAssembly(assembly, @"C:\Program\devices\Missing.png"));
+            Assert.IsNull(AssemblyLoader.GetImageFromAssembly(assembly, null));
+        }
     }
 }
