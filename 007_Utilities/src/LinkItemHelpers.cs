@@ -7,7 +7,7 @@ namespace Utilities
 {
     public static class LinkItemHelpers
     {
-        public static bool AreBinaryStateVariables(IEnumerable<Foundation.Interfaces.IHiQnetThing> hqThingSelectionSet)
+        public static bool AreBinaryStateVariables(this IEnumerable<Foundation.Interfaces.IHiQnetThing> hqThingSelectionSet)
         {
             bool areBinarySVs = true;
 

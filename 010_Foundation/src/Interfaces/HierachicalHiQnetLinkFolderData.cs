@@ -42,5 +42,13 @@ namespace Foundation.Interfaces
             }
             return null;
         }
+
+        /// <summary>
+        /// True when a folder below this one (at any depth) has the given key.
+        /// </summary>
+        public bool ContainsDescendant(IVenueElementKey folderKey)
+        {
+            return FindDescendantFolderData(folderKey) != null;
+        }
     }
 }

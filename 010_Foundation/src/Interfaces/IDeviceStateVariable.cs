@@ -3,9 +3,8 @@ namespace Foundation.Interfaces
     /// <summary>
     /// One value of a device (a state variable) that the program reads, sets and watches.
     /// </summary>
-    public partial interface IDeviceStateVariable : IHiQnetThing
+    public partial interface IDeviceStateVariable : IHiQnetThing, INameable
     {
-        string Name { get; }
         eSvValueTypes DataType { get; }
         SVFLAGS2 Flags2 { get; }
         object Min { get; }

@@ -28,6 +28,10 @@ namespace Foundation.Interfaces
         bool IsFiltered(ExplorerFilter filter);
         void Expand();
         void ExpandAll(bool isExpand);
+        /// <summary>
+        /// Tells the view that every property may have changed, so it redraws the item.
+        /// </summary>
+        void Refresh();
         bool IsAlreadyExpanded { get; }
         void ApplyCriteria(string criteria, System.Collections.Generic.Stack<ITreeViewItem> ancestors, ExplorerFilter filter);
         void ApplyCriteriaOnObject(string criteria, System.Collections.Generic.Stack<ITreeViewItem> ancestors, ExplorerFilter filter, bool matched);

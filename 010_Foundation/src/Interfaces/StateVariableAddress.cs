@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Xml.Linq;
 using Utilities;
@@ -6,9 +8,9 @@ namespace Foundation.Interfaces
 {
     /// <summary>
     /// Where a state variable lives: the HiQnet address of its object and its SV ID. Two
-    /// addresses are equal when both parts are.
+    /// addresses are equal when both parts are; they sort by object address, then SV ID.
     /// </summary>
-    public class StateVariableAddress
+    public class StateVariableAddress : IComparable
     {
         private const string ELEMENT = "STATE_VARIABLE_ADDRESS";
         private const string OBJECT_ADDRESS = "OBJECT_ADDRESS";
@@ -41,6 +43,14 @@ namespace Foundation.Interfaces
         {
             var other = obj as StateVariableAddress;
             return other != null && SVID == other.SVID && Equals(ObjectAddress, other.ObjectAddress);
+        }
+
+        public int CompareTo(object obj)
+        {
+            var other = obj as StateVariableAddress;
+            if (other == null) return 1;
+            int result = Comparer<IQNetAddress>.Default.Compare(ObjectAddress, other.ObjectAddress);
+            return result != 0 ? result : SVID.CompareTo(other.SVID);
         }
 
         public override int GetHashCode()

@@ -98,6 +98,9 @@ namespace Storage.Explorer
             _hqLinkAttachedHQThingMap = new Dictionary<IVenueElementKey, ExplorerLinkItemKeyGroup>();
             _hqLinkFolderMap = new HashSet<IVenueElementKey>();
 
+            // The top of the link folder tree: links and groups in no group go under it.
+            _explorer.AddItemToStore(new StorageFolderExplorerItem("Links", null), TreeItemType.Folder, false, false);
+
             _hqLinkServicePackage.HQLinkEventService.LinkAdded += OnLinkChanged;
             _hqLinkServicePackage.HQLinkEventService.LinkDeleted += OnLinkChanged;
             _hqLinkServicePackage.HQLinkEventService.LinkChangedHost += OnLinkChanged;
@@ -279,7 +282,7 @@ namespace Storage.Explorer
         /// </summary>
         private void BringExplorerIntoView()
         {
-            IMobilePane explorerWindow = _windowGovernor.Find(_explorer, null);
+            IMobilePane explorerWindow = _windowGovernor.FindFirst(viewModel => ReferenceEquals(viewModel, _explorer));
 
             if (explorerWindow is IContentPane)
             {
