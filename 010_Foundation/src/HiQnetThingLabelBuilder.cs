@@ -6,7 +6,7 @@ namespace Foundation
     /// <summary>
     /// Builds the labels the link explorer and menus show for devices, objects and state
     /// variables: the name, led by its owner's name and by its address where asked, e.g.
-    /// "0x0001.0x01.0x000100 : Amp : Gain".
+    /// "7.1.300 : Amp : Input".
     /// </summary>
     public static class HiQnetThingLabelBuilder
     {

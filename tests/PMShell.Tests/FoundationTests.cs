@@ -385,5 +385,57 @@ namespace PMShell.Tests
             Assert.IsNull(AssemblyLoader.GetImageFromAssembly(assembly, @"C:\Program\devices\Missing.png"));
             Assert.IsNull(AssemblyLoader.GetImageFromAssembly(assembly, null));
         }
+
+        [Test]
+        public void HiQnetThingLabels_LeadTheNameWithItsOwnersAndAddressOnlyWhereAsked()
+        {
+            var node = new Moq.Mock<INode>();
+            node.Setup(n => n.Name).Returns("Amp");
+            node.Setup(n => n.GetNodeAddress()).Returns(7);
+            var address = new Utilities.IQNetAddress(7, 1, 300);
+            var hqObject = new Moq.Mock<IHiQnetObject>();
+            hqObject.Setup(o => o.Name).Returns("Input");
+            hqObject.Setup(o => o.INode).Returns(node.Object);
+            hqObject.Setup(o => o.IQAddress).Returns(address);
+            var sv = new Moq.Mock<IDeviceStateVariable>();
+            sv.Setup(s => s.Name).Returns("Gain");
+            sv.Setup(s => s.Parent).Returns(hqObject.Object);
+            sv.Setup(s => s.Address).Returns(new StateVariableAddress(address, 4));
+            string objectAddress = Utilities.HexOrDecimalAddressConverter.ConvertObjectAddress(address, false);
+
+            Assert.AreEqual("Input", HiQnetThingLabelBuilder.GetLabel(hqObject.Object, false, false));
+            Assert.AreEqual(objectAddress + " : Amp : Input", HiQnetThingLabelBuilder.GetLabel(hqObject.Object, true, true));
+            Assert.AreEqual(objectAddress + "." + Utilities.HexOrDecimalAddressConverter.ConvertSVID(4) + " : Amp : Input : Gain",
+                            HiQnetThingLabelBuilder.GetLabel(sv.Object, true, true));
+            Assert.AreEqual(Utilities.HexOrDecimalAddressConverter.ConvertNodeAddress(7, false) + " : Amp", HiQnetThingLabelBuilder.GetLabel(node.Object, true));
+            Assert.AreEqual(string.Empty, HiQnetThingLabelBuilder.GetLabel((INode)null, true));
+        }
+
+        [Test]
+        public void StateVariableAddresses_SortByObjectAddressThenId()
+        {
+            var first = new StateVariableAddress(new Utilities.IQNetAddress(7, 1, 300), 9);
+            var second = new StateVariableAddress(new Utilities.IQNetAddress(7, 1, 301), 2);
+
+            Assert.Less(first.CompareTo(second), 0);
+            Assert.Less(first.CompareTo(new StateVariableAddress(new Utilities.IQNetAddress(7, 1, 300), 10)), 0);
+            Assert.AreEqual(0, first.CompareTo(new StateVariableAddress(new Utilities.IQNetAddress(7, 1, 300), 9)));
+        }
+
+        [Test]
+        public void LinkFolderTree_ContainsFoldersAtAnyDepthBelowItOnly()
+        {
+            IVenueElementKey rootKey = new VenueElementKey("root", VenueElementKeyType.Explorer), childKey = new VenueElementKey("child", VenueElementKeyType.Explorer), leafKey = new VenueElementKey("leaf", VenueElementKeyType.Explorer);
+            var root = new HierachicalHiQnetLinkFolderData(rootKey);
+            var child = new HierachicalHiQnetLinkFolderData(childKey);
+            var leaf = new HierachicalHiQnetLinkFolderData(leafKey);
+            root.AddChild(child);
+            child.AddChild(leaf);
+
+            Assert.IsTrue(root.ContainsDescendant(leafKey));
+            Assert.AreSame(leaf, root.FindDescendantFolderData(leafKey));
+            Assert.IsFalse(root.ContainsDescendant(rootKey));
+            Assert.IsFalse(child.ContainsDescendant(rootKey));
+        }
     }
 }

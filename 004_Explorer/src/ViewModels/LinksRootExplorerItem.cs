@@ -6,7 +6,7 @@ using Foundation.Interfaces;
 
 namespace Explorer.ViewModels
 {
-    public class LinksRootExplorerItem : RootExplorerItem, ILinksRootExplorerItem
+    public class LinksRootExplorerItem : RootExplorerItem, ILinksRootExplorerItem, Storage.Explorer.ILinkContainerExplorerItem
     {
         protected Brush _rootImage;
 

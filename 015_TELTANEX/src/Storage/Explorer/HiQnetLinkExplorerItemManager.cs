@@ -99,7 +99,7 @@ namespace Storage.Explorer
             _hqLinkFolderMap = new HashSet<IVenueElementKey>();
 
             // The top of the link folder tree: links and groups in no group go under it.
-            _explorer.AddItemToStore(new StorageFolderExplorerItem("Links", null), TreeItemType.Folder, false, false);
+            _explorer.AddItemToStore(new LinksRootExplorerItem(), TreeItemType.Folder, false, false);
 
             _hqLinkServicePackage.HQLinkEventService.LinkAdded += OnLinkChanged;
             _hqLinkServicePackage.HQLinkEventService.LinkDeleted += OnLinkChanged;

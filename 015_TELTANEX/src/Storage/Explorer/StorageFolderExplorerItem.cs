@@ -5,9 +5,8 @@ using Foundation.Interfaces;
 namespace Storage.Explorer
 {
     /// <summary>
-    /// A named folder of the explorer that stands for no model of its own: the top of the link
-    /// folder tree, which holds the link groups and the links in none. A null parent key of the
-    /// link folder manager means this folder.
+    /// A named folder of the explorer that stands for no model of its own; like the link groups,
+    /// it sorts before the links beside it.
     /// </summary>
     public class StorageFolderExplorerItem : ExplorerItemViewModel<IVenueElementKey, string>, ILinkContainerExplorerItem
     {
