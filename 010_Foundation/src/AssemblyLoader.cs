@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Drawing;
 using System.Linq;
 using System.Reflection;
+using System.Drawing;
 
 namespace Foundation
 {
@@ -31,22 +31,21 @@ namespace Foundation
         }
 
         /// <summary>
-        /// The image among the assembly's embedded resources that the name names (the resource name
-        /// ends with it), or null when the assembly holds none.
+        /// The image embedded in the assembly under the given name (or a path ending in it, e.g.
+        /// "devices\amp.png" finds "Some.Namespace.amp.png"); null where it holds none.
         /// </summary>
         public static Image GetImageFromAssembly(Assembly assembly, string imageName)
         {
-            if (string.IsNullOrEmpty(imageName)) return null;
-
-            var resource = assembly.GetManifestResourceNames().FirstOrDefault(n =>
-                string.Equals(n, imageName, StringComparison.OrdinalIgnoreCase) ||
-                n.EndsWith("." + imageName, StringComparison.OrdinalIgnoreCase));
+            if (assembly == null || string.IsNullOrEmpty(imageName)) return null;
+            string fileName = imageName.Substring(imageName.LastIndexOfAny(new[] { '\\', '/' }) + 1);
+            string resource = assembly.GetManifestResourceNames().FirstOrDefault(r =>
+                string.Equals(r, imageName, StringComparison.OrdinalIgnoreCase)
+                || r.EndsWith("." + fileName, StringComparison.OrdinalIgnoreCase));
             if (resource == null) return null;
-
+            // The bitmap is copied so it stays valid once the stream is closed.
             using (var stream = assembly.GetManifestResourceStream(resource))
             using (var image = Image.FromStream(stream))
             {
-                // A copy, as an image read from a stream needs the stream as long as it lives.
                 return new Bitmap(image);
             }
         }
