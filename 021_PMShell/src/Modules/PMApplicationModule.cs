@@ -197,8 +197,7 @@ namespace PMShell.Modules
                 .WithConstructorArgument("subscribeToBlockColumnFieldActions", true);
             var mockAsynchronousLogicRenderer = new Mock<IAsynchronousLogicRenderer>();
             Bind<IAsynchronousLogicRenderer>().ToMethod(x => mockAsynchronousLogicRenderer.Object).InSingletonScope();
-            var mockVenuePresetRecallService = new Mock<IVenuePresetRecallService>();
-            Bind<IVenuePresetRecallService>().ToMethod(x => mockVenuePresetRecallService.Object).InSingletonScope();
+            Bind<IVenuePresetRecallService>().ToMethod(x => (IVenuePresetRecallService)x.Kernel.Get<IVenuePresetRecall>()).InSingletonScope();
             Bind<IFileLoadNotifier>().To<FileLoadNotifier>().InSingletonScope();
             var mockCombinableRoomManager = new Mock<ICombinableRoomManager>();
             Bind<ICombinableRoomManager>().ToMethod(x => mockCombinableRoomManager.Object).InSingletonScope();
@@ -215,25 +214,7 @@ namespace PMShell.Modules
             Bind<IFSVExplorerService>().ToMethod(x => mockFSVExplorerService.Object).InSingletonScope();
             var mockSystemFunctions = new Mock<ISystemFunctions>();
             Bind<ISystemFunctions>().ToMethod(x => mockSystemFunctions.Object).InSingletonScope();
-            var mockVenuePresetRecall = new Mock<IVenuePresetRecall>();
-            Bind<IVenuePresetRecall>().ToMethod(x => mockVenuePresetRecall.Object).InSingletonScope();
-            // The setup is registered after the binding, which still works because the mock object
-            // is only handed out later; the lambda defers building the collection until each
-            // GetVenuePresetCollection call.
-            mockVenuePresetRecall.Setup(x => x.GetVenuePresetCollection()).Returns(NewMVRC);
-        }
-
-        /// <summary>
-        /// Resolves its dependencies through the Caliburn.Micro IoC locator rather than the kernel
-        /// directly, so it only works after the container has been attached to IoC; calling it
-        /// during Load would fail.
-        /// </summary>
-        private static MasterVenueRecallCollection NewMVRC()
-        {
-            // Each call builds a new collection, so callers of GetVenuePresetCollection never
-            // share an instance.
-            return new MasterVenueRecallCollection(IoC.Get<IFunctionStateVariableFactory>(), IoC.Get<ISVFunctionFactory>(),
-                      IoC.Get<IControlLinkManager>(), IoC.Get<IEventAggregator>());
+            Bind<IVenuePresetRecall>().To<VenuePresetRecallManager>().InSingletonScope();
         }
 
         #endregion
