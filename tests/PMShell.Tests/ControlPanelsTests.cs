@@ -475,5 +475,68 @@ namespace PMShell.Tests
                 Assert.That(NestedControlTranslator.CanBeParent(container.Controls[0]), Is.False);
             }
         }
+
+        [Test]
+        public void DevicePresetsAreListedBySlotNumberAndRecalledByThatNumber()
+        {
+            TELTANEX.VALRIBEX.Storage.NodeCollectionManager.CreateInstance(new TELTANEX.VALRIBEX.Storage.NodeAggregatorArgs
+            {
+                products = new ProductInfoCollection(),
+                networkPrefs = new Mock<INetworkPreferences>().Object,
+                FirmwareBundleHelper = new Mock<IFirmwareUpdateBundle>().Object,
+                synchronizeInvoke = new Mock<System.ComponentModel.ISynchronizeInvoke>().Object,
+                syncPrefs = new SyncPreferences(),
+            });
+            try
+            {
+                var amp = new PresetNode(12, "Main", "2: Speech");
+                amp.VirtualDevices.Add(amp.VirtualDeviceFactory(0));
+                TELTANEX.VALRIBEX.Storage.NodeCollectionManager.Instance.AddNode(amp, "\\", false, SyncReasonType.None, FileLoadReasonSubtype.None);
+                var manager = new DevicePresetManager();
+                Assert.That(TELTANEX.VALRIBEX.Storage.Presets.DevicePreset, Is.SameAs(manager));
+
+                string[] presets = manager.GetNodePresets("12 : Amp : Class");
+                Assert.That(presets, Is.EqualTo(new[] { "1: Main", "2: Speech" }));
+                Assert.That(manager.GetNodePresets("40 : Gone : Class"), Is.Empty);
+
+                ushort address;
+                manager.GetNodeAddressFromString("12 : Amp : Class", out address);
+                manager.RecallNodePreset(address, TELTANEX.VALRIBEX.Controls.SystemControlFunctions.SystemFunction.ParseUShortFromString(presets[1]));
+                Assert.That(amp.Recalled, Is.EqualTo(new[] { 2 }));
+                manager.RecallNodePreset(40, 1);
+                Assert.That(amp.Recalled, Is.EqualTo(new[] { 2 }));
+            }
+            finally
+            {
+                TELTANEX.VALRIBEX.Storage.NodeCollectionManager.DestroyInstance();
+                TELTANEX.VALRIBEX.Storage.Presets.DevicePreset = null;
+            }
+        }
+
+        private class PresetNode : TELTANEX.VALRIBEX.Storage.Node, TELTANEX.VALRIBEX.Storage.IPresetParser
+        {
+            private readonly string[] _names;
+
+            public PresetNode(ushort address, params string[] names)
+                : base(address, false, null, VenueElementKeyFactory.Instance.MakeNewKey(VenueElementKeyType.DeviceKey))
+            {
+                _names = names;
+                Recalled = new List<int>();
+            }
+
+            public List<int> Recalled { get; private set; }
+            public void RecallPresetFromPM(int presetIndex) { Recalled.Add(presetIndex); }
+            public string[] GetPresetNames() { return _names; }
+            public void PresetFromFile(string file, int presetIndex) { }
+            public void PMPresets_Traverse(TELTANEX.VALRIBEX.Storage.PresetTraverseDelegate callback) { }
+            public TELTANEX.VALRIBEX.Storage.ProcessingType PMPresets_ProcessingType(TELTANEX.VALRIBEX.Storage.Object obj, TELTANEX.VALRIBEX.Storage.StateVariable sv) { return default(TELTANEX.VALRIBEX.Storage.ProcessingType); }
+            public bool PresetIsLocked(ushort presetNumber) { return false; }
+            public ushort CurrentPresetNumber { get { return 1; } }
+            public void StorePreset(int presetNumber, string presetName) { }
+            public void UpdateColorFromPM(ushort slot, byte color) { }
+            public bool SpeakerTuningProtectionEnabled { get; set; }
+            public void PMPresets_PreSendPreset() { }
+            public void PMPresets_PostSendPreset() { }
+        }
     }
 }

@@ -375,6 +375,49 @@ namespace PMShell.Tests
          Assert.IsTrue(undo.Execute());
          Assert.AreEqual("None", recalls.GetSelectedParameterPreset(3, "Mixer"));
       }
+
+      [Test]
+      public void RecallingAVenuePresetRecallsTheChosenPresetOfEachGroupAndShowsIt()
+      {
+         var fsvFactory = new Mock<IFunctionStateVariableFactory>();
+         fsvFactory.Setup(f => f.MakeFunctionSV(It.IsAny<ushort>(), It.IsAny<string>(), It.IsAny<List<ISVFunction>>(), It.IsAny<FunctionSVMode>(),
+               It.IsAny<FSVPathLabelBehaviorType>(), It.IsAny<SVFLAGS2>(), It.IsAny<IVenueElementKey>(), It.IsAny<IVenueElementKey>()))
+            .Returns(() => new Mock<IVenueElementKey>().Object);
+         var fsv = new Mock<IFunctionStateVariable>();
+         fsv.Setup(f => f.Functions).Returns(new System.Collections.ObjectModel.ReadOnlyCollection<ISVFunction>(new[] { new Mock<ISVFunction>().Object }));
+         fsvFactory.Setup(f => f.FindFSV(It.IsAny<IVenueElementKey>())).Returns(fsv.Object);
+         var presetService = new Mock<IRalrarexPresetService>();
+         PresetServiceProvider.SetRalrarexPresetServiceForUnitTestingPurposes(presetService.Object);
+         try
+         {
+            var manager = new VenuePresetRecallManager(fsvFactory.Object, new Mock<ISVFunctionFactory>().Object,
+               new Mock<IControlLinkManager>().Object, new Mock<Caliburn.Micro.IEventAggregator>().Object);
+            Assert.AreSame(manager, Presets.VenuePresetRecall);
+            manager.Initialize();
+            var recalls = manager.GetVenuePresetCollection();
+            recalls.Add(new MasterVenueRecall("Rehearsal", 5));
+            recalls.Add(new MasterVenueRecall("Show", 3));
+            var loud = new Mock<IRalrarexPresetKey>().Object;
+            var quiet = new Mock<IRalrarexPresetKey>().Object;
+            recalls.SetSelectedParameterPreset(3, "Mixer", "Loud", loud);
+            recalls.SetSelectedParameterPreset(3, "Lights", "None");
+            recalls.SetSelectedParameterPreset(5, "Mixer", "Quiet", quiet);
+
+            Assert.AreEqual(new[] { "3 : Show", "5 : Rehearsal" }, manager.GetVenuePresets());
+
+            manager.RecallVenuePreset(3);
+            presetService.Verify(p => p.RecallPreset(loud), Times.Once());
+            presetService.Verify(p => p.RecallPreset(It.IsAny<IRalrarexPresetKey>()), Times.Once());
+            fsv.Verify(f => f.SetValueWithoutCallingFunctions(0));
+
+            manager.RecallVenuePreset(4);
+            presetService.Verify(p => p.RecallPreset(It.IsAny<IRalrarexPresetKey>()), Times.Once(), "a number with no recall does nothing");
+         }
+         finally
+         {
+            PresetServiceProvider.ResetToDefault();
+         }
+      }
    }
 
    [TestFixture]
