@@ -12,6 +12,7 @@ using Foundation.Events;
 using Foundation.Interfaces;
 using Measurement.Messages;
 using Utilities;
+using Utilities.Tools;
 using Controls;
 using TELTANEX.VALRIBEX.Controls;
 using Infragistics.Windows.DockManager;

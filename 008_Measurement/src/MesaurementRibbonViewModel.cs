@@ -15,6 +15,7 @@ using System.Windows;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using Utilities;
+using SAPICommands = Foundation.SAPI_CMDS;
 
 namespace Measurement
 {

@@ -582,7 +582,23 @@ namespace Foundation
         sapiCmdGeneratorStart       = 501,
         sapiCmdGeneratorSetLevel    = 502,
         sapiCmdGeneratorGetStatus   = 503,
-        sapiCmdTraceCapture         = 600
+        sapiCmdTraceCapture         = 600,
+
+        EchoService = sapiCmdEcho,
+        GetGroupNames = sapiCmdGroupGetNames,
+        GetGroupStatus = sapiCmdGroupGetStatus,
+        GetCurrentGroup = sapiCmdGroupGetCurrent,
+        MeasStop = sapiCmdMeasStop,
+        MeasStart = sapiCmdMeasStart,
+        MeasGetStatus = sapiCmdMeasGetStatus,
+        MeasGetData = sapiCmdMeasGetData,
+        MeasSetAverage = sapiCmdAvgSet,
+        MeasSetDelay = sapiCmdDelaySet,
+        MeasFindDelay = sapiCmdDelayFind,
+        GeneratorStop = sapiCmdGeneratorStop,
+        GeneratorStart = sapiCmdGeneratorStart,
+        GeneratorSetLevel = sapiCmdGeneratorSetLevel,
+        GeneratorGetStatus = sapiCmdGeneratorGetStatus
     }
     /// <summary>
     /// Each data type is a separate bit, so a request can ask for several at once; frequency plus

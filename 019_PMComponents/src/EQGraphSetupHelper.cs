@@ -151,7 +151,7 @@ namespace PMComponents
 
     public delegate void AddBandpassMonitoringDataDelegate(IBandpass bp);
 
-    public static void PopulateEQBandData(IEnumerable<IBandpass> bandpasses, Dictionary<BandGroupIndex, BandGroup> eqBandData, AddBandpassMonitoringDataDelegate addBandpassMonitorData)
+    public static void PopulateEQBandData(IEnumerable<IBandpass> bandpasses, Dictionary<BandGroupIndex, BandGroup> eqBandData, AddBandpassMonitoringDataDelegate addBandpassMonitorData = null)
     {
       foreach (IBandpass bp in bandpasses)
       {
@@ -163,7 +163,7 @@ namespace PMComponents
     /// Only bandpasses whose associated bandpass is channel data are used; anything else is
     /// skipped, and then the callback is not invoked either.
     /// </summary>
-    public static void CollectBandData(IBandpass bandpass, Dictionary<BandGroupIndex, BandGroup> eqBandData, AddBandpassMonitoringDataDelegate addBandpassMonitorData)
+    public static void CollectBandData(IBandpass bandpass, Dictionary<BandGroupIndex, BandGroup> eqBandData, AddBandpassMonitoringDataDelegate addBandpassMonitorData = null)
     {
       var ChannelData = bandpass.AssociatedBandpass as IChannelData;
 

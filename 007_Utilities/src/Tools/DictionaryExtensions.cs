@@ -36,5 +36,28 @@ namespace Utilities.Tools
                 }
             }
         }
+
+        /// <summary>
+        /// Removes every entry the predicate matches.
+        /// </summary>
+        public static void RemoveAll<TKey, TValue>(this Dictionary<TKey, TValue> dictionary, System.Func<KeyValuePair<TKey, TValue>, bool> match)
+        {
+            foreach (var entry in new List<KeyValuePair<TKey, TValue>>(dictionary))
+            {
+                if (match(entry))
+                {
+                    dictionary.Remove(entry.Key);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The key's value, or the type's default when the key has none.
+        /// </summary>
+        public static TValue GetValueOrDefault<TKey, TValue>(this Dictionary<TKey, TValue> dictionary, TKey key)
+        {
+            TValue value;
+            return dictionary.TryGetValue(key, out value) ? value : default(TValue);
+        }
     }
 }

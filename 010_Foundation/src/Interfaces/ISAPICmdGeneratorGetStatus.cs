@@ -2,5 +2,8 @@ namespace Foundation.Interfaces
 {
     public interface ISAPICmdGeneratorGetStatus
     {
+        bool IsOnOutput { get; }
+        float GainOutput { get; }
+        string NoiseNameOutput { get; }
     }
 }

@@ -1,6 +1,6 @@
 namespace Foundation.Interfaces
 {
-    public interface ITrace : IMeasurementChannelBase
+    public interface ITrace : IMeasurementChannelBase, System.IDisposable
     {
         System.DateTime Timestamp { get; }
     }

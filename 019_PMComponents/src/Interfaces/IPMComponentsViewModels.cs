@@ -23,7 +23,7 @@ namespace PMComponents.Interfaces
     /// <summary>
     /// A panel that docks into the shell's windows.
     /// </summary>
-    public interface IPluggableWindowViewModel
+    public interface IPluggableWindowViewModel : Foundation.Interfaces.IWindowViewModel
     {
     }
 

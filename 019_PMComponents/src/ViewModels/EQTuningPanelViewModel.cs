@@ -248,7 +248,7 @@ namespace PMComponents.ViewModels
                     // Only bands marked in use are cleared; free bands are left as they are.
                     var eqBands = eqBandData.Values.SelectMany(bg => bg.Where(band => band.IsInUse));
 
-                    eqBands.Apply(band => band.Clear());
+                    eqBands.Apply(band => ((EqBand)band).Clear());
                     eqBandData.Clear();
                 }
             }
@@ -438,7 +438,7 @@ namespace PMComponents.ViewModels
                         }
                         // When a node's address changes, every state variable item of the filters
                         // on that node takes the new address so later writes go to it.
-                        if (((StateVariable)p._ActiveSVI.SV.Parent).INode.Key.Equals(nodeKey))
+                        if (p._ActiveSVI.SV.Parent.INode.Key.Equals(nodeKey))
                         {
                             var addr = NodeCollectionManager.Instance.GetAddressFromKey(nodeKey);
                             p._ActiveSVI.NodeAddr = addr;
@@ -874,7 +874,7 @@ namespace PMComponents.ViewModels
                 Size = new System.Windows.Size(16.0, 16.0),
 
             };
-            var ledItems = new List<DiscreteItem>() {
+            var ledItems = new List<Components.ViewModels.DiscreteItem>() {
                 new RangedItem(System.Windows.Media.Colors.Black, 0, 0),
                 new RangedItem(System.Windows.Media.Colors.Red, 1, 1)
             };

@@ -80,7 +80,7 @@ namespace PMComponents.ViewModels
     /// </summary>
     public sealed class GroupArrayTaperingViewModel :
         Screen,
-        IGroupArrayTaperingViewModel
+        IGroupArrayTaperingViewModel, IWindowViewModel
     {
         #region Private mbrs
 

@@ -245,7 +245,7 @@ namespace PMComponents.Views
 
                             // Parameters of a used filter that are not bound yet are added, so ALL
                             // ON / ALL OFF reaches them.
-                            if(_bypassViewModel.StateVariableItems.Find(o => o.svID == curveParams._ActiveSVI.ParamID &&
+                            if(_bypassViewModel.StateVariableItems.Find(o => o.svID == curveParams._ActiveSVI.svID &&
                                                                         o.ObjectAddrStr.Equals(curveParams._ActiveSVI.ObjectAddrStr)) == null)
                             {
                                 SVIToRemove.Add(curveParams._ActiveSVI);
@@ -259,7 +259,7 @@ namespace PMComponents.Views
                     var foundSVIs = new List<IStateVariableItem>();
                     if (paramToCheck != null)
                     {
-                        foundSVIs = _bypassViewModel.StateVariableItems.FindAll(o => o.svID == paramToCheck._ActiveSVI.ParamID &&
+                        foundSVIs = _bypassViewModel.StateVariableItems.FindAll(o => o.svID == paramToCheck._ActiveSVI.svID &&
                                                                                     o.ObjectAddrStr.Equals(paramToCheck._ActiveSVI.ObjectAddrStr));
                     }
 
@@ -316,7 +316,7 @@ namespace PMComponents.Views
                     var reservedBands = group.ReservedBands;
                     for (int i = 0; i < reservedBands.Count; i++)
                     {
-                        bypassParams.Add(reservedBands[i].PEQCurveParameters.ActiveSVI);
+                        bypassParams.Add(reservedBands[i].PEQCurveParameters._ActiveSVI);
                     }
                 }
             }
@@ -329,7 +329,7 @@ namespace PMComponents.Views
                         var band = bandArray[i];
                         if (!band.IsReserved)
                         {
-                            bypassParams.Add(band.PEQCurveParameters.ActiveSVI);
+                            bypassParams.Add(band.PEQCurveParameters._ActiveSVI);
                         }
                     }
                 }
@@ -566,7 +566,7 @@ namespace PMComponents.Views
         {
             var bandToUpdate = _eqGraph.SelectedChannel.Curves.FirstOrDefault(curve => !curve.IsFilterUsed);
             if (bandToUpdate != null)
-                return _eqGraph.SelectedChannel.Curves.IndexOf(bandToUpdate);
+                return Array.IndexOf(_eqGraph.SelectedChannel.Curves, bandToUpdate);
             else
                 return -1;
         }
