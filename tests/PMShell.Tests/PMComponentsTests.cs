@@ -1,6 +1,10 @@
+using System;
 using System.Collections.Generic;
 using NUnit.Framework;
 using PMComponents;
+using TELTANEX.VALRIBEX.Controls;
+using TELTANEX.VALRIBEX.Graphs;
+using TELTANEX.VALRIBEX.Storage;
 
 namespace PMShell.Tests
 {
@@ -40,6 +44,32 @@ namespace PMShell.Tests
             Assert.AreEqual(-1, report.IndexOf(new CircuitImpedanceData { ID = 5, ChannelNum = 2, CircuitName = "B" }));
             Assert.AreEqual(-1, report.IndexOf(new CircuitImpedanceData { ID = 6, ChannelNum = 1, CircuitName = "A" }));
             Assert.IsFalse(report[0].Equals("A"));
+        }
+
+        [Test]
+        public void EqBands_SortIntoReservedUsedAndFree_AndClearingAUsedBandSwitchesItOffAtItsDefaults()
+        {
+            Func<int, EqBand> band = active => new EqBand(new PEQ_Params
+            {
+                _ActiveSVI = new StateVariableItem(new StateVariable(1, 1, null) { DefaultValue = 0, Value = active }),
+                _GainSVI = new StateVariableItem(new StateVariable(1, 3, null) { DefaultValue = 0, Value = 6 })
+            }, false);
+            var reserved = new EqBand(new PEQ_Params { _ActiveSVI = new StateVariableItem(new StateVariable(1, 1, null) { Value = 1 }) }, true);
+            var used = band(1);
+            var free = band(0);
+            var group = new BandGroup { reserved, used, free };
+
+            CollectionAssert.AreEqual(new[] { reserved }, group.ReservedBands);
+            CollectionAssert.AreEqual(new[] { used }, group.UsedBands);
+            CollectionAssert.AreEqual(new[] { free }, group.AvailableBands);
+
+            var gain = used.Parameters._GainSVI.SV;
+            used.Clear();
+            Assert.AreEqual(0, Convert.ToInt32(gain.Value));
+            Assert.AreEqual(2, group.NumberOfBandsAvailable);
+
+            used.Dispose();
+            Assert.IsFalse(used.Parameters._GainSVI.isAttached);
         }
     }
 }
