@@ -161,6 +161,7 @@ namespace TELTANEX.VALRIBEX.Controls
         public ushort NodeAddr
         {
             get { return _iAddr.node; }
+            set { _iAddr = new IQNetAddress(_iAddr) { node = value }; }
         }
 
         public string ObjectAddrStr

@@ -107,6 +107,7 @@ namespace TELTANEX.VALRIBEX.Graphs
         public FilterType Filter
         {
             get { return (FilterType)_filterType; }
+            set { _filterType = (int)value; Changed(); }
         }
 
         public string FilterTypeLabelShort

@@ -459,8 +459,6 @@ namespace PMComponents.Controls
         /// </summary>
         private bool CanCopyPasteFilterType(TELTANEX.VALRIBEX.Controls.Graphs.EQCurveInfo copiedCurve)
         {
-            var copiedFilter = TELTANEX.VALRIBEX.Graphs.FilterMath.GetFilterSpec(copiedCurve.Filter);
-
             var canBePasted = false;
             // Once SetFilterTypeFilters has been called, its list decides what may be pasted.
             // Before that, any type the combo box lists is accepted, matched by its display text.
