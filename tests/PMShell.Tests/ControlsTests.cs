@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Drawing;
 using System.IO;
 using System.Xml;
@@ -277,6 +278,27 @@ namespace PMShell.Tests
             var notification = new Moq.Mock<Foundation.Interfaces.IMasterPanelNotification>();
             Utilities.TeltaNexApplication.MasterPanelNotification = notification.Object;
             return notification;
+        }
+
+        [Test]
+        public void TheFunctionDialogAddsAPanelFunctionRunOnReleaseAndLeavesTheGivenListAlone()
+        {
+            MasterPanels();
+            s_masterPanels.Add("Stage");
+            var given = new System.Collections.Generic.List<TELTANEX.VALRIBEX.Controls.SystemControlFunctions.SystemFunction>();
+            using (var form = new TELTANEX.VALRIBEX.Controls.SystemControlFunctions.SystemFunctionForm(given, true, null))
+            {
+                form.Show();
+                var combos = System.Linq.Enumerable.ToList(System.Linq.Enumerable.OfType<System.Windows.Forms.ComboBox>(form.Controls));
+                combos[0].SelectedItem = TELTANEX.VALRIBEX.Controls.SystemControlFunctions.SystemFunctionType.LaunchMasterPanel;
+                System.Linq.Enumerable.OfType<System.Windows.Forms.CheckBox>(form.Controls).Single().Checked = false;
+                System.Linq.Enumerable.OfType<System.Windows.Forms.Button>(form.Controls).Single(b => b.Text == "Add").PerformClick();
+
+                Assert.AreEqual(0, given.Count);
+                var added = (TELTANEX.VALRIBEX.Controls.SystemControlFunctions.LaunchMasterPanelFunction)form.FunctionList.Single();
+                Assert.AreEqual("Stage", added.PanelName);
+                Assert.IsFalse(added.IsOnFunction);
+            }
         }
 
         [Test]
