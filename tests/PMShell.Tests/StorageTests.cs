@@ -197,6 +197,23 @@ namespace PMShell.Tests
             NodeCollectionManager.DestroyInstance();
          }
       }
+
+      [Test]
+      public void AChannelOfADeviceWithoutFilterTablesHasNoEqBands()
+      {
+         var node = StorageTests.CreateManagerWithNode12();
+         try
+         {
+            var bands = PMAmplifierSVTable.GetBandsForChannel(node.Key, 1);
+
+            Assert.That(bands, Is.Empty);
+            Assert.That(bands.BypassParameters, Is.Empty);
+         }
+         finally
+         {
+            NodeCollectionManager.DestroyInstance();
+         }
+      }
    }
 
    #region Preferences (spk8)
