@@ -23,7 +23,8 @@ namespace ControlPanels
     /// </summary>
     public class CustomPanelGalleryViewModel : GalleryViewModel,
         ICustomPanelGallery,
-        IHandle<GalleryItemEvent>
+        IHandle<GalleryItemEvent>,
+        IStringValidation
     {
         private IEventAggregator _eventAggregator;
         private IWindowGovernor _windowGovernor;
