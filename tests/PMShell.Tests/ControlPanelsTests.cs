@@ -546,5 +546,42 @@ namespace PMShell.Tests
                 model.RevertToDefault();
             }
         }
+        [Test]
+        public void ParametersOnTheClipboardComeBackAsTheStateVariablesAtTheirAddresses()
+        {
+            var obj = new TELTANEX.VALRIBEX.Storage.Object(0x100, 0x1234, null);
+            var gain = new TELTANEX.VALRIBEX.Storage.StateVariable(1, 7, obj);
+            var mute = new TELTANEX.VALRIBEX.Storage.StateVariable(1, 9, obj);
+            obj.StateVariables.Add(gain);
+            var objects = new Mock<IHiQnetObjectCollectionManager>();
+            objects.Setup(m => m.FindObjectByAddress(obj.IQAddress)).Returns(obj);
+            ServiceLocator.UnitTesting_ResetServiceLocator();
+            TELTANEX.VALRIBEX.Storage.HiQnetStateVariableCollectionManager.CreateInstance();
+            try
+            {
+                ServiceLocator.Instance.AddService<IHiQnetObjectCollectionManager>(objects.Object);
+
+                string xml = SV_XmlConverter.ConvertToXml(new List<TELTANEX.VALRIBEX.Storage.StateVariable> { gain, mute });
+
+                // The mute is no longer held by its object, so only the gain comes back.
+                Assert.That(SV_XmlConverter.DecodeXml(xml), Is.EqualTo(new[] { gain }));
+                Assert.That(SV_XmlConverter.DecodeXml(""), Is.Empty);
+            }
+            finally
+            {
+                TELTANEX.VALRIBEX.Storage.HiQnetStateVariableCollectionManager.DestroyInstance();
+                ServiceLocator.UnitTesting_ResetServiceLocator();
+            }
+        }
+
+        [Test]
+        public void ClipboardTextIsReadAsUtf16OrAsUtf8()
+        {
+            string xml = "<Parameters />";
+
+            Assert.That(SV_XmlConverter.GetStringFromStream(new System.IO.MemoryStream(System.Text.Encoding.Unicode.GetBytes(xml + "\0"))), Is.EqualTo(xml + "\0"));
+            Assert.That(SV_XmlConverter.GetStringFromStream(new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetPreamble().Concat(System.Text.Encoding.UTF8.GetBytes(xml)).ToArray())), Is.EqualTo(xml));
+            Assert.That(SV_XmlConverter.GetStringFromStream(new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetBytes(xml))), Is.EqualTo(xml));
+        }
     }
 }

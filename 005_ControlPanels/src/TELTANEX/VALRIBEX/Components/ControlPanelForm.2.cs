@@ -575,36 +575,36 @@ namespace TELTANEX.VALRIBEX.Components
     public void AlignLeftCommand()
     {
       Move(LayoutHelper<Point>.MakeAlignmentVectors(SelectedGroups, LayoutAxis.Horizontal, LayoutOrder.Forward,
-                                                    el => new Point(-el.X, 0)));
+                                                    el => el.Location.X));
     }
     public void AlignHorizontalCenterCommand()
     {
-      // The alignment key is the negated centre. For example, X=10 and Width=30 give -25. Width/2
-      // is integer division, so odd widths round down.
+      // The alignment key is the centre. For example, X=10 and Width=30 give 25. Width/2 is
+      // integer division, so odd widths round down.
       Move(LayoutHelper<Point>.MakeAlignmentVectors(SelectedGroups, LayoutAxis.Horizontal, LayoutOrder.Forward,
-                                                    el => new Point(-el.X - el.Width / 2, 0)));
+                                                    el => el.Location.X + el.Width / 2));
     }
     public void AlignRightCommand()
     {
-      // Right and bottom alignment use the alternate order with a key of the negated far edge. For
-      // example, X=10 and Width=30 give -40.
+      // Right and bottom alignment use the alternate order with a key of the far edge. For
+      // example, X=10 and Width=30 give 40.
       Move(LayoutHelper<Point>.MakeAlignmentVectors(SelectedGroups, LayoutAxis.Horizontal, LayoutOrder.Alternate,
-                                                    el => new Point(-el.X - el.Width, 0)));
+                                                    el => el.Location.X + el.Width));
     }
     public void AlignTopCommand()
     {
       Move(LayoutHelper<Point>.MakeAlignmentVectors(SelectedGroups, LayoutAxis.Vertical, LayoutOrder.Forward,
-                                                    el => new Point(0, -el.Y)));
+                                                    el => el.Location.Y));
     }
     public void AlignVerticalCenterCommand()
     {
       Move(LayoutHelper<Point>.MakeAlignmentVectors(SelectedGroups, LayoutAxis.Vertical, LayoutOrder.Forward,
-                                                    el => new Point(0, -el.Y - el.Height / 2)));
+                                                    el => el.Location.Y + el.Height / 2));
     }
     public void AlignBottomCommand()
     {
       Move(LayoutHelper<Point>.MakeAlignmentVectors(SelectedGroups, LayoutAxis.Vertical, LayoutOrder.Alternate,
-                                                    el => new Point(0, -el.Y - el.Height)));
+                                                    el => el.Location.Y + el.Height));
     }
     public void CenterHorizontallyCommand()
     {
