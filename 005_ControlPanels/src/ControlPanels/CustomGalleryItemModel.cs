@@ -11,7 +11,7 @@ namespace ControlPanels
     public class CustomGalleryItemModel : GalleryItemModel
     {
         public CustomGalleryItemModel(ImageSource image, IGalleryHandle handle, string key, IEventAggregator eventAggregator, IStringValidation validation, IOnlineWindowOrganizer onlineWindowOrganizer)
-            : base(image, handle, key, eventAggregator, validation)
+            : base(image, handle, key, validation)
         {
             GalleryMenuItems.AddRange(new[]
             {

@@ -10,21 +10,18 @@ namespace ControlPanels
 {
     /// <summary>
     /// One gallery entry: its image, its label (kept in step with the panel's label and checked
-    /// by the gallery before a rename), its key and the actions its menu offers. An action is
-    /// sent to the gallery as a <see cref="GalleryItemEvent"/>.
+    /// by the gallery before a rename), its key and the actions its menu offers.
     /// </summary>
     public class GalleryItemModel : PropertyChangedBase, IGalleryItemModel
     {
-        private readonly IEventAggregator _eventAggregator;
         private readonly IStringValidation _validation;
         private readonly UnitSync<string> _textSync;
 
-        public GalleryItemModel(ImageSource image, IGalleryHandle handle, string key, IEventAggregator eventAggregator, IStringValidation validation)
+        public GalleryItemModel(ImageSource image, IGalleryHandle handle, string key, IStringValidation validation)
         {
             Image = image;
             GalleryHandle = handle;
             Key = key;
-            _eventAggregator = eventAggregator;
             _validation = validation;
             GalleryMenuItems = new List<GalleryAction>();
 
@@ -45,14 +42,6 @@ namespace ControlPanels
         public string Key { get; private set; }
         public List<GalleryAction> GalleryMenuItems { get; private set; }
         public IGalleryHandle GalleryHandle { get; private set; }
-
-        /// <summary>
-        /// Sends the action to the gallery for this item.
-        /// </summary>
-        public void DoAction(GalleryAction action)
-        {
-            _eventAggregator.Publish(new GalleryItemEvent(action, this));
-        }
 
         /// <summary>
         /// The item keeps the style the gallery gives it.
