@@ -658,7 +658,7 @@ namespace PMComponents
 
                         TelnetLog.Assert(rack != null);
 
-                        var rackBandpass = rack.GetChannelBandpass(channelData.DeviceKey, channelData.Number);
+                        var rackBandpass = rack.GetChannelBandpass(channelData.DeviceKey, channelData.ChannelNumber);
 
                         var speakerBandpass = _circuits[0].Bandpasses[SelectedIndex + i];
 
@@ -886,7 +886,7 @@ namespace PMComponents
                 if (rackChannelData != null)
                 {
                     var rackNode = NodeCollectionManager.Instance.GetNodeByKey(rackChannelData.DeviceKey) as Node;
-                    return (genericSpeaker as GenericSpeaker).DoesAmpliferTypeMatchGenericSpeaker(rackNode.ProductName);
+                    return SpeakerArrayHelpers.DoesAmpliferTypeMatchGenericSpeaker(genericSpeaker as GenericSpeaker, rackNode.ProductName);
                 }
             }
 
@@ -917,7 +917,7 @@ namespace PMComponents
                 return true;
             }
 
-            return (genericSpeaker as GenericSpeaker).DoesAmpliferTypeMatchGenericSpeaker(amplifier.ProductName);
+            return SpeakerArrayHelpers.DoesAmpliferTypeMatchGenericSpeaker(genericSpeaker as GenericSpeaker, amplifier.ProductName);
         }
 
         private void BandpassContainer_Drop(object sender, DragEventArgs e)
@@ -1128,7 +1128,7 @@ namespace PMComponents
                             PMRackModel rack = outputNode.Parent as PMRackModel;
                             if (rack != null)
                             {
-                                IBandpass rackBandpass = rack.GetChannelBandpass(channelData.DeviceKey, channelData.Number);
+                                IBandpass rackBandpass = rack.GetChannelBandpass(channelData.DeviceKey, channelData.ChannelNumber);
 
                                 associations.Add(speakerBandpass, rackBandpass);
                             }
@@ -1154,7 +1154,7 @@ namespace PMComponents
 
                     if (rack != null)
                     {
-                        IBandpass rackBandpass = rack.GetChannelBandpass(channelData.DeviceKey, channelData.Number);
+                        IBandpass rackBandpass = rack.GetChannelBandpass(channelData.DeviceKey, channelData.ChannelNumber);
 
                         associations.Add(speakerBandpass, rackBandpass);
                     }

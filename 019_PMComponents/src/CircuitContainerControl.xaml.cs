@@ -30,6 +30,7 @@ using IQSubrangedModel = Foundation.Interfaces.IQSubrangedModel;
 using QMeterModel = Components.QMeterModel;
 using QMeterViewModel = Components.QMeterViewModel;
 using QSubrangedViewModel = Components.QSubrangedViewModel;
+using DiscreteItem = Components.ViewModels.DiscreteItem;
 
 namespace PMComponents
 {
@@ -1587,7 +1588,7 @@ namespace PMComponents
                 // Each pair key is cast with as and then dereferenced, so every key in Pairs must
                 // be a StateVariable.
                 var sv = svs.Pairs[i].Key as StateVariable;
-                string unitString = sv.UnitString;
+                string unitString = sv.ParameterValue;
                 if (unitString == "AES Input 1" || unitString == "AES Input 2" || unitString == "AES Input 1 + AES Input 2" || unitString == "AES Inputs 1 + 2" || unitString == "AES with Analog Fallback" || unitString == "AES Only")
                 {
                     return PMAmplifierSVTableBasic.GetMonitorParameter(deviceKey, 1, PMMonitorParameterType.AESInputStatus);
@@ -1714,7 +1715,7 @@ namespace PMComponents
         public void Unselect()
         {
             var controlBeingSelected = Mouse.DirectlyOver as DependencyObject;
-            var inSoloSelection = controlBeingSelected.TryFindParent<BandpassControlView>() != null;
+            var inSoloSelection = controlBeingSelected.VisualTree().TryFindParent<BandpassControlView>() != null;
 
             if (!MuteMediator.Instance.IsUsedForMuting || (MuteMediator.Instance.IsSoloSelection && inSoloSelection))
             {
