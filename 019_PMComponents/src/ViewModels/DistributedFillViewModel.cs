@@ -183,7 +183,7 @@ namespace PMComponents.ViewModels
             // The view model goes at the end of _items; its place on screen comes only from stack
             // and slot.
             var viewModel = CheckCreateAndInsertViewModel(item, _items.Count);
-            var speakerVm = viewModel as IDeviceViewModel;
+            var speakerVm = viewModel as IPassiveDeviceViewModel;
             if (speakerVm != null)
             {
                 // The image is rebuilt only for rotated or monitor groups; otherwise the device
