@@ -33,7 +33,7 @@ namespace Venue.ViewModels
 	/// <summary>
 	/// Class that handles Production Manager related functionality.
 	/// </summary>
-    public partial class PMVenueViewModel : Surface<IVenueObject>, IPMVenueViewModel
+    public partial class PMVenueViewModel : Surface<IVenueObject>, IPMVenueViewModel, ISupportLAC
     {
         private void SwitchACDisplay()
         {

@@ -207,7 +207,7 @@ namespace PMComponents.ViewModels
                 _disposed = true;
             }
 
-            _nodeEvents.IfNotNull(n => n.ElementAdded -= nodeEvents_ElementAdded);
+            if (_nodeEvents.IsNotNull()) _nodeEvents.ElementAdded -= nodeEvents_ElementAdded;
 
             base.Dispose();
         }

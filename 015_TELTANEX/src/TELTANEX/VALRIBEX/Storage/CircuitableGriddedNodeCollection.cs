@@ -425,6 +425,26 @@ namespace TELTANEX.VALRIBEX.Storage
             }
         }
 
+        public bool ContainsPassiveDevices
+        {
+            get { return AllVenueDevices.Any(d => d is IPassiveDeviceModel); }
+        }
+
+        public bool IsEmpty
+        {
+            get { return AllVenueDevices.Count == 0; }
+        }
+
+        /// <summary>
+        /// True when both cells hold a speaker of the same model.
+        /// </summary>
+        public bool AreModelsTheSame(int column1, int row1, int column2, int row2)
+        {
+            if (!IsPositionValid(column1, row1) || !IsPositionValid(column2, row2)) return false;
+            var models = GNCSpeakerModels;
+            return models[column1][row1] != null && models[column1][row1] == models[column2][row2];
+        }
+
         /// <summary>
         /// Returns the circuits that carry LAC EQ data, either for one column or for all columns
         /// when column is -1. It returns an empty list while construction or deserialization is

@@ -59,7 +59,7 @@ namespace TELTANEX.VALRIBEX.Storage
 
 
         public static bool CanBeAmplified(
-            List<ICircuit> circuits,
+            this List<ICircuit> circuits,
             IRackTemplate primaryTemplate,
             IRackTemplate subTemplate,
             CircuitableGriddedNodeCollection cgnc = null,
