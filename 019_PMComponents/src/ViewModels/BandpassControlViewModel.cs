@@ -846,7 +846,7 @@ namespace PMComponents.ViewModels
                         }
                     }
                     // The notification is raised only after every linked copy has been updated.
-                    OnPropertyChanged(pcn => pcn.IsPolarityInverted);
+                    this.OnPropertyChanged(pcn => pcn.IsPolarityInverted);
                 }
             }
         }

@@ -353,7 +353,7 @@ namespace PMComponents.ViewModels
 
         public List<IVenueObject> ContainedDeviceVMs =>
             Stacks.SelectMany(column => column.Items,
-                (column, cell) => cell.Model)
+                (column, cell) => (IVenueObject)cell.Model)
                   .ToList();
 
         //----------------------------------------------------------------
