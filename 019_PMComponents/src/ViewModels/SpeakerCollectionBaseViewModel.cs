@@ -207,7 +207,7 @@ namespace PMComponents.ViewModels
                 _disposed = true;
             }
 
-            _nodeEvents.IfNotNull(n => n.ElementAdded -= nodeEvents_ElementAdded);
+            if (_nodeEvents.IsNotNull()) _nodeEvents.ElementAdded -= nodeEvents_ElementAdded;
 
             base.Dispose();
         }
@@ -353,7 +353,7 @@ namespace PMComponents.ViewModels
 
         public List<IVenueObject> ContainedDeviceVMs =>
             Stacks.SelectMany(column => column.Items,
-                (column, cell) => cell.Model)
+                (column, cell) => (IVenueObject)cell.Model)
                   .ToList();
 
         //----------------------------------------------------------------
