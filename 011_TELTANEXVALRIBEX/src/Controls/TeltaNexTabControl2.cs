@@ -81,32 +81,12 @@ namespace TELTANEX.VALRIBEX.Controls
 
         public Control FindChildControl(string name)
         {
-            foreach (Control ctrl in Controls)
-            {
-                if ((ctrl.Site != null && ctrl.Site.Name == name) || ctrl.Name == name)
-                    return ctrl;
-                IHProContainer container = ctrl as IHProContainer;
-                Control found = container == null ? null : container.FindChildControl(name);
-                if (found != null)
-                    return found;
-            }
-            return null;
+            return TeltaNexTabPage2.FindChildControl(Controls, name);
         }
 
         public IHProContainer FindChildContainer(string parentID)
         {
-            foreach (Control ctrl in Controls)
-            {
-                IHProContainer container = ctrl as IHProContainer;
-                if (container == null)
-                    continue;
-                if (parentID.Equals(container.ParentID.ToString()))
-                    return container;
-                container = container.FindChildContainer(parentID);
-                if (container != null)
-                    return container;
-            }
-            return null;
+            return TeltaNexTabPage2.FindChildContainer(Controls, parentID);
         }
 
         public void WalkForm(FormWalkerCallback cb, object args)

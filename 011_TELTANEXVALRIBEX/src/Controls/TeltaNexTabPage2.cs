@@ -106,7 +106,17 @@ namespace TELTANEX.VALRIBEX.Controls
 
         public Control FindChildControl(string name)
         {
-            foreach (Control ctrl in Controls)
+            return FindChildControl(Controls, name);
+        }
+
+        public IHProContainer FindChildContainer(string parentID)
+        {
+            return FindChildContainer(Controls, parentID);
+        }
+
+        internal static Control FindChildControl(Control.ControlCollection controls, string name)
+        {
+            foreach (Control ctrl in controls)
             {
                 if ((ctrl.Site != null && ctrl.Site.Name == name) || ctrl.Name == name)
                     return ctrl;
@@ -118,9 +128,9 @@ namespace TELTANEX.VALRIBEX.Controls
             return null;
         }
 
-        public IHProContainer FindChildContainer(string parentID)
+        internal static IHProContainer FindChildContainer(Control.ControlCollection controls, string parentID)
         {
-            foreach (Control ctrl in Controls)
+            foreach (Control ctrl in controls)
             {
                 IHProContainer container = ctrl as IHProContainer;
                 if (container == null)
