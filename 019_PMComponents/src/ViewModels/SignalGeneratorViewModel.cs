@@ -369,8 +369,8 @@ namespace PMComponents.ViewModels
         /// </summary>
         private void ResetVRackInputSources(Node device)
         {
-            if (device.ClassID == (ushort)ClassIds.VRackX ||
-                device.ClassID == (ushort)ClassIds.VRack8)
+            if (device.ClassID == (ushort)ClassIDs.VRackX ||
+                device.ClassID == (ushort)ClassIDs.VRack8)
             {
 
                 var inputSourceSvFader = PMAmplifierSVTableBasic.GetMonitorParameter(device, 1, PMMonitorParameterType.InputSource_0_Fader);
