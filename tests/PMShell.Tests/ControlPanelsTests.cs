@@ -451,6 +451,8 @@ namespace PMShell.Tests
             public Control FindChildControl(string name) { return null; }
             public TELTANEX.VALRIBEX.Controls.IHProContainer FindChildContainer(string parentID) { return null; }
             public void WalkForm(TELTANEX.VALRIBEX.Controls.FormWalkerCallback cb, object args) { }
+            public void CreateBackgroundImage_Reset() { }
+            public void PaintTransparentBackground(Control ctrl, System.Drawing.Bitmap bm) { }
         }
 
         [Test]

@@ -16,5 +16,11 @@ namespace TELTANEX.VALRIBEX.Controls
         Control FindChildControl(string name);
         IHProContainer FindChildContainer(string parentID);
         void WalkForm(FormWalkerCallback cb, object args);
+
+        /// <summary>Marks the container's background for redrawing (its own and its children's).</summary>
+        void CreateBackgroundImage_Reset();
+
+        /// <summary>Fills bm with what of the container lies under the child ctrl.</summary>
+        void PaintTransparentBackground(Control ctrl, System.Drawing.Bitmap bm);
     }
 }

@@ -1,6 +1,7 @@
 namespace TELTANEX.VALRIBEX.Controls
 {
     using System;
+    using System.Drawing;
     using System.Windows.Forms;
     using Foundation;
     using Foundation.Interfaces;
@@ -155,6 +156,23 @@ namespace TELTANEX.VALRIBEX.Controls
         {
             Control[] found = Controls.Find(name, true);
             return found.Length > 0 ? found[0] : null;
+        }
+
+        /// <summary>
+        /// Fills bm with the part of the form's background (colour, then image) under the child
+        /// ctrl, so that a transparent child blends with the form.
+        /// </summary>
+        public void PaintTransparentBackground(Control ctrl, Bitmap bm)
+        {
+            using (Graphics gr = Graphics.FromImage(bm))
+            {
+                gr.Clear(BackColor);
+                if (BackgroundImage != null)
+                {
+                    gr.TranslateTransform(-ctrl.Left, -ctrl.Top);
+                    IHProContainerHelper.DrawBackgroundImageIntoGraphic(gr, BackgroundImage, BackgroundImageLayout, ClientRectangle);
+                }
+            }
         }
 
         public virtual void ShowHelp()

@@ -275,7 +275,7 @@ namespace TELTANEX.VALRIBEX.Controls
 				if (_backgroundInfo == null)
 				{
 					ImageInfoItem img1 = new ImageInfoItem();
-					new Dialog<Utilities.Answer>(Utilities.DialogType.WARNING, "Background Image", "An image associated with this control has been lost and will have to be reset", new Utilities.Answer[] { Utilities.Answer.OK });
+					new Dialog<global::Utilities.Answer>(global::Utilities.DialogType.WARNING, "Background Image", "An image associated with this control has been lost and will have to be reset", new global::Utilities.Answer[] { global::Utilities.Answer.OK });
 					BackgroundImageInfo = img1;
 				}
 				_backgroundImageOrig = _backgroundInfo.Image;

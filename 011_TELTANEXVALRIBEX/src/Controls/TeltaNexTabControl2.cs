@@ -93,5 +93,15 @@ namespace TELTANEX.VALRIBEX.Controls
         {
             IHProContainerHelper.WalkForm(Controls, cb, args);
         }
+
+        public void CreateBackgroundImage_Reset()
+        {
+            TeltaNexTabPage2.ResetBackgrounds(Controls);
+        }
+
+        public void PaintTransparentBackground(Control ctrl, Bitmap bm)
+        {
+            TeltaNexTabPage2.PaintBackColor(this, bm);
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Drawing;
 using System.Windows.Forms;
 using System.Xml;
 using Utilities;
@@ -147,6 +148,37 @@ namespace TELTANEX.VALRIBEX.Controls
         public void WalkForm(FormWalkerCallback cb, object args)
         {
             IHProContainerHelper.WalkForm(Controls, cb, args);
+        }
+
+        public void CreateBackgroundImage_Reset()
+        {
+            ResetBackgrounds(Controls);
+        }
+
+        /// <summary>
+        /// The page has no background image: what lies under a child is the page's colour.
+        /// </summary>
+        public void PaintTransparentBackground(Control ctrl, Bitmap bm)
+        {
+            PaintBackColor(this, bm);
+        }
+
+        internal static void ResetBackgrounds(Control.ControlCollection controls)
+        {
+            foreach (Control ctrl in controls)
+            {
+                IHProContainer container = ctrl as IHProContainer;
+                if (container != null)
+                    container.CreateBackgroundImage_Reset();
+            }
+        }
+
+        internal static void PaintBackColor(Control container, Bitmap bm)
+        {
+            using (Graphics gr = Graphics.FromImage(bm))
+            {
+                gr.Clear(container.BackColor);
+            }
         }
     }
 }

@@ -124,13 +124,9 @@ namespace TELTANEX.VALRIBEX.Graphs
     /// one parameter (by index) of that curve, so a slider can show a band's gain, whichever
     /// band is picked.
     /// </summary>
-    /// <remarks>
-    /// TeltaNexPanel (which its callers take it for) is not in the build yet; the panel stands on
-    /// TeltaNexControl until it is, then derives from TeltaNexPanel.
-    /// </remarks>
     [ToolboxName("Graph - Widget Panel")]
     [TeltaNexGraph]
-    public class TeltaNexWidgetPanel : TeltaNexControl
+    public class TeltaNexWidgetPanel : TeltaNexPanel
     {
         private List<WidgetAssignment> _assignments = new List<WidgetAssignment>();
 
