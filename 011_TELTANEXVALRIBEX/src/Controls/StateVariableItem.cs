@@ -76,6 +76,15 @@ namespace TELTANEX.VALRIBEX.Controls
 
         public ushort ObjectClassID { get; set; }
 
+        /// <summary>The parameter's id (the same as svID).</summary>
+        public ushort ParamID
+        {
+            get { return svID; }
+        }
+
+        /// <summary>The part the parameter plays on a widget that takes parameters of two kinds.</summary>
+        public Foundation.Enumerations.StatevariableParameterType ParameterType { get; set; }
+
         public ushort nodeClassID { get; set; }
 
         /// <summary>

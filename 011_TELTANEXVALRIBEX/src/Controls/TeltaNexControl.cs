@@ -10,6 +10,9 @@ namespace TELTANEX.VALRIBEX.Controls
     using EQGraphControl;
     using Foundation.Interfaces;
 
+    /// <summary>Handles a change of a widget's lock; locked is its new state.</summary>
+    public delegate void LockChangedEventHandler(bool locked);
+
     /// <summary>
     /// Base of the control-panel widgets: designer name and type, the property-grid lists of
     /// hidden properties, and the panel file format (attributes of the Control element, a
@@ -72,7 +75,24 @@ namespace TELTANEX.VALRIBEX.Controls
         [DefaultValue(false)]
         [DisplayName("Locked")]
         [Category(generalCat + "General")]
-        public bool TeltaNexLocked { get; set; }
+        public bool TeltaNexLocked
+        {
+            get { return _locked; }
+            set
+            {
+                if (_locked == value)
+                    return;
+                _locked = value;
+                LockChangedEventHandler handler = _LockChanged;
+                if (handler != null)
+                    handler(value);
+            }
+        }
+
+        private bool _locked;
+
+        /// <summary>Raised when TeltaNexLocked changes, with its new value.</summary>
+        public event LockChangedEventHandler _LockChanged;
 
         [DefaultValue("")]
         [DisplayName("Tool Tip")]

@@ -15,6 +15,7 @@ namespace TELTANEX.VALRIBEX.Controls
     using global::Utilities;
     using Storage;
     using Foundation;
+    using Foundation.Errors;
     using Foundation.Interfaces;
     using TELTANEX.VALRIBEX.Controls.Interfaces;
     using TELTANEX.VALRIBEX.Controls.SystemControlFunctions;
@@ -3011,7 +3012,7 @@ namespace TELTANEX.VALRIBEX.Controls
                 switch (draggedItem.SystemFunctionType)
                 {
                     case SystemFunctionType.LaunchCustomPanel:
-                        systemFunction = new LaunchCustomPanelFunction(GetCustomPanelFormId(draggedItem.ControlPanelNames[0]), draggedItem.ControlPanelNames[0]);
+                        systemFunction = new LaunchCustomPanelFunction(SystemFunctionMediator.GetCustomPanelFormId(draggedItem.ControlPanelNames[0]), draggedItem.ControlPanelNames[0]);
                         break;
                     case SystemFunctionType.LaunchMasterPanel:
                         systemFunction = new LaunchMasterPanelFunction(draggedItem.ControlPanelNames[0]);
@@ -3191,7 +3192,7 @@ namespace TELTANEX.VALRIBEX.Controls
                 if (isAllowed)
                 {
                     FormId form = new FormId(node.Address, 0, 0);
-                    Utilities.FormProxy proxy = node.FormFactory(form, TeltaNexApplication.DeviceFormDisplayMode);
+                    FormProxy proxy = node.FormFactory(form, TeltaNexApplication.DeviceFormDisplayMode);
                     // If the node has no form of its own, a default editor for its first virtual
                     // device is shown.
                     if (proxy == null)
@@ -3742,7 +3743,7 @@ namespace TELTANEX.VALRIBEX.Controls
 								PanelSystemFunction panelFunction = function as PanelSystemFunction;
 								if (panelFunction != null)
 								{
-									string panelName = GetCustomPanelName(panelFunction.PanelId);
+									string panelName = SystemFunctionMediator.GetCustomPanelName(panelFunction.PanelId);
 									// When a referenced panel does not exist yet, the control
 									// listens for new panels so it can become attached later.
 									if (string.IsNullOrEmpty(panelName))

@@ -20,6 +20,9 @@ namespace TELTANEX.VALRIBEX.Controls
 
         /// <summary>Alert text the parts of a composite control collect while it assesses its attach mode.</summary>
         protected static readonly System.Text.StringBuilder s_alertBuilder = new System.Text.StringBuilder();
+
+        /// <summary>Alert text of a widget that nothing is assigned to.</summary>
+        protected static string s_unattachedString = "Control not attached";
         private string _valueUnit = "";
         private bool _displayUnits = true;
 
@@ -389,6 +392,16 @@ namespace TELTANEX.VALRIBEX.Controls
                 if (other != null && other != svi && other.nubIdx == svi.nubIdx && other.SV != null)
                     other.SV.SetValue(this, svi.SV.Value);
             }
+        }
+
+        /// <summary>
+        /// Asks what the parameters newly given to the widget (newParamList) are for and updates
+        /// its items to match. A widget whose parameters all play one part has nothing to ask and
+        /// takes them as they are.
+        /// </summary>
+        protected virtual System.Windows.Forms.DialogResult ShowParameterAddFormAndUpdateSVItemList(List<StateVariableItem> newParamList = null)
+        {
+            return System.Windows.Forms.DialogResult.OK;
         }
 
         public virtual List<StateVariableItem> GetSVIList()

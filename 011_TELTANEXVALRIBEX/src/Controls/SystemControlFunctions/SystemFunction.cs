@@ -294,6 +294,12 @@ namespace TELTANEX.VALRIBEX.Controls.SystemControlFunctions
             return formId == null || panels == null ? null : panels.GetCustomPanelName(formId);
         }
 
+        public static FormId GetCustomPanelFormId(string panelName)
+        {
+            var panels = ServiceLocator.Instance.GetService<ICustomPanelNamesAndIDs>();
+            return panels == null ? null : panels.GetCustomPanelFormId(panelName);
+        }
+
         public static string[] GetMasterPanelNames()
         {
             var panels = ServiceLocator.Instance.GetService<IMasterPanelNamesAndIDs>();
