@@ -85,7 +85,14 @@ namespace TELTANEX.VALRIBEX.Controls
         /// <summary>The part the parameter plays on a widget that takes parameters of two kinds.</summary>
         public Foundation.Enumerations.StatevariableParameterType ParameterType { get; set; }
 
-        public ushort nodeClassID { get; set; }
+        private ushort _nodeClassID;
+
+        /// <summary>The class of the item's device: as given (or read), else that of its object's device.</summary>
+        public ushort nodeClassID
+        {
+            get { return _nodeClassID != 0 || OBJ == null || OBJ.Node == null ? _nodeClassID : OBJ.Node.ClassID; }
+            set { _nodeClassID = value; }
+        }
 
         /// <summary>
         /// Which nub of a graph this item drives; NubID is the same value.

@@ -227,7 +227,7 @@ namespace TELTANEX.VALRIBEX.Controls.APSE
             ValueList vl = new ValueList();
             foreach (Storage.Object obj in objectVisitor.InterestingObjects)
             {
-                vl.ValueListItems.Add(obj.ObjectAddress);
+                vl.ValueListItems.Add(obj.IQAddress);
             }
             gridCell.ValueList = vl;
         }
@@ -730,7 +730,7 @@ namespace TELTANEX.VALRIBEX.Controls.APSE
             ParameterAssignment cur = _assignments[rowIndex];
             if (cur != null)
             {
-                Utilities.IQNetAddress addr = cur.IQAddress;
+                IQNetAddress addr = cur.IQAddress;
                 switch (rowKey)
                 {
                     case "Address":
