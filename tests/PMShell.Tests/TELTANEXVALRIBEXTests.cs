@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Drawing;
 using Foundation;
 using NUnit.Framework;
@@ -507,6 +508,124 @@ namespace PMShell.Tests
             a.UnitValue = 0;
             force.Force();
             Assert.AreEqual(0.0, a.UnitValue, "a column past the list forces nothing");
+        }
+    }
+
+    [TestFixture]
+    public class TELTANEXVALRIBEXPanelTests
+    {
+        [Test]
+        public void APanelFileKeepsNestedPanelsAndTheirWidgets()
+        {
+            var outer = new TeltaNexPanel { CtrlName = "Outer", Size = new Size(200, 150) };
+            var inner = new TeltaNexPanel { CtrlName = "Inner", Location = new Point(10, 20), Size = new Size(80, 60), BackColor = Color.Red };
+            inner.Controls.Add(new TeltaNexControl { CtrlName = "Knob", Location = new Point(5, 6), Size = new Size(30, 30) });
+            outer.Controls.Add(inner);
+
+            var sw = new System.IO.StringWriter();
+            var w = new System.Xml.XmlTextWriter(sw);
+            w.WriteStartElement("Control");
+            outer.ToXml(w);
+            w.WriteEndElement();
+            w.Flush();
+            var r = new System.Xml.XmlTextReader(new System.IO.StringReader(sw.ToString()));
+            r.Read();
+            var copy = new TeltaNexPanel();
+            copy.FromXml(r);
+
+            Assert.AreEqual(new Size(200, 150), copy.Size);
+            Assert.AreEqual(1, copy.Controls.Count);
+            var innerCopy = copy.Controls[0] as TeltaNexPanel;
+            Assert.IsNotNull(innerCopy);
+            Assert.AreEqual("Inner", innerCopy.CtrlName);
+            Assert.AreEqual(new Rectangle(10, 20, 80, 60), innerCopy.Bounds);
+            Assert.AreEqual(Color.Red.ToArgb(), innerCopy.BackColor.ToArgb());
+            Assert.AreEqual(inner.ParentID, innerCopy.ParentID, "a loaded panel keeps its id, which its children name");
+            var knob = innerCopy.Controls.Cast<System.Windows.Forms.Control>().Single() as TeltaNexControl;
+            Assert.AreEqual("Knob", knob.CtrlName);
+            Assert.AreEqual(new Point(5, 6), knob.Location);
+        }
+
+        [Test]
+        public void AContainerLendsWhatLiesUnderAChildToIt()
+        {
+            var child = new System.Windows.Forms.Label { Location = new Point(10, 10), Size = new Size(20, 20) };
+            var panel = new TeltaNexPanel { Size = new Size(100, 100), BackColor = Color.Blue };
+            panel.Controls.Add(child);
+            using (var bm = new Bitmap(20, 20))
+            {
+                panel.PaintTransparentBackground(child, bm);
+                Assert.AreEqual(Color.Blue.ToArgb(), bm.GetPixel(5, 5).ToArgb());
+
+                panel.PaintTransparentBackground(new System.Windows.Forms.Label(), bm);
+                Assert.AreEqual(Color.Blue.ToArgb(), bm.GetPixel(5, 5).ToArgb(), "a control not on the panel gets nothing");
+            }
+
+            using (var form = new TeltaNexFormBase { BackColor = Color.Green })
+            using (var bm = new Bitmap(20, 20))
+            {
+                form.PaintTransparentBackground(child, bm);
+                Assert.AreEqual(Color.Green.ToArgb(), bm.GetPixel(5, 5).ToArgb());
+            }
+
+            var page = new TeltaNexTabPage2 { BackColor = Color.Yellow };
+            using (var bm = new Bitmap(20, 20))
+            {
+                page.PaintTransparentBackground(child, bm);
+                Assert.AreEqual(Color.Yellow.ToArgb(), bm.GetPixel(5, 5).ToArgb());
+            }
+        }
+
+        /// <summary>A region whose outline a test reads, with the undo steps it was given.</summary>
+        private class Region : IHProRegionButton
+        {
+            public readonly TeltaNexControl Control = new TeltaNexControl { Size = new Size(101, 51) };
+            public readonly List<Point[]> Undos = new List<Point[]>();
+            public TeltaNexControl DesignerControl { get { return Control; } }
+            public Point[] Vertices { get; set; }
+            public bool HitTest(int xx, int yy) { return false; }
+            public VertexOperation GetVertexOperation(Point pnt) { return VertexOperation.NONE; }
+            public void DoVertexOperation() { }
+            public void MakeVertexChangeUndo(Point[] origVerts, Point[] newVerts) { Undos.Add(origVerts); }
+        }
+
+        private static void PressOk(System.Windows.Forms.Form form)
+        {
+            form.Show();
+            form.Controls.OfType<System.Windows.Forms.Button>().Single(b => b.Text == "OK").PerformClick();
+            form.Close();
+        }
+
+        [Test]
+        public void TheRegionWizardFillsTheBoundsWithTheChosenShape()
+        {
+            var region = new Region { Vertices = new[] { new Point(0, 0), new Point(10, 0), new Point(10, 10) } };
+            Point[] before = region.Vertices;
+            using (var wizard = new RegionWizard(region))
+            {
+                wizard.Controls.OfType<System.Windows.Forms.ComboBox>().Single().SelectedItem = "Polygon";
+                wizard.Controls.OfType<System.Windows.Forms.NumericUpDown>().Single().Value = 4;
+                PressOk(wizard);
+            }
+
+            CollectionAssert.AreEqual(new[] { new Point(50, 0), new Point(100, 25), new Point(50, 50), new Point(0, 25) }, region.Vertices);
+            Assert.AreSame(before, region.Undos.Single(), "the change can be undone");
+        }
+
+        [Test]
+        public void TheTransformToolTurnsAndScalesTheOutlineAboutItsCentre()
+        {
+            var region = new Region { Vertices = new[] { new Point(0, 0), new Point(40, 0), new Point(40, 20), new Point(0, 20) } };
+            using (var tool = new RegionTransformForm(region))
+            {
+                var boxes = tool.Controls.OfType<System.Windows.Forms.NumericUpDown>().ToArray();
+                boxes[0].Value = 50;
+                boxes[2].Value = 90;
+                PressOk(tool);
+            }
+
+            CollectionAssert.AreEqual(new[] { new Point(30, 0), new Point(30, 20), new Point(10, 20), new Point(10, 0) }, region.Vertices);
+            Assert.AreEqual(1, region.Undos.Count);
         }
     }
 }
