@@ -45,6 +45,7 @@ namespace TELTANEX.VALRIBEX.Controls
         public LogicStatement(LogicStatement other)
         {
             Name = other.Name;
+            Text = other.Text;
             StateVariableItems = other.StateVariableItems == null ? null : new List<StateVariableItem>(other.StateVariableItems);
             Condition = other.Condition;
             Threshold = other.Threshold;
@@ -73,6 +74,11 @@ namespace TELTANEX.VALRIBEX.Controls
         }
 
         public string Name { get; set; }
+
+        /// <summary>
+        /// The rule as the wizard's summary describes it, in plain text.
+        /// </summary>
+        public string Text { get; set; }
         public List<StateVariableItem> StateVariableItems { get; set; }
         public PresetCondition Condition { get; set; }
         public double Threshold { get; set; }
@@ -116,6 +122,7 @@ namespace TELTANEX.VALRIBEX.Controls
         private IEnumerable<KeyValuePair<string, string>> Fields()
         {
             yield return Field("Name", Name);
+            yield return Field("Text", Text);
             yield return Field("Condition", Condition.ToString());
             yield return Field("Threshold", Threshold.ToString("R", CultureInfo.InvariantCulture));
             yield return Field("IsEnabled", XmlConvert.ToString(IsEnabled));
@@ -185,6 +192,7 @@ namespace TELTANEX.VALRIBEX.Controls
                 switch (name)
                 {
                     case "Name": Name = value; break;
+                    case "Text": Text = value; break;
                     case "Condition": Condition = (PresetCondition)System.Enum.Parse(typeof(PresetCondition), value); break;
                     case "Threshold": Threshold = double.Parse(value, CultureInfo.InvariantCulture); break;
                     case "IsEnabled": IsEnabled = XmlConvert.ToBoolean(value); break;

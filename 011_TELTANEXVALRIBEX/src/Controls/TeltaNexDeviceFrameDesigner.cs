@@ -111,7 +111,7 @@ namespace TELTANEX.VALRIBEX.Controls
                 {
                     // Each node's check is merged into one result, so the worst conclusion among
                     // the dropped nodes decides the outcome.
-                    GuardMethodResults results = new GuardMethodResults();
+                    GuardMethodResults results = new GuardMethodResults(ResultConclusion.NotApplicable);
                     foreach (Node node in nodesDropped)
                     {
                         results.AggregateWith(_deviceFrame.CanAddDevice(node));
@@ -125,7 +125,7 @@ namespace TELTANEX.VALRIBEX.Controls
                 }
             }
 
-            return new GuardMethodResults();
+            return new GuardMethodResults(ResultConclusion.NotApplicable);
         }
 
         protected override void OnDragDrop(DragEventArgs de)

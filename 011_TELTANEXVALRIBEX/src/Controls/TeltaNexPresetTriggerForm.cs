@@ -7,7 +7,7 @@ using System.Text;
 using System.Windows.Forms;
 using TELTANEX.VALRIBEX.Controls.ViewModels;
 using TELTANEX.VALRIBEX.Storage;
-using TELTANEX.VALRIBEX.Storage.Presets;
+using static TELTANEX.VALRIBEX.Storage.Presets;
 using Foundation.Interfaces;
 using Utilities;
 using System.Linq;
@@ -348,7 +348,7 @@ namespace TELTANEX.VALRIBEX.Controls
                 // Only nodes in the PresetSelector category support momentary presets. Any other
                 // owner disables the checkbox and shows the explanatory label. A qualifier that
                 // resolves to no node leaves the checkbox state alone.
-                if (ownerNode != null && ownerNode.Category != Foundation.DeviceCategory.PresetSelector)
+                if (ownerNode != null && ownerNode.Category != DeviceCategory.PresetSelector)
                 {
                     MomentaryPresetCheckbox.Enabled = false;
                     SupportsMomentaryPresetLabel.Visible = true;
@@ -1395,7 +1395,7 @@ namespace TELTANEX.VALRIBEX.Controls
 
                 // Same category rule as in SetFormEnabled. In addition, the checkbox is unchecked,
                 // and the result is kept in _supportsMomentaryPreset for later validation.
-                if (ownerNode != null && ownerNode.Category != Foundation.DeviceCategory.PresetSelector)
+                if (ownerNode != null && ownerNode.Category != DeviceCategory.PresetSelector)
                 {
                     MomentaryPresetCheckbox.Enabled = false;
                     MomentaryPresetCheckbox.Checked = false;

@@ -414,6 +414,16 @@ namespace TELTANEX.VALRIBEX.Controls
         }
 
         /// <summary>
+        /// Names the control after its parameters when they all have one name; parameters of
+        /// different names leave the text as it is.
+        /// </summary>
+        public void SetControlTextIfPossible(List<StateVariable> stateVariables)
+        {
+            if (stateVariables.Count > 0 && stateVariables.TrueForAll(sv => sv.Name == stateVariables[0].Name))
+                Text = stateVariables[0].Name;
+        }
+
+        /// <summary>
         /// Points the items at the state variables of obj (same ids, obj's address) and attaches
         /// them.
         /// </summary>
