@@ -6,6 +6,7 @@ using Components;
 using Components.ViewModels;
 using Foundation;
 using PMComponents;
+using PMComponents.ViewModels;
 using Utilities.ViewModels;
 using TELTANEX.VALRIBEX.Components;
 using System.Windows.Media;

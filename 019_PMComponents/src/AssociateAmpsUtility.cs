@@ -691,7 +691,7 @@ namespace PMComponents
 			}
 			// This writes the model index into the installed-room state variable, then sends it to
 			// the device and notifies clients.
-			StateVariable sv = device.NodeManager.Objects[(uint)ObjectGenre.HpBlockAmplifier].StateVariables[(ushort)HpBlockAllSv.InstalledRoomNumber];
+			StateVariable sv = device.NodeManager.Objects[UserRackBuilder.AmplifierObjectId].StateVariables[UserRackBuilder.AmpModelStateVariableId];
 			sv.SetValue(null, model);
 			sv.FireChangeNotification(null, eSvChangeType.SendDsc | eSvChangeType.NotifyClient);
 		}
@@ -777,8 +777,8 @@ namespace PMComponents
 				return -1;
 			}
 			// Equal gaines, one has subs sub is bigger of the two
-			var xSpeakers = x.Model.GetAllModels();
-			var ySpeakers = y.Model.GetAllModels();
+			var xSpeakers = xcgnc.GetAllModels();
+			var ySpeakers = ycgnc.GetAllModels();
 			bool xHasSub = xSpeakers.Any(m => m.IsSub);
 			bool yHasSub = ySpeakers.Any(m => m.IsSub);
 			if (!xHasSub && yHasSub)

@@ -1027,7 +1027,7 @@ namespace PMComponents
 			var quantityItem = new QuantityItem<IProductInfo>(info) { Quantity = 1 };
 			IDeviceCreationSettings settings = null;
 
-			Surface.AddDevices(info, new List<IVenueObject>(), position, null, CurrentArray.Path, quantityItem, out settings, suppressReAdrressing, _addSpeakersToEmptyArray);
+			Surface.AddDevices(info, new List<IVenueObject>(), position, null, CurrentArray.Path, quantityItem, ref settings, suppressReAdrressing, _addSpeakersToEmptyArray);
 		}
 
 		private void RemoveDeviceFromVenue(IVenueDevice device)

@@ -21,8 +21,8 @@ namespace PMComponents
     public class UserRackBuilder : IDropAt<ContainerPanelViewModel>
     {
         private const string HDSeriesProductName = "I-Tech HD Series";
-        private const uint AmplifierObjectId = 1703936u;
-        private const ushort AmpModelStateVariableId = 0;
+        internal const uint AmplifierObjectId = 1703936u;
+        internal const ushort AmpModelStateVariableId = 0;
 
         private readonly IAddressRacksViewModel _addressRacksViewModel;
         private readonly IWindowGovernor _windowGoverner;

@@ -1,6 +1,7 @@
 // Stand-in for the Infragistics WPF outlook bar (Infragistics.Windows.OutlookBar): a stack of
 // groups, each a header that selects it and content shown while it is the selected group.
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -55,8 +56,10 @@ namespace Infragistics.Windows.OutlookBar
     }
 
     /// <summary>A group of the outlook bar: a header button over content that shows while the group is selected.</summary>
-    public class OutlookBarGroup : HeaderedContentControl
+    public class OutlookBarGroup : HeaderedContentControl, INotifyPropertyChanged
     {
+        public event PropertyChangedEventHandler PropertyChanged;
+
         public static readonly DependencyProperty IsSelectedProperty = DependencyProperty.Register(
             "IsSelected", typeof(bool), typeof(OutlookBarGroup), new PropertyMetadata(false, OnIsSelectedChanged));
 
@@ -83,6 +86,12 @@ namespace Infragistics.Windows.OutlookBar
         {
             get { return (bool)GetValue(IsSelectedProperty); }
             set { SetValue(IsSelectedProperty, value); }
+        }
+
+        protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
+        {
+            base.OnPropertyChanged(e);
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(e.Property.Name));
         }
 
         private static void OnIsSelectedChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

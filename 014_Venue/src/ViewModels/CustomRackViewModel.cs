@@ -176,8 +176,6 @@ namespace Venue.ViewModels
             // Venue PME 24-9187
             this.SetupContextMenu();
 
-            this._model = model as PMRackModel;
-
             this._model.PropertyChanged += this._storageRack_PropertyChanged;
             this.NotifyOfPropertyChange(() => ShowBandpasses);
         }
@@ -294,7 +292,7 @@ namespace Venue.ViewModels
             rackIndex.X = this.Rows.Count();
             TelnetLog.Assert(!e.Handled, "RackViewModel drop event was handled too early.");
 
-            List<object> discoveredList = e.Data.GetData(typeof(List<object>)) as List<Object>;
+            List<object> discoveredList = e.Data.GetData(typeof(List<object>)) as List<object>;
             // Discovered devices are handled only when no toolbox item is present; if they are
             // handled, the toolbox branch below is skipped.
             if (discoveredList != null && deviceToolboxItem == null && items == null)
@@ -1534,7 +1532,7 @@ namespace Venue.ViewModels
             if (mouseOver || rightClick)
             {
                 this.IsSelected = true;
-                this.SelectionBorder2.Background = new SolidColorBrush(Utils.SelectedColor);
+                this.SelectionBorder2.Background = new SolidColorBrush(Utilities.Canvases.SelectionCanvas.SelectionColor);
             }
         }
 
@@ -1685,7 +1683,7 @@ namespace Venue.ViewModels
         {
             TelnetLog.Assert(Model is IGriddedNodeCollection);
 
-            var device = DoInsertProduct(productInfo, _deviceCreationSettings, _nodeAddr, _rackIndex);
+            var device = ExecuteAddDevice(productInfo, _rackIndex, _deviceCreationSettings, _nodeAddr);
             // A failed insert gives a null key.
             return device == null ? null : device.Key;
         }

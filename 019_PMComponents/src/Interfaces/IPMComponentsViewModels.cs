@@ -12,7 +12,7 @@ namespace PMComponents.Interfaces
     {
     }
 
-    public interface IGroupArrayTaperingViewModel : IViewAware
+    public interface IGroupArrayTaperingViewModel : IViewAware, Foundation.Interfaces.IWindowViewModel
     {
     }
 

@@ -319,7 +319,7 @@ namespace PMComponents.ViewModels
         private void _model_StackRemoved(ushort index)
         {
             SpeakerStackViewModel viewModel = null;
-            if (TryFindColumn(index, out viewModel))
+            if (TryFindColumn(index, ref viewModel))
             {
                 viewModel.Dispose();
                 Stacks.Remove(viewModel);
@@ -682,7 +682,7 @@ namespace PMComponents.ViewModels
                 {
                     if (CanAdd(e.Data, column))
                     {
-                        Surface.AddDroppedItem(e.Data, Key, new DefaultNextPosition(new System.Windows.Point(column, row)).NextPosition());
+                        Surface.AddDroppedItem(e.Data, Key, new DefaultNextPosition(new System.Windows.Point(column, row)).NextPosition(null));
                         TrySetVTX_V20ActiveMode();
                     }
                     e.Handled = true;

@@ -9,6 +9,11 @@ namespace PMComponents.Views
 {
     public partial class AddAmplifiersView : UserControl
     {
+        public AddAmplifiersView()
+        {
+            InitializeComponent();
+        }
+
         /// <summary>
         /// When a group's visibility changes, keeps the bar's selection on a visible group. If no
         /// group is visible, the selection becomes null.

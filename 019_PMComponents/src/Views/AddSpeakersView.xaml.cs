@@ -9,6 +9,11 @@ namespace PMComponents.Views
 {
     public partial class AddSpeakersView : UserControl
     {
+        public AddSpeakersView()
+        {
+            InitializeComponent();
+        }
+
         /// <summary>
         /// When a group's visibility changes, moves the selection off a hidden group to the first
         /// visible one, or to null if none is visible.

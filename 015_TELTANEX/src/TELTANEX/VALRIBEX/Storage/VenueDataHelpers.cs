@@ -46,5 +46,20 @@ namespace TELTANEX.VALRIBEX.Storage
             }
             return data;
         }
+
+        /// <summary>
+        /// The venue data of the cell at location in a linked array; reverse takes the mirrored
+        /// column instead, for a linked array that faces the other way.
+        /// </summary>
+        public static VenueData Populate(CircuitableGriddedNodeCollection array, Point location, bool reverse)
+        {
+            return new VenueData
+            {
+                ContainerName = array.Name,
+                ContainerType = array.ContainerType,
+                ContainerId = array.ID,
+                ContainerPosition = reverse ? new Point(array.AliasedColumn(location.X), location.Y) : location
+            };
+        }
     }
 }
