@@ -46,6 +46,11 @@ namespace TELTANEX.VALRIBEX.Controls
             set { TextLines = (value ?? "").Split('\n'); }
         }
 
+        /// <summary>Whether the text is a Q bandwidth read-out; a label the designer makes for a control is not.</summary>
+        [Browsable(false)]
+        [DefaultValue(false)]
+        public bool DisplayQBandwidth { get; set; }
+
         [Category("\t\t\t\t\tAppearance")]
         [DisplayName("Text Alignment")]
         [DefaultValue(ContentAlignment.MiddleLeft)]

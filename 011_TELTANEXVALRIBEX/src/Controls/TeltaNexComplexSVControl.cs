@@ -63,7 +63,7 @@ namespace TELTANEX.VALRIBEX.Controls
         /// Builds from the given parameters the channels of the control: the parameters of one
         /// object make one block; parameters of several objects come from a node.
         /// </summary>
-        public void AddStateVariables(List<StateVariableItem> items)
+        public override void AddStateVariables(List<StateVariableItem> items)
         {
             var svList = new List<StateVariable>();
             string firstObject = null;

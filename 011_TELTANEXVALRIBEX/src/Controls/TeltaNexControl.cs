@@ -16,8 +16,27 @@ namespace TELTANEX.VALRIBEX.Controls
     /// ControlProperties element of name/value pairs from WriteProperties, and ComplexProperties
     /// blocks tagged by the class that wrote them).
     /// </summary>
-    public class TeltaNexControl : GraphControl, IXMLSerializableControl, IControlInfo, IHiddenProperties, IImageInfoItem, IDrawControl, IAlignable<Point>, ISupportInitialize, IControlAttachMode
+    public class TeltaNexControl : GraphControl, IXMLSerializableControl, IControlInfo, IHiddenProperties, IImageInfoItem, IDrawControl, IAlignable<Point>, ISupportInitialize, IControlAttachMode, TELTANEX.VALRIBEX.Components.IDiscreetGroupable
     {
+        #region Grouping
+
+        /// <summary>The designer group the control sits in (Guid.Empty at the top level).</summary>
+        [Browsable(false)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public Guid ParentGuid { get; set; }
+
+        public System.Collections.Generic.IEnumerable<TELTANEX.VALRIBEX.Components.IGroupable> GetDiscreteItems()
+        {
+            return new TELTANEX.VALRIBEX.Components.IGroupable[] { this };
+        }
+
+        public System.Collections.Generic.List<TELTANEX.VALRIBEX.Components.IGroupable> Ungroup()
+        {
+            return new System.Collections.Generic.List<TELTANEX.VALRIBEX.Components.IGroupable>();
+        }
+
+        #endregion
+
         // Property-grid category prefixes; more tabs sort a group higher.
         protected const string generalCat = "\t\t\t";
         protected const string apprCat = "\t\t";
@@ -438,6 +457,17 @@ namespace TELTANEX.VALRIBEX.Controls
 
         /// <summary>The widget kinds this one can be turned into.</summary>
         protected Type[] _SupportedMorphTypes = new Type[0];
+
+        [Browsable(false)]
+        public Type[] SupportedMorphTypes
+        {
+            get { return _SupportedMorphTypes; }
+        }
+
+        public bool IsMorphTypeSupported(Type type)
+        {
+            return Array.IndexOf(_SupportedMorphTypes, type) >= 0;
+        }
 
         /// <summary>Whether the pointer is over the control.</summary>
         [Browsable(false)]

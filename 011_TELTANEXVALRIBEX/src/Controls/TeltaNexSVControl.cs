@@ -31,6 +31,37 @@ namespace TELTANEX.VALRIBEX.Controls
             set { _StateVariableItems = new List<StateVariableItem>(value ?? new StateVariableItem[0]); }
         }
 
+        /// <summary>The captions of the attached items, one a line; null without items.</summary>
+        [Category("Parameters")]
+        [DisplayName("Parameters Info")]
+        [Description("The parameters the control is attached to.")]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public string StateVariableItemsInfo
+        {
+            get
+            {
+                var labels = (StateVariableItems ?? new StateVariableItem[0]).Where(svi => svi != null).Select(svi => svi.InfoLabel).ToArray();
+                return labels.Length == 0 ? null : string.Join("\n", labels);
+            }
+        }
+
+        /// <summary>Draws a halo around the control (the designer marks the controls bound to the parameters picked elsewhere).</summary>
+        [Browsable(false)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public bool DrawControlHalo { get; set; }
+
+        /// <summary>The halo goes over whatever the widget painted, so it is drawn after every paint.</summary>
+        protected override void WndProc(ref System.Windows.Forms.Message m)
+        {
+            base.WndProc(ref m);
+            const int WM_PAINT = 0x000F;
+            if (m.Msg != WM_PAINT || !DrawControlHalo || !IsHandleCreated)
+                return;
+            using (System.Drawing.Graphics g = CreateGraphics())
+            using (var pen = new System.Drawing.Pen(System.Drawing.Color.FromArgb(160, System.Drawing.Color.Gold), 4))
+                g.DrawRectangle(pen, 2, 2, Width - 4, Height - 4);
+        }
+
         protected virtual bool HasStateVariables
         {
             get { return _StateVariableItems.Count > 0; }
@@ -394,6 +425,12 @@ namespace TELTANEX.VALRIBEX.Controls
         public virtual List<StateVariableItem> GetSVIList()
         {
             return new List<StateVariableItem>(_StateVariableItems);
+        }
+
+        /// <summary>Attaches the given items in place of the current ones; a complex control builds its channels from them.</summary>
+        public virtual void AddStateVariables(List<StateVariableItem> items)
+        {
+            Attach(items);
         }
 
         public void Attach(StateVariableItem svi)

@@ -1,0 +1,6 @@
+namespace TELTANEX.VALRIBEX.Controls.Views
+{
+    public partial class ParameterAddressEditorView
+    {
+    }
+}
