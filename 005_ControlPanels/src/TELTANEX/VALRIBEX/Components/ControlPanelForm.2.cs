@@ -142,10 +142,9 @@ namespace TELTANEX.VALRIBEX.Components
     {
       var ar = SelectedGroups;
 
-      // Equal spacing uses the widest element as the size term. For example, widths of 40, 60 and
-      // 50 give a size vector of (60, 0).
+      // Equal spacing evens the gaps between neighbours (the next one's start less this one's end).
       Move(LayoutHelper<Point>.MakeEqualSpaceVectors(ar, LayoutAxis.Horizontal, LayoutOrder.Forward,
-                                                     els => new Point(els.Max(a => a.Width), 0)));
+                                                     (el, next) => next.Location.X - (el.Location.X + el.Width)));
     }
     public void IncreaseHorizontalSpacingCommand()
     {
@@ -162,16 +161,15 @@ namespace TELTANEX.VALRIBEX.Components
       // Fit spacing places each element right after the previous one, offset by that element's own
       // width, so there are no gaps between them.
       Move(LayoutHelper<Point>.MakeFitSpacingVectors(ar, LayoutAxis.Horizontal,
-                                                     el => new Point(el.Width, 0)));
+                                                     el => el.Location.X));
     }
     public void MakeVerticalSpacingEqualCommand()
     {
       var ar = SelectedGroups;
 
-      // Vertical equal spacing mirrors the horizontal version and uses the tallest element's
-      // height.
+      // Vertical equal spacing mirrors the horizontal version.
       Move(LayoutHelper<Point>.MakeEqualSpaceVectors(ar, LayoutAxis.Vertical, LayoutOrder.Forward,
-                                                     els => new Point(0, els.Max(a => a.Height))));
+                                                     (el, next) => next.Location.Y - (el.Location.Y + el.Height)));
     }
     public void IncreaseVerticalSpacingCommand()
     {
@@ -186,7 +184,7 @@ namespace TELTANEX.VALRIBEX.Components
       var ar = SelectedGroups;
 
       Move(LayoutHelper<Point>.MakeFitSpacingVectors(ar, LayoutAxis.Vertical,
-                                                     el => new Point(0, el.Height)));
+                                                     el => el.Location.Y));
     }
     public void SizeToGridCommand()
     {

@@ -15,6 +15,7 @@ using global::Foundation.Interfaces;
 using global::Utilities;
 using TELTANEX.VALRIBEX.Controls;
 using TELTANEX.VALRIBEX.Controls.Interfaces;
+using TELTANEX.VALRIBEX.Controls.ViewModels;
 using TELTANEX.VALRIBEX.Graphs;
 using TELTANEX.VALRIBEX.Storage;
 using TELTANEX.VALRIBEX.Storage.Interfaces;
@@ -682,7 +683,7 @@ namespace TELTANEX.VALRIBEX.Components
                 // only if the dialog is not cancelled.
                 var stateVariableItemCopy = svCtrl.StateVariableItems;
                 ParameterAddressEditorViewModel myVM = new ParameterAddressEditorViewModel(stateVariableItemCopy, svCtrl);
-                ServiceLocator.Instance.GetService<IWindowGovernor>().ShowDialog(myVM, options: (Dictionary<string, object>)ParameterAddressEditorViewModel.DialogOptions());
+                ServiceLocator.Instance.GetService<IWindowGovernor>().ShowDialog(myVM, settings: (Dictionary<string, object>)ParameterAddressEditorViewModel.DialogOptions());
                 if (!myVM.WasCancelled)
                 {
                     // The old value is taken before the result is assigned, so the undo action
