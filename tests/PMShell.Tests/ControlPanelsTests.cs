@@ -647,5 +647,12 @@ namespace PMShell.Tests
             Assert.That(SV_XmlConverter.GetStringFromStream(new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetPreamble().Concat(System.Text.Encoding.UTF8.GetBytes(xml)).ToArray())), Is.EqualTo(xml));
             Assert.That(SV_XmlConverter.GetStringFromStream(new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetBytes(xml))), Is.EqualTo(xml));
         }
+
+        [Test]
+        public void OnlyControlsWithAPropertyTheIosRemoteMayChangeGoOnAnIosPanel()
+        {
+            Assert.IsTrue(IosCompatibilityHelper.IsControlTypeIosCompatible(new ToolboxItem(typeof(TELTANEX.VALRIBEX.Controls.TeltaNexTextBox))));
+            Assert.IsFalse(IosCompatibilityHelper.IsControlTypeIosCompatible(new ToolboxItem(typeof(TELTANEX.VALRIBEX.Controls.TeltaNexAnnotation))));
+        }
     }
 }
