@@ -93,6 +93,20 @@ namespace ControlPanels
         }
 
         /// <summary>
+        /// Drops a panel; hands it back, or null when the model had none. Its name sync stays, so
+        /// a panel put back keeps its listeners.
+        /// </summary>
+        public CustomControlPanel RemoveCustomPanel(FormId formId)
+        {
+            CustomControlPanel panel = GetCustomPanel(formId);
+            if (panel != null)
+            {
+                _panels.Remove(formId);
+            }
+            return panel;
+        }
+
+        /// <summary>
         /// Renames a panel; a name that another panel already has is refused with an exception.
         /// </summary>
         public void RenamePanel(string oldName, string newName)

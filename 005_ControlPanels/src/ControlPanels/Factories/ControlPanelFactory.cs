@@ -1,0 +1,421 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using System.Xml;
+using System.Xml.Linq;
+using Caliburn.Micro;
+using Foundation;
+using Foundation.Interfaces;
+using Foundation.Interfaces.Panels;
+using Infragistics.Windows.DockManager;
+using TELTANEX.VALRIBEX.Components;
+using TELTANEX.VALRIBEX.Controls;
+using Utilities;
+
+namespace ControlPanels.Factories
+{
+    /// <summary>
+    /// Makes the designers (ControlPanelForm) of the custom control panels that CustomPanelModel
+    /// holds, keeps each live designer under its panel's FormId, copies and releases panels, and
+    /// hosts panel windows in the shell: a custom panel as a run-time copy, a master panel from
+    /// its manager.
+    /// </summary>
+    public class ControlPanelFactory : IControlPanelFactory
+    {
+        private const string NewPanelName = "Custom Panel";
+
+        private readonly Dictionary<FormId, ControlPanelForm> _designers = new Dictionary<FormId, ControlPanelForm>();
+        private readonly IEventAggregator _events;
+        private readonly IStateMachine _stateMachine;
+        private readonly IWindowGovernor _windowGovernor;
+        private readonly IPropertiesGrid _propertiesGrid;
+        private readonly ControlsToolbox _toolbox;
+        private readonly IGrimReaper _grimReaper;
+
+        public ControlPanelFactory(IEventAggregator events, IStateMachine stateMachine, IWindowGovernor windowGovernor,
+                                   IPropertiesGrid propertiesGrid, IControlAttributeRepository toolbox, IGrimReaper grimReaper)
+        {
+            _events = events;
+            _stateMachine = stateMachine;
+            _windowGovernor = windowGovernor;
+            _propertiesGrid = propertiesGrid;
+            _toolbox = (ControlsToolbox)toolbox;
+            _grimReaper = grimReaper;
+        }
+
+        private static CustomPanelModel Model
+        {
+            get { return CustomPanelModel.Instance; }
+        }
+
+        #region Designers
+
+        public IDesignerPanel CreateDesignerControlPanel(out FormId formId, CustomPanelTypes panelType = CustomPanelTypes.Standard)
+        {
+            return CreateDesigner(new CustomControlPanel { PanelType = panelType }, out formId);
+        }
+
+        /// <summary>
+        /// The designer of the panel the gallery handle names; a new panel of that id, label and kind
+        /// when the model has none.
+        /// </summary>
+        public IDesignerPanel CreateDeviceDesignerControlPanel(out FormId formId, IGalleryHandle galleryHandle, CustomPanelTypes panelType = CustomPanelTypes.Standard)
+        {
+            CustomControlPanel panel = Model.GetCustomPanel(galleryHandle.FormID);
+            if (panel == null)
+            {
+                panel = new CustomControlPanel { FormId = galleryHandle.FormID, PanelType = panelType };
+                if (!string.IsNullOrEmpty(galleryHandle.GalleryLabel))
+                {
+                    panel.PanelNameWithUpdate = galleryHandle.GalleryLabel;
+                }
+            }
+            return CreateDesigner(panel, out formId);
+        }
+
+        /// <summary>
+        /// An imported panel file: the panel is read from the start of the stream and gets an id of
+        /// its own.
+        /// </summary>
+        public IDesignerPanel CreateDesignerControlPanel(out FormId formId, Stream panelStream)
+        {
+            panelStream.Seek(0, SeekOrigin.Begin);
+            var panel = new CustomControlPanel();
+            panel.FromXml(new XmlTextReader(panelStream) { XmlResolver = null });
+            panel.FormId = null;
+            return CreateDesigner(panel, out formId);
+        }
+
+        /// <summary>
+        /// The live designer of the panel, or a new one over the panel the model keeps; null when the
+        /// model has no such panel.
+        /// </summary>
+        public IDesignerPanel RecreateDesignerControlPanel(FormId formId)
+        {
+            IDesignerPanel designer = GetDesignerControlPanel(formId);
+            if (designer != null)
+            {
+                return designer;
+            }
+            CustomControlPanel panel = Model.GetCustomPanel(formId);
+            return panel == null ? null : CreateDesigner(panel, out formId);
+        }
+
+        public IDesignerPanel GetDesignerControlPanel(FormId formId)
+        {
+            ControlPanelForm designer;
+            return formId != null && _designers.TryGetValue(formId, out designer) ? designer : null;
+        }
+
+        public IDesignerPanel DuplicateDesignerPanel(FormId oldformId, out FormId newformId)
+        {
+            newformId = null;
+            CustomControlPanel source = Model.GetCustomPanel(oldformId);
+            if (source == null)
+            {
+                return null;
+            }
+            CustomControlPanel copy = new ControlPanelForm(source, true, _events, _stateMachine).CopyForm(new CustomControlPanel(), false);
+            copy.FormId = null;
+            copy.PanelNameWithUpdate = UniqueName(source.PanelName);
+            return CreateDesigner(copy, out newformId);
+        }
+
+        /// <summary>
+        /// Closes the panel's designer and takes the panel out of the model. An undoable release
+        /// records a step whose undo puts the panel back; any other release disposes the panel.
+        /// </summary>
+        public void ReleaseControlPanel(FormId formId, bool undoable)
+        {
+            ControlPanelForm designer;
+            if (formId != null && _designers.TryGetValue(formId, out designer))
+            {
+                _grimReaper.Reap(designer);
+            }
+            CustomControlPanel panel = Model.RemoveCustomPanel(formId);
+            if (panel == null)
+            {
+                return;
+            }
+            if (undoable)
+            {
+                Caretaker.Instance.Add(new UndoReleasePanel(panel));
+            }
+            else
+            {
+                panel.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// The designer of a device's default panel, read from the panel the node describes. The old
+        /// id is used again when given.
+        /// </summary>
+        public IDesignerPanel CreateDeviceDefaultControlPanel(out FormId formId, IWirableNode soundwebLondonNode, FormId oldFormId = null)
+        {
+            formId = null;
+            XElement xml = soundwebLondonNode.GetDefaultControlPanel();
+            if (xml == null)
+            {
+                return null;
+            }
+            CustomControlPanel panel = ReadPanel(xml);
+            panel.FormId = oldFormId;
+            panel.IsSoundwebPanel = true;
+            return CreateDesigner(panel, out formId);
+        }
+
+        /// <summary>
+        /// The panel of a wired object, read from the panel the object describes and added to the
+        /// model without a designer. The old id is used again when given.
+        /// </summary>
+        public ICustomControlPanel CreateAndAddControlPanel(IWirableObject wirableObject, FormId oldFormId = null)
+        {
+            XElement xml = wirableObject.GetControlPanel();
+            if (xml == null)
+            {
+                return null;
+            }
+            CustomControlPanel panel = ReadPanel(xml);
+            panel.SetupDefaultParameters(wirableObject);
+            if (oldFormId != null)
+            {
+                panel.FormId = oldFormId;
+            }
+            AddToModel(panel);
+            return panel;
+        }
+
+        public IHProFormBase CreateConglomerateRoomCombinePanel(ISet<IRoomCombine> roomCombinesThatReferenceTheRoomModel, IRoomModel roomModel, FormId formId)
+        {
+            // Nothing in the program asks for a room combine panel; rooms have no panel presenter here.
+            throw new NotSupportedException();
+        }
+
+        /// <summary>
+        /// Puts the panel into the model and builds its designer. The designer edits a copy of the
+        /// panel on its design surface; that copy becomes the model's panel, so lookups by id reach
+        /// the designer.
+        /// </summary>
+        private IDesignerPanel CreateDesigner(CustomControlPanel panel, out FormId formId)
+        {
+            AddToModel(panel);
+            formId = panel.FormId;
+            var designer = new ControlPanelForm(panel, false, _events, _stateMachine);
+            designer.InitializeDesigner(SimpleApplicationFinder.Instance.FindSimpleApplication(typeof(System.Windows.Forms.Application)),
+                                        TeltaNexApplication.IDisplayPanel, _propertiesGrid, _toolbox);
+            if (designer.CustomForm == null)
+            {
+                designer.Dispose();
+                return null;
+            }
+            if (designer.CustomForm != panel)
+            {
+                Model.UpdateCustomPanelFormOnClose(designer.CustomForm);
+                panel.Dispose();
+            }
+            _designers[formId] = designer;
+            FormId id = formId;
+            _grimReaper.SubscribeForFuneralInvitation(designer, doomed => _designers.Remove(id));
+            return designer;
+        }
+
+        /// <summary>
+        /// A panel without an id gets a new one, and one without a name, or with another panel's
+        /// name, a name of its own.
+        /// </summary>
+        private static void AddToModel(CustomControlPanel panel)
+        {
+            if (panel.FormId == null)
+            {
+                panel.FormId = Model.CreateNewCustomPanelFormId();
+            }
+            FormId owner = string.IsNullOrEmpty(panel.Name) ? null : Model.GetCustomPanelFormId(panel.Name);
+            if (string.IsNullOrEmpty(panel.Name) || (owner != null && !owner.Equals(panel.FormId)))
+            {
+                panel.PanelNameWithUpdate = UniqueName(string.IsNullOrEmpty(panel.PanelName) ? NewPanelName : panel.PanelName);
+            }
+            Model.UpdateCustomPanelFormOnClose(panel);
+        }
+
+        /// <summary>
+        /// The name itself when no panel has it, else the name with the first free number after it.
+        /// </summary>
+        private static string UniqueName(string name)
+        {
+            string result = name;
+            for (int n = 1; Model.GetCustomPanelFormId(result) != null; n++)
+            {
+                result = string.Format("{0} {1}", name, n);
+            }
+            return result;
+        }
+
+        private static CustomControlPanel ReadPanel(XElement xml)
+        {
+            var panel = new CustomControlPanel();
+            using (var reader = new XmlTextReader(new StringReader(xml.ToString())))
+            {
+                panel.FromXml(reader);
+            }
+            return panel;
+        }
+
+        /// <summary>
+        /// Undoing the release puts the panel back into the model; redoing takes it out again.
+        /// </summary>
+        private class UndoReleasePanel : ICommand
+        {
+            private readonly CustomControlPanel _panel;
+
+            public UndoReleasePanel(CustomControlPanel panel)
+            {
+                _panel = panel;
+            }
+
+            public bool Execute()
+            {
+                CustomPanelModel.Instance.RemoveCustomPanel(_panel.FormId);
+                return true;
+            }
+
+            public bool Unexecute()
+            {
+                CustomPanelModel.Instance.UpdateCustomPanelFormOnClose(_panel);
+                return true;
+            }
+        }
+
+        #endregion
+
+        #region Hosting
+
+        /// <summary>
+        /// A device's panel is the form hosted under its node's id; a modal panel is shown as a
+        /// dialog.
+        /// </summary>
+        public void LaunchDevicePanel(IVenueDevice model, bool isModalPanel = false)
+        {
+            var node = model as INode;
+            if (node == null || node.Busy)
+            {
+                return;
+            }
+            HostProxy(MakeFormProxy(new FormId(node.Address, 0, 0)), isModalPanel);
+        }
+
+        public void HostForm(FormProxy formProxy)
+        {
+            HostProxy(formProxy, false);
+        }
+
+        /// <summary>
+        /// A saved window opens again: in its designer when it was saved as one, else as its panel,
+        /// floating where it was.
+        /// </summary>
+        public void HostForm(FormState formState)
+        {
+            if (formState.LoadInDesigner)
+            {
+                var designer = RecreateDesignerControlPanel(formState.FormId);
+                if (designer != null)
+                {
+                    _windowGovernor.Show(designer);
+                }
+                return;
+            }
+            HostForm(formState.FormId, false, formState.IsFloating ? formState.Location : (Point?)null);
+        }
+
+        /// <summary>
+        /// A start location opens the panel floating there.
+        /// </summary>
+        public void HostForm(FormId formToDisplay, bool isConvertiblePanel = false, Point? startLocation = null)
+        {
+            FormProxy proxy = MakeFormProxy(formToDisplay);
+            var form = proxy == null ? null : proxy.Form as TeltaNexFormBase;
+            if (form != null && startLocation.HasValue)
+            {
+                form.IsFloating = true;
+                form.StartPosition = FormStartPosition.Manual;
+                form.Location = startLocation.Value;
+            }
+            HostProxy(proxy, false);
+        }
+
+        /// <summary>
+        /// The window manager's display service shows the panel when there is one; else it is hosted
+        /// here.
+        /// </summary>
+        public void DisplayCustomPanelFromSaWindowManager(FormId formToDisplay, bool isConvertiblePanel = false)
+        {
+            if (TeltaNexApplication.IDisplayPanel != null)
+            {
+                TeltaNexApplication.IDisplayPanel.DisplayPanel(formToDisplay, isConvertiblePanel);
+            }
+            else
+            {
+                HostForm(formToDisplay, isConvertiblePanel);
+            }
+        }
+
+        /// <summary>
+        /// Node 0 is a panel: virtual device 0 a custom panel, 1 or 2 a master panel. Any other id,
+        /// a device's, has no form made here.
+        /// </summary>
+        private FormProxy MakeFormProxy(FormId formId)
+        {
+            if (formId == null || formId.node != 0)
+            {
+                return null;
+            }
+            if (formId.vd == 1 || formId.vd == 2)
+            {
+                return MasterControlPanelManager.Instance.GetFormProxy(formId);
+            }
+            CustomControlPanel source = formId.vd == 0 ? Model.GetCustomPanel(formId) : null;
+            if (source == null || !UserObjectInterop.HaveAvailableUserResources())
+            {
+                return null;
+            }
+            // The run-time panel is a copy, so the panel the model keeps is never shown.
+            CustomControlPanel panel = new ControlPanelForm(source, true, _events, _stateMachine).CopyForm(new CustomControlPanel(), true);
+            source.PanelChanged = false;
+            return panel == null ? null : new FormProxy(panel, formId, new FormsAvailable(1), FormTypes.Custom);
+        }
+
+        /// <summary>
+        /// A form that is no window view model is shown inside one; a floating form opens floating.
+        /// </summary>
+        private void HostProxy(FormProxy proxy, bool modal)
+        {
+            Form form = proxy == null ? null : proxy.Form;
+            if (form == null)
+            {
+                return;
+            }
+            if (modal)
+            {
+                form.ShowDialog();
+                return;
+            }
+            var screen = form as LegacyScreen;
+            if (screen == null)
+            {
+                screen = new LegacyScreen { DisplayName = form.Text, ClientSize = form.Size };
+                form.TopLevel = false;
+                form.FormBorderStyle = FormBorderStyle.None;
+                form.Dock = DockStyle.Fill;
+                screen.Controls.Add(form);
+                form.Show();
+            }
+            var formBase = form as TeltaNexFormBase;
+            var settings = formBase != null && formBase.IsFloating ? new DockManagerSettings(true, PaneLocation.Floating) : null;
+            _windowGovernor.Show(screen, settings);
+        }
+
+        #endregion
+    }
+}
