@@ -1,5 +1,6 @@
 namespace ControlPanels
 {
+    using AccessControl;
     using Caliburn.Micro;
     using TELTANEX.VALRIBEX.Components;
     using TELTANEX.VALRIBEX.Controls;
@@ -725,13 +726,13 @@ namespace ControlPanels
         {
             get
             {
-                return _viewModel.CanCut();
+                return _viewModel.CanCut;
             }
         }
 
         public void Cut()
         {
-            if (_viewModel.CanCut())
+            if (_viewModel.CanCut)
                 _viewModel.Cut();
         }
 
@@ -739,13 +740,13 @@ namespace ControlPanels
         {
             get
             {
-                return _viewModel.CanCopy();
+                return _viewModel.CanCopy;
             }
         }
 
         public void Copy()
         {
-            if (_viewModel.CanCopy())
+            if (_viewModel.CanCopy)
                 _viewModel.Copy();
         }
 
@@ -753,13 +754,13 @@ namespace ControlPanels
         {
             get
             {
-                return _viewModel.CanPaste();
+                return _viewModel.CanPaste;
             }
         }
 
         public void Paste()
         {
-            if (_viewModel.CanPaste())
+            if (_viewModel.CanPaste)
                 _viewModel.Paste();
         }
 
@@ -801,13 +802,13 @@ namespace ControlPanels
         {
             get
             {
-                return _viewModel != null && _viewModel.CanDelete();
+                return _viewModel != null && _viewModel.CanDelete;
             }
         }
 
         public void Delete()
         {
-            if (_viewModel.CanDelete())
+            if (_viewModel.CanDelete)
                 _viewModel.Delete();
         }
 
@@ -1275,7 +1276,7 @@ namespace ControlPanels
                     var linkTypeNullable = link.LinkControl.LinkType.TryConvertToEnum<StateVariableLinkTypes>();
                     if (linkTypeNullable != null)
                     {
-                        var iconAttribute = linkTypeNullable.Value.GetEnumAttribute<IconAttribute>();
+                        var iconAttribute = General.GetEnumAttribute<IconAttribute>(linkTypeNullable.Value);
                         if (iconAttribute != null)
                             iconPath = iconAttribute.IconPath;
                         else

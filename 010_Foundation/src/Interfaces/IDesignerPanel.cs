@@ -25,5 +25,20 @@ namespace Foundation.Interfaces
         /// The FormId of the panel that this designer edits.
         /// </summary>
         FormId FormIdOfPanelBeingDesigned { get; }
+
+        /// <summary>
+        /// Raised when the selection changes which of the commands below can run.
+        /// </summary>
+        event EventHandler PossibleCommandsChanged;
+
+        bool CanGroupControls();
+        bool CanUngroupControls();
+        bool CanCopyVisual();
+        bool CanPasteVisual();
+        bool CanAlign();
+        bool CanAlignMultiple();
+        bool CanSpace();
+        bool CanOrder();
+        bool CanReaddressControls();
     }
 }
