@@ -69,5 +69,14 @@ namespace Utilities
                 list[j + 1] = item;
             }
         }
+
+        /// <summary>
+        /// Brings a scale saved in the older 0..1 range into the range min..max of today's zoom:
+        /// 0 gives min, 1 gives max, and values outside 0..1 are held at the bounds.
+        /// </summary>
+        public static void UpconvertScale(ref double scale, double min, double max)
+        {
+            scale = min + (max - min) * Math.Max(0.0, Math.Min(1.0, scale));
+        }
     }
 }

@@ -1,6 +1,6 @@
 namespace Foundation.Interfaces
 {
-    public interface IVenueDevice : IVenueItem
+    public interface IVenueDevice : IVenueItem, IStreamXml
     {
         string ClassName { get; }
         string ParentPath { get; }

@@ -88,7 +88,7 @@ namespace PMShell.Modules
             Bind<IContainerPanelFactory>().To<PMContainerPanelFactory>().InSingletonScope();
             Bind<IFTPClientFactory>().To<FTPClientFactory>().InTransientScope();
             Bind<IBSSEventLogDefReader>().To<BSSEventLogDefReader>().InSingletonScope();
-            Bind<IPMApplicationMenuViewModel>().To<PMApplicationMenuViewModel>().InSingletonScope();
+            Bind<IPMApplicationMenuViewModel, IApplicationMenuViewModel>().To<PMApplicationMenuViewModel>().InSingletonScope();
             Bind<IAlign>().To<PMToolsRibbonViewModel>().InSingletonScope();
             Bind<IHaveDefaultState>().To<PMCleanupDependencies>().InSingletonScope();
             Bind<IPaneFinder>().To<PaneFinder>().InSingletonScope();
@@ -191,6 +191,8 @@ namespace PMShell.Modules
             Bind<IFileFactory>().To<FileFactory>().InSingletonScope();
             Bind<ITimeZoneSettings>().To<TimeZoneSettings>().InSingletonScope();
             Bind<IFileVersionSettings>().To<FileVersionSettings>().InSingletonScope();
+            Bind<ISelfHealingVenueOptions>().To<Venue.Models.SelfHealingVenueOptions>().InSingletonScope();
+            Bind<IRoomColorSettings>().To<RoomColorSettings>().InSingletonScope();
             var mockPresetConfigurationViewModel = new Mock<IPresetConfigurationViewModel>();
             // The constructor argument has no effect here: ToMethod returns the mock directly, so
             // Ninject never runs a constructor that could take it.

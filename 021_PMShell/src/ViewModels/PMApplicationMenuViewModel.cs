@@ -23,7 +23,7 @@ namespace PMShell.ViewModels
     /// <summary>
     ///	View model for application menu (aka File button menu)
     /// </summary>
-    internal class PMApplicationMenuViewModel : PropertyChangedBase, IPMApplicationMenuViewModel, IDisposable,
+    internal class PMApplicationMenuViewModel : PropertyChangedBase, IPMApplicationMenuViewModel, IApplicationMenuViewModel, IDisposable,
         IHandleModeChanged<IModeEnteredMessage>, IHandleModeChanged<IModeChangedMessage>, IHandle<ISessionChangedMessage>
     {
         #region MRU class
@@ -422,6 +422,22 @@ namespace PMShell.ViewModels
             // The settings dictionary built in InitializeOptionsWindowSettings makes the dialog a
             // fixed-size window that does not appear in the taskbar.
             _windowGovernor.ShowDialog(optionsDialog, null, _optionsWindowSettings);
+        }
+
+        public void ShowApplicationOptionsDialog()
+        {
+            Options();
+        }
+
+        /// <summary>
+        /// Shows the venue options dialog, opened on the given page.
+        /// </summary>
+        public void ShowVenuePrefsWizard(VenueOptionsPage startupPage = VenueOptionsPage.General)
+        {
+            var wizard = new Venue.VenuePrefsWizardViewModel(IoC.Get<ITimeZoneSettings>(), IoC.Get<IFileVersionSettings>(),
+                IoC.Get<INodeAggregator>(), IoC.Get<Venue.ISelfHealingVenueOptions>(), IoC.Get<IRoomColorSettings>(),
+                IoC.Get<Venue.IAudioVenueOptions>(), IoC.Get<IGeneralVenueOptions>(), startupPage);
+            _windowGovernor.ShowDialog(wizard);
         }
 
         #endregion
@@ -1015,6 +1031,18 @@ namespace PMShell.ViewModels
            _stateMachine.ChangeMode(PMOfflineDesign.OfflineDesignMode);
            _stateMachine.ChangeMode(PMOfflineDesign.OfflineDesignSearchMode);
         }
+
+        #region IApplicationMenuViewModel
+        // The venue is kept only as a file on this computer: there is no venue on the device
+        // network to save, load or remove.
+        void IApplicationMenuViewModel.Load() { Load(); }
+        public bool IsNetworkVenue { get { return false; } }
+        public string NetworkVenueName { get { return string.Empty; } }
+        public void SaveToDevNetwork() { throw new NotSupportedException("The venue is kept only as a file."); }
+        public void LoadFromDevNetwork() { throw new NotSupportedException("The venue is kept only as a file."); }
+        public void RemoveFromDeviceNetwork() { throw new NotSupportedException("The venue is kept only as a file."); }
+        public void Handle(SelectionEvent message) { }
+        #endregion
 
 
 

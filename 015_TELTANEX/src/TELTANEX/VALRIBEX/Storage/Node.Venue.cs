@@ -199,6 +199,11 @@ namespace TELTANEX.VALRIBEX.Storage
             get { return _parent == null ? string.Empty : _parent.FolderPath + Name; }
         }
 
+        /// <summary>
+        /// The group path the node was saved under, as read from the venue file.
+        /// </summary>
+        public string LoadSimGroupPath { get; set; }
+
         public Point LocationHint
         {
             get { return _locationHint; }

@@ -80,14 +80,46 @@ namespace TELTANEX.VALRIBEX.Storage
         }
 
         /// <summary>
+        /// The unit data (enumeration texts and values) last given to a variable of each cache key;
+        /// variables of that key that were given none read it from here. Cleared with the venue.
+        /// </summary>
+        private static readonly Dictionary<StateVariableUnitDataCacheKey, StateVariable> _svUnitTable = new Dictionary<StateVariableUnitDataCacheKey, StateVariable>();
+        private string[] _unitStrings;
+        private double[] _unitValues;
+
+        public static void ClearSVUnitTable()
+        {
+            lock (_svUnitTable) _svUnitTable.Clear();
+        }
+
+        private StateVariable UnitDataSource()
+        {
+            StateVariable source;
+            lock (_svUnitTable) return _unitStrings == null && _svUnitTable.TryGetValue(new StateVariableUnitDataCacheKey(this), out source) ? source : this;
+        }
+
+        private void RecordUnitData()
+        {
+            lock (_svUnitTable) _svUnitTable[new StateVariableUnitDataCacheKey(this)] = this;
+        }
+
+        /// <summary>
         /// Texts of an enumerated variable, one per value starting at Min.
         /// </summary>
-        public string[] UnitStrings { get; set; }
+        public string[] UnitStrings
+        {
+            get { return UnitDataSource()._unitStrings; }
+            set { _unitStrings = value; if (value != null) RecordUnitData(); }
+        }
 
         /// <summary>
         /// Unit values of an enumerated variable, one per entry of UnitStrings.
         /// </summary>
-        public double[] UnitValues { get; set; }
+        public double[] UnitValues
+        {
+            get { return UnitDataSource()._unitValues; }
+            set { _unitValues = value; }
+        }
 
         public bool IsSensor
         {
