@@ -565,6 +565,21 @@ namespace PMShell.Tests
     [TestFixture]
     public class TELTANEXVALRIBEXPanelTests
     {
+        private static T Reload<T>(T panel) where T : TeltaNexPanel, new()
+        {
+            var sw = new System.IO.StringWriter();
+            var w = new System.Xml.XmlTextWriter(sw);
+            w.WriteStartElement("Control");
+            panel.ToXml(w);
+            w.WriteEndElement();
+            w.Flush();
+            var r = new System.Xml.XmlTextReader(new System.IO.StringReader(sw.ToString()));
+            r.Read();
+            var copy = new T();
+            copy.FromXml(r);
+            return copy;
+        }
+
         [Test]
         public void APanelFileKeepsNestedPanelsAndTheirWidgets()
         {
@@ -573,16 +588,7 @@ namespace PMShell.Tests
             inner.Controls.Add(new TeltaNexControl { CtrlName = "Knob", Location = new Point(5, 6), Size = new Size(30, 30) });
             outer.Controls.Add(inner);
 
-            var sw = new System.IO.StringWriter();
-            var w = new System.Xml.XmlTextWriter(sw);
-            w.WriteStartElement("Control");
-            outer.ToXml(w);
-            w.WriteEndElement();
-            w.Flush();
-            var r = new System.Xml.XmlTextReader(new System.IO.StringReader(sw.ToString()));
-            r.Read();
-            var copy = new TeltaNexPanel();
-            copy.FromXml(r);
+            var copy = Reload(outer);
 
             Assert.AreEqual(new Size(200, 150), copy.Size);
             Assert.AreEqual(1, copy.Controls.Count);
@@ -595,6 +601,25 @@ namespace PMShell.Tests
             var knob = innerCopy.Controls.Cast<System.Windows.Forms.Control>().Single() as TeltaNexControl;
             Assert.AreEqual("Knob", knob.CtrlName);
             Assert.AreEqual(new Point(5, 6), knob.Location);
+        }
+
+        [Test]
+        public void AWidgetPanelFileKeepsItsGraphAndTheParameterEachWidgetFollows()
+        {
+            var panel = new TeltaNexWidgetPanel { CtrlName = "Widgets", Size = new Size(100, 100), GraphName = "EQ 1", GraphCollaboration = WidgetCollaborationType.DYNAMIC };
+            var pot = new TeltaNexPot { CtrlName = "Gain" };
+            panel.Controls.Add(pot);
+            panel.FixupWidgetAssignment("Gain", "Gain", pot);
+            panel.WidgetAssignments[0]._paramNubIdx = 7;
+
+            var copy = Reload(panel);
+
+            Assert.AreEqual("EQ 1", copy.GraphName);
+            Assert.AreEqual(WidgetCollaborationType.DYNAMIC, copy.GraphCollaboration);
+            WidgetAssignment assignment = copy.WidgetAssignments.Single();
+            Assert.AreEqual("Gain", assignment.ControlName);
+            Assert.AreEqual(7u, assignment.ParamNubIndex);
+            Assert.AreSame(copy.Controls[0], assignment._control, "the loaded widget is the one that follows");
         }
 
         [Test]

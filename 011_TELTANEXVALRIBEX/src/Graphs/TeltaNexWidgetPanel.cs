@@ -1,8 +1,11 @@
 namespace TELTANEX.VALRIBEX.Graphs
 {
+    using System.Collections;
     using System.Collections.Generic;
     using System.ComponentModel;
     using System.Windows.Forms;
+    using System.Xml;
+    using global::Utilities;
     using TELTANEX.VALRIBEX.Controls;
     using TELTANEX.VALRIBEX.Storage;
 
@@ -196,6 +199,60 @@ namespace TELTANEX.VALRIBEX.Graphs
             }
             if (curve != null)
                 AttachWidgets(nub => curve.GetPrimarySVItem((ushort)nub));
+        }
+
+        public override void WriteProperties(Hashtable h)
+        {
+            base.WriteProperties(h);
+            h.Add("GraphName", GraphName ?? "");
+            h.Add("GraphCollaboration", GraphCollaboration.ToString());
+        }
+
+        public override void ReadProperties(Hashtable h)
+        {
+            base.ReadProperties(h);
+            GraphName = Safe.ToString(h["GraphName"], GraphName);
+            GraphCollaboration = (WidgetCollaborationType)Safe.ToEnum(typeof(WidgetCollaborationType), h["GraphCollaboration"], GraphCollaboration);
+        }
+
+        /// <summary>
+        /// The assignments go before the widgets in the file, so that each widget read finds the
+        /// parameter index it follows.
+        /// </summary>
+        public override void WriteComplexProperties(XmlTextWriter w)
+        {
+            base.WriteComplexProperties(w);
+            w.WriteStartElement("ComplexProperties");
+            w.WriteAttributeString("Tag", "TeltaNexWidgetPanel");
+            foreach (WidgetAssignment wa in _assignments)
+            {
+                w.WriteStartElement("WidgetAssignment");
+                w.WriteAttributeString("ControlName", wa._controlName);
+                w.WriteAttributeString("ParamNubIndex", wa._paramNubIdx.ToString());
+                w.WriteAttributeString("NodeClassID", wa.NodeClassID.ToString());
+                w.WriteEndElement();
+            }
+            w.WriteEndElement();
+        }
+
+        public override void ReadComplexProperties(XmlTextReader r, string tag)
+        {
+            base.ReadComplexProperties(r, tag);
+            if (tag != "TeltaNexWidgetPanel")
+                return;
+            _assignments.Clear();
+            while (r.Read() && !(r.NodeType == XmlNodeType.EndElement && r.Name == "ComplexProperties"))
+            {
+                if (r.NodeType == XmlNodeType.Element && r.Name == "WidgetAssignment")
+                {
+                    _assignments.Add(new WidgetAssignment
+                    {
+                        _controlName = r.GetAttribute("ControlName"),
+                        _paramNubIdx = Safe.ToUInt(r.GetAttribute("ParamNubIndex")),
+                        NodeClassID = (ushort)Safe.ToUInt(r.GetAttribute("NodeClassID")),
+                    });
+                }
+            }
         }
 
         private static StateVariableItem Slot(StateVariableItem[] items, uint nub)
