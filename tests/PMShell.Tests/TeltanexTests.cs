@@ -7,6 +7,7 @@ using Storage.Database;
 using Storage.Database.PresetsDatabaseDataSetTableAdapters;
 using Foundation;
 using Foundation.Interfaces;
+using Foundation.Enumerations;
 using TELTANEX.VALRIBEX.Storage;
 using TELTANEX.VALRIBEX.Networking;
 using TELTANEX.VALRIBEX.Storage.Interfaces;
@@ -406,4 +407,116 @@ namespace PMShell.Tests
          Assert.That(key(sv(5, new StorageObject(wap, 1, null), "a")), Is.Not.EqualTo(key(sv(5, new StorageObject(9, 1, null), "a"))));
       }
 }
+   [TestFixture]
+   public class TeltanexLinkTests
+   {
+      private class LinkHost : Node, ICanHostHiQnetLinks
+      {
+         public LinkHost() : base(7, false, null, VenueElementKeyFactory.Instance.MakeNewKey(VenueElementKeyType.DeviceKey)) { }
+         public HiQnetLinkVirtualDevice LinkVD;
+         public int Markers;
+         public IHiQnetLinkVirtualDevice GetLinkingVirtualDevice() { return LinkVD; }
+         public bool CanAcceptLinkForHiQnetThingType(HiQnetThingType type) { return true; }
+         public void PickNewMarker(string reason) { Markers++; }
+      }
+
+      private class LinkableObject : StorageObject
+      {
+         public LinkableObject(ushort classId, uint address, object parent)
+            : base(classId, address, parent, VenueElementKeyFactory.Instance.MakeNewKey(VenueElementKeyType.ObjectKey)) { }
+         public override bool CanBeObjectLinked { get { return true; } }
+      }
+
+      private static IVenueElementKey NewKey(VenueElementKeyType type)
+      {
+         return VenueElementKeyFactory.Instance.MakeNewKey(type);
+      }
+
+      private Utilities.HiQnetLinkEventService _events;
+      private HiQnetLinkServicePackage _package;
+      private LinkHost _host;
+      private VirtualDevice _deviceVD;
+      private List<IHiQnetObject> _objects;
+      private List<IDeviceStateVariable> _svs;
+
+      [SetUp]
+      public void SetUp()
+      {
+         if (Utilities.ServiceLocator.Instance.GetService<System.ComponentModel.ISynchronizeInvoke>() == null)
+         {
+            Utilities.ServiceLocator.Instance.AddService<System.ComponentModel.ISynchronizeInvoke>(new Mock<System.ComponentModel.ISynchronizeInvoke>().Object);
+         }
+         _objects = new List<IHiQnetObject>();
+         _svs = new List<IDeviceStateVariable>();
+         var objects = new Mock<IHiQnetObjectCollectionManager>();
+         objects.Setup(o => o.FindObjectByKey(It.IsAny<IVenueElementKey>())).Returns<IVenueElementKey>(k => _objects.FirstOrDefault(x => x.Key.Equals(k)));
+         var svs = new Mock<IHiQnetStateVariableCollectionManager>();
+         svs.Setup(o => o.FindStateVariableByKey(It.IsAny<IVenueElementKey>())).Returns<IVenueElementKey>(k => _svs.FirstOrDefault(x => x.Key.Equals(k)));
+         _events = new Utilities.HiQnetLinkEventService();
+         _package = new HiQnetLinkServicePackage(svs.Object, objects.Object, _events, new Mock<IControlLinkManager>().Object,
+            VenueElementKeyFactory.Instance, new Mock<IStateMachine>().Object, null);
+
+         _host = new LinkHost();
+         _host.LinkVD = new HiQnetLinkVirtualDevice(0, 3, _host, _package);
+         _host.LinkVD.AssignNewKey(NewKey(VenueElementKeyType.ObjectKey));
+         _objects.Add(_host.LinkVD);
+         _deviceVD = new VirtualDevice(0, 1, new Node(8, false, null, NewKey(VenueElementKeyType.DeviceKey)));
+      }
+
+      private StateVariable Gain(uint objectAddress)
+      {
+         var sv = new StateVariable(1, 2, new LinkableObject(5, objectAddress, _deviceVD), NewKey(VenueElementKeyType.StateVariableKey))
+         {
+            Min = 0, Max = 100, Value = 0
+         };
+         _svs.Add(sv);
+         return sv;
+      }
+
+      [Test]
+      public void LinkingTwoStateVariables_CopiesValuesUntilOneIsDetached()
+      {
+         var added = new List<IVenueElementKey>();
+         var detached = new List<IVenueElementKey>();
+         _events.LinkAdded += m => added.Add(m.LinkKey);
+         _events.LinkHiQnetThingsDetached += m => detached.AddRange(m.AffectedHiQnetThingKeys);
+         StateVariable a = Gain(1), b = Gain(2);
+         var manager = _package.HQLinkManager;
+
+         var link = manager.CreateNewHiQnetLink("Gains", StateVariableLinkTypes.Exact, new IHiQnetThing[] { a, b }, _host.LinkVD, HiQnetThingType.STATE_VARIABLE);
+
+         Assert.That(link.Name, Is.EqualTo("Gains"));
+         Assert.That(manager.GetAllLinkObjects(), Is.EquivalentTo(new[] { link }));
+         Assert.That(manager.FindLinkForAttachedHQThing(b.Key), Is.EqualTo(link.Key));
+         Assert.That(added, Is.EqualTo(new[] { link.Key }));
+         a.SetValue(null, 42);
+         Assert.That(b.Value, Is.EqualTo(42));
+         // A parameter already in a link is refused by every link.
+         Assert.That(manager.FindCompatibleLinksForHQThings(new IHiQnetThing[] { b }), Is.Empty);
+
+         manager.DetachHQThingFromLink(b.Key);
+
+         Assert.That(manager.IsHQThingInALink(b.Key), Is.False);
+         Assert.That(manager.IsHQThingInALink(a.Key), Is.True);
+         Assert.That(detached, Is.EqualTo(new[] { b.Key }));
+         a.SetValue(null, 7);
+         Assert.That(b.Value, Is.EqualTo(42));
+         Assert.That(manager.FindCompatibleLinksForHQThings(new IHiQnetThing[] { b }), Is.EquivalentTo(new[] { link }));
+      }
+
+      [Test]
+      public void AnObjectLinkTakesOnlyObjectsOfOneClassThatAreInNoLink()
+      {
+         var manager = _package.HQLinkManager;
+         var first = new LinkableObject(5, 1, _deviceVD);
+         var sameClass = new LinkableObject(5, 2, _deviceVD);
+         var otherClass = new LinkableObject(6, 3, _deviceVD);
+
+         Assert.That(manager.CanCreateObjectLink(new IHiQnetObject[] { first, sameClass }), Is.True);
+         Assert.That(manager.CanCreateObjectLink(new IHiQnetObject[] { first, otherClass }), Is.False);
+
+         manager.RegisterAttachedHQThing(sameClass.Key, NewKey(VenueElementKeyType.HiQnetLink));
+         Assert.That(manager.CanCreateObjectLink(new IHiQnetObject[] { first, sameClass }), Is.False);
+      }
+   }
 }
