@@ -25,6 +25,7 @@ namespace PMShell
             Bind<IExplorerItemLookup>().To<ExplorerItemLookup>().InSingletonScope();
             Bind<VenueExplorerMediator>().ToSelf().InSingletonScope();
             Bind<DiscoveredVenueExplorerMediator>().ToSelf().InSingletonScope();
+            Bind<IHiQnetLinkExplorerItemManager>().To<global::Storage.Explorer.HiQnetLinkExplorerItemManager>().InSingletonScope();
             Bind<IMatchDevicesToolboxViewModel>().To<MatchDevicesToolboxViewModel>().InSingletonScope();
             Bind<IOnlineDevicesToolboxViewModel>().To<OnlineDevicesToolboxViewModel>().InSingletonScope();
         }

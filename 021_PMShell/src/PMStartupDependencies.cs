@@ -32,12 +32,13 @@ namespace PMShell
                                    IPMRunShowRibbonViewModel runShowRibbon, IHaveDefaultState haveDefaultState, 
                                    IPaneFinder paneFinder, IObjectNotificationProvider objectNotification, IValidModeEnforcer validModeEnforcer,
                                    IMesaurementRibbonViewModel msrmtRibbon, DatabaseLoader databaseLoader,
-                                   ImportRALRAREXEventLogThrottleInitializer eventLogThrottle
+                                   ImportRALRAREXEventLogThrottleInitializer eventLogThrottle,
+                                   IHiQnetLinkExplorerItemManager hqLinkExplorerItemManager
                  )
       {
          // Every constructor argument must be passed here. In DEBUG builds the count is checked
          // against the constructor's parameters.
-         AddDependencies(dllLoader, optionsSupport, observer, discoverer, displayEventLog, initializeTeltanexApp, toolsRibbon, debugRibbon, runShowRibbon, haveDefaultState, paneFinder, objectNotification, validModeEnforcer, msrmtRibbon, databaseLoader, eventLogThrottle);
+         AddDependencies(dllLoader, optionsSupport, observer, discoverer, displayEventLog, initializeTeltanexApp, toolsRibbon, debugRibbon, runShowRibbon, haveDefaultState, paneFinder, objectNotification, validModeEnforcer, msrmtRibbon, databaseLoader, eventLogThrottle, hqLinkExplorerItemManager);
       }
 
 

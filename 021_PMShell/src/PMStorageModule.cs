@@ -111,6 +111,11 @@ namespace PMShell
             var clm = ControlLinkManager.Instance;
             Bind<IControlLinkManager>().ToMethod(ctx => clm).InSingletonScope();
 
+            // The package makes the link manager, which takes the package.
+            Bind<IHiQnetLinkEventService>().To<HiQnetLinkEventService>().InSingletonScope();
+            Bind<IHiQnetLinkServicePackage>().To<HiQnetLinkServicePackage>().InSingletonScope();
+            Bind<IHiQnetLinkManager>().ToMethod(ctx => ctx.Kernel.Get<IHiQnetLinkServicePackage>().HQLinkManager).InSingletonScope();
+
             Bind<IGenericSpeakerFactory>().To<GenericSpeakerFactory>().InSingletonScope();
             Bind<IGenericSpeakerManager>().To<GenericSpeakerManager>().InSingletonScope();
 
