@@ -196,15 +196,22 @@ namespace TELTANEX.VALRIBEX.Storage
 
             if (linkType is StateVariableLinkTypes)
             {
+                // The panel designer names links by value kind: IntContinuous keeps any values
+                // equal, IntPush moves integers by steps, and of two-state values BoolPush keeps one
+                // on while BoolContinuous also lets all go off.
                 switch ((StateVariableLinkTypes)linkType)
                 {
                     case StateVariableLinkTypes.Exact:
+                    case StateVariableLinkTypes.IntContinuous:
                         return new ExactLinkController(linkModel, _hqLinkServicePackage, _stateMachine, _discoveryManager);
                     case StateVariableLinkTypes.Soft:
+                    case StateVariableLinkTypes.IntPush:
                         return new SoftLinkController(linkModel, _hqLinkServicePackage, _stateMachine, _discoveryManager);
                     case StateVariableLinkTypes.Radio:
+                    case StateVariableLinkTypes.BoolPush:
                         return new RadioLinkController(false, linkModel, _hqLinkServicePackage, _stateMachine, _discoveryManager);
                     case StateVariableLinkTypes.RadioOff:
+                    case StateVariableLinkTypes.BoolContinuous:
                         return new RadioLinkController(true, linkModel, _hqLinkServicePackage, _stateMachine, _discoveryManager);
                 }
             }
