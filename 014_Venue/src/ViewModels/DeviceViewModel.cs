@@ -19,6 +19,8 @@ using Foundation.Interfaces.Application;
 using Foundation.Interfaces.Device;
 using Foundation.Interfaces.Factories;
 
+using NetworkUtils;
+
 using TELTANEX.VALRIBEX.Storage;
 
 using Utilities;
@@ -142,6 +144,7 @@ namespace Venue.ViewModels
             if (model is INode)
             {
                 (model as INode).INodeOnlineStatusChanged += new INodeOnlineStatusChangedHandler(DeviceViewModel_INodeOnlineStatusChanged);
+                ImportEventLogWhileOnline(model as INode);
                 _networkSynchronizationViewModel = synchronizationVmFactory.CreateNodeSynchronization((model as INode).Address, NetworkSynchronizationType.EthernetControlFull);
             }
             else if (model is global::Storage.Device)
@@ -225,6 +228,31 @@ namespace Venue.ViewModels
         protected virtual void DeviceViewModel_INodeOnlineStatusChanged(INode node)
         {
             NotifyViewOnlineStatusChanged();
+            ImportEventLogWhileOnline(node);
+        }
+
+        /// <summary>
+        /// A RALRAREX node's event log is imported over FTP while it is online: its controller is
+        /// made, with the node's current address, and queued on the throttle when the node is
+        /// online, and taken off the throttle and disposed when it goes offline.
+        /// </summary>
+        void ImportEventLogWhileOnline(INode node)
+        {
+            IDetectedNode detectedNode;
+            var ralrarexNode = node as ISoundwebLondonNode;
+            if (ralrarexNode != null && node.Online && _importRALRAREXEventLogController == null &&
+                ralrarexNode.GetOnlineNode(out detectedNode, out _netInfo))
+            {
+                _importRALRAREXEventLogController = node is IHiQnetServerDevice
+                    ? new ImportRALRAREXEventLogControllerServerFacade(_ftpClientFactory, node.Address, _netInfo.IpAddress, NodeCollectionManager.Synchronizer, node)
+                    : new ImportRALRAREXEventLogControllerFacade(_ftpClientFactory, node.Address, _netInfo.IpAddress, NodeCollectionManager.Synchronizer);
+                _importRALRAREXEventLogController.Start();
+            }
+            else if (!node.Online && _importRALRAREXEventLogController != null)
+            {
+                _importRALRAREXEventLogController.Dispose();
+                _importRALRAREXEventLogController = null;
+            }
         }
 
         void NotifyViewOnlineStatusChanged()
