@@ -29,6 +29,11 @@ namespace PMShell.Tests
         /// </summary>
         static ImportRALRAREXEventLogController Controller(Mock<IEventLogDownloader> downloader, ILogEvents logEvents)
         {
+            return new ImportRALRAREXEventLogController(Factory(downloader, logEvents), 12, IPAddress.Loopback, new Mock<ISynchronizeInvoke>().Object);
+        }
+
+        static IFTPClientFactory Factory(Mock<IEventLogDownloader> downloader, ILogEvents logEvents)
+        {
             var defs = new Mock<IBSSEventLogDefReader>();
             defs.SetupGet(d => d.EventTemplates).Returns(new Dictionary<int, IBSSEventTemplateRow>
             {
@@ -39,7 +44,7 @@ namespace PMShell.Tests
             factory.Setup(f => f.CreateEventLogDownloader()).Returns(downloader.Object);
             factory.Setup(f => f.CreateLogEvents()).Returns(logEvents);
             factory.Setup(f => f.CreateImportRALRAREXEventLog()).Returns(new ImportRALRAREXEventLog(defs.Object));
-            return new ImportRALRAREXEventLogController(factory.Object, 12, IPAddress.Loopback, new Mock<ISynchronizeInvoke>().Object);
+            return factory.Object;
         }
 
         /// <summary>
@@ -75,6 +80,46 @@ namespace PMShell.Tests
             logEvents.Verify(l => l.Log(12, 0x1A, LogType.Information, LogCategory.general, LogPriority.Low, when, "Fan", "Fan stopped. Rack 4. Hardware", 0, It.IsAny<string>()));
             logEvents.Verify(l => l.Log(12, 0x2B, LogType.Warning, LogCategory.general, LogPriority.Medium, It.IsAny<DateTime>(), "43", "", 0, It.IsAny<string>()));
             logEvents.Verify(l => l.Log(12, 0x1A, LogType.Error, LogCategory.general, LogPriority.High, It.IsAny<DateTime>(), "Fan", "Fan stopped. ", 0, It.IsAny<string>()));
+        }
+
+        [Test]
+        public void FacadeQueuesItsControllerOnTheSharedThrottleUntilStoppedOrDisposed()
+        {
+            var stopped = new Mock<IEventLogDownloader>();
+            var disposed = new Mock<IEventLogDownloader>();
+            var queued = new Mock<IEventLogDownloader>();
+            var sync = new Mock<ISynchronizeInvoke>().Object;
+            var stoppedFacade = new ImportRALRAREXEventLogControllerFacade(Factory(stopped, new Mock<ILogEvents>().Object), 12, IPAddress.Loopback, sync);
+            var disposedFacade = new ImportRALRAREXEventLogControllerFacade(Factory(disposed, new Mock<ILogEvents>().Object), 13, IPAddress.Loopback, sync);
+            var queuedFacade = new ImportRALRAREXEventLogControllerFacade(Factory(queued, new Mock<ILogEvents>().Object), 14, IPAddress.Loopback, sync);
+            var initializer = new ImportRALRAREXEventLogThrottleInitializer();
+
+            stoppedFacade.Start();
+            Assert.AreSame(ImportRALRAREXEventLogThrottleInitializer.Throttle, stoppedFacade.Throttle);
+            stoppedFacade.Stop();
+            Assert.IsNull(stoppedFacade.Throttle);
+            stopped.Verify(d => d.CancelAsyncRequest());
+
+            disposedFacade.Start();
+            disposedFacade.Dispose();
+            Assert.Throws<ObjectDisposedException>(() => disposedFacade.Start());
+
+            queuedFacade.Start();
+            queuedFacade.EnqueuedTimestamp = DateTime.MinValue;
+            initializer.Start();
+            try
+            {
+                Assert.IsTrue(SpinWait.SpinUntil(() => queued.Invocations.Count > 0, 5000));
+                queued.Verify(d => d.DownloadEventLogAsync(14, IPAddress.Loopback, 21, It.IsAny<string>(), It.IsAny<string>(), "EventLog.xml"));
+                stopped.Verify(d => d.DownloadEventLogAsync(It.IsAny<ushort>(), It.IsAny<IPAddress>(), It.IsAny<int>(), It.IsAny<string>(), It.IsAny<string>(), It.IsAny<string>()), Times.Never());
+                disposed.Verify(d => d.DownloadEventLogAsync(It.IsAny<ushort>(), It.IsAny<IPAddress>(), It.IsAny<int>(), It.IsAny<string>(), It.IsAny<string>(), It.IsAny<string>()), Times.Never());
+            }
+            finally
+            {
+                initializer.Stop();
+                stoppedFacade.Dispose();
+                queuedFacade.Dispose();
+            }
         }
 
         [Test]
