@@ -222,6 +222,8 @@ namespace PMShell.Tests
       [Test]
       public void StateVariable_UnitTextIsKeptInRangeAndReadWithItsSymbol()
       {
+         // Variables of one class share unit data: clear what other tests left.
+         StateVariable.ClearSVUnitTable();
          var sv = new StateVariable(0x100, 4, null) { DataType = Foundation.eSvValueTypes.Int, Min = -100, Max = 12, UnitType = Foundation.eSvUnits.Gain_dB };
 
          Assert.That(sv.ValidateUnitString("20 dB", Foundation.eSvUnits.Gain_dB, null), Is.EqualTo("12 dB"));
