@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
@@ -109,7 +110,7 @@ namespace PMShell.Tests
             initializer.Start();
             try
             {
-                Assert.IsTrue(SpinWait.SpinUntil(() => queued.Invocations.Count > 0, 5000));
+                Assert.IsTrue(SpinWait.SpinUntil(() => queued.Invocations.Any(i => i.Method.Name == "DownloadEventLogAsync"), 5000));
                 queued.Verify(d => d.DownloadEventLogAsync(14, IPAddress.Loopback, 21, It.IsAny<string>(), It.IsAny<string>(), "EventLog.xml"));
                 stopped.Verify(d => d.DownloadEventLogAsync(It.IsAny<ushort>(), It.IsAny<IPAddress>(), It.IsAny<int>(), It.IsAny<string>(), It.IsAny<string>(), It.IsAny<string>()), Times.Never());
                 disposed.Verify(d => d.DownloadEventLogAsync(It.IsAny<ushort>(), It.IsAny<IPAddress>(), It.IsAny<int>(), It.IsAny<string>(), It.IsAny<string>(), It.IsAny<string>()), Times.Never());
