@@ -122,6 +122,15 @@ namespace TELTANEX.VALRIBEX.Storage
         }
 
         /// <summary>
+        /// The device's own panel for the form id, shown the way formType asks; null for a device
+        /// kind that has none, whose callers fall back to a default editor.
+        /// </summary>
+        public virtual FormProxy FormFactory(FormId formId, FormTypes formType)
+        {
+            return null;
+        }
+
+        /// <summary>
         /// The virtual device (object address 0) or object at the address; null when this node
         /// has none there. The node address of Addr is not compared.
         /// </summary>

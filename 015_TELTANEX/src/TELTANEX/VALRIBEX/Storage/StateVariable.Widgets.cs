@@ -9,6 +9,15 @@ namespace TELTANEX.VALRIBEX.Storage
         public eSvControlLaw ControlLaw { get; set; } = eSvControlLaw.eLinear;
 
         /// <summary>
+        /// One widget can drive both variables when a value of one means the same in the other:
+        /// same data type, units and range.
+        /// </summary>
+        public bool IsStateVariablesCompatible(StateVariable other)
+        {
+            return DataType == other.DataType && UnitType == other.UnitType && Equals(Min, other.Min) && Equals(Max, other.Max);
+        }
+
+        /// <summary>
         /// The default scale of a widget: count major ticks spread evenly over the unit values
         /// min to max, each at its position in the variable's range and labelled with its value
         /// in the format given, with minorInterval minor ticks between two major ones.
