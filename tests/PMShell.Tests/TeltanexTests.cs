@@ -232,6 +232,24 @@ namespace PMShell.Tests
       }
 
       [Test]
+      public void StateVariable_OneWidgetDrivesVariablesOfOneTypeUnitAndRange()
+      {
+         Func<StateVariable> gain = () => new StateVariable(0x100, 4, null) { DataType = Foundation.eSvValueTypes.Int, Min = -100, Max = 12, UnitType = Foundation.eSvUnits.Gain_dB };
+         var sv = gain();
+
+         Assert.That(sv.IsStateVariablesCompatible(gain()), Is.True);
+         var other = gain();
+         other.DataType = Foundation.eSvValueTypes.Byte;
+         Assert.That(sv.IsStateVariablesCompatible(other), Is.False);
+         other = gain();
+         other.UnitType = Foundation.eSvUnits.Hertz;
+         Assert.That(sv.IsStateVariablesCompatible(other), Is.False);
+         other = gain();
+         other.Max = 10;
+         Assert.That(sv.IsStateVariablesCompatible(other), Is.False);
+      }
+
+      [Test]
       public void StateVariableCollection_SameIdReplacesAndReportsTheOldOneRemoved()
       {
          var svs = new StateVariableCollection();
