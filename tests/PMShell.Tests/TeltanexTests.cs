@@ -520,5 +520,58 @@ namespace PMShell.Tests
          manager.RegisterAttachedHQThing(sameClass.Key, NewKey(VenueElementKeyType.HiQnetLink));
          Assert.That(manager.CanCreateObjectLink(new IHiQnetObject[] { first, sameClass }), Is.False);
       }
+
+      [Test]
+      public void ADevicesObjectsAndStateVariablesAreFoundByKeyAndLinkedUntilTheyAreRemoved()
+      {
+         HiQnetObjectCollectionManager.CreateInstance();
+         HiQnetStateVariableCollectionManager.CreateInstance();
+         try
+         {
+            var objects = HiQnetObjectCollectionManager.Instance;
+            var svs = HiQnetStateVariableCollectionManager.Instance;
+            var package = new HiQnetLinkServicePackage(svs, objects, _events, new Mock<IControlLinkManager>().Object,
+               VenueElementKeyFactory.Instance, new Mock<IStateMachine>().Object, null);
+            var host = new LinkHost();
+            host.LinkVD = new HiQnetLinkVirtualDevice(0, 3, host, package);
+            host.LinkVD.AssignNewKey(NewKey(VenueElementKeyType.ObjectKey));
+            host.VirtualDevices.Add(host.LinkVD);
+            var deviceVD = new VirtualDevice(0, 1, host);
+            host.VirtualDevices.Add(deviceVD);
+            Func<uint, StateVariable> gain = address =>
+            {
+               var o = new LinkableObject(5, address, deviceVD);
+               deviceVD.Objects.Add(o);
+               var sv = new StateVariable(1, 2, o, NewKey(VenueElementKeyType.StateVariableKey)) { Min = 0, Max = 100, Value = 0 };
+               o.StateVariables.Add(sv);
+               return sv;
+            };
+            StateVariable a = gain(1), b = gain(2);
+
+            Assert.That(objects.FindObjectByKey(b.Parent.Key), Is.SameAs(b.Parent));
+            Assert.That(svs.FindStateVariableByKey(b.Key), Is.SameAs(b));
+
+            var link = package.HQLinkManager.CreateNewHiQnetLink("Gains", StateVariableLinkTypes.Exact, new IHiQnetThing[] { a, b }, host.LinkVD, HiQnetThingType.STATE_VARIABLE);
+            a.SetValue(null, 42);
+            Assert.That(b.Value, Is.EqualTo(42));
+            Assert.That(objects.FindObjectByKey(link.Key), Is.SameAs(link));
+
+            // Taking a gain's object out of its device takes it and its variable out of the link.
+            deviceVD.Objects.Remove(b.Parent);
+            b.Parent.Dispose();
+            Assert.That(objects.FindObjectByKey(b.Parent.Key), Is.Null);
+            Assert.That(svs.FindStateVariableByKey(b.Key), Is.Null);
+            Assert.That(package.HQLinkManager.IsHQThingInALink(b.Key), Is.False);
+
+            host.Dispose();
+            Assert.That(objects.ObjectCount(), Is.EqualTo(0));
+            Assert.That(svs.StateVariableCount(), Is.EqualTo(0));
+         }
+         finally
+         {
+            HiQnetObjectCollectionManager.DestroyInstance();
+            HiQnetStateVariableCollectionManager.DestroyInstance();
+         }
+      }
    }
 }

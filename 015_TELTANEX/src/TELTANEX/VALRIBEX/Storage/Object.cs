@@ -264,6 +264,7 @@ namespace TELTANEX.VALRIBEX.Storage
                     if (Key == null && keyElement.Elements().Any())
                     {
                         Key = VenueElementKeyFactory.Instance.MakeKeyFromXml(keyElement.Elements().First());
+                        Register();
                     }
                 }
                 else if (r.Name == "SV" && r.Depth == depth + 1)
@@ -317,7 +318,30 @@ namespace TELTANEX.VALRIBEX.Storage
             {
                 sv.Dispose();
             }
+            Unregister();
             ObjectChanged = null;
+        }
+
+        /// <summary>
+        /// A keyed object in a device's tree stands in the registry of HiQnet objects, where the
+        /// jobs find it by key or address; an object read from a file enters when its key is read.
+        /// </summary>
+        internal void Register()
+        {
+            var registry = HiQnetObjectCollectionManager.Instance;
+            if (registry != null && Key != null && registry.FindObjectByKey(Key) == null)
+            {
+                registry.AddHiQnetObject(this);
+            }
+        }
+
+        internal void Unregister()
+        {
+            var registry = HiQnetObjectCollectionManager.Instance;
+            if (registry != null && Key != null && registry.FindObjectByKey(Key) == this)
+            {
+                registry.RemoveHiQnetObject(this);
+            }
         }
 
         public override string ToString()
@@ -365,10 +389,12 @@ namespace TELTANEX.VALRIBEX.Storage
             {
                 _objects.Add(o);
             }
+            o.Register();
         }
 
         public bool Remove(Object o)
         {
+            o.Unregister();
             return _objects.Remove(o);
         }
 

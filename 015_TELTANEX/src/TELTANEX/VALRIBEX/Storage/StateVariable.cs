@@ -490,7 +490,30 @@ namespace TELTANEX.VALRIBEX.Storage
         public virtual void Dispose()
         {
             FireChangeNotification(this, eSvChangeType.Destroyed);
+            Unregister();
             SvChanged = null;
+        }
+
+        /// <summary>
+        /// A keyed variable held by an object stands in the registry of state variables, where the
+        /// jobs (links, presets, panels) find it by key.
+        /// </summary>
+        internal void Register()
+        {
+            var registry = HiQnetStateVariableCollectionManager.Instance;
+            if (registry != null && Key != null && registry.FindStateVariableByKey(Key) == null)
+            {
+                registry.AddStateVariable(this);
+            }
+        }
+
+        internal void Unregister()
+        {
+            var registry = HiQnetStateVariableCollectionManager.Instance;
+            if (registry != null && Key != null && registry.FindStateVariableByKey(Key) == this)
+            {
+                registry.RemoveStateVariable(this);
+            }
         }
 
         public override string ToString()
@@ -603,6 +626,7 @@ namespace TELTANEX.VALRIBEX.Storage
                 Remove(old);
             }
             _byId[sv.ID] = sv;
+            sv.Register();
             if (SVAdded != null)
             {
                 SVAdded(sv);
@@ -617,6 +641,7 @@ namespace TELTANEX.VALRIBEX.Storage
                 return false;
             }
             _byId.Remove(sv.ID);
+            sv.Unregister();
             if (SVRemoved != null)
             {
                 SVRemoved(sv);

@@ -86,10 +86,13 @@ namespace TELTANEX.VALRIBEX.Storage
         public void Add(VirtualDevice vd)
         {
             _byIndex.Add(vd.Index, vd);
+            vd.Register();
         }
 
         public bool Remove(byte index)
         {
+            VirtualDevice vd = this[index];
+            if (vd != null) vd.Unregister();
             return _byIndex.Remove(index);
         }
 
