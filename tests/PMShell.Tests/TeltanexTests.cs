@@ -573,5 +573,32 @@ namespace PMShell.Tests
             HiQnetStateVariableCollectionManager.DestroyInstance();
          }
       }
+
+      [Test]
+      public void ADeviceReadFromTheVenueFileIsFoundByItsSavedKeys()
+      {
+         HiQnetObjectCollectionManager.CreateInstance();
+         try
+         {
+            var saved = new Node(4, false, null, NewKey(VenueElementKeyType.DeviceKey));
+            var vd = new VirtualDevice(0, 1, saved, NewKey(VenueElementKeyType.ObjectKey));
+            saved.VirtualDevices.Add(vd);
+            vd.Objects.Add(new StorageObject(5, 2, vd, NewKey(VenueElementKeyType.ObjectKey)));
+            var text = new StringWriter();
+            using (var w = new System.Xml.XmlTextWriter(text)) saved.ToXml(w);
+            var objects = HiQnetObjectCollectionManager.Instance;
+            objects.ClearCollection();
+
+            var read = new Node(4, false, null);
+            using (var r = new System.Xml.XmlTextReader(new StringReader(text.ToString()))) read.FromXml(r);
+
+            Assert.That(objects.FindObjectByKey(vd.Key), Is.SameAs(read.VirtualDevices[1]));
+            Assert.That(objects.FindObjectByKey(vd.Objects[2].Key), Is.SameAs(read.VirtualDevices[1].Objects[2]));
+         }
+         finally
+         {
+            HiQnetObjectCollectionManager.DestroyInstance();
+         }
+      }
    }
 }
