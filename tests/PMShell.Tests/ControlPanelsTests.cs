@@ -451,6 +451,8 @@ namespace PMShell.Tests
             public Control FindChildControl(string name) { return null; }
             public TELTANEX.VALRIBEX.Controls.IHProContainer FindChildContainer(string parentID) { return null; }
             public void WalkForm(TELTANEX.VALRIBEX.Controls.FormWalkerCallback cb, object args) { }
+            public void CreateBackgroundImage_Reset() { }
+            public void PaintTransparentBackground(Control ctrl, System.Drawing.Bitmap bm) { }
         }
 
         [Test]
@@ -646,6 +648,13 @@ namespace PMShell.Tests
             Assert.That(SV_XmlConverter.GetStringFromStream(new System.IO.MemoryStream(System.Text.Encoding.Unicode.GetBytes(xml + "\0"))), Is.EqualTo(xml + "\0"));
             Assert.That(SV_XmlConverter.GetStringFromStream(new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetPreamble().Concat(System.Text.Encoding.UTF8.GetBytes(xml)).ToArray())), Is.EqualTo(xml));
             Assert.That(SV_XmlConverter.GetStringFromStream(new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetBytes(xml))), Is.EqualTo(xml));
+        }
+
+        [Test]
+        public void OnlyControlsWithAPropertyTheIosRemoteMayChangeGoOnAnIosPanel()
+        {
+            Assert.IsTrue(IosCompatibilityHelper.IsControlTypeIosCompatible(new ToolboxItem(typeof(TELTANEX.VALRIBEX.Controls.TeltaNexTextBox))));
+            Assert.IsFalse(IosCompatibilityHelper.IsControlTypeIosCompatible(new ToolboxItem(typeof(TELTANEX.VALRIBEX.Controls.TeltaNexAnnotation))));
         }
     }
 }
