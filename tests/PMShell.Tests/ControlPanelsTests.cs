@@ -613,6 +613,67 @@ namespace PMShell.Tests
             }
         }
         [Test]
+        public void APanelLetGoIsNoLongerFoundButKeepsItsNameSyncForWhenItIsPutBack()
+        {
+            var model = CustomPanelModel.Instance;
+            try
+            {
+                var id = new FormId(0, 0, 1);
+                var panel = new CustomControlPanel { Name = "Lobby", FormId = id };
+                model.UpdateCustomPanelFormOnClose(panel);
+                var sync = model.GetPanelNamingSync(id);
+
+                Assert.That(model.RemoveCustomPanel(id), Is.SameAs(panel));
+                Assert.That(model.GetCustomPanelFormId("Lobby"), Is.Null);
+                Assert.That(model.GetPanelNamingSync(id), Is.Null);
+                Assert.That(model.RemoveCustomPanel(id), Is.Null);
+
+                model.UpdateCustomPanelFormOnClose(panel);
+                Assert.That(model.GetPanelNamingSync(id), Is.SameAs(sync));
+            }
+            finally
+            {
+                model.RevertToDefault();
+            }
+        }
+
+        [Test]
+        public void AToolboxEntryReadFromItsDescriptionPlacesItsControlClass()
+        {
+            var info = new ControlPanels.Factories.ControlAttributeFactory().CreateControlAttribute();
+            info.FromXml(System.Xml.Linq.XElement.Parse(
+                "<ControlAttribute OwningType=\"TELTANEX.VALRIBEX.Controls.TeltaNexPot\" ControlAttributeType=\"TELTANEX.VALRIBEX.Controls.TeltaNexControlAttribute\" ToolBoxName=\"Rotary\" ToolBoxOrder=\"26\" />"));
+            var toolbox = new ControlsToolbox();
+            toolbox.AddControl(info);
+            toolbox.ControlAddingComplete();
+
+            var item = toolbox.GetToolboxItems("Basic").Cast<ToolboxItem>().Single();
+            Assert.That(item.TypeName, Is.EqualTo(typeof(TELTANEX.VALRIBEX.Controls.TeltaNexPot).FullName));
+            Assert.That(item.DisplayName, Is.EqualTo("Rotary"));
+            Assert.That(info.ControlAttributeType, Is.EqualTo(typeof(TELTANEX.VALRIBEX.Controls.TeltaNexControlAttribute)));
+            var copy = new ControlAttributeInfo();
+            copy.FromXml(info.ToXml());
+            Assert.That(copy.ToXml().ToString(), Is.EqualTo(info.ToXml().ToString()));
+        }
+
+        [Test]
+        public void ANewParameterLinkTakesTheFirstFreeLinkNumberOnTheHostsLinkingDevice()
+        {
+            var existing = new Mock<IHiQnetLinkObject>();
+            existing.SetupGet(l => l.Name).Returns("Link 1");
+            var linkingDevice = new Mock<IHiQnetLinkVirtualDevice>().Object;
+            var host = new Mock<ICanHostHiQnetLinks>();
+            host.Setup(h => h.GetLinkingVirtualDevice()).Returns(linkingDevice);
+            var manager = new Mock<IHiQnetLinkManager>();
+            manager.Setup(m => m.GetAllLinkObjects()).Returns(new[] { existing.Object });
+            var svs = new List<IDeviceStateVariable> { new Mock<IDeviceStateVariable>().Object };
+
+            LinkCreationHelper.CreateNewLink(Foundation.Enumerations.StateVariableLinkTypes.Soft, manager.Object, host.Object, svs);
+
+            manager.Verify(m => m.CreateNewHiQnetLink("Link 2", Foundation.Enumerations.StateVariableLinkTypes.Soft, svs, linkingDevice, HiQnetThingType.StateVariable));
+        }
+
+        [Test]
         public void ParametersOnTheClipboardComeBackAsTheStateVariablesAtTheirAddresses()
         {
             var obj = new TELTANEX.VALRIBEX.Storage.Object(0x100, 0x1234, null);
