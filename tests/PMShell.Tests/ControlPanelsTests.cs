@@ -613,14 +613,14 @@ namespace PMShell.Tests
             }
         }
         [Test]
-        public void APanelLetGoIsNoLongerFoundButKeepsItsNameSyncForWhenItIsPutBack()
+        public void APanelLetGoKeepsItsNameSyncForWhenItIsPutBackAndAClosedDesignersPanelIsKeptAsACopy()
         {
             var model = CustomPanelModel.Instance;
             try
             {
                 var id = new FormId(0, 0, 1);
                 var panel = new CustomControlPanel { Name = "Lobby", FormId = id };
-                model.UpdateCustomPanelFormOnClose(panel);
+                model.AddCustomPanel(panel);
                 var sync = model.GetPanelNamingSync(id);
 
                 Assert.That(model.RemoveCustomPanel(id), Is.SameAs(panel));
@@ -628,8 +628,15 @@ namespace PMShell.Tests
                 Assert.That(model.GetPanelNamingSync(id), Is.Null);
                 Assert.That(model.RemoveCustomPanel(id), Is.Null);
 
-                model.UpdateCustomPanelFormOnClose(panel);
+                model.AddCustomPanel(panel);
                 Assert.That(model.GetPanelNamingSync(id), Is.SameAs(sync));
+
+                // A closing designer destroys its panel's widgets after handing the panel back.
+                panel.Controls.Add(new TELTANEX.VALRIBEX.Controls.TeltaNexControl { Location = new System.Drawing.Point(40, 50) });
+                model.UpdateCustomPanelFormOnClose(panel);
+                panel.Controls[0].Dispose();
+                Assert.That(model.GetCustomPanel(id).Controls.Cast<Control>().Single().Location, Is.EqualTo(new System.Drawing.Point(40, 50)));
+                Assert.That(model.GetCustomPanelFormId("Lobby"), Is.EqualTo(id));
             }
             finally
             {

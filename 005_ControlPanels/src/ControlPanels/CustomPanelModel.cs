@@ -82,14 +82,32 @@ namespace ControlPanels
         }
 
         /// <summary>
-        /// A closing designer hands its panel back: the model keeps it under the panel's FormId.
+        /// Keeps the panel itself under its FormId (an open designer's panel, so that the panel's
+        /// designer is found from it).
         /// </summary>
-        public void UpdateCustomPanelFormOnClose(CustomControlPanel panel)
+        public void AddCustomPanel(CustomControlPanel panel)
         {
             if (panel != null && panel.FormId != null)
             {
                 _panels[panel.FormId] = panel;
             }
+        }
+
+        /// <summary>
+        /// A closing designer hands its panel back: the model keeps a copy of it under the panel's
+        /// FormId, as the designer destroys its own panel's widgets when it closes.
+        /// </summary>
+        public void UpdateCustomPanelFormOnClose(CustomControlPanel panel)
+        {
+            if (panel == null || panel.FormId == null)
+            {
+                return;
+            }
+            var text = new StringWriter();
+            panel.ToXml(new XmlTextWriter(text));
+            var copy = new CustomControlPanel();
+            copy.FromXml(new XmlTextReader(new StringReader(text.ToString())));
+            AddCustomPanel(copy);
         }
 
         /// <summary>

@@ -213,7 +213,7 @@ namespace ControlPanels.Factories
             }
             if (designer.CustomForm != panel)
             {
-                Model.UpdateCustomPanelFormOnClose(designer.CustomForm);
+                Model.AddCustomPanel(designer.CustomForm);
                 panel.Dispose();
             }
             _designers[formId] = designer;
@@ -237,7 +237,7 @@ namespace ControlPanels.Factories
             {
                 panel.PanelNameWithUpdate = UniqueName(string.IsNullOrEmpty(panel.PanelName) ? NewPanelName : panel.PanelName);
             }
-            Model.UpdateCustomPanelFormOnClose(panel);
+            Model.AddCustomPanel(panel);
         }
 
         /// <summary>
@@ -283,7 +283,7 @@ namespace ControlPanels.Factories
 
             public bool Unexecute()
             {
-                CustomPanelModel.Instance.UpdateCustomPanelFormOnClose(_panel);
+                CustomPanelModel.Instance.AddCustomPanel(_panel);
                 return true;
             }
         }
