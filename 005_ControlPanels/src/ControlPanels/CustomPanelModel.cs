@@ -104,7 +104,9 @@ namespace ControlPanels
                 return;
             }
             var text = new StringWriter();
-            panel.ToXml(new XmlTextWriter(text));
+            var writer = new XmlTextWriter(text);
+            panel.ToXml(writer);
+            writer.Flush();
             var copy = new CustomControlPanel();
             copy.FromXml(new XmlTextReader(new StringReader(text.ToString())));
             AddCustomPanel(copy);
