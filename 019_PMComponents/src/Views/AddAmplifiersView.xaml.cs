@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Infragistics.Windows.OutlookBar;
+using PMComponents.ViewModels;
 using Infragistics.Windows.Controls;
 
 namespace PMComponents.Views
@@ -27,6 +28,21 @@ namespace PMComponents.Views
                     deviceGroupBar.SelectedGroup = deviceGroupBar.Groups.FirstOrDefault(x => x.Visibility == Visibility.Visible);
                 }
             }
+        }
+
+        void OutlookBar_Loaded(object sender, RoutedEventArgs e)
+        {
+            ((AddAmplifiersViewModel)DataContext).OnOutlookBarLoaded(e);
+        }
+
+        void ScrollViewer_Loaded(object sender, RoutedEventArgs e)
+        {
+            ((AddAmplifiersViewModel)DataContext).AddAmpsScrollViewerLoaded(e);
+        }
+
+        void ListView_Loaded(object sender, RoutedEventArgs e)
+        {
+            ((AddAmplifiersViewModel)DataContext).AddAmpsListViewLoaded(e);
         }
     }
 }

@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Infragistics.Windows.Controls;
 using Infragistics.Windows.OutlookBar;
+using PMComponents.ViewModels;
 
 namespace PMComponents.Views
 {
@@ -27,6 +28,26 @@ namespace PMComponents.Views
                     Speakers.SelectedGroup = Speakers.Groups.FirstOrDefault(x => x.Visibility == Visibility.Visible);
                 }
             }
+        }
+
+        void OutlookBar_Loaded(object sender, RoutedEventArgs e)
+        {
+            ((AddSpeakersViewModel)DataContext).OnOutlookBarLoaded(e);
+        }
+
+        void ScrollViewer_Loaded(object sender, RoutedEventArgs e)
+        {
+            ((AddSpeakersViewModel)DataContext).GenericSpeakersScrollViewerLoaded(e);
+        }
+
+        void ListView_Loaded(object sender, RoutedEventArgs e)
+        {
+            ((AddSpeakersViewModel)DataContext).GenericSpeakersListViewLoaded(e);
+        }
+
+        void DeleteButton_Click(object sender, RoutedEventArgs e)
+        {
+            ((AddSpeakersViewModel)DataContext).DeleteGenericSpeakerButton_Click(sender, e);
         }
     }
 }
