@@ -1,4 +1,6 @@
+using System.Windows;
 using System.Windows.Controls;
+using PMComponents.ViewModels;
 
 namespace PMComponents.Views
 {
@@ -13,6 +15,16 @@ namespace PMComponents.Views
         public MasterDelayView()
         {
             InitializeComponent();
+        }
+
+        void MasterButton_Click(object sender, RoutedEventArgs e)
+        {
+            ((MasterDelayViewModel)DataContext).MasterEnableClick(sender, e);
+        }
+
+        void CircuitButton_Click(object sender, RoutedEventArgs e)
+        {
+            ((MasterDelayViewModel)DataContext).CircuitEnableClick(sender, e);
         }
     }
 }
