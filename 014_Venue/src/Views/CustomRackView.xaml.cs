@@ -75,6 +75,7 @@ namespace Venue.Views
             // Circuiting is updated only after the canvas has its parent, so connections are drawn
             // against the loaded layout.
             racker.UpdateCircuiting();
+            RackViewModel.OnRackLoaded(sender, e);
         }
 
         #endregion Event Handling
