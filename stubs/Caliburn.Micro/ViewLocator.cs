@@ -49,9 +49,10 @@ namespace Caliburn.Micro
             return LocateForModelType(model.GetType(), displayLocation, context);
         };
 
+        /// <summary>The container makes the view where it can (a view may take its view model in its constructor).</summary>
         private static UIElement GetOrCreateViewType(Type viewType)
         {
-            var view = (UIElement)Activator.CreateInstance(viewType);
+            var view = IoC.GetAllInstances(viewType).FirstOrDefault() as UIElement ?? (UIElement)Activator.CreateInstance(viewType);
             InitializeComponent(view);
             return view;
         }
