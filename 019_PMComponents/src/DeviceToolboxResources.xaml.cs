@@ -10,8 +10,13 @@ namespace PMComponents
     /// <summary>
     /// Click handlers for the saved custom rack entries in the device toolbox.
     /// </summary>
-    public class DeviceToolboxResources : ResourceDictionary
+    public partial class DeviceToolboxResources : ResourceDictionary
     {
+        public DeviceToolboxResources()
+        {
+            InitializeComponent();
+        }
+
         void EditTemplateButton_Click(object sender, RoutedEventArgs e)
         {
             FrameworkElement button = sender as FrameworkElement;
