@@ -4,6 +4,7 @@ using System.Drawing;
 using Foundation;
 using NUnit.Framework;
 using TELTANEX.VALRIBEX.Controls;
+using TELTANEX.VALRIBEX.Controls.XType;
 using TELTANEX.VALRIBEX.Graphs;
 using TELTANEX.VALRIBEX.Storage;
 
@@ -507,6 +508,87 @@ namespace PMShell.Tests
             a.UnitValue = 0;
             force.Force();
             Assert.AreEqual(0.0, a.UnitValue, "a column past the list forces nothing");
+        }
+
+        private class Readdressable : IHProReaddressable
+        {
+            public readonly List<Dictionary<ushort, ushort>> Maps = new List<Dictionary<ushort, ushort>>();
+            public bool IsLooseReaddressable() { return true; }
+            public HashSet<Foundation.Interfaces.IVenueElementKey> GetReaddressableDeviceKeys() { return null; }
+            public HashSet<Foundation.Interfaces.IVenueElementKey> GetReaddressableSubconfigKeys() { return null; }
+            public void Readdress(Dictionary<Utilities.IQNetAddress, Utilities.IQNetAddress> addressMap) { }
+            public void Readdress(Dictionary<ushort, ushort> addressMap) { Maps.Add(addressMap); }
+        }
+
+        private static Node Device(ushort address, string name)
+        {
+            return new Node(address, false, null) { Name = name };
+        }
+
+        [Test]
+        public void DeviceFrameSwapsItsControlsToTheChosenDevice()
+        {
+            var control = new Readdressable();
+            var swapper = new DeviceSwapperViewModel(() => new List<IHProReaddressable> { control }, new System.Windows.Forms.Panel());
+            var chooser = (System.Windows.Forms.ComboBox)swapper.SwapperView();
+            swapper.AddDevice(Device(10, "Amp A"));
+            swapper.AddDevice(Device(20, "Amp B"));
+            Assert.AreEqual(0, chooser.SelectedIndex, "the first device is the current one");
+            Assert.IsEmpty(control.Maps);
+
+            chooser.SelectedIndex = 1;
+            Assert.AreEqual(20, control.Maps[0][10]);
+
+            swapper.DeviceOrder = new System.Collections.ObjectModel.ReadOnlyCollection<Foundation.Interfaces.INameAndAddress>(
+                new Foundation.Interfaces.INameAndAddress[] { swapper.DeviceOrder[0], swapper.DeviceOrder[1] });
+            Assert.AreEqual(10, control.Maps[1][20], "a new order makes its topmost device current");
+            Assert.AreEqual(0, chooser.SelectedIndex);
+        }
+
+        [Test]
+        public void DeviceFrameTakesOnlyNewDevicesAndParametersOfItsCurrentDevice()
+        {
+            var swapper = new DeviceSwapperViewModel(() => new List<IHProReaddressable>(), new System.Windows.Forms.Panel());
+            Assert.AreEqual(Foundation.Interfaces.ResultConclusion.Okay, swapper.CanAddNewDeviceReference(30).Conclusion, "an empty frame takes any device");
+            Assert.IsTrue(swapper.NotifyOfNewDeviceReferenceAdded(30).Success);
+            Assert.AreEqual(30, swapper.DeviceOrder[0].Address);
+
+            Assert.AreEqual(Foundation.Interfaces.ResultConclusion.NotOkay, swapper.CanAddDevice(Device(30, "Amp")).Conclusion);
+            Assert.AreEqual(Foundation.Interfaces.ResultConclusion.Okay, swapper.CanAddDevice(Device(31, "Amp")).Conclusion);
+            swapper.AddDevice(Device(31, "Amp"));
+
+            var items = new[] { new StateVariableItem(new Utilities.IQNetAddress(30, 0, 1), 1, 0), new StateVariableItem(new Utilities.IQNetAddress(31, 0, 1), 1, 0) };
+            Assert.IsTrue(swapper.CanAddStateVariable(items[0]).Success);
+            Assert.AreEqual(Foundation.Interfaces.ResultConclusion.Error, swapper.CanAddStateVariables(items).Conclusion, "parameters of a listed but not current device");
+        }
+
+        [Test]
+        public void DeviceFrameKeepsItsDevicesAndCurrentDeviceInTheFile()
+        {
+            var swapper = new DeviceSwapperViewModel(() => new List<IHProReaddressable>(), new System.Windows.Forms.Panel());
+            var chooser = (System.Windows.Forms.ComboBox)swapper.SwapperView();
+            swapper.AddDevice(Device(10, "Amp A"));
+            swapper.AddDevice(Device(20, "Amp B"));
+            chooser.SelectedIndex = 1;
+
+            var text = new System.IO.StringWriter();
+            using (var w = new System.Xml.XmlTextWriter(text))
+            {
+                w.WriteStartElement("ComplexProperties");
+                swapper.ToXml(w);
+                w.WriteEndElement();
+                w.WriteElementString("Next", "x");
+            }
+            var loaded = new DeviceSwapperViewModel(() => new List<IHProReaddressable>(), new System.Windows.Forms.Panel());
+            var loadedChooser = (System.Windows.Forms.ComboBox)loaded.SwapperView();
+            var r = new System.Xml.XmlTextReader(new System.IO.StringReader("<Root>" + text + "</Root>"));
+            r.ReadToFollowing("ComplexProperties");
+            loaded.FromXml(r);
+
+            Assert.AreEqual(new ushort[] { 10, 20 }, new[] { loaded.DeviceOrder[0].Address, loaded.DeviceOrder[1].Address });
+            Assert.AreEqual("Amp B", loaded.DeviceOrder[1].Name);
+            Assert.AreEqual(1, loadedChooser.SelectedIndex);
+            Assert.IsTrue(r.Read() && r.Name == "Next", "the reader stops at the end of the block");
         }
     }
 }
