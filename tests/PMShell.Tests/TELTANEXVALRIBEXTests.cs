@@ -641,5 +641,36 @@ namespace PMShell.Tests
             Assert.AreEqual(new[] { a, b }, Array.ConvertAll(widget.StateVariableItems, i => i.SV));
             Assert.AreEqual("Gain\nMute", widget.StateVariableItemsInfo);
         }
+
+        private static System.Drawing.Design.ToolboxItem Tool(Type type, string displayName)
+        {
+            return new System.Drawing.Design.ToolboxItem(type) { DisplayName = displayName };
+        }
+
+        [Test]
+        public void ParameterMenuOffersTheWidgetsThatEveryChosenParameterCanUse()
+        {
+            var basic = new System.Drawing.Design.ToolboxItemCollection(new[]
+            {
+                Tool(typeof(TeltaNexSVControl), "Text Box"),
+                Tool(typeof(TeltaNexSVControl), "Fader - Vertical"),
+                Tool(typeof(TeltaNexSVControl), "Text Label"),
+                Tool(typeof(TeltaNexPanel), "Combo Box"),
+            });
+            var toolbox = new Moq.Mock<System.Drawing.Design.IToolboxService>();
+            toolbox.Setup(t => t.GetToolboxItems("Basic")).Returns(basic);
+            var host = new Moq.Mock<System.ComponentModel.Design.IDesignerHost>();
+            host.Setup(h => h.GetService(typeof(System.Drawing.Design.IToolboxService))).Returns(toolbox.Object);
+            var menu = new StateVariableControlContextMenu(host.Object);
+            var text = new StateVariable(0x100, 6, null) { DataType = eSvValueTypes.String };
+
+            var forGain = menu.CreateControlMenuItems(new List<StateVariable> { Gain() }, Point.Empty);
+            Assert.AreEqual(new[] { "Text Box", "Fader - Vertical" }, forGain.ConvertAll(i => i.Text), "a panel is no parameter widget");
+
+            var forBoth = menu.CreateControlMenuItems(new List<StateVariable> { Gain(), text }, Point.Empty);
+            Assert.AreEqual(new[] { "Text Box" }, forBoth.ConvertAll(i => i.Text));
+            Assert.IsInstanceOf<SVToolStripMenuItem>(forBoth[0]);
+            Assert.IsFalse(((SVToolStripMenuItem)forBoth[0]).IsMultipleControl);
+        }
     }
 }
