@@ -643,6 +643,27 @@ namespace PMShell.Tests
             Assert.AreEqual("Gain\nMute", widget.StateVariableItemsInfo);
         }
 
+        [Test]
+        public void DeviceFrameRefusesOtherFramesAndParametersOfOtherDevicesInsideIt()
+        {
+            var frame = new TeltaNexDeviceFrame();
+            var inner = new TeltaNexPanel();
+            frame.Controls.Add(inner);
+            var control = new TeltaNexSVControl();
+            inner.Controls.Add(control);
+
+            var nested = ControlFilteringHelper.IsControlAllowedInThisContext(typeof(TeltaNexDeviceFrame).FullName, null, inner);
+            Assert.AreEqual(Foundation.Interfaces.ResultConclusion.Error, nested.Conclusion);
+            StringAssert.Contains("cannot be nested", nested.AggregatedExplanation);
+            Assert.IsTrue(ControlFilteringHelper.IsControlAllowedInThisContext(typeof(TeltaNexSVControl).FullName, null, inner).Success);
+
+            frame.AddDevice(Device(10, "Amp A"));
+            var own = new List<StateVariableItem> { new StateVariableItem(new Utilities.IQNetAddress(10, 0, 1), 1, 0) };
+            var other = new List<StateVariableItem> { new StateVariableItem(new Utilities.IQNetAddress(11, 0, 1), 1, 0) };
+            Assert.IsTrue(ControlFilteringHelper.AreTheseStateVariablesAllowedInThisContext(own, control).Success);
+            Assert.IsFalse(ControlFilteringHelper.AreTheseStateVariablesAllowedInThisContext(other, control).Success);
+            Assert.IsTrue(ControlFilteringHelper.AreTheseStateVariablesAllowedInThisContext(other, new TeltaNexSVControl()).Success, "outside any frame");
+        }
         private static System.Drawing.Design.ToolboxItem Tool(Type type, string displayName)
         {
             return new System.Drawing.Design.ToolboxItem(type) { DisplayName = displayName };

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Globalization;
 using Utilities;
 using Foundation;
-using System.Collections.ObjectModel;
 
 namespace TELTANEX.VALRIBEX.Controls
 {
@@ -16,7 +15,7 @@ namespace TELTANEX.VALRIBEX.Controls
         /// </summary>
         public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
         {
-            ReadOnlyCollection<NameAndAddress> deviceOrderCollection = value as ReadOnlyCollection<NameAndAddress>;
+            var deviceOrderCollection = value is XType.DeviceOrderProperty ? ((XType.DeviceOrderProperty)value).Devices : null;
             if (deviceOrderCollection != null)
             {
                 if (deviceOrderCollection.Count == 0)
