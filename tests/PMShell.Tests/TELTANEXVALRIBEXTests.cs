@@ -5,6 +5,7 @@ using System.Drawing;
 using Foundation;
 using NUnit.Framework;
 using TELTANEX.VALRIBEX.Controls;
+using TELTANEX.VALRIBEX.Controls.XType;
 using TELTANEX.VALRIBEX.Graphs;
 using TELTANEX.VALRIBEX.Storage;
 
@@ -510,6 +511,87 @@ namespace PMShell.Tests
             Assert.AreEqual(0.0, a.UnitValue, "a column past the list forces nothing");
         }
 
+        private class Readdressable : IHProReaddressable
+        {
+            public readonly List<Dictionary<ushort, ushort>> Maps = new List<Dictionary<ushort, ushort>>();
+            public bool IsLooseReaddressable() { return true; }
+            public HashSet<Foundation.Interfaces.IVenueElementKey> GetReaddressableDeviceKeys() { return null; }
+            public HashSet<Foundation.Interfaces.IVenueElementKey> GetReaddressableSubconfigKeys() { return null; }
+            public void Readdress(Dictionary<Utilities.IQNetAddress, Utilities.IQNetAddress> addressMap) { }
+            public void Readdress(Dictionary<ushort, ushort> addressMap) { Maps.Add(addressMap); }
+        }
+
+        private static Node Device(ushort address, string name)
+        {
+            return new Node(address, false, null) { Name = name };
+        }
+
+        [Test]
+        public void DeviceFrameSwapsItsControlsToTheChosenDevice()
+        {
+            var control = new Readdressable();
+            var swapper = new DeviceSwapperViewModel(() => new List<IHProReaddressable> { control }, new System.Windows.Forms.Panel());
+            var chooser = (System.Windows.Forms.ComboBox)swapper.SwapperView();
+            swapper.AddDevice(Device(10, "Amp A"));
+            swapper.AddDevice(Device(20, "Amp B"));
+            Assert.AreEqual(0, chooser.SelectedIndex, "the first device is the current one");
+            Assert.IsEmpty(control.Maps);
+
+            chooser.SelectedIndex = 1;
+            Assert.AreEqual(20, control.Maps[0][10]);
+
+            swapper.DeviceOrder = new System.Collections.ObjectModel.ReadOnlyCollection<Foundation.Interfaces.INameAndAddress>(
+                new Foundation.Interfaces.INameAndAddress[] { swapper.DeviceOrder[0], swapper.DeviceOrder[1] });
+            Assert.AreEqual(10, control.Maps[1][20], "a new order makes its topmost device current");
+            Assert.AreEqual(0, chooser.SelectedIndex);
+        }
+
+        [Test]
+        public void DeviceFrameTakesOnlyNewDevicesAndParametersOfItsCurrentDevice()
+        {
+            var swapper = new DeviceSwapperViewModel(() => new List<IHProReaddressable>(), new System.Windows.Forms.Panel());
+            Assert.AreEqual(Foundation.Interfaces.ResultConclusion.Okay, swapper.CanAddNewDeviceReference(30).Conclusion, "an empty frame takes any device");
+            Assert.IsTrue(swapper.NotifyOfNewDeviceReferenceAdded(30).Success);
+            Assert.AreEqual(30, swapper.DeviceOrder[0].Address);
+
+            Assert.AreEqual(Foundation.Interfaces.ResultConclusion.NotOkay, swapper.CanAddDevice(Device(30, "Amp")).Conclusion);
+            Assert.AreEqual(Foundation.Interfaces.ResultConclusion.Okay, swapper.CanAddDevice(Device(31, "Amp")).Conclusion);
+            swapper.AddDevice(Device(31, "Amp"));
+
+            var items = new[] { new StateVariableItem(new Utilities.IQNetAddress(30, 0, 1), 1, 0), new StateVariableItem(new Utilities.IQNetAddress(31, 0, 1), 1, 0) };
+            Assert.IsTrue(swapper.CanAddStateVariable(items[0]).Success);
+            Assert.AreEqual(Foundation.Interfaces.ResultConclusion.Error, swapper.CanAddStateVariables(items).Conclusion, "parameters of a listed but not current device");
+        }
+
+        [Test]
+        public void DeviceFrameKeepsItsDevicesAndCurrentDeviceInTheFile()
+        {
+            var swapper = new DeviceSwapperViewModel(() => new List<IHProReaddressable>(), new System.Windows.Forms.Panel());
+            var chooser = (System.Windows.Forms.ComboBox)swapper.SwapperView();
+            swapper.AddDevice(Device(10, "Amp A"));
+            swapper.AddDevice(Device(20, "Amp B"));
+            chooser.SelectedIndex = 1;
+
+            var text = new System.IO.StringWriter();
+            using (var w = new System.Xml.XmlTextWriter(text))
+            {
+                w.WriteStartElement("ComplexProperties");
+                swapper.ToXml(w);
+                w.WriteEndElement();
+                w.WriteElementString("Next", "x");
+            }
+            var loaded = new DeviceSwapperViewModel(() => new List<IHProReaddressable>(), new System.Windows.Forms.Panel());
+            var loadedChooser = (System.Windows.Forms.ComboBox)loaded.SwapperView();
+            var r = new System.Xml.XmlTextReader(new System.IO.StringReader("<Root>" + text + "</Root>"));
+            r.ReadToFollowing("ComplexProperties");
+            loaded.FromXml(r);
+
+            Assert.AreEqual(new ushort[] { 10, 20 }, new[] { loaded.DeviceOrder[0].Address, loaded.DeviceOrder[1].Address });
+            Assert.AreEqual("Amp B", loaded.DeviceOrder[1].Name);
+            Assert.AreEqual(1, loadedChooser.SelectedIndex);
+            Assert.IsTrue(r.Read() && r.Name == "Next", "the reader stops at the end of the block");
+        }
+
         [Test]
         public void TheAddressEditorTakesTheEditedRowsKeepsUnchangedItemsAndDropsEmptyRows()
         {
@@ -559,6 +641,58 @@ namespace PMShell.Tests
 
             Assert.AreEqual(new[] { a, b }, Array.ConvertAll(widget.StateVariableItems, i => i.SV));
             Assert.AreEqual("Gain\nMute", widget.StateVariableItemsInfo);
+        }
+
+        [Test]
+        public void DeviceFrameRefusesOtherFramesAndParametersOfOtherDevicesInsideIt()
+        {
+            var frame = new TeltaNexDeviceFrame();
+            var inner = new TeltaNexPanel();
+            frame.Controls.Add(inner);
+            var control = new TeltaNexSVControl();
+            inner.Controls.Add(control);
+
+            var nested = ControlFilteringHelper.IsControlAllowedInThisContext(typeof(TeltaNexDeviceFrame).FullName, null, inner);
+            Assert.AreEqual(Foundation.Interfaces.ResultConclusion.Error, nested.Conclusion);
+            StringAssert.Contains("cannot be nested", nested.AggregatedExplanation);
+            Assert.IsTrue(ControlFilteringHelper.IsControlAllowedInThisContext(typeof(TeltaNexSVControl).FullName, null, inner).Success);
+
+            frame.AddDevice(Device(10, "Amp A"));
+            var own = new List<StateVariableItem> { new StateVariableItem(new Utilities.IQNetAddress(10, 0, 1), 1, 0) };
+            var other = new List<StateVariableItem> { new StateVariableItem(new Utilities.IQNetAddress(11, 0, 1), 1, 0) };
+            Assert.IsTrue(ControlFilteringHelper.AreTheseStateVariablesAllowedInThisContext(own, control).Success);
+            Assert.IsFalse(ControlFilteringHelper.AreTheseStateVariablesAllowedInThisContext(other, control).Success);
+            Assert.IsTrue(ControlFilteringHelper.AreTheseStateVariablesAllowedInThisContext(other, new TeltaNexSVControl()).Success, "outside any frame");
+        }
+        private static System.Drawing.Design.ToolboxItem Tool(Type type, string displayName)
+        {
+            return new System.Drawing.Design.ToolboxItem(type) { DisplayName = displayName };
+        }
+
+        [Test]
+        public void ParameterMenuOffersTheWidgetsThatEveryChosenParameterCanUse()
+        {
+            var basic = new System.Drawing.Design.ToolboxItemCollection(new[]
+            {
+                Tool(typeof(TeltaNexSVControl), "Text Box"),
+                Tool(typeof(TeltaNexSVControl), "Fader - Vertical"),
+                Tool(typeof(TeltaNexSVControl), "Text Label"),
+                Tool(typeof(TeltaNexPanel), "Combo Box"),
+            });
+            var toolbox = new Moq.Mock<System.Drawing.Design.IToolboxService>();
+            toolbox.Setup(t => t.GetToolboxItems("Basic")).Returns(basic);
+            var host = new Moq.Mock<System.ComponentModel.Design.IDesignerHost>();
+            host.Setup(h => h.GetService(typeof(System.Drawing.Design.IToolboxService))).Returns(toolbox.Object);
+            var menu = new StateVariableControlContextMenu(host.Object);
+            var text = new StateVariable(0x100, 6, null) { DataType = eSvValueTypes.String };
+
+            var forGain = menu.CreateControlMenuItems(new List<StateVariable> { Gain() }, Point.Empty);
+            Assert.AreEqual(new[] { "Text Box", "Fader - Vertical" }, forGain.ConvertAll(i => i.Text), "a panel is no parameter widget");
+
+            var forBoth = menu.CreateControlMenuItems(new List<StateVariable> { Gain(), text }, Point.Empty);
+            Assert.AreEqual(new[] { "Text Box" }, forBoth.ConvertAll(i => i.Text));
+            Assert.IsInstanceOf<SVToolStripMenuItem>(forBoth[0]);
+            Assert.IsFalse(((SVToolStripMenuItem)forBoth[0]).IsMultipleControl);
         }
     }
 
