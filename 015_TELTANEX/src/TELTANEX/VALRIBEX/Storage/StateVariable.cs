@@ -80,8 +80,9 @@ namespace TELTANEX.VALRIBEX.Storage
         }
 
         /// <summary>
-        /// The unit data (enumeration texts and values) last given to a variable of each cache key;
-        /// variables of that key that were given none read it from here. Cleared with the venue.
+        /// The unit data (enumeration texts and values) last given to a variable of an object, by
+        /// cache key; variables of that key that were given none read it from here. Cleared with
+        /// the venue.
         /// </summary>
         private static readonly Dictionary<StateVariableUnitDataCacheKey, StateVariable> _svUnitTable = new Dictionary<StateVariableUnitDataCacheKey, StateVariable>();
         private string[] _unitStrings;
@@ -95,7 +96,9 @@ namespace TELTANEX.VALRIBEX.Storage
         private StateVariable UnitDataSource()
         {
             StateVariable source;
-            lock (_svUnitTable) return _unitStrings == null && _svUnitTable.TryGetValue(new StateVariableUnitDataCacheKey(this), out source) ? source : this;
+            if (_unitStrings != null || Parent == null)
+                return this;
+            lock (_svUnitTable) return _svUnitTable.TryGetValue(new StateVariableUnitDataCacheKey(this), out source) ? source : this;
         }
 
         private void RecordUnitData()
@@ -109,7 +112,7 @@ namespace TELTANEX.VALRIBEX.Storage
         public string[] UnitStrings
         {
             get { return UnitDataSource()._unitStrings; }
-            set { _unitStrings = value; if (value != null) RecordUnitData(); }
+            set { _unitStrings = value; if (value != null && Parent != null) RecordUnitData(); }
         }
 
         /// <summary>
