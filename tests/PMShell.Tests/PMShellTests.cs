@@ -92,6 +92,7 @@ namespace PMShell.Tests
             var writer = Writer();
             writer.WriteMasterControlPanels(new List<FormId> { formId, new FormId(0, 1, 999) });
             writer.Close();
+            manager.RevertToDefault();
 
             var reader = Reader();
             List<MemoryStream> streams;
