@@ -12,8 +12,9 @@ namespace TELTANEX.VALRIBEX.Controls
 
     /// <summary>
     /// Base of the property-grid editors of a widget's Addresses: the parameter address editor
-    /// over the widget's items; on OK the widget takes the new items, the change goes on the
-    /// designer's undo list and the venue is marked changed.
+    /// over the widget's items; on OK the widget takes the new items and the venue is marked
+    /// changed. The widgets' editors put the change on the designer's undo list; the graphs',
+    /// whose channels undo cannot rebuild, do not.
     /// </summary>
     public abstract class SVAddressEditorBase : UITypeEditor
     {
@@ -33,7 +34,7 @@ namespace TELTANEX.VALRIBEX.Controls
         protected abstract bool Edit(TeltaNexSVControl control);
 
         /// <summary>Whether the user changed the addresses; apply gives the control the new items.</summary>
-        protected static bool EditAddresses(TeltaNexSVControl control, Action<List<StateVariableItem>> apply)
+        protected static bool EditAddresses(TeltaNexSVControl control, Action<List<StateVariableItem>> apply, bool withUndo)
         {
             StateVariableItem[] old = control.StateVariableItems;
             var viewModel = new ParameterAddressEditorViewModel(old, control);
@@ -41,7 +42,7 @@ namespace TELTANEX.VALRIBEX.Controls
             if (viewModel.WasCancelled)
                 return false;
             apply(new List<StateVariableItem>(viewModel.Result));
-            var host = control.Container as IDesignerHost;
+            var host = withUndo ? control.Container as IDesignerHost : null;
             var undo = host == null ? null : host.GetService(typeof(IUndoControl)) as IUndoControl;
             if (undo != null)
                 undo.CreatePropertyChangedAction(control, "StateVariableItems", old, control.StateVariableItems);
@@ -55,7 +56,7 @@ namespace TELTANEX.VALRIBEX.Controls
     {
         public static bool DisplayMVSEditorWithUndo(TeltaNexMVSlider slider)
         {
-            return EditAddresses(slider, slider.Attach);
+            return EditAddresses(slider, slider.Attach, true);
         }
 
         protected override bool Edit(TeltaNexSVControl control)
@@ -69,7 +70,7 @@ namespace TELTANEX.VALRIBEX.Controls
     {
         public static bool DisplayRotaryEditorWithUndo(TeltaNexRotaryEncoder encoder)
         {
-            return EditAddresses(encoder, encoder.Attach);
+            return EditAddresses(encoder, encoder.Attach, true);
         }
 
         protected override bool Edit(TeltaNexSVControl control)

@@ -7,7 +7,7 @@ namespace TELTANEX.VALRIBEX.Graphs
     {
         public static bool EditGraph(TeltaNexSVControl graph)
         {
-            return EditAddresses(graph, graph.AddStateVariables);
+            return EditAddresses(graph, graph.AddStateVariables, false);
         }
 
         protected override bool Edit(TeltaNexSVControl control)
@@ -21,7 +21,7 @@ namespace TELTANEX.VALRIBEX.Graphs
     {
         public static bool DisplayDynamicGraphWizard(TeltaNexDynProcessorGraph graph)
         {
-            return EditAddresses(graph, graph.AddStateVariables);
+            return EditAddresses(graph, graph.AddStateVariables, false);
         }
 
         protected override bool Edit(TeltaNexSVControl control)
