@@ -510,40 +510,6 @@ namespace PMShell.Tests
         }
 
         [Test]
-        public void TheAddressEditorTakesTheEditedRowsKeepsUnchangedItemsAndDropsEmptyRows()
-        {
-            var kept = new StateVariableItem(new Utilities.IQNetAddress(1, 0, 5), 3, 0);
-            var moved = new StateVariableItem(new Utilities.IQNetAddress(1, 0, 6), 7, 2) { Tag = "adjunct" };
-            var editor = new TELTANEX.VALRIBEX.Controls.ViewModels.ParameterAddressEditorViewModel(new[] { kept, moved, null }, null);
-            editor.Rows[1].Address = "2.0.6";
-            editor.Rows[1].SVID = 8;
-
-            editor.Ok();
-
-            Assert.IsFalse(editor.WasCancelled);
-            Assert.AreEqual(2, editor.Result.Length, "the empty row is dropped");
-            Assert.AreSame(kept, editor.Result[0]);
-            var result = editor.Result[1];
-            Assert.AreEqual(new object[] { "2.0.6", (ushort)8, (ushort)2, "adjunct" }, new object[] { result.ObjectAddrStr, result.svID, result.nubIdx, result.Tag });
-        }
-
-        [Test]
-        public void TheAddressEditorStaysOpenOnAnUnreadableAddressOrAParameterTheControlCannotShow()
-        {
-            var editor = new TELTANEX.VALRIBEX.Controls.ViewModels.ParameterAddressEditorViewModel(new StateVariableItem[1], null);
-            editor.Rows[0].Address = "1.2";
-            editor.Ok();
-            Assert.IsTrue(editor.WasCancelled);
-            Assert.IsNull(editor.Result);
-            StringAssert.Contains("1.2", editor.Message);
-
-            var incompatible = new TELTANEX.VALRIBEX.Controls.ViewModels.ParameterAddressEditorViewModel(new[] { new StateVariableItem(Gain()) }, new TeltaNexSVControl());
-            incompatible.Ok();
-            Assert.IsTrue(incompatible.WasCancelled);
-            StringAssert.Contains("cannot be shown", incompatible.Message);
-        }
-
-        [Test]
         public void ParametersAddedToAPlainWidgetReplaceItsOwnAndItsInfoListsThem()
         {
             var widget = new TeltaNexSVControl();

@@ -1,6 +1,12 @@
+using System.Windows;
+
 namespace TELTANEX.VALRIBEX.Controls.Views
 {
-    public partial class ParameterAddressEditorView
+    public partial class ParameterAddressEditorView : Window
     {
+        public ParameterAddressEditorView()
+        {
+            InitializeComponent();
+        }
     }
 }
