@@ -19,7 +19,7 @@ namespace TELTANEX.VALRIBEX.Controls
     /// (each Control element names the container it lies in, parents before children) and its
     /// presets in PanelPresets.
     /// </summary>
-    public class CustomControlPanel : TeltaNexControlForm, ICustomControlPanel
+    public class CustomControlPanel : TeltaNexControlForm, ICustomControlPanel, ICustomPanelChanged
     {
         private const string FormParent = "Form";
 
@@ -92,6 +92,16 @@ namespace TELTANEX.VALRIBEX.Controls
         /// <summary>Set by each designer edit; cleared once the panel is saved or rebuilt.</summary>
         [Browsable(false)]
         public bool PanelChanged { get; set; }
+
+        /// <summary>
+        /// A change that reaches the panel from one of its widgets (a device added to a device
+        /// frame): the panel and the venue are marked changed.
+        /// </summary>
+        public void NotifyCustomPanelChanged()
+        {
+            PanelChanged = true;
+            TeltaNexStorage.IsDirty = true;
+        }
 
         [Browsable(false)]
         public bool IsInDesignerMode { get; set; }
