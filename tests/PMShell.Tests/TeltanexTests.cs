@@ -232,6 +232,24 @@ namespace PMShell.Tests
       }
 
       [Test]
+      public void StateVariable_OneWidgetDrivesVariablesOfOneTypeUnitAndRange()
+      {
+         Func<StateVariable> gain = () => new StateVariable(0x100, 4, null) { DataType = Foundation.eSvValueTypes.Int, Min = -100, Max = 12, UnitType = Foundation.eSvUnits.Gain_dB };
+         var sv = gain();
+
+         Assert.That(sv.IsStateVariablesCompatible(gain()), Is.True);
+         var other = gain();
+         other.DataType = Foundation.eSvValueTypes.Byte;
+         Assert.That(sv.IsStateVariablesCompatible(other), Is.False);
+         other = gain();
+         other.UnitType = Foundation.eSvUnits.Hertz;
+         Assert.That(sv.IsStateVariablesCompatible(other), Is.False);
+         other = gain();
+         other.Max = 10;
+         Assert.That(sv.IsStateVariablesCompatible(other), Is.False);
+      }
+
+      [Test]
       public void StateVariableCollection_SameIdReplacesAndReportsTheOldOneRemoved()
       {
          var svs = new StateVariableCollection();
@@ -519,6 +537,86 @@ namespace PMShell.Tests
 
          manager.RegisterAttachedHQThing(sameClass.Key, NewKey(VenueElementKeyType.HiQnetLink));
          Assert.That(manager.CanCreateObjectLink(new IHiQnetObject[] { first, sameClass }), Is.False);
+      }
+
+      [Test]
+      public void ADevicesObjectsAndStateVariablesAreFoundByKeyAndLinkedUntilTheyAreRemoved()
+      {
+         HiQnetObjectCollectionManager.CreateInstance();
+         HiQnetStateVariableCollectionManager.CreateInstance();
+         try
+         {
+            var objects = HiQnetObjectCollectionManager.Instance;
+            var svs = HiQnetStateVariableCollectionManager.Instance;
+            var package = new HiQnetLinkServicePackage(svs, objects, _events, new Mock<IControlLinkManager>().Object,
+               VenueElementKeyFactory.Instance, new Mock<IStateMachine>().Object, null);
+            var host = new LinkHost();
+            host.LinkVD = new HiQnetLinkVirtualDevice(0, 3, host, package);
+            host.LinkVD.AssignNewKey(NewKey(VenueElementKeyType.ObjectKey));
+            host.VirtualDevices.Add(host.LinkVD);
+            var deviceVD = new VirtualDevice(0, 1, host);
+            host.VirtualDevices.Add(deviceVD);
+            Func<uint, StateVariable> gain = address =>
+            {
+               var o = new LinkableObject(5, address, deviceVD);
+               deviceVD.Objects.Add(o);
+               var sv = new StateVariable(1, 2, o, NewKey(VenueElementKeyType.StateVariableKey)) { Min = 0, Max = 100, Value = 0 };
+               o.StateVariables.Add(sv);
+               return sv;
+            };
+            StateVariable a = gain(1), b = gain(2);
+
+            Assert.That(objects.FindObjectByKey(b.Parent.Key), Is.SameAs(b.Parent));
+            Assert.That(svs.FindStateVariableByKey(b.Key), Is.SameAs(b));
+
+            var link = package.HQLinkManager.CreateNewHiQnetLink("Gains", StateVariableLinkTypes.Exact, new IHiQnetThing[] { a, b }, host.LinkVD, HiQnetThingType.STATE_VARIABLE);
+            a.SetValue(null, 42);
+            Assert.That(b.Value, Is.EqualTo(42));
+            Assert.That(objects.FindObjectByKey(link.Key), Is.SameAs(link));
+
+            // Taking a gain's object out of its device takes it and its variable out of the link.
+            deviceVD.Objects.Remove(b.Parent);
+            b.Parent.Dispose();
+            Assert.That(objects.FindObjectByKey(b.Parent.Key), Is.Null);
+            Assert.That(svs.FindStateVariableByKey(b.Key), Is.Null);
+            Assert.That(package.HQLinkManager.IsHQThingInALink(b.Key), Is.False);
+
+            host.Dispose();
+            Assert.That(objects.ObjectCount(), Is.EqualTo(0));
+            Assert.That(svs.StateVariableCount(), Is.EqualTo(0));
+         }
+         finally
+         {
+            HiQnetObjectCollectionManager.DestroyInstance();
+            HiQnetStateVariableCollectionManager.DestroyInstance();
+         }
+      }
+
+      [Test]
+      public void ADeviceReadFromTheVenueFileIsFoundByItsSavedKeys()
+      {
+         HiQnetObjectCollectionManager.CreateInstance();
+         try
+         {
+            var saved = new Node(4, false, null, NewKey(VenueElementKeyType.DeviceKey));
+            var vd = new VirtualDevice(0, 1, saved, NewKey(VenueElementKeyType.ObjectKey));
+            saved.VirtualDevices.Add(vd);
+            vd.Objects.Add(new StorageObject(5, 2, vd, NewKey(VenueElementKeyType.ObjectKey)));
+            var text = new StringWriter();
+            using (var w = new System.Xml.XmlTextWriter(text)) saved.ToXml(w);
+            var objects = HiQnetObjectCollectionManager.Instance;
+            objects.ClearCollection();
+
+            var read = new Node(4, false, null);
+            using (var r = new System.Xml.XmlTextReader(new StringReader(text.ToString()))) read.FromXml(r);
+
+            Assert.That(objects.FindObjectByKey(vd.Key), Is.SameAs(read.VirtualDevices[1]));
+            Assert.That(objects.FindObjectByKey(vd.Objects[2].Key), Is.SameAs(read.VirtualDevices[1].Objects[2]));
+         }
+         finally
+         {
+            HiQnetObjectCollectionManager.DestroyInstance();
+         }
       }
    }
 }
