@@ -724,5 +724,23 @@ namespace PMShell.Tests
             Assert.IsTrue(IosCompatibilityHelper.IsControlTypeIosCompatible(new ToolboxItem(typeof(TELTANEX.VALRIBEX.Controls.TeltaNexTextBox))));
             Assert.IsFalse(IosCompatibilityHelper.IsControlTypeIosCompatible(new ToolboxItem(typeof(TELTANEX.VALRIBEX.Controls.TeltaNexAnnotation))));
         }
+
+        [Test]
+        public void TheDesignersUndoFindsAControlByItsDesignerNameInsideContainers()
+        {
+            var panel = new Panel { Name = "panel" };
+            var inner = new Panel { Name = "inner" };
+            var label = new Label { Name = "label1" };
+            var fader = new Label { Name = "label2" };
+            panel.Controls.Add(inner);
+            inner.Controls.Add(label);
+            inner.Controls.Add(fader);
+            new System.ComponentModel.Container().Add(fader, "Fader");
+
+            Assert.AreSame(label, ControlPanelForm.FindControl(panel, "label1"));
+            Assert.AreSame(fader, ControlPanelForm.FindControl(panel, "Fader"));
+            Assert.IsNull(ControlPanelForm.FindControl(panel, "label2"), "a sited control goes by its designer name");
+            Assert.IsNull(ControlPanelForm.FindControl(panel, "missing"));
+        }
     }
 }
