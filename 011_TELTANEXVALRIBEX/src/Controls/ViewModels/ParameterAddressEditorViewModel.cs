@@ -1,138 +1,120 @@
-using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Globalization;
-using Caliburn.Micro;
-using Utilities;
-
 namespace TELTANEX.VALRIBEX.Controls.ViewModels
 {
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+    using System.Windows;
+    using System.Windows.Media.Imaging;
+    using Caliburn.Micro;
+    using global::Utilities;
+
     /// <summary>
-    /// Dialog that edits the parameters a control shows, one row per parameter: its object
-    /// address (node.vd.object) and its parameter id. OK looks each row's parameter up and, when a
-    /// control is given, checks that the control can show it; Result then holds the parameters in
-    /// row order. Empty rows are left out.
+    /// Edits the addresses of a control's parameters: one row per parameter, its object address
+    /// (node.vd.object) and parameter id. A row left without an address is dropped. OK gives the
+    /// rows as items in Result (an unchanged row keeps its item); a parameter that the control
+    /// cannot show, or an address that does not read, keeps the dialog open with a message.
     /// </summary>
     public class ParameterAddressEditorViewModel : Screen
     {
         private readonly TeltaNexSVControl _control;
-        private ParameterAddressRow _selectedRow;
-        private string _errorMessage = String.Empty;
+        private string _message = "";
+
+        /// <summary>One parameter of the list; Item is the one it started from (null for a new row).</summary>
+        public class Row : PropertyChangedBase
+        {
+            public Row(StateVariableItem item)
+            {
+                Item = item;
+                Address = item == null ? "" : item.ObjectAddrStr;
+                SVID = item == null ? (ushort)0 : item.svID;
+            }
+
+            public StateVariableItem Item { get; private set; }
+
+            public string Address { get; set; }
+
+            public ushort SVID { get; set; }
+        }
 
         public ParameterAddressEditorViewModel(StateVariableItem[] items, TeltaNexSVControl control)
         {
             _control = control;
-            // Starts cancelled, so closing the window any way other than OK reports a cancel.
             WasCancelled = true;
-            DisplayName = "Edit Parameters";
-            Rows = new ObservableCollection<ParameterAddressRow>();
-            foreach (StateVariableItem item in items ?? new StateVariableItem[0])
-            {
-                Rows.Add(item == null
-                    ? new ParameterAddressRow()
-                    : new ParameterAddressRow { Address = item.iAddr.ToString(), ParameterId = item.svID.ToString(CultureInfo.InvariantCulture), NubIndex = item.nubIdx });
-            }
+            DisplayName = "Parameter Addresses";
+            Rows = new BindableCollection<Row>((items ?? new StateVariableItem[0]).Select(i => new Row(i)));
         }
 
-        public ObservableCollection<ParameterAddressRow> Rows { get; private set; }
-
-        public ParameterAddressRow SelectedRow
-        {
-            get { return _selectedRow; }
-            set
-            {
-                _selectedRow = value;
-                NotifyOfPropertyChange(() => SelectedRow);
-            }
-        }
-
-        public string ErrorMessage
-        {
-            get { return _errorMessage; }
-            private set
-            {
-                _errorMessage = value;
-                NotifyOfPropertyChange(() => ErrorMessage);
-            }
-        }
+        public BindableCollection<Row> Rows { get; private set; }
 
         public bool WasCancelled { get; private set; }
 
         public StateVariableItem[] Result { get; private set; }
 
+        public string Message
+        {
+            get { return _message; }
+            private set
+            {
+                _message = value;
+                NotifyOfPropertyChange(() => Message);
+            }
+        }
+
         public void AddRow()
         {
-            Rows.Add(new ParameterAddressRow());
+            Rows.Add(new Row(null));
         }
 
-        public void RemoveRow()
+        public void Ok()
         {
-            if (SelectedRow != null)
-                Rows.Remove(SelectedRow);
-        }
-
-        public void OK()
-        {
-            var items = new List<StateVariableItem>();
-            foreach (ParameterAddressRow row in Rows)
+            var result = new List<StateVariableItem>();
+            foreach (Row row in Rows)
             {
-                if (String.IsNullOrWhiteSpace(row.Address) && String.IsNullOrWhiteSpace(row.ParameterId))
+                if (string.IsNullOrWhiteSpace(row.Address))
                     continue;
-
-                IQNetAddress address;
-                ushort parameterId;
+                IQNetAddress addr;
                 try
                 {
-                    address = new IQNetAddress((row.Address ?? String.Empty).Trim());
-                    parameterId = ushort.Parse((row.ParameterId ?? String.Empty).Trim(), CultureInfo.InvariantCulture);
+                    addr = new IQNetAddress(row.Address.Trim());
                 }
-                catch (Exception e) when (e is FormatException || e is OverflowException)
+                catch (Exception ex) when (ex is FormatException || ex is OverflowException)
                 {
-                    ErrorMessage = String.Format("\"{0}\" / \"{1}\" is not a parameter address.", row.Address, row.ParameterId);
+                    Message = "Not an address (node.vd.object): " + row.Address;
                     return;
                 }
-
-                var item = new StateVariableItem(address, parameterId, row.NubIndex);
-                item.Attach();
-                if (item.SV == null)
+                StateVariableItem item = row.Item;
+                if (item == null || !item.iAddr.Equals(addr) || item.svID != row.SVID)
                 {
-                    ErrorMessage = String.Format("There is no parameter {0} at {1}.", parameterId, address);
+                    item = new StateVariableItem(addr, row.SVID, row.Item == null ? (ushort)0 : row.Item.nubIdx);
+                    item.Tag = row.Item == null ? null : row.Item.Tag;
+                    item.Attach();
+                    if (item.SV != null)
+                        item.svClassID = item.SV.ClassID;
+                }
+                if (_control != null && item.SV != null && !_control.SVIsCompatable(item.SV))
+                {
+                    Message = item.InfoLabel + " cannot be shown by this control.";
                     return;
                 }
-                if (_control != null && !_control.SVIsCompatable(item.SV))
-                {
-                    ErrorMessage = String.Format("The parameter {0} cannot be shown by this control.", item.SV.Name);
-                    return;
-                }
-                items.Add(item);
+                result.Add(item);
             }
-
-            Result = items.ToArray();
+            Result = result.ToArray();
             WasCancelled = false;
             TryClose();
         }
 
         public void Cancel()
         {
-            WasCancelled = true;
             TryClose();
         }
 
         public static Dictionary<string, object> DialogOptions()
         {
-            return new Dictionary<string, object>
-            {
-                { "ResizeMode", System.Windows.ResizeMode.NoResize },
-                { "SizeToContent", System.Windows.SizeToContent.WidthAndHeight },
-            };
+            var dictionary = new Dictionary<string, object>();
+            dictionary.Add("ResizeMode", ResizeMode.CanResize);
+            string uri = string.Format("pack://application:,,,/{0};component/Resources/BrandIcons/VALRIBEX 16.png", "PMShell");
+            dictionary.Add("Icon", new BitmapImage(new Uri(uri, UriKind.RelativeOrAbsolute)));
+            return dictionary;
         }
-    }
-
-    /// <summary>One parameter of the editor as typed: object address, parameter id.</summary>
-    public class ParameterAddressRow
-    {
-        public string Address { get; set; }
-        public string ParameterId { get; set; }
-        public ushort NubIndex { get; set; }
     }
 }

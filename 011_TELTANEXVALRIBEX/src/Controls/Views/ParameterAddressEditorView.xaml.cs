@@ -1,12 +1,6 @@
-using System.Windows;
-
 namespace TELTANEX.VALRIBEX.Controls.Views
 {
-    public partial class ParameterAddressEditorView : Window
+    public partial class ParameterAddressEditorView
     {
-        public ParameterAddressEditorView()
-        {
-            InitializeComponent();
-        }
     }
 }
