@@ -29,6 +29,9 @@ namespace PMShell
             // toolbox.
             ControlsToolbox controlsToolbox = new ControlsToolbox();
             Bind<IControlAttributeRepository>().ToMethod(x => controlsToolbox).InSingletonScope();
+            ControlAttributeLoader.Load(new ControlAttributeFactory(), controlsToolbox, typeof(ControlAttributeLoader).Assembly.GetTypes());
+            Bind<IEnumToToolboxItemMap>().ToMethod(x => new EnumToToolboxItemMap(controlsToolbox)).InSingletonScope();
+            Bind<ICcpNamingHelper>().To<CcpNamingHelper>();
 
             Bind<MasterControlPanelManager>().ToSelf().InSingletonScope();
             // Resolves through the kernel so the support-panels interface shares the single
@@ -36,10 +39,10 @@ namespace PMShell
             Bind<ISupportPanelsModel>().ToMethod(ctx => ctx.Kernel.Get<MasterControlPanelManager>());
             Bind<IMasterControlPanelTypeFactory>().To<MasterControlPanelFactory>();
 
+            Bind<IPanelDesignerFactory>().ToMethod(x => new PanelDesignerFactory(x.Kernel)).InSingletonScope();
+
             // Moq mocks with no setups; calls on them return default values, and each mock is
             // shared as a singleton.
-            var mockPanelDesignerFactory = new Mock<IPanelDesignerFactory>();
-            Bind<IPanelDesignerFactory>().ToMethod(x => mockPanelDesignerFactory.Object).InSingletonScope();
 
             Bind<IMasterPanelPresenter>().ToMethod(x => MasterPanelPresenter.Instance).InSingletonScope();
 
