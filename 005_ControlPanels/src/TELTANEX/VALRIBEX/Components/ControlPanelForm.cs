@@ -668,6 +668,24 @@ namespace TELTANEX.VALRIBEX.Components
                     }
                     return;
                 }
+                // A preset trigger's parameters are those of its rule: the trigger wizard edits a
+                // copy, which the trigger takes when the wizard finishes.
+                var trigger = svCtrl as IPresetTriggerLogicSupport;
+                if (trigger != null)
+                {
+                    using (var wizard = new TeltaNexPresetTriggerForm(trigger.Statement != null))
+                    {
+                        wizard.StateVariableItems = svCtrl.StateVariableItems;
+                        wizard.Statement = trigger.Statement ?? new LogicStatement { StateVariableItems = null };
+                        if (wizard.ShowDialog(this) == DialogResult.OK)
+                        {
+                            trigger.Statement = wizard.Statement;
+                            UpdatePropertyGrid();
+                            TeltaNexStorage.IsDirty = true;
+                        }
+                    }
+                    return;
+                }
                 // Selector buttons and complex controls return without opening any editor.
                 if (svCtrl is TeltaNexSelectorButton)
                 {
