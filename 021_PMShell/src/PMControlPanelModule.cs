@@ -22,7 +22,7 @@ namespace PMShell
         public override void Load()
         {
             Bind<IDeviceFileHandler>().To<DeviceFileHandler>().InSingletonScope();
-            Bind<IControlPanelFactory>().To<ControlPanelFactory>().InSingletonScope();
+            Bind<IControlPanelFactory, IDisplayPanel>().To<ControlPanelFactory>().InSingletonScope();
             Bind<IControlAttributeFactory>().To<ControlAttributeFactory>();
 
             // Created once at module load, so every resolve of the repository returns this same

@@ -12,9 +12,11 @@ namespace PMShell
     class PMInitializeTeltaNexApp: IInitializeTeltanexApp
     {
         private IPanelPreferences _prefs;
+        private readonly IDisplayPanel _displayPanel;
 
-        public PMInitializeTeltaNexApp(IPanelPreferences prefs)
+        public PMInitializeTeltaNexApp(IPanelPreferences prefs, IDisplayPanel displayPanel)
         {
+            _displayPanel = displayPanel;
             GuardClause.Confirm(nameof(PMInitializeTeltaNexApp), prefs);
 
             _prefs = prefs;
@@ -30,6 +32,7 @@ namespace PMShell
             TeltaNexApplication.DeviceFormDisplayMode = _prefs.DevicePanel_DefaultMode;
             // Control forms are always dockable, no matter what the preferences say.
             TeltaNexApplication.ControlFormDisplayMode = FormTypes.Dockable;
+            TeltaNexApplication.IDisplayPanel = _displayPanel;
         }
     }
 }

@@ -22,7 +22,7 @@ namespace ControlPanels.Factories
     /// hosts panel windows in the shell: a custom panel as a run-time copy, a master panel from
     /// its manager.
     /// </summary>
-    public class ControlPanelFactory : IControlPanelFactory
+    public class ControlPanelFactory : IControlPanelFactory, IDisplayPanel
     {
         private const string NewPanelName = "Custom Panel";
 
@@ -359,6 +359,31 @@ namespace ControlPanels.Factories
             {
                 HostForm(formToDisplay, isConvertiblePanel);
             }
+        }
+
+        public void DisplayPanel(FormProxy formToDisplay)
+        {
+            HostForm(formToDisplay);
+        }
+
+        public void DisplayPanel(FormId formToDisplay, bool isConvertiblePanel = false)
+        {
+            HostForm(formToDisplay, isConvertiblePanel);
+        }
+
+        public void Float(FormId formToDisplay, FormTypes formtype)
+        {
+            HostForm(formToDisplay, false, Point.Empty);
+        }
+
+        public void Dock(FormId formToDisplay, FormTypes formtype)
+        {
+            HostForm(formToDisplay);
+        }
+
+        public void ApplicationWindowFocus()
+        {
+            System.Windows.Application.Current?.MainWindow?.Activate();
         }
 
         /// <summary>
