@@ -664,6 +664,20 @@ namespace PMShell.Tests
         }
 
         [Test]
+        public void TheLoaderFillsTheToolboxWithMarkedWidgetsThatTheDesignersMapFinds()
+        {
+            var toolbox = new ControlsToolbox();
+            ControlPanels.Factories.ControlAttributeLoader.Load(new ControlPanels.Factories.ControlAttributeFactory(), toolbox,
+                new[] { typeof(TELTANEX.VALRIBEX.Controls.TeltaNexPot), typeof(Button), typeof(TELTANEX.VALRIBEX.Graphs.TeltaNexDynProcessorGraph) });
+
+            var items = toolbox.GetToolboxItems("Basic").Cast<ToolboxItem>().ToList();
+            Assert.That(items.Select(i => i.DisplayName), Is.EqualTo(new[] { "Graph - Dynamics", "Rotary" }));
+            var map = new EnumToToolboxItemMap(toolbox);
+            Assert.That(map.GetToolboxItem(DropableControls.RotaryKnob), Is.SameAs(items[1]));
+            Assert.That(map.GetToolboxItem(DropableControls.GraphDynamicProcessor), Is.SameAs(items[0]));
+        }
+
+        [Test]
         public void ANewParameterLinkTakesTheFirstFreeLinkNumberOnTheHostsLinkingDevice()
         {
             var existing = new Mock<IHiQnetLinkObject>();
