@@ -1,6 +1,9 @@
+using System;
+using System.Linq;
 using ControlPanels;
 using ControlPanels.Factories;
 using Foundation;
+using Foundation.Attributes;
 using Foundation.Interfaces;
 using TELTANEX.VALRIBEX.Components;
 using TELTANEX.VALRIBEX.Storage.Interfaces;
@@ -29,7 +32,9 @@ namespace PMShell
             // toolbox.
             ControlsToolbox controlsToolbox = new ControlsToolbox();
             Bind<IControlAttributeRepository>().ToMethod(x => controlsToolbox).InSingletonScope();
-            ControlAttributeLoader.Load(new ControlAttributeFactory(), controlsToolbox, typeof(ControlAttributeLoader).Assembly.GetTypes());
+            // The widgets are the ones the designer drops (DropableControls names each one's type).
+            ControlAttributeLoader.Load(new ControlAttributeFactory(), controlsToolbox, Enum.GetValues(typeof(DropableControls)).Cast<Enum>()
+                .Select(General.GetEnumAttribute<ControlTypeAttribute>).Where(a => a != null).Select(a => a.ControlType));
             Bind<IEnumToToolboxItemMap>().ToMethod(x => new EnumToToolboxItemMap(controlsToolbox)).InSingletonScope();
             Bind<ICcpNamingHelper>().To<CcpNamingHelper>();
 
