@@ -405,10 +405,10 @@ namespace PMShell.Tests
         public void AWidgetOfAnUnknownClassIsLeftOutAndTheRestOfThePanelStillLoads()
         {
             var loaded = ReadPanel(
-                "<CustomControlPanel Name=\"P\" PanelType=\"NoSuchKind\"><Controls>" +
+                "<Panel Name=\"P\" PanelType=\"NoSuchKind\"><Controls>" +
                 "<Control InContainer=\"Form\" Name=\"x\" Type=\"No.Such.Widget\" Assembly=\"Nowhere\"><ControlProperties /></Control>" +
                 "<Control InContainer=\"Form\" Name=\"b\" Type=\"TELTANEX.VALRIBEX.Controls.TeltaNexControl\" Location=\"5, 6\" />" +
-                "</Controls><PanelPresets><Preset Number=\"1\" Name=\"Empty\" /></PanelPresets></CustomControlPanel>");
+                "</Controls><PanelPresets><Preset Number=\"1\" Name=\"Empty\" /></PanelPresets></Panel>");
 
             Assert.That(loaded.Controls.Cast<Control>().Single().Location, Is.EqualTo(new System.Drawing.Point(5, 6)));
             Assert.That(loaded.PanelType, Is.EqualTo(CustomPanelTypes.Standard));
@@ -604,7 +604,7 @@ namespace PMShell.Tests
                 model.SavePanels(stream, new List<FormId> { new FormId(0, 0, 2), new FormId(0, 0, 7), new FormId(0, 0, 1) }, true);
 
                 string xml = System.Text.Encoding.UTF8.GetString(stream.ToArray());
-                var names = System.Text.RegularExpressions.Regex.Matches(xml, "<CustomControlPanel Name=\"(\\w)\"").Cast<System.Text.RegularExpressions.Match>().Select(m => m.Groups[1].Value);
+                var names = System.Text.RegularExpressions.Regex.Matches(xml, "<Panel Name=\"(\\w)\"").Cast<System.Text.RegularExpressions.Match>().Select(m => m.Groups[1].Value);
                 Assert.That(names, Is.EqualTo(new[] { "B", "A" }));
             }
             finally

@@ -15,7 +15,7 @@ namespace TELTANEX.VALRIBEX.Controls
     /// <summary>
     /// The window of a user-built control panel: the widgets the panel designer placed on it, the
     /// panel's name, kind and presets, how it opens, and the panel file (ToXml/FromXml). The
-    /// file is one CustomControlPanel element: the panel's attributes, its widgets in Controls
+    /// file is one Panel element: the panel's attributes, its widgets in Controls
     /// (each Control element names the container it lies in, parents before children) and its
     /// presets in PanelPresets.
     /// </summary>
@@ -197,7 +197,7 @@ namespace TELTANEX.VALRIBEX.Controls
 
         public void ToXml(XmlTextWriter w)
         {
-            w.WriteStartElement("CustomControlPanel");
+            w.WriteStartElement("Panel");
             w.WriteAttributeString("Name", Name);
             w.WriteAttributeString("PanelName", PanelName);
             if (FormId != null)
@@ -254,7 +254,7 @@ namespace TELTANEX.VALRIBEX.Controls
         }
 
         /// <summary>
-        /// Reads a panel that ToXml wrote (the reader on or before its CustomControlPanel element),
+        /// Reads a panel that ToXml wrote (the reader on or before its Panel element),
         /// building its widgets. A widget whose class is unknown is left out.
         /// </summary>
         public void FromXml(XmlTextReader r)
@@ -318,7 +318,7 @@ namespace TELTANEX.VALRIBEX.Controls
                 {
                     PanelPresets.Add(new PanelPreset(FormId, presetNumber, presetName, PanelName, items));
                 }
-                else if (r.NodeType == XmlNodeType.EndElement && r.Name == "CustomControlPanel")
+                else if (r.NodeType == XmlNodeType.EndElement && r.Name == "Panel")
                 {
                     break;
                 }
