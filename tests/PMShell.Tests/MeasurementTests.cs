@@ -426,5 +426,22 @@ namespace PMShell.Tests
             lock (published)
                 Assert.IsFalse(published.OfType<PMMsrmtConnectionStatusMsg>().Single().IsConnected);
         }
+
+        [Test]
+        public void FindDelay_RequestNamesTheMeasurement_TheReplyGivesItsDelay()
+        {
+            var session = new Session();
+            session.Manager.FindDelay("Mic 1");
+            var request = session.SentOf<SAPICmdDelayFind>().Single();
+            CollectionAssert.AreEqual(new[] { "Meas:Mic 1" }, Lines(request.GetParams));
+            Assert.AreEqual((int)SAPI_CMDS.sapiCmdDelayFind, request.CommandID);
+
+            var reply = new SAPICmdDelayFind();
+            Assert.IsTrue(reply.ParseParameters("Meas:\"Mic 1\"\r\nDelay:12.5\0"));
+            Assert.AreEqual("Mic 1", reply.MeasNameInput);
+            Assert.AreEqual(12.5f, reply.DelayOutput);
+            Assert.IsFalse(new SAPICmdDelayFind().ParseParameters("Meas:Mic 1\r\nDelay:soon"));
+            Assert.IsFalse(new SAPICmdDelayFind().ParseParameters("Meas:Mic 1\r\nDelay:1\r\n"), "a trailing line break is a third line");
+        }
     }
 }

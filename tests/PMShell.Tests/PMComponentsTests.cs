@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using Foundation;
+using Foundation.Interfaces;
 using NUnit.Framework;
 using PMComponents;
 using TELTANEX.VALRIBEX.Controls;
@@ -70,6 +72,40 @@ namespace PMShell.Tests
 
             used.Dispose();
             Assert.IsFalse(used.Parameters._GainSVI.isAttached);
+        }
+
+        private static IModeChangedMessage ModeMessage<T>(Enum mode) where T : class, IModeChangedMessage
+        {
+            var message = new Moq.Mock<T>();
+            message.SetupGet(m => m.CallingMode).Returns(mode);
+            return message.Object;
+        }
+
+        [Test]
+        public void MuteMediator_ProtectionAndSoloLockTheToggleButtons_LeavingSoloReadsProtectionBackFromTheModes()
+        {
+            var modes = new Moq.Mock<IStateMachine>();
+            var protectionActive = false;
+            modes.Setup(m => m.IsInMode(PMMuteProtection.Default)).Returns(() => protectionActive);
+            var mediator = new MuteMediator(new Moq.Mock<Caliburn.Micro.IEventAggregator>().Object, modes.Object);
+            mediator.Initialize();
+            var changed = new List<string>();
+            mediator.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+
+            mediator.Handle(ModeMessage<IModeEnteringMessage>(PMMuteProtection.Default));
+            Assert.IsTrue(mediator.IsMuteProtectionEnabled);
+            Assert.IsFalse(mediator.AreToggleButtonsEnabled);
+            CollectionAssert.Contains(changed, "AreToggleButtonsEnabled");
+
+            protectionActive = true;
+            mediator.Handle(ModeMessage<IModeEnteringMessage>(PMSoloMode.SoloSelection));
+            mediator.Handle(ModeMessage<IModeLeavingMessage>(PMSoloMode.SoloSelection));
+            Assert.IsFalse(mediator.IsSoloSelection);
+            Assert.IsTrue(mediator.IsMuteProtectionEnabled, "protection is still active under solo");
+
+            mediator.Handle(ModeMessage<IModeLeavingMessage>(PMMuteProtection.Default));
+            Assert.IsTrue(mediator.AreToggleButtonsEnabled);
+            mediator.Dispose();
         }
     }
 }

@@ -171,6 +171,43 @@ namespace PMShell.Tests
                 new byte[] { 1, 1, 3, 1, 11, 1, 5, 0, 0, 2, 0, 2, 0, 0, 0, 0, 0 },
                 settings.ToByteAray());
         }
+
+        [Test]
+        public void AudioVenueOptions_RoundTripThroughTheVenueFile_AFileBeforeVersion15KeepsTheDefaults()
+        {
+            var saved = new AudioVenueOptions
+            {
+                AVBRoutingMechanism = AvbStreamMode.Endpoint,
+                SelectedPrefixScheme = StreamIDPrefixScheme.UserDefined,
+                Prefix = "00:1C:AB:00:00:01",
+                AVBVenueOptionsShownOnFirstDrop = true
+            };
+            var s = new StringWriter();
+            using (var w = new XmlTextWriter(s))
+                saved.ToXml(w);
+            var defaults = new AudioVenueOptions();
+            var version = Utilities.VenueFileHeader.loadingVersion;
+            try
+            {
+                var loaded = new AudioVenueOptions();
+                Utilities.VenueFileHeader.loadingVersion = 15f;
+                loaded.FromXml(ReaderOn(s.ToString(), "AudioVenueOptions"));
+                Assert.AreEqual(AvbStreamMode.Endpoint, loaded.AVBRoutingMechanism);
+                Assert.AreEqual(StreamIDPrefixScheme.UserDefined, loaded.SelectedPrefixScheme);
+                Assert.AreEqual("00:1C:AB:00:00:01", loaded.Prefix);
+                Assert.IsTrue(loaded.AVBVenueOptionsShownOnFirstDrop);
+
+                var old = new AudioVenueOptions();
+                Utilities.VenueFileHeader.loadingVersion = 14.9f;
+                old.FromXml(ReaderOn(s.ToString(), "AudioVenueOptions"));
+                Assert.AreEqual(defaults.Prefix, old.Prefix);
+                Assert.IsFalse(old.AVBVenueOptionsShownOnFirstDrop);
+            }
+            finally
+            {
+                Utilities.VenueFileHeader.loadingVersion = version;
+            }
+        }
     }
 
     [TestFixture]
