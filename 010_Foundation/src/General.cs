@@ -11,14 +11,16 @@ namespace Foundation
     public static class General
     {
         /// <summary>
-        /// The attribute of type T on the enum value's field, or null when it has none.
+        /// The attribute of type T on the enum value's field, or null when it has none. An alias
+        /// (a member naming another member's value) shares the attributes of the fields it names.
         /// </summary>
         public static T GetEnumAttribute<T>(Enum value) where T : Attribute
         {
             if (value == null)
                 return null;
-            var field = value.GetType().GetField(value.ToString());
-            return field == null ? null : field.GetCustomAttributes(typeof(T), false).OfType<T>().FirstOrDefault();
+            return value.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static)
+                .Where(field => value.Equals(field.GetValue(null)))
+                .SelectMany(field => field.GetCustomAttributes(typeof(T), false).OfType<T>()).FirstOrDefault();
         }
 
         /// <summary>

@@ -13,9 +13,9 @@ namespace Foundation
     PMMeters,
     Alignment,
     PerBand,
-    Time,
-    Seconds,
-    Feet,
-    Meters,
+    Time = PMSeconds,
+    Seconds = PMSeconds,
+    Feet = PMFeet,
+    Meters = PMMeters,
   }
 }

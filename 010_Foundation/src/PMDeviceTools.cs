@@ -21,14 +21,14 @@ namespace Foundation
         [Description("Channel Labels")] PMChannelLabels,
         [Description("Enable")] PMSleepEnable,
         [Description("Disable")] PMSleepDisable,
-        StoreToPreset,
-        LockFrontPanels,
-        UnlockFrontPanels,
         OutputConfigurationRefresh,
         RefreshNumberAndTypeOfAmplifiersBridgesAndDSPutput,
         OutputRefresh,
         SpeakerTuningRefresh,
         AmpWake,
         AmpSleep,
+        StoreToPreset = PMStorePreset,
+        LockFrontPanels = PMLockFrontPanels,
+        UnlockFrontPanels = PMUnlockFrontPanels,
     }
 }

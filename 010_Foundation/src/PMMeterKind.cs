@@ -13,7 +13,7 @@ namespace Foundation
     PMGainReduction,
     VRMS,
     Device,
-    Peak,
-    RMS,
+    Peak = PMPeak,
+    RMS = PMRMS,
   }
 }

@@ -13,7 +13,7 @@ namespace Foundation
     PMOutput,
     GainReduction,
     Forensic,
-    Input,
-    Output,
+    Input = PMInput,
+    Output = PMOutput,
   }
 }

@@ -10,8 +10,8 @@ namespace Foundation
     /// </summary>
     On,
     Off,
-    Disconnected,
-    Connected,
     Closed,
+    Connected = On,
+    Disconnected = Off,
   }
 }

@@ -10,13 +10,13 @@ namespace Foundation
     /// </summary>
     PMOn,
     PMOff,
-    PreventSoundAcrossApplication,
-    PreventSound,
-    Default,
-    MuteAlerts,
-    Active,
-    Inactive,
-    On,
-    Off,
+    Active = PMOn,
+    On = PMOn,
+    Default = PMOn,
+    PreventSound = PMOn,
+    PreventSoundAcrossApplication = PMOn,
+    Inactive = PMOff,
+    Off = PMOff,
+    MuteAlerts = PMOff,
   }
 }

@@ -10,10 +10,10 @@ namespace Foundation
     /// </summary>
     OFF,
     ON,
-    Visible,
-    NotVisible,
-    Enabled,
-    Disabled,
     Interval,
+    Visible = ON,
+    Enabled = ON,
+    NotVisible = OFF,
+    Disabled = OFF,
   }
 }

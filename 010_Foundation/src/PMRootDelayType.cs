@@ -6,8 +6,8 @@ namespace Foundation
 		/// Single root value.
 		/// </summary>
 		PMRoot,
-		NetUpload,
-		AllOff,
-		NoDelayType,
+		NetUpload = PMRoot,
+		AllOff = PMRoot,
+		NoDelayType = PMRoot,
 	}
 }

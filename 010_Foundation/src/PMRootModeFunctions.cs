@@ -6,8 +6,8 @@ namespace Foundation
 		/// Single root value.
 		/// </summary>
 		PMRoot,
-		OfflineDesign,
-		Multiselected,
-		ModeFunctionsOff,
+		OfflineDesign = PMRoot,
+		Multiselected = PMRoot,
+		ModeFunctionsOff = PMRoot,
 	}
 }

@@ -6,9 +6,9 @@ namespace Foundation
 		/// Single root value.
 		/// </summary>
 		PMRoot,
-		RootPreShow,
-		Default,
-		PreShow,
-		Off,
+		RootPreShow = PMRoot,
+		Default = PMRoot,
+		PreShow = PMRoot,
+		Off = PMRoot,
 	}
 }

@@ -11,7 +11,7 @@ namespace Foundation
     PMMaxAC,
     PMMinAC,
     VoltmeterAC,
-    MaxAC,
-    MinAC,
+    MaxAC = PMMaxAC,
+    MinAC = PMMinAC,
   }
 }

@@ -10,8 +10,8 @@ namespace Foundation
     /// </summary>
     PMShow,
     PMHide,
-    PMShowSolo,
-    Idle,
     Isolated,
+    PMShowSolo = PMShow,
+    Idle = PMHide,
   }
 }

@@ -10,13 +10,13 @@ namespace Foundation
     /// </summary>
     PMMultiple,
     PMSolo,
-    Deselect,
     ReadOnly,
-    SoloSelection,
-    DynamicSolo,
-    Inactive,
-    Active,
-    Off,
-    On,
+    Active = PMSolo,
+    On = PMSolo,
+    SoloSelection = PMSolo,
+    Inactive = PMMultiple,
+    Off = PMMultiple,
+    DynamicSolo = PMMultiple,
+    Deselect = PMMultiple,
   }
 }

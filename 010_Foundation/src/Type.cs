@@ -175,9 +175,9 @@ namespace Foundation
         Window,
         Run,
         VenueDelete,
-        MuteProtection,
         Devices,
-        PMRunShowMonitor,
+        MuteProtection = Muting,
+        PMRunShowMonitor = PMRunShow,
     }
     /// <summary>
     /// Each tab is tied to the mode it appears in by ModeBindingTab, and ContextualTab marks tabs
@@ -347,13 +347,13 @@ namespace Foundation
         Design,
         OnlineControl,
         MeasurementSetup,
-        Measurement,
-        RunShow,
         Production,
         Venue,
-        Welcome,
         Setup,
-        PMHome,
+        RunShow = PMRunShow,
+        Measurement = PMMeasurementShow,
+        Welcome = PMTools,
+        PMHome = PMTools,
     }
     public enum RingType
     {
@@ -682,13 +682,13 @@ namespace Foundation
         sapiGroupSpec,
         [Description("Transfer")]
         sapiGroupXfer,
-        XFER_FUNCTION,
-        SPEC_ANALYSIS,
         MEASUREMENT,
-        XFer,
-        Spec,
-        Xfer = XFer,
         E_LIVE_SPEC,
+        XFER_FUNCTION = sapiGroupXfer,
+        XFer = sapiGroupXfer,
+        Xfer = sapiGroupXfer,
+        SPEC_ANALYSIS = sapiGroupSpec,
+        Spec = sapiGroupSpec,
     }
     /// <summary>
     /// The averaged types look like the plain type with an extra bit set: 1 | 2 = 3 for spectrum
