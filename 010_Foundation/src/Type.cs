@@ -976,8 +976,8 @@ namespace Foundation
         [Description("Device MAC")]
         NominatedDiscoveredDevice,
         ProductSpecific,
-        Manual,
-        UseDevice,
+        Manual = UserDefined,
+        UseDevice = NominatedDiscoveredDevice,
     }
     /// <summary>
     /// Raised when the AVB stream mode changes; handlers get both the old and the new mode so they

@@ -94,7 +94,7 @@ namespace Venue
 				// then returned unchanged and saveCancelled is set.
 				if (String.IsNullOrEmpty(newFileName) == false)
 				{
-					string fileNameNoExt = GetFileNameWithoutExtension(newFileName);		// strip .AudioArchitect extension
+					string fileNameNoExt = GetFileNameWithoutExtension(newFileName);		// strip the venue file extension
 					string directoryPath = Path.GetDirectoryName(newFileName);
 
 					// A typed name such as "Hall_V3" gives 3. The "_V3" is cut off, and the save
@@ -206,7 +206,7 @@ namespace Venue
 			// Always moves past the current version, then keeps counting up while that file
 			// already exists on disk. An older file is never overwritten.
 			CurrentFileVersion += 1;
-			// The extension is always appended in lower case, whatever case the user typed.
+			// The application's venue file extension is always appended, whatever case the user typed.
 			string newFileName = fileNameWithoutVersion + VERSION_TEXT + CurrentFileVersion.ToString() + FILE_EXTENSION;
 			string newFilePath = Path.Combine(directoryPath, newFileName);
 
@@ -250,7 +250,7 @@ namespace Venue
 		private const string CURRENT_FILE_VERSION = @"CurrentFileVersion";		
 		private const string FILE_VERSION_ENABLED = @"FileVersionEnabled";
 
-		private const string FILE_EXTENSION = @".audioarchitect";
+		private static string FILE_EXTENSION { get { return TeltaNexStrings.APP_EXTENSION; } }
 		private const string VERSION_TEXT = @"_V";
 		private const string NON_GREEDY_MATCH = @".*?";
 		private const string VERSION_TEXT_MATCH = @"(_V)";

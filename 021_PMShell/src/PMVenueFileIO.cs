@@ -44,6 +44,8 @@ namespace PMShell
             ICustomPanelGallery customPanelGallery, ISurfaceFactory surfaceFactory,
             IMasterPanelGalleryViewModel masterPanelGallery, IHaveDefaultState haveDefaultState,
             IFileFactory fileFactory, ITimeZoneSettings timeZoneInfo, IFileVersionSettings fileVersionInfo,
+            IGeneralVenueOptions generalOptions, Venue.ISelfHealingVenueOptions selfHealingOptions,
+            Venue.IAudioVenueOptions audioOptions, IRoomColorSettings roomColorSettings,
             IBLULinkBusManager bluLinkBusManager, IPresetConfigurationViewModel presetVM,
             IGrimReaper grimReaper, IExplorer explorer, INetworkPreferences preferences,
             IFunctionStateVariableFactory fsvFactory, ICrownFunctionSVStore crownFsvStore,
@@ -59,7 +61,8 @@ namespace PMShell
                 venueModel, windowGovernor, events, venueViewModelFactory, productInfoCollection,
                 nodeCollectionFactory, productFactory, navigationElement, panelFactory,
                 panelDesignerFactory, customPanelGallery, surfaceFactory, masterPanelGallery,
-                haveDefaultState, fileFactory, timeZoneInfo, fileVersionInfo, bluLinkBusManager,
+                haveDefaultState, fileFactory, timeZoneInfo, fileVersionInfo, generalOptions, selfHealingOptions,
+                audioOptions, roomColorSettings, bluLinkBusManager,
                 presetVM, grimReaper, explorer, preferences, fsvFactory, crownFsvStore, fileLoadNotifier,
                 logEvents, nonHiQnetAVBManager, combinableRoomManager, partitionManager, roomConfigManager,
                 roomGroupsToPOMappingStore, globalContextTracker, speakerTuningMediator);
@@ -78,6 +81,10 @@ namespace PMShell
             _fileFactory = fileFactory;
             _timeZoneInfo = timeZoneInfo;
             _fileVersionInfo = fileVersionInfo;
+            _generalOptions = generalOptions;
+            _selfHealingOptions = selfHealingOptions;
+            _audioOptions = audioOptions;
+            _roomColorSettings = roomColorSettings;
             _bluLinkBusManager = bluLinkBusManager;
             _presetVM = presetVM;
             _preferences = preferences;
@@ -156,6 +163,10 @@ namespace PMShell
         private readonly IFileFactory _fileFactory;
         private readonly ITimeZoneSettings _timeZoneInfo;
         private readonly IFileVersionSettings _fileVersionInfo;
+        private readonly IGeneralVenueOptions _generalOptions;
+        private readonly Venue.ISelfHealingVenueOptions _selfHealingOptions;
+        private readonly Venue.IAudioVenueOptions _audioOptions;
+        private readonly IRoomColorSettings _roomColorSettings;
         private readonly IBLULinkBusManager _bluLinkBusManager;
         private readonly IPresetConfigurationViewModel _presetVM;
         private readonly INetworkPreferences _preferences;
@@ -387,7 +398,7 @@ namespace PMShell
 
                 _venueWriter.WriteLinks();
 
-                _venueWriter.WriteVenuePreferences(_timeZoneInfo, _fileVersionInfo);
+                _venueWriter.WriteVenuePreferences(_timeZoneInfo, _fileVersionInfo, _generalOptions, _selfHealingOptions, _audioOptions, _roomColorSettings);
 
                 _venueWriter.WriteBLULinkBus(_bluLinkBusManager);
 
@@ -680,7 +691,7 @@ namespace PMShell
                         fileReader.ReadLinks();
                     }
 
-                    fileReader.ReadVenuePreferences(_timeZoneInfo, _fileVersionInfo);
+                    fileReader.ReadVenuePreferences(_timeZoneInfo, _fileVersionInfo, _generalOptions, _selfHealingOptions, _audioOptions, _roomColorSettings);
 
                     fileReader.ReadAVBStreams();
 
@@ -820,6 +831,10 @@ namespace PMShell
                 _presetVM.ClearPresets();
                 _timeZoneInfo.RevertToDefault();
                 _fileVersionInfo.RevertToDefault();
+                _generalOptions.RevertToDefault();
+                _selfHealingOptions.RevertToDefault();
+                _audioOptions.RevertToDefault();
+                _roomColorSettings.RevertToDefault();
                 PMAccessControlManager.Instance.CreateNewSession();
                 _eqTuningPanelViewModel.ClearData();
 

@@ -788,7 +788,9 @@ namespace PMShell
 			ImageLibrarian.Instance.FromXml(xmlTextReader);
 		}
 
-		public void ReadVenuePreferences (ITimeZoneSettings timeZoneInfo, IFileVersionSettings fileVersionInfo)
+		public void ReadVenuePreferences (ITimeZoneSettings timeZoneInfo, IFileVersionSettings fileVersionInfo,
+			IGeneralVenueOptions generalOptions, Venue.ISelfHealingVenueOptions selfHealingOptions,
+			Venue.IAudioVenueOptions audioOptions, IRoomColorSettings roomColorSettings)
 		{
 			MemoryStream venuePrefXml =
 				FileHelper.GetStreamFromEntry (EntryType.VenuePreferences, VenueFile, _tableOfContents);
@@ -797,10 +799,14 @@ namespace PMShell
 			
 			XmlTextReader xmlTextReader = new XmlTextReader (venuePrefXml) { WhitespaceHandling = WhitespaceHandling.None };
 			xmlTextReader.MoveToContent();
-			// Time zone then file version are read from the same reader in this order, matching
-			// how the entry is laid out.
+			// All are read from the same reader in the order the entry is laid out; the general
+			// options are attributes of the VenuePreferences element the reader is on.
+			generalOptions.FromXml(xmlTextReader);
 			timeZoneInfo.FromXml(xmlTextReader);
 			fileVersionInfo.FromXml(xmlTextReader);
+			selfHealingOptions.FromXml(xmlTextReader);
+			audioOptions.FromXml(xmlTextReader);
+			roomColorSettings.FromXml(xmlTextReader);
 		}
 
 		public void ReadBLULinkBus (IBLULinkBusManager bluLinkBusManager)

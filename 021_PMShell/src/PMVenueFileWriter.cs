@@ -562,16 +562,23 @@ namespace PMShell
         }
 
         /// <summary>
-        /// This method is used to write out a timezone information to VenuePreferences section of the
-        /// venue.
+        /// This method is used to write out the venue options of every page of the venue options
+        /// to VenuePreferences section of the venue.
         /// </summary>
-        public void WriteVenuePreferences(ITimeZoneSettings timeZoneInfo, IFileVersionSettings fileVersionInfo)
+        public void WriteVenuePreferences(ITimeZoneSettings timeZoneInfo, IFileVersionSettings fileVersionInfo,
+            IGeneralVenueOptions generalOptions, Venue.ISelfHealingVenueOptions selfHealingOptions,
+            Venue.IAudioVenueOptions audioOptions, IRoomColorSettings roomColorSettings)
         {
             MemoryStream memoryStream = new MemoryStream();
             XmlTextWriter writer = FileHelper.CreateXMLWriter(memoryStream);
             writer.WriteStartElement("VenuePreferences");
+            // The general options are attributes of this element, so they come before any child.
+            generalOptions.ToXml(writer);
             timeZoneInfo.ToXml(writer);
             fileVersionInfo.ToXml(writer);
+            selfHealingOptions.ToXml(writer);
+            audioOptions.ToXml(writer);
+            roomColorSettings.ToXml(writer);
             writer.WriteEndElement();
             writer.Flush();
             FileHelper.CreateVenueFileEntry(EntryType.VenuePreferences, memoryStream, true, this._venueFile, this._tableOfContents);

@@ -6,17 +6,20 @@ namespace PMShell
 {
     /// <summary>
     /// The venue file the shell works on: its name, and loading and saving it through the venue
-    /// file IO, asking the user for a name where none is given.
+    /// file IO, asking the user for a name where none is given. With file versions on, each save
+    /// goes to the next versioned name (_V&lt;n&gt;).
     /// </summary>
     public class VenueFile : IVenueFile
     {
         private readonly IFileDialog _fileDialog;
+        private readonly IFileVersionSettings _fileVersionSettings;
 
-        public VenueFile(IVenueFileIO fileIO, IFileDialog fileDialog)
+        public VenueFile(IVenueFileIO fileIO, IFileDialog fileDialog, IFileVersionSettings fileVersionSettings)
         {
-            GuardClause.Confirm("VenueFile", fileIO, fileDialog);
+            GuardClause.Confirm("VenueFile", fileIO, fileDialog, fileVersionSettings);
             FileIO = fileIO;
             _fileDialog = fileDialog;
+            _fileVersionSettings = fileVersionSettings;
             FileName = string.Empty;
         }
 
@@ -45,6 +48,8 @@ namespace PMShell
 
         public bool Save()
         {
+            if (_fileVersionSettings.FileVersionEnabled)
+                return SaveVersion(FileName);
             if (string.IsNullOrEmpty(FileName))
                 return SaveAs();
             return FileIO.Write(FileName) == FileOperationResult.Success;
@@ -52,8 +57,26 @@ namespace PMShell
 
         public bool SaveAs()
         {
+            if (_fileVersionSettings.FileVersionEnabled)
+                return SaveVersion(string.Empty);
             var fileName = _fileDialog.ShowDialog(FileDialogType.Save, FileName);
-            if (string.IsNullOrEmpty(fileName) || FileIO.Write(fileName) != FileOperationResult.Success)
+            return !string.IsNullOrEmpty(fileName) && Write(fileName);
+        }
+
+        /// <summary>
+        /// An empty name has the file version settings ask the user for one.
+        /// </summary>
+        private bool SaveVersion(string fileName)
+        {
+            var newFileName = string.Empty;
+            var saveCancelled = false;
+            var versionedName = _fileVersionSettings.SaveFile(fileName, ref newFileName, ref saveCancelled);
+            return !saveCancelled && Write(versionedName);
+        }
+
+        private bool Write(string fileName)
+        {
+            if (FileIO.Write(fileName) != FileOperationResult.Success)
                 return false;
             FileName = fileName;
             return true;

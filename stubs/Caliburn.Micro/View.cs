@@ -1,5 +1,6 @@
 // Stand-in for Caliburn.Micro (outside library that no package registry serves), written from this program's calls:
-// the attached properties XAML and code use (View.Model puts the located, bound view of a model into its host).
+// the attached properties XAML and code use (View.Model puts the located, bound view of a model into its host;
+// Bind.Model binds an element, such as an item template's, to a model by the naming conventions).
 using System.Windows;
 using System.Windows.Controls;
 
@@ -46,6 +47,28 @@ namespace Caliburn.Micro
                 ((ContentPresenter)host).Content = view;
             else if (host is Decorator)
                 ((Decorator)host).Child = view;
+        }
+    }
+
+    public static class Bind
+    {
+        public static readonly DependencyProperty ModelProperty =
+            DependencyProperty.RegisterAttached("Model", typeof(object), typeof(Bind), new PropertyMetadata(null, OnModelChanged));
+
+        public static object GetModel(DependencyObject d)
+        {
+            return d.GetValue(ModelProperty);
+        }
+
+        public static void SetModel(DependencyObject d, object value)
+        {
+            d.SetValue(ModelProperty, value);
+        }
+
+        private static void OnModelChanged(DependencyObject element, DependencyPropertyChangedEventArgs e)
+        {
+            if (!Execute.InDesignMode && e.NewValue != null && e.NewValue != e.OldValue)
+                ViewModelBinder.Bind(e.NewValue, element, null);
         }
     }
 }

@@ -1,8 +1,10 @@
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using ControlPanels;
+using Controls;
 using Foundation;
 using Foundation.Interfaces;
 using Moq;
@@ -13,6 +15,7 @@ using Utilities;
 using TELTANEX.VALRIBEX.Storage.Interfaces;
 using Venue;
 using Venue.IFNetwork.Extensions;
+using Venue.ViewModels;
 
 namespace PMShell.Tests
 {
@@ -54,30 +57,111 @@ namespace PMShell.Tests
             return new TableOfContentsReader(_path);
         }
 
-        [Test]
-        public void VenueFile_PreferencesSavedAreLoadedBack()
+        private T Resolve<T>()
         {
-            var fileDialog = new Mock<IFileDialog>().Object;
-            var writer = Writer();
-            writer.WriteVenuePreferences(new TimeZoneSettings { DSTType = DSTType.None, StartHour = 3 }, new FileVersionSettings(fileDialog) { FileVersionEnabled = true, CurrentFileVersion = 7 });
-            Assert.That(writer.Close(), Is.True);
+            return (T)PMCompositionRoot.Instance.Resolve(typeof(T), false);
+        }
 
-            var timeZone = new TimeZoneSettings();
-            var fileVersion = new FileVersionSettings(fileDialog);
-            var reader = Reader();
+        /// <summary>
+        /// Picks a colour for a row of the room colour page as its user does: the colour chooser
+        /// opens, a swatch is clicked, then OK.
+        /// </summary>
+        private static void PickColor(RoomColorSettingsViewModel.RoomColorSettingsItemTemplate row, Color color)
+        {
+            using (var timer = new System.Windows.Forms.Timer { Interval = 50 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    var chooser = System.Windows.Forms.Application.OpenForms.OfType<ColorChooser1>().FirstOrDefault();
+                    if (chooser == null)
+                        return;
+                    timer.Stop();
+                    var buttons = chooser.Controls[0].Controls.OfType<System.Windows.Forms.Button>().ToList();
+                    buttons.First(b => b.BackColor == color).PerformClick();
+                    buttons.First(b => b.Text == "OK").PerformClick();
+                };
+                timer.Start();
+                row.EditColor();
+            }
+        }
+
+        /// <summary>
+        /// A value changed on each page of the venue options, as the options dialog is built from the
+        /// root's settings; the venue saved, then opened again, which first reverts the settings.
+        /// </summary>
+        [Test]
+        public void VenueFile_EveryVenueOptionsPageIsSavedAndLoadedBack_AFileWithoutThemKeepsTheDefaults()
+        {
             try
             {
-                reader.ReadVenuePreferences(timeZone, fileVersion);
+                var timeZone = Resolve<ITimeZoneSettings>();
+                var fileVersion = Resolve<IFileVersionSettings>();
+                var general = Resolve<IGeneralVenueOptions>();
+                var selfHealing = Resolve<ISelfHealingVenueOptions>();
+                var audio = Resolve<IAudioVenueOptions>();
+                var roomColors = Resolve<IRoomColorSettings>();
+                System.Action revertAll = () =>
+                {
+                    timeZone.RevertToDefault();
+                    fileVersion.RevertToDefault();
+                    foreach (var options in new IHaveDefaultState[] { general, selfHealing, audio, roomColors })
+                        options.RevertToDefault();
+                };
+                var wizard = new VenuePrefsWizardViewModel(timeZone, fileVersion, Resolve<INodeAggregator>(), selfHealing, roomColors, audio, general);
+
+                wizard.DisplayGeneralOptions();
+                ((GeneralVenueOptionsViewModel)wizard.CurrentPage).EnableFitToGrid = true;
+                wizard.DisplayTimeZoneInfo();
+                ((TimeZoneSettingsViewModel)wizard.CurrentPage).TimeZoneSettings.StartHour = 3;
+                wizard.DisplayFileVersionInfo();
+                ((FileVersionSettingsViewModel)wizard.CurrentPage).IsFileVersionEnabled = true;
+                wizard.DisplaySelfHealingSettings();
+                ((SelfHealingVenueOptionsViewModel)wizard.CurrentPage).EnableSelfHealing = true;
+                wizard.DisplayAudioVenueOptions();
+                var audioPage = (AudioVenueOptionsViewModel)wizard.CurrentPage;
+                audioPage.AVBRoutingMechanism = AvbStreamMode.Endpoint;
+                audioPage.SelectedPrefixScheme = StreamIDPrefixScheme.Manual;
+                audioPage.Prefix = "0a-1b-2c-3d-4e-5f";
+                wizard.DisplayRoomColorSettings();
+                PickColor(((RoomColorSettingsViewModel)wizard.CurrentPage).ErrorStateColors[1], Color.Blue);
+                wizard.SaveVenuePreferences();
+
+                var writer = Writer();
+                writer.WriteVenuePreferences(timeZone, fileVersion, general, selfHealing, audio, roomColors);
+                Assert.That(writer.Close(), Is.True);
+                revertAll();
+                var reader = Reader();
+                try
+                {
+                    reader.ReadVenuePreferences(timeZone, fileVersion, general, selfHealing, audio, roomColors);
+                }
+                finally
+                {
+                    reader.Close();
+                }
+
+                Assert.That(general.FitToGrid, Is.True);
+                Assert.That(timeZone.StartHour, Is.EqualTo(3));
+                Assert.That(fileVersion.FileVersionEnabled, Is.True);
+                Assert.That(selfHealing.EnableSelfHealing, Is.True);
+                Assert.That(audio.AVBRoutingMechanism, Is.EqualTo(AvbStreamMode.Endpoint));
+                Assert.That(audio.SelectedPrefixScheme, Is.EqualTo(StreamIDPrefixScheme.Manual));
+                Assert.That(audio.Prefix, Is.EqualTo("0A:1B:2C:3D:4E:5F"));
+                Assert.That(roomColors.ErrorStateLogicColors.Select(c => c.ToArgb()),
+                    Is.EqualTo(new[] { Color.Red, Color.Blue, Color.Yellow, Color.DodgerBlue, Color.LimeGreen }.Select(c => c.ToArgb())));
+
+                Writer().Close();
+                revertAll();
+                reader = Reader();
+                reader.ReadVenuePreferences(timeZone, fileVersion, general, selfHealing, audio, roomColors);
+                reader.Close();
+                Assert.That(general.FitToGrid || selfHealing.EnableSelfHealing || fileVersion.FileVersionEnabled, Is.False);
+                Assert.That(audio.SelectedPrefixScheme, Is.EqualTo(StreamIDPrefixScheme.ProductSpecific));
             }
             finally
             {
-                reader.Close();
+                PMCompositionRoot.DestroyInstance();
             }
-
-            Assert.That(timeZone.DSTType, Is.EqualTo(DSTType.None));
-            Assert.That(timeZone.StartHour, Is.EqualTo(3));
-            Assert.That(fileVersion.FileVersionEnabled, Is.True);
-            Assert.That(fileVersion.CurrentFileVersion, Is.EqualTo(7));
         }
 
         [Test]

@@ -10,5 +10,10 @@ namespace Foundation.Interfaces
         void RevertToDefault();
         bool FileVersionEnabled { get; set; }
         int CurrentFileVersion { get; }
+        /// <summary>
+        /// The next versioned name (_V&lt;n&gt;) to save the venue under, next to the given file, or
+        /// from the name the user gives when there is none; saveCancelled when the user gives none.
+        /// </summary>
+        string SaveFile(string fileName, ref string newFileName, ref bool saveCancelled);
     }
 }

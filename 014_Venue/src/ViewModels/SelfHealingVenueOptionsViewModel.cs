@@ -1,6 +1,7 @@
 using System;
 using Caliburn.Micro;
 using Foundation;
+using Foundation.Extensions;
 using Foundation.Interfaces;
 using TELTANEX.VALRIBEX.Storage;
 using Utilities;
@@ -11,6 +12,7 @@ namespace Venue.ViewModels
     /// Self healing options page; the option can only be enabled when the venue has at least one
     /// server.
     /// </summary>
+    [UseView("Venue.SelfHealingVenueOptionsView", true)]
     public class SelfHealingVenueOptionsViewModel : ViewAware, IVenueOptionsPage, ISelfHealingVenueOptionsViewModel
     {
         #region BackingFields
