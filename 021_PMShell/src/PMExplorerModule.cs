@@ -26,6 +26,7 @@ namespace PMShell
             Bind<VenueExplorerMediator>().ToSelf().InSingletonScope();
             Bind<DiscoveredVenueExplorerMediator>().ToSelf().InSingletonScope();
             Bind<IHiQnetLinkExplorerItemManager>().To<global::Storage.Explorer.HiQnetLinkExplorerItemManager>().InSingletonScope();
+            Bind<global::Storage.Explorer.PresetExplorerItemManager>().ToSelf().InSingletonScope();
             Bind<IMatchDevicesToolboxViewModel>().To<MatchDevicesToolboxViewModel>().InSingletonScope();
             Bind<IOnlineDevicesToolboxViewModel>().To<OnlineDevicesToolboxViewModel>().InSingletonScope();
         }

@@ -33,12 +33,13 @@ namespace PMShell
                                    IPaneFinder paneFinder, IObjectNotificationProvider objectNotification, IValidModeEnforcer validModeEnforcer,
                                    IMesaurementRibbonViewModel msrmtRibbon, DatabaseLoader databaseLoader,
                                    ImportRALRAREXEventLogThrottleInitializer eventLogThrottle,
-                                   IHiQnetLinkExplorerItemManager hqLinkExplorerItemManager
+                                   IHiQnetLinkExplorerItemManager hqLinkExplorerItemManager,
+                                   Storage.Explorer.PresetExplorerItemManager presetExplorerItemManager
                  )
       {
          // Every constructor argument must be passed here. In DEBUG builds the count is checked
          // against the constructor's parameters.
-         AddDependencies(dllLoader, optionsSupport, observer, discoverer, displayEventLog, initializeTeltanexApp, toolsRibbon, debugRibbon, runShowRibbon, haveDefaultState, paneFinder, objectNotification, validModeEnforcer, msrmtRibbon, databaseLoader, eventLogThrottle, hqLinkExplorerItemManager);
+         AddDependencies(dllLoader, optionsSupport, observer, discoverer, displayEventLog, initializeTeltanexApp, toolsRibbon, debugRibbon, runShowRibbon, haveDefaultState, paneFinder, objectNotification, validModeEnforcer, msrmtRibbon, databaseLoader, eventLogThrottle, hqLinkExplorerItemManager, presetExplorerItemManager);
       }
 
 

@@ -20,7 +20,8 @@ namespace Explorer.ViewModels
     {
     }
 
-    public interface IPresetsRootExplorerItem : IRootExplorerItem
+    /// <summary>The top of the presets tree, the parent of the preset groups.</summary>
+    public interface IPresetsRootExplorerItem : IRootExplorerItem, IVenueExplorerItem
     {
     }
 

@@ -9,9 +9,9 @@ using Utilities;
 namespace TELTANEX.VALRIBEX.Storage
 {
     /// <summary>
-    /// Explorer item for a HiQnet object (a virtual device or an object in it). Its children are
-    /// built when it is made; a device's items come from its virtual devices, an object's from the
-    /// folder that holds it.
+    /// Explorer item for a HiQnet object (a virtual device or an object in it). Its children (its
+    /// objects and state variables) are built when it is made; a device's items come from its
+    /// virtual devices, an object's from the folder that holds it.
     /// </summary>
     public class ObjectExplorerItem : ExplorerItemViewModel<IVenueElementKey, ISVParent>, IObjectExplorerItem, IDisposable
     {
@@ -76,9 +76,12 @@ namespace TELTANEX.VALRIBEX.Storage
             get { return _model.IQAddress; }
         }
 
+        /// <summary>
+        /// The object's name; one without a name (a node manager, say) shows its HiQnet address.
+        /// </summary>
         public override string DisplayName
         {
-            get { return _model.Name; }
+            get { return _model.ToString(); }
             set
             {
                 if (CanEditName)
@@ -106,7 +109,8 @@ namespace TELTANEX.VALRIBEX.Storage
         }
 
         /// <summary>
-        /// Builds the children again from the model.
+        /// Builds the children again from the model: its objects, then its state variables in ID
+        /// order.
         /// </summary>
         public virtual void Populate()
         {
@@ -115,6 +119,10 @@ namespace TELTANEX.VALRIBEX.Storage
             if (obj != null)
             {
                 AddChildObjects(obj);
+                foreach (StateVariable sv in obj.StateVariables.IDOrderedCollection)
+                {
+                    Children.Add(new StateVariableExplorerItem(sv, this, _windowGovernor, _preferences, _stateMachine));
+                }
             }
         }
 

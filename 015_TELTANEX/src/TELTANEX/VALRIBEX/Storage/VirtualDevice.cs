@@ -41,11 +41,12 @@ namespace TELTANEX.VALRIBEX.Storage
         }
 
         /// <summary>
-        /// A device with an explorer item of its own returns it here.
+        /// The device's item under its node's item: its objects and their state variables. A
+        /// device with an explorer item of its own overrides it.
         /// </summary>
         public virtual IObjectExplorerItem MakeExplorerItem(IDeviceExplorerItem deviceExplorerItem, IExplorer explorer, INodeEvents nodeEvents, IWindowGovernor windowGovernor, IPreferences preferences, IStateMachine stateMachine, IDeviceWindowHelper deviceWindowHelper)
         {
-            return null;
+            return new ObjectExplorerItem(new ObjectExplorerItemData(this), deviceExplorerItem, windowGovernor, preferences, stateMachine, deviceWindowHelper);
         }
     }
 
