@@ -29,7 +29,7 @@ namespace PMShell.Tests
         }
 
         [Test]
-        public void ModeMessages_ReachTheHandlersOfTheirModeOnly_AndGeneralHandlersHearOnlyCompletedChanges()
+        public void ModeMessages_ReachTheHandlersOfTheirModeOnly_AndGeneralHandlersHearEveryKind()
         {
             var aggregator = new ModeChangedEventAggregator();
             var onHandler = new ModeHandler();
@@ -41,12 +41,12 @@ namespace PMShell.Tests
             aggregator.Publish(new ModeEnteredMessage(TestMode.On, new HashSet<Enum>()));
             aggregator.Publish(new ModeEnteringMessage(TestMode.On, new HashSet<Enum>()));
 
-            CollectionAssert.AreEquivalent(new[] { "leaving On", "entered On", "changed On" }, onHandler.Heard);
+            CollectionAssert.AreEquivalent(new[] { "leaving On", "changed On", "entered On", "changed On", "changed On" }, onHandler.Heard);
             CollectionAssert.IsEmpty(offHandler.Heard);
 
             aggregator.Unsubscribe(onHandler, TestMode.On);
             aggregator.Publish(new ModeEnteredMessage(TestMode.On, new HashSet<Enum>()));
-            Assert.AreEqual(3, onHandler.Heard.Count);
+            Assert.AreEqual(5, onHandler.Heard.Count);
         }
 
         [Test]

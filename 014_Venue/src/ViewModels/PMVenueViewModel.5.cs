@@ -269,9 +269,46 @@ namespace Venue.ViewModels
             {
                 this.SetCircuitIndication(CircuitIndications.Level, CircuitIndications.Select);
             }
+            else if (this._stateMachine.IsInMode(PMModeFunctions.ArrayVolume))
+            {
+                this.SetCircuitIndication(CircuitIndications.ArrayVolume, CircuitIndications.LinkShow, true);
+            }
+            else if (this._stateMachine.IsInMode(PMModeFunctions.ArrayLevelAndShading))
+            {
+                this.SetCircuitIndication(CircuitIndications.ArrayLevelAndShading, CircuitIndications.LinkShow, true);
+            }
             else if (this._stateMachine.IsInMode(PMMainWorkflow.RunShow))
             {
-                if (this._stateMachine.IsInMode(PMRunShow.Frequency))
+                // The run show views show the circuit displays of the same name.
+                if (this._stateMachine.IsInMode(PMRunShow.ShowMeters) || this._stateMachine.IsInMode(PMRunShow.CircuitMeters))
+                {
+                    this.SetCircuitIndication(CircuitIndications.MeterOverlay, CircuitIndications.LinkShow, true);
+                }
+                else if (this._stateMachine.IsInMode(PMRunShow.LoadMode))
+                {
+                    this.SetCircuitIndication(CircuitIndications.LoadStatus, CircuitIndications.LinkShow, true);
+                }
+                else if (this._stateMachine.IsInMode(PMRunShow.CircuitThermalMode))
+                {
+                    this.SetCircuitIndication(CircuitIndications.HFHeadroom, CircuitIndications.LinkShow, true);
+                }
+                else if (this._stateMachine.IsInMode(PMRunShow.CircuitACMode))
+                {
+                    this.SetCircuitIndication(CircuitIndications.AmpTemp1, CircuitIndications.LinkShow, true);
+                }
+                else if (this._stateMachine.IsInMode(PMRunShow.SystemHealthMode))
+                {
+                    this.SetCircuitIndication(CircuitIndications.SystemHealth, CircuitIndications.LinkShow, true);
+                }
+                else if (this._stateMachine.IsInMode(PMRunShow.PriorityInputMode))
+                {
+                    this.SetCircuitIndication(CircuitIndications.InputPriority, CircuitIndications.LinkShow, true);
+                }
+                else if (this._stateMachine.IsInMode(PMRunShow.AESMode))
+                {
+                    this.SetCircuitIndication(CircuitIndications.AesStatus, CircuitIndications.LinkShow, true);
+                }
+                else if (this._stateMachine.IsInMode(PMRunShow.Frequency))
                 {
                     this.SetCircuitIndication(CircuitIndications.Frequency, CircuitIndications.LinkShow, true);
                 }

@@ -64,6 +64,18 @@ namespace Venue.ViewModels
                 {
                     SetCircuitIndication(CircuitIndications.PerBand, RackCircuitTypeShown);
                 }
+                else if (_stateMachine.IsInMode(PMDelayType.Seconds))
+                {
+                    SetCircuitIndication(CircuitIndications.DelayMs, RackCircuitTypeShown);
+                }
+                else if (_stateMachine.IsInMode(PMDelayType.Feet))
+                {
+                    SetCircuitIndication(CircuitIndications.DelayFt, RackCircuitTypeShown);
+                }
+                else if (_stateMachine.IsInMode(PMDelayType.Meters))
+                {
+                    SetCircuitIndication(CircuitIndications.DelayM, RackCircuitTypeShown);
+                }
                 else
                 {
                     SetCircuitIndication(CircuitIndications.NoYield, RackCircuitTypeShown);

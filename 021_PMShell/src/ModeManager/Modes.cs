@@ -142,14 +142,12 @@ namespace ModeManager
     {
         /// <summary>
         /// Each handler of the message's mode gets it through every IHandleModeChanged&lt;T&gt; it
-        /// implements for a message interface the message carries. The general
-        /// IModeChangedMessage handlers hear of a change once it is done (entered, left).
+        /// implements for a message interface the message carries; the general
+        /// IModeChangedMessage handlers hear of every message and tell them apart by kind.
         /// </summary>
         public void Publish(IModeChangedMessage message)
         {
             var kinds = message.GetType().GetInterfaces().Where(i => typeof(IModeChangedMessage).IsAssignableFrom(i)).ToList();
-            if (!(message is IModeEnteredMessage || message is IModeLeftMessage))
-                kinds.Remove(typeof(IModeChangedMessage));
             foreach (var handler in HandlersOf(message.CallingMode))
             {
                 foreach (var kind in kinds)
