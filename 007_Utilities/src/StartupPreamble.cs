@@ -12,13 +12,16 @@ namespace Utilities
     public static class StartupPreamble
     {
         /// <summary>
-        /// Claims the session-wide mutex of the given name. <paramref name="first"/> is true when
-        /// this call created it, i.e. no other holder of the name was running. The caller keeps
-        /// the name claimed until it disposes the result.
+        /// Claims the session-wide mutex of the given name. <paramref name="running"/> is true when
+        /// another holder of the name was running already, so this call did not create it. The
+        /// caller keeps the name claimed until it disposes the result.
         /// </summary>
-        public static IDisposable IsOtherAppRunning(out bool first, string appName)
+        public static IDisposable IsOtherAppRunning(out bool running, string appName)
         {
-            return new Mutex(true, appName, out first);
+            bool created;
+            var mutex = new Mutex(true, appName, out created);
+            running = !created;
+            return mutex;
         }
 
         /// <summary>

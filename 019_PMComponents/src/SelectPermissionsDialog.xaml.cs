@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Input;
+using PMAccessControl;
 using Utilities;
 
 namespace PMComponents
@@ -14,6 +15,7 @@ namespace PMComponents
         public SelectPermissionsDialog()
         {
             InitializeComponent();
+            tree.ItemsSource = SelectPermissionsViewModel.CreatePermissibleResource();
 
             // set owner
             if (Application.Current != null)

@@ -47,9 +47,8 @@ namespace PMShell
       _preferences = preferences;
       _okToStartNetworking = okToStartNetworking;
 				bool firstPM;
-				// Only the first instance negotiates a node address here. Its mutex is disposed
-				// right away, so later instances also see themselves as first once this one has
-				// started.
+				// The first instance keeps its mutex and its saved node address; an instance started
+				// beside it lets the mutex go and negotiates an address of its own.
 				_firstPM = StartupPreamble.IsOtherAppRunning( out firstPM, TeltaNexApplication.AppName );
 				if (firstPM == true)
 				{
@@ -656,7 +655,7 @@ namespace PMShell
 
     /// <summary>
     /// Returns false without negotiating when an address is already set or networking may not
-    /// start. A forced negotiation (the first instance) clears the address and makes a new GUID,
+    /// start. A forced negotiation (a second instance) clears the address and makes a new GUID,
     /// and runs only once.
     /// </summary>
     public bool GetAppHiQnetAddress()

@@ -247,7 +247,9 @@ namespace PMShell
                 }
                 else if (xmlTextReader.Name == "PMAccessControl")
                 {
-                    PMAccessControlManager.FromXml(xmlTextReader);
+                    // An entry changed outside the program fails its hash and the file is not loaded.
+                    if (!PMAccessControlManager.FromXml(xmlTextReader))
+                        return false;
                     // PM access control returns its own login result and skips the data access
                     // control check.
                     return PMDoFileLoadAccessControl(_venueFileName);

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Xml;
+using System.Xml.Linq;
 using AccessControl;
 using Caliburn.Micro;
 using Foundation;
@@ -278,6 +279,70 @@ namespace PMShell.Tests
             Assert.That(manager.FoHEngineer, Is.Null);
             Assert.That(manager.CurrentUser.UserType, Is.EqualTo(PMUserType.Guest1));
             Assert.That(manager.SystemEngineer.UserPermissions.IsPermissionAllowed(PMAccessFunctions.SaveFile), Is.True);
+        }
+
+        private static string WrittenAccessControlEntry()
+        {
+            var text = new StringWriter();
+            var writer = new XmlTextWriter(text);
+            PMAccessControlManager.ToXml(writer);
+            writer.Flush();
+            PMAccessControlManager.Instance.CreateNewSession();
+            return text.ToString();
+        }
+
+        [Test]
+        public void PermissionsSetInTheDialogsTreeAreKeptInTheVenueFileAndGateThatUserAfterReading()
+        {
+            try
+            {
+                // The root makes the access control manager as the program's start does.
+                Assert.That(PMCompositionRoot.Instance.Registered, Is.True);
+                var manager = PMAccessControlManager.Instance;
+                manager.SystemEngineer = new PMUser(PMUserType.SystemEngineer, MD5HashPassword.hashPassword("se"))
+                {
+                    UserPermissions = new PMUserAccessPermissions().SetDefaultPermissions()
+                };
+                manager.FoHEngineer = new PMUser(PMUserType.FohEngineer, MD5HashPassword.hashPassword("foh"))
+                {
+                    UserPermissions = new PMUserAccessPermissions().SetDefaultPermissions()
+                };
+                // The Permissions button hands over the user's permissions; the dialog's tree is filled from them.
+                SelectPermissionsViewModel.UserAccessPermissions = manager.FoHEngineer.UserPermissions;
+                Find(SelectPermissionsViewModel.CreatePermissibleResource()[0], "Save File").IsChecked = false;
+
+                Assert.That(PMAccessControlManager.FromXml(new XmlTextReader(new StringReader(WrittenAccessControlEntry()))), Is.True);
+
+                manager.CurrentUser = manager.FoHEngineer;
+                Assert.That(PMAccessControlHelper.IsGUIFunctionAllowed(PMAccessFunctions.SaveFile), Is.False);
+                Assert.That(PMAccessControlHelper.IsGUIFunctionAllowed(PMAccessFunctions.OpenFile), Is.True);
+                manager.CurrentUser = manager.SystemEngineer;
+                Assert.That(PMAccessControlHelper.IsGUIFunctionAllowed(PMAccessFunctions.SaveFile), Is.True);
+            }
+            finally
+            {
+                PMCompositionRoot.DestroyInstance();
+            }
+        }
+
+        [Test]
+        public void AnAccessControlEntryChangedOutsideTheProgramIsRefusedAndNoUserIsTaken()
+        {
+            PMAccessControlManager.DestroyInstance();
+            PMAccessControlManager.CreateInstance();
+            var manager = PMAccessControlManager.Instance;
+            byte[] password = MD5HashPassword.hashPassword("foh");
+            manager.SystemEngineer = new PMUser(PMUserType.SystemEngineer, MD5HashPassword.hashPassword("se"));
+            manager.FoHEngineer = new PMUser(PMUserType.FohEngineer, password);
+            string entry = WrittenAccessControlEntry();
+            string data = XElement.Parse(entry).Element("PMAccessControlData").Value;
+            byte[] bytes = Convert.FromBase64String(data);
+            // Another password for the FoH engineer.
+            bytes[Enumerable.Range(0, bytes.Length).First(i => bytes.Skip(i).Take(password.Length).SequenceEqual(password))] ^= 1;
+
+            Assert.That(PMAccessControlManager.FromXml(new XmlTextReader(new StringReader(entry.Replace(data, Convert.ToBase64String(bytes))))), Is.False);
+            Assert.That(manager.SystemEngineer, Is.Null);
+            Assert.That(manager.FoHEngineer, Is.Null);
         }
 
         [Test]

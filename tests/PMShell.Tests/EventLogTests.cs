@@ -49,6 +49,14 @@ namespace PMShell.Tests
         }
 
         [Test]
+        public void WithDefaultPreferencesTheLogKeepsTheEventLogPagesDefaultCountOfRecords()
+        {
+            TeltaNexLog.Preferences = new LogPrefs();
+            LogNumbered(2001);
+            Assert.That(TeltaNexLog.Entries.Count, Is.EqualTo(2000));
+        }
+
+        [Test]
         public void ContinuousGrowthKeepsEveryEntry()
         {
             TeltaNexLog.Preferences = Mock.Of<ILogPrefs>(p => p.GrowthType == eLogGrowthType.Continuous && p.MaxSize == 2UL);

@@ -322,8 +322,7 @@ namespace PMAccessControl
                 // UnMapped the data back into the global variables to be used in the program
                 if (unMappedArray != null)
                 {
-                    DeserializeAccessControlData(unMappedArray);
-                    status = true;
+                    status = DeserializeAccessControlData(unMappedArray);
                 }
             }
             return status;
@@ -361,6 +360,7 @@ namespace PMAccessControl
 
             // create the hash and compute
             HMACSHA1 Sha1MacKey = new HMACSHA1(accessControlCompanyCluster);
+            stream.Position = 0;
             byte[] hashValue = Sha1MacKey.ComputeHash(stream);
 
             // Write out the hash to the end of the memory stream so that it can be read and used to verify the file has not been modified internally
@@ -372,7 +372,7 @@ namespace PMAccessControl
 
         }
 
-        private static void DeserializeAccessControlData(byte[] inputData)
+        private static bool DeserializeAccessControlData(byte[] inputData)
         {
 
             try
@@ -389,6 +389,29 @@ namespace PMAccessControl
 
                     // Deserialize the binary stream (without including the hash, since we do not know how long that is)
                     List<PMUser> usersFromDeserialization = (List<PMUser>)formatter.Deserialize(stream);
+
+                    // Create the hash to compare with the hash in the file to determine if the file has been modified internally
+                    byte[] hashValue = new byte[20];
+                    int read = stream.Read(hashValue, 0, 20);
+
+                    // Create a new memory stream after deserializing the contents for an accurate hash of the actual contents inside
+                    stream = new MemoryStream();
+                    formatter.Serialize(stream, usersFromDeserialization);
+
+                    // Compute the SHA Hash of the current data set using the API defined unique array (IMPORTANT: This array must be the same number of bytes before and after deserialization)
+                    byte[] accessControlSignature = new byte[8] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
+
+                    // create the hash to compare with the hash in the file to determin if the file has been modified internally
+                    HMACSHA1 HMACmd5 = new HMACSHA1(accessControlSignature);
+                    stream.Position = 0;
+                    byte[] encryptedContentValue = HMACmd5.ComputeHash(stream);
+
+                    // Compare the encrypted hashes to determine if the file has been modified
+                    if (!MD5HashPassword.AreEqual(encryptedContentValue, hashValue, 19))
+                    {
+                        TelnetLog.Assert(false, "Unable to read in access control information from xml document.  Document has been modified");
+                        return false;
+                    }
 
                     foreach (var user in usersFromDeserialization)
                     {
@@ -414,27 +437,7 @@ namespace PMAccessControl
                         }
                     }
                     Instance.CurrentUser = usersFromDeserialization[usersFromDeserialization.Count - 1];
-
-                    // Create the hash to compare with the hash in the file to determine if the file has been modified internally
-                    byte[] hashValue = new byte[20];
-                    int read = stream.Read(hashValue, 0, 20);
-
-                    // Create a new memory stream after deserializing the contents for an accurate hash of the actual contents inside
-                    stream = new MemoryStream();
-                    formatter.Serialize(stream, usersFromDeserialization);
-
-                    // Compute the SHA Hash of the current data set using the API defined unique array (IMPORTANT: This array must be the same number of bytes before and after deserialization)
-                    byte[] accessControlSignature = new byte[8] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
-
-                    // create the hash to compare with the hash in the file to determin if the file has been modified internally
-                    HMACSHA1 HMACmd5 = new HMACSHA1(accessControlSignature);
-                    byte[] encryptedContentValue = HMACmd5.ComputeHash(stream);
-
-                    // Compare the encrypted hashes to determine if the file has been modified
-                    if (!MD5HashPassword.AreEqual(encryptedContentValue, hashValue, 19))
-                    {
-                        TelnetLog.Assert(false, "Unable to read in access control information from xml document.  Document has been modified");
-                    }
+                    return true;
                 }
             }
             catch (Exception ex)
@@ -443,6 +446,7 @@ namespace PMAccessControl
                     EventLog.TeltaNexLog.dumpException(ex));
                 TelnetLog.Assert(false, accessControlReadErrorMessage);
             }
+            return false;
         }
         /// <summary>
         /// Get Rid of System Engineer, FOH, Venue and Guest

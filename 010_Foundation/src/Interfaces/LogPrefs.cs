@@ -13,7 +13,8 @@ namespace Foundation.Interfaces
         {
             ServerPort = 25;
             GrowthType = eLogGrowthType.ClearOld;
-            MaxSize = 10 * 1024 * 1024;
+            // A count of records, as the Event Log page (100 to 3000, 2000 by default) and the log read it.
+            MaxSize = 2000;
         }
 
         public bool Disable { get; set; }

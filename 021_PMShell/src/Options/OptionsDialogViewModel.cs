@@ -465,11 +465,11 @@ namespace PMShell.Options
             bool isSuccessful = true;
 
             // Email settings are checked only when the messaging page was opened in this dialog;
-            // otherwise validation passes.
+            // only a No to one of its warnings stops the dialog from saving.
             EventLogMessagingViewModel eventLogMessagingViewModel = _eventLogMessagingViewModel as EventLogMessagingViewModel;
             if (null != eventLogMessagingViewModel)
             {
-                isSuccessful = eventLogMessagingViewModel.CheckEmailSettings(_prefsContainer) == WPFMessageBoxResult.OK;
+                isSuccessful = eventLogMessagingViewModel.CheckEmailSettings(_prefsContainer) != WPFMessageBoxResult.No;
             }
 
             return isSuccessful;
