@@ -2,6 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using Caliburn.Micro;
 using Infragistics.Windows.Ribbon;
 
 namespace ComposableRibbon
@@ -16,12 +20,14 @@ namespace ComposableRibbon
         private readonly Dictionary<string, GalleryTool> _galleries = new Dictionary<string, GalleryTool>();
 
         /// <summary>
-        /// A menu tool that drops down the gallery.
+        /// A menu tool that drops down the gallery; each item is shown in its own view.
         /// </summary>
         public Tuple<MenuTool, GalleryTool> CreateGalleryTool(RibbonGroup group, RibbonItemModel item)
         {
             MenuTool menu = RibbonCreationHelper.CreateTool<MenuTool>(group, item);
-            var gallery = new GalleryTool { Name = item.Name, DataContext = item.DataContext };
+            var itemView = new FrameworkElementFactory(typeof(ContentControl));
+            itemView.SetBinding(View.ModelProperty, new Binding());
+            var gallery = new GalleryTool { Name = item.Name, DataContext = item.DataContext, ItemTemplate = new DataTemplate { VisualTree = itemView } };
             menu.Items.Add(gallery);
             return Tuple.Create(menu, gallery);
         }

@@ -137,8 +137,9 @@ namespace ComposableRibbon
 
         private static void HookAction(Control tool, RibbonItemModel item)
         {
+            // A method whose parameters are all optional runs with their default values.
             var method = item.Member as MethodInfo;
-            if (method == null || method.GetParameters().Length > 0)
+            if (method == null || method.GetParameters().Any(p => !p.IsOptional))
                 return;
 
             string guardName = "Can" + method.Name;
@@ -153,7 +154,7 @@ namespace ComposableRibbon
                 // its method, on whichever view model the tool serves now.
                 if (e.OriginalSource != tool || tool.DataContext == null)
                     return;
-                method.Invoke(tool.DataContext, null);
+                method.Invoke(tool.DataContext, method.GetParameters().Select(p => p.DefaultValue).ToArray());
             }));
         }
 

@@ -54,8 +54,9 @@ namespace PMShell
             var mockCreateLinkToPanel = new Mock<ICreateLinkToPanel>();
             Bind<ICreateLinkToPanel>().ToMethod(x => mockCreateLinkToPanel.Object).InSingletonScope();
 
-            var mockUpdatePanelPresets = new Mock<IUpdatePanelPresets>();
-            Bind<IUpdatePanelPresets>().ToMethod(x => mockUpdatePanelPresets.Object).InSingletonScope();
+            // Made at module load, so that the panel presets (Presets.PanelPreset) are there from the start.
+            var panelPresetManager = new PanelPresetManager();
+            Bind<IUpdatePanelPresets>().ToMethod(x => panelPresetManager).InSingletonScope();
 
             Bind<IDevicePreset>().To<DevicePresetManager>().InSingletonScope();
         }

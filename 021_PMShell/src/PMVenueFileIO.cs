@@ -876,7 +876,8 @@ namespace PMShell
         #region Rule Engine
 
         /// <summary>
-        /// Adds extra rule statements to the rule engine.
+        /// Adds extra rule statements to the rule engine. A rule whose name the engine already
+        /// holds (the rule of a preset trigger on a panel read before) is not added again.
         /// </summary>
         /// <param name="logicStatements">The logic statements.</param>
         public void RuleEngineAppendRuleStatements(List<LogicStatement> logicStatements)
@@ -889,7 +890,7 @@ namespace PMShell
             List<LogicStatement> rules = _ruleEngine.RuleStatements;
             // The engine's own list is extended in place and then set back on the engine, which
             // restarts the timer.
-            rules.AddRange(logicStatements);
+            rules.AddRange(logicStatements.Where(statement => !rules.Any(rule => rule.Name == statement.Name)));
             RuleEngineSetRuleStatements(rules);
         }
 

@@ -40,6 +40,17 @@ namespace PMShell
         void SaveWindowSet();
 
         bool IsCurrentVenueFileVersion(string filename);
+
+        /// <summary>
+        /// The rule engine takes these rules beside its own (a rule whose name it holds is kept
+        /// once) and evaluates them on its timer.
+        /// </summary>
+        void RuleEngineAppendRuleStatements(System.Collections.Generic.List<TELTANEX.VALRIBEX.Controls.LogicStatement> logicStatements);
+
+        /// <summary>
+        /// The rule engine takes these rules in place of its own and evaluates them on its timer.
+        /// </summary>
+        void RuleEngineSetRuleStatements(System.Collections.Generic.List<TELTANEX.VALRIBEX.Controls.LogicStatement> logicStatements);
     }
 
     public interface IVenueFileReader

@@ -9,6 +9,7 @@ namespace ControlPanels
     using Foundation.Enumerations;
     using Foundation.Interfaces;
     using Foundation.Interfaces.Panels;
+    using Infragistics.Windows.Ribbon;
     using System;
     using System.Collections.Generic;
     using System.IO;
@@ -609,6 +610,8 @@ namespace ControlPanels
             return false;
         }
 
+        [RibbonComposition("Controls", RibbonTabs.Design, RibbonGroups.Controls, 0, ToolType.Menu, RibbonToolSizingMode.ImageAndTextLarge, "Controls",
+            DropableControls.Button, DropableControls.ButtonLatching, DropableControls.ButtonMomentary, DropableControls.ButtonMultiState, DropableControls.ButtonOnOff, DropableControls.ButtonRadio, DropableControls.ButtonSystemOnOff, DropableControls.FaderHorizontal, DropableControls.FaderMultiParameter, DropableControls.FaderTickMarker, DropableControls.FaderVertical, DropableControls.LedColor, DropableControls.LedImage, DropableControls.LedPresetTrigger, DropableControls.LedSystemIndicator, DropableControls.MeterFast, DropableControls.MeterGradient, DropableControls.MeterSegmented, DropableControls.MeterSegmentedAdvanced, DropableControls.MeterSegmentedDial, DropableControls.PanelLink, DropableControls.PanelPresetBar, DropableControls.RegionControl, DropableControls.RegionLed, DropableControls.RotaryKnob, DropableControls.RotaryEncoder, DropableControls.TextNote, DropableControls.Textbox, DropableControls.TextDisplay, DropableControls.TextLabel, DropableControls.CheckBox, DropableControls.ComboBox, DropableControls.ListBox, DropableControls.Spinner)]
         public void NewBasicControl(DropableControls type)
         {
             AddControl(type);
@@ -633,6 +636,8 @@ namespace ControlPanels
             return result.Success;
         }
 
+        [RibbonComposition("Images", RibbonTabs.Design, RibbonGroups.Controls, 2, ToolType.Menu, RibbonToolSizingMode.ImageAndTextLarge, "Images",
+            DropableControls.Image, DropableControls.StraightLine, DropableControls.CurvedLine, DropableControls.Rectangle, DropableControls.Ellipse)]
         public void NewImage(DropableControls type)
         {
             AddControl(type);
@@ -646,6 +651,9 @@ namespace ControlPanels
             return PanelType == CustomPanelTypes.Basic;
         }
 
+        [RibbonComposition("Advanced", RibbonTabs.Design, RibbonGroups.Controls, 4, ToolType.Menu, RibbonToolSizingMode.ImageAndTextLarge, "Advanced",
+            DropableControls.Panel, DropableControls.TabPanel, DropableControls.DeviceFrame, DropableControls.GraphFreqGain,
+            DropableControls.GraphDynamicProcessor, DropableControls.SelectorPanel, DropableControls.WidgetPanel)]
         public void NewAdvancedControl(DropableControls type)
         {
             AddControl(type);
@@ -1102,6 +1110,7 @@ namespace ControlPanels
             host.DisplayCustomPanelFromSaWindowManager(FormID, false);
         }
 
+        [RibbonComposition("Export", RibbonTabs.Design, RibbonGroups.ControlPanels, 0, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Export")]
         public void Export()
         {
             _customPanelGallery.ExportPanel(FormID);

@@ -11,6 +11,7 @@ using Controls.Models;
 using Controls.ViewModels;
 using EventLog;
 using Foundation;
+using Infragistics.Windows.Ribbon;
 using Foundation.Interfaces;
 using TELTANEX.VALRIBEX.Controls;
 using TELTANEX.VALRIBEX.Storage;
@@ -19,7 +20,8 @@ using Utilities;
 namespace ControlPanels
 {
     /// <summary>
-    /// This class is the ViewModel for the Control Panel gallery. The gallery UI is found in Controls/Views/GalleryView.xaml
+    /// This class is the ViewModel for the Control Panel gallery. The gallery stands on the ribbon (its Panels
+    /// gallery tool), each item shown in CustomGalleryItemView.
     /// </summary>
     public class CustomPanelGalleryViewModel : GalleryViewModel,
         ICustomPanelGallery,
@@ -36,7 +38,7 @@ namespace ControlPanels
         /// </summary>
         private  Dictionary<string, IGalleryHandle> _keyToViewModelMap; // one per item
 
-        public CustomPanelGalleryViewModel(IEventAggregator eventAggregator, IWindowGovernor windowGovernor, IStateMachine stateMachine, IPanelDesignerFactory panelDesignerFactory, ICreateLinkToPanel createLinkToPanelInstance, IGrimReaper grimReaper, IOnlineWindowOrganizer onlineWindowOrganizer)
+        public CustomPanelGalleryViewModel(IEventAggregator eventAggregator, IWindowGovernor windowGovernor, IStateMachine stateMachine, IPanelDesignerFactory panelDesignerFactory, ICreateLinkToPanel createLinkToPanelInstance, IGrimReaper grimReaper, IOnlineWindowOrganizer onlineWindowOrganizer, IRibbonComposer composer)
             : base(panelDesignerFactory, grimReaper, createLinkToPanelInstance)
         {
             Panels = new BindableCollection<IGalleryItemModel>();
@@ -51,8 +53,13 @@ namespace ControlPanels
             _eventAggregator.Subscribe(this);
 
             _keyToViewModelMap = new Dictionary<string, IGalleryHandle>();
+
+            // The gallery, its new-panel menu and its import button stand on the ribbon.
+            composer.Add(this);
         }
 
+        [RibbonComposition("New Panel", RibbonTabs.Setup, RibbonGroups.ControlPanels, 0, ToolType.Menu, RibbonToolSizingMode.ImageAndTextLarge, "New Panel",
+            CustomPanelTypes.Basic, CustomPanelTypes.Standard, CustomPanelTypes.Windows)]
         public void NewCustomPanel(CustomPanelTypes type)
         {
             // Creation is refused when the Windows user object budget is exhausted, since every
@@ -130,6 +137,7 @@ namespace ControlPanels
         /// <summary>
         /// IGalleryEvents
         /// </summary>
+        [RibbonComposition("Panels", RibbonTabs.Setup, RibbonGroups.ControlPanels, 4, ToolType.Gallery, RibbonToolSizingMode.ImageAndTextLarge, "Panels")]
         public BindableCollection<IGalleryItemModel> Panels { get; private set; }
 
         #endregion
@@ -347,6 +355,7 @@ namespace ControlPanels
             Caretaker.Instance.RevertToDefault();
         }
 
+        [RibbonComposition("Import Panel", RibbonTabs.Setup, RibbonGroups.ControlPanels, 2, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Import Panel")]
         public void Import(string panelFileName = null)
         {
             if (UserObjectInterop.HaveAvailableUserResources() == false)

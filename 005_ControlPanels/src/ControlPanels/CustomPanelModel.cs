@@ -6,6 +6,7 @@ using System.Xml;
 using Foundation;
 using Foundation.Interfaces;
 using TELTANEX.VALRIBEX.Controls;
+using TELTANEX.VALRIBEX.Storage;
 using Utilities;
 
 namespace ControlPanels
@@ -14,12 +15,17 @@ namespace ControlPanels
     /// The custom control panels of the venue, each found by its FormId, with the name sync that
     /// keeps a panel's name and its views' names the same.
     /// </summary>
-    public class CustomPanelModel : IHaveDefaultState
+    public class CustomPanelModel : IHaveDefaultState, IProvideCCPData
     {
         private static CustomPanelModel _instance;
 
         private readonly Dictionary<FormId, CustomControlPanel> _panels = new Dictionary<FormId, CustomControlPanel>();
         private readonly Dictionary<FormId, UnitSync<string>> _namingSyncs = new Dictionary<FormId, UnitSync<string>>();
+
+        private CustomPanelModel()
+        {
+            Presets.CustomPanels = this;
+        }
 
         public static CustomPanelModel Instance
         {
@@ -61,6 +67,21 @@ namespace ControlPanels
         {
             CustomControlPanel panel = GetCustomPanel(formId);
             return panel != null ? panel.Name : string.Empty;
+        }
+
+        public FormId PanelIdFromName(string panelName)
+        {
+            return GetCustomPanelFormId(panelName);
+        }
+
+        public string PanelNameFromId(FormId panelId)
+        {
+            return GetCustomPanelName(panelId);
+        }
+
+        public string[] GetCustomPanelNames()
+        {
+            return _panels.Values.Select(p => p.Name).ToArray();
         }
 
         public List<string> GetPresetCustomPanelNames()

@@ -86,9 +86,6 @@ namespace TELTANEX.VALRIBEX.Controls
         [Browsable(false)]
         public CustomPanelTypes PanelType { get; set; }
 
-        [Browsable(false)]
-        public PresetCollection PanelPresets { get; set; }
-
         /// <summary>Set by each designer edit; cleared once the panel is saved or rebuilt.</summary>
         [Browsable(false)]
         public bool PanelChanged { get; set; }
@@ -243,6 +240,7 @@ namespace TELTANEX.VALRIBEX.Controls
                 {
                     w.WriteStartElement("Item");
                     w.WriteAttributeString("Address", item.Address.ToString());
+                    w.WriteAttributeString("SvID", item.SvID.ToString(CultureInfo.InvariantCulture));
                     w.WriteAttributeString("Value", item.Value ?? string.Empty);
                     w.WriteEndElement();
                 }
@@ -312,7 +310,7 @@ namespace TELTANEX.VALRIBEX.Controls
                 }
                 else if (r.NodeType == XmlNodeType.Element && r.Name == "Item")
                 {
-                    items.Add(new PanelPreset.PresetItem(new IQNetAddress(r.GetAttribute("Address")), r.GetAttribute("Value")));
+                    items.Add(new PanelPreset.PresetItem(new IQNetAddress(r.GetAttribute("Address")), r.GetAttribute("Value"), ushort.Parse(r.GetAttribute("SvID") ?? "0", CultureInfo.InvariantCulture)));
                 }
                 else if (r.NodeType == XmlNodeType.EndElement && r.Name == "Preset")
                 {

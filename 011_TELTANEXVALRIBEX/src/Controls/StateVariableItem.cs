@@ -264,6 +264,7 @@ namespace TELTANEX.VALRIBEX.Controls
             w.WriteAttributeString("ObjectClassID", ObjectClassID.ToString(CultureInfo.InvariantCulture));
             w.WriteAttributeString("nodeClassID", nodeClassID.ToString(CultureInfo.InvariantCulture));
             w.WriteAttributeString("NubID", nubIdx.ToString(CultureInfo.InvariantCulture));
+            w.WriteAttributeString("ParameterType", ParameterType.ToString());
             w.WriteEndElement();
         }
 
@@ -283,6 +284,9 @@ namespace TELTANEX.VALRIBEX.Controls
                 nodeClassID = (ushort?)(uint?)element.Attribute("nodeClassID") ?? 0,
                 nubIdx = (ushort?)(uint?)element.Attribute("NubID") ?? 0,
             };
+            Foundation.Enumerations.StatevariableParameterType parameterType;
+            if (System.Enum.TryParse((string)element.Attribute("ParameterType"), out parameterType))
+                svi.ParameterType = parameterType;
             svi.Attach();
             return svi;
         }

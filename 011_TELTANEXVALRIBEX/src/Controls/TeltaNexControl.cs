@@ -239,6 +239,7 @@ namespace TELTANEX.VALRIBEX.Controls
 
         public virtual void FromXml(XmlTextReader r)
         {
+            Name = r.GetAttribute("Name") ?? Name;
             Size size = (Size)FromText(typeof(Size), r.GetAttribute("Size"), Size);
             Point location = (Point)FromText(typeof(Point), r.GetAttribute("Location"), Location);
             if (r.IsEmptyElement)
@@ -292,8 +293,9 @@ namespace TELTANEX.VALRIBEX.Controls
             var host = Container as IDesignerHost;
             if (nameSvc != null && host != null && origName != null)
                 keepName = nameSvc.IsValidName(origName) && host.Container.Components[origName] == null;
+            string givenName = CtrlName;
             FromXml(r);
-            CtrlName = keepName ? origName : Name;
+            CtrlName = keepName ? origName : givenName;
         }
 
         /// <summary>

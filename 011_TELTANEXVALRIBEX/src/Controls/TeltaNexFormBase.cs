@@ -2,9 +2,11 @@ namespace TELTANEX.VALRIBEX.Controls
 {
     using System;
     using System.Drawing;
+    using System.Globalization;
     using System.Windows.Forms;
     using Foundation;
     using Foundation.Interfaces;
+    using TELTANEX.VALRIBEX.Storage;
     using global::Utilities;
 
     /// <summary>
@@ -73,6 +75,60 @@ namespace TELTANEX.VALRIBEX.Controls
         }
 
         public IConvertToCustomHandler ConvertToCustomHandler { get; set; }
+
+        /// <summary>The panel's presets, each numbered, of the values of the parameters its widgets show.</summary>
+        [System.ComponentModel.Browsable(false)]
+        public PresetCollection PanelPresets { get; set; } = new PresetCollection();
+
+        /// <summary>
+        /// Keeps the current values of the parameters the panel's widgets are bound to as the
+        /// preset of that number, in place of the one it had.
+        /// </summary>
+        public PanelPreset StorePanelPreset(int number)
+        {
+            var items = new System.Collections.Generic.List<PanelPreset.PresetItem>();
+            IHProContainerHelper.WalkForm(Controls, (ctrl, args) =>
+            {
+                var svControl = ctrl as TeltaNexSVControl;
+                if (svControl == null)
+                    return;
+                foreach (StateVariableItem svi in svControl.StateVariableItems)
+                {
+                    if (svi != null && svi.SV != null)
+                        items.Add(new PanelPreset.PresetItem(svi.iAddr, Convert.ToString(svi.SV.Value, CultureInfo.InvariantCulture), svi.svID));
+                }
+            }, null);
+            PanelPreset preset = new PanelPreset(FormId, number, "Preset " + number, Name, items);
+            PanelPresets.Remove(PanelPresets.GetPreset(FormId, number));
+            PanelPresets.Add(preset);
+            UpdatePresetBar(preset);
+            return preset;
+        }
+
+        /// <summary>Sends each value of the preset to its parameter and shows the preset in the panel's preset bars.</summary>
+        public void RecallPanelPreset(PanelPreset preset)
+        {
+            if (preset == null)
+                return;
+            foreach (PanelPreset.PresetItem item in preset)
+            {
+                StateVariable sv = ControlLinkManager.Instance == null ? null : ControlLinkManager.Instance.StateVariable(item.Address, item.SvID);
+                if (sv != null)
+                    sv.SetValue(this, item.Value);
+            }
+            UpdatePresetBar(preset);
+        }
+
+        /// <summary>The panel's preset bars show the preset's number.</summary>
+        public void UpdatePresetBar(PanelPreset preset)
+        {
+            IHProContainerHelper.WalkForm(Controls, (ctrl, args) =>
+            {
+                var bar = ctrl as TeltaNexPresetSetupControl;
+                if (bar != null && preset != null)
+                    bar.PresetNumber = preset.Number;
+            }, null);
+        }
 
         public virtual bool CanConvertToCustom
         {

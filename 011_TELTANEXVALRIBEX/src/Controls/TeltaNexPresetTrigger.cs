@@ -1,6 +1,9 @@
 using System.ComponentModel;
 using System.Drawing;
+using System.IO;
 using System.Windows.Forms;
+using System.Xml;
+using System.Xml.Linq;
 
 namespace TELTANEX.VALRIBEX.Controls
 {
@@ -78,6 +81,33 @@ namespace TELTANEX.VALRIBEX.Controls
             }
         }
 
+        /// <summary>The trigger's rule, with the parameters it watches.</summary>
+        public override void WriteComplexProperties(XmlTextWriter w)
+        {
+            if (m_statement != null)
+            {
+                w.WriteStartElement("ComplexProperties");
+                w.WriteAttributeString("Tag", "LogicStatement");
+                m_statement.ToXML(w, true);
+                w.WriteEndElement();
+            }
+            base.WriteComplexProperties(w);
+        }
+
+        public override void ReadComplexProperties(XmlTextReader r, string tag)
+        {
+            if (tag == "LogicStatement")
+            {
+                XElement rule = XElement.Load(r.ReadSubtree()).Element("LogicStatementObject");
+                var ruleReader = new XmlTextReader(new StringReader(rule.ToString())) { WhitespaceHandling = WhitespaceHandling.None };
+                ruleReader.ReadStartElement("LogicStatementObject");
+                var statement = new LogicStatement();
+                statement.FromXML(ruleReader, true);
+                Statement = statement;
+            }
+            base.ReadComplexProperties(r, tag);
+        }
+
         public override void Draw(Graphics gr)
         {
             DrawFast(gr);
@@ -97,12 +127,17 @@ namespace TELTANEX.VALRIBEX.Controls
         }
     }
 
-    /// <summary>The preset bar of a store/recall panel: a strip across the panel with its caption.</summary>
+    /// <summary>
+    /// The preset bar of a store/recall panel: a strip across the panel with its caption, the
+    /// number of a preset, and buttons that store the panel's values as that preset and recall it.
+    /// </summary>
     [TeltaNexControl]
     [Description("Panel Preset Bar")]
     [ToolboxName("Panel Preset Bar")]
     public class TeltaNexPresetSetupControl : TeltaNexControl, IDrawFastControl
     {
+        private readonly NumericUpDown _presetNumber = new NumericUpDown { Minimum = 1, Maximum = 999, Width = 56, Dock = DockStyle.Right };
+
         public TeltaNexPresetSetupControl()
         {
             SetStyle(ControlStyles.ResizeRedraw | ControlStyles.SupportsTransparentBackColor, true);
@@ -110,6 +145,25 @@ namespace TELTANEX.VALRIBEX.Controls
             Size = new Size(240, 24);
             Text = "Presets";
             HelpLink = "PanelPresetBar.htm";
+            var store = new Button { Text = "Store", Width = 56, Dock = DockStyle.Right };
+            var recall = new Button { Text = "Recall", Width = 56, Dock = DockStyle.Right };
+            store.Click += (s, e) => { if (Panel != null) Panel.StorePanelPreset(PresetNumber); };
+            recall.Click += (s, e) => { if (Panel != null) Panel.RecallPanelPreset(Panel.PanelPresets.GetPreset(Panel.FormId, PresetNumber)); };
+            Controls.AddRange(new Control[] { store, recall, _presetNumber });
+        }
+
+        /// <summary>The number of the preset the bar stores and recalls.</summary>
+        [Browsable(false)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public int PresetNumber
+        {
+            get { return (int)_presetNumber.Value; }
+            set { _presetNumber.Value = value; }
+        }
+
+        private TeltaNexFormBase Panel
+        {
+            get { return FindForm() as TeltaNexFormBase; }
         }
 
         public override string HappyClassName

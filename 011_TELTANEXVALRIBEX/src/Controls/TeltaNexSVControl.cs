@@ -4,6 +4,7 @@ namespace TELTANEX.VALRIBEX.Controls
     using System.ComponentModel;
     using System.Linq;
     using System.Xml;
+    using System.Xml.Linq;
     using Foundation;
     using Foundation.Interfaces;
     using TELTANEX.VALRIBEX.Storage;
@@ -705,6 +706,48 @@ namespace TELTANEX.VALRIBEX.Controls
         {
             StateVariableItem svi = _StateVariableItems.FirstOrDefault(s => s != null && s.NodeAddr == addr);
             return svi == null ? (ushort)0 : svi.nodeClassID;
+        }
+
+        /// <summary>
+        /// The parameters the widget is bound to, each followed by its Tag data when it has any.
+        /// </summary>
+        public override void WriteComplexProperties(XmlTextWriter w)
+        {
+            w.WriteStartElement("ComplexProperties");
+            w.WriteAttributeString("Tag", "StateVariableItems");
+            foreach (StateVariableItem svi in _StateVariableItems)
+            {
+                if (svi == null)
+                    continue;
+                svi.ToXml(w);
+                if (svi.Tag != null)
+                    SerializeSVITag(svi, w);
+            }
+            w.WriteEndElement();
+            base.WriteComplexProperties(w);
+        }
+
+        public override void ReadComplexProperties(XmlTextReader r, string tag)
+        {
+            if (tag == "StateVariableItems")
+            {
+                var items = new List<StateVariableItem>();
+                foreach (XElement e in XElement.Load(r.ReadSubtree()).Elements())
+                {
+                    if (e.Name == "StateVariableItem")
+                    {
+                        items.Add(StateVariableItem.FromXml(e));
+                    }
+                    else if (items.Count > 0)
+                    {
+                        var tagReader = new XmlTextReader(new System.IO.StringReader(e.ToString()));
+                        tagReader.MoveToContent();
+                        DeserializeSVITag(items[items.Count - 1], tagReader, e.Name.LocalName);
+                    }
+                }
+                StateVariableItems = items.ToArray();
+            }
+            base.ReadComplexProperties(r, tag);
         }
 
         /// <summary>

@@ -521,15 +521,9 @@ namespace TELTANEX.VALRIBEX.Graphs
             _sumCurveThickness = Safe.ToFloat(h["SumCurveThickness"], _sumCurveThickness);
         }
 
-        /// <summary>The channel's parameter, then its curves, each with its parameter sets.</summary>
+        /// <summary>The channel's curves, each with its parameter sets, then its parameter (the base writes it).</summary>
         public override void WriteComplexProperties(XmlTextWriter w)
         {
-            w.WriteStartElement("ComplexProperties");
-            w.WriteAttributeString("Tag", "ChannelSVIs");
-            foreach (StateVariableItem svi in StateVariableItems)
-                if (svi != null)
-                    svi.ToXml(w);
-            w.WriteEndElement();
             if (_curves != null)
             {
                 w.WriteStartElement("ComplexProperties");
@@ -602,16 +596,9 @@ namespace TELTANEX.VALRIBEX.Graphs
 
         public override void ReadComplexProperties(XmlTextReader r, string tag)
         {
-            XElement block = XElement.Load(r.ReadSubtree());
-            if (tag == "ChannelSVIs")
+            if (tag == "Curves")
             {
-                var items = new List<StateVariableItem>();
-                foreach (XElement e in block.Elements("StateVariableItem"))
-                    items.Add(StateVariableItem.FromXml(e));
-                StateVariableItems = items.ToArray();
-            }
-            else if (tag == "Curves")
-            {
+                XElement block = XElement.Load(r.ReadSubtree());
                 var curves = new List<TeltaNexEQCurve>();
                 foreach (XElement e in block.Elements("Curve"))
                 {
@@ -647,6 +634,10 @@ namespace TELTANEX.VALRIBEX.Graphs
                 }
                 _curves = curves.ToArray();
                 SetCurvesStale();
+            }
+            else
+            {
+                base.ReadComplexProperties(r, tag);
             }
         }
 

@@ -356,12 +356,17 @@ namespace Venue.ViewModels
                 {
                     _isVenueFileLoaded = true;
 
-                    // AudioArchitect and Device types are recognised by the argument parser but
-                    // have no case here, so they load nothing.
+                    // AudioArchitect types are recognised by the argument parser but have no case
+                    // here, so they load nothing. A device file holds one device's settings, which
+                    // the device file handler loads into devices of a venue; this venue view has no
+                    // device file commands and a start has no device, so the default venue opens.
                     switch (fileType)
                     {
                         case LoadFileType.PerformanceManager:
                             LoadVenueFile(fileName);
+                            break;
+                        case LoadFileType.Device:
+                            RevertToDefault();
                             break;
                         case LoadFileType.Panel:
                             RevertToDefault();

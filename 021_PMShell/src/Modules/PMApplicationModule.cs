@@ -111,8 +111,8 @@ namespace PMShell.Modules
             // The master panel manager singleton serves as the source of master panel names and
             // IDs, while custom panel names come from a mock and stay empty.
             Bind<IMasterPanelNamesAndIDs>().ToMethod(context => MasterControlPanelManager.Instance).InSingletonScope();
-            var mockRoomPanelPresenter = new Mock<IRoomPanelPresenter>();
-            Bind<IRoomPanelPresenter>().ToMethod(x => mockRoomPanelPresenter.Object).InSingletonScope();
+            var roomPanelPresenter = RoomPanelPresenter.Instance;
+            Bind<IRoomPanelPresenter>().ToMethod(x => roomPanelPresenter).InSingletonScope();
             var mockRoomPanelFactory = new Mock<IRoomPanelFactory>();
             Bind<IRoomPanelFactory>().ToMethod(x => mockRoomPanelFactory.Object).InSingletonScope();
             Bind<IMasterPanelGalleryViewModel>().To<MasterPanelGalleryViewModel>().InSingletonScope();

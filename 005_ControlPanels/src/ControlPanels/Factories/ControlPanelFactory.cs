@@ -77,7 +77,8 @@ namespace ControlPanels.Factories
 
         /// <summary>
         /// An imported panel file: the panel is read from the start of the stream and gets an id of
-        /// its own.
+        /// its own. The rules of its preset triggers go to the rule engine, as the venue file's own
+        /// rules do.
         /// </summary>
         public IDesignerPanel CreateDesignerControlPanel(out FormId formId, Stream panelStream)
         {
@@ -85,7 +86,21 @@ namespace ControlPanels.Factories
             var panel = new CustomControlPanel();
             panel.FromXml(new XmlTextReader(panelStream) { XmlResolver = null });
             panel.FormId = null;
-            return CreateDesigner(panel, out formId);
+            IDesignerPanel designer = CreateDesigner(panel, out formId);
+            var rules = new List<LogicStatement>();
+            IVenueFile venueFile = ServiceLocator.Instance.GetService<IVenueFile>();
+            CustomControlPanel designed = Model.GetCustomPanel(formId);
+            if (designer != null && designed != null && venueFile != null)
+            {
+                designed.WalkForm((c, a) =>
+                {
+                    var trigger = c as IPresetTriggerLogicSupport;
+                    if (trigger != null && trigger.Statement != null)
+                        rules.Add(trigger.Statement);
+                }, null);
+                venueFile.FileIO.RuleEngineAppendRuleStatements(rules);
+            }
+            return designer;
         }
 
         /// <summary>
@@ -203,10 +218,24 @@ namespace ControlPanels.Factories
         {
             AddToModel(panel);
             formId = panel.FormId;
-            var designer = new ControlPanelForm(panel, false, _events, _stateMachine);
-            designer.InitializeDesigner(SimpleApplicationFinder.Instance.FindSimpleApplication(typeof(System.Windows.Forms.Application)),
-                                        TeltaNexApplication.IDisplayPanel, _propertiesGrid, _toolbox);
-            if (designer.CustomForm == null)
+            ControlPanelForm designer = null;
+            bool built = false;
+            try
+            {
+                designer = new ControlPanelForm(panel, false, _events, _stateMachine);
+                designer.InitializeDesigner(SimpleApplicationFinder.Instance.FindSimpleApplication(typeof(System.Windows.Forms.Application)),
+                                            TeltaNexApplication.IDisplayPanel, _propertiesGrid, _toolbox);
+                built = designer.CustomForm != null;
+            }
+            finally
+            {
+                // A designer that could not be built leaves no panel behind in the model.
+                if (!built)
+                {
+                    Model.RemoveCustomPanel(formId);
+                }
+            }
+            if (!built)
             {
                 designer.Dispose();
                 return null;

@@ -669,17 +669,26 @@ namespace TELTANEX.VALRIBEX.Components
                     return;
                 }
                 // A preset trigger's parameters are those of its rule: the trigger wizard edits a
-                // copy, which the trigger takes when the wizard finishes.
+                // copy, which the trigger takes when the wizard finishes. The rule takes the place
+                // of the trigger's former rule in the rule engine; the engine's other rules are the
+                // names the wizard does not give it again.
                 var trigger = svCtrl as IPresetTriggerLogicSupport;
                 if (trigger != null)
                 {
-                    using (var wizard = new TeltaNexPresetTriggerForm(trigger.Statement != null))
+                    var ruleEngine = ServiceLocator.Instance.GetService<IRuleEngine>();
+                    List<LogicStatement> otherRules = ruleEngine == null ? new List<LogicStatement>()
+                        : ruleEngine.RuleStatements.Where(rule => trigger.Statement == null || rule.Name != trigger.Statement.Name).ToList();
+                    using (var wizard = new TeltaNexPresetTriggerForm(trigger.Statement != null, otherRules))
                     {
                         wizard.StateVariableItems = svCtrl.StateVariableItems;
                         wizard.Statement = trigger.Statement ?? new LogicStatement { StateVariableItems = null };
                         if (wizard.ShowDialog(this) == DialogResult.OK)
                         {
                             trigger.Statement = wizard.Statement;
+                            otherRules.Add(wizard.Statement);
+                            var venueFile = ServiceLocator.Instance.GetService<IVenueFile>();
+                            if (venueFile != null)
+                                venueFile.FileIO.RuleEngineSetRuleStatements(otherRules);
                             UpdatePropertyGrid();
                             TeltaNexStorage.IsDirty = true;
                         }

@@ -125,6 +125,17 @@ namespace TELTANEX.VALRIBEX.Storage
             return false;
         }
 
+        private readonly PresetCollection _panelPresets = new PresetCollection();
+
+        /// <summary>
+        /// The panel presets the device holds. No device is rebuilt and none answers, so none is
+        /// received from the network and the collection stays empty.
+        /// </summary>
+        public PresetCollection GetPanelPresets()
+        {
+            return _panelPresets;
+        }
+
         public virtual IBLULink BluLinkInstance
         {
             get { return null; }

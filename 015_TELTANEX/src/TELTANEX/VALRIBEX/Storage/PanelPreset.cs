@@ -17,20 +17,25 @@ namespace TELTANEX.VALRIBEX.Storage
       /// </summary>
       public class PresetItem
       {
-         public PresetItem(IQNetAddress address, string value)
+         public PresetItem(IQNetAddress address, string value, ushort svID = 0)
          {
             Address = address;
             Value = value;
+            SvID = svID;
          }
 
+         /// <summary>The address of the object that holds the state variable.</summary>
          public IQNetAddress Address { get; private set; }
+
+         /// <summary>The state variable's id in its object.</summary>
+         public ushort SvID { get; private set; }
 
          public string Value { get; private set; }
 
          public override bool Equals(object obj)
          {
             var other = obj as PresetItem;
-            return other != null && Equals(Address, other.Address) && Value == other.Value;
+            return other != null && Equals(Address, other.Address) && SvID == other.SvID && Value == other.Value;
          }
 
          public override int GetHashCode()

@@ -22,6 +22,11 @@ namespace TELTANEX.VALRIBEX.Storage
          _presets.Add(preset);
       }
 
+      public void Remove(PanelPreset preset)
+      {
+         _presets.Remove(preset);
+      }
+
       public void Clear()
       {
          _presets.Clear();
