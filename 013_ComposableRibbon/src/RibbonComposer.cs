@@ -145,10 +145,10 @@ namespace ComposableRibbon
 
         private Button MakeFooterButton(string imageName)
         {
-            // Footer icons always load from the PerformanceManager assembly, whichever application
-            // assembly the theme came from.
+            // Footer icons always load from the program assembly, whichever application assembly
+            // the theme came from.
             string uriString = string.Format("pack://application:,,,/{0};component/Resources/SmallIcons/{1}",
-                "PerformanceManager", imageName);
+                "PMShell", imageName);
 
             var image = new Image();
             image.Source = new BitmapImage(new Uri(uriString, UriKind.RelativeOrAbsolute));

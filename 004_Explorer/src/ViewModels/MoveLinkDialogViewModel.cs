@@ -59,7 +59,7 @@ namespace Explorer.ViewModels
 
         /// <summary>
         /// Window settings for the dialog manager: the dialog is not resizable and uses an icon
-        /// loaded from the AudioArchitect assembly's resources.
+        /// loaded from the program assembly's resources.
         /// </summary>
         public static Dictionary<string, object> DialogOptions()
         {

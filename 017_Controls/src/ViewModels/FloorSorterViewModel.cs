@@ -137,7 +137,7 @@ namespace Controls.ViewModels
 
             // Use a custom image
             string iconUri = string.Format("pack://application:,,,/{0};component/Resources/LargeIcons/Options 32.png", "PMShell");
-            // The pack URI resolves against the AudioArchitect assembly's resources.
+            // The pack URI resolves against the program assembly's resources.
             var image = new BitmapImage(new Uri(iconUri, UriKind.RelativeOrAbsolute));
             options.Add("Icon", image);
             return options;
