@@ -59,6 +59,7 @@ namespace PMShell
             Bind<IRealTimeLassoPreferences>().ToMethod(ctx => preferences).InSingletonScope();
             Bind<IPanelPreferences>().ToMethod(ctx => preferences).InSingletonScope();
             Bind<IVenueElementKeyFactory>().ToMethod(x => VenueElementKeyFactory.Instance).InSingletonScope();
+            Bind<IRalrarexPresetKeyFactory>().ToMethod(x => VenueElementKeyFactory.Instance).InSingletonScope();
 
             var theproducts = new ProductInfoCollection();
             Bind<ProductInfoCollection>().ToMethod(ctx => theproducts).InSingletonScope();

@@ -348,6 +348,57 @@ namespace PMShell.Tests
          Assert.AreEqual(string.Empty, loaded.GetSelectedParameterPreset(4, "Mixer"));
       }
 
+      /// <summary>
+      /// A venue file's recall collection whose parameter presets carry keys, read into the root's
+      /// recall collection: the keys are preset keys (a function variable they own is saved as a
+      /// preset group's, one owned by a node as the node's) and are saved back as they were read.
+      /// </summary>
+      [Test]
+      public void PresetKeysOfAVenueFileAreReadAsPresetKeysAndSavedBack()
+      {
+         var getInstance = Caliburn.Micro.IoC.GetInstance;
+         Caliburn.Micro.IoC.GetInstance = (type, key) => PMCompositionRoot.Instance.Resolve(type, false);
+         Utilities.ServiceLocator.UnitTesting_ResetServiceLocator();
+         try
+         {
+            var recalls = ((IVenuePresetRecall)PMCompositionRoot.Instance.Resolve(typeof(IVenuePresetRecall), false)).GetVenuePresetCollection();
+            const string file = "<MasterVenueRecallCollection><ParameterPresetStore>" +
+               "<Group GroupName=\"Mixer\"><ParameterPreset PresetNumber=\"3\" PresetName=\"Loud\" PresetKey=\"a1\" />" +
+               "<ParameterPreset PresetNumber=\"5\" PresetName=\"Loud\" PresetKey=\"a1\" /><ParameterPreset PresetNumber=\"7\" PresetName=\"None\" /></Group>" +
+               "<Group GroupName=\"Lights\"><ParameterPreset PresetNumber=\"3\" PresetName=\"Dim\" PresetKey=\"b2\" /></Group>" +
+               "</ParameterPresetStore></MasterVenueRecallCollection>";
+            var r = new XmlTextReader(new StringReader(file));
+            r.MoveToContent();
+            recalls.FromXml(r);
+
+            var mixer = recalls.ParameterPresetStore["Mixer"];
+            var dim = recalls.ParameterPresetStore["Lights"].Single().PresetKey;
+            Assert.That(mixer[0].PresetKey, Is.EqualTo(mixer[1].PresetKey).And.Not.EqualTo(dim));
+            Assert.That(mixer[2].PresetKey, Is.Null);
+
+            var fsvFactory = (IFunctionStateVariableFactory)PMCompositionRoot.Instance.Resolve(typeof(IFunctionStateVariableFactory), false);
+            var nodeKey = VenueElementKeyFactory.Instance.MakeNewKey(VenueElementKeyType.Node);
+            System.Func<IVenueElementKey, string> ownerType = owner => fsvFactory.FindFSV(fsvFactory.MakeFunctionSV(45648, "Group", new List<ISVFunction>(),
+               FunctionSVMode.Normal, FSVPathLabelBehaviorType.UsePathFromActive, SVFLAGS2.NONE, owner)).ToXml().Attribute("FunctionSVOwnerType").Value;
+            Assert.That(ownerType((IVenueElementKey)dim), Is.EqualTo("ParameterPresetGroup"));
+            Assert.That(ownerType(nodeKey), Is.EqualTo("Node"));
+
+            var text = new StringWriter();
+            using (var w = new XmlTextWriter(text))
+            {
+               recalls.ToXml(w);
+            }
+            Assert.That(XElement.Parse(text.ToString()).Descendants("ParameterPreset").Select(p => (string)p.Attribute("PresetKey")),
+               Is.EqualTo(new[] { "a1", "a1", null, "b2" }));
+         }
+         finally
+         {
+            PMCompositionRoot.DestroyInstance();
+            Caliburn.Micro.IoC.GetInstance = getInstance;
+            Utilities.ServiceLocator.UnitTesting_ResetServiceLocator();
+         }
+      }
+
       [Test]
       public void ChoosingAgainForAVenuePresetReplacesTheEarlierChoice()
       {

@@ -92,9 +92,9 @@ namespace Foundation.Interfaces
     }
 
     /// <summary>
-    /// Makes venue element keys: new ones get a fresh GUID.
+    /// Makes venue element keys and preset keys: new ones get a fresh GUID.
     /// </summary>
-    public class VenueElementKeyFactory : IVenueElementKeyFactory
+    public class VenueElementKeyFactory : IVenueElementKeyFactory, IRalrarexPresetKeyFactory
     {
         private static readonly VenueElementKeyFactory _instance = new VenueElementKeyFactory();
 
@@ -116,6 +116,21 @@ namespace Foundation.Interfaces
         public IVenueElementKey MakeKeyFromXml(XElement xml)
         {
             return VenueElementKey.FromXml(xml);
+        }
+
+        IRalrarexPresetKey IRalrarexPresetKeyFactory.MakeKeyFromXml(XElement xml)
+        {
+            return new RalrarexPresetKey(VenueElementKey.FromXml(xml).ToXmlAttributeString());
+        }
+
+        IRalrarexPresetKey IRalrarexPresetKeyFactory.MakeKeyFromString(string stringToParse)
+        {
+            return new RalrarexPresetKey(stringToParse);
+        }
+
+        IRalrarexPresetKey IRalrarexPresetKeyFactory.MakeNewKey()
+        {
+            return new RalrarexPresetKey(Guid.NewGuid().ToString());
         }
     }
 }
