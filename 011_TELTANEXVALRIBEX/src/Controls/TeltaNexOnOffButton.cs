@@ -270,6 +270,8 @@ namespace TELTANEX.VALRIBEX.Controls
             if (CreatingControlOnCCPanel)
             {
                 DefaultWidth = 66;
+                // The new font recentres the text, measured on a bitmap of the control's size.
+                this.Size = new Size(DefaultWidth, DefaultHeight);
                 this.Font = new Font("Estrangelo Edessa", 8F, FontStyle.Bold);
                 this.TextColor = Color.WhiteSmoke;
             }
