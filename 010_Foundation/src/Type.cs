@@ -350,10 +350,16 @@ namespace Foundation
         Measurement,
         RunShow,
         Production,
-        Venue,
         Welcome,
         Setup,
         PMHome,
+        /// <summary>
+        /// The venue's tools tab, another name of PMTools (New selects it); it carries the same
+        /// attributes, so the tab reads the same under either name.
+        /// </summary>
+        [ModeBindingTab(PMMainWorkflow.PMPreShow)]
+        [Description("Tools")]
+        Venue = PMTools,
     }
     public enum RingType
     {

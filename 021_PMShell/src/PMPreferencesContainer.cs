@@ -58,6 +58,10 @@ namespace PMShell
 					GetAppHiQnetAddress();
 				}
 
+      // The event log reads the log settings that loading fills in place (SavePreferences reads
+      // them back too, so they are set before a first save).
+      TeltaNexLog.Preferences = _preferences.LogPrefs;
+
       // A false result usually means no preferences file exists yet. In that case the current
       // defaults are saved and then loaded again with network defaults applied.
       bool success = LoadPreferences(false);

@@ -24,7 +24,8 @@ namespace PMShell
                 .To<CustomPanelGalleryViewModel>()
                 .InSingletonScope();
 
-            Bind<IPMToolsRibbonViewModel>().
+            // One tools ribbon serves the shell's align commands too.
+            Bind<IPMToolsRibbonViewModel, IAlign>().
                 To<PMToolsRibbonViewModel>()
                 .InSingletonScope();
 

@@ -41,6 +41,7 @@ namespace PMShell
             // sync object.
             SyncAccessor.InitializeInstance(syncObject);
             Bind<ISynchronizeInvoke>().ToMethod(x => syncObject).InSingletonScope();
+            Bind<IStateVariableChangedNotificationService>().To<StateVariableChangedNotificationService>().InSingletonScope();
 
             // IPreferences is a mock with no setups; the real preferences are the PMPreferences
             // object below.

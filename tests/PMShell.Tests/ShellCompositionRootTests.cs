@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using AccessControl;
+using EventLog;
 using Foundation.Interfaces;
 using NetworkUtils;
 using NUnit.Framework;
@@ -8,6 +10,8 @@ using TELTANEX.VALRIBEX.Controls;
 using TELTANEX.VALRIBEX.Controls.Interfaces;
 using TELTANEX.VALRIBEX.Storage;
 using TELTANEX.VALRIBEX.Storage.Interfaces;
+using Storage.Database;
+using TELTANEX.VALRIBEX.Storage.Products;
 using Venue;
 
 namespace PMShell.Tests
@@ -50,6 +54,41 @@ namespace PMShell.Tests
             }
             // The venue file writer and reader and the options pages share one set of settings.
             Assert.That(root.Resolve(typeof(ITimeZoneSettings), false), Is.SameAs(root.Resolve(typeof(ITimeZoneSettings), false)));
+        }
+
+        /// <summary>
+        /// The start-up dependencies that the shell is given (IApplicationDependency), each resolved
+        /// from the root and started as PMStartupDependencies starts them. Under Mono those that reach
+        /// a WPF type (the window manager, the ribbon) cannot be made; none may lack a binding. The
+        /// event log gets the loaded log settings, and the explorer is a pane the shell can show.
+        /// </summary>
+        [Test]
+        public void CompositionRoot_ComposesAndStartsTheStartUpDependencies()
+        {
+            var root = PMCompositionRoot.Instance;
+            var made = new List<Type>();
+            foreach (var parameter in typeof(PMStartupDependencies).GetConstructors()[0].GetParameters())
+            {
+                object dependency;
+                try
+                {
+                    dependency = root.Resolve(parameter.ParameterType, false);
+                }
+                catch (Exception e) when (e is TypeLoadException || (e is FileNotFoundException && e.Message.Contains("PresentationFramework")))
+                {
+                    continue;
+                }
+                Assert.That(dependency.GetType().Assembly, Is.SameAs(typeof(PMStartupDependencies).Assembly), parameter.Name);
+                (dependency as IStartupDependency)?.Start();
+                made.Add(dependency.GetType());
+            }
+
+            var options = (IPMSupportOptions)root.Resolve(typeof(ISupportOptions), false);
+            Assert.That(made, Is.SupersetOf(new[] { typeof(DllLoader), options.GetType(), typeof(DatabaseLoader) }));
+            Assert.That(TeltaNexLog.Preferences, Is.SameAs(options.Prefs.LogPrefs));
+            Assert.That(options.SavePreferences(), Is.True);
+            var screens = (IParameterlessScreenFactory)root.Resolve(typeof(IParameterlessScreenFactory), false);
+            Assert.That(screens.CreateExplorer(), Is.InstanceOf<IWindowViewModel>());
         }
     }
 }

@@ -2,32 +2,71 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Caliburn.Micro;
+using Controls;
 using Foundation;
 using Foundation.Interfaces;
+using Infragistics.Windows.DockManager;
 
 namespace Explorer.ViewModels
 {
     /// <summary>
     /// The explorer pane: the venue, discovered, link, preset, application-node, room-combine and
     /// folder trees side by side, sorted by name (by priority in the performance manager) and
-    /// filtered by the explorer filter of the current mode and by the search criteria.
+    /// filtered by the explorer filter of the current mode and by the search criteria. The shell
+    /// docks it on the left.
     /// </summary>
-    public class ExplorerViewModel : Screen, IExplorer
+    public class ExplorerViewModel : AuxiliaryScreen, IExplorer, IWindowViewModel
     {
         private readonly ITreeItemStore _store;
+        private readonly ICommonRemoteFactory _commonRemoteFactory;
+        private IWindowRemote _remote;
         private readonly BindableCollection<ITreeViewItem> _items = new BindableCollection<ITreeViewItem>();
         private readonly BindableCollection<ITreeViewItem> _discovered = new BindableCollection<ITreeViewItem>();
         private ExplorerFilter _filter = ExplorerFilter.None;
 
-        public ExplorerViewModel(ITreeItemStore store)
+        public ExplorerViewModel(ITreeItemStore store, ICommonRemoteFactory commonRemoteFactory)
         {
             _store = store;
+            _commonRemoteFactory = commonRemoteFactory;
             DisplayName = "Explorer";
 
             foreach (TreeItemType type in Enum.GetValues(typeof(TreeItemType)))
                 _store.SubscribeItemsToUpdate(type, _items);
             _store.SubscribeItemsToUpdate(TreeItemType.Discovered, _discovered);
         }
+
+        #region IWindowViewModel
+
+        /// <summary>
+        /// Made when the pane is first shown: the remote reaches the window manager, which the
+        /// trees themselves do not need.
+        /// </summary>
+        public IWindowRemote Remote
+        {
+            get { return _remote ?? (_remote = _commonRemoteFactory.CreateRemote(() => this)); }
+        }
+
+        public DockManagerSettings DefaultDisplaySettings
+        {
+            get { return new DockManagerSettings(false, PaneLocation.DockedLeft, true, false, false, false, false, false, null); }
+        }
+
+        public DocumentOrderOptions DockOrder
+        {
+            get { return DocumentOrderOptions.DontCare; }
+        }
+
+        public bool ReplacesViewsOfSameOrder
+        {
+            get { return false; }
+        }
+
+        public IVenueElementKey AssociatedElementKey
+        {
+            get { return null; }
+        }
+
+        #endregion
 
         /// <summary>The top items of every tree, as the view shows them.</summary>
         public IObservableCollection<ITreeViewItem> Items

@@ -37,6 +37,8 @@ namespace Utilities.Canvases
         protected override void OnDragEnter(DragEventArgs e)
         {
             base.OnDragEnter(e);
+            if (Surface != null)
+                Surface.HandleDragEnter(e);
             AdornerLayer layer = AdornerLayer.GetAdornerLayer(this);
             if (layer == null)
                 return;

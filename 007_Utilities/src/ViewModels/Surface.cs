@@ -627,14 +627,17 @@ namespace Utilities.ViewModels
             get { return OffsetFromOrigin.Y; }
         }
 
+        /// <summary>
+        /// The size of the canvas on screen: the view draws the canvas at the surface's scale.
+        /// </summary>
         public double CanvasWidth
         {
-            get { return _canvas == null ? 0 : _canvas.ActualWidth; }
+            get { return _canvas == null ? 0 : _canvas.ActualWidth * Scale; }
         }
 
         public double CanvasHeight
         {
-            get { return _canvas == null ? 0 : _canvas.ActualHeight; }
+            get { return _canvas == null ? 0 : _canvas.ActualHeight * Scale; }
         }
 
         /// <summary>

@@ -35,6 +35,7 @@ namespace Foundation.Interfaces
         void UnselectOnly(IEnumerable<ISelectable> unSelect);
         void UnselectAll();
 
+        void HandleDragEnter(DragEventArgs e);
         void HandleDragOver(DragEventArgs e);
         void HandleDrop(DragEventArgs e);
         void SendToBackCommand(IVisible visibleObject);

@@ -89,7 +89,6 @@ namespace PMShell.Modules
             Bind<IFTPClientFactory>().To<FTPClientFactory>().InTransientScope();
             Bind<IBSSEventLogDefReader>().To<BSSEventLogDefReader>().InSingletonScope();
             Bind<IPMApplicationMenuViewModel, IApplicationMenuViewModel>().To<PMApplicationMenuViewModel>().InSingletonScope();
-            Bind<IAlign>().To<PMToolsRibbonViewModel>().InSingletonScope();
             Bind<IHaveDefaultState>().To<PMCleanupDependencies>().InSingletonScope();
             Bind<IPaneFinder>().To<PaneFinder>().InSingletonScope();
             var mockPropertiesGrid = new Mock<IPropertiesGrid>();
@@ -149,13 +148,8 @@ namespace PMShell.Modules
             Bind<IAKG4DeviceViewModel>().ToMethod(x => mockVELROVEL4DeviceViewModel.Object).InSingletonScope();
             var mockVELROVEL4ScreenFactory = new Mock<IAKG4ScreenFactory>();
             Bind<IAKG4ScreenFactory>().ToMethod(x => mockVELROVEL4ScreenFactory.Object).InSingletonScope();
-            var mockOnlineWindowOrganizer = new Mock<IOnlineWindowOrganizer>();
-            Bind<IOnlineWindowOrganizer>().ToMethod(x => mockOnlineWindowOrganizer.Object).InSingletonScope();
-            var mockRunVenueFullScreenOrganizer = new Mock<IRunVenueFullScreenOrganizer>();
-            // Without this setup the mock returns false for every screen, so full-screen run mode
-            // would refuse all screens; returning true lets any screen through.
-            mockRunVenueFullScreenOrganizer.Setup(x => x.IsScreenAllowed(It.IsAny<object>())).Returns(true);
-            Bind<IRunVenueFullScreenOrganizer>().ToMethod(x => mockRunVenueFullScreenOrganizer.Object).InSingletonScope();
+            Bind<IOnlineWindowOrganizer>().To<OnlineWindowOrganizer>().InSingletonScope();
+            Bind<IRunVenueFullScreenOrganizer>().To<RunVenueFullScreenOrganizer>().InSingletonScope();
             var mockRouteAudioAVBPropertiesViewModel = new Mock<IRouteAudioAVBPropertiesViewModel>();
             Bind<IRouteAudioAVBPropertiesViewModel>().ToMethod(x => mockRouteAudioAVBPropertiesViewModel.Object).InSingletonScope();
             var mockRouteAudioBLULinkPropertiesViewModel = new Mock<IRouteAudioBLULinkPropertiesViewModel>();
