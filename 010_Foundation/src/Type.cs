@@ -175,9 +175,9 @@ namespace Foundation
         Window,
         Run,
         VenueDelete,
-        MuteProtection,
         Devices,
-        PMRunShowMonitor,
+        MuteProtection = Muting,
+        PMRunShowMonitor = PMRunShow,
     }
     /// <summary>
     /// Each tab is tied to the mode it appears in by ModeBindingTab, and ContextualTab marks tabs
@@ -347,18 +347,12 @@ namespace Foundation
         Design,
         OnlineControl,
         MeasurementSetup,
-        Measurement,
-        RunShow,
         Production,
-        Welcome,
         Setup,
-        PMHome,
-        /// <summary>
-        /// The venue's tools tab, another name of PMTools (New selects it); it carries the same
-        /// attributes, so the tab reads the same under either name.
-        /// </summary>
-        [ModeBindingTab(PMMainWorkflow.PMPreShow)]
-        [Description("Tools")]
+        RunShow = PMRunShow,
+        Measurement = PMMeasurementShow,
+        Welcome = PMTools,
+        PMHome = PMTools,
         Venue = PMTools,
     }
     public enum RingType
@@ -688,13 +682,13 @@ namespace Foundation
         sapiGroupSpec,
         [Description("Transfer")]
         sapiGroupXfer,
-        XFER_FUNCTION,
-        SPEC_ANALYSIS,
         MEASUREMENT,
-        XFer,
-        Spec,
-        Xfer = XFer,
         E_LIVE_SPEC,
+        XFER_FUNCTION = sapiGroupXfer,
+        XFer = sapiGroupXfer,
+        Xfer = sapiGroupXfer,
+        SPEC_ANALYSIS = sapiGroupSpec,
+        Spec = sapiGroupSpec,
     }
     /// <summary>
     /// The averaged types look like the plain type with an extra bit set: 1 | 2 = 3 for spectrum
@@ -982,8 +976,8 @@ namespace Foundation
         [Description("Device MAC")]
         NominatedDiscoveredDevice,
         ProductSpecific,
-        Manual,
-        UseDevice,
+        Manual = UserDefined,
+        UseDevice = NominatedDiscoveredDevice,
     }
     /// <summary>
     /// Raised when the AVB stream mode changes; handlers get both the old and the new mode so they
