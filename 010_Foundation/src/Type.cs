@@ -348,12 +348,12 @@ namespace Foundation
         OnlineControl,
         MeasurementSetup,
         Production,
-        Venue,
         Setup,
         RunShow = PMRunShow,
         Measurement = PMMeasurementShow,
         Welcome = PMTools,
         PMHome = PMTools,
+        Venue = PMTools,
     }
     public enum RingType
     {
