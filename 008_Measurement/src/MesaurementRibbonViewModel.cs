@@ -4,6 +4,7 @@ using Foundation.Events;
 using Foundation.Interfaces;
 using Measurement.Messages;
 using Foundation.Interfaces.PMComponents;
+using Infragistics.Windows.Ribbon;
 using TELTANEX.VALRIBEX.Controls;
 using PMComponents.Interfaces;
 using PMComponents.ViewModels;
@@ -104,6 +105,7 @@ namespace Measurement
         {
         }
 
+        [RibbonComposition("Spectrum", RibbonTabs.PMMeasurementShow, RibbonGroups.PMMeasurement, 0, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Spectrum")]
         public void ShowSpecRTA()
         {
             _stateMachine.ChangeMode(PMMeasurementShow.Spectrum);
@@ -111,6 +113,7 @@ namespace Measurement
             FireSelectionChangedEvent();
         }
 
+        [RibbonComposition("Transfer", RibbonTabs.PMMeasurementShow, RibbonGroups.PMMeasurement, 2, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Transfer")]
         public void ShowXferMagnitude()
         {
             _stateMachine.ChangeMode(PMMeasurementShow.Xfer);
@@ -118,6 +121,7 @@ namespace Measurement
             FireSelectionChangedEvent();
         }
 
+        [RibbonComposition("Delay", RibbonTabs.PMMeasurementShow, RibbonGroups.PMMeasurement, 4, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Delay")]
         public void ShowDelay()
         {
             _stateMachine.ChangeMode(PMMeasurementShow.Delay);
@@ -125,15 +129,18 @@ namespace Measurement
             FireSelectionChangedEvent();
         }
 
+        [RibbonComposition("Connect", RibbonTabs.PMMeasurementShow, RibbonGroups.PMMeasurementConnectionSettings, 0, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Connect")]
         public void Connect()
         {
             _windowGoverner.ShowDialog(_measurementNetworkSettingsVM);
         }
 
+        [RibbonComposition("Disconnected", RibbonTabs.PMMeasurementShow, RibbonGroups.PMMeasurementConnectionSettings, 2, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Disconnected")]
         public void ConnectionStatus()
         {
         }
 
+        [RibbonComposition("Disconnect", RibbonTabs.PMMeasurementShow, RibbonGroups.PMMeasurementConnectionSettings, 4, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Disconnect")]
         public void Disconnect()
         {
             if (_stateMachine.IsInMode(PMMsrmtConnectionStatus.Connected))
@@ -147,11 +154,13 @@ namespace Measurement
             }
         }
 
+        [RibbonComposition("Settings", RibbonTabs.PMMeasurementShow, RibbonGroups.PMMeasurementConnectionSettings, 6, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Settings")]
         public void ShowMeasurementSettings()
         {
             _windowGoverner.ShowDialog(_measurementSettingsVM);
         }
 
+        [RibbonComposition("Exit Measurement", RibbonTabs.PMMeasurementShow, RibbonGroups.PMMeasurementNone, 0, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Exit Measurement")]
         public void ExitMeasurementShow()
         {
             if (!_msrmtSettingsModel.AppEndPoint.Address.Equals(new System.Net.IPAddress(0)))
@@ -374,7 +383,7 @@ namespace Measurement
 
         private Infragistics.Windows.Ribbon.ButtonTool GetConnStatusControl()
         {
-            return _ribbonComposer.FindControl(RibbonTabs.MeasurementSetup, RibbonGroups.MeasureChannels, "ConnectionStatus") as Infragistics.Windows.Ribbon.ButtonTool;
+            return _ribbonComposer.FindControl(RibbonTabs.PMMeasurementShow, RibbonGroups.PMMeasurementConnectionSettings, "ConnectionStatus") as Infragistics.Windows.Ribbon.ButtonTool;
         }
 
         /// <summary>

@@ -12,7 +12,6 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using System.Windows;
 
 namespace Measurement
 {
@@ -309,15 +308,9 @@ namespace Measurement
 
         private void ExecuteOnUIThread(Action action)
         {
-            // Without a WPF application or dispatcher, the action runs on the calling thread.
-            if (Application.Current != null && Application.Current.Dispatcher != null)
-            {
-                Application.Current.Dispatcher.Invoke(action);
-            }
-            else
-            {
-                action(); //for Unit tests.
-            }
+            // Caliburn runs it through the application's dispatcher; without a WPF application it
+            // runs on the calling thread (unit tests).
+            Execute.OnUIThread(action);
         }
 
         private string ByteArrayToString(byte[] ba)

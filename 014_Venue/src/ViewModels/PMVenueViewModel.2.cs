@@ -17,6 +17,7 @@ using Foundation.Events;
 using Foundation.Extensions;
 using Foundation.Interfaces;
 using Foundation.Interfaces.PMComponents;
+using Infragistics.Windows.Ribbon;
 using TELTANEX.VALRIBEX.Storage;
 using Utilities;
 using Utilities.ViewModels;
@@ -422,9 +423,10 @@ namespace Venue.ViewModels
             get { return CanOpenOnlineControlModes; }
         }
 
+        [RibbonComposition("Measurement", RibbonTabs.PMMode, RibbonGroups.PMMeasurement, 0, ToolType.Button, RibbonToolSizingMode.ImageAndTextLarge, "Measurement")]
         public void OpenMeasurementMode()
         {
-            _stateMachine.ChangeMode(PMMeasurementShow.Measurement);
+            _stateMachine.ChangeMode(PMMainWorkflow.Measurement);
             var grpToolboxVm = IoC.Get<IGroupingToolboxViewModel>() as GroupingToolboxViewModel;
             var window = ServiceLocator.Instance.GetService<IWindowGovernor>();
 
@@ -448,7 +450,7 @@ namespace Venue.ViewModels
 
             // The measurement tab is selected even when the grouping toolbox or window governor is
             // unavailable.
-            _composer.SelectTab(RibbonTabs.Measurement);
+            _composer.SelectTab(RibbonTabs.PMMeasurementShow);
         }
 
         public bool CanOpenRunShow
