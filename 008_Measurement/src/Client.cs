@@ -136,6 +136,9 @@ namespace Measurement
 
 		void GetAndSendFromQueue(Object sender, ElapsedEventArgs e)
 		{
+			// Timer ticks can overlap; taking the write lock first keeps one request at a time
+			// waiting for its reply.
+			lock (_writeOnStream)
 			if (!_canWriteOnStream)
 			{
 				Thread.Sleep(0);

@@ -128,7 +128,7 @@ namespace PMShell.Tests
 
             // What the ribbon's Connect shows: scan, take the application found, connect.
             _dialog.ScanNetwork();
-            for (int wait = 0; wait < 100 && _dialog.DiscoveredSmaartApps.Count == 0; wait++)
+            for (int wait = 0; wait < 100 && _dialog.SelectedSmaartApp == null; wait++)
                 Thread.Sleep(50);
             Assert.AreEqual(port, _dialog.SelectedSmaartApp.Port);
             _dialog.SmaartAPI = true;
