@@ -41,6 +41,7 @@ namespace PMShell
             // sync object.
             SyncAccessor.InitializeInstance(syncObject);
             Bind<ISynchronizeInvoke>().ToMethod(x => syncObject).InSingletonScope();
+            Bind<IStateVariableChangedNotificationService>().To<StateVariableChangedNotificationService>().InSingletonScope();
 
             // IPreferences is a mock with no setups; the real preferences are the PMPreferences
             // object below.
@@ -59,6 +60,7 @@ namespace PMShell
             Bind<IRealTimeLassoPreferences>().ToMethod(ctx => preferences).InSingletonScope();
             Bind<IPanelPreferences>().ToMethod(ctx => preferences).InSingletonScope();
             Bind<IVenueElementKeyFactory>().ToMethod(x => VenueElementKeyFactory.Instance).InSingletonScope();
+            Bind<IRalrarexPresetKeyFactory>().ToMethod(x => VenueElementKeyFactory.Instance).InSingletonScope();
 
             var theproducts = new ProductInfoCollection();
             Bind<ProductInfoCollection>().ToMethod(ctx => theproducts).InSingletonScope();
