@@ -397,6 +397,11 @@ namespace ControlPanels
                 // A successful import marks the storage dirty so the change is saved.
                 TeltaNexStorage.IsDirty = true;
             }
+            else if (fi != null)
+            {
+                // A file named that is not there is reported, as a failed export is.
+                new Dialog<Answer>(DialogType.ErrorMessage, "Import Panel", string.Format("The file {0} cannot be found.", panelFileName), Answer.OK);
+            }
         }
 
         public void ExportPanel(FormId formId)

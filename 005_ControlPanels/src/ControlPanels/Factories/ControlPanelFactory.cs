@@ -12,6 +12,7 @@ using Foundation.Interfaces.Panels;
 using Infragistics.Windows.DockManager;
 using TELTANEX.VALRIBEX.Components;
 using TELTANEX.VALRIBEX.Controls;
+using TELTANEX.VALRIBEX.Storage;
 using Utilities;
 
 namespace ControlPanels.Factories
@@ -77,8 +78,8 @@ namespace ControlPanels.Factories
 
         /// <summary>
         /// An imported panel file: the panel is read from the start of the stream and gets an id of
-        /// its own. The rules of its preset triggers go to the rule engine, as the venue file's own
-        /// rules do.
+        /// its own, which its presets take. The rules of its preset triggers go to the rule engine,
+        /// as the venue file's own rules do.
         /// </summary>
         public IDesignerPanel CreateDesignerControlPanel(out FormId formId, Stream panelStream)
         {
@@ -90,6 +91,10 @@ namespace ControlPanels.Factories
             var rules = new List<LogicStatement>();
             IVenueFile venueFile = ServiceLocator.Instance.GetService<IVenueFile>();
             CustomControlPanel designed = Model.GetCustomPanel(formId);
+            foreach (PanelPreset preset in designed == null ? new PresetCollection() : designed.PanelPresets)
+            {
+                preset.PanelId = formId;
+            }
             if (designer != null && designed != null && venueFile != null)
             {
                 designed.WalkForm((c, a) =>

@@ -1,0 +1,178 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Caliburn.Micro;
+using ControlPanels;
+using Foundation;
+using Foundation.Interfaces;
+using Moq;
+using NUnit.Framework;
+using TELTANEX.VALRIBEX.Components;
+using TELTANEX.VALRIBEX.Controls;
+using TELTANEX.VALRIBEX.Controls.Interfaces;
+using TELTANEX.VALRIBEX.Storage;
+using Utilities;
+
+namespace PMShell.Tests
+{
+    /// <summary>
+    /// A custom control panel made in the designer from the composition root, as the gallery's new
+    /// panel and import make it (the gallery and the designer's view model are WPF types that Mono
+    /// cannot load, and so is the window governor, bound to nothing here). The shell's venue file
+    /// IO is WPF-bound too: in its place the venue file hands the rules it is given on to the
+    /// root's rule engine, as it does.
+    /// </summary>
+    [TestFixture]
+    public class CustomPanelsTests
+    {
+        private PMCompositionRoot _root;
+        private Func<Type, string, object> _getInstance;
+
+        [SetUp]
+        public void StartAsTheProgramDoes()
+        {
+            _root = PMCompositionRoot.Instance;
+            _root.RebindToConstant<IWindowGovernor>(false, null);
+            _getInstance = IoC.GetInstance;
+            IoC.GetInstance = (service, key) => _root.Resolve(service);
+            ServiceLocator.UnitTesting_ResetServiceLocator();
+            TeltaNexApplication.PMPreferences = (IPMPreferences)_root.Resolve(typeof(IPMPreferences));
+            ((IInitializeTeltanexApp)_root.Resolve(typeof(IInitializeTeltanexApp))).Start();
+        }
+
+        [TearDown]
+        public void DestroyRoot()
+        {
+            IoC.GetInstance = _getInstance;
+            ServiceLocator.UnitTesting_ResetServiceLocator();
+            TeltaNexApplication.PMPreferences = null;
+            PMCompositionRoot.DestroyInstance();
+            CustomPanelModel.Instance.RevertToDefault();
+        }
+
+        /// <summary>A venue device with a gain parameter (id 7) on its first virtual device.</summary>
+        private StateVariable AddDevice(ushort address)
+        {
+            var node = new Node(address, false, null, VenueElementKeyFactory.Instance.MakeNewKey(VenueElementKeyType.DeviceKey));
+            VirtualDevice vd = node.VirtualDeviceFactory(0);
+            node.VirtualDevices.Add(vd);
+            var gain = new StateVariable(1, 7, vd) { Name = "Gain", Min = -80, Max = 10 };
+            vd.StateVariables.Add(gain);
+            ((NodeCollectionManager)_root.Resolve(typeof(INodeAggregator))).AddNode(node, "\\", false, SyncReasonType.None, FileLoadReasonSubtype.None);
+            return gain;
+        }
+
+        /// <summary>
+        /// Places a widget of the designer's toolbox on the panel, as the designer's insert does
+        /// (Mono's design surface has no reference service, which the insert names the widget by).
+        /// </summary>
+        private static T Drop<T>(ControlPanelForm designer, DropableControls widget, int x) where T : Control
+        {
+            var toolbox = (IEnumToToolboxItemMap)PMCompositionRoot.Instance.Resolve(typeof(IEnumToToolboxItemMap));
+            TeltaNexControl.CreatingControlOnCCPanel = true;
+            try
+            {
+                var control = (T)designer.Host.CreateComponent(toolbox.GetToolboxItem(widget).GetType(designer.Host));
+                control.Location = new Point(x, 10);
+                designer.CustomForm.Controls.Add(control);
+                return control;
+            }
+            finally
+            {
+                TeltaNexControl.CreatingControlOnCCPanel = false;
+            }
+        }
+
+        private static int Value(StateVariable sv)
+        {
+            return Convert.ToInt32(sv.Value);
+        }
+
+        [Test]
+        public void APanelSavedAndImportedKeepsItsWidgetsBindingsRuleAndPresets_TheRuleRecallsThePresetWhenItsParameterCrossesItsValue()
+        {
+            var engine = (IRuleEngine)_root.Resolve(typeof(IRuleEngine));
+            var fileIO = new Mock<IVenueFileIO>();
+            fileIO.Setup(io => io.RuleEngineAppendRuleStatements(It.IsAny<List<LogicStatement>>()))
+                .Callback((List<LogicStatement> rules) => engine.SetRuleStatements(engine.RuleStatements.Concat(rules).ToList()));
+            _root.RebindToConstant(false, Mock.Of<IVenueFile>(file => file.FileIO == fileIO.Object));
+            StateVariable stage = AddDevice(12);
+            StateVariable lobby = AddDevice(14);
+
+            var factory = (IControlPanelFactory)_root.Resolve(typeof(IControlPanelFactory));
+            FormId id;
+            var designer = (ControlPanelForm)factory.CreateDesignerControlPanel(out id);
+            var fader = Drop<TeltaNexSliderV>(designer, DropableControls.FaderVertical, 10);
+            var knob = Drop<TeltaNexPot>(designer, DropableControls.RotaryKnob, 80);
+            var trigger = Drop<TeltaNexPresetTrigger>(designer, DropableControls.LedPresetTrigger, 150);
+            var bar = Drop<TeltaNexPresetSetupControl>(designer, DropableControls.PanelPresetBar, 200);
+            fader.Attach(new StateVariableItem(stage));
+            knob.Attach(new StateVariableItem(lobby));
+            trigger.Attach(new StateVariableItem(stage));
+            // The rule as the rule wizard makes it: above 5 dB, recall the panel's preset 1.
+            trigger.Statement = new LogicStatement
+            {
+                Name = "Loud", StateVariableItems = new List<StateVariableItem> { new StateVariableItem(stage) },
+                Condition = LogicStatement.PresetCondition.GREATER_THAN, Threshold = 5,
+                ActivationEvent = "Panel Preset", ActivationQualifier = designer.CustomForm.Name, ActivationAction = "1 : Preset 1",
+            };
+            stage.SetValue(this, -20);
+            lobby.SetValue(this, 3);
+            // A click on the bar's Store (the designer is not shown: Mono cannot close it again).
+            typeof(Button).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(bar.Controls.OfType<Button>().Single(b => b.Text == "Store"), new object[] { EventArgs.Empty });
+
+            // Exported as the gallery's export writes it; the panel is then deleted and imported.
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".panel");
+            try
+            {
+                using (var stream = new FileStream(file, FileMode.Create))
+                    CustomPanelModel.Instance.SavePanels(stream, new List<FormId> { id }, true);
+                factory.ReleaseControlPanel(id, false);
+                FormId importedId;
+                var imported = (ControlPanelForm)factory.CreateDesignerControlPanel(out importedId, new FileStream(file, FileMode.Open, FileAccess.Read));
+
+                CustomControlPanel panel = imported.CustomForm;
+                Assert.That(panel.Name, Is.EqualTo("Custom Panel"));
+                Assert.That(panel.Controls.OfType<TeltaNexSVControl>().Select(c => c.Name), Is.EquivalentTo(new[] { fader.Name, knob.Name, trigger.Name }));
+                Assert.That(panel.Controls.OfType<TeltaNexSliderV>().Single().StateVariableItems.Single().SV, Is.SameAs(stage));
+                Assert.That(panel.Controls.OfType<TeltaNexPot>().Single().StateVariableItems.Single().SV, Is.SameAs(lobby));
+                LogicStatement rule = panel.Controls.OfType<TeltaNexPresetTrigger>().Single().Statement;
+                Assert.That(rule.Name, Is.EqualTo("Loud"));
+                Assert.That(rule.StateVariableItems.Single().SV, Is.SameAs(stage));
+                Assert.That(engine.RuleStatements, Is.EqualTo(new[] { rule }));
+                Assert.That(panel.PanelPresets.GetPreset(importedId, 1).Select(item => item.Value), Is.EquivalentTo(new[] { "-20", "3", "-20" }));
+
+                lobby.SetValue(this, 9);
+                stage.SetValue(this, 5);
+                engine.Evaluate();
+                Assert.That(Value(lobby), Is.EqualTo(9), "at its value the rule does not fire");
+                stage.SetValue(this, 6);
+                engine.Evaluate();
+                Assert.That(Value(lobby), Is.EqualTo(3));
+                Assert.That(Value(stage), Is.EqualTo(-20));
+                factory.ReleaseControlPanel(importedId, false);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Test]
+        public void ADesignerThatCannotBeBuiltLeavesNoPanelBehind()
+        {
+            // A factory without the mode manager that the designer needs builds no designer.
+            var factory = new ControlPanels.Factories.ControlPanelFactory((IEventAggregator)_root.Resolve(typeof(IEventAggregator)), null, null,
+                (IPropertiesGrid)_root.Resolve(typeof(IPropertiesGrid)), (IControlAttributeRepository)_root.Resolve(typeof(IControlAttributeRepository)),
+                (IGrimReaper)_root.Resolve(typeof(IGrimReaper)));
+            FormId id;
+
+            Assert.That(() => factory.CreateDesignerControlPanel(out id), Throws.Exception);
+            Assert.That(CustomPanelModel.Instance.PanelIds, Is.Empty);
+        }
+    }
+}
