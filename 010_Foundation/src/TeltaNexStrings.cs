@@ -38,11 +38,12 @@ namespace Foundation
         }
 
         /// <summary>
-        /// The folder the program runs from; the device descriptions ship below it.
+        /// The folder the program is installed in (the program assembly's); the device
+        /// descriptions ship below it.
         /// </summary>
         public static string StartupPath
         {
-            get { return Application.StartupPath; }
+            get { return Path.GetDirectoryName(typeof(TeltaNexStrings).Assembly.Location); }
         }
 
         public static string DEVICE_INFO_PATH

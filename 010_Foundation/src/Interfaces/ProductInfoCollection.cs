@@ -12,9 +12,16 @@ namespace Foundation.Interfaces
     {
         private readonly Dictionary<string, IProductInfo> _products = new Dictionary<string, IProductInfo>();
 
+        /// <summary>
+        /// The product of the name; null if the catalogue holds none.
+        /// </summary>
         public IProductInfo this[string productName]
         {
-            get { return _products[productName]; }
+            get
+            {
+                IProductInfo product;
+                return productName != null && _products.TryGetValue(productName, out product) ? product : null;
+            }
         }
 
         public Dictionary<string, IProductInfo>.KeyCollection Keys

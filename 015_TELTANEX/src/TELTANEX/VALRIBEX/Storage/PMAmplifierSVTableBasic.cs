@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Xml.Linq;
 
 using Foundation;
 using Foundation.Interfaces;
@@ -634,6 +635,33 @@ namespace TELTANEX.VALRIBEX.Storage
             return 0;
         }
 
+        /// <summary>
+        /// Hands the host the product of each amplifier in the device table, made as a Crown node
+        /// by the program's own node factory: a rack device of the Crown group with the table's
+        /// channel count.
+        /// </summary>
+        public static void LoadAmplifiers(IProductHost host)
+        {
+            foreach (DeviceClassInfo info in MonitorSVTable.Instance.DeviceInfo.Where(i => i.ClassName != null))
+            {
+                var product = new ProductInfo(info.ProductName, info.ClassID, info.ClassName)
+                {
+                    GroupName = "Crown",
+                    AssemblyClassName = typeof(CrownNode).FullName,
+                    DllFileName = typeof(CrownNode).Module.FullyQualifiedName
+                };
+                product.DeviceInfo.FromXml(new XElement("deviceInfo",
+                    new XElement("brand", "Crown"),
+                    new XElement("model", info.ProductName),
+                    new XElement("category", DeviceCategory.Amplifier),
+                    new XElement("PMGroup", "CROWN"),
+                    new XElement("numberOfChannels", info.ChannelCount),
+                    new XElement("containerType", DeviceContainerType.Rack),
+                    new XElement("tourmanager")));
+                host.AddProduct(product);
+            }
+        }
+
         #region MAD DATA
 
         /// <summary>
@@ -776,16 +804,23 @@ namespace TELTANEX.VALRIBEX.Storage
         /// </summary>
         private class DeviceClassInfo
         {
-            public DeviceClassInfo(ushort id, string name, int chCount)
+            public DeviceClassInfo(ushort id, string name, int chCount, string className = null)
             {
                 ClassID = id;
                 ProductName = name;
                 ChannelCount = chCount;
+                ClassName = className;
             }
 
             public ushort ClassID { get; set; }
             public string ProductName { get; set; }
             public int ChannelCount { get; private set; }
+
+            /// <summary>
+            /// The node class of the amplifiers, which the program makes itself (see
+            /// LoadAmplifiers); null for the powered speakers.
+            /// </summary>
+            public string ClassName { get; private set; }
         }
 
         /// <summary>
@@ -841,8 +876,8 @@ namespace TELTANEX.VALRIBEX.Storage
                 //
                 DeviceInfo = new DeviceClassInfo[]
                 {
-                    new DeviceClassInfo(  76, "I-Tech HD Series", 2 ),
-                    new DeviceClassInfo( 140, "I-Tech 4x3500HD", 4 ),
+                    new DeviceClassInfo(  76, "I-Tech HD Series", 2, "Crown I-Tech HD" ),
+                    new DeviceClassInfo( 140, "I-Tech 4x3500HD", 4, "Crown ITHD4" ),
                     new DeviceClassInfo( 156, "VT4889ADP-DA", 3 ),
                     new DeviceClassInfo( 155, "VT4888DP-DA", 3 ),
                     new DeviceClassInfo( 154, "VT4887ADP-DA", 3 ),

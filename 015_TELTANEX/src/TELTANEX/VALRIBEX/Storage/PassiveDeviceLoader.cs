@@ -120,8 +120,8 @@ namespace TELTANEX.VALRIBEX.Storage
             // product is passive
             productInfo.AssemblyClassName = typeof(PassiveDevice).FullName;
             // The class name and module path point creation at the built-in passive device type
-            // instead of an external library.
-            productInfo.DllFileName = typeof(PassiveDevice).Module.FullyQualifiedName;
+            // instead of an external library (the module of this loader holds it).
+            productInfo.DllFileName = typeof(PassiveDeviceLoader).Module.FullyQualifiedName;
             host.AddProduct(productInfo);
         }
 

@@ -55,7 +55,25 @@ namespace TELTANEX.VALRIBEX.Storage
 
         #region Images
 
-        public Image ToolBoxImage { get; set; }
+        private Image _toolBoxImage;
+
+        /// <summary>
+        /// The image set, else its description's toolbox image file; a blank image where the
+        /// product has neither.
+        /// </summary>
+        public Image ToolBoxImage
+        {
+            get
+            {
+                if (_toolBoxImage == null)
+                {
+                    string file = DeviceInfo.ToolboxImage;
+                    _toolBoxImage = !string.IsNullOrEmpty(file) && File.Exists(file) ? Image.FromFile(file) : new Bitmap(64, 64);
+                }
+                return _toolBoxImage;
+            }
+            set { _toolBoxImage = value; }
+        }
         public string[] TreeViewImages { get; set; }
         public string VenueViewImage { get; set; }
         public string AlternateImage { get; set; }

@@ -4,9 +4,9 @@ using Foundation.Interfaces;
 namespace TELTANEX.VALRIBEX.Storage.Products
 {
     /// <summary>
-    /// Fills the program's product catalogue at startup: the product factory hands every product
-    /// description it finds (passive, blank and composite devices, generic speakers) to this host,
-    /// which adds it to the catalogue.
+    /// Fills the program's product catalogue at startup: the amplifiers the program makes itself,
+    /// then every product description the product factory finds (passive, blank and composite
+    /// devices, generic speakers), each handed to this host, which adds it to the catalogue.
     /// </summary>
     public class DllLoader : IProductHost, IStartupDependency
     {
@@ -21,6 +21,7 @@ namespace TELTANEX.VALRIBEX.Storage.Products
 
         public void Start()
         {
+            PMAmplifierSVTableBasic.LoadAmplifiers(this);
             _productFactory.LoadPassives(this, _products);
             LoadingProductsCompleted();
         }
