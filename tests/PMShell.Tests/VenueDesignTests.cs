@@ -37,10 +37,10 @@ namespace PMShell.Tests
             // The amplifiers of the device table (its powered speakers are no amplifiers), in the
             // amplifier toolbox's Crown group, dropped as racks.
             var amplifiers = _products.Collection.Where(p => p.Category == DeviceCategory.Amplifier).ToList();
-            CollectionAssert.AreEquivalent(new[] { "I-Tech HD Series", "I-Tech 4x3500HD" }, amplifiers.Select(p => p.ProductName));
-            Assert.AreEqual(140, _products["I-Tech 4x3500HD"].NodeClassID);
-            Assert.AreEqual("Crown ITHD4", _products["I-Tech 4x3500HD"].NodeClassName);
-            Assert.AreEqual(4, _products["I-Tech 4x3500HD"].DeviceInfo.NumberOfChannels);
+            CollectionAssert.AreEquivalent(new[] { "I-Tech HD Series", "I-Tech 4x3500 HD" }, amplifiers.Select(p => p.ProductName));
+            Assert.AreEqual(140, _products["I-Tech 4x3500 HD"].NodeClassID);
+            Assert.AreEqual("Crown ITHD4", _products["I-Tech 4x3500 HD"].NodeClassName);
+            Assert.AreEqual(4, _products["I-Tech 4x3500 HD"].DeviceInfo.NumberOfChannels);
             Assert.That(amplifiers.All(p => p.IsTourManagerDevice && p.PMGroup == "CROWN" && p.ContainerType == DeviceContainerType.Rack));
 
             // The two passive speakers shipped beside the program, in the speaker toolbox's VTX group.

@@ -638,13 +638,14 @@ namespace TELTANEX.VALRIBEX.Storage
         /// <summary>
         /// Hands the host the product of each amplifier in the device table, made as a Crown node
         /// by the program's own node factory: a rack device of the Crown group with the table's
-        /// channel count.
+        /// channel count. The four-channel amplifier's product name has "HD" spaced off, as rack
+        /// templates and presets look it up ("I-Tech 4x3500 HD").
         /// </summary>
         public static void LoadAmplifiers(IProductHost host)
         {
             foreach (DeviceClassInfo info in MonitorSVTable.Instance.DeviceInfo.Where(i => i.ClassName != null))
             {
-                var product = new ProductInfo(info.ProductName, info.ClassID, info.ClassName)
+                var product = new ProductInfo(info.ProductName.Replace("4x3500HD", "4x3500 HD"), info.ClassID, info.ClassName)
                 {
                     GroupName = "Crown",
                     AssemblyClassName = typeof(CrownNode).FullName,
