@@ -1,8 +1,11 @@
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Foundation;
 using Foundation.Interfaces;
 using NUnit.Framework;
 using TELTANEX.VALRIBEX.Storage;
+using TELTANEX.VALRIBEX.Storage.Interfaces;
 using TELTANEX.VALRIBEX.Storage.Products;
 
 namespace PMShell.Tests
@@ -58,6 +61,43 @@ namespace PMShell.Tests
             Assert.AreEqual("Crown I-Tech HD", amplifier.ClassName);
             Assert.AreEqual(2, amplifier.NumberOfChannels);
             Assert.IsNotNull(amplifier.Key);
+        }
+
+        [Test]
+        public void AnAmplifiersPresetIsReadFromItsFileAndRecalled_ItsValuesComeBackByChannel_AsTheGenericSpeakerSaveReadsThem()
+        {
+            // The amplifier as the product factory makes it; under Mono no device enters the venue
+            // (the node collection's passive-device branch does not load), so it is driven alone.
+            var amplifier = (IPresetParser)new StorageNodeFactory().CreateProduct(_products["I-Tech HD Series"], 21, null, null);
+            string file = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllText(file, "<Preset ClassID=\"76\" Name=\"Main\"><Object ClassID=\"9\" Address=\"332289\">"
+                    + "<SV ID=\"96\" Value=\"1\" /><SV ID=\"2\" Value=\"-3.5\" /></Object><Object ClassID=\"26\" Address=\"1513216\"><SV ID=\"0\" Value=\"on\" /></Object></Preset>");
+                amplifier.PresetFromFile(file, 3);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+            Assert.AreEqual("Main", amplifier.GetPresetNames()[2]);
+            Assert.AreEqual(string.Empty, amplifier.GetPresetNames()[0]);
+
+            amplifier.RecallPresetFromPM(3);
+            Assert.AreEqual(3, amplifier.CurrentPresetNumber);
+            // Object 5.18.1 (332289) is channel 1's; 23.23.0 (1513216) the whole amplifier's.
+            var values = new List<string>();
+            amplifier.PMPresets_Traverse((o, sv, channel) => values.Add(channel + ":" + sv.ID + "=" + sv.Value));
+            CollectionAssert.AreEqual(new[] { "1:2=-3.5", "1:96=1", "0:0=on" }, values);
+
+            // Stored under a name into another slot (the device presets dialog); recalling an empty
+            // slot changes no value.
+            amplifier.StorePreset(5, "Copy");
+            Assert.AreEqual("Copy", amplifier.GetPresetNames()[4]);
+            amplifier.RecallPresetFromPM(1);
+            values.Clear();
+            amplifier.PMPresets_Traverse((o, sv, channel) => values.Add(channel + ":" + sv.ID + "=" + sv.Value));
+            CollectionAssert.AreEqual(new[] { "1:2=-3.5", "1:96=1", "0:0=on" }, values);
         }
     }
 }

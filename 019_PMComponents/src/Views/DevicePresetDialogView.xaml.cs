@@ -1,5 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
+using PMComponents.ViewModels;
 
 namespace PMComponents.Views
 {
@@ -9,10 +11,15 @@ namespace PMComponents.Views
     public partial class DevicePresetDialogView : Window
     {
         /// <summary>
-        /// InitializeComponent is not called here, so the XAML content is not loaded.
+        /// InitializeComponent is not called here; the view locator calls it.
         /// </summary>
         public DevicePresetDialogView()
         {
+        }
+
+        void PresetName_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            ((DevicePresetDialogViewModel)DataContext).presetName_PreviewMouseLeftButtonUp(sender, e);
         }
     }
 }

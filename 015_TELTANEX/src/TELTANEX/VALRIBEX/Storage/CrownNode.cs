@@ -1,4 +1,8 @@
+using System.Globalization;
+using System.Linq;
 using System.Xml;
+using System.Xml.Linq;
+using Foundation;
 using Foundation.Interfaces;
 using TELTANEX.VALRIBEX.Networking;
 
@@ -7,12 +11,24 @@ namespace TELTANEX.VALRIBEX.Storage
     /// <summary>
     /// A node of a Crown amplifier; the device browser lists these, and the program's node
     /// factory makes the amplifiers of the product catalogue as these.
+    /// The amplifier itself is not rebuilt: its presets are kept here as the state variables they
+    /// hold, by slot (numbered from 1), and recalling one sets them on this node. A preset file is
+    /// a Preset element (ClassID, Name) holding objects in the node's saved form:
+    /// &lt;Object ClassID Address&gt; with &lt;SV ID Value/&gt;; an object's channel is the last
+    /// part of its address (0 for the whole amplifier).
     /// </summary>
-    public class CrownNode : Node
+    public class CrownNode : Node, IPresetParser
     {
+        private const int PresetSlotCount = 50;
+
+        private readonly string[] _presetNames = Enumerable.Repeat(string.Empty, PresetSlotCount).ToArray();
+        private readonly XElement[] _presets = new XElement[PresetSlotCount];
+        private readonly byte[] _presetColors = new byte[PresetSlotCount];
+
         public CrownNode(ushort address, bool online, IQMessaging msg, IVenueElementKey key = null)
             : base(address, online, msg, key)
         {
+            AddNodeManager();
         }
 
         /// <summary>
@@ -22,6 +38,7 @@ namespace TELTANEX.VALRIBEX.Storage
             : base(address, online, msg, KeyFactory.MakeNewKey(VenueElementKeyType.Device))
         {
             ProductInfo = productInfo;
+            AddNodeManager();
         }
 
         /// <summary>
@@ -36,6 +53,132 @@ namespace TELTANEX.VALRIBEX.Storage
             {
                 Key = KeyFactory.MakeNewKey(VenueElementKeyType.Device);
             }
+            AddNodeManager();
+        }
+
+        /// <summary>
+        /// Every node has its node manager (virtual device 0); one read from a file keeps its own.
+        /// </summary>
+        private void AddNodeManager()
+        {
+            if (NodeManager == null)
+            {
+                VirtualDevices.Add(VirtualDeviceFactory(0));
+            }
+        }
+
+        #region IPresetParser
+
+        public ushort CurrentPresetNumber { get; private set; }
+
+        public bool SpeakerTuningProtectionEnabled { get; set; }
+
+        public string[] GetPresetNames()
+        {
+            return (string[])_presetNames.Clone();
+        }
+
+        public bool PresetIsLocked(ushort presetNumber)
+        {
+            return false;
+        }
+
+        public void PresetFromFile(string file, int presetIndex)
+        {
+            XElement preset = XElement.Load(file).DescendantsAndSelf("Preset").First();
+            _presets[presetIndex - 1] = preset;
+            _presetNames[presetIndex - 1] = (string)preset.Attribute("Name") ?? string.Empty;
+        }
+
+        public void StorePreset(int presetNumber, string presetName)
+        {
+            var preset = new XElement("Preset", new XAttribute("ClassID", ClassID), new XAttribute("Name", presetName ?? string.Empty),
+                NodeManager.Objects.AddressOrderedCollection.Select(ObjectToXml));
+            _presets[presetNumber - 1] = preset;
+            _presetNames[presetNumber - 1] = presetName ?? string.Empty;
+            CurrentPresetNumber = (ushort)presetNumber;
+        }
+
+        /// <summary>
+        /// Sets the state variables of the slot's preset on the node (an empty slot changes none).
+        /// </summary>
+        public void RecallPresetFromPM(int presetIndex)
+        {
+            XElement preset = _presets[presetIndex - 1];
+            if (preset != null)
+            {
+                ApplyObjects(NodeManager, preset);
+            }
+            CurrentPresetNumber = (ushort)presetIndex;
+        }
+
+        public void UpdateColorFromPM(ushort slot, byte color)
+        {
+            _presetColors[slot] = color;
+        }
+
+        public void PMPresets_Traverse(PresetTraverseDelegate callback)
+        {
+            Traverse(NodeManager, callback);
+        }
+
+        public ProcessingType PMPresets_ProcessingType(Object obj, StateVariable sv)
+        {
+            return ProcessingType.Use;
+        }
+
+        // Nothing is sent to the amplifier, so there is nothing to prepare or finish.
+        public void PMPresets_PreSendPreset() { }
+        public void PMPresets_PostSendPreset() { }
+
+        #endregion
+
+        private static void Traverse(Object parent, PresetTraverseDelegate callback)
+        {
+            foreach (Object o in parent.Objects.AddressOrderedCollection)
+            {
+                foreach (StateVariable sv in o.StateVariables.IDOrderedCollection)
+                {
+                    callback(o, sv, (byte)(o.Address & 0xFF));
+                }
+                Traverse(o, callback);
+            }
+        }
+
+        private void ApplyObjects(Object parent, XElement element)
+        {
+            foreach (XElement objectElement in element.Elements(Object.XML_ELEMENT_NAME))
+            {
+                uint address = uint.Parse((string)objectElement.Attribute("Address"), CultureInfo.InvariantCulture);
+                Object o = parent.Objects[address];
+                if (o == null)
+                {
+                    o = new Object(ushort.Parse((string)objectElement.Attribute("ClassID"), CultureInfo.InvariantCulture), address, parent);
+                    parent.Objects.Add(o);
+                }
+                foreach (XElement svElement in objectElement.Elements("SV"))
+                {
+                    ushort id = ushort.Parse((string)svElement.Attribute("ID"), CultureInfo.InvariantCulture);
+                    StateVariable sv = o.StateVariables[id];
+                    if (sv == null)
+                    {
+                        sv = StateVariableFactory(o.ClassID, id, o);
+                        sv.DataType = eSvValueTypes.String;
+                        o.StateVariables.Add(sv);
+                    }
+                    sv.SetValue(this, (string)svElement.Attribute("Value"));
+                }
+                ApplyObjects(o, objectElement);
+            }
+        }
+
+        private static XElement ObjectToXml(Object o)
+        {
+            return new XElement(Object.XML_ELEMENT_NAME,
+                new XAttribute("ClassID", o.ClassID),
+                new XAttribute("Address", o.Address),
+                o.StateVariables.IDOrderedCollection.Select(sv => new XElement("SV", new XAttribute("ID", sv.ID), new XAttribute("Value", System.Convert.ToString(sv.Value, CultureInfo.InvariantCulture)))),
+                o.Objects.AddressOrderedCollection.Select(ObjectToXml));
         }
     }
 }
