@@ -1,12 +1,16 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Caliburn.Micro;
+using ControlPanels;
 using Foundation;
 using Foundation.Interfaces;
+using Moq;
 using NUnit.Framework;
 using TELTANEX.VALRIBEX.Storage;
 using TELTANEX.VALRIBEX.Storage.Interfaces;
 using TELTANEX.VALRIBEX.Storage.Products;
+using Utilities;
 
 namespace PMShell.Tests
 {
@@ -98,6 +102,28 @@ namespace PMShell.Tests
             values.Clear();
             amplifier.PMPresets_Traverse((o, sv, channel) => values.Add(channel + ":" + sv.ID + "=" + sv.Value));
             CollectionAssert.AreEqual(new[] { "1:2=-3.5", "1:96=1", "0:0=on" }, values);
+        }
+
+        [Test]
+        public void OpenDevice_TheDevicesFormIdMakesTheAmplifiersPanel_NoneForABusyOrUnknownDeviceOrAUserWithoutAccess()
+        {
+            var amplifier = (CrownNode)new StorageNodeFactory().CreateProduct(_products["I-Tech HD Series"], 21, null, null);
+            // In the venue as the node collection keeps it (inserting does not load under Mono).
+            ((NodeCollectionManager)_root.Resolve(typeof(INodeAggregator), false)).FlatNodes[amplifier.Key] = amplifier;
+            // The control panel factory checks access in the program; it does not load under Mono.
+            var access = new Mock<IAdvancedHostForm>();
+            access.Setup(a => a.PreFormLaunchAccessCheck(amplifier)).Returns(true);
+            var factory = new FormPanelFactory(access.Object, (IEventAggregator)_root.Resolve(typeof(IEventAggregator), false),
+                (IStateMachine)_root.Resolve(typeof(IStateMachine), false));
+
+            FormProxy proxy = factory.MakeFormProxy(new FormId(21, 0, 0));
+            Assert.IsInstanceOf<TELTANEX.VALRIBEX.Controls.DefaultObjectEditor>(proxy.Form);
+            Assert.IsNull(factory.MakeFormProxy(new FormId(22, 0, 0)));
+            amplifier.Busy = true;
+            Assert.IsNull(factory.MakeFormProxy(new FormId(21, 0, 0)));
+            amplifier.Busy = false;
+            access.Setup(a => a.PreFormLaunchAccessCheck(amplifier)).Returns(false);
+            Assert.IsNull(factory.MakeFormProxy(new FormId(21, 0, 0)));
         }
     }
 }

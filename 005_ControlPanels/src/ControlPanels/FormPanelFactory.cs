@@ -16,14 +16,14 @@ namespace ControlPanels
     public class FormPanelFactory : IPanelFactory
     {
         #region Members
-        private readonly ILegacyWindowManager   _windowManager;
+        private readonly IAdvancedHostForm      _windowManager;
         private readonly IEventAggregator       _eventAggregator;
         private readonly IStateMachine          _stateMachine;
         
         #endregion Members
 
         #region Instance stuff
-        public FormPanelFactory(ILegacyWindowManager wndMgr, IEventAggregator eventAggregator, IStateMachine stateMachine)
+        public FormPanelFactory(IAdvancedHostForm wndMgr, IEventAggregator eventAggregator, IStateMachine stateMachine)
         {
             if (eventAggregator == null || wndMgr == null || stateMachine == null)
             {

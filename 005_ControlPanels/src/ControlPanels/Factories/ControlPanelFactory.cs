@@ -19,10 +19,10 @@ namespace ControlPanels.Factories
     /// <summary>
     /// Makes the designers (ControlPanelForm) of the custom control panels that CustomPanelModel
     /// holds, keeps each live designer under its panel's FormId, copies and releases panels, and
-    /// hosts panel windows in the shell: a custom panel as a run-time copy, a master panel from
-    /// its manager.
+    /// hosts panel windows in the shell, as the form panel factory makes them: a custom panel as a
+    /// run-time copy, a master panel from its manager, a device's panel from its node.
     /// </summary>
-    public class ControlPanelFactory : IControlPanelFactory, IDisplayPanel
+    public class ControlPanelFactory : IControlPanelFactory, IDisplayPanel, IAdvancedHostForm
     {
         private const string NewPanelName = "Custom Panel";
 
@@ -33,6 +33,7 @@ namespace ControlPanels.Factories
         private readonly IPropertiesGrid _propertiesGrid;
         private readonly ControlsToolbox _toolbox;
         private readonly IGrimReaper _grimReaper;
+        private readonly FormPanelFactory _formPanelFactory;
 
         public ControlPanelFactory(IEventAggregator events, IStateMachine stateMachine, IWindowGovernor windowGovernor,
                                    IPropertiesGrid propertiesGrid, IControlAttributeRepository toolbox, IGrimReaper grimReaper)
@@ -43,6 +44,7 @@ namespace ControlPanels.Factories
             _propertiesGrid = propertiesGrid;
             _toolbox = (ControlsToolbox)toolbox;
             _grimReaper = grimReaper;
+            _formPanelFactory = new FormPanelFactory(this, events, stateMachine);
         }
 
         private static CustomPanelModel Model
@@ -386,29 +388,17 @@ namespace ControlPanels.Factories
             System.Windows.Application.Current?.MainWindow?.Activate();
         }
 
-        /// <summary>
-        /// Node 0 is a panel: virtual device 0 a custom panel, 1 or 2 a master panel. Any other id,
-        /// a device's, has no form made here.
-        /// </summary>
         private FormProxy MakeFormProxy(FormId formId)
         {
-            if (formId == null || formId.node != 0)
-            {
-                return null;
-            }
-            if (formId.vd == 1 || formId.vd == 2)
-            {
-                return MasterControlPanelManager.Instance.GetFormProxy(formId);
-            }
-            CustomControlPanel source = formId.vd == 0 ? Model.GetCustomPanel(formId) : null;
-            if (source == null || !UserObjectInterop.HaveAvailableUserResources())
-            {
-                return null;
-            }
-            // The run-time panel is a copy, so the panel the model keeps is never shown.
-            CustomControlPanel panel = new ControlPanelForm(source, true, _events, _stateMachine).CopyForm(new CustomControlPanel(), true);
-            source.PanelChanged = false;
-            return panel == null ? null : new FormProxy(panel, formId, new FormsAvailable(1), FormTypes.Custom);
+            return _formPanelFactory.MakeFormProxy(formId);
+        }
+
+        /// <summary>
+        /// A device's panel opens for a user allowed to reach device panels.
+        /// </summary>
+        public bool PreFormLaunchAccessCheck(INode node)
+        {
+            return AccessControl.CheckPoint.IsAllowedGuiFunction(GuiFunctionIndexes.Funct_2011_DevicePanelAccessAndEdit);
         }
 
         /// <summary>

@@ -5,6 +5,7 @@ using System.Xml.Linq;
 using Foundation;
 using Foundation.Interfaces;
 using TELTANEX.VALRIBEX.Networking;
+using Utilities;
 
 namespace TELTANEX.VALRIBEX.Storage
 {
@@ -58,6 +59,7 @@ namespace TELTANEX.VALRIBEX.Storage
 
         /// <summary>
         /// Every node has its node manager (virtual device 0); one read from a file keeps its own.
+        /// The amplifier has no data of its own to build, so the node is ready (no longer busy).
         /// </summary>
         private void AddNodeManager()
         {
@@ -65,6 +67,16 @@ namespace TELTANEX.VALRIBEX.Storage
             {
                 VirtualDevices.Add(VirtualDeviceFactory(0));
             }
+            BusyClear();
+        }
+
+        /// <summary>
+        /// The amplifier's panel (its own is not rebuilt): the default object editor of its node
+        /// manager.
+        /// </summary>
+        public override FormProxy FormFactory(FormId formId, FormTypes formType)
+        {
+            return new FormProxy(new TELTANEX.VALRIBEX.Controls.DefaultObjectEditor(NodeManager), formId, new FormsAvailable(1), formType);
         }
 
         #region IPresetParser
