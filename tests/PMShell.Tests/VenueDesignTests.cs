@@ -125,5 +125,25 @@ namespace PMShell.Tests
             access.Setup(a => a.PreFormLaunchAccessCheck(amplifier)).Returns(false);
             Assert.IsNull(factory.MakeFormProxy(new FormId(21, 0, 0)));
         }
+
+        [Test]
+        public void FirmwareUpdate_TheRootsFormFactoryMakesTheUpdateToolAsALegacyScreen_ListingNoBundles()
+        {
+            // The bootstrapper hands the container to IoC, which the form factory asks.
+            var getInstance = IoC.GetInstance;
+            IoC.GetInstance = (type, key) => _root.Resolve(type, false);
+            try
+            {
+                var formFactory = (Foundation.Interfaces.Factories.IFormFactory)_root.Resolve(typeof(Foundation.Interfaces.Factories.IFormFactory), false);
+                var tool = formFactory.Create(Foundation.Interfaces.Factories.Tools.FirmwareUpdateGui) as LegacyScreen;
+                Assert.IsNotNull(tool, "the tools ribbon shows only a legacy screen");
+                var bundles = tool.Controls.OfType<System.Windows.Forms.ListBox>().Single();
+                CollectionAssert.AreEqual(new[] { "No firmware update bundles are installed." }, bundles.Items);
+            }
+            finally
+            {
+                IoC.GetInstance = getInstance;
+            }
+        }
     }
 }

@@ -7,9 +7,9 @@ namespace FirmwareUpdateGUI
     using FirmwareUpdate;
 
     /// <summary>
-    /// The firmware update tool's window.
+    /// The firmware update tool's window, a legacy screen as the tools ribbon shows it.
     /// </summary>
-    public class FWGUI : Form
+    public class FWGUI : Utilities.LegacyScreen
     {
         public FWGUI()
         {
