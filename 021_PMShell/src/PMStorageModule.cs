@@ -15,7 +15,6 @@ using Storage.Models;
 using System.ComponentModel;
 using System.Windows.Threading;
 using Utilities;
-using Moq;
 
 
 namespace PMShell
@@ -42,14 +41,10 @@ namespace PMShell
             SyncAccessor.InitializeInstance(syncObject);
             Bind<ISynchronizeInvoke>().ToMethod(x => syncObject).InSingletonScope();
 
-            // IPreferences is a mock with no setups; the real preferences are the PMPreferences
-            // object below.
-            var aaPreferences = new Mock<IPreferences>();
-            Bind<IPreferences>().ToMethod(ctx => aaPreferences.Object).InSingletonScope();
-
             // One PMPreferences object backs every preference interface bound here, so a setting
             // changed through one interface is seen through all.
             var preferences = new PMPreferences();
+            Bind<IPreferences>().ToMethod(ctx => preferences).InSingletonScope();
             Bind<IPMPreferences>().ToMethod(ctx => preferences).InSingletonScope();
             Bind<INetworkPreferences>().ToMethod(ctx => preferences).InSingletonScope();
             Bind<IDebugToolsPreferences>().ToMethod(ctx => preferences).InSingletonScope();

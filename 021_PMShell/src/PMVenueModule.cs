@@ -29,10 +29,7 @@ namespace PMShell
 			// IVenueElementCollection are visible through IVenueElementLookup.
 			Bind<IVenueElementCollection, IVenueElementLookup>().To<Venue.Models.VenueElementCollection>().InSingletonScope();
 
-			// The mock is created once at module load, so every IDeviceMode request returns the
-			// same Moq object, whose members return default values.
-			var mockDeviceMode = new Mock<IDeviceMode>();
-			Bind<IDeviceMode>().ToMethod(x => mockDeviceMode.Object).InSingletonScope();
+			Bind<IDeviceMode>().To<DeviceModeViewModel>().InSingletonScope();
 
 			//Bind PMVenueViewModel
 			Bind<IPMVenueViewModel, ISurface, IFindDevice, Foundation.Interfaces.Venue.IVenueViewModelUndo>()

@@ -145,5 +145,13 @@ namespace PMShell.Tests
                 IoC.GetInstance = getInstance;
             }
         }
+
+        [Test]
+        public void TheVenueSurfacesPreferencesAreTheProgramsPreferences()
+        {
+            object preferences = _root.Resolve(typeof(IPreferences), false);
+            Assert.IsInstanceOf<PMPreferences>(preferences);
+            Assert.AreSame(_root.Resolve(typeof(IPMPreferences), false), preferences);
+        }
     }
 }

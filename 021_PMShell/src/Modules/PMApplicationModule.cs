@@ -83,8 +83,7 @@ namespace PMShell.Modules
             Bind<IInitializeTeltanexApp>().To<PMInitializeTeltaNexApp>().InSingletonScope();
             var mockIoCardDialog = new Mock<IIOCardDialogFactory>();
             Bind<IIOCardDialogFactory>().ToMethod(x => mockIoCardDialog.Object).InSingletonScope();
-            var mockDeviceCount = new Mock<IDeviceCount>();
-            Bind<IDeviceCount>().ToMethod(x => mockDeviceCount.Object).InSingletonScope();
+            Bind<IDeviceCount>().To<Controls.ViewModels.NumericPadViewModel>().InTransientScope();
             Bind<IContainerPanelFactory>().To<PMContainerPanelFactory>().InSingletonScope();
             Bind<IFTPClientFactory>().To<FTPClientFactory>().InTransientScope();
             Bind<IBSSEventLogDefReader>().To<BSSEventLogDefReader>().InSingletonScope();
@@ -94,8 +93,7 @@ namespace PMShell.Modules
             Bind<IPaneFinder>().To<PaneFinder>().InSingletonScope();
             var mockPropertiesGrid = new Mock<IPropertiesGrid>();
             Bind<IPropertiesGrid>().ToMethod(x => mockPropertiesGrid.Object).InSingletonScope();
-            var mockCompilerReport = new Mock<ICompilerReport>();
-            Bind<ICompilerReport>().ToMethod(x => mockCompilerReport.Object).InSingletonScope();
+            Bind<ICompilerReport>().To<Venue.ViewModels.CompilerReportViewModel>().InSingletonScope();
             var mockClipboardWrapper = new Mock<IClipboardWrapper>();
             Bind<IClipboardWrapper>().ToMethod(x => mockClipboardWrapper.Object).InSingletonScope();
             var mockAutoSave = new Mock<IAutoSave>();
@@ -145,8 +143,7 @@ namespace PMShell.Modules
             Bind<IFileDialog>().To<FileDialog>().InSingletonScope();
             var mockImportExport = new Mock<IImportExport>();
             Bind<IImportExport>().ToMethod(x => mockImportExport.Object).InSingletonScope();
-            var mockVELROVEL4DeviceViewModel = new Mock<IAKG4DeviceViewModel>();
-            Bind<IAKG4DeviceViewModel>().ToMethod(x => mockVELROVEL4DeviceViewModel.Object).InSingletonScope();
+            Bind<IAKG4DeviceViewModel>().To<Venue.ViewModels.VELROVEL4DeviceViewModel>().InTransientScope();
             var mockVELROVEL4ScreenFactory = new Mock<IAKG4ScreenFactory>();
             Bind<IAKG4ScreenFactory>().ToMethod(x => mockVELROVEL4ScreenFactory.Object).InSingletonScope();
             var mockOnlineWindowOrganizer = new Mock<IOnlineWindowOrganizer>();
