@@ -28,7 +28,6 @@ namespace Foundation
         CONTRIO,
         GOTHAM,
         MediaRack,
-        RACK,
         TRAY,
         ContainerRack,
         VerticalRack,
@@ -37,7 +36,6 @@ namespace Foundation
         Rack5U,
         RackPanel,
         RackChassis,
-        PMArray,
         VariOMNI,
         Virtual,
         DistributedFill,
@@ -59,5 +57,9 @@ namespace Foundation
         SpeakerArraySideBySide,
         RoomSpeakerRow,
         VirtualRack,
+        // Other names of the rack and of the speaker array: the rack and array models and the
+        // products dropped into them name the one type by either name.
+        RACK = Rack,
+        PMArray = Array,
     }
 }

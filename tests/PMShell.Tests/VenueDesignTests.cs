@@ -63,7 +63,8 @@ namespace PMShell.Tests
             var amplifier = (CrownNode)new StorageNodeFactory().CreateProduct(hd, 12, null, null);
             Assert.AreEqual(12, amplifier.Address);
             Assert.AreEqual("Crown I-Tech HD", amplifier.ClassName);
-            Assert.AreEqual(2, amplifier.NumberOfChannels);
+            Assert.AreEqual(new[] { 1, 2 }, amplifier.GetDeviceChannels().Select(c => c.Number));
+            Assert.IsTrue(amplifier.IsRackType);
             Assert.IsNotNull(amplifier.Key);
         }
 

@@ -59,13 +59,19 @@ namespace TELTANEX.VALRIBEX.Storage
 
         /// <summary>
         /// Every node has its node manager (virtual device 0); one read from a file keeps its own.
-        /// The amplifier has no data of its own to build, so the node is ready (no longer busy).
+        /// Its channel table holds the product's output channels (numbered from 1), which a rack
+        /// makes its bandpasses for. The amplifier has no data of its own to build, so the node is
+        /// then ready (no longer busy).
         /// </summary>
         private void AddNodeManager()
         {
             if (NodeManager == null)
             {
                 VirtualDevices.Add(VirtualDeviceFactory(0));
+            }
+            for (int channel = NodeManager.ChannelTable.Count + 1; channel <= NumberOfChannels; channel++)
+            {
+                NodeManager.ChannelTable.Add(new Channel(channel, eChannelType.Output));
             }
             BusyClear();
         }

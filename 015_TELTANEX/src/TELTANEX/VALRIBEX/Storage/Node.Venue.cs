@@ -101,9 +101,13 @@ namespace TELTANEX.VALRIBEX.Storage
             set { if (DeviceInfo != null) DeviceInfo.ContainerType = value; }
         }
 
+        /// <summary>
+        /// A device that goes in a rack: a rack device (the amplifiers of a rack) or a rack panel
+        /// or chassis.
+        /// </summary>
         public bool IsRackType
         {
-            get { return ContainerType == DeviceContainerType.RackPanel || ContainerType == DeviceContainerType.RackChassis; }
+            get { return ContainerType == DeviceContainerType.Rack || ContainerType == DeviceContainerType.RackPanel || ContainerType == DeviceContainerType.RackChassis; }
         }
 
         public string ExecutablePath { get { return DeviceInfo == null ? string.Empty : DeviceInfo.ExecutablePath; } }
