@@ -73,12 +73,14 @@ namespace PMShell.Tests
         {
             // The amplifier as the product factory makes it; under Mono no device enters the venue
             // (the node collection's passive-device branch does not load), so it is driven alone.
-            var amplifier = (IPresetParser)new StorageNodeFactory().CreateProduct(_products["I-Tech HD Series"], 21, null, null);
+            var amplifier = (CrownNode)new StorageNodeFactory().CreateProduct(_products["I-Tech HD Series"], 21, null, null);
             string file = Path.GetTempFileName();
             try
             {
-                File.WriteAllText(file, "<Preset ClassID=\"76\" Name=\"Main\"><Object ClassID=\"9\" Address=\"332289\">"
-                    + "<SV ID=\"96\" Value=\"1\" /><SV ID=\"2\" Value=\"-3.5\" /></Object><Object ClassID=\"26\" Address=\"1513216\"><SV ID=\"0\" Value=\"on\" /></Object></Preset>");
+                // Channel 1's filter object 9.35.1 (598785): its EQ bypass and a filter's Q; the
+                // amplifier object 26.0.0 (1703936): its model.
+                File.WriteAllText(file, "<Preset ClassID=\"76\" Name=\"Main\"><Object ClassID=\"9\" Address=\"598785\">"
+                    + "<SV ID=\"96\" Value=\"1\" /><SV ID=\"2\" Value=\"-3.5\" /></Object><Object ClassID=\"26\" Address=\"1703936\"><SV ID=\"0\" Value=\"2\" /></Object></Preset>");
                 amplifier.PresetFromFile(file, 3);
             }
             finally
@@ -90,19 +92,26 @@ namespace PMShell.Tests
 
             amplifier.RecallPresetFromPM(3);
             Assert.AreEqual(3, amplifier.CurrentPresetNumber);
-            // Object 5.18.1 (332289) is channel 1's; 23.23.0 (1513216) the whole amplifier's.
-            var values = new List<string>();
-            amplifier.PMPresets_Traverse((o, sv, channel) => values.Add(channel + ":" + sv.ID + "=" + sv.Value));
-            CollectionAssert.AreEqual(new[] { "1:2=-3.5", "1:96=1", "0:0=on" }, values);
+            var values = Traverse(amplifier);
+            Assert.AreEqual("1=-3.5", values[598785 + ":2"]);
+            Assert.AreEqual("1=1", values[598785 + ":96"]);
+            Assert.AreEqual("0=2", values[1703936 + ":0"]);
+            // The amplifier is made with the state variables its tables name, each at 0.
+            Assert.AreEqual("2=0", values[598786 + ":2"]);
 
             // Stored under a name into another slot (the device presets dialog); recalling an empty
             // slot changes no value.
             amplifier.StorePreset(5, "Copy");
             Assert.AreEqual("Copy", amplifier.GetPresetNames()[4]);
             amplifier.RecallPresetFromPM(1);
-            values.Clear();
-            amplifier.PMPresets_Traverse((o, sv, channel) => values.Add(channel + ":" + sv.ID + "=" + sv.Value));
-            CollectionAssert.AreEqual(new[] { "1:2=-3.5", "1:96=1", "0:0=on" }, values);
+            CollectionAssert.AreEquivalent(values, Traverse(amplifier));
+        }
+
+        private static Dictionary<string, string> Traverse(IPresetParser amplifier)
+        {
+            var values = new Dictionary<string, string>();
+            amplifier.PMPresets_Traverse((o, sv, channel) => values.Add(o.Address + ":" + sv.ID, channel + "=" + sv.Value));
+            return values;
         }
 
         [Test]
@@ -153,6 +162,25 @@ namespace PMShell.Tests
             object preferences = _root.Resolve(typeof(IPreferences), false);
             Assert.IsInstanceOf<PMPreferences>(preferences);
             Assert.AreSame(_root.Resolve(typeof(IPMPreferences), false), preferences);
+        }
+
+        [Test]
+        public void DeviceTools_SleepTurnsTheAmplifiersOutputsOffAndWakeOn()
+        {
+            var hd = (CrownNode)new StorageNodeFactory().CreateProduct(_products["I-Tech HD Series"], 31, null, null);
+            var quad = (CrownNode)new StorageNodeFactory().CreateProduct(_products["I-Tech 4x3500 HD"], 32, null, null);
+            var ncm = (NodeCollectionManager)_root.Resolve(typeof(INodeAggregator), false);
+            ncm.FlatNodes[hd.Key] = hd;
+            ncm.FlatNodes[quad.Key] = quad;
+
+            PMComponents.AmpChannelInfoUtility.SendOutputEnabledParameters(false);
+            // The device tools' sleep (AmpChannelInfoUtility, as the tools ribbon calls it) on the
+            // amplifiers of the venue: channel 2's and 4's output objects (20.22.2, 24.23.4).
+            Assert.AreEqual(false, hd.NodeManager.Objects[0x141602].StateVariables[4].Value);
+            Assert.AreEqual(false, quad.NodeManager.Objects[0x181704].StateVariables[4].Value);
+            PMComponents.AmpChannelInfoUtility.SendOutputEnabledParameters(true);
+            Assert.AreEqual(true, hd.NodeManager.Objects[0x141602].StateVariables[4].Value);
+            Assert.AreEqual(true, quad.NodeManager.Objects[0x181701].StateVariables[4].Value);
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Xml;
@@ -21,6 +22,23 @@ namespace TELTANEX.VALRIBEX.Storage
     public class CrownNode : Node, IPresetParser
     {
         private const int PresetSlotCount = 50;
+
+        /// <summary>
+        /// The state variables beside the device table's that the program sets on the amplifiers
+        /// of a class (object address, SV ids): the amplifier model of a rack template
+        /// (UserRackBuilder), the front-panel display and channel labels, and the outputs enabled
+        /// by sleep mode (AmpChannelInfoUtility).
+        /// </summary>
+        private static readonly Dictionary<ushort, Dictionary<uint, ushort[]>> DeviceToolStateVariables = new Dictionary<ushort, Dictionary<uint, ushort[]>>
+        {
+            { 76, new Dictionary<uint, ushort[]> { { 0x1A0000, new ushort[] { 0, 18, 32 } }, { 0x1A0100, new ushort[] { 0, 1 } } } },
+            { 140, new Dictionary<uint, ushort[]>
+                {
+                    { 0x232900, new ushort[] { 4, 11 } }, { 0x210100, new ushort[] { 0, 1, 2, 3 } },
+                    { 0x181701, new ushort[] { 4 } }, { 0x181702, new ushort[] { 4 } }, { 0x181703, new ushort[] { 4 } }, { 0x181704, new ushort[] { 4 } }
+                }
+            },
+        };
 
         private readonly string[] _presetNames = Enumerable.Repeat(string.Empty, PresetSlotCount).ToArray();
         private readonly XElement[] _presets = new XElement[PresetSlotCount];
@@ -72,6 +90,16 @@ namespace TELTANEX.VALRIBEX.Storage
             for (int channel = NodeManager.ChannelTable.Count + 1; channel <= NumberOfChannels; channel++)
             {
                 NodeManager.ChannelTable.Add(new Channel(channel, eChannelType.Output));
+            }
+            Dictionary<uint, ushort[]> toolStateVariables;
+            var addresses = PMAmplifierSVTableBasic.GetStateVariableAddresses(ClassID);
+            if (DeviceToolStateVariables.TryGetValue(ClassID, out toolStateVariables))
+            {
+                addresses = addresses.Concat(toolStateVariables.SelectMany(o => o.Value.Select(id => new KeyValuePair<uint, ushort>(o.Key, id))));
+            }
+            foreach (KeyValuePair<uint, ushort> address in addresses)
+            {
+                GetOrAddStateVariable(GetOrAddObject(NodeManager, address.Key, (ushort)(address.Key >> 16)), address.Value);
             }
             BusyClear();
         }
@@ -167,27 +195,43 @@ namespace TELTANEX.VALRIBEX.Storage
         {
             foreach (XElement objectElement in element.Elements(Object.XML_ELEMENT_NAME))
             {
-                uint address = uint.Parse((string)objectElement.Attribute("Address"), CultureInfo.InvariantCulture);
-                Object o = parent.Objects[address];
-                if (o == null)
-                {
-                    o = new Object(ushort.Parse((string)objectElement.Attribute("ClassID"), CultureInfo.InvariantCulture), address, parent);
-                    parent.Objects.Add(o);
-                }
+                Object o = GetOrAddObject(parent, uint.Parse((string)objectElement.Attribute("Address"), CultureInfo.InvariantCulture),
+                    ushort.Parse((string)objectElement.Attribute("ClassID"), CultureInfo.InvariantCulture));
                 foreach (XElement svElement in objectElement.Elements("SV"))
                 {
-                    ushort id = ushort.Parse((string)svElement.Attribute("ID"), CultureInfo.InvariantCulture);
-                    StateVariable sv = o.StateVariables[id];
-                    if (sv == null)
-                    {
-                        sv = StateVariableFactory(o.ClassID, id, o);
-                        sv.DataType = eSvValueTypes.String;
-                        o.StateVariables.Add(sv);
-                    }
-                    sv.SetValue(this, (string)svElement.Attribute("Value"));
+                    GetOrAddStateVariable(o, ushort.Parse((string)svElement.Attribute("ID"), CultureInfo.InvariantCulture))
+                        .SetValue(this, (string)svElement.Attribute("Value"));
                 }
                 ApplyObjects(o, objectElement);
             }
+        }
+
+        private static Object GetOrAddObject(Object parent, uint address, ushort classID)
+        {
+            Object o = parent.Objects[address];
+            if (o == null)
+            {
+                o = new Object(classID, address, parent);
+                parent.Objects.Add(o);
+            }
+            return o;
+        }
+
+        /// <summary>
+        /// A state variable the amplifier is made with starts at 0 and keeps each value as it is
+        /// set (no type).
+        /// </summary>
+        private StateVariable GetOrAddStateVariable(Object o, ushort id)
+        {
+            StateVariable sv = o.StateVariables[id];
+            if (sv == null)
+            {
+                sv = StateVariableFactory(o.ClassID, id, o);
+                sv.DataType = eSvValueTypes.Unknown;
+                sv.DefaultValue = 0;
+                o.StateVariables.Add(sv);
+            }
+            return sv;
         }
 
         private static XElement ObjectToXml(Object o)

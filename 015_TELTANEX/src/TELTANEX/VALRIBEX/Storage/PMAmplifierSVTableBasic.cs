@@ -663,6 +663,36 @@ namespace TELTANEX.VALRIBEX.Storage
             }
         }
 
+        /// <summary>
+        /// The state variables (object address, SV id) the tables name for the amplifier class:
+        /// its monitor parameters, filters and input sources.
+        /// </summary>
+        public static IEnumerable<KeyValuePair<uint, ushort>> GetStateVariableAddresses(ushort nodeClassID)
+        {
+            foreach (NodeChannelTable table in MonitorSVTable.Instance.NodeChannelTables.Where(t => t != null && t.NodeClassID == nodeClassID))
+            {
+                foreach (MonitorSVTriple triple in table.Triples.Where(t => t != null && t.ObjectAddress != UInt32.MaxValue && t.SVID != UInt16.MaxValue))
+                {
+                    yield return new KeyValuePair<uint, ushort>(triple.ObjectAddress, triple.SVID);
+                }
+                for (int i = 0; table.Filters != null && i < table.Filters.Length; i++)
+                {
+                    FilterSextuple f = table.Filters[i];
+                    foreach (ushort id in new[] { f.Enable, f.Frequency, f.Q, f.Slope, f.Gain, f.Type })
+                    {
+                        yield return new KeyValuePair<uint, ushort>(table.FilterObjects[i], id);
+                    }
+                }
+                if (table.InputSources != null)
+                {
+                    foreach (KeyValuePair<ushort, string> pair in table.InputSources.Pairs)
+                    {
+                        yield return new KeyValuePair<uint, ushort>(table.InputSources.ObjAddr, pair.Key);
+                    }
+                }
+            }
+        }
+
         #region MAD DATA
 
         /// <summary>
