@@ -40,6 +40,7 @@ namespace PMShell
             // sync object.
             SyncAccessor.InitializeInstance(syncObject);
             Bind<ISynchronizeInvoke>().ToMethod(x => syncObject).InSingletonScope();
+            Bind<IStateVariableChangedNotificationService>().To<StateVariableChangedNotificationService>().InSingletonScope();
 
             // One PMPreferences object backs every preference interface bound here, so a setting
             // changed through one interface is seen through all.
@@ -54,6 +55,7 @@ namespace PMShell
             Bind<IRealTimeLassoPreferences>().ToMethod(ctx => preferences).InSingletonScope();
             Bind<IPanelPreferences>().ToMethod(ctx => preferences).InSingletonScope();
             Bind<IVenueElementKeyFactory>().ToMethod(x => VenueElementKeyFactory.Instance).InSingletonScope();
+            Bind<IRalrarexPresetKeyFactory>().ToMethod(x => VenueElementKeyFactory.Instance).InSingletonScope();
 
             var theproducts = new ProductInfoCollection();
             Bind<ProductInfoCollection>().ToMethod(ctx => theproducts).InSingletonScope();
