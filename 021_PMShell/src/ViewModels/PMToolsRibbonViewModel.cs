@@ -427,12 +427,12 @@ namespace PMShell.ViewModels
                 case PMDeviceTools.SpeakerTuningRefresh:
                     AmpChannelInfoUtility.SendParameters(_pmVenueItemMediater.SpeakerTuningContainers, AmpChannelInfoUtility.D2_SPEAKERTUNING_REFRESH);
                     break;
-                // AmpWake runs the method that disables outputs after a prompt, and AmpSleep runs
-                // the one that re-enables them, followed by a speaker tuning refresh.
-                case PMDeviceTools.AmpWake:
+                // AmpSleep disables the outputs after a prompt (System Sleep), and AmpWake
+                // re-enables them, followed by a speaker tuning refresh.
+                case PMDeviceTools.AmpSleep:
                     EnableAmplifierSleepMode();
                     break;
-                case PMDeviceTools.AmpSleep:
+                case PMDeviceTools.AmpWake:
                     DisableAmplifierSleepMode();
                     AmpChannelInfoUtility.SendParameters(_pmVenueItemMediater.CircuitableContainers, AmpChannelInfoUtility.D2_SPEAKERTUNING_REFRESH);
                     break;
