@@ -187,7 +187,7 @@ namespace PMShell.Tests
                 for (int wait = 0; wait < 200 && reported == null; wait++)
                 {
                     Thread.Sleep(50);
-                    var box = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().FirstOrDefault();
+                    var box = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().FirstOrDefault(f => f.Modal);
                     if (box != null)
                     {
                         reported = box.Text;
