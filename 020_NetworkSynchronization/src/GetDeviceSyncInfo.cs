@@ -107,8 +107,7 @@ namespace NetworkSynchronization
                     return false;
                 }
 
-                // Assigning by address replaces any existing entry for an unmatched node with a
-                // fresh check starting at REQUEST_ATTRIBUTES.
+                // Unmatched nodes that appeared since the last pass get a check of their own.
                 AddOfflineNodesToCheckDeviceStateThreads();
                 ProcessAttributesReceived();
 
@@ -228,7 +227,7 @@ namespace NetworkSynchronization
             foreach (var parentNode in _nodeAggregator.VenueNodes)
             {
                 var node = _nodeAggregator.GetByElementKey(parentNode.Key) as INode;
-                if (node != null && !node.IsMatched)
+                if (node != null && !node.IsMatched && !_deviceStateThreads.ContainsKey(parentNode.Address))
                 {
                     _deviceStateThreads[parentNode.Address] = new CheckDeviceState(node);
                 }

@@ -1,3 +1,4 @@
+using Caliburn.Micro;
 using Foundation.Interfaces;
 using System.ComponentModel;
 
@@ -5,10 +6,18 @@ namespace NetworkSynchronization
 {
     /// <summary>
     /// Besides creating drivers, it lets a driver with no session of its own clear the shared
-    /// PMGoOnlineMain instance.
+    /// PMGoOnlineMain instance. Drivers asked for through IGoOnlineDriverFactory signal the
+    /// program's sync events too.
     /// </summary>
-    public class PMGoOnlineDriverFactory : IPMGoOnlineDriverFactory
+    public class PMGoOnlineDriverFactory : IPMGoOnlineDriverFactory, IGoOnlineDriverFactory
     {
+        private readonly IPMNetworkSyncEvents _pmNetworkSyncEvents;
+
+        public PMGoOnlineDriverFactory(IPMNetworkSyncEvents pmNetworkSyncEvents)
+        {
+            _pmNetworkSyncEvents = pmNetworkSyncEvents;
+        }
+
         public IGoOnlineDriver CreateGoOnlineDriver(IPMGoOnlineDriverParms parms){
             return new PMGoOnlineDriver(parms);
         }//CreateGoOnlineDriver
@@ -35,6 +44,34 @@ namespace NetworkSynchronization
                 NetworkSyncEvents = pmNetworkSyncEvents
             };
         }//CreatePMGoOnlineDriverParms
+
+        public IGoOnlineDriver CreateGoOnlineDriver(IGoOnlineDriverParms parms)
+        {
+            return CreateGoOnlineDriver(CreatePMGoOnlineDriverParms(parms.IsUnitTesting, parms.NodeAggregator, parms.DiscoveryManager,
+                parms.Synchronizer, parms.SubscribeParms, _pmNetworkSyncEvents));
+        }
+
+        public IGoOnlineDriverParms CreateGoOnlineDriverParms(bool isUnitTesting, INodeAggregator ncm, IDiscoveryManager dm, ISynchronizeInvoke gui,
+            IBuildRecalls buildRecalls, IFileSplitter fileSplitter, ISubscribeParms subscribeParms, IVenueFile venueFile)
+        {
+            return new GoOnlineDriverParms
+            {
+                IsUnitTesting = isUnitTesting,
+                NodeAggregator = ncm,
+                DiscoveryManager = dm,
+                Synchronizer = gui,
+                BuildRecalls = buildRecalls,
+                FileSplitter = fileSplitter,
+                SubscribeParms = subscribeParms,
+                VenueFile = venueFile,
+                GoOnlineDriverFactory = this
+            };
+        }
+
+        public IApplicationMenuViewModel GetApplicationMenuViewModelInstance()
+        {
+            return IoC.Get<IApplicationMenuViewModel>();
+        }
 
         public void CancelAndDisposeOldGoOnlineMain()
         {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using Caliburn.Micro;
 using Foundation;
@@ -10,10 +11,12 @@ namespace NetworkSynchronization
 {
     /// <summary>
     /// Keeps one synchronization state machine per device address, per collection and per device
-    /// off the network. While the program is online a matched device needs synchronizing, and its
-    /// send and receive requests go to the device sync queue; offline, or unmatched, its machine is
-    /// uninitialized. A new session drops every machine, since addresses and keys then name other
-    /// elements.
+    /// off the network. While the program is online a matched device needs synchronizing until the
+    /// device sync queue has exchanged its data (it is then synchronized), and its send and receive
+    /// requests go to that queue; offline, or unmatched, its machine is uninitialized. Going online
+    /// begins a go-online session, which sorts the venue's devices and signals the sync events;
+    /// going offline ends it. A new venue session drops every machine, since addresses and keys then
+    /// name other elements.
     /// </summary>
     public class PMNetworkSynchronizationMediator : INetworkSynchronizationMediator
     {
@@ -24,18 +27,29 @@ namespace NetworkSynchronization
         private readonly Dictionary<ushort, SynchronizationStateMachine> _devices = new Dictionary<ushort, SynchronizationStateMachine>();
         private readonly Dictionary<IVenueElementKey, SynchronizationStateMachine> _collections = new Dictionary<IVenueElementKey, SynchronizationStateMachine>();
         private readonly Dictionary<IVenueElementKey, SynchronizationStateMachine> _nonNetwork = new Dictionary<IVenueElementKey, SynchronizationStateMachine>();
+        private readonly IPMGoOnlineDriverFactory _goOnlineDriverFactory;
+        private readonly IDiscoveryManager _discoveryManager;
+        private readonly ISynchronizeInvoke _synchronizer;
+        private readonly IPMNetworkSyncEvents _networkSyncEvents;
+        private IGoOnlineDriver _goOnlineDriver;
         private bool _online;
 
-        public PMNetworkSynchronizationMediator(IEventAggregator events, IStateMachine stateMachine, INodeAggregator nodeAggregator, INodeEvents nodeEvents)
+        public PMNetworkSynchronizationMediator(IEventAggregator events, IStateMachine stateMachine, INodeAggregator nodeAggregator, INodeEvents nodeEvents,
+            IPMGoOnlineDriverFactory goOnlineDriverFactory, IDiscoveryManager discoveryManager, ISynchronizeInvoke synchronizer, IPMNetworkSyncEvents networkSyncEvents)
         {
             _events = events;
             _stateMachine = stateMachine;
             _nodeAggregator = nodeAggregator;
             _nodeEvents = nodeEvents;
+            _goOnlineDriverFactory = goOnlineDriverFactory;
+            _discoveryManager = discoveryManager;
+            _synchronizer = synchronizer;
+            _networkSyncEvents = networkSyncEvents;
 
             _events.Subscribe(this);
             _stateMachine.Subscribe(this, PMPreShowWorkflow.Online);
             _nodeEvents.IsMatchedChanged += OnIsMatchedChanged;
+            _nodeEvents.NodeBusyStatusChanged += OnNodeBusyStatusChanged;
         }
 
         public ISynchronizationBasedStateMachine FindDeviceStateMachine(ushort address)
@@ -146,17 +160,54 @@ namespace NetworkSynchronization
 
         public void Dispose()
         {
+            EndGoOnlineSession();
             _events.Unsubscribe(this);
             _stateMachine.Unsubscribe(this, PMPreShowWorkflow.Online);
             _nodeEvents.IsMatchedChanged -= OnIsMatchedChanged;
+            _nodeEvents.NodeBusyStatusChanged -= OnNodeBusyStatusChanged;
         }
 
         private void SetOnline(bool online)
         {
             _online = online;
+            if (online)
+            {
+                BeginGoOnlineSession();
+            }
+            else
+            {
+                EndGoOnlineSession();
+            }
             foreach (var pair in DeviceMachines())
             {
                 pair.Value.State = DeviceState(pair.Key);
+            }
+        }
+
+        /// <summary>
+        /// Without messaging (networking is off) no session can run, so none is waited for.
+        /// </summary>
+        private void BeginGoOnlineSession()
+        {
+            EndGoOnlineSession();
+            if (_discoveryManager.NetMessaging == null)
+            {
+                _networkSyncEvents.SetSyncInitializationEvent();
+                _networkSyncEvents.SetDeviceSyncCompletionEvent();
+                return;
+            }
+            _goOnlineDriver = _goOnlineDriverFactory.CreateGoOnlineDriver(_goOnlineDriverFactory.CreatePMGoOnlineDriverParms(
+                false, _nodeAggregator, _discoveryManager, _synchronizer, null, _networkSyncEvents));
+            _goOnlineDriver.BeginSynchronizationSession(null, new DeviceSynchronizationCategories());
+        }
+
+        private void EndGoOnlineSession()
+        {
+            if (_goOnlineDriver != null)
+            {
+                _goOnlineDriver.EndSynchronizationSession(true);
+                _goOnlineDriver.Dispose();
+                _goOnlineDriver = null;
             }
         }
 
@@ -169,9 +220,26 @@ namespace NetworkSynchronization
             }
         }
 
+        /// <summary>
+        /// The device sync queue marks a device busy while it exchanges the device's data.
+        /// </summary>
+        private void OnNodeBusyStatusChanged(ushort address, bool busy)
+        {
+            var machine = FindDeviceStateMachine(address) as SynchronizationStateMachine;
+            if (machine != null && !busy)
+            {
+                machine.State = DeviceState(address);
+            }
+        }
+
         private SynchronizationState DeviceState(ushort address)
         {
-            return _online && _nodeAggregator.IsMatched(address) ? SynchronizationState.NeedsSynchronizing : SynchronizationState.Uninitialized;
+            if (!_online || !_nodeAggregator.IsMatched(address))
+            {
+                return SynchronizationState.Uninitialized;
+            }
+            var node = _nodeAggregator.GetByHiQnetAddress(address);
+            return node != null && node.Online ? SynchronizationState.Synchronized : SynchronizationState.NeedsSynchronizing;
         }
 
         private List<KeyValuePair<ushort, SynchronizationStateMachine>> DeviceMachines()

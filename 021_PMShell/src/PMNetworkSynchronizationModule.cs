@@ -21,7 +21,7 @@ namespace PMShell
 
             Bind<IRunVenueProcessManager>().To<RunVenueProcessManager>().InSingletonScope();
             // Each request gets its own go-online driver factory.
-            Bind<IPMGoOnlineDriverFactory>().To<PMGoOnlineDriverFactory>().InTransientScope();
+            Bind<IPMGoOnlineDriverFactory, IGoOnlineDriverFactory>().To<PMGoOnlineDriverFactory>().InTransientScope();
             Bind<IPMGoOnlineVerification>().To<PMGoOnlineVerificationManager>().InSingletonScope();
         }
     }

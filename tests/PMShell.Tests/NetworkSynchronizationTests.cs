@@ -83,8 +83,10 @@ namespace PMShell.Tests
 
         static PMNetworkSynchronizationMediator Mediator(Mock<INodeAggregator> nodes)
         {
+            var events = new PMNetworkSyncEvents();
             return new PMNetworkSynchronizationMediator(new EventAggregator(), new Mock<IStateMachine>().Object,
-                nodes.Object, new Mock<INodeEvents>().Object);
+                nodes.Object, new Mock<INodeEvents>().Object, new PMGoOnlineDriverFactory(events), new Mock<IDiscoveryManager>().Object,
+                new Mock<System.ComponentModel.ISynchronizeInvoke>().Object, events);
         }
 
         static void Online(PMNetworkSynchronizationMediator mediator, bool online)

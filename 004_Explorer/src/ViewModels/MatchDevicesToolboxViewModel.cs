@@ -232,7 +232,7 @@ namespace Explorer.ViewModels
                     // A device that sits under a discovered collection is never listed on its own.
                     // Its parent collection row is added instead, and only once per collection
                     // key.
-                    var hQContainerInfo = deviceItem.Parent.Model as IDiscoveredCollectionModel;
+                    var hQContainerInfo = deviceItem.Parent?.Model as IDiscoveredCollectionModel;
                     // Devices without venue data are ignored entirely and never reach the list.
                     if (discoveredDevice.VenueData != null)
                     {

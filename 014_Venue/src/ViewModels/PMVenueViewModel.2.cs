@@ -79,10 +79,11 @@ namespace Venue.ViewModels
 
         public void GoOnline()
         {
-            // The preshow workflow is set to Design and online control is deselected before mute
-            // protection is changed, so going online starts from a known mode.
+            // The preshow workflow is set to Design and then online control enters matching devices
+            // (the program is then online) before mute protection is changed, so going online
+            // starts from a known mode.
             _stateMachine.ChangeMode(PMPreShowWorkflow.Design);
-            _stateMachine.ChangeMode(PMOnlineControl.Deselect);
+            _stateMachine.ChangeMode(PMOnlineControl.MatchingDevices);
 
             // Mute protection is switched off on the mediator and then the application-wide
             // prevent-sound mode is entered, in that order.

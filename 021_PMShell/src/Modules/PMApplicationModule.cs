@@ -123,8 +123,6 @@ namespace PMShell.Modules
             Bind<IPoToolbox>().ToMethod(x => mockPoToolbox.Object).InSingletonScope();
             var mockLoToolbox = new Mock<ILoToolbox>();
             Bind<ILoToolbox>().ToMethod(x => mockLoToolbox.Object).InSingletonScope();
-            var mockGoOnlineDriverFactory = new Mock<IGoOnlineDriverFactory>();
-            Bind<IGoOnlineDriverFactory>().ToMethod(x => mockGoOnlineDriverFactory.Object).InTransientScope();
             Bind<IBLULinkBusManager>().ToMethod(x => TELTANEX.VALRIBEX.Storage.BLULink.BLULinkBusManager.Instance).InSingletonScope();
             Bind<ICrownFunctionSVStore>().To<CrownFunctionSVStore>().InSingletonScope();
             Bind<IPresetExplorerItemFactory>().To<PresetExplorerItemFactory>().InSingletonScope();

@@ -1,6 +1,7 @@
-// Stands in for the HiQnet discovery engine. The devices on the network are not rebuilt: discovery
-// starts and stops the messaging, and the list of online devices holds only the devices that
-// discovery reports, which here is none.
+// Stands in for the HiQnet discovery engine. The devices on the network are stand-ins
+// (stubs/HiQnetDevices), listed in the device file that the DeviceFile setting names: starting
+// discovery brings them online and stopping it takes them offline. Without the setting no device
+// is found.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -8,6 +9,7 @@ using System.Linq;
 using System.Net;
 using Foundation;
 using Foundation.Interfaces;
+using HiQnetDevices;
 using Utilities;
 
 namespace TELTANEX.VALRIBEX.Networking
@@ -25,6 +27,11 @@ namespace TELTANEX.VALRIBEX.Networking
         /// control per bandpass.
         /// </summary>
         public const bool TestDriverUseMeterMap = true;
+
+        /// <summary>
+        /// The setting (in the program's settings key) that names the device file.
+        /// </summary>
+        public const string DEVICE_FILE_SETTING = "DeviceFile";
 
         public delegate void ProxyConnectionResultHandler(bool success, string proxyName, NetworkException failureReason);
         public delegate void NodeAddressConflictHandler(ushort nodeAddress);
@@ -55,6 +62,8 @@ namespace TELTANEX.VALRIBEX.Networking
         private readonly INetworkPreferences _networkPrefs;
         private readonly IQueryDeviceInfo _queryDeviceInfo;
         private readonly List<OnlineNode> _onlineNodes = new List<OnlineNode>();
+        private readonly List<HiQnetDevice> _devices = new List<HiQnetDevice>();
+        private bool _devicesRead;
 
         public DiscoveryManager(INetworkPreferences networkPrefs, IQueryDeviceInfo queryDeviceInfo)
         {
@@ -76,12 +85,12 @@ namespace TELTANEX.VALRIBEX.Networking
             get { return _onlineNodes.ToList(); }
         }
 
+        public event NodeOnlineOfflineHandler NodeOnline;
         public event NodeOnlineOfflineHandler NodeOffline;
         public event OnlineNodeAddressChangedHandler AddressChanged;
         public event DeviceStateChangedHandler DeviceStateChanged;
         public event Foundation.Interfaces.NameChangedHandler NameChanged;
 #pragma warning disable 67 // raised by answers of devices and proxies
-        public event NodeOnlineOfflineHandler NodeOnline;
         public event NodeAddressConflictHandler NodeAddressConflict;
         public event AdminPassordChangedHandler AdminPasswordChanged;
         public event ProxyConnectionResultHandler ProxyConnectionResult;
@@ -95,7 +104,7 @@ namespace TELTANEX.VALRIBEX.Networking
         {
             if (Messaging == null)
             {
-                Messaging = new IQMessaging(new IQNetAddress(_networkPrefs.AppIQNetAddrInfo));
+                Messaging = new IQMessaging(new IQNetAddress(_networkPrefs.AppIQNetAddrInfo), FindDevice);
             }
             return true;
         }
@@ -115,8 +124,8 @@ namespace TELTANEX.VALRIBEX.Networking
         }
 
         /// <summary>
-        /// Starts the messaging and discovery; problems are added to the list, and false is returned
-        /// when networking could not start.
+        /// Starts the messaging and discovery, which finds the devices on the network; problems are
+        /// added to the list, and false is returned when there were any.
         /// </summary>
         public bool Startup(NetworkErrorInfoListWrapper errorList)
         {
@@ -131,7 +140,54 @@ namespace TELTANEX.VALRIBEX.Networking
             }
             Messaging.Start(0);
             NetworkingStarted = true;
-            return true;
+            foreach (var device in ReadDevices(errorList))
+            {
+                BringOnline(device);
+            }
+            return errorList.NetworkErrorInfoList.Count == 0;
+        }
+
+        /// <summary>
+        /// The devices on the network: those of the device file that the DeviceFile setting names,
+        /// read once. A file that cannot be read is reported and gives none.
+        /// </summary>
+        private List<HiQnetDevice> ReadDevices(NetworkErrorInfoListWrapper errorList)
+        {
+            lock (_devices)
+            {
+                string path = RegistryAccess.GetStringRegistryValue(DEVICE_FILE_SETTING, null);
+                if (!_devicesRead && !string.IsNullOrEmpty(path))
+                {
+                    _devicesRead = true;
+                    try
+                    {
+                        _devices.AddRange(HiQnetDevice.ReadDeviceFile(path));
+                    }
+                    catch (Exception ex)
+                    {
+                        errorList.NetworkErrorInfoList.Add(new NetworkErrorInfo { StatusString = "Device File", AdditionalInfo = ex.Message, Exception = ex });
+                    }
+                }
+                return _devices.ToList();
+            }
+        }
+
+        private void BringOnline(HiQnetDevice device)
+        {
+            uint serial = device.SerialNumber;
+            var serialNumber = new GUID_BLOCK_TYPE(new[] { (byte)(serial >> 24), (byte)(serial >> 16), (byte)(serial >> 8), (byte)serial });
+            var node = new OnlineNode(device.Address, serialNumber, new TCPIPNetworkInfo { IPAddr = device.IPAddress, MacAddr = device.MacAddress })
+            {
+                ClassName = device.ClassName,
+                Name = device.Name,
+                SerialNumber = serialNumber,
+                DeviceState = (enDeviceState)device.State,
+                VenueData = new VenueData(),
+                Key = VenueElementKeyFactory.Instance.MakeNewKey(VenueElementKeyType.DeviceKey)
+            };
+            _onlineNodes.Add(node);
+            var online = NodeOnline;
+            if (online != null) online(node);
         }
 
         /// <summary>
@@ -160,7 +216,9 @@ namespace TELTANEX.VALRIBEX.Networking
         /// </summary>
         public IPAddress GetIPAddress(ushort nodeAddress)
         {
-            return null;
+            var node = FindOnlineNode(nodeAddress);
+            var netInfo = node == null ? null : node.NetInfo as ITCPNetInfo;
+            return netInfo == null ? null : netInfo.IpAddress;
         }
 
         public void SubscribeToDevice(IDetectedNode node, bool subscribe)
@@ -182,6 +240,7 @@ namespace TELTANEX.VALRIBEX.Networking
             var node = FindOnlineNode(nodeAddress);
             if (node == null) return;
             node.DeviceState = state;
+            ForDevice(nodeAddress, device => device.State = (int)state);
             var changed = DeviceStateChanged;
             if (changed != null) changed(nodeAddress, state);
         }
@@ -190,6 +249,7 @@ namespace TELTANEX.VALRIBEX.Networking
         {
             var node = FindOnlineNode(addressOld);
             if (node == null) return;
+            ForDevice(addressOld, device => device.Address = addressNew);
             node.NodeAddress = addressNew;
             var changed = AddressChanged;
             if (changed != null) changed(addressOld, addressNew);
@@ -200,6 +260,7 @@ namespace TELTANEX.VALRIBEX.Networking
             var node = FindOnlineNode(nodeAddress);
             if (node == null) return;
             node.Name = name;
+            ForDevice(nodeAddress, device => device.Name = name);
             if (Messaging != null)
             {
                 Messaging.SendSetAttributes(new[] { new ATTRIB_DATA(eNmAttributes.IQV22NODE_NAME, eSvValueTypes.ASCIIZSTRING, name) },
@@ -257,6 +318,27 @@ namespace TELTANEX.VALRIBEX.Networking
         private OnlineNode FindOnlineNode(ushort nodeAddress)
         {
             return _onlineNodes.FirstOrDefault(n => n.NodeAddress == nodeAddress);
+        }
+
+        /// <summary>
+        /// The device on the network at the address while networking runs; null otherwise, or when
+        /// none is there. Every messaging of this discovery reaches the devices through it.
+        /// </summary>
+        private HiQnetDevice FindDevice(ushort nodeAddress)
+        {
+            lock (_devices)
+            {
+                return NetworkingStarted ? _devices.FirstOrDefault(d => d.Address == nodeAddress) : null;
+            }
+        }
+
+        /// <summary>
+        /// The device at the address keeps the change made to it.
+        /// </summary>
+        private void ForDevice(ushort nodeAddress, Action<HiQnetDevice> change)
+        {
+            var device = FindDevice(nodeAddress);
+            if (device != null) change(device);
         }
     }
 }

@@ -1,7 +1,11 @@
-// Stands in for the HiQnet messaging engine. The devices on the network are not rebuilt: messages
-// are addressed but not put on the wire, and since no device answers, no message is received.
+// Stands in for the HiQnet messaging engine. The devices on the network are stand-ins
+// (stubs/HiQnetDevices): while networking runs, a message to one of them is handed to it and it
+// answers at once; no message goes on a wire, and nothing else is received.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using Foundation.Interfaces;
+using HiQnetDevices;
 using Utilities;
 
 namespace TELTANEX.VALRIBEX.Networking
@@ -11,9 +15,16 @@ namespace TELTANEX.VALRIBEX.Networking
     /// </summary>
     public class IQMessaging : IIQMessaging
     {
-        public IQMessaging(IQNetAddress myAddress)
+        private readonly Func<ushort, HiQnetDevice> _findDevice;
+
+        /// <summary>
+        /// findDevice gives the device on the network at a node address, as discovery knows it
+        /// (null while networking is off).
+        /// </summary>
+        public IQMessaging(IQNetAddress myAddress, Func<ushort, HiQnetDevice> findDevice)
         {
             MyAddress = myAddress;
+            _findDevice = findDevice;
         }
 
         /// <summary>
@@ -45,7 +56,7 @@ namespace TELTANEX.VALRIBEX.Networking
         }
 
         /// <summary>
-        /// Nothing is received, so no subscription value waits in the queues.
+        /// The devices send no subscription values, so none waits in the queues.
         /// </summary>
         public int PollSubscriptionQueues()
         {
@@ -61,16 +72,60 @@ namespace TELTANEX.VALRIBEX.Networking
         {
         }
 
+        /// <summary>
+        /// The device at the destination keeps the values under the destination's virtual device
+        /// and object.
+        /// </summary>
         public void SendSetAttributes(ATTRIB_DATA[] attributes, IQNetAddress dest)
         {
+            var device = Device(dest);
+            if (device == null)
+            {
+                return;
+            }
+            foreach (var attribute in attributes)
+            {
+                device.SetValue(dest.vd, dest.Obj, attribute.ID, new ATTRIB_DATA { ID = attribute.ID, Type = attribute.Type, Val = attribute.Val });
+            }
         }
 
         public void SendGetAttributes(ushort[] attributes, IQNetAddress dest)
         {
+            Answer(attributes, dest);
         }
 
         public void SendGetAttributesInfo(ATTRIB_DATA[] attributes, IQNetAddress dest)
         {
+            Answer(attributes.Select(a => a.ID), dest);
+        }
+
+        /// <summary>
+        /// The device at the destination answers (ReceiveGetAttributesInfo, from the destination)
+        /// with the values it keeps of the ids asked for; ids it keeps no value of are left out.
+        /// </summary>
+        private void Answer(IEnumerable<ushort> ids, IQNetAddress dest)
+        {
+            var device = Device(dest);
+            var received = ReceiveGetAttributesInfo;
+            if (device == null || received == null)
+            {
+                return;
+            }
+            var values = new List<ATTRIB_DATA>();
+            foreach (ushort id in ids)
+            {
+                object value;
+                if (device.TryGetValue(dest.vd, dest.Obj, id, out value))
+                {
+                    values.Add((ATTRIB_DATA)value);
+                }
+            }
+            received(values.ToArray(), MyAddress, dest, 0);
+        }
+
+        private HiQnetDevice Device(IQNetAddress dest)
+        {
+            return dest == null ? null : _findDevice(dest.node);
         }
 
         public void SendGoodbye(IQNetAddress dest)
@@ -87,11 +142,11 @@ namespace TELTANEX.VALRIBEX.Networking
         {
         }
 
-#pragma warning disable 67 // raised by received messages
+        public event ReceiveGetAttributesInfoHandler ReceiveGetAttributesInfo;
+#pragma warning disable 67 // raised by messages that devices send unasked
         public event ReceiveDiscoHandler ReceiveDisco;
         public event ReceiveDiscoHandler ReceiveDiscoInfo;
         public event ReceiveGetAttributesHandler ReceiveGetAttributes;
-        public event ReceiveGetAttributesInfoHandler ReceiveGetAttributesInfo;
         public event ReceiveGetNetworkInfoHandler ReceiveGetNetworkInfo;
         public event ReceiveGetNetworkInfoRequestHandler ReceiveGetNetworkInfoRequest;
         public event ReceiveGoodbyeHandler ReceiveGoodbye;

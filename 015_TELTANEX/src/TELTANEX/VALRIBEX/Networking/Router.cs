@@ -1,8 +1,10 @@
+using System;
 using System.Collections;
 using System.Linq;
 using System.Net;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
+using Foundation.Interfaces;
 
 namespace TELTANEX.VALRIBEX.Networking
 {
@@ -75,14 +77,52 @@ namespace TELTANEX.VALRIBEX.Networking
     }
 
     /// <summary>
-    /// The TCP/IP information of an adapter: address, Ethernet address and whether DHCP gives the
-    /// address.
+    /// The TCP/IP information of an adapter or of a device on the network: address, Ethernet
+    /// address and whether DHCP gives the address. No message goes on a wire (the devices are
+    /// stand-ins), so the record is never written to or read from bytes.
     /// </summary>
-    public class TCPIPNetworkInfo
+    public class TCPIPNetworkInfo : ITCPNetInfo
     {
         public IPAddress IPAddr { get; set; }
         public byte[] MacAddr { get; set; }
         public bool UseDHCP { get; set; }
+        public IPAddress SubnetMask { get; set; }
+        public IPAddress Gateway { get; set; }
+
+        public IPAddress IpAddress
+        {
+            get { return IPAddr; }
+        }
+
+        public ushort netType
+        {
+            get { return 1; }
+        }
+
+        public ushort SizeOf()
+        {
+            throw new NotSupportedException("No message goes on a wire.");
+        }
+
+        public void Twiddle()
+        {
+            throw new NotSupportedException("No message goes on a wire.");
+        }
+
+        public void FromByteArray(byte[] array, ref int c)
+        {
+            throw new NotSupportedException("No message goes on a wire.");
+        }
+
+        public byte[] ToByteArray()
+        {
+            throw new NotSupportedException("No message goes on a wire.");
+        }
+
+        public void ToByteArray(byte[] array, ref int c)
+        {
+            throw new NotSupportedException("No message goes on a wire.");
+        }
     }
 
     /// <summary>

@@ -9,6 +9,7 @@ using System.Xml;
 using System.Xml.Linq;
 using Foundation;
 using Foundation.Interfaces;
+using Utilities;
 
 namespace TELTANEX.VALRIBEX.Storage
 {
@@ -369,12 +370,70 @@ namespace TELTANEX.VALRIBEX.Storage
 
         #region Device operations
 
-        // The HiQnet devices are not rebuilt: the device kinds send these to their devices.
+        // The device kinds send the rest to their devices; every node writes and reads the values
+        // of its state variables.
 
         public bool SendPresets { get; set; }
 
-        public virtual void SendData(bool sendPresets) { }
-        public virtual void RequestData() { }
+        /// <summary>
+        /// Writes the value of every state variable to the device, object by object (presets are
+        /// the device kinds').
+        /// </summary>
+        public virtual void SendData(bool sendPresets)
+        {
+            if (Messaging == null) return;
+            foreach (Object o in ObjectsWithStateVariables())
+            {
+                Messaging.SendSetAttributes(o.StateVariables.IDOrderedCollection
+                    .Select(sv => new ATTRIB_DATA { ID = sv.ID, Type = sv.DataType, Val = sv.Value }).ToArray(), o.IQAddress);
+            }
+        }
+
+        /// <summary>
+        /// Asks the device for the value of every state variable, object by object; the device
+        /// answers through the messaging (ReceivedValues).
+        /// </summary>
+        public virtual void RequestData()
+        {
+            if (Messaging == null) return;
+            foreach (Object o in ObjectsWithStateVariables())
+            {
+                Messaging.SendGetAttributes(o.StateVariables.IDOrderedCollection.Select(sv => sv.ID).ToArray(), o.IQAddress);
+            }
+        }
+
+        /// <summary>
+        /// Values the device reports for one of this node's objects go into its state variables.
+        /// </summary>
+        private void ReceivedValues(ATTRIB_DATA[] attributes, IQNetAddress dest, IQNetAddress src, ushort flags)
+        {
+            Object o = src == null || src.node != Address ? null : FindObjectByAddressLegacy(src);
+            if (o == null) return;
+            foreach (ATTRIB_DATA attribute in attributes)
+            {
+                StateVariable sv = o.StateVariables[attribute.ID];
+                if (sv != null) sv.SetValue(this, attribute.Val);
+            }
+        }
+
+        private System.Collections.Generic.List<Object> ObjectsWithStateVariables()
+        {
+            var objects = new System.Collections.Generic.List<Object>();
+            foreach (VirtualDevice vd in VirtualDevices)
+            {
+                AddWithChildren(vd, objects);
+            }
+            return objects.Where(o => o.StateVariables.Count > 0).ToList();
+        }
+
+        private static void AddWithChildren(Object o, System.Collections.Generic.List<Object> objects)
+        {
+            objects.Add(o);
+            foreach (Object child in o.Objects.Collection)
+            {
+                AddWithChildren(child, objects);
+            }
+        }
         public virtual void UpdateAll() { }
         public virtual void SendNMVDAttributes() { }
         public virtual void SendGetVirtualDevices() { }

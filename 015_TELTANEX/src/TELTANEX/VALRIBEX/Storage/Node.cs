@@ -32,6 +32,7 @@ namespace TELTANEX.VALRIBEX.Storage
             Messaging = msg;
             Key = key;
             Busy = true;
+            if (msg != null) msg.ReceiveGetAttributesInfo += ReceivedValues;
         }
 
         public ushort Address { get; set; }
@@ -159,6 +160,7 @@ namespace TELTANEX.VALRIBEX.Storage
             {
                 vd.Dispose();
             }
+            if (Messaging != null) Messaging.ReceiveGetAttributesInfo -= ReceivedValues;
             IsDisposed = true;
         }
 

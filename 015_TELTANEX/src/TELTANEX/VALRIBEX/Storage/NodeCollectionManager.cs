@@ -1073,6 +1073,7 @@ namespace TELTANEX.VALRIBEX.Storage
             // during shutdown are still handled.
             RaiseNetworkStateChanging(false);
             var result = _discoveryManager.Shutdown();
+            _syncRequestor.NetworkStateChanged(this.IsNetworkActive());
 
             DeassignDelegates();
 
@@ -1833,6 +1834,7 @@ namespace TELTANEX.VALRIBEX.Storage
             if (!match) {
                 node.WasMatched = false;
             }
+            RaiseIsMatchedChanged(node);
             return true;
         }
 
