@@ -14,8 +14,6 @@ namespace Foundation
     PMCalibrateArrays,
     PMTuneSystem,
     PMMatchAndSyncMode,
-    PMOnline,
-    EnterMatchDevicesToolbox,
     Setup,
     EditNameAndAddress,
     Deselect,
@@ -31,7 +29,6 @@ namespace Foundation
     Syncing,
     NormalControl,
     AutoMatch,
-    ConnectVenue,
     On,
     Normal,
     AutomaticDelayFinder,
@@ -87,5 +84,8 @@ namespace Foundation
     MatchAndSyncDevices = PMMatchAndSyncMode,
     MatchingDevices = PMMatchAndSyncMode,
     MatchDevices = PMMatchAndSyncMode,
+    ConnectVenue = PMMatchAndSyncMode,
+    EnterMatchDevicesToolbox = PMMatchAndSyncMode,
+    PMOnline = PMMatchAndSyncMode,
   }
 }

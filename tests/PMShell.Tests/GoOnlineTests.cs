@@ -139,6 +139,47 @@ namespace PMShell.Tests
             Assert.That(Level(left).Value, Is.EqualTo(5));
         }
 
+        private class LeftHandler : IHandleModeChanged<IModeLeftMessage>
+        {
+            public int Left;
+            public void Handle(IModeLeftMessage message) { Left++; }
+        }
+
+        /// <summary>
+        /// The Next and Previous mode buttons (PMVenueViewModel.NextMode/PreviousMode, a WPF type:
+        /// the test enters what its steps enter) on the bootstrapper's mode tree.
+        /// </summary>
+        [Test]
+        public void NextModeFromGoingOnline_ReachesEditGroups_AndLeavingTheMatchStepTellsTheToolboxes()
+        {
+            var modes = (IStateMachine)PMCompositionRoot.Instance.Resolve(typeof(IStateMachine), false);
+            PMModeTree.Create(modes);
+            // What the Match Devices and Online Devices toolboxes subscribe to.
+            var matchToolbox = new LeftHandler();
+            var onlineToolbox = new LeftHandler();
+            modes.Subscribe(matchToolbox, PMOnlineControl.EnterMatchDevicesToolbox);
+            modes.Subscribe(onlineToolbox, PMOnlineControl.PMOnline);
+
+            // Next from SetSpeakerTunings: GoOnline.
+            modes.ChangeMode(PMOfflineDesign.TuneSpeakers);
+            modes.ChangeMode(PMPreShowWorkflow.Design);
+            modes.ChangeMode(PMOnlineControl.MatchingDevices);
+            Assert.That(modes.IsInMode(PMPreShowWorkflow.Online) && modes.IsInMode(PMOnlineControl.ConnectVenue), Is.True, "the step Next and Previous wait for after going online");
+
+            // Next: OpenEditGroups; the toolboxes of the match step hear that it is left.
+            modes.ChangeMode(PMOnlineControl.EditGroups);
+            Assert.That(new[] { matchToolbox.Left, onlineToolbox.Left }, Is.EqualTo(new[] { 1, 1 }));
+            Assert.That(modes.IsInMode(PMOnlineControl.ConnectVenue), Is.False);
+
+            // Previous from EditGroups goes online again; Previous from there is offline design.
+            modes.ChangeMode(PMPreShowWorkflow.Design);
+            modes.ChangeMode(PMOnlineControl.MatchingDevices);
+            Assert.That(modes.IsInMode(PMOnlineControl.ConnectVenue), Is.True);
+            modes.ChangeMode(PMOfflineDesign.TuneSpeakers);
+            Assert.That(new[] { matchToolbox.Left, onlineToolbox.Left }, Is.EqualTo(new[] { 2, 2 }));
+            Assert.That(modes.IsInMode(PMPreShowWorkflow.Online), Is.False);
+        }
+
         [Test]
         public void ADeviceFileThatDoesNotReadLeavesTheNetworkUpWithNoDevice()
         {

@@ -327,7 +327,7 @@ namespace Venue.ViewModels
 
         public void OpenEditGroups()
         {
-            _stateMachine.ChangeMode(PMOnlineControl.Deselect);
+            _stateMachine.ChangeMode(PMOnlineControl.EditGroups);
 
             _stateMachine.ChangeMode(PMDeviceMode.FurtherExplore);
             RackCircuitTypeShown = CircuitIndications.RackMute;
