@@ -383,7 +383,7 @@ namespace Measurement
 
         private Infragistics.Windows.Ribbon.ButtonTool GetConnStatusControl()
         {
-            return _ribbonComposer.FindControl(RibbonTabs.PMMeasurementShow, RibbonGroups.PMMeasurementConnectionSettings, "ConnectionStatus") as Infragistics.Windows.Ribbon.ButtonTool;
+            return _ribbonComposer.FindControl(RibbonTabs.MeasurementSetup, RibbonGroups.MeasureChannels, "ConnectionStatus") as Infragistics.Windows.Ribbon.ButtonTool;
         }
 
         /// <summary>
@@ -671,6 +671,7 @@ namespace Measurement
                 }
 
                 _msrmtControlPanelVM.SelectedChannel.DataCollection = newData;
+                _msrmtDisplayVM.UpdateData(newData);
 
                 if (_msrmtControlPanelVM.SelectedChannel.GroupType == SAPI_GROUP_TYPE.XFer)
                 {

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using Foundation;
@@ -39,9 +40,7 @@ namespace Measurement
       {
         var sb = new StringBuilder();
 
-        // The gain is formatted with the current culture, so its decimal separator follows the
-        // machine's settings.
-        sb.AppendLine(string.Format("Gain:{0}", InputGain));
+        sb.AppendLine(string.Format("Gain:{0}", InputGain.ToString(CultureInfo.InvariantCulture)));
 
         return sb.ToString();
       }

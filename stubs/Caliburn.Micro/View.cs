@@ -1,8 +1,15 @@
 // Stand-in for Caliburn.Micro (outside library that no package registry serves), written from this program's calls:
 // the attached properties XAML and code use (View.Model puts the located, bound view of a model into its host;
-// Bind.Model binds an element, such as an item template's, to a model by the naming conventions).
+// Bind.Model binds an element, such as an item template's, to a model by the naming conventions; Message.Attach calls
+// a view model's method on an element's event).
+using System;
+using System.Linq;
+using Expression = System.Linq.Expressions.Expression;
+using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
 
 namespace Caliburn.Micro
 {
@@ -69,6 +76,68 @@ namespace Caliburn.Micro
         {
             if (!Execute.InDesignMode && e.NewValue != null && e.NewValue != e.OldValue)
                 ViewModelBinder.Bind(e.NewValue, element, null);
+        }
+    }
+}
+
+// Message stands apart from the Caliburn.Micro namespace, whose C# users also name WinForms' Message; XAML maps both.
+namespace Caliburn.Micro.Platform
+{
+    /// <summary>
+    /// "[Event E] = [Action M($source, $eventArgs)]" (several joined by ';'): when the element raises E, the method M of
+    /// the first data context up the element's tree that has it is called; $source is the element, $eventArgs the
+    /// event's arguments, any other parameter its text.
+    /// </summary>
+    public static class Message
+    {
+        private static readonly Regex Trigger = new Regex(@"\[Event\s+(\w+)\]\s*=\s*\[Action\s+(\w+)\s*(?:\(([^)]*)\))?\]");
+
+        public static readonly DependencyProperty AttachProperty =
+            DependencyProperty.RegisterAttached("Attach", typeof(string), typeof(Message), new PropertyMetadata(null, OnAttachChanged));
+
+        public static string GetAttach(DependencyObject d)
+        {
+            return (string)d.GetValue(AttachProperty);
+        }
+
+        public static void SetAttach(DependencyObject d, string value)
+        {
+            d.SetValue(AttachProperty, value);
+        }
+
+        private static void OnAttachChanged(DependencyObject element, DependencyPropertyChangedEventArgs e)
+        {
+            if (Execute.InDesignMode || e.NewValue == null)
+                return;
+
+            foreach (Match trigger in Trigger.Matches((string)e.NewValue))
+            {
+                var eventInfo = element.GetType().GetEvent(trigger.Groups[1].Value);
+                if (eventInfo == null)
+                    continue;
+                var method = trigger.Groups[2].Value;
+                var parameters = trigger.Groups[3].Value.Split(',').Select(p => p.Trim()).Where(p => p.Length > 0).ToArray();
+                Action<object> send = eventArgs => Send(element, method, parameters, eventArgs);
+                var args = eventInfo.EventHandlerType.GetMethod("Invoke").GetParameters().Select(p => Expression.Parameter(p.ParameterType)).ToArray();
+                var handler = Expression.Lambda(eventInfo.EventHandlerType,
+                    Expression.Invoke(Expression.Constant(send), Expression.Convert(args[args.Length - 1], typeof(object))), args).Compile();
+                eventInfo.AddEventHandler(element, handler);
+            }
+        }
+
+        private static void Send(DependencyObject source, string methodName, string[] parameters, object eventArgs)
+        {
+            for (var d = source; d != null; d = (d is Visual ? VisualTreeHelper.GetParent(d) : null) ?? LogicalTreeHelper.GetParent(d))
+            {
+                var target = d is FrameworkElement ? ((FrameworkElement)d).DataContext : null;
+                var method = target == null ? null : target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+                    .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == parameters.Length);
+                if (method != null)
+                {
+                    method.Invoke(target, parameters.Select(p => p == "$eventArgs" ? eventArgs : p == "$source" ? source : (object)p).ToArray());
+                    return;
+                }
+            }
         }
     }
 }

@@ -78,8 +78,7 @@ namespace PMShell.Tests
             var root = PMCompositionRoot.Instance;
             root.RebindToConstant(false, new Mock<IMeasurementControlPanelViewModel>().Object);
             _modes = (IStateMachine)root.Resolve(typeof(IStateMachine), false);
-            _modes.StartNewTree(default(PMRootMsrmtConnectionStatus), false);
-            _modes.AppendToTree((PMMsrmtConnectionStatus)PMMsrmtConnectionStatus.Closed, default(PMRootMsrmtConnectionStatus));
+            PMModeTree.Create(_modes);
             _replies = new Replies();
             ((IEventAggregator)root.Resolve(typeof(IEventAggregator), false)).Subscribe(_replies);
             _manager = (IMeasurementMessageManager)root.Resolve(typeof(IMeasurementMessageManager), false);
@@ -118,6 +117,12 @@ namespace PMShell.Tests
             return _replies.Wait<ISAPICmdMeasGetData>(d => d.MeaDataOutput != null);
         }
 
+        /// <summary>The block of a trace that the ribbon draws in the current measurement mode.</summary>
+        private float[] Drawn(ISAPICmdMeasGetData trace)
+        {
+            return trace.OutputBlocks.Single(b => b.DataType == _manager.TransferDataInput).Data;
+        }
+
         [Test]
         public void Connect_DiscoversTheApplication_ReadsItsGroupsATraceAndADelay_AndRunsTheGenerator()
         {
@@ -146,7 +151,11 @@ namespace PMShell.Tests
             CollectionAssert.AreEqual(new[] { "Main L", "Main R" }, main.Channels);
             CollectionAssert.IsEmpty(main.RunningChannels);
 
-            // A channel that plays starts its measurement, then asks for its data.
+            // A channel that plays starts its measurement, then asks for its data. Transfer draws its
+            // magnitude, Delay its phase, which the arrival time turns.
+            _modes.ChangeMode(PMMainWorkflow.Measurement);
+            _modes.ChangeMode(PMMeasurementShow.Xfer);
+            Assert.AreEqual(SAPI_GROUP_TYPE.Xfer, _manager.SelectedMeasurementType);
             var start = new SAPICmdMeasStart { GroupTypeInput = SAPI_GROUP_TYPE.Xfer, MeasNameInput = "Main L" };
             _connection.SendSmaartRequest(start.CommandID, start);
             Assert.AreEqual("Main L", _replies.Wait<ISAPICmdMeasStart>().MeasNameOutput);
@@ -156,7 +165,9 @@ namespace PMShell.Tests
             CollectionAssert.AreEqual(new[] { SAPI_DATA_TYPE.sapiDataFreq, SAPI_DATA_TYPE.sapiDataMag, SAPI_DATA_TYPE.sapiDataPhase, SAPI_DATA_TYPE.sapiDataCoh },
                 trace.OutputBlocks.Select(b => b.DataType));
             Assert.AreEqual(31, trace.OutputBlocks[0].Data.Length);
-            Assert.IsTrue(trace.OutputBlocks[2].Data.Any(phase => Math.Abs(phase) > 1), "the arrival time turns the phase");
+            CollectionAssert.AreEqual(Enumerable.Repeat(0f, 31), Drawn(trace));
+            _modes.ChangeMode(PMMeasurementShow.Delay);
+            Assert.IsTrue(Drawn(trace).Any(phase => Math.Abs(phase) > 1));
 
             // The delay found, once inserted, is the channel's delay and flattens its phase.
             _manager.FindDelay("Main L");
@@ -164,7 +175,7 @@ namespace PMShell.Tests
             Assert.AreEqual(3.2f, found.DelayOutput, 0.001f);
             _manager.SetDelay("Main L", found.DelayOutput);
             Assert.AreEqual(found.DelayOutput, _replies.Wait<ISAPICmdDelaySet>().DelayInOut, 0.001f);
-            Assert.IsTrue(Trace("Main L").OutputBlocks[2].Data.All(phase => Math.Abs(phase) < 0.5f));
+            Assert.IsTrue(Drawn(Trace("Main L")).All(phase => Math.Abs(phase) < 0.5f));
 
             // The generator keeps the level it is given, and its state, for the status it reports.
             _manager.ChangeSignalGeneratorLevel(-12);

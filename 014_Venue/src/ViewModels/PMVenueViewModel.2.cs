@@ -451,7 +451,7 @@ namespace Venue.ViewModels
 
             // The measurement tab is selected even when the grouping toolbox or window governor is
             // unavailable.
-            _composer.SelectTab(RibbonTabs.PMMeasurementShow);
+            _composer.SelectTab(RibbonTabs.Measurement);
         }
 
         public bool CanOpenRunShow
