@@ -206,9 +206,18 @@ namespace NetworkUtils
 			}
 		}
 
+		/// <summary>
+		/// While the event log preferences do not capture the devices' logs (Options, Event Log),
+		/// nothing is downloaded and the controller waits for the next poll.
+		/// </summary>
 		protected virtual void TimerTick(object sender, EventArgs e)
 		{
-			if (!this.EventDownloadSuspended)
+			ILogPrefs prefs = EventLog.TeltaNexLog.Preferences;
+			if (prefs != null && !prefs.CaptureRALRAREXLogs)
+			{
+				this.RequeueAfterSuccess();
+			}
+			else if (!this.EventDownloadSuspended)
 			{
 				this.InitateEventLogDownload();
 			}

@@ -1,6 +1,7 @@
 using System;
 using System.Threading;
 using System.Collections.Generic;
+using System.IO;
 using Foundation;
 using Foundation.Interfaces;
 using Utilities;
@@ -234,6 +235,18 @@ namespace NetworkUtils
 
 	public class ImportRALRAREXEventLogThrottleInitializer : IApplicationDependency
 	{
+		/// <summary>
+		/// The event definitions that name the imported events, shipped beside the program.
+		/// </summary>
+		public const string DEFINITIONS_FILE = "EventLogDefinitions.txt";
+
+		readonly IBSSEventLogDefReader _logDefs;
+
+		public ImportRALRAREXEventLogThrottleInitializer(IBSSEventLogDefReader logDefs)
+		{
+			_logDefs = logDefs;
+		}
+
 		#region Properties
 
 		public static ImportRALRAREXEventLogThrottle Throttle
@@ -254,6 +267,7 @@ namespace NetworkUtils
 
 		public void Start()
 		{
+			_logDefs.ReadDefinitions(File.ReadAllLines(Path.Combine(Path.GetDirectoryName(GetType().Assembly.Location), DEFINITIONS_FILE)));
 			_throttle.Start();
 		}
 

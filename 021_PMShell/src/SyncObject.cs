@@ -2,6 +2,7 @@ namespace PMShell
 {
     using System;
     using System.ComponentModel;
+    using System.Linq;
     using System.Threading;
     using System.Windows.Threading;
 
@@ -23,9 +24,15 @@ namespace PMShell
             get { return !_dispatcher.CheckAccess(); }
         }
 
+        /// <summary>
+        /// Queued at normal priority, with the arguments in the priority form (which Mono's
+        /// dispatcher also implements).
+        /// </summary>
         public IAsyncResult BeginInvoke(Delegate method, object[] args)
         {
-            return new Operation(_dispatcher.BeginInvoke(method, args ?? new object[0]));
+            return new Operation(args == null || args.Length == 0
+                ? _dispatcher.BeginInvoke(DispatcherPriority.Normal, method)
+                : _dispatcher.BeginInvoke(DispatcherPriority.Normal, method, args[0], args.Skip(1).ToArray()));
         }
 
         public object EndInvoke(IAsyncResult result)

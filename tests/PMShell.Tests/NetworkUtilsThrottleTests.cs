@@ -5,6 +5,7 @@ using System.IO;
 using System.Net;
 using System.ComponentModel;
 using System.Threading;
+using EventLog;
 using Foundation.Interfaces;
 using Moq;
 using NetworkUtils;
@@ -59,6 +60,31 @@ namespace PMShell.Tests
             controller.Start();
         }
 
+        /// <summary>
+        /// No preferences set: the devices' logs are captured.
+        /// </summary>
+        [SetUp, TearDown]
+        public void ClearThePreferences()
+        {
+            TeltaNexLog.Preferences = null;
+        }
+
+        [Test]
+        public void WhileTheLogsAreNotCapturedTheControllerDownloadsNothingAndQueuesAgain()
+        {
+            TeltaNexLog.Preferences = new LogPrefs();
+            var downloader = new Mock<IEventLogDownloader>();
+            var throttle = new ImportRALRAREXEventLogThrottle();
+
+            using (var controller = Controller(downloader, new Mock<ILogEvents>().Object))
+            {
+                StartOverdue(controller, throttle);
+                Assert.AreNotEqual(DateTime.MinValue, controller.EnqueuedTimestamp);
+                Assert.AreSame(throttle, controller.Throttle);
+            }
+            downloader.Verify(d => d.DownloadEventLogAsync(It.IsAny<ushort>(), It.IsAny<IPAddress>(), It.IsAny<int>(), It.IsAny<string>(), It.IsAny<string>(), It.IsAny<string>()), Times.Never());
+        }
+
         [Test]
         public void ControllerLogsEveryDownloadedEventThenDeletesTheFileAndQueuesAgain()
         {
@@ -93,7 +119,7 @@ namespace PMShell.Tests
             var stoppedFacade = new ImportRALRAREXEventLogControllerFacade(Factory(stopped, new Mock<ILogEvents>().Object), 12, IPAddress.Loopback, sync);
             var disposedFacade = new ImportRALRAREXEventLogControllerFacade(Factory(disposed, new Mock<ILogEvents>().Object), 13, IPAddress.Loopback, sync);
             var queuedFacade = new ImportRALRAREXEventLogControllerFacade(Factory(queued, new Mock<ILogEvents>().Object), 14, IPAddress.Loopback, sync);
-            var initializer = new ImportRALRAREXEventLogThrottleInitializer();
+            var initializer = new ImportRALRAREXEventLogThrottleInitializer(new BSSEventLogDefReader());
 
             stoppedFacade.Start();
             Assert.AreSame(ImportRALRAREXEventLogThrottleInitializer.Throttle, stoppedFacade.Throttle);

@@ -307,11 +307,16 @@ namespace TELTANEX.VALRIBEX.Storage
                 if (_isMatched == value) return;
                 _isMatched = value;
                 NotifyOfPropertyChange("IsMatched");
-                var changed = INodeOnlineStatusChanged;
-                if (changed != null) changed(this);
-                var nodeChanged = NodeOnlineStatusChanged;
-                if (nodeChanged != null) nodeChanged(this);
+                RaiseOnlineStatusChanged();
             }
+        }
+
+        private void RaiseOnlineStatusChanged()
+        {
+            var changed = INodeOnlineStatusChanged;
+            if (changed != null) changed(this);
+            var nodeChanged = NodeOnlineStatusChanged;
+            if (nodeChanged != null) nodeChanged(this);
         }
 
         public bool WasMatched { get; set; }

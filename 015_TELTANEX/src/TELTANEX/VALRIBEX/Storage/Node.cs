@@ -37,7 +37,21 @@ namespace TELTANEX.VALRIBEX.Storage
 
         public ushort Address { get; set; }
 
-        public bool Online { get; set; }
+        /// <summary>
+        /// A change raises the online status events, as a change of IsMatched does.
+        /// </summary>
+        public bool Online
+        {
+            get { return _online; }
+            set
+            {
+                if (_online == value) return;
+                _online = value;
+                RaiseOnlineStatusChanged();
+            }
+        }
+
+        private bool _online;
 
         /// <summary>
         /// The device's AVB interface; null for a device without AVB. Device kinds with AVB set it.
