@@ -238,7 +238,7 @@ namespace NetworkUtils
 		/// <summary>
 		/// The event definitions that name the imported events, shipped beside the program.
 		/// </summary>
-		public const string DEFINITIONS_FILE = "EventLogDefinitions.txt";
+		const string DEFINITIONS_FILE = "EventLogDefinitions.txt";
 
 		readonly IBSSEventLogDefReader _logDefs;
 
