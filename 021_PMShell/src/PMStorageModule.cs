@@ -40,7 +40,7 @@ namespace PMShell
             // sync object.
             SyncAccessor.InitializeInstance(syncObject);
             Bind<ISynchronizeInvoke>().ToMethod(x => syncObject).InSingletonScope();
-            Bind<IStateVariableChangedNotificationService>().To<StateVariableChangedNotificationService>().InSingletonScope();
+            Bind<IStateVariableChangedNotificationService, ISVNotificationProvider>().To<StateVariableChangedNotificationService>().InSingletonScope();
 
             // One PMPreferences object backs every preference interface bound here, so a setting
             // changed through one interface is seen through all.

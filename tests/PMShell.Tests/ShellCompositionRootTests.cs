@@ -47,6 +47,7 @@ namespace PMShell.Tests
                 { typeof(IVenuePresetRecall), typeof(VenuePresetRecallManager) },
                 { typeof(IGenericSpeakerManager), typeof(GenericSpeakerManager) },
                 { typeof(IStateMachine), typeof(ModeManager.StateMachine) },
+                { typeof(ISVNotificationProvider), typeof(StateVariableChangedNotificationService) },
             };
             foreach (var pair in expected)
             {

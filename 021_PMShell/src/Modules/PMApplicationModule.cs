@@ -123,8 +123,6 @@ namespace PMShell.Modules
             Bind<IBLULinkBusManager>().ToMethod(x => TELTANEX.VALRIBEX.Storage.BLULink.BLULinkBusManager.Instance).InSingletonScope();
             Bind<ICrownFunctionSVStore>().To<CrownFunctionSVStore>().InSingletonScope();
             Bind<IPresetExplorerItemFactory>().To<PresetExplorerItemFactory>().InSingletonScope();
-            var mockSVNotificationProvider = new Mock<ISVNotificationProvider>();
-            Bind<ISVNotificationProvider>().ToMethod(x => mockSVNotificationProvider.Object).InTransientScope();
             var mockRoomCombineNavigationViewModel = new Mock<IRoomCombineNavigationViewModel>();
             Bind<IRoomCombineNavigationViewModel>().ToMethod(x => mockRoomCombineNavigationViewModel.Object).InTransientScope();
             Bind<IDeleteContainer>().To<DeleteContainer>().InSingletonScope();

@@ -13,7 +13,7 @@ namespace TELTANEX.VALRIBEX.Storage
     /// Passes state variable change events to handlers on the marshaller's thread, attaching one
     /// SvChanged handler per state variable however many subscribers it has.
     /// </summary>
-    public class StateVariableChangedNotificationService : IStateVariableChangedNotificationService
+    public class StateVariableChangedNotificationService : IStateVariableChangedNotificationService, ISVNotificationProvider
     {
         private Dictionary<StateVariable, HashSet<StateVariableChangeHandler>> _svsToHandlerMap;
         private ISynchronizeInvoke _marshaller;
