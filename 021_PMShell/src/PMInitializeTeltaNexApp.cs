@@ -13,10 +13,12 @@ namespace PMShell
     {
         private IPanelPreferences _prefs;
         private readonly IDisplayPanel _displayPanel;
+        private readonly IPropertiesGrid _propertiesGrid;
 
-        public PMInitializeTeltaNexApp(IPanelPreferences prefs, IDisplayPanel displayPanel)
+        public PMInitializeTeltaNexApp(IPanelPreferences prefs, IDisplayPanel displayPanel, IPropertiesGrid propertiesGrid)
         {
             _displayPanel = displayPanel;
+            _propertiesGrid = propertiesGrid;
             GuardClause.Confirm(nameof(PMInitializeTeltaNexApp), prefs);
 
             _prefs = prefs;
@@ -33,6 +35,7 @@ namespace PMShell
             // Control forms are always dockable, no matter what the preferences say.
             TeltaNexApplication.ControlFormDisplayMode = FormTypes.Dockable;
             TeltaNexApplication.IDisplayPanel = _displayPanel;
+            TeltaNexApplication.PropertyGrid = _propertiesGrid;
         }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for Caliburn.Micro (outside library that no package registry serves), written from this program's calls:
-// the attached properties XAML and code use (View.Model puts the located, bound view of a model into its host;
+// the attached properties XAML and code use (View.Model puts the located, bound view of a model into its host, the
+// view for the host's View.Context when it has one;
 // Bind.Model binds an element, such as an item template's, to a model by the naming conventions; Message.Attach calls
 // a view model's method on an element's event).
 using System;
@@ -22,6 +23,10 @@ namespace Caliburn.Micro
         public static readonly DependencyProperty ModelProperty =
             DependencyProperty.RegisterAttached("Model", typeof(object), typeof(View), new PropertyMetadata(null, OnModelChanged));
 
+        /// <summary>The context the host shows its model in: the model's view for that context is located and bound.</summary>
+        public static readonly DependencyProperty ContextProperty =
+            DependencyProperty.RegisterAttached("Context", typeof(object), typeof(View), new PropertyMetadata(null, OnContextChanged));
+
         public static object GetModel(DependencyObject d)
         {
             return d.GetValue(ModelProperty);
@@ -32,16 +37,38 @@ namespace Caliburn.Micro
             d.SetValue(ModelProperty, value);
         }
 
+        public static object GetContext(DependencyObject d)
+        {
+            return d.GetValue(ContextProperty);
+        }
+
+        public static void SetContext(DependencyObject d, object value)
+        {
+            d.SetValue(ContextProperty, value);
+        }
+
         private static void OnModelChanged(DependencyObject host, DependencyPropertyChangedEventArgs e)
         {
             if (Execute.InDesignMode || e.NewValue == e.OldValue)
                 return;
+            Show(host, e.NewValue);
+        }
 
+        private static void OnContextChanged(DependencyObject host, DependencyPropertyChangedEventArgs e)
+        {
+            if (Execute.InDesignMode || Equals(e.NewValue, e.OldValue) || GetModel(host) == null)
+                return;
+            Show(host, GetModel(host));
+        }
+
+        private static void Show(DependencyObject host, object model)
+        {
             UIElement view = null;
-            if (e.NewValue != null)
+            if (model != null)
             {
-                view = ViewLocator.LocateForModel(e.NewValue, host, null);
-                ViewModelBinder.Bind(e.NewValue, view, null);
+                var context = GetContext(host);
+                view = ViewLocator.LocateForModel(model, host, context);
+                ViewModelBinder.Bind(model, view, context);
             }
             SetContent(host, view);
         }

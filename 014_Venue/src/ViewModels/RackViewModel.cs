@@ -49,6 +49,14 @@ namespace Venue.ViewModels
 			for (int x = 0; x < _gridModel.ContainerContents.Length; x++)
 			{
 				Rows.Add(new RackRowViewModel(this, _gridModel.ContainerContents[x].Length));
+				// The devices the rack holds already (a rack read from a venue file) go into their
+				// slots as added ones do.
+				for (int y = 0; y < _gridModel.ContainerContents[x].Length; y++)
+				{
+					var item = _gridModel.GetItemAtPosition(x, y);
+					if (item != null)
+						Rows[x].Slots[y].Device = _items.FirstOrDefault(o => item.Key.Equals(o.Key));
+				}
 			}
 		}
 		#endregion

@@ -90,8 +90,7 @@ namespace PMShell.Modules
             Bind<IPMApplicationMenuViewModel, IApplicationMenuViewModel>().To<PMApplicationMenuViewModel>().InSingletonScope();
             Bind<IHaveDefaultState>().To<PMCleanupDependencies>().InSingletonScope();
             Bind<IPaneFinder>().To<PaneFinder>().InSingletonScope();
-            var mockPropertiesGrid = new Mock<IPropertiesGrid>();
-            Bind<IPropertiesGrid>().ToMethod(x => mockPropertiesGrid.Object).InSingletonScope();
+            Bind<IPropertiesGrid>().To<PMPropertiesGrid>().InSingletonScope();
             Bind<ICompilerReport>().To<Venue.ViewModels.CompilerReportViewModel>().InSingletonScope();
             var mockClipboardWrapper = new Mock<IClipboardWrapper>();
             Bind<IClipboardWrapper>().ToMethod(x => mockClipboardWrapper.Object).InSingletonScope();

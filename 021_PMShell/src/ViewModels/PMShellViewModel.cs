@@ -265,6 +265,7 @@ namespace PMShell.ViewModels
             _modeTransitionManager.Initialize();
             _windowGovernor.Show(_parameterlessScreenFactory.CreateNavigationElement());
             _windowGovernor.Show((IWindowViewModel)_parameterlessScreenFactory.CreateExplorer());
+            _windowGovernor.Show(_parameterlessScreenFactory.CreatePropertiesGrid());
             CreateAndDisplayVenue();
             SetupDesktopCollection();
             // The file layer gets the conductor's own Items collection, so it sees every screen
