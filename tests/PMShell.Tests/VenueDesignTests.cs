@@ -182,5 +182,27 @@ namespace PMShell.Tests
             Assert.AreEqual(true, hd.NodeManager.Objects[0x141602].StateVariables[4].Value);
             Assert.AreEqual(true, quad.NodeManager.Objects[0x181701].StateVariables[4].Value);
         }
+
+        [Test]
+        public void ThePropertiesPaneShowsWhatTheVenueSelects()
+        {
+            var pane = (IPropertiesGrid)_root.Resolve(typeof(IPropertiesGrid), false);
+            Assert.IsInstanceOf<PMPropertiesGrid>(pane);
+
+            // The venue's selection of two amplifiers, as the surface publishes it, then one of them
+            // unselected; a designer's selection with an empty entry shows the rest.
+            var hd = new StorageNodeFactory().CreateProduct(_products["I-Tech HD Series"], 41, null, null);
+            var quad = new StorageNodeFactory().CreateProduct(_products["I-Tech 4x3500 HD"], 42, null, null);
+            var events = (IEventAggregator)_root.Resolve(typeof(IEventAggregator), false);
+            events.Publish(new Foundation.Events.SelectionEvent { SelectedItems = new object[] { hd, quad }, DeselectedItems = new object[0] }, null);
+            CollectionAssert.AreEqual(new object[] { hd, quad }, pane.SelectedObjects);
+            events.Publish(new Foundation.Events.SelectionEvent { SelectedItems = new object[0], DeselectedItems = new object[] { hd } }, null);
+            CollectionAssert.AreEqual(new object[] { quad }, pane.SelectedObjects);
+            pane.SelectedObjects = new object[] { null, hd };
+            Assert.AreSame(hd, pane.SelectedObject);
+
+            pane.RevertToDefault();
+            CollectionAssert.IsEmpty(pane.SelectedObjects);
+        }
     }
 }
