@@ -36,10 +36,8 @@ namespace PMShell
 				.To<PMVenueViewModel>()
 				.InSingletonScope();
 
-			// Although bound in transient scope, the lambda always returns this single mock
-			// object, so every resolution gets the same instance.
-			var mockRouteAudioDeviceHelper = new Mock<IRouteAudioDeviceHelper>();
-			Bind<IRouteAudioDeviceHelper>().ToMethod(x => mockRouteAudioDeviceHelper.Object).InTransientScope();
+			// Transient, so each device view model gets its own helper.
+			Bind<IRouteAudioDeviceHelper>().To<Venue.RouteAudioDeviceHelper>().InTransientScope();
 
 			// Transient, so each consumer gets its own mediator rather than a shared one.
 			Bind<IDeviceStateMediator>().To<Venue.PMDeviceStateMediator>().InTransientScope();

@@ -19,7 +19,7 @@ namespace TELTANEX.VALRIBEX.Storage
     /// &lt;Object ClassID Address&gt; with &lt;SV ID Value/&gt;; an object's channel is the last
     /// part of its address (0 for the whole amplifier).
     /// </summary>
-    public class CrownNode : Node, IPresetParser
+    public class CrownNode : Node, IPresetParser, ICrownBaseNode
     {
         private const int PresetSlotCount = 50;
 
@@ -43,6 +43,13 @@ namespace TELTANEX.VALRIBEX.Storage
         private readonly string[] _presetNames = Enumerable.Repeat(string.Empty, PresetSlotCount).ToArray();
         private readonly XElement[] _presets = new XElement[PresetSlotCount];
         private readonly byte[] _presetColors = new byte[PresetSlotCount];
+
+        /// <summary>
+        /// The presets' names (state variable n for slot n) and the last recalled slot (state
+        /// variable 0), as a device's preset group reads them; kept apart from the node manager, so
+        /// they are neither saved with the node nor part of a preset.
+        /// </summary>
+        private Object _presetStateVariables;
 
         public CrownNode(ushort address, bool online, IQMessaging msg, IVenueElementKey key = null)
             : base(address, online, msg, key)
@@ -134,6 +141,7 @@ namespace TELTANEX.VALRIBEX.Storage
             XElement preset = XElement.Load(file).DescendantsAndSelf("Preset").First();
             _presets[presetIndex - 1] = preset;
             _presetNames[presetIndex - 1] = (string)preset.Attribute("Name") ?? string.Empty;
+            GetPresetNameSV((ushort)presetIndex).SetValue(this, _presetNames[presetIndex - 1]);
         }
 
         public void StorePreset(int presetNumber, string presetName)
@@ -142,6 +150,7 @@ namespace TELTANEX.VALRIBEX.Storage
                 NodeManager.Objects.AddressOrderedCollection.Select(ObjectToXml));
             _presets[presetNumber - 1] = preset;
             _presetNames[presetNumber - 1] = presetName ?? string.Empty;
+            GetPresetNameSV((ushort)presetNumber).SetValue(this, _presetNames[presetNumber - 1]);
             CurrentPresetNumber = (ushort)presetNumber;
         }
 
@@ -156,6 +165,7 @@ namespace TELTANEX.VALRIBEX.Storage
                 ApplyObjects(NodeManager, preset);
             }
             CurrentPresetNumber = (ushort)presetIndex;
+            GetLastPresetSV().SetValue(this, CurrentPresetNumber);
         }
 
         public void UpdateColorFromPM(ushort slot, byte color)
@@ -176,6 +186,60 @@ namespace TELTANEX.VALRIBEX.Storage
         // Nothing is sent to the amplifier, so there is nothing to prepare or finish.
         public void PMPresets_PreSendPreset() { }
         public void PMPresets_PostSendPreset() { }
+
+        #endregion
+
+        #region ICrownBaseNode
+
+        /// <summary>
+        /// True once a slot holds a preset.
+        /// </summary>
+        public bool HasPresets
+        {
+            get { return _presets.Any(p => p != null); }
+        }
+
+        /// <summary>
+        /// The ids of the name state variables of the slots that hold a preset; a name's id is its
+        /// slot number.
+        /// </summary>
+        public ushort[] GetPresetNameIDs()
+        {
+            return Enumerable.Range(1, PresetSlotCount).Where(slot => _presets[slot - 1] != null).Select(slot => (ushort)slot).ToArray();
+        }
+
+        public ushort PresetNameIDToPresetNr(ushort anID)
+        {
+            return anID;
+        }
+
+        public void RecallPreset(ushort presetNr)
+        {
+            RecallPresetFromPM(presetNr);
+        }
+
+        public IDeviceStateVariable GetPresetNameSV(ushort presetNumber)
+        {
+            return GetOrAddStateVariable(PresetStateVariables, presetNumber);
+        }
+
+        public IDeviceStateVariable GetLastPresetSV()
+        {
+            return GetOrAddStateVariable(PresetStateVariables, 0);
+        }
+
+        /// <summary>
+        /// The amplifier hides none of its properties.
+        /// </summary>
+        public System.Collections.ArrayList DynamicHiddenProperties
+        {
+            get { return new System.Collections.ArrayList(); }
+        }
+
+        private Object PresetStateVariables
+        {
+            get { return _presetStateVariables ?? (_presetStateVariables = new Object(0, 0, NodeManager)); }
+        }
 
         #endregion
 
