@@ -21,7 +21,6 @@ namespace Foundation
     Setup,
     Matching,
     DesignDownload,
-    Idle,
     OfflineDevices,
     MatchAndSyncDevices,
     CheckDeviceState,
@@ -57,5 +56,6 @@ namespace Foundation
     Offline_Design = PMOfflineDesign,
     OnlineControl = PMOnlineControl,
     Online = PMOnlineControl,
+    Idle = PMOfflineDesign,
   }
 }

@@ -107,6 +107,55 @@ namespace PMShell.Tests
             CollectionAssert.AreEquivalent(values, Traverse(amplifier));
         }
 
+        [Test]
+        public void TheAmplifierIsACrownBaseNode_ItsProtectionAndItsPresetGroupReadThroughIt_APresetEntryRecallsIt()
+        {
+            var made = (CrownNode)new StorageNodeFactory().CreateProduct(_products["I-Tech HD Series"], 41, null, null);
+            ((NodeCollectionManager)_root.Resolve(typeof(INodeAggregator), false)).FlatNodes[made.Key] = made;
+            // As the amplifier's device view model and the device's preset group read it.
+            var amplifier = made as ICrownBaseNode;
+            Assert.IsNotNull(amplifier);
+            amplifier.SpeakerTuningProtectionEnabled = true;
+            Assert.IsTrue(made.SpeakerTuningProtectionEnabled);
+            CollectionAssert.IsEmpty(amplifier.DynamicHiddenProperties);
+            Assert.IsFalse(amplifier.HasPresets);
+
+            made.StorePreset(2, "Loud");
+            made.StorePreset(7, "Quiet");
+            Assert.IsTrue(amplifier.HasPresets);
+            CollectionAssert.AreEqual(new ushort[] { 2, 7 }, amplifier.GetPresetNameIDs().Select(amplifier.PresetNameIDToPresetNr));
+            Assert.AreEqual("Quiet", amplifier.GetPresetNameSV(7).Value);
+
+            // The group's entry for slot 2 recalls it on the amplifier in the venue.
+            var output = made.NodeManager.Objects[0x141602].StateVariables[4];
+            output.SetValue(this, true);
+            new Explorer.RecallCrownDevicePresetFunction("Loud", made.Key, 2, (INodeAggregator)_root.Resolve(typeof(INodeAggregator), false)).Execute();
+            Assert.AreEqual("0", output.Value.ToString());
+            Assert.AreEqual((ushort)2, amplifier.GetLastPresetSV().Value);
+        }
+
+        [Test]
+        public void Rename_WhileDesigningADevicesNameIsEditable_TheNodeCollectionRenamesIt_AndRefusesAnEmptyName()
+        {
+            // A device view model lets its name be edited in the pre-show's idle (offline) state.
+            var modes = (IStateMachine)_root.Resolve(typeof(IStateMachine), false);
+            PMModeTree.Create(modes);
+            modes.ChangeMode(PMOfflineDesign.AddAmplifier);
+            Assert.IsTrue(modes.IsInMode(PMPreShowWorkflow.Idle));
+            modes.ChangeMode(PMOnlineControl.MatchingDevices);
+            Assert.IsFalse(modes.IsInMode(PMPreShowWorkflow.Idle));
+
+            // An amplifier's new name goes through the node collection (the passive branch of
+            // ChangeElementName does not load under Mono).
+            var amplifier = (CrownNode)new StorageNodeFactory().CreateProduct(_products["I-Tech HD Series"], 51, null, null);
+            var ncm = (NodeCollectionManager)_root.Resolve(typeof(INodeAggregator), false);
+            ncm.FlatNodes[amplifier.Key] = amplifier;
+            ncm.ChangeNodeName(51, "Stage Left");
+            Assert.AreEqual("Stage Left", amplifier.Name);
+            ncm.ChangeNodeName(51, string.Empty);
+            Assert.AreEqual("Stage Left", amplifier.Name);
+        }
+
         private static Dictionary<string, string> Traverse(IPresetParser amplifier)
         {
             var values = new Dictionary<string, string>();
