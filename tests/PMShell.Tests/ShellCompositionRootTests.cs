@@ -48,6 +48,7 @@ namespace PMShell.Tests
                 { typeof(IGenericSpeakerManager), typeof(GenericSpeakerManager) },
                 { typeof(IStateMachine), typeof(ModeManager.StateMachine) },
                 { typeof(ISVNotificationProvider), typeof(StateVariableChangedNotificationService) },
+                { typeof(IFSVExplorerService), typeof(Storage.Explorer.FSVExplorerService) },
             };
             foreach (var pair in expected)
             {

@@ -200,8 +200,7 @@ namespace PMShell.Modules
             Bind<IRoomConfigManager>().ToMethod(x => mockRoomConfigManager.Object).InSingletonScope();
             var mockRoomGroupsToPOMappingStore = new Mock<IRoomGroupsToPOMappingStore>();
             Bind<IRoomGroupsToPOMappingStore>().ToMethod(x => mockRoomGroupsToPOMappingStore.Object).InSingletonScope();
-            var mockFSVExplorerService = new Mock<IFSVExplorerService>();
-            Bind<IFSVExplorerService>().ToMethod(x => mockFSVExplorerService.Object).InSingletonScope();
+            Bind<IFSVExplorerService>().To<global::Storage.Explorer.FSVExplorerService>().InSingletonScope();
             var mockSystemFunctions = new Mock<ISystemFunctions>();
             Bind<ISystemFunctions>().ToMethod(x => mockSystemFunctions.Object).InSingletonScope();
             Bind<IVenuePresetRecall>().To<VenuePresetRecallManager>().InSingletonScope();

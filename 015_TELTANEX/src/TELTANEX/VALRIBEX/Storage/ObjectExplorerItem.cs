@@ -45,7 +45,7 @@ namespace TELTANEX.VALRIBEX.Storage
         {
         }
 
-        private ObjectExplorerItem(IObjectExplorerItemData data, ITreeViewItem parent, IHaveSessionChangedEvent sessionChanged,
+        public ObjectExplorerItem(IObjectExplorerItemData data, ITreeViewItem parent, IHaveSessionChangedEvent sessionChanged,
                                    IWindowGovernor windowGovernor, IPreferences preferences, IStateMachine stateMachine,
                                    IDeviceWindowHelper deviceWindowHelper)
             : base((ISVParent)data.Model, parent)
@@ -110,7 +110,7 @@ namespace TELTANEX.VALRIBEX.Storage
 
         /// <summary>
         /// Builds the children again from the model: its objects, then its state variables in ID
-        /// order.
+        /// order (a function object's as function state variable items).
         /// </summary>
         public virtual void Populate()
         {
@@ -121,7 +121,15 @@ namespace TELTANEX.VALRIBEX.Storage
                 AddChildObjects(obj);
                 foreach (StateVariable sv in obj.StateVariables.IDOrderedCollection)
                 {
-                    Children.Add(new StateVariableExplorerItem(sv, this, _windowGovernor, _preferences, _stateMachine));
+                    var fsv = sv as FunctionStateVariable;
+                    if (fsv != null)
+                    {
+                        fsv.MakeExplorerItem(this, _windowGovernor, _preferences, _stateMachine);
+                    }
+                    else
+                    {
+                        Children.Add(new StateVariableExplorerItem(sv, this, _windowGovernor, _preferences, _stateMachine));
+                    }
                 }
             }
         }
