@@ -7,10 +7,10 @@ namespace Foundation
         Range,
         Sensor,
         BinarySensor,
-        BinarySensory = BinarySensor,
-        CountSensory = Sensor,
         String,
         FunctionSingleFire,
         FunctionMultipleFire,
+        BinarySensory = BinarySensor,
+        CountSensory = Sensor,
     }
 }

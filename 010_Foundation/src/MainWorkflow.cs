@@ -7,10 +7,6 @@ namespace Foundation
 	{
         Offline,
         Online,
-        ONLINE = Online,
-        OFFLINE = Offline,
-        OnlineMode,
-        OfflineMode,
         Normal,
         Design,
         OperateAndMonitor,
@@ -26,5 +22,9 @@ namespace Foundation
         VisualBuilder,
         Designer,
         LoadSilverlightData,
+        ONLINE = Online,
+        OFFLINE = Offline,
+        OnlineMode = Online,
+        OfflineMode = Offline,
 	}
 }

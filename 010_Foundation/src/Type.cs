@@ -746,7 +746,7 @@ namespace Foundation
         ONE_BY_ONE,
         TWO_BY_ONE,
         FIVE_BY_ONE,
-        oneDivThird,
+        oneDivThird = sapiSmooth3rd,
     }
     public enum SIPTransport
     {
@@ -840,7 +840,7 @@ namespace Foundation
         None,
         Pulldown,
         NONE = None,
-        SR_95904,
+        SR_95904 = Pulldown,
     }
     public enum ScreenMode
     {
@@ -926,8 +926,6 @@ namespace Foundation
         DistributedFill,
         [Description("Monitor Mix")]
         Monitors,
-        GroundstackSideBySide = GroundStackSideBySide,
-        Monitor,
         Invalid,
         Stand,
         AdHoc,
@@ -935,10 +933,8 @@ namespace Foundation
         Reverse,
         Undefined,
         Line,
-        Fill,
         Top,
         Grid,
-        GroundStack = Groundstack,
         StackableSpeakerContainer,
         StackableEndStackedSpeakerContainer,
         PowerSpeakers,
@@ -953,6 +949,10 @@ namespace Foundation
         RoomSpeakerGrid,
         RoomSpeakerRow,
         RoomMonitorRow,
+        GroundstackSideBySide = GroundStackSideBySide,
+        GroundStack = Groundstack,
+        Monitor = Monitors,
+        Fill = DistributedFill,
     }
     /// <summary>
     /// These values match System.IO.Ports.StopBits shifted down by one: there, None is 0 and One is

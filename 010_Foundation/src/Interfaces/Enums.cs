@@ -144,11 +144,11 @@ namespace Foundation.Interfaces
         Closed,
         LexiconClosed,
         LexiconAutoEQ,
-        AUDIO = Audio,
-        LOGIC = Logic,
         IOContacts,
         ControlPortsSelect,
         LogicParent,
+        AUDIO = Audio,
+        LOGIC = Logic,
     }
 
     /// <summary>
@@ -298,7 +298,6 @@ namespace Foundation.Interfaces
         RootDesignation,
         UniqueDirectedIndexGenerator,
         SoundWebLondonObject,
-        Device = DeviceKey,
         Explorer,
         VenueDataKey,
         HiQnetLink,
@@ -307,6 +306,7 @@ namespace Foundation.Interfaces
         Array,
         RootListFilterSystemsItem,
         CompoundObjectCollection,
+        Device = DeviceKey,
     }
 
     public enum SimpleObjects
