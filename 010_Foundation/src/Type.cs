@@ -171,11 +171,11 @@ namespace Foundation
         [Description("")]
         PMMeasurementNone,
         NewLink,
-        MeasureChannels,
         Window,
         Run,
         VenueDelete,
         Devices,
+        MeasureChannels = PMMeasurementConnectionSettings,
         MuteProtection = Muting,
         PMRunShowMonitor = PMRunShow,
     }
@@ -346,9 +346,9 @@ namespace Foundation
         PMMeasurementShow,
         Design,
         OnlineControl,
-        MeasurementSetup,
         Production,
         Setup,
+        MeasurementSetup = PMMeasurementShow,
         RunShow = PMRunShow,
         Measurement = PMMeasurementShow,
         Welcome = PMTools,
@@ -487,23 +487,23 @@ namespace Foundation
         [Description("Inf")]
         sapiAvgInf,
         NONE = sapiAvgNone,
-        FIVE,
-        TEN,
-        TWENTY,
-        FIFTY,
-        HUNDRED,
-        FIVE_HUNDRED,
-        PEAK_5,
-        PEAK_10,
-        PEAK_20,
-        PEAK_50,
-        PEAK_100,
-        PEAK_500,
-        ROLL_5,
-        ROLL_10,
-        INFINITE,
-        HUNDRED_24,
-        FIVE_HUNDRED_24,
+        FIVE = sapiAvgFIFO2,
+        TEN = sapiAvgFIFO4,
+        TWENTY = sapiAvgFIFO8,
+        FIFTY = sapiAvgFIFO16,
+        HUNDRED = sapiAvgVar1,
+        FIVE_HUNDRED = sapiAvgVar2,
+        PEAK_5 = sapiAvgVar3,
+        PEAK_10 = sapiAvgVar4,
+        PEAK_20 = sapiAvgVar5,
+        PEAK_50 = sapiAvgVar6,
+        PEAK_100 = sapiAvgVar7,
+        PEAK_500 = sapiAvgVar8,
+        ROLL_5 = sapiAvgVar9,
+        ROLL_10 = sapiAvgVar10,
+        INFINITE = sapiAvgFast,
+        HUNDRED_24 = sapiAvgSlow,
+        FIVE_HUNDRED_24 = sapiAvgInf,
     }
     /// <summary>
     /// Numbering begins at 1, not 0, so a default(SAPI_AVGFORM) of 0 matches none of the named
@@ -619,8 +619,8 @@ namespace Foundation
         RealTimeIlogarithmic = 16,
         RealTimeLinear = 32,
         MeasurementError = 64,
-        Independent = 128,
-        Dependent = 256,
+        Independent = sapiDataMag,
+        Dependent = sapiDataPhase,
     }
     /// <summary>
     /// These error codes are numbers that come back in a response; below 100 is a general failure,
@@ -746,7 +746,7 @@ namespace Foundation
         ONE_BY_ONE,
         TWO_BY_ONE,
         FIVE_BY_ONE,
-        oneDivThird,
+        oneDivThird = sapiSmooth3rd,
     }
     public enum SIPTransport
     {
@@ -840,7 +840,7 @@ namespace Foundation
         None,
         Pulldown,
         NONE = None,
-        SR_95904,
+        SR_95904 = Pulldown,
     }
     public enum ScreenMode
     {
@@ -926,8 +926,6 @@ namespace Foundation
         DistributedFill,
         [Description("Monitor Mix")]
         Monitors,
-        GroundstackSideBySide = GroundStackSideBySide,
-        Monitor,
         Invalid,
         Stand,
         AdHoc,
@@ -935,10 +933,8 @@ namespace Foundation
         Reverse,
         Undefined,
         Line,
-        Fill,
         Top,
         Grid,
-        GroundStack = Groundstack,
         StackableSpeakerContainer,
         StackableEndStackedSpeakerContainer,
         PowerSpeakers,
@@ -953,6 +949,10 @@ namespace Foundation
         RoomSpeakerGrid,
         RoomSpeakerRow,
         RoomMonitorRow,
+        GroundstackSideBySide = GroundStackSideBySide,
+        GroundStack = Groundstack,
+        Monitor = Monitors,
+        Fill = DistributedFill,
     }
     /// <summary>
     /// These values match System.IO.Ports.StopBits shifted down by one: there, None is 0 and One is

@@ -15,7 +15,6 @@ using Storage.Models;
 using System.ComponentModel;
 using System.Windows.Threading;
 using Utilities;
-using Moq;
 
 
 namespace PMShell
@@ -41,16 +40,12 @@ namespace PMShell
             // sync object.
             SyncAccessor.InitializeInstance(syncObject);
             Bind<ISynchronizeInvoke>().ToMethod(x => syncObject).InSingletonScope();
-            Bind<IStateVariableChangedNotificationService>().To<StateVariableChangedNotificationService>().InSingletonScope();
-
-            // IPreferences is a mock with no setups; the real preferences are the PMPreferences
-            // object below.
-            var aaPreferences = new Mock<IPreferences>();
-            Bind<IPreferences>().ToMethod(ctx => aaPreferences.Object).InSingletonScope();
+            Bind<IStateVariableChangedNotificationService, ISVNotificationProvider>().To<StateVariableChangedNotificationService>().InSingletonScope();
 
             // One PMPreferences object backs every preference interface bound here, so a setting
             // changed through one interface is seen through all.
             var preferences = new PMPreferences();
+            Bind<IPreferences>().ToMethod(ctx => preferences).InSingletonScope();
             Bind<IPMPreferences>().ToMethod(ctx => preferences).InSingletonScope();
             Bind<INetworkPreferences>().ToMethod(ctx => preferences).InSingletonScope();
             Bind<IDebugToolsPreferences>().ToMethod(ctx => preferences).InSingletonScope();

@@ -29,20 +29,15 @@ namespace PMShell
 			// IVenueElementCollection are visible through IVenueElementLookup.
 			Bind<IVenueElementCollection, IVenueElementLookup>().To<Venue.Models.VenueElementCollection>().InSingletonScope();
 
-			// The mock is created once at module load, so every IDeviceMode request returns the
-			// same Moq object, whose members return default values.
-			var mockDeviceMode = new Mock<IDeviceMode>();
-			Bind<IDeviceMode>().ToMethod(x => mockDeviceMode.Object).InSingletonScope();
+			Bind<IDeviceMode>().To<DeviceModeViewModel>().InSingletonScope();
 
 			//Bind PMVenueViewModel
 			Bind<IPMVenueViewModel, ISurface, IFindDevice, Foundation.Interfaces.Venue.IVenueViewModelUndo>()
 				.To<PMVenueViewModel>()
 				.InSingletonScope();
 
-			// Although bound in transient scope, the lambda always returns this single mock
-			// object, so every resolution gets the same instance.
-			var mockRouteAudioDeviceHelper = new Mock<IRouteAudioDeviceHelper>();
-			Bind<IRouteAudioDeviceHelper>().ToMethod(x => mockRouteAudioDeviceHelper.Object).InTransientScope();
+			// Transient, so each device view model gets its own helper.
+			Bind<IRouteAudioDeviceHelper>().To<Venue.RouteAudioDeviceHelper>().InTransientScope();
 
 			// Transient, so each consumer gets its own mediator rather than a shared one.
 			Bind<IDeviceStateMediator>().To<Venue.PMDeviceStateMediator>().InTransientScope();

@@ -47,6 +47,8 @@ namespace PMShell.Tests
                 { typeof(IVenuePresetRecall), typeof(VenuePresetRecallManager) },
                 { typeof(IGenericSpeakerManager), typeof(GenericSpeakerManager) },
                 { typeof(IStateMachine), typeof(ModeManager.StateMachine) },
+                { typeof(ISVNotificationProvider), typeof(StateVariableChangedNotificationService) },
+                { typeof(IFSVExplorerService), typeof(Storage.Explorer.FSVExplorerService) },
             };
             foreach (var pair in expected)
             {

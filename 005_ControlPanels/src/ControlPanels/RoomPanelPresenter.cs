@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Foundation;
 using Foundation.Interfaces;
 using PMShell.Interfaces;
 using TELTANEX.VALRIBEX.Controls;
@@ -39,6 +40,13 @@ namespace ControlPanels
                 _panels.TryGetValue(panelId, out panel);
             }
             return panel;
+        }
+
+        /// <summary>The window of a room panel; null for an id no room panel has.</summary>
+        public FormProxy GetRoomPanelFormProxy(FormId formId)
+        {
+            TeltaNexFormBase panel = GetPanel(formId);
+            return panel == null ? null : new FormProxy(panel, formId, new FormsAvailable(1), FormTypes.StdForm);
         }
 
         public PresetCollection GetPanelPresetCollection(FormId panelId)
