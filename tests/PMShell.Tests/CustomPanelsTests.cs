@@ -165,10 +165,9 @@ namespace PMShell.Tests
         [Test]
         public void ADesignerThatCannotBeBuiltLeavesNoPanelBehind()
         {
-            // A factory without the mode manager that the designer needs builds no designer.
-            var factory = new ControlPanels.Factories.ControlPanelFactory((IEventAggregator)_root.Resolve(typeof(IEventAggregator)), null, null,
-                (IPropertiesGrid)_root.Resolve(typeof(IPropertiesGrid)), (IControlAttributeRepository)_root.Resolve(typeof(IControlAttributeRepository)),
-                (IGrimReaper)_root.Resolve(typeof(IGrimReaper)));
+            var factory = (IControlPanelFactory)_root.Resolve(typeof(IControlPanelFactory));
+            // Without the user's preferences (the grid the designer draws) no designer is built.
+            TeltaNexApplication.PMPreferences = null;
             FormId id;
 
             Assert.That(() => factory.CreateDesignerControlPanel(out id), Throws.Exception);
