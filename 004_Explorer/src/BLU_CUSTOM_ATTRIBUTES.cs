@@ -10,5 +10,9 @@ namespace Explorer
         AUDIO_CARD_INFO,
         BLU_CM1_SOFTWARE_VERSION_STRING,
         MIC_ARRAY_NECK_SWITCH,
+        /// <summary>
+        /// The Guid (16 bytes) of the configuration a London device holds; asked for while going online.
+        /// </summary>
+        CONFIGURATION_MARKER,
     }
 }

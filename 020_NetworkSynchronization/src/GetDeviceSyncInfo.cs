@@ -1,3 +1,4 @@
+using EventLog;
 using Foundation;
 using Foundation.Interfaces;
 using System;
@@ -215,10 +216,15 @@ namespace NetworkSynchronization
         private void ProcessRequestAttributesState(CheckDeviceState deviceThread)
         {
             var att = deviceThread.DeviceStateAttr;
-            // London nodes stay in REQUEST_ATTRIBUTES here and are not advanced by this method.
             if (att.DeviceState == DeviceStateEnum.REQUEST_ATTRIBUTES && !(att.StorageNode is ISoundwebLondonNode))
             {
                 att.DeviceState = DeviceStateEnum.START_DEVICE_CHECK; //if it's not a london node we don't get probed
+            }
+            else if (att.DeviceState == DeviceStateEnum.REQUEST_ATTRIBUTES)
+            {
+                // A London node stays here, its device asked each pass for its configuration
+                // marker, until the marker arrives (HandleCustomAttributeReceived).
+                _messaging.SendGetAttributes(new[] { (ushort)Explorer.BLU_CUSTOM_ATTRIBUTES.CONFIGURATION_MARKER }, new IQNetAddress(att.StorageNode.Address));
             }
         }
 
@@ -257,10 +263,28 @@ namespace NetworkSynchronization
             }
 
             DeviceStateAttributes deviceAtts = _deviceStateThreads[item.NodeAddress].DeviceStateAttr;
+            if (deviceAtts.DeviceState != DeviceStateEnum.REQUEST_ATTRIBUTES || item.ID != (ushort)Explorer.BLU_CUSTOM_ATTRIBUTES.CONFIGURATION_MARKER)
+            {
+                return;
+            }
+
+            // The device's configuration marker moves it on to its check; one that is no Guid (a
+            // device that holds no configuration) is reported first.
+            var marker = item.Val as byte[] ?? new byte[0];
+            if (marker.Length != 16)
+            {
+                ReportInvalidMarker(item.NodeAddress, marker);
+            }
+            deviceAtts.DeviceState = DeviceStateEnum.START_DEVICE_CHECK;
         }
 
+        /// <summary>
+        /// Logs the device's marker as a warning of that device.
+        /// </summary>
         private static void ReportInvalidMarker(ushort nodeID, byte[] invalidMarkerBytes)
         {
+            TeltaNexLog.Log(nodeID, logType.Warning, logCategory.Config, logPriority.Medium, DateTime.Now, "Invalid configuration marker",
+                string.Format("The device's configuration marker [{0}] is not a Guid.", BitConverter.ToString(invalidMarkerBytes)));
         }
 
         /// <summary>

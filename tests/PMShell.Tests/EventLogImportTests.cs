@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Windows.Threading;
 using Caliburn.Micro;
@@ -23,9 +24,9 @@ using Utilities;
 namespace PMShell.Tests
 {
     /// <summary>
-    /// The event logs of two London devices of a device file, imported over FTP once the devices are
-    /// online: each device's address has a pyftpdlib server (Debian's python3-pyftpdlib), and the
-    /// second one's holds no EventLog.xml.
+    /// The event logs of two London devices of a device file, imported over FTP once Open For Control
+    /// has brought the devices online: each device's address has a pyftpdlib server (Debian's
+    /// python3-pyftpdlib), and the second one's holds no EventLog.xml.
     /// </summary>
     [TestFixture]
     public class EventLogImportTests
@@ -157,27 +158,37 @@ namespace PMShell.Tests
                 };
             }
 
-            // The network finds the devices of the device file; matched, and their data sent through
-            // the sync queue as the go-online session's Send does, they are online.
+            // Open For Control's go-online steps (GoOnlineAutoMatchRunShow): the session sorts the
+            // London devices by the configuration marker their devices report; matched and sent, they
+            // are online.
+            var modes = (IStateMachine)root.Resolve(typeof(IStateMachine), false);
+            PMModeTree.Create(modes);
+            var sync = (INetworkSynchronizationMediator)root.Resolve(typeof(INetworkSynchronizationMediator), false);
+            var syncEvents = (IPMNetworkSyncEvents)root.Resolve(typeof(IPMNetworkSyncEvents), false);
+            syncEvents.ResetSyncInitializationEvent();
+            modes.ChangeMode(PMPreShowWorkflow.Design);
+            modes.ChangeMode(PMOnlineControl.MatchingDevices);
             ncm.StartNetwork();
+            Assert.That(Task.Run(() => syncEvents.WaitForSyncInitialization()).Wait(5000), Is.True, "the start returns");
             foreach (ushort address in new ushort[] { 31, 32 })
             {
                 Assert.That(ncm.MatchDevice(address, true), Is.True);
-                ncm.SyncRequest.Add(new SyncItem(address, SyncRequestType.ForceSend, SyncReasonType.ConnectionAdded, FileLoadReasonSubtype.None));
+                sync.FindOrCreateDeviceStateMachine(address).Send();
             }
             Assert.That(imports.Count, Is.EqualTo(2));
 
             var list = (ListView)((Control)viewer.LogViewCtrl).Controls[0];
             Func<IEnumerable<string>> rows = () => list.Items.Cast<ListViewItem>().Select(i => string.Join(" | ", i.SubItems[1].Text, i.SubItems[2].Text, i.SubItems[5].Text, i.SubItems[6].Text));
-            Assert.That(Pump(() => rows().Count(r => r.StartsWith("31 ")) >= 2 && rows().Any(r => r.StartsWith("32 "))), string.Join("\n", rows()));
+            Assert.That(Pump(() => rows().Count(r => r.StartsWith("31 ")) >= 3 && rows().Any(r => r.StartsWith("32 | Warning | RALRAREX"))), string.Join("\n", rows()));
             foreach (var import in imports) import.Dispose();
 
             Assert.That(rows().Where(r => r.StartsWith("31 ")).Distinct().Reverse(), Is.EqualTo(new[]
             {
+                "31 | Warning | Invalid configuration marker | The device's configuration marker [] is not a Guid.",
                 "31 | Info | Power On | The device started. System",
                 "31 | Warning | Fan Speed | A fan runs outside its range. Fan 2. Hardware"
             }));
-            Assert.That(rows().Single(r => r.StartsWith("32 ")), Does.StartWith("32 | Warning | RALRAREXEventLogDownloader").And.Contains("550"));
+            Assert.That(rows().First(r => r.StartsWith("32 ")), Does.StartWith("32 | Warning | RALRAREXEventLogDownloader").And.Contains("550"));
             viewer.Hide();
         }
     }

@@ -90,11 +90,11 @@ namespace TELTANEX.VALRIBEX.Networking
         public event OnlineNodeAddressChangedHandler AddressChanged;
         public event DeviceStateChangedHandler DeviceStateChanged;
         public event Foundation.Interfaces.NameChangedHandler NameChanged;
+        public event CustomAttributeReceivedHandler CustomAttributeReceived;
 #pragma warning disable 67 // raised by answers of devices and proxies
         public event NodeAddressConflictHandler NodeAddressConflict;
         public event AdminPassordChangedHandler AdminPasswordChanged;
         public event ProxyConnectionResultHandler ProxyConnectionResult;
-        public event CustomAttributeReceivedHandler CustomAttributeReceived;
 #pragma warning restore 67
 
         /// <summary>
@@ -105,6 +105,7 @@ namespace TELTANEX.VALRIBEX.Networking
             if (Messaging == null)
             {
                 Messaging = new IQMessaging(new IQNetAddress(_networkPrefs.AppIQNetAddrInfo), FindDevice);
+                Messaging.ReceiveGetAttributesInfo += ReceivedCustomAttributes;
             }
             return true;
         }
@@ -161,7 +162,13 @@ namespace TELTANEX.VALRIBEX.Networking
                     _devicesRead = true;
                     try
                     {
-                        _devices.AddRange(HiQnetDevice.ReadDeviceFile(path));
+                        foreach (var device in HiQnetDevice.ReadDeviceFile(path))
+                        {
+                            // A device of the file holds no configuration: its configuration marker is empty.
+                            var marker = (ushort)Explorer.BLU_CUSTOM_ATTRIBUTES.CONFIGURATION_MARKER;
+                            device.SetValue(0, 0, marker, new ATTRIB_DATA { ID = marker, Type = eSvValueTypes.Block, Val = new byte[0] });
+                            _devices.Add(device);
+                        }
                     }
                     catch (Exception ex)
                     {
@@ -313,6 +320,21 @@ namespace TELTANEX.VALRIBEX.Networking
                 }
             }
             return false;
+        }
+
+        /// <summary>
+        /// What an online device answers about itself (at its node address, not one of its virtual
+        /// devices or objects) are its custom attributes.
+        /// </summary>
+        private void ReceivedCustomAttributes(ATTRIB_DATA[] attributes, IQNetAddress dest, IQNetAddress src, ushort flags)
+        {
+            var node = src.vd == 0 && src.Obj == 0 ? FindOnlineNode(src.node) : null;
+            var received = CustomAttributeReceived;
+            if (node == null || received == null) return;
+            foreach (var attribute in attributes)
+            {
+                received(node.NodeAddress, node.ClassName, node.ClassID, attribute.ID, (byte)attribute.Type, attribute.Val);
+            }
         }
 
         private OnlineNode FindOnlineNode(ushort nodeAddress)
