@@ -189,7 +189,7 @@ namespace PMShell.Tests
                 "31 | Warning | Fan Speed | A fan runs outside its range. Fan 2. Hardware"
             }));
             Assert.That(rows().First(r => r.StartsWith("32 ")), Does.StartWith("32 | Warning | RALRAREXEventLogDownloader").And.Contains("550"));
-            viewer.Hide();
+            viewer.Close();
         }
     }
 }
