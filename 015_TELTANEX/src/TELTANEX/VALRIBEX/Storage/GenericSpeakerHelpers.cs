@@ -43,9 +43,7 @@ namespace TELTANEX.VALRIBEX.Storage
             global::Utilities.DeviceInfo info = global::Utilities.DeviceInfo.CreateGenericDeviceInfo(speaker);
 
             string fileName = string.Format("{0}.{1}.deviceinfo", GenericBrandName, speaker.Name);
-            string deviceInfoFilePath = string.Format("devices\\{0}", fileName);
-            string fullPath =
-                Path.Combine(Application.CommonAppDataPath, deviceInfoFilePath);
+            string fullPath = Path.Combine(TeltaNexStrings.GENERIC_SPEAKER_INFO_PATH, fileName);
 
             // FileMode.Create overwrites an existing device file of the same speaker name.
             FileStream fs = new FileStream(fullPath, FileMode.Create);

@@ -354,7 +354,7 @@ namespace TELTANEX.VALRIBEX.Storage
             {
                 // The library file name is Brand.Name.deviceinfo, which can differ from the
                 // Brand-generic.Model name used by Delete and export.
-                String path = TeltaNexStrings.GENERIC_SPEAKER_INFO_PATH + @"\" + info.Brand + "." + info.GenericSpeaker.Name + ".deviceinfo";
+                String path = Path.Combine(TeltaNexStrings.GENERIC_SPEAKER_INFO_PATH, info.Brand + "." + info.GenericSpeaker.Name + ".deviceinfo");
 
                 if (!IsInsideDirectory(TeltaNexStrings.GENERIC_SPEAKER_INFO_PATH, path))
                 {
@@ -380,7 +380,7 @@ namespace TELTANEX.VALRIBEX.Storage
         {
             if (Directory.Exists(TeltaNexStrings.GENERIC_SPEAKER_INFO_PATH))
             {
-                String path = TeltaNexStrings.GENERIC_SPEAKER_INFO_PATH + @"\" + info.Brand + "." + info.GenericSpeaker.Name + ".deviceinfo";
+                String path = Path.Combine(TeltaNexStrings.GENERIC_SPEAKER_INFO_PATH, info.Brand + "." + info.GenericSpeaker.Name + ".deviceinfo");
 
                 if (!IsInsideDirectory(TeltaNexStrings.GENERIC_SPEAKER_INFO_PATH, path))
                 {
