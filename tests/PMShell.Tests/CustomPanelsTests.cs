@@ -13,6 +13,7 @@ using NUnit.Framework;
 using TELTANEX.VALRIBEX.Components;
 using TELTANEX.VALRIBEX.Controls;
 using TELTANEX.VALRIBEX.Controls.Interfaces;
+using TELTANEX.VALRIBEX.Controls.SystemControlFunctions;
 using TELTANEX.VALRIBEX.Storage;
 using Utilities;
 
@@ -172,6 +173,44 @@ namespace PMShell.Tests
 
             Assert.That(() => factory.CreateDesignerControlPanel(out id), Throws.Exception);
             Assert.That(CustomPanelModel.Instance.PanelIds, Is.Empty);
+        }
+
+        [Test]
+        public void AButtonsFunctionOpensTheCustomPanelChosenByNameWhileThePanelIsThere()
+        {
+            var factory = (IControlPanelFactory)_root.Resolve(typeof(IControlPanelFactory));
+            FormId stageId, lobbyId;
+            ((ControlPanelForm)factory.CreateDesignerControlPanel(out stageId)).CustomForm.PanelNameWithUpdate = "Stage";
+            ((ControlPanelForm)factory.CreateDesignerControlPanel(out lobbyId)).CustomForm.PanelNameWithUpdate = "Lobby";
+            var functions = new List<SystemFunction>();
+            using (var form = new SystemFunctionForm(functions, false, null))
+            {
+                form.Show();
+                form.Controls.OfType<ComboBox>().First().SelectedItem = SystemFunctionType.LaunchCustomPanel;
+                ComboBox panels = form.Controls.OfType<ComboBox>().ElementAt(1);
+                Assert.That(panels.Items, Is.EquivalentTo(new[] { "Stage", "Lobby" }));
+                panels.SelectedItem = "Lobby";
+                form.Controls.OfType<Button>().Single(b => b.Text == "Add").PerformClick();
+                functions = form.FunctionList;
+            }
+            SystemFunction open = functions.Single();
+            Assert.That(open.PanelId, Is.EqualTo(lobbyId));
+            // The window governor that would host it is WPF-bound: the display is watched instead.
+            var display = new Mock<IDisplayPanel>();
+            TeltaNexApplication.IDisplayPanel = display.Object;
+            open.Execute();
+            display.Verify(d => d.DisplayPanel(lobbyId, false), Times.Once());
+
+            // Deleted, the panel opens no more; its undo brings it back.
+            factory.ReleaseControlPanel(lobbyId, true);
+            Assert.That(open.IsConnected, Is.False);
+            Caretaker.Instance.Undo();
+            Assert.That(open.IsConnected, Is.True);
+            // A panel name the venue does not have gives no panel to open.
+            Assert.That(SystemFunctionMediator.GetCustomPanelFormId("Foyer"), Is.Null);
+            Assert.That(new LaunchCustomPanelFunction(null, "Foyer").IsConnected, Is.False);
+            factory.ReleaseControlPanel(stageId, false);
+            factory.ReleaseControlPanel(lobbyId, false);
         }
     }
 }

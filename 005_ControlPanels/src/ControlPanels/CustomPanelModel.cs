@@ -13,9 +13,10 @@ namespace ControlPanels
 {
     /// <summary>
     /// The custom control panels of the venue, each found by its FormId, with the name sync that
-    /// keeps a panel's name and its views' names the same.
+    /// keeps a panel's name and its views' names the same. A panel's coming and going is told to
+    /// the launch functions of the panels' buttons (ICustomPanelNotification).
     /// </summary>
-    public class CustomPanelModel : IHaveDefaultState, IProvideCCPData
+    public class CustomPanelModel : IHaveDefaultState, IProvideCCPData, ICustomPanelNamesAndIDs
     {
         private static CustomPanelModel _instance;
 
@@ -25,7 +26,13 @@ namespace ControlPanels
         private CustomPanelModel()
         {
             Presets.CustomPanels = this;
+            TeltaNexApplication.CustomPanelNotification = this;
         }
+
+        public event CustomPanelChanged PanelAdded;
+        public event CustomPanelChanged PanelRemoved;
+        public event CustomPanelChanged PanelChanged;
+        public event PanelNameChanged PanelNameChanged;
 
         public static CustomPanelModel Instance
         {
@@ -110,7 +117,12 @@ namespace ControlPanels
         {
             if (panel != null && panel.FormId != null)
             {
+                bool added = !_panels.ContainsKey(panel.FormId);
                 _panels[panel.FormId] = panel;
+                if (added && PanelAdded != null)
+                {
+                    PanelAdded(panel.FormId);
+                }
             }
         }
 
@@ -143,8 +155,31 @@ namespace ControlPanels
             if (panel != null)
             {
                 _panels.Remove(formId);
+                if (PanelRemoved != null)
+                {
+                    PanelRemoved(formId);
+                }
             }
             return panel;
+        }
+
+        public ICustomPanelAdapter GetPanelAdapter(FormId formId)
+        {
+            CustomControlPanel panel = GetCustomPanel(formId);
+            return panel == null ? null : new CustomPanelAdapter(panel);
+        }
+
+        /// <summary>
+        /// Moves the panel to the new id: it is no longer found by the old one.
+        /// </summary>
+        public void ChangePanelId(FormId oldPanelId, FormId newPanelId)
+        {
+            CustomControlPanel panel = RemoveCustomPanel(oldPanelId);
+            if (panel != null)
+            {
+                panel.FormId = newPanelId;
+                AddCustomPanel(panel);
+            }
         }
 
         /// <summary>
@@ -167,6 +202,21 @@ namespace ControlPanels
             {
                 sync.SettableValue = newName;
             }
+        }
+
+        public bool CanRenamePanel(string oldName, string newName)
+        {
+            return GetCustomPanelFormId(oldName) != null && (oldName == newName || GetCustomPanelFormId(newName) == null);
+        }
+
+        bool ICustomPanelNotification.RenamePanel(string oldName, string newName)
+        {
+            if (!CanRenamePanel(oldName, newName))
+            {
+                return false;
+            }
+            RenamePanel(oldName, newName);
+            return true;
         }
 
         /// <summary>

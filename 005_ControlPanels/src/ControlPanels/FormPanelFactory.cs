@@ -174,8 +174,8 @@ namespace ControlPanels
         {
             var customPanel = CustomPanelModel.Instance.GetCustomPanel(formId);
 
-            // Only a stored panel whose FormId matches the requested formId exactly is built.
-            if (customPanel != null && (formId == customPanel.FormId))
+            // Only a stored panel whose FormId is the requested formId is built.
+            if (customPanel != null && formId.Equals(customPanel.FormId))
             {
                 // Create the CustomControlPanel that will be given to the customForm
                 var customControlPanel   = new CustomControlPanel();                // New control panel should be based on old controlpanel...

@@ -102,10 +102,9 @@ namespace PMShell.Modules
             // exactly or activation fails.
             Bind<ISupportOptions, IPMSupportOptions>().To<PMPreferencesContainer>().InSingletonScope()
                 .WithConstructorArgument("okToStartNetworking", true);
-            var mockCustomPanelNamesAndIDs = new Mock<ICustomPanelNamesAndIDs>();
-            Bind<ICustomPanelNamesAndIDs>().ToMethod(x => mockCustomPanelNamesAndIDs.Object).InSingletonScope();
+            Bind<ICustomPanelNamesAndIDs>().ToMethod(context => CustomPanelModel.Instance).InSingletonScope();
             // The master panel manager singleton serves as the source of master panel names and
-            // IDs, while custom panel names come from a mock and stay empty.
+            // IDs, as the custom panel model does for custom panels.
             Bind<IMasterPanelNamesAndIDs>().ToMethod(context => MasterControlPanelManager.Instance).InSingletonScope();
             var roomPanelPresenter = RoomPanelPresenter.Instance;
             Bind<IRoomPanelPresenter>().ToMethod(x => roomPanelPresenter).InSingletonScope();
