@@ -25,6 +25,7 @@ namespace ControlPanels
         public MasterControlPanelManager()
         {
             _instance = this;
+            TeltaNexApplication.MasterPanelNotification = this;
         }
 
         public static MasterControlPanelManager Instance => _instance ?? new MasterControlPanelManager();
