@@ -18,9 +18,12 @@ namespace Foundation
 			IconPath = iconPath;
 		}
 
+		/// <summary>
+		/// The images ship in the program assembly, which holds this class, whatever assembly is named.
+		/// </summary>
 		public IconAttribute(string assemblyName, string iconPath)
 		{
-			IconPath = string.Format("pack://application:,,,/{0};component/{1}", assemblyName, iconPath);
+			IconPath = string.Format("pack://application:,,,/{0};component/{1}", typeof(IconAttribute).Assembly.GetName().Name, iconPath);
 		}
 	}
 }

@@ -8,12 +8,12 @@ namespace Foundation
         /// Icon names the module and image path used for a tool; the display-only members below
         /// carry no Icon.
         /// </summary>
-        [Icon("PMShell", "\\Resources\\LargeIcons\\Store To Presets.png")]
+        [Icon("PerformanceManager", "\\Resources\\LargeIcons\\Store To Presets.png")]
         [Description("Store device settings to preset")] PMStorePreset,
         [Description("Lock Front Panel")]
-        [Icon("PMShell", "\\Resources\\LargeIcons\\Lock Front Panel.png")]
+        [Icon("PerformanceManager", "\\Resources\\LargeIcons\\Lock Front Panel.png")]
         PMLockFrontPanels,
-        [Icon("PMShell", "\\Resources\\LargeIcons\\Unlock Front Panel.png")]
+        [Icon("PerformanceManager", "\\Resources\\LargeIcons\\Unlock Front Panel.png")]
         [Description("Unlock Front Panel")]  PMUnlockFrontPanels,
         [Description("Normal")] PMNormal,
         [Description("Blackout")] PMBlackout,

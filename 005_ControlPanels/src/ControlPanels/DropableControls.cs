@@ -17,7 +17,7 @@ namespace ControlPanels
         /// </summary>
         [Description("Button")]
         [ControlType(typeof(TeltaNexButton))]
-        [Icon("PMShell", "Resources/SmallIcons/Button.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Button.png")]
         Button = 0,
 
         /// <summary>
@@ -25,7 +25,7 @@ namespace ControlPanels
         /// </summary>
         [Description("Button - Latching")]
         [ControlType(typeof(TeltaNexLatchingButton))]
-        [Icon("PMShell", "Resources/SmallIcons/Button Latching.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Button Latching.png")]
         ButtonLatching = 1,
 
         /// <summary>
@@ -33,7 +33,7 @@ namespace ControlPanels
         /// </summary>
         [Description("Button - Momentary")]
         [ControlType(typeof(TeltaNexMomentaryButton))]
-        [Icon("PMShell", "Resources/SmallIcons/Button Momentary.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Button Momentary.png")]
         ButtonMomentary = 2,
 
         /// <summary>
@@ -41,7 +41,7 @@ namespace ControlPanels
         /// </summary>
         [Description("Button - MultiState")]
         [ControlType(typeof(TeltaNexBtnList))]
-        [Icon("PMShell", "Resources/SmallIcons/Button Multistate.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Button Multistate.png")]
         ButtonMultiState = 3,
 
         /// <summary>
@@ -49,7 +49,7 @@ namespace ControlPanels
         /// </summary>
         [Description("Button - On/Off")]
         [ControlType(typeof(TeltaNexOnOffButton))]
-        [Icon("PMShell", "Resources/SmallIcons/Button On Off.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Button On Off.png")]
         ButtonOnOff = 4,
 
         /// <summary>
@@ -57,7 +57,7 @@ namespace ControlPanels
         /// </summary>
         [Description("Button - Radio")]
         [ControlType(typeof(TeltaNexRadBtns))]
-        [Icon("PMShell", "Resources/SmallIcons/Button Radio.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Button Radio.png")]
         ButtonRadio = 5,
 
         /// <summary>
@@ -65,7 +65,7 @@ namespace ControlPanels
         /// </summary>
         [Description("Button - System Functions")]
         [ControlType(typeof(TeltaNexOnOffSystemButton))]
-        [Icon("PMShell", "Resources/SmallIcons/System Button.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/System Button.png")]
         ButtonSystemOnOff = 6,
 
         /// <summary>
@@ -73,7 +73,7 @@ namespace ControlPanels
         /// </summary>
         [Description("Fader - Horizontal")]
         [ControlType(typeof(TeltaNexSliderH))]
-        [Icon("PMShell", "Resources/SmallIcons/Fader Horizontal.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Fader Horizontal.png")]
         FaderHorizontal = 7,
 
         /// <summary>
@@ -81,7 +81,7 @@ namespace ControlPanels
         /// </summary>
         [Description("Fader - MultiParameter")]
         [ControlType(typeof(TeltaNexMVSliderV))]
-        [Icon("PMShell", "Resources/SmallIcons/Fader Multiparameter.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Fader Multiparameter.png")]
         FaderMultiParameter = 8,
 
         /// <summary>
@@ -89,7 +89,7 @@ namespace ControlPanels
         /// </summary>
         [Description("Tick Marker")]
         [ControlType(typeof(TeltaNexTickMarker))]
-        [Icon("PMShell", "Resources/SmallIcons/Tick Marker.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Tick Marker.png")]
         FaderTickMarker = 9,
 
         /// <summary>
@@ -97,7 +97,7 @@ namespace ControlPanels
         /// </summary>
         [Description("Fader - Vertical")]
         [ControlType(typeof(TeltaNexSliderV))]
-        [Icon("PMShell", "Resources/SmallIcons/Fader Vertical.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Fader Vertical.png")]
         FaderVertical = 10,
 
         /// <summary>
@@ -105,7 +105,7 @@ namespace ControlPanels
         /// </summary>
         [Description("LED - Color")]
         [ControlType(typeof(TeltaNexLEDColor))]
-        [Icon("PMShell", "Resources/SmallIcons/LED Color.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/LED Color.png")]
         LedColor = 11,
 
         /// <summary>
@@ -113,7 +113,7 @@ namespace ControlPanels
         /// </summary>
         [Description("LED - Image")]
         [ControlType(typeof(TeltaNexImgList))]
-        [Icon("PMShell", "Resources/SmallIcons/LED Image.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/LED Image.png")]
         LedImage = 12,
 
         /// <summary>
@@ -121,7 +121,7 @@ namespace ControlPanels
         /// </summary>
         [Description("LED - Preset Trigger")]
         [ControlType(typeof(TeltaNexPresetTrigger))]
-        [Icon("PMShell", "Resources/SmallIcons/LED Preset Trigger.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/LED Preset Trigger.png")]
         LedPresetTrigger = 13,
 
         /// <summary>
@@ -129,7 +129,7 @@ namespace ControlPanels
         /// </summary>
         [Description("LED - System Indicator")]
         [ControlType(typeof(TeltaNexSystemLed))]
-        [Icon("PMShell", "Resources/SmallIcons/System Indicator.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/System Indicator.png")]
         LedSystemIndicator = 14,
 
         /// <summary>
@@ -137,7 +137,7 @@ namespace ControlPanels
         /// </summary>
         [Description("Meter - Fast")]
         [ControlType(typeof(TeltaNexFastMeter))]
-        [Icon("PMShell", "Resources/SmallIcons/Meter Fast.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Meter Fast.png")]
         MeterFast = 15,
 
         /// <summary>
@@ -145,7 +145,7 @@ namespace ControlPanels
         /// </summary>
         [Description("Meter - Gradient")]
         [ControlType(typeof(TeltaNexGradMeter))]
-        [Icon("PMShell", "Resources/SmallIcons/Meter Gradient.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Meter Gradient.png")]
         MeterGradient = 16,
 
         /// <summary>
@@ -153,7 +153,7 @@ namespace ControlPanels
         /// </summary>
         [Description("Meter - Segmented")]
         [ControlType(typeof(TeltaNexSegMeter))]
-        [Icon("PMShell", "Resources/SmallIcons/Meter Segmented.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Meter Segmented.png")]
         MeterSegmented = 17,
 
         /// <summary>
@@ -161,7 +161,7 @@ namespace ControlPanels
         /// </summary>
         [Description("Meter - Segmented Advanced")]
         [ControlType(typeof(TeltaNexSegMeter2))]
-        [Icon("PMShell", "Resources/SmallIcons/Meter Segmented advanced.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Meter Segmented advanced.png")]
         MeterSegmentedAdvanced = 18,
 
         /// <summary>
@@ -169,7 +169,7 @@ namespace ControlPanels
         /// </summary>
         [Description("Meter - Segmented Dial")]
         [ControlType(typeof(TeltaNexSegDial))]
-        [Icon("PMShell", "Resources/SmallIcons/Meter Segmented dial.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Meter Segmented dial.png")]
         MeterSegmentedDial = 19,
 
         /// <summary>
@@ -177,7 +177,7 @@ namespace ControlPanels
         /// </summary>
         [Description("Panel Link")]
         [ControlType(typeof(TeltaNexPanelLink))]
-        [Icon("PMShell", "Resources/SmallIcons/Panel Link.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Panel Link.png")]
         PanelLink = 20,
 
         /// <summary>
@@ -185,7 +185,7 @@ namespace ControlPanels
         /// </summary>
         [Description("Panel Preset Bar")]
         [ControlType(typeof(TeltaNexPresetSetupControl))]
-        [Icon("PMShell", "Resources/SmallIcons/Panel Preset Bar.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Panel Preset Bar.png")]
         PanelPresetBar = 21,
 
         /// <summary>
@@ -193,7 +193,7 @@ namespace ControlPanels
         /// </summary>
         [Description("Button - Region")]
         [ControlType(typeof(TeltaNexRegionButton))]
-        [Icon("PMShell", "Resources/SmallIcons/Button Region.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Button Region.png")]
         RegionControl = 22,
 
         /// <summary>
@@ -201,7 +201,7 @@ namespace ControlPanels
         /// </summary>
         [Description("LED - Region")]
         [ControlType(typeof(TeltaNexLEDRegion))]
-        [Icon("PMShell", "Resources/SmallIcons/LED Region.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/LED Region.png")]
         RegionLed = 23,
 
         /// <summary>
@@ -209,7 +209,7 @@ namespace ControlPanels
         /// </summary>
         [Description("Rotary")]
         [ControlType(typeof(TeltaNexPot))]
-        [Icon("PMShell", "Resources/SmallIcons/Rotary.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Rotary.png")]
         RotaryKnob = 24,
 
         /// <summary>
@@ -217,7 +217,7 @@ namespace ControlPanels
         /// </summary>
         [Description("Rotary Encoder")]
         [ControlType(typeof(TeltaNexRotaryEncoder))]
-        [Icon("PMShell", "Resources/SmallIcons/Rotary Encoder.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Rotary Encoder.png")]
         RotaryEncoder = 25,
 
         /// <summary>
@@ -225,7 +225,7 @@ namespace ControlPanels
         /// </summary>
         [Description("Note")]
         [ControlType(typeof(TeltaNexNote))]
-        [Icon("PMShell", "Resources/SmallIcons/Note.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Note.png")]
         TextNote = 26,
 
         /// <summary>
@@ -233,7 +233,7 @@ namespace ControlPanels
         /// </summary>
         [Description("Text Box")]
         [ControlType(typeof(TeltaNexTextBox))]
-        [Icon("PMShell", "Resources/SmallIcons/Text Box.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Text Box.png")]
         Textbox = 27,
 
         /// <summary>
@@ -241,7 +241,7 @@ namespace ControlPanels
         /// </summary>
         [Description("Text Display")]
         [ControlType(typeof(TeltaNexLabel))]
-        [Icon("PMShell", "Resources/SmallIcons/Text Display.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Text Display.png")]
         TextDisplay = 28,
 
         /// <summary>
@@ -249,7 +249,7 @@ namespace ControlPanels
         /// </summary>
         [Description("Text Label")]
         [ControlType(typeof(TeltaNexAnnotation))]
-        [Icon("PMShell", "Resources/SmallIcons/Text label.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Text label.png")]
         TextLabel = 29,
 
         /// <summary>
@@ -257,7 +257,7 @@ namespace ControlPanels
         /// </summary>
         [Description("Check Box")]
         [ControlType(typeof(TeltaNexCheckBox))]
-        [Icon("PMShell", "Resources/SmallIcons/Check Box.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Check Box.png")]
         CheckBox = 30,
 
         /// <summary>
@@ -265,7 +265,7 @@ namespace ControlPanels
         /// </summary>
         [Description("Combo Box")]
         [ControlType(typeof(TeltaNexComboBox))]
-        [Icon("PMShell", "Resources/SmallIcons/Combo Box.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Combo Box.png")]
         ComboBox = 31,
 
         /// <summary>
@@ -273,7 +273,7 @@ namespace ControlPanels
         /// </summary>
         [Description("List Box")]
         [ControlType(typeof(TeltaNexListBox))]
-        [Icon("PMShell", "Resources/SmallIcons/List Box.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/List Box.png")]
         ListBox = 32,
 
         /// <summary>
@@ -281,7 +281,7 @@ namespace ControlPanels
         /// </summary>
         [Description("Spinner")]
         [ControlType(typeof(TeltaNexSpinner))]
-        [Icon("PMShell", "Resources/SmallIcons/Spinner.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Spinner.png")]
         Spinner = 33,
 
         /// <summary>
@@ -289,7 +289,7 @@ namespace ControlPanels
         /// </summary>
         [Description("Image")]
         [ControlType(typeof(TeltaNexBitmap))]
-        [Icon("PMShell", "Resources/SmallIcons/Image-Image.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Image-Image.png")]
         Image = 34,
 
         /// <summary>
@@ -297,7 +297,7 @@ namespace ControlPanels
         /// </summary>
         [Description("Straight Line")]
         [ControlType(typeof(StraightLine))]
-        [Icon("PMShell", "Resources/SmallIcons/Straight Line.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Straight Line.png")]
         StraightLine = 35,
 
         /// <summary>
@@ -305,7 +305,7 @@ namespace ControlPanels
         /// </summary>
         [Description("Curved Line")]
         [ControlType(typeof(CurvedLine))]
-        [Icon("PMShell", "Resources/SmallIcons/Curved Line.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Curved Line.png")]
         CurvedLine = 36,
 
         /// <summary>
@@ -313,7 +313,7 @@ namespace ControlPanels
         /// </summary>
         [Description("Rectangle")]
         [ControlType(typeof(RectangleGC))]
-        [Icon("PMShell", "Resources/SmallIcons/Rectangle.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Rectangle.png")]
         Rectangle = 37,
 
         /// <summary>
@@ -321,7 +321,7 @@ namespace ControlPanels
         /// </summary>
         [Description("Ellipse")]
         [ControlType(typeof(EllipseGC))]
-        [Icon("PMShell", "Resources/SmallIcons/Ellipse.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Ellipse.png")]
         Ellipse = 38,
 
         /// <summary>
@@ -329,7 +329,7 @@ namespace ControlPanels
         /// </summary>
         [Description("Panel")]
         [ControlType(typeof(TeltaNexPanel))]
-        [Icon("PMShell", "Resources/SmallIcons/Panel.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Panel.png")]
         Panel = 39,
 
         /// <summary>
@@ -337,7 +337,7 @@ namespace ControlPanels
         /// </summary>
         [Description("Tab Panel")]
         [ControlType(typeof(TeltaNexTabControl2))]
-        [Icon("PMShell", "Resources/SmallIcons/Tab Panel.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Tab Panel.png")]
         TabPanel = 40,
 
         /// <summary>
@@ -345,7 +345,7 @@ namespace ControlPanels
         /// </summary>
         [Description("Device Frame")]
         [ControlType(typeof(TeltaNexDeviceFrame))]
-        [Icon("PMShell", "Resources/SmallIcons/Device Frame.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Device Frame.png")]
         DeviceFrame = 41,
 
         /// <summary>
@@ -353,7 +353,7 @@ namespace ControlPanels
         /// </summary>
         [Description("Graph - Frequency/Gain")]
         [ControlType(typeof(TeltaNexEQGraph))]
-        [Icon("PMShell", "Resources/SmallIcons/Graph Freq Gain.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Graph Freq Gain.png")]
         GraphFreqGain = 42,
 
         /// <summary>
@@ -361,7 +361,7 @@ namespace ControlPanels
         /// </summary>
         [Description("Graph - Dynamics")]
         [ControlType(typeof(TeltaNexDynProcessorGraph))]
-        [Icon("PMShell", "Resources/SmallIcons/Graph Dynamics.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Graph Dynamics.png")]
         GraphDynamicProcessor = 43,
 
         /// <summary>
@@ -369,7 +369,7 @@ namespace ControlPanels
         /// </summary>
         [Description("Selector Panel")]
         [ControlType(typeof(TeltaNexSelectorPanel))]
-        [Icon("PMShell", "Resources/SmallIcons/Selector Panel.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Selector Panel.png")]
         SelectorPanel = 44,
 
         /// <summary>
@@ -377,7 +377,7 @@ namespace ControlPanels
         /// </summary>
         [Description("Widget Panel")]
         [ControlType(typeof(TeltaNexWidgetPanel))]
-        [Icon("PMShell", "Resources/SmallIcons/Widget Panel.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Widget Panel.png")]
         WidgetPanel = 45
     }
 }

@@ -13,13 +13,13 @@ namespace ControlPanels
         /// duplicate the control as is.
         /// </summary>
         [Description("Duplicate")]
-        [Icon("PMShell", "Resources/SmallIcons/Duplicate_Duplicate.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Duplicate_Duplicate.png")]
         Duplicate = 0,
         /// <summary>
         /// dulicate the control old/new command translation matching.
         /// </summary>
         [Description("Duplicate Special")]
-        [Icon("PMShell", "Resources/SmallIcons/Duplicate_DuplicateSpecial.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Duplicate_DuplicateSpecial.png")]
         DuplicateSpecial = 1
     }
 }

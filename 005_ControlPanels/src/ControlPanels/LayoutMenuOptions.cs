@@ -14,161 +14,161 @@ namespace ControlPanels
         /// Align to grid.
         /// </summary>
         [Description("Align To Grid")]
-        [Icon("PMShell", "Resources/SmallIcons/Align To Grid.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Align To Grid.png")]
         AlignToGrid = 0,
 
         /// <summary>
         /// Align lefts.
         /// </summary>
         [Description("Align Lefts")]
-        [Icon("PMShell", "Resources/SmallIcons/Align Lefts.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Align Lefts.png")]
         AlignLefts = 1,
 
         /// <summary>
         /// Align horizontal centers.
         /// </summary>
         [Description("Align Horizontal Centers")]
-        [Icon("PMShell", "Resources/SmallIcons/Align Horizontal Centers.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Align Horizontal Centers.png")]
         AlignHorizontalCenters = 2,
 
         /// <summary>
         /// Align rights.
         /// </summary>
         [Description("Align Rights")]
-        [Icon("PMShell", "Resources/SmallIcons/Align Rights.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Align Rights.png")]
         AlignRights = 3,
 
         /// <summary>
         /// Align tops.
         /// </summary>
         [Description("Align Tops")]
-        [Icon("PMShell", "Resources/SmallIcons/Align Tops.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Align Tops.png")]
         AlignTops = 4,
 
         /// <summary>
         /// Align vertical centers.
         /// </summary>
         [Description("Align Vertical Centers")]
-        [Icon("PMShell", "Resources/SmallIcons/Align Vertical Centers.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Align Vertical Centers.png")]
         AlignVerticalCenters = 5,
 
         /// <summary>
         /// Align bottoms.
         /// </summary>
         [Description("Align Bottoms")]
-        [Icon("PMShell", "Resources/SmallIcons/Align Bottoms.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Align Bottoms.png")]
         AlignBottoms = 6,
 
         /// <summary>
         /// Center horizontally.
         /// </summary>
         [Description("Center Horizontally")]
-        [Icon("PMShell", "Resources/SmallIcons/Center Horizontally.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Center Horizontally.png")]
         CenterHorizontally = 7,
 
         /// <summary>
         /// Center vertically.
         /// </summary>
         [Description("Center Vertically")]
-        [Icon("PMShell", "Resources/SmallIcons/Center Vertically.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Center Vertically.png")]
         CenterVertically = 8,
 
         /// <summary>
         /// Size to grid.
         /// </summary>
         [Description("Size To Grid")]
-        [Icon("PMShell", "Resources/SmallIcons/Size To Grid.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Size To Grid.png")]
         SizeToGrid = 9,
 
         /// <summary>
         /// Make same width.
         /// </summary>
         [Description("Make Same Width")]
-        [Icon("PMShell", "Resources/SmallIcons/Make Same Width.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Make Same Width.png")]
         MakeSameWidth = 10,
 
         /// <summary>
         /// Make same height.
         /// </summary>
         [Description("Make Same Height")]
-        [Icon("PMShell", "Resources/SmallIcons/Make Same Height.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Make Same Height.png")]
         MakeSameHeight = 11,
 
         /// <summary>
         /// Make same size.
         /// </summary>
         [Description("Make Same Size")]
-        [Icon("PMShell", "Resources/SmallIcons/Make Same Size.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Make Same Size.png")]
         MakeSameSize = 12,
 
         /// <summary>
         /// Make horizontal spacing equal.
         /// </summary>
         [Description("Make Horizontal Spacing Equal")]
-        [Icon("PMShell", "Resources/SmallIcons/Make Horizontal Spacing Equal.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Make Horizontal Spacing Equal.png")]
         MakeHorizontalSpacingEqual = 13,
 
         /// <summary>
         /// Increase horizontal spacing.
         /// </summary>
         [Description("Increase Horizontal Spacing")]
-        [Icon("PMShell", "Resources/SmallIcons/Increase Horizontal Spacing.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Increase Horizontal Spacing.png")]
         IncreaseHorizontalSpacing = 14,
 
         /// <summary>
         /// Decrease horizontal spacing.
         /// </summary>
         [Description("Decrease Horizontal Spacing")]
-        [Icon("PMShell", "Resources/SmallIcons/Decrease Horizontal Spacing.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Decrease Horizontal Spacing.png")]
         DecreaseHorizontalSpacing = 15,
 
         /// <summary>
         /// Remove horizontal spacing.
         /// </summary>
         [Description("Remove Horizontal Spacing")]
-        [Icon("PMShell", "Resources/SmallIcons/Remove Horizontal Spacing.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Remove Horizontal Spacing.png")]
         RemoveHorizontalSpacing = 16,
 
         /// <summary>
         /// Make vertical spacing.
         /// </summary>
         [Description("Make Vertical Spacing Equal")]
-        [Icon("PMShell", "Resources/SmallIcons/Make Vertical Spacing Equal.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Make Vertical Spacing Equal.png")]
         MakeVerticalSpacingEqual = 17,
 
         /// <summary>
         /// Increase vertical spacing.
         /// </summary>
         [Description("Increase Vertical Spacing")]
-        [Icon("PMShell", "Resources/SmallIcons/Increase Vertical Spacing.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Increase Vertical Spacing.png")]
         IncreaseVerticalSpacing = 18,
 
         /// <summary>
         /// Decrease vertical spacing.
         /// </summary>
         [Description("Decrease Vertical Spacing")]
-        [Icon("PMShell", "Resources/SmallIcons/Decrease Vertical Spacing.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Decrease Vertical Spacing.png")]
         DecreaseVerticalSpacing = 19,
 
         /// <summary>
         /// Remove vertical spacing.
         /// </summary>
         [Description("Remove Vertical Spacing")]
-        [Icon("PMShell", "Resources/SmallIcons/Remove Vertical Spacing.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Remove Vertical Spacing.png")]
         RemoveVerticalSpacing = 20,
 
         /// <summary>
         /// Send to back.
         /// </summary>
         [Description("Send To Back")]
-        [Icon("PMShell", "Resources/SmallIcons/Send To Back.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Send To Back.png")]
         SendToBack = 21,
 
         /// <summary>
         /// Bring to front.
         /// </summary>
         [Description("Bring To Front")]
-        [Icon("PMShell", "Resources/SmallIcons/Bring To Front.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Bring To Front.png")]
         BringToFront = 22
     }
 }

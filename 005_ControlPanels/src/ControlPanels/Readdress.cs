@@ -12,14 +12,14 @@ namespace ControlPanels
         /// <summary>
         /// Readdresses only the controls that are currently selected.
         /// </summary>
-        [Icon("PMShell", "Resources/SmallIcons/Readdress - Selected Controls.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Readdress - Selected Controls.png")]
         [Description("Selected Controls")]
         SelectedControls = 0,
 
         /// <summary>
         /// Readdresses every control on the panel, whatever the selection.
         /// </summary>
-        [Icon("PMShell", "Resources/SmallIcons/Readdress - All Controls.png")]
+        [Icon("AudioArchitect", "Resources/SmallIcons/Readdress - All Controls.png")]
         [Description("All Controls")]
         AllControls = 1
     }
