@@ -739,13 +739,13 @@ namespace Foundation
         sapiSmooth24th,
         [Description("48th Octave")]
         sapiSmooth48th,
-        NONE = sapiSmoothNone,
-        ONE_TWELFTH,
-        ONE_SIXTH,
-        ONE_THIRD,
-        ONE_BY_ONE,
         TWO_BY_ONE,
         FIVE_BY_ONE,
+        NONE = sapiSmoothNone,
+        ONE_TWELFTH = sapiSmooth12th,
+        ONE_SIXTH = sapiSmooth6th,
+        ONE_THIRD = sapiSmooth3rd,
+        ONE_BY_ONE = sapiSmoothOct,
         oneDivThird = sapiSmooth3rd,
     }
     public enum SIPTransport
