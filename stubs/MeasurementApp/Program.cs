@@ -2,8 +2,8 @@
 // rebuilt), written from that code's calls (SAPIConnectionManager, MsrmtClient, Receiver and the SAPICmd*
 // messages). It answers the discovery broadcast (UDP to port 25000) with a reply on TCP to the sender, and
 // each request on its command port in the form the program reads, keeping what a request sets: the current
-// group of each kind, running measurements, averaging, inserted delays, the generator's state and level and
-// the captured traces.
+// group of each kind, running measurements, averaging, inserted delays and the generator's state and level
+// (a trace asked to be captured is acknowledged; nothing reads captured traces back).
 // Its measurements are a plain model: a spectrum group and two transfer groups of microphones, each of which
 // hears the generator after its own arrival time (what Find Delay reports). A transfer trace is flat in level
 // with the phase of the arrival time less the inserted delay, over 1/3-octave bands; a spectrum trace is the
@@ -58,7 +58,6 @@ namespace MeasurementApp
         private static readonly object Lock = new object();
         private static readonly List<Group> Groups = new List<Group>();
         private static readonly Dictionary<int, string> CurrentGroup = new Dictionary<int, string>();
-        private static readonly List<string> CapturedTraces = new List<string>();
         private static int _specType, _xferType, _commandPort;
         private static bool _generatorOn;
         private static float _generatorGain = -20f;
@@ -290,7 +289,6 @@ namespace MeasurementApp
                 case 600: // capture trace
                     if (channel == null || !p.TryGetValue("Capture", out value) || value.Length == 0)
                         return missing;
-                    CapturedTraces.Add(value);
                     return new Reply();
                 default:
                     return new Reply { Error = ErrorInvalidCommand };

@@ -133,8 +133,8 @@ namespace TELTANEX.VALRIBEX.Storage
         private readonly PresetCollection _panelPresets = new PresetCollection();
 
         /// <summary>
-        /// The panel presets the device holds. No device is rebuilt and none answers, so none is
-        /// received from the network and the collection stays empty.
+        /// The panel presets the device holds. The devices on the network (stand-ins) hold none, so
+        /// none is received and the collection stays empty.
         /// </summary>
         public PresetCollection GetPanelPresets()
         {
