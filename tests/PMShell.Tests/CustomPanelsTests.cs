@@ -50,6 +50,7 @@ namespace PMShell.Tests
             IoC.GetInstance = _getInstance;
             ServiceLocator.UnitTesting_ResetServiceLocator();
             TeltaNexApplication.PMPreferences = null;
+            TeltaNexApplication.IDisplayPanel = null;
             PMCompositionRoot.DestroyInstance();
             CustomPanelModel.Instance.RevertToDefault();
         }

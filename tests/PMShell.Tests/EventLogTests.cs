@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using EventLog;
 using EventLog.Interfaces;
 using Foundation.Interfaces;
@@ -34,9 +35,10 @@ namespace PMShell.Tests
         [Test]
         public void ClearOldGrowthDropsTheOldestEntriesBeyondTheMaximum()
         {
-            TeltaNexLog.Preferences = Mock.Of<ILogPrefs>(p => p.GrowthType == eLogGrowthType.ClearOld && p.MaxSize == 2UL);
-            LogNumbered(3);
-            Assert.That(TeltaNexLog.Entries.ConvertAll(e => e.EventID), Is.EqualTo(new[] { 2, 3 }));
+            // The default preferences: clear old, the Event Log page's default count of records.
+            TeltaNexLog.Preferences = new LogPrefs();
+            LogNumbered(2001);
+            Assert.That(TeltaNexLog.Entries.ConvertAll(e => e.EventID), Is.EqualTo(Enumerable.Range(2, 2000)));
         }
 
         [Test]
@@ -46,14 +48,6 @@ namespace PMShell.Tests
             TeltaNexLog.Preferences = Mock.Of<ILogPrefs>(p => p.GrowthType == eLogGrowthType.ClearOld && p.MaxSize == 2UL);
             LogNumbered(4);
             Assert.That(TeltaNexLog.ArchivedEntries.GetRange(archivedBefore, 2).ConvertAll(e => e.EventID), Is.EqualTo(new[] { 1, 2 }));
-        }
-
-        [Test]
-        public void WithDefaultPreferencesTheLogKeepsTheEventLogPagesDefaultCountOfRecords()
-        {
-            TeltaNexLog.Preferences = new LogPrefs();
-            LogNumbered(2001);
-            Assert.That(TeltaNexLog.Entries.Count, Is.EqualTo(2000));
         }
 
         [Test]

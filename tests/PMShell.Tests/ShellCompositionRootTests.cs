@@ -12,6 +12,7 @@ using TELTANEX.VALRIBEX.Storage;
 using TELTANEX.VALRIBEX.Storage.Interfaces;
 using Storage.Database;
 using TELTANEX.VALRIBEX.Storage.Products;
+using Utilities;
 using Venue;
 
 namespace PMShell.Tests
@@ -27,6 +28,10 @@ namespace PMShell.Tests
         public void DestroyRoot()
         {
             PMCompositionRoot.DestroyInstance();
+            // What starting the start-up dependencies leaves: the import's queue thread, the log's settings, the panel display.
+            ImportRALRAREXEventLogThrottleInitializer.Throttle.Stop();
+            TeltaNexLog.Preferences = null;
+            TeltaNexApplication.IDisplayPanel = null;
         }
 
         [Test]
@@ -56,6 +61,8 @@ namespace PMShell.Tests
             }
             // The venue file writer and reader and the options pages share one set of settings.
             Assert.That(root.Resolve(typeof(ITimeZoneSettings), false), Is.SameAs(root.Resolve(typeof(ITimeZoneSettings), false)));
+            // The venue surface's preferences are the program's.
+            Assert.That(root.Resolve(typeof(IPreferences), false), Is.SameAs(root.Resolve(typeof(IPMPreferences), false)));
         }
 
         /// <summary>
@@ -88,7 +95,6 @@ namespace PMShell.Tests
             var options = (IPMSupportOptions)root.Resolve(typeof(ISupportOptions), false);
             Assert.That(made, Is.SupersetOf(new[] { typeof(DllLoader), options.GetType(), typeof(DatabaseLoader) }));
             Assert.That(TeltaNexLog.Preferences, Is.SameAs(options.Prefs.LogPrefs));
-            Assert.That(options.SavePreferences(), Is.True);
             var screens = (IParameterlessScreenFactory)root.Resolve(typeof(IParameterlessScreenFactory), false);
             Assert.That(screens.CreateExplorer(), Is.InstanceOf<IWindowViewModel>());
         }

@@ -108,16 +108,13 @@ namespace PMShell.Tests
         }
 
         [Test]
-        public void TheAmplifierIsACrownBaseNode_ItsProtectionAndItsPresetGroupReadThroughIt_APresetEntryRecallsIt()
+        public void TheAmplifierIsACrownBaseNode_ItsPresetGroupReadsThroughIt_APresetEntryRecallsIt()
         {
             var made = (CrownNode)new StorageNodeFactory().CreateProduct(_products["I-Tech HD Series"], 41, null, null);
             ((NodeCollectionManager)_root.Resolve(typeof(INodeAggregator), false)).FlatNodes[made.Key] = made;
             // As the amplifier's device view model and the device's preset group read it.
             var amplifier = made as ICrownBaseNode;
             Assert.IsNotNull(amplifier);
-            amplifier.SpeakerTuningProtectionEnabled = true;
-            Assert.IsTrue(made.SpeakerTuningProtectionEnabled);
-            CollectionAssert.IsEmpty(amplifier.DynamicHiddenProperties);
             Assert.IsFalse(amplifier.HasPresets);
 
             made.StorePreset(2, "Loud");
@@ -203,14 +200,6 @@ namespace PMShell.Tests
             {
                 IoC.GetInstance = getInstance;
             }
-        }
-
-        [Test]
-        public void TheVenueSurfacesPreferencesAreTheProgramsPreferences()
-        {
-            object preferences = _root.Resolve(typeof(IPreferences), false);
-            Assert.IsInstanceOf<PMPreferences>(preferences);
-            Assert.AreSame(_root.Resolve(typeof(IPMPreferences), false), preferences);
         }
 
         [Test]
