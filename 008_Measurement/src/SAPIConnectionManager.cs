@@ -12,6 +12,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using Utilities;
 
 namespace Measurement
 {
@@ -28,6 +29,8 @@ namespace Measurement
         private const int INT_BYTE_SIZE = 4;
         private const string SAPI_BROADCAST_ID = "676E6970";
         private const string SAPI_SIGNATURE_ID = "4164616D";
+        /// <summary>The setting naming the address discovery is sent to; every network's broadcast when unset.</summary>
+        public const string BROADCAST_ADDRESS_SETTING = "MeasurementBroadcastAddress";
         /// <summary>
         /// Reply header length: six 4-byte ints (header version, API version, message ID, command
         /// ID, error, params size) before the parameter text.
@@ -111,7 +114,7 @@ namespace Measurement
                 {
                     // Each client is closed right after its one send, so the list is never reused
                     // and a new set is bound on every call.
-                    udpClient.Send(payload, payload.Length, IPAddress.Broadcast.ToString(), BROADCAST_PORT_NO);
+                    udpClient.Send(payload, payload.Length, RegistryAccess.GetStringRegistryValue(BROADCAST_ADDRESS_SETTING, IPAddress.Broadcast.ToString()), BROADCAST_PORT_NO);
                     udpClient.Close();
                 }
                 catch (System.Exception)

@@ -25,10 +25,10 @@ namespace Foundation
         RefreshNumberAndTypeOfAmplifiersBridgesAndDSPutput,
         OutputRefresh,
         SpeakerTuningRefresh,
-        AmpWake,
-        AmpSleep,
         StoreToPreset = PMStorePreset,
         LockFrontPanels = PMLockFrontPanels,
         UnlockFrontPanels = PMUnlockFrontPanels,
+        AmpWake = PMSleepDisable,
+        AmpSleep = PMSleepEnable,
     }
 }

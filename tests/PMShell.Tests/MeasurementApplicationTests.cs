@@ -13,8 +13,10 @@ using Foundation.Events;
 using Foundation.Interfaces;
 using Measurement;
 using Measurement.Messages;
+using Microsoft.Win32;
 using Moq;
 using NUnit.Framework;
+using Utilities;
 
 namespace PMShell.Tests
 {
@@ -94,6 +96,10 @@ namespace PMShell.Tests
             if (_application != null && !_application.HasExited)
                 _application.Kill();
             PMCompositionRoot.DestroyInstance();
+            using (var key = Registry.CurrentUser.OpenSubKey(RegistryAccess.ApplicationKey, true))
+            {
+                key?.DeleteValue(SAPIConnectionManager.BROADCAST_ADDRESS_SETTING, false);
+            }
         }
 
         private void StartApplication(int port)
@@ -130,6 +136,7 @@ namespace PMShell.Tests
                 "discovery broadcasts on a network adapter");
             var port = FreePort();
             StartApplication(port);
+            RegistryAccess.SetStringRegistryValue(SAPIConnectionManager.BROADCAST_ADDRESS_SETTING, IPAddress.Loopback.ToString());
 
             // What the ribbon's Connect shows: scan, take the application found, connect.
             _dialog.ScanNetwork();
