@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Xml;
 using System.Xml.Linq;
 using ControlPanels;
 using Controls;
@@ -11,6 +12,7 @@ using Moq;
 using NUnit.Framework;
 using TELTANEX.VALRIBEX.Controls;
 using TELTANEX.VALRIBEX.Storage;
+using TELTANEX.VALRIBEX.Storage.Products;
 using Utilities;
 using TELTANEX.VALRIBEX.Storage.Interfaces;
 using Venue;
@@ -193,6 +195,57 @@ namespace PMShell.Tests
             Assert.That((string)xml.Attribute("Name"), Is.EqualTo("Front of house"));
             Assert.That((string)xml.Attribute("FormId"), Is.EqualTo(formId.ToString()));
             Assert.That(xml.Elements("PanelNode").Select(n => (string)n.Attribute("Key")), Is.EqualTo(new[] { "device-1" }));
+        }
+
+        /// <summary>
+        /// Two amplifiers of the root's catalogue saved as the venue's devices, then read as
+        /// ReadDevices reads each entry and has the product factory make it, at no address of its own
+        /// (the factory's passive-device step does not load under Mono, so its node factory is called).
+        /// </summary>
+        [Test]
+        public void VenueFile_DevicesAreReadBackAtTheAddressesTheyWereSavedAt()
+        {
+            try
+            {
+                ((DllLoader)PMCompositionRoot.Instance.Resolve(typeof(DllLoader), false)).Start();
+                var products = Resolve<ProductInfoCollection>();
+                var factory = new StorageNodeFactory();
+                var left = (Node)factory.CreateProduct(products["I-Tech HD Series"], 1, null, null);
+                left.Name = "Amp Left";
+                var right = (Node)factory.CreateProduct(products["I-Tech 4x3500 HD"], 2, null, null);
+                right.Name = "Amp Right";
+                var writer = Writer();
+                writer.WriteDevices(new List<IVenueDevice> { left, right });
+                writer.Close();
+
+                var reader = Reader();
+                List<MemoryStream> streams;
+                try
+                {
+                    streams = FileHelper.GetStreamsFromEntry(EntryType.Devices, reader.VenueFile, reader.TableOfContents);
+                }
+                finally
+                {
+                    reader.Close();
+                }
+                var read = streams.Select(stream =>
+                {
+                    stream.Seek(0, SeekOrigin.Begin);
+                    var xmlReader = new XmlTextReader(stream) { WhitespaceHandling = WhitespaceHandling.None };
+                    xmlReader.MoveToContent();
+                    xmlReader.ReadStartElement();
+                    if (xmlReader.Name == "VenueData")
+                        new VenueData().FromXml(xmlReader);
+                    return (Node)factory.CreateProduct(products.GetProdInfoFromClassName(xmlReader.GetAttribute("ClassName")), 0, xmlReader, null);
+                }).ToList();
+
+                Assert.That(read.Select(n => n.Name), Is.EqualTo(new[] { "Amp Left", "Amp Right" }));
+                Assert.That(read.Select(n => n.Address), Is.EqualTo(new ushort[] { 1, 2 }));
+            }
+            finally
+            {
+                PMCompositionRoot.DestroyInstance();
+            }
         }
 
         [Test]

@@ -15,6 +15,7 @@ namespace Foundation.Interfaces
             GrowthType = eLogGrowthType.ClearOld;
             // A count of records, as the Event Log page (100 to 3000, 2000 by default) and the log read it.
             MaxSize = 2000;
+            SMTPserver = EmailAddress = EmailFrom = EmailSubject = string.Empty;
         }
 
         public bool Disable { get; set; }

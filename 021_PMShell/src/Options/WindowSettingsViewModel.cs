@@ -109,6 +109,7 @@ namespace PMShell.Options
             {
                 DeviceBasic = true;
             }
+            RecycleDevicePanel = _prefsContainer.Prefs.RecycleDevicePanel;
         }
         #endregion
     }

@@ -556,6 +556,8 @@ namespace TELTANEX.VALRIBEX.Storage
             while (r.NodeType != XmlNodeType.Element) r.Read();
             string name = r.GetAttribute("Name");
             if (!string.IsNullOrEmpty(name)) Name = name;
+            string address = r.GetAttribute("Address");
+            if (!string.IsNullOrEmpty(address)) Address = ushort.Parse(address, CultureInfo.InvariantCulture);
             if (r.IsEmptyElement) return;
             int depth = r.Depth;
             r.Read();
