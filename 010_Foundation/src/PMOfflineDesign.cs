@@ -38,9 +38,6 @@ namespace Foundation
     OfflineDesignARMode,
     OfflineDesignSearchMode,
     DesignModeOff,
-    DesignModeIdle,
-    DesignModeMovingDevices,
-    DesignModeDrawingZone,
     ArrayTemplate = PMAddArrayTemplates,
     AddLoadDevice = PMAddArrayTemplates,
     None = PMAddArrayTemplates,
@@ -52,5 +49,8 @@ namespace Foundation
     UpdatingDesign = PMAddAmplifiers,
     SpeakerTunings = PMSetSpeakerTunings,
     TuneSpeakers = PMSetSpeakerTunings,
+    DesignModeIdle = RootMode,
+    DesignModeMovingDevices = OfflineDesignMode,
+    DesignModeDrawingZone = PMAddSpeakers,
   }
 }

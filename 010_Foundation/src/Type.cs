@@ -926,12 +926,10 @@ namespace Foundation
         DistributedFill,
         [Description("Monitor Mix")]
         Monitors,
-        Invalid,
         Stand,
         AdHoc,
         Right,
         Reverse,
-        Undefined,
         Line,
         Top,
         Grid,
@@ -953,6 +951,8 @@ namespace Foundation
         GroundStack = Groundstack,
         Monitor = Monitors,
         Fill = DistributedFill,
+        Invalid = None,
+        Undefined = None,
     }
     /// <summary>
     /// These values match System.IO.Ports.StopBits shifted down by one: there, None is 0 and One is

@@ -153,6 +153,24 @@ namespace PMShell.Tests
             Assert.AreEqual("Stage Left", amplifier.Name);
         }
 
+        [Test]
+        public void AlignAndSpace_TheirModeCheckHoldsWhileDesigning_AtStartAfterAFileOpensAndInAddSpeakers_NotOnline()
+        {
+            // The modes the tools ribbon's CanAlign and CanSpace (WPF) ask for.
+            var modes = (IStateMachine)_root.Resolve(typeof(IStateMachine), false);
+            PMModeTree.Create(modes);
+            System.Func<bool> designing = () => modes.IsInMode(PMOfflineDesign.DesignModeIdle) ||
+                modes.IsInMode(PMOfflineDesign.DesignModeMovingDevices) || modes.IsInMode(PMOfflineDesign.DesignModeDrawingZone);
+            modes.RevertToDefault();                             // the shell at start
+            Assert.IsTrue(designing());
+            modes.ChangeMode(PMOfflineDesign.OfflineDesignMode); // a file opened for design
+            Assert.IsTrue(designing());
+            modes.ChangeMode(PMOfflineDesign.AddPassiveDevices); // Add Speakers
+            Assert.IsTrue(designing());
+            modes.ChangeMode(PMOnlineControl.MatchingDevices);   // going online
+            Assert.IsFalse(designing());
+        }
+
         private static Dictionary<string, string> Traverse(IPresetParser amplifier)
         {
             var values = new Dictionary<string, string>();

@@ -104,7 +104,7 @@ namespace Utilities.Canvases
                 if (selectable.IsSelected)
                     Surface.UnselectOnly(selectable);
                 else
-                    selectable.Select();
+                    Surface.SelectOnly(SelectedItems.OfType<ISelectable>().Concat(new[] { selectable }));
             }
             else if (!selectable.IsSelected)
             {
@@ -129,13 +129,16 @@ namespace Utilities.Canvases
                 return;
             IsLassoSelection = false;
             ReleaseMouseCapture();
+            var selection = SelectedItems.OfType<ISelectable>().ToList();
             foreach (var element in ItemsOnCanvas)
             {
                 var bounds = new Rect(GetLeft(element), GetTop(element), element.ActualWidth, element.ActualHeight);
                 var selectable = element.DataContext as ISelectable;
-                if (selectable != null && _lasso.IntersectsWith(bounds))
-                    selectable.Select();
+                if (selectable != null && _lasso.IntersectsWith(bounds) && !selection.Contains(selectable))
+                    selection.Add(selectable);
             }
+            if (Surface != null)
+                Surface.SelectOnly(selection);
             InvalidateVisual();
         }
 

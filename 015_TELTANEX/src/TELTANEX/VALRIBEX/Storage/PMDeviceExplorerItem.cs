@@ -44,8 +44,7 @@ namespace TELTANEX.VALRIBEX.Storage
             IStateMachine stateMachine, IWindowGovernor windowGovernor, IPreferences preferences, IWpfDeviceScreenManager wpfDeviceScreenManager, IActiveDocumentTracker activeDocumentTracker, IDiscoveryManager discoveryManager, INodeAggregator nodeAggregator, INodeEvents nodeEvents)
             : base(model, parent, networkSyncronizationViewModel)
         {
-            // _node is null when the model is not a Node. Most members guard against this, but the
-            // online-status subscription below does not.
+            // _node is null when the model is not a Node (a passive speaker, a blank device).
             _node = _model as Node;
             _device = _model;
             _eventAggregator = eventAggregator;
@@ -74,7 +73,7 @@ namespace TELTANEX.VALRIBEX.Storage
             // Only want to subscribe to device events once so using this instead of Node.DeviceStateChanged
             _nodeEvents.DeviceStateChanged += _nodeEvents_DeviceStateChanged;
             // This subscription is not removed in Dispose.
-            _node.NodeOnlineStatusChanged += _node_NodeOnlineStatusChanged;
+            if (_node != null) _node.NodeOnlineStatusChanged += _node_NodeOnlineStatusChanged;
         }
         #endregion //Constructor
 
