@@ -3,7 +3,6 @@ using ModeManager;
 using Ninject;
 using Ninject.Modules;
 using Utilities;
-using Moq;
 
 
 namespace PMShell
@@ -21,11 +20,7 @@ namespace PMShell
             Bind<IRestrictionChangedEventAggregator>().To<RestrictionChangedEventAggregator>().InSingletonScope();
             Bind<ModeBindingProvider>().ToSelf().InSingletonScope();
             Bind<IModeToScreenAssociationCollection>().To<ModeToScreenAssociationCollection>().InSingletonScope();
-
-            // Mock with no setups, so mode-to-filter lookups return default values.
-            var mockModeToFilterAssociationCollection = new Mock<IModeToFilterAssociationCollection>();
-            Bind<IModeToFilterAssociationCollection>().ToMethod(x => mockModeToFilterAssociationCollection.Object).InSingletonScope();
-
+            Bind<IModeToFilterAssociationCollection>().To<ModeToFilterAssociationCollection>().InSingletonScope();
 
             Bind<IStateMachineBuilder>().To<StateMachineBuilder>().InSingletonScope();
             Bind<IStateRestrictionKeeper>().To<RestrictionKeeper>().InSingletonScope();

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using AccessControl;
 using EventLog;
+using Foundation;
 using Foundation.Interfaces;
 using NetworkUtils;
 using NUnit.Framework;
@@ -97,6 +98,39 @@ namespace PMShell.Tests
             Assert.That(TeltaNexLog.Preferences, Is.SameAs(options.Prefs.LogPrefs));
             var screens = (IParameterlessScreenFactory)root.Resolve(typeof(IParameterlessScreenFactory), false);
             Assert.That(screens.CreateExplorer(), Is.InstanceOf<IWindowViewModel>());
+        }
+
+        /// <summary>
+        /// Settings is associated with the online explorer filter as PMModeTransitionManager.Initialize
+        /// does. The pane's own filter passes the rules of the items the trees hold: devices
+        /// (Apparatus), their virtual devices and objects (no FilterObjects), parameters
+        /// (StateVariable, none of the narrowing flags) and the Application root (Documents).
+        /// </summary>
+        [Test]
+        public void EnteringSettings_GivesTheExplorerTheOnlineFilter_AndLeavingItGivesBackThePanesOwn()
+        {
+            var root = PMCompositionRoot.Instance;
+            var stateMachine = (IStateMachine)root.Resolve(typeof(IStateMachine), false);
+            PMModeTree.Create(stateMachine);
+            var explorer = (IExplorer)root.Resolve(typeof(IExplorer), false);
+            var own = explorer.Filter;
+            Assert.That(own & (ExplorerFilter.Apparatus | ExplorerFilter.StateVariable | ExplorerFilter.Documents | ExplorerFilter.FilterObjects
+                | ExplorerFilter.SettableStateVariable | ExplorerFilter.GettableStateVariable | ExplorerFilter.SensorStateVariable),
+                Is.EqualTo(ExplorerFilter.Apparatus | ExplorerFilter.StateVariable | ExplorerFilter.Documents));
+            var filters = (IModeToFilterAssociationCollection)root.Resolve(typeof(IModeToFilterAssociationCollection), false);
+            Assert.That(filters, Is.TypeOf<ModeManager.ModeToFilterAssociationCollection>());
+            filters.AddAssociation(PMModeFunctions.Settings, ExplorerFilter.OnlineExplorer, true);
+
+            // The pane then refreshes its trees' WPF collection views, which cannot load under Mono.
+            Action<Enum> change = mode =>
+            {
+                try { stateMachine.ChangeMode(mode); }
+                catch (System.Reflection.TargetInvocationException e) when (e.InnerException.Message.Contains("PresentationFramework")) { }
+            };
+            change(PMModeFunctions.Settings);
+            Assert.That(explorer.Filter, Is.EqualTo(ExplorerFilter.OnlineExplorer));
+            change(PMModeFunctions.Meters);
+            Assert.That(explorer.Filter, Is.EqualTo(own));
         }
     }
 }

@@ -22,7 +22,10 @@ namespace Explorer.ViewModels
         private IWindowRemote _remote;
         private readonly BindableCollection<ITreeViewItem> _items = new BindableCollection<ITreeViewItem>();
         private readonly BindableCollection<ITreeViewItem> _discovered = new BindableCollection<ITreeViewItem>();
-        private ExplorerFilter _filter = ExplorerFilter.None;
+        // The pane's own filter: venue devices with their objects (FilterObjects unset) and
+        // parameters, the Application root, and the presets tree, whose root has its own condition.
+        private ExplorerFilter _filter = ExplorerFilter.Apparatus | ExplorerFilter.StateVariable
+            | ExplorerFilter.Documents | ExplorerFilter.PresetModel;
 
         public ExplorerViewModel(ITreeItemStore store, ICommonRemoteFactory commonRemoteFactory)
         {
