@@ -990,10 +990,10 @@ namespace Foundation
         ValidName,
         UpdateName,
         Exit,
-        Valid,
         NoValidationAvailable,
-        NameValidated,
-        NameIsEmpty,
+        Valid = ValidName,
+        NameValidated = ValidName,
+        NameIsEmpty = NoValidationAvailable,
     }
     public enum SurfaceAction
     {

@@ -93,13 +93,39 @@ namespace PMShell.Tests
             return Convert.ToInt32(sv.Value);
         }
 
+        /// <summary>
+        /// A trigger's rule as the designer sets it: the rule wizard's model names it and takes the
+        /// trigger's parameters (above the threshold, recall the panel's preset 1), and the engine
+        /// gets its other rules and this one through the venue file IO.
+        /// </summary>
+        private static void SetRule(IRuleEngine engine, IVenueFileIO io, TeltaNexPresetTrigger trigger, string name, double threshold, string panel)
+        {
+            List<LogicStatement> rules = engine.RuleStatements;
+            using (var wizard = new TeltaNexPresetTriggerForm(false, rules) { StateVariableItems = trigger.StateVariableItems, TriggerName = name })
+            {
+                wizard.Statement = new LogicStatement
+                {
+                    StateVariableItems = null, Condition = LogicStatement.PresetCondition.GREATER_THAN, Threshold = threshold,
+                    ActivationEvent = "Panel Preset", ActivationQualifier = panel, ActivationAction = "1 : Preset 1",
+                };
+                trigger.Statement = wizard.Statement;
+            }
+            rules.Add(trigger.Statement);
+            io.RuleEngineSetRuleStatements(rules);
+        }
+
         [Test]
-        public void APanelSavedAndImportedKeepsItsWidgetsBindingsRuleAndPresets_TheRuleRecallsThePresetWhenItsParameterCrossesItsValue()
+        public void APanelSavedAndImportedKeepsItsWidgetsBindingsRulesAndPresets_EachRuleRecallsThePresetWhenItsParameterCrossesItsValue()
         {
             var engine = (IRuleEngine)_root.Resolve(typeof(IRuleEngine));
             var fileIO = new Mock<IVenueFileIO>();
+            List<LogicStatement> handed = null;
+            fileIO.Setup(io => io.RuleEngineSetRuleStatements(It.IsAny<List<LogicStatement>>()))
+                .Callback((List<LogicStatement> rules) => engine.SetRuleStatements(rules));
+            // Appended rules whose names the engine holds are not taken twice.
             fileIO.Setup(io => io.RuleEngineAppendRuleStatements(It.IsAny<List<LogicStatement>>()))
-                .Callback((List<LogicStatement> rules) => engine.SetRuleStatements(engine.RuleStatements.Concat(rules).ToList()));
+                .Callback((List<LogicStatement> rules) => engine.SetRuleStatements(engine.RuleStatements
+                    .Concat((handed = rules).Where(rule => engine.RuleStatements.All(held => held.Name != rule.Name))).ToList()));
             _root.RebindToConstant(false, Mock.Of<IVenueFile>(file => file.FileIO == fileIO.Object));
             StateVariable stage = AddDevice(12);
             StateVariable lobby = AddDevice(14);
@@ -110,22 +136,26 @@ namespace PMShell.Tests
             var fader = Drop<TeltaNexSliderV>(designer, DropableControls.FaderVertical, 10);
             var knob = Drop<TeltaNexPot>(designer, DropableControls.RotaryKnob, 80);
             var trigger = Drop<TeltaNexPresetTrigger>(designer, DropableControls.LedPresetTrigger, 150);
+            var hot = Drop<TeltaNexPresetTrigger>(designer, DropableControls.LedPresetTrigger, 180);
             var bar = Drop<TeltaNexPresetSetupControl>(designer, DropableControls.PanelPresetBar, 200);
             fader.Attach(new StateVariableItem(stage));
             knob.Attach(new StateVariableItem(lobby));
             trigger.Attach(new StateVariableItem(stage));
-            // The rule as the rule wizard makes it: above 5 dB, recall the panel's preset 1.
-            trigger.Statement = new LogicStatement
-            {
-                Name = "Loud", StateVariableItems = new List<StateVariableItem> { new StateVariableItem(stage) },
-                Condition = LogicStatement.PresetCondition.GREATER_THAN, Threshold = 5,
-                ActivationEvent = "Panel Preset", ActivationQualifier = designer.CustomForm.Name, ActivationAction = "1 : Preset 1",
-            };
+            hot.Attach(new StateVariableItem(lobby));
+            // Above 5 dB on the stage, or above 8 dB in the lobby, the panel's preset 1 is recalled.
+            SetRule(engine, fileIO.Object, trigger, "Loud", 5, designer.CustomForm.Name);
+            SetRule(engine, fileIO.Object, hot, "Hot", 8, designer.CustomForm.Name);
             stage.SetValue(this, -20);
             lobby.SetValue(this, 3);
             // A click on the bar's Store (the designer is not shown: Mono cannot close it again).
             typeof(Button).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
                 .Invoke(bar.Controls.OfType<Button>().Single(b => b.Text == "Store"), new object[] { EventArgs.Empty });
+            stage.SetValue(this, 6);
+            engine.Evaluate();
+            Assert.That(Value(stage), Is.EqualTo(-20), "the first rule fires after the second is set");
+            lobby.SetValue(this, 9);
+            engine.Evaluate();
+            Assert.That(Value(lobby), Is.EqualTo(3));
 
             // Exported as the gallery's export writes it; the panel is then deleted and imported.
             string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".panel");
@@ -139,29 +169,65 @@ namespace PMShell.Tests
 
                 CustomControlPanel panel = imported.CustomForm;
                 Assert.That(panel.Name, Is.EqualTo("Custom Panel"));
-                Assert.That(panel.Controls.OfType<TeltaNexSVControl>().Select(c => c.Name), Is.EquivalentTo(new[] { fader.Name, knob.Name, trigger.Name }));
+                Assert.That(panel.Controls.OfType<TeltaNexSVControl>().Select(c => c.Name), Is.EquivalentTo(new[] { fader.Name, knob.Name, trigger.Name, hot.Name }));
                 Assert.That(panel.Controls.OfType<TeltaNexSliderV>().Single().StateVariableItems.Single().SV, Is.SameAs(stage));
                 Assert.That(panel.Controls.OfType<TeltaNexPot>().Single().StateVariableItems.Single().SV, Is.SameAs(lobby));
-                LogicStatement rule = panel.Controls.OfType<TeltaNexPresetTrigger>().Single().Statement;
+                LogicStatement rule = panel.Controls.OfType<TeltaNexPresetTrigger>().Single(t => t.Name == trigger.Name).Statement;
                 Assert.That(rule.Name, Is.EqualTo("Loud"));
                 Assert.That(rule.StateVariableItems.Single().SV, Is.SameAs(stage));
-                Assert.That(engine.RuleStatements, Is.EqualTo(new[] { rule }));
-                Assert.That(panel.PanelPresets.GetPreset(importedId, 1).Select(item => item.Value), Is.EquivalentTo(new[] { "-20", "3", "-20" }));
+                Assert.That(handed.Select(r => r.Name), Is.EquivalentTo(new[] { "Loud", "Hot" }));
+                Assert.That(handed, Does.Contain(rule));
+                Assert.That(engine.RuleStatements.Select(r => r.Name), Is.EqualTo(new[] { "Loud", "Hot" }));
+                Assert.That(panel.PanelPresets.GetPreset(importedId, 1).Select(item => item.Value), Is.EquivalentTo(new[] { "-20", "3", "-20", "3" }));
 
-                lobby.SetValue(this, 9);
+                lobby.SetValue(this, 8);
                 stage.SetValue(this, 5);
                 engine.Evaluate();
-                Assert.That(Value(lobby), Is.EqualTo(9), "at its value the rule does not fire");
+                Assert.That(new[] { Value(stage), Value(lobby) }, Is.EqualTo(new[] { 5, 8 }), "at their values the rules do not fire");
                 stage.SetValue(this, 6);
                 engine.Evaluate();
                 Assert.That(Value(lobby), Is.EqualTo(3));
                 Assert.That(Value(stage), Is.EqualTo(-20));
+                lobby.SetValue(this, 9);
+                engine.Evaluate();
+                Assert.That(Value(lobby), Is.EqualTo(3), "the second rule fires after the import");
                 factory.ReleaseControlPanel(importedId, false);
             }
             finally
             {
                 File.Delete(file);
             }
+        }
+
+        [Test]
+        public void ANewPanelsNameDialogStartsFromItsDefaultName_ATypedNameRenamesThePanelAndItsCaption()
+        {
+            var factory = (IControlPanelFactory)_root.Resolve(typeof(IControlPanelFactory));
+            var naming = (ICcpNamingHelper)_root.Resolve(typeof(ICcpNamingHelper));
+            // As the designer's view model makes its panel and registers its label (the name the
+            // gallery's New Panel dialog starts from).
+            FormId stageId, lobbyId;
+            factory.CreateDesignerControlPanel(out stageId);
+            factory.CreateDesignerControlPanel(out lobbyId);
+            var stageLabel = new UnitSync<string>(new SyncSettings<string>());
+            var lobbyLabel = new UnitSync<string>(new SyncSettings<string>());
+            naming.Register(stageId, stageLabel);
+            naming.Register(lobbyId, lobbyLabel);
+            Assert.That(new[] { stageLabel.SettableValue, lobbyLabel.SettableValue }, Is.EqualTo(new[] { "Custom Panel", "Custom Panel 1" }));
+
+            // The dialog takes a name the gallery calls validated and stays open on one it calls
+            // empty (gallery and dialog are WPF-bound: the gallery's own check is asked).
+            var gallery = (IStringValidation)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(CustomPanelGalleryViewModel));
+            Assert.That(gallery.Validate("Custom Panel", "Stage"), Is.EqualTo(StringValidationStatus.NameValidated));
+            Assert.That(gallery.Validate("Custom Panel", " "), Is.EqualTo(StringValidationStatus.NameIsEmpty));
+
+            // The dialog's result becomes the label.
+            stageLabel.SettableValue = "Stage";
+            CustomControlPanel stage = ((ControlPanelForm)factory.GetDesignerControlPanel(stageId)).CustomForm;
+            Assert.That(new[] { stage.Name, stage.PanelName, stage.Text }, Is.All.EqualTo("Stage"));
+            Assert.That(CustomPanelModel.Instance.GetCustomPanelNames(), Is.EquivalentTo(new[] { "Stage", "Custom Panel 1" }));
+            factory.ReleaseControlPanel(stageId, false);
+            factory.ReleaseControlPanel(lobbyId, false);
         }
 
         [Test]

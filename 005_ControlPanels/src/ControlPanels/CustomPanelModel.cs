@@ -183,7 +183,8 @@ namespace ControlPanels
         }
 
         /// <summary>
-        /// Renames a panel; a name that another panel already has is refused with an exception.
+        /// Renames a panel (its name, panel name and caption); a name that another panel already has
+        /// is refused with an exception.
         /// </summary>
         public void RenamePanel(string oldName, string newName)
         {
@@ -196,7 +197,7 @@ namespace ControlPanels
             {
                 throw new ArgumentException(string.Format("A panel named {0} already exists.", newName));
             }
-            _panels[formId].Name = newName;
+            _panels[formId].PanelNameWithUpdate = newName;
             UnitSync<string> sync;
             if (_namingSyncs.TryGetValue(formId, out sync))
             {
@@ -220,7 +221,8 @@ namespace ControlPanels
         }
 
         /// <summary>
-        /// The name sync of a panel the model holds; null for any other id.
+        /// The name sync of a panel the model holds; null for any other id. It starts empty, so the
+        /// name set on it when the first view model registers reaches that view model.
         /// </summary>
         public IListeningUnitSync<string> GetPanelNamingSync(FormId formId)
         {
@@ -233,7 +235,6 @@ namespace ControlPanels
             {
                 sync = new UnitSync<string>(new SyncSettings<string>
                 {
-                    InitialValue = _panels[formId].Name,
                     Tag = formId,
                     ValueChanged = OnPanelNameSynced
                 });

@@ -32,7 +32,13 @@ namespace TELTANEX.VALRIBEX.Controls
         public virtual StateVariableItem[] StateVariableItems
         {
             get { return _StateVariableItems.ToArray(); }
-            set { _StateVariableItems = new List<StateVariableItem>(value ?? new StateVariableItem[0]); }
+            set
+            {
+                _StateVariableItems = new List<StateVariableItem>(value ?? new StateVariableItem[0]);
+                // Items given detached (a rule's, let go by its former watcher) are looked up again.
+                foreach (StateVariableItem svi in _StateVariableItems.Where(s => s != null && !s.isAttached))
+                    svi.Attach();
+            }
         }
 
         /// <summary>The captions of the attached items, one a line; null without items.</summary>
