@@ -134,9 +134,13 @@ namespace NetworkSynchronization
             }
         }
 
+        /// <summary>
+        /// Offline only when Online is left into Offline, as the shell goes offline: the run show
+        /// leaves Online with the devices still online.
+        /// </summary>
         public void Handle(IModeLeftMessage message)
         {
-            if (message.CallingMode.Equals(PMPreShowWorkflow.Online))
+            if (message.CallingMode.Equals(PMPreShowWorkflow.Online) && message.ModesEntered.Contains(PMPreShowWorkflow.Offline))
             {
                 SetOnline(false);
             }

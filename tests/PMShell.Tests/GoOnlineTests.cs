@@ -7,6 +7,7 @@ using Foundation.Interfaces;
 using Explorer.Models;
 using Microsoft.Win32;
 using NUnit.Framework;
+using PMComponents;
 using TELTANEX.VALRIBEX.Networking;
 using TELTANEX.VALRIBEX.Storage;
 using Utilities;
@@ -76,12 +77,9 @@ namespace PMShell.Tests
             var ncm = NodeCollectionManager.Instance;
             ncm.Startup(false);
             var modes = (IStateMachine)root.Resolve(typeof(IStateMachine), false);
-            // The pre-show branch of the bootstrapper's mode tree (the bootstrapper is WPF).
-            modes.StartNewTree((PMRootWorkflow)PMMainWorkflow.RootMode, false);
-            modes.AppendToTree((PMMainWorkflow)PMMainWorkflow.RootMode, (PMRootWorkflow)PMMainWorkflow.RootMode);
-            modes.AppendToTree((PMPreShowWorkflow)PMPreShowWorkflow.RootMode, (PMMainWorkflow)PMMainWorkflow.RootMode);
-            modes.AppendToTree((PMOfflineDesign)PMOfflineDesign.RootMode, (PMPreShowWorkflow)PMPreShowWorkflow.RootMode);
-            modes.AppendToTree((PMOnlineControl)PMOnlineControl.RootMode, (PMPreShowWorkflow)PMPreShowWorkflow.OnlineControl);
+            PMModeTree.Create(modes);
+            var mute = (MuteMediator)root.Resolve(typeof(IMuteMediator), false);
+            mute.Initialize();
             var sync = (INetworkSynchronizationMediator)root.Resolve(typeof(INetworkSynchronizationMediator), false);
             var syncEvents = (IPMNetworkSyncEvents)root.Resolve(typeof(IPMNetworkSyncEvents), false);
             var nodeEvents = (INodeEvents)root.Resolve(typeof(INodeEvents), false);
@@ -92,11 +90,16 @@ namespace PMShell.Tests
             var leftMachine = sync.FindOrCreateDeviceStateMachine(21);
             var rightMachine = sync.FindOrCreateDeviceStateMachine(22);
 
-            // GoOnlineAutoMatchRunShow: GoOnline, then wait for the devices to be sorted.
+            // GoOnlineAutoMatchRunShow: GoOnline (mute protection already on), then wait for the devices to be sorted.
+            modes.ChangeMode(PMMuteProtection.On);
             syncEvents.ResetSyncInitializationEvent();
             syncEvents.ResetDeviceSyncCompletionEvent();
             modes.ChangeMode(PMPreShowWorkflow.Design);
             modes.ChangeMode(PMOnlineControl.MatchingDevices);
+            mute.IsMuteProtectionEnabled = false;
+            modes.ChangeMode(PMMuteProtection.PreventSoundAcrossApplication);
+            mute.IsMuteProtectionEnabled = modes.IsInMode(PMMuteProtection.Active);
+            Assert.That(new[] { mute.IsMuteProtectionEnabled, modes.IsInMode(PMMuteProtection.Active) }, Is.EqualTo(new[] { true, true }));
             ncm.StartNetwork();
             Assert.That(Task.Run(() => syncEvents.WaitForSyncInitialization()).Wait(5000), Is.True, "the start returns");
 
@@ -123,6 +126,11 @@ namespace PMShell.Tests
             Assert.That(Level(left).Value, Is.EqualTo(5));
             Assert.That(left.Online, Is.True);
 
+            // OpenRunShow leaves Online, not the network: the matched devices keep their states.
+            modes.ChangeMode(PMRunShow.Show);
+            Assert.That(new[] { leftMachine, rightMachine }.Select(m => m.CurrentStateSync.Value),
+                Is.EqualTo(new[] { SynchronizationState.Synchronized, SynchronizationState.NeedsSynchronizing }));
+
             // A request queued behind a prompt is dropped when the network stops.
             ncm.SyncRequest.Suspended = true;
             rightMachine.Send();
@@ -137,6 +145,14 @@ namespace PMShell.Tests
             Level(left).SetValue(null, 8);
             leftMachine.Receive();
             Assert.That(Level(left).Value, Is.EqualTo(5));
+            Assert.That(leftMachine.CurrentStateSync.Value, Is.EqualTo(SynchronizationState.Synchronized));
+
+            // Exit Run Show goes back to an online step; a design step then takes the program offline.
+            modes.ChangeMode(PMPreShowWorkflow.SystemIdentification);
+            modes.ChangeMode(PMOnlineControl.SystemMode);
+            Assert.That(leftMachine.CurrentStateSync.Value, Is.EqualTo(SynchronizationState.Synchronized));
+            modes.ChangeMode(PMOfflineDesign.TuneSpeakers);
+            Assert.That(leftMachine.CurrentStateSync.Value, Is.EqualTo(SynchronizationState.Uninitialized));
         }
 
         private class LeftHandler : IHandleModeChanged<IModeLeftMessage>

@@ -94,7 +94,7 @@ namespace PMShell.Tests
             if (online)
                 mediator.Handle(Mock.Of<IModeEnteredMessage>(m => m.CallingMode == (Enum)PMPreShowWorkflow.Online));
             else
-                mediator.Handle(Mock.Of<IModeLeftMessage>(m => m.CallingMode == (Enum)PMPreShowWorkflow.Online));
+                mediator.Handle(Mock.Of<IModeLeftMessage>(m => m.CallingMode == (Enum)PMPreShowWorkflow.Online && m.ModesEntered == new System.Collections.Generic.HashSet<Enum> { PMPreShowWorkflow.Offline }));
         }
 
         [Test]

@@ -90,6 +90,8 @@ namespace Venue.ViewModels
             // prevent-sound mode is entered, in that order.
             MuteMediator.Instance.IsMuteProtectionEnabled = false;
             _stateMachine.ChangeMode(PMMuteProtection.PreventSoundAcrossApplication);
+            // Protection already on enters no mode, so the mediator reads it back.
+            MuteMediator.Instance.IsMuteProtectionEnabled = _stateMachine.IsInMode(PMMuteProtection.Active);
 
             RackCircuitTypeShown = CircuitIndications.RackMute;
             SpeakerCircuitTypeShown = CircuitIndications.None;
