@@ -208,12 +208,13 @@ namespace NetworkUtils
 
 		/// <summary>
 		/// While the event log preferences do not capture the devices' logs (Options, Event Log),
-		/// nothing is downloaded and the controller waits for the next poll.
+		/// nothing is downloaded and the controller waits for the next poll. In performance-manager
+		/// mode that page shows no Capture Logs, and the logs are always captured.
 		/// </summary>
 		protected virtual void TimerTick(object sender, EventArgs e)
 		{
 			ILogPrefs prefs = EventLog.TeltaNexLog.Preferences;
-			if (prefs != null && !prefs.CaptureRALRAREXLogs)
+			if (prefs != null && !prefs.CaptureRALRAREXLogs && !Foundation.ApplicationState.IsPerformanceManager)
 			{
 				this.RequeueAfterSuccess();
 			}

@@ -1,9 +1,9 @@
 // Stand-in for the Soundweb London device library: its device kind (a configurable signal
-// processor on the HiQnet network), which is not rebuilt. The program loads the library by the
-// product's file name and makes its devices through the library's node factory. A device keeps
-// its settings, is found online through the program's discovery, hands its event-log import the
-// FTP client factory it is given, and holds no audio design: no processing or logic objects,
-// control ports, meters or links.
+// processor on the HiQnet network), which is not rebuilt. The program loads the library from its
+// devices folder, takes its product, and makes its devices through the library's node factory. A
+// device keeps its settings, is found online through the program's discovery, hands its event-log
+// import the FTP client factory it is given, and holds no audio design: no processing or logic
+// objects, control ports, meters or links.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,10 +18,20 @@ using Utilities;
 namespace SoundwebLondon
 {
     /// <summary>
-    /// The library's node factory: makes the device class the product names from this library.
+    /// The library's node factory: makes the device class the product names from this library,
+    /// and hands the program's catalogue its one product, London (class SoundwebLondon).
     /// </summary>
     public class SoundwebLondonNodeFactory : StorageNodeFactory
     {
+        public override void LoadProducts(IProductHost host)
+        {
+            host.AddProduct(new ProductInfo("London", 0x100, "SoundwebLondon")
+            {
+                GroupName = "London",
+                AssemblyClassName = typeof(SoundwebLondonNode).FullName,
+                DllFileName = typeof(SoundwebLondonNode).Module.FullyQualifiedName
+            });
+        }
     }
 
     /// <summary>

@@ -16,6 +16,14 @@ namespace TELTANEX.VALRIBEX.Storage
         public abstract IVenueDevice CreateProduct(IProductInfo productInfo, ushort address, XmlTextReader r, IQMessaging messaging);
 
         /// <summary>
+        /// Hands the host the products of the assembly's devices; the program's own products
+        /// are loaded by DllLoader itself.
+        /// </summary>
+        public virtual void LoadProducts(IProductHost host)
+        {
+        }
+
+        /// <summary>
         /// The assembly's factory; null when it has none.
         /// </summary>
         public static AbstractNodeFactory GetNodeFactoryForAssembly(Assembly assembly)

@@ -1,3 +1,4 @@
+using System.IO;
 using Foundation;
 using Foundation.Interfaces;
 
@@ -6,7 +7,8 @@ namespace TELTANEX.VALRIBEX.Storage.Products
     /// <summary>
     /// Fills the program's product catalogue at startup: the amplifiers the program makes itself,
     /// then every product description the product factory finds (passive, blank and composite
-    /// devices, generic speakers), each handed to this host, which adds it to the catalogue.
+    /// devices, generic speakers), then the products of each device library in the program's
+    /// devices folder (its node factory's), each handed to this host, which adds it to the catalogue.
     /// </summary>
     public class DllLoader : IProductHost, IStartupDependency
     {
@@ -23,6 +25,10 @@ namespace TELTANEX.VALRIBEX.Storage.Products
         {
             PMAmplifierSVTableBasic.LoadAmplifiers(this);
             _productFactory.LoadPassives(this, _products);
+            foreach (string library in Directory.GetFiles(TeltaNexStrings.DEVICE_INFO_PATH, "*.dll"))
+            {
+                AbstractNodeFactory.GetNodeFactoryForAssembly(AssemblyLoader.GetAssembly(library))?.LoadProducts(this);
+            }
             LoadingProductsCompleted();
         }
 
