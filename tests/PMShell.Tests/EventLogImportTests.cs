@@ -204,10 +204,7 @@ namespace PMShell.Tests
             }
             var venue = nodes.Root.AllVenueDevices;
             Assert.That(venue.Select(d => d.Name + " " + d.ClassName), Is.EqualTo(new[] { "Stage SoundwebLondon", "Foyer SoundwebLondon" }));
-            // A device read at no address (0) is given the device file's Device ID, as the readdress's
-            // venue step gives it (PMUndoReaddressDevice); one read at its saved address keeps it.
-            foreach (ushort address in new ushort[] { 31, 32 })
-                nodes.PMUpdateVenueNodeAddress(0, address);
+            Assert.That(venue.Select(d => ((Node)d).Address), Is.EqualTo(new ushort[] { 31, 32 }));
 
             // Open For Control's go-online steps (GoOnlineAutoMatchRunShow): the session sorts the
             // London devices by the configuration marker their devices report; matched and sent, they
