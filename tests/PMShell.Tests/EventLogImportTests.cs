@@ -167,40 +167,26 @@ namespace PMShell.Tests
 
             // Opened: ReadDevices' steps (the venue model names WPF types): each entry's product found
             // by its class name, the device made from its saved form and put in the venue.
-            var reader = new TableOfContentsReader(venueFile);
             var ftpClients = (IFTPClientFactory)root.Resolve(typeof(IFTPClientFactory), false);
             var imports = new List<IImportRALRAREXEventLogController>();
-            try
+            foreach (XmlTextReader xml in PMShellTests.DeviceEntries(new TableOfContentsReader(venueFile)))
             {
-                foreach (MemoryStream stream in FileHelper.GetStreamsFromEntry(EntryType.Devices, reader.VenueFile, reader.TableOfContents))
+                Node device = Make(products.GetProdInfoFromClassName(xml.GetAttribute("ClassName")), 0, xml, nodes);
+                nodes.AddNode(device, "\\", false, SyncReasonType.NotSpecified, FileLoadReasonSubtype.None);
+                // What the device's view model (WPF) does: it hands the device its FTP clients and
+                // starts the import while the device is online (ImportEventLogWhileOnline).
+                ((ISoundwebLondonNode)device).FTPClientFactory = ftpClients;
+                device.INodeOnlineStatusChanged += node =>
                 {
-                    stream.Seek(0, SeekOrigin.Begin);
-                    var xml = new XmlTextReader(stream) { WhitespaceHandling = WhitespaceHandling.None };
-                    xml.MoveToContent();
-                    xml.ReadStartElement();
-                    if (xml.Name == "VenueData")
-                        new VenueData().FromXml(xml);
-                    Node device = Make(products.GetProdInfoFromClassName(xml.GetAttribute("ClassName")), 0, xml, nodes);
-                    nodes.AddNode(device, "\\", false, SyncReasonType.NotSpecified, FileLoadReasonSubtype.None);
-                    // What the device's view model (WPF) does: it hands the device its FTP clients and
-                    // starts the import while the device is online (ImportEventLogWhileOnline).
-                    ((ISoundwebLondonNode)device).FTPClientFactory = ftpClients;
-                    device.INodeOnlineStatusChanged += node =>
+                    IDetectedNode found;
+                    ITCPNetInfo netInfo;
+                    if (node.Online && ((ISoundwebLondonNode)node).GetOnlineNode(out found, out netInfo))
                     {
-                        IDetectedNode found;
-                        ITCPNetInfo netInfo;
-                        if (node.Online && ((ISoundwebLondonNode)node).GetOnlineNode(out found, out netInfo))
-                        {
-                            var import = new ImportRALRAREXEventLogControllerFacade(ftpClients, node.Address, netInfo.IpAddress, NodeCollectionManager.Synchronizer);
-                            import.Start();
-                            imports.Add(import);
-                        }
-                    };
-                }
-            }
-            finally
-            {
-                reader.Close();
+                        var import = new ImportRALRAREXEventLogControllerFacade(ftpClients, node.Address, netInfo.IpAddress, NodeCollectionManager.Synchronizer);
+                        import.Start();
+                        imports.Add(import);
+                    }
+                };
             }
             var venue = nodes.Root.AllVenueDevices;
             Assert.That(venue.Select(d => d.Name + " " + d.ClassName), Is.EqualTo(new[] { "Stage SoundwebLondon", "Foyer SoundwebLondon" }));

@@ -198,6 +198,31 @@ namespace PMShell.Tests
         }
 
         /// <summary>
+        /// Each device entry of a venue file as ReadDevices reads it: past its VenueData, on the
+        /// device element. The reader is closed.
+        /// </summary>
+        internal static List<XmlTextReader> DeviceEntries(PMVenueFileReader reader)
+        {
+            try
+            {
+                return FileHelper.GetStreamsFromEntry(EntryType.Devices, reader.VenueFile, reader.TableOfContents).Select(stream =>
+                {
+                    stream.Seek(0, SeekOrigin.Begin);
+                    var xmlReader = new XmlTextReader(stream) { WhitespaceHandling = WhitespaceHandling.None };
+                    xmlReader.MoveToContent();
+                    xmlReader.ReadStartElement();
+                    if (xmlReader.Name == "VenueData")
+                        new VenueData().FromXml(xmlReader);
+                    return xmlReader;
+                }).ToList();
+            }
+            finally
+            {
+                reader.Close();
+            }
+        }
+
+        /// <summary>
         /// Two amplifiers of the root's catalogue saved as the venue's devices, then read as
         /// ReadDevices reads each entry and has the product factory make it, at no address of its own
         /// (the factory's passive-device step does not load under Mono, so its node factory is called).
@@ -218,26 +243,8 @@ namespace PMShell.Tests
                 writer.WriteDevices(new List<IVenueDevice> { left, right });
                 writer.Close();
 
-                var reader = Reader();
-                List<MemoryStream> streams;
-                try
-                {
-                    streams = FileHelper.GetStreamsFromEntry(EntryType.Devices, reader.VenueFile, reader.TableOfContents);
-                }
-                finally
-                {
-                    reader.Close();
-                }
-                var read = streams.Select(stream =>
-                {
-                    stream.Seek(0, SeekOrigin.Begin);
-                    var xmlReader = new XmlTextReader(stream) { WhitespaceHandling = WhitespaceHandling.None };
-                    xmlReader.MoveToContent();
-                    xmlReader.ReadStartElement();
-                    if (xmlReader.Name == "VenueData")
-                        new VenueData().FromXml(xmlReader);
-                    return (Node)factory.CreateProduct(products.GetProdInfoFromClassName(xmlReader.GetAttribute("ClassName")), 0, xmlReader, null);
-                }).ToList();
+                var read = DeviceEntries(Reader()).Select(xmlReader =>
+                    (Node)factory.CreateProduct(products.GetProdInfoFromClassName(xmlReader.GetAttribute("ClassName")), 0, xmlReader, null)).ToList();
 
                 Assert.That(read.Select(n => n.Name), Is.EqualTo(new[] { "Amp Left", "Amp Right" }));
                 Assert.That(read.Select(n => n.Address), Is.EqualTo(new ushort[] { 1, 2 }));
