@@ -95,19 +95,24 @@ namespace PMShell.Tests
 
         /// <summary>
         /// A trigger's rule as the designer sets it: the rule wizard's model names it and takes the
-        /// trigger's parameters (above the threshold, recall the panel's preset 1), and the engine
-        /// gets its other rules and this one through the venue file IO.
+        /// trigger's parameters and condition, its action page lists the panels with presets and
+        /// the chosen panel's presets, and the engine gets its other rules and this one through the
+        /// venue file IO.
         /// </summary>
-        private static void SetRule(IRuleEngine engine, IVenueFileIO io, TeltaNexPresetTrigger trigger, string name, double threshold, string panel)
+        private static void SetRule(IRuleEngine engine, IVenueFileIO io, TeltaNexPresetTrigger trigger, string name,
+                                    LogicStatement.PresetCondition condition, double threshold, string panel, int preset)
         {
             List<LogicStatement> rules = engine.RuleStatements;
             using (var wizard = new TeltaNexPresetTriggerForm(false, rules) { StateVariableItems = trigger.StateVariableItems, TriggerName = name })
             {
-                wizard.Statement = new LogicStatement
-                {
-                    StateVariableItems = null, Condition = LogicStatement.PresetCondition.GREATER_THAN, Threshold = threshold,
-                    ActivationEvent = "Panel Preset", ActivationQualifier = panel, ActivationAction = "1 : Preset 1",
-                };
+                wizard.Statement = new LogicStatement { StateVariableItems = null, Condition = condition, Threshold = threshold };
+                Func<string, ComboBox> combo = field => (ComboBox)typeof(TeltaNexPresetTriggerForm)
+                    .GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(wizard);
+                combo("ActActionComboBox").SelectedItem = "Panel Preset";
+                Assert.That(combo("Action1ComboBox").Items, Does.Contain(panel), "the wizard lists the panel");
+                combo("Action1ComboBox").SelectedItem = panel;
+                combo("Action2ComboBox").SelectedItem = preset + " Preset " + preset;
+                Assert.That(new[] { wizard.Statement.ActivationQualifier, wizard.Statement.ActivationAction }, Is.EqualTo(new[] { panel, preset + " Preset " + preset }));
                 trigger.Statement = wizard.Statement;
             }
             rules.Add(trigger.Statement);
@@ -115,7 +120,7 @@ namespace PMShell.Tests
         }
 
         [Test]
-        public void APanelSavedAndImportedKeepsItsWidgetsBindingsRulesAndPresets_EachRuleRecallsThePresetWhenItsParameterCrossesItsValue()
+        public void APanelRenamedInTheGridSavedAndImportedKeepsOneNameItsWidgetsBindingsRulesAndPresets_EachRuleRecallsItsPresetWhenItsConditionHolds()
         {
             var engine = (IRuleEngine)_root.Resolve(typeof(IRuleEngine));
             var fileIO = new Mock<IVenueFileIO>();
@@ -128,34 +133,52 @@ namespace PMShell.Tests
                     .Concat((handed = rules).Where(rule => engine.RuleStatements.All(held => held.Name != rule.Name))).ToList()));
             _root.RebindToConstant(false, Mock.Of<IVenueFile>(file => file.FileIO == fileIO.Object));
             StateVariable stage = AddDevice(12);
-            StateVariable lobby = AddDevice(14);
+            StateVariable balcony = AddDevice(14);
 
             var factory = (IControlPanelFactory)_root.Resolve(typeof(IControlPanelFactory));
             FormId id;
             var designer = (ControlPanelForm)factory.CreateDesignerControlPanel(out id);
+            // The gallery item's label, as the designer's view model registers it.
+            var label = new UnitSync<string>(new SyncSettings<string>());
+            ((ICcpNamingHelper)_root.Resolve(typeof(ICcpNamingHelper))).Register(id, label);
             var fader = Drop<TeltaNexSliderV>(designer, DropableControls.FaderVertical, 10);
             var knob = Drop<TeltaNexPot>(designer, DropableControls.RotaryKnob, 80);
             var trigger = Drop<TeltaNexPresetTrigger>(designer, DropableControls.LedPresetTrigger, 150);
-            var hot = Drop<TeltaNexPresetTrigger>(designer, DropableControls.LedPresetTrigger, 180);
+            var quiet = Drop<TeltaNexPresetTrigger>(designer, DropableControls.LedPresetTrigger, 180);
             var bar = Drop<TeltaNexPresetSetupControl>(designer, DropableControls.PanelPresetBar, 200);
             fader.Attach(new StateVariableItem(stage));
-            knob.Attach(new StateVariableItem(lobby));
+            knob.Attach(new StateVariableItem(balcony));
             trigger.Attach(new StateVariableItem(stage));
-            hot.Attach(new StateVariableItem(lobby));
-            // Above 5 dB on the stage, or above 8 dB in the lobby, the panel's preset 1 is recalled.
-            SetRule(engine, fileIO.Object, trigger, "Loud", 5, designer.CustomForm.Name);
-            SetRule(engine, fileIO.Object, hot, "Hot", 8, designer.CustomForm.Name);
+            quiet.Attach(new StateVariableItem(balcony));
+
+            // The designer's properties grid sets the Panel Name.
+            CustomControlPanel renamed = designer.CustomForm;
+            System.ComponentModel.TypeDescriptor.GetProperties(renamed)["PanelName"].SetValue(renamed, "Lobby");
+            Assert.That(new[] { renamed.Name, renamed.PanelName, renamed.Text, label.SettableValue }, Is.All.EqualTo("Lobby"));
+            Assert.That(CustomPanelModel.Instance.GetCustomPanelNames(), Is.EqualTo(new[] { "Lobby" }));
+            // Clicks on the bar's Store (the designer is not shown: Mono cannot close it again).
+            Action<int> store = number =>
+            {
+                bar.PresetNumber = number;
+                typeof(Button).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(bar.Controls.OfType<Button>().Single(b => b.Text == "Store"), new object[] { EventArgs.Empty });
+            };
             stage.SetValue(this, -20);
-            lobby.SetValue(this, 3);
-            // A click on the bar's Store (the designer is not shown: Mono cannot close it again).
-            typeof(Button).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .Invoke(bar.Controls.OfType<Button>().Single(b => b.Text == "Store"), new object[] { EventArgs.Empty });
+            balcony.SetValue(this, 3);
+            store(1);
+            stage.SetValue(this, -10);
+            balcony.SetValue(this, -50);
+            store(2);
+            Assert.That(renamed.PanelPresets.Select(p => p.PanelName), Is.EqualTo(new[] { "Lobby", "Lobby" }));
+            // Above 5 dB on the stage the panel's preset 1 is recalled, below -60 dB on the balcony its preset 2.
+            SetRule(engine, fileIO.Object, trigger, "Loud", LogicStatement.PresetCondition.GREATER_THAN, 5, "Lobby", 1);
+            SetRule(engine, fileIO.Object, quiet, "Quiet", LogicStatement.PresetCondition.LESS_THAN, -60, "Lobby", 2);
             stage.SetValue(this, 6);
             engine.Evaluate();
-            Assert.That(Value(stage), Is.EqualTo(-20), "the first rule fires after the second is set");
-            lobby.SetValue(this, 9);
+            Assert.That(new[] { Value(stage), Value(balcony) }, Is.EqualTo(new[] { -20, 3 }), "the first rule fires after the second is set");
+            balcony.SetValue(this, -61);
             engine.Evaluate();
-            Assert.That(Value(lobby), Is.EqualTo(3));
+            Assert.That(new[] { Value(stage), Value(balcony) }, Is.EqualTo(new[] { -10, -50 }));
 
             // Exported as the gallery's export writes it; the panel is then deleted and imported.
             string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".panel");
@@ -168,30 +191,36 @@ namespace PMShell.Tests
                 var imported = (ControlPanelForm)factory.CreateDesignerControlPanel(out importedId, new FileStream(file, FileMode.Open, FileAccess.Read));
 
                 CustomControlPanel panel = imported.CustomForm;
-                Assert.That(panel.Name, Is.EqualTo("Custom Panel"));
-                Assert.That(panel.Controls.OfType<TeltaNexSVControl>().Select(c => c.Name), Is.EquivalentTo(new[] { fader.Name, knob.Name, trigger.Name, hot.Name }));
+                Assert.That(panel.Name, Is.EqualTo("Lobby"));
+                Assert.That(panel.Controls.OfType<TeltaNexSVControl>().Select(c => c.Name), Is.EquivalentTo(new[] { fader.Name, knob.Name, trigger.Name, quiet.Name }));
                 Assert.That(panel.Controls.OfType<TeltaNexSliderV>().Single().StateVariableItems.Single().SV, Is.SameAs(stage));
-                Assert.That(panel.Controls.OfType<TeltaNexPot>().Single().StateVariableItems.Single().SV, Is.SameAs(lobby));
+                Assert.That(panel.Controls.OfType<TeltaNexPot>().Single().StateVariableItems.Single().SV, Is.SameAs(balcony));
                 LogicStatement rule = panel.Controls.OfType<TeltaNexPresetTrigger>().Single(t => t.Name == trigger.Name).Statement;
                 Assert.That(rule.Name, Is.EqualTo("Loud"));
                 Assert.That(rule.StateVariableItems.Single().SV, Is.SameAs(stage));
-                Assert.That(handed.Select(r => r.Name), Is.EquivalentTo(new[] { "Loud", "Hot" }));
+                Assert.That(handed.Select(r => r.Name), Is.EquivalentTo(new[] { "Loud", "Quiet" }));
                 Assert.That(handed, Does.Contain(rule));
-                Assert.That(engine.RuleStatements.Select(r => r.Name), Is.EqualTo(new[] { "Loud", "Hot" }));
+                Assert.That(engine.RuleStatements.Select(r => r.Name), Is.EqualTo(new[] { "Loud", "Quiet" }));
                 Assert.That(panel.PanelPresets.GetPreset(importedId, 1).Select(item => item.Value), Is.EquivalentTo(new[] { "-20", "3", "-20", "3" }));
 
-                lobby.SetValue(this, 8);
+                balcony.SetValue(this, -60);
                 stage.SetValue(this, 5);
                 engine.Evaluate();
-                Assert.That(new[] { Value(stage), Value(lobby) }, Is.EqualTo(new[] { 5, 8 }), "at their values the rules do not fire");
+                Assert.That(new[] { Value(stage), Value(balcony) }, Is.EqualTo(new[] { 5, -60 }), "at their values the rules do not fire");
                 stage.SetValue(this, 6);
                 engine.Evaluate();
-                Assert.That(Value(lobby), Is.EqualTo(3));
-                Assert.That(Value(stage), Is.EqualTo(-20));
-                lobby.SetValue(this, 9);
+                Assert.That(new[] { Value(stage), Value(balcony) }, Is.EqualTo(new[] { -20, 3 }));
+                balcony.SetValue(this, -61);
                 engine.Evaluate();
-                Assert.That(Value(lobby), Is.EqualTo(3), "the second rule fires after the import");
+                Assert.That(new[] { Value(stage), Value(balcony) }, Is.EqualTo(new[] { -10, -50 }), "the second rule fires after the import");
+
+                // Imported again beside it, the panel gets a name of its own, which its presets carry.
+                FormId againId;
+                CustomControlPanel again = ((ControlPanelForm)factory.CreateDesignerControlPanel(out againId, new FileStream(file, FileMode.Open, FileAccess.Read))).CustomForm;
+                Assert.That(new[] { again.Name, again.PanelName, again.Text }, Is.All.EqualTo("Lobby 1"));
+                Assert.That(again.PanelPresets.Select(p => p.PanelName + " " + p.PanelId), Is.All.EqualTo("Lobby 1 " + againId));
                 factory.ReleaseControlPanel(importedId, false);
+                factory.ReleaseControlPanel(againId, false);
             }
             finally
             {

@@ -72,7 +72,7 @@ namespace TELTANEX.VALRIBEX.Controls
             get { return PanelName; }
             set
             {
-                if (PanelName == value)
+                if (PanelName == value && Name == value)
                 {
                     return;
                 }

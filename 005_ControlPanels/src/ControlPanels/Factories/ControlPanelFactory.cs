@@ -80,8 +80,8 @@ namespace ControlPanels.Factories
 
         /// <summary>
         /// An imported panel file: the panel is read from the start of the stream and gets an id of
-        /// its own, which its presets take. The rules of its preset triggers go to the rule engine,
-        /// as the venue file's own rules do.
+        /// its own, and a name of its own where another panel has its name; its presets take both.
+        /// The rules of its preset triggers go to the rule engine, as the venue file's own rules do.
         /// </summary>
         public IDesignerPanel CreateDesignerControlPanel(out FormId formId, Stream panelStream)
         {
@@ -96,6 +96,7 @@ namespace ControlPanels.Factories
             foreach (PanelPreset preset in designed == null ? new PresetCollection() : designed.PanelPresets)
             {
                 preset.PanelId = formId;
+                preset.PanelName = designed.Name;
             }
             if (designer != null && designed != null && venueFile != null)
             {
