@@ -10,5 +10,6 @@ namespace Foundation
         bool HasUserName(string userName);
         void RemoveUserByName(string userName);
         void RemoveAllUsers();
+        void AddUser(ISessionUser user);
     }
 }

@@ -1,7 +1,0 @@
-namespace Foundation
-{
-    public partial interface IDeviceRole
-    {
-        void AddUser(ISessionUser user);
-    }
-}
