@@ -117,6 +117,9 @@ namespace Foundation.Interfaces
     /// Returns true when the restriction applies.
     /// </summary>
     public delegate bool RestrictionCondition();
+    /// <summary>
+    /// Raised with the key of a room that was added or removed.
+    /// </summary>
     public delegate void RoomCollectionChanged(IVenueElementKey roomKey);
     public delegate void RoomColorChangedHandler();
     public delegate void RoomColorUpdatedHandler();
