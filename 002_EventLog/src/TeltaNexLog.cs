@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Windows.Forms;
+using Foundation.Errors;
 
 namespace EventLog
 {
@@ -81,7 +82,7 @@ namespace EventLog
             {
                 detail = message + Environment.NewLine + detail;
             }
-            Log(new LogEntry(0, logType.Exception, logCategory.Application, logPriority.High, DateTime.Now, exception.GetType().Name, detail));
+            Log(new LogEntry(ErrorCodes.ERR_BASE_SYSTEM, logType.Exception, logCategory.Application, logPriority.High, DateTime.Now, exception.GetType().Name, detail));
         }
 
         public static void Log(LogEntry entry)
