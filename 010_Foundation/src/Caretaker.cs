@@ -1159,8 +1159,7 @@ namespace Foundation
         {
             get
             {
-                var autocomposite = CurrentAutoCompositingObject;
-                return autocomposite;
+                return CurrentAutoCompositingObject;
             }
         }
 
