@@ -35,12 +35,12 @@ namespace Venue.ViewModels
 		public override string ClassName { get { return base.ClassName; } }
 
 		/// <summary>
-		/// Mark Name browsable false, issue 1562, this projectitem is hidden, should not show up in properties prefs window
+		/// Mark Name browsable false, this projectitem is hidden, should not show up in properties prefs window
 		/// </summary>
 		[Browsable(false)]
 		public override string Name { get { return base.Name; } set { base.Name = value; } }
 		/// <summary>
-		/// Mark IPAddress browsable false, issue 1562, this projectitem is hidden, should not show up in properties prefs window
+		/// Mark IPAddress browsable false, this projectitem is hidden, should not show up in properties prefs window
 		/// </summary>
 		[Browsable(false)]
 		public override string IPAddress

@@ -173,7 +173,6 @@ namespace Venue.ViewModels
             this._stateMachine.Subscribe(this, PMDeviceMode.EditMode);
             this._stateMachine.Subscribe(this, PMOnlineControl.Online);
 
-            // Venue PME 24-9187
             this.SetupContextMenu();
 
             this._model.PropertyChanged += this._storageRack_PropertyChanged;
@@ -264,7 +263,6 @@ namespace Venue.ViewModels
 
         public override void HandleDrop(DragEventArgs e)
         {
-            // Venue PME 24-626
             // Dropped item can be quantity item so check both types
             List<IMovable> items = e.Data.GetData(typeof(List<IMovable>)) as List<IMovable>;
             // A list of IMovable is handed whole to the parent surface and nothing else here
@@ -615,7 +613,6 @@ namespace Venue.ViewModels
             {
                 this._contextMenuItems.Add(new SeparatorViewModel());
 
-                // Venue PME 24-9187
                 MenuItemViewModel itemVM;
 
                 itemVM = new MenuItemViewModel("Open Device File...");
@@ -768,8 +765,8 @@ namespace Venue.ViewModels
         }
 
         /// <summary>
-        /// Venue PME 24-2031 - somehow the ShowContainerNames option got out of sync with the actual visibility.
-        ///                     Expose the setting as a property and bind it to the visibility of the container name.
+        /// Somehow the ShowContainerNames option got out of sync with the actual visibility.
+        /// Expose the setting as a property and bind it to the visibility of the container name.
         /// </summary>
         public Visibility NameLabelVisibility
         {

@@ -270,7 +270,7 @@ namespace Venue.ViewModels
                     return false;
                 }
 
-                //Case 141995 don't delete device in container when container is selected
+                //Don't delete device in container when container is selected
                 foreach (var item in Items)
                 {
                     var container = item as IContainerViewModel;

@@ -402,7 +402,7 @@ namespace Venue.ViewModels
 					var devicesBeingDragged = movables != null ? movables.OfType<IVenueObject>() : null;
 					var frameworkElement = sender.VisualTree().TryFindParent<RackSlotView>();
 					// Devices added to bucket(on left of Performance Manager) doesn't hava a valid UI object(which populates frameworkElement above by Find method)
-					// Hence we need to check for null (Please see PM3-5630 for more details)
+					// Hence we need to check for null
 					System.Drawing.Point insertPoint = new System.Drawing.Point(0, 0);
 					if (frameworkElement != null)
 					{

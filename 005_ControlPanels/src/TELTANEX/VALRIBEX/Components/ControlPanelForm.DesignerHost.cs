@@ -608,7 +608,7 @@ namespace TELTANEX.VALRIBEX.Components
 					}
 				}
 
-				// 195581 - Do no update these items, if this appears to be an internal shortcut menu.
+				// Do no update these items, if this appears to be an internal shortcut menu.
 				object[] iSel = GetSelectionArray();
 				// A selection made up of only a ContextMenuStrip is not shown in the editor or
 				// published. An empty or multi-item selection is shown.
