@@ -74,11 +74,10 @@ namespace Venue.ViewModels
 			var newVm = CheckCreateAndInsertViewModel(item, _items.Count) as IDeviceViewModel;
 			var rvm = _rows[column];
 			var slot = rvm.Slots[row];
-			var d = newVm as IDeviceViewModel;
-			if (d != null)
+			if (newVm != null)
 			{
 				var pixHeight = rvm.HeightUnits;
-				var deviceHeight = d.RackUnits.Height;
+				var deviceHeight = newVm.RackUnits.Height;
 			}
 			// When the view model created for the item is not a device view model, this assigns
 			// null and the slot stays empty.

@@ -710,7 +710,7 @@ namespace TELTANEX.VALRIBEX.Components
                 // only if the dialog is not cancelled.
                 var stateVariableItemCopy = svCtrl.StateVariableItems;
                 ParameterAddressEditorViewModel myVM = new ParameterAddressEditorViewModel(stateVariableItemCopy, svCtrl);
-                ServiceLocator.Instance.GetService<IWindowGovernor>().ShowDialog(myVM, settings: (Dictionary<string, object>)ParameterAddressEditorViewModel.DialogOptions());
+                ServiceLocator.Instance.GetService<IWindowGovernor>().ShowDialog(myVM, settings: ParameterAddressEditorViewModel.DialogOptions());
                 if (!myVM.WasCancelled)
                 {
                     // The old value is taken before the result is assigned, so the undo action
