@@ -41,7 +41,7 @@ namespace Explorer.ViewModels
                 // instance.
                 if (_rootImage == null)
                 {
-                    // A pack URI into the VenueExp assembly; if the resource is absent, loading
+                    // A pack URI into the program assembly; if the resource is absent, loading
                     // the bitmap fails.
                     string path = string.Format("pack://application:,,,/PMShell;component/Resources/{0}", "Soundweb London.png");
                     BitmapImage archiveBitmapImage = new BitmapImage(new Uri(path, UriKind.Absolute));

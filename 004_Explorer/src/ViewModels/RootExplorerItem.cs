@@ -124,8 +124,8 @@ namespace Explorer.ViewModels
                 {
                     // Pack URI into this application's own resources; the image must be present
                     // there as a resource or loading fails.
-                    String blah = String.Format("pack://application:,,,/PMShell;component/Resources/{0}", "Soundweb London.png");
-                    System.Windows.Media.Imaging.BitmapImage imageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri(blah, UriKind.Absolute));
+                    String path = String.Format("pack://application:,,,/PMShell;component/Resources/{0}", "Soundweb London.png");
+                    System.Windows.Media.Imaging.BitmapImage imageSource = new System.Windows.Media.Imaging.BitmapImage(new Uri(path, UriKind.Absolute));
                     _rootImage = new System.Windows.Media.ImageBrush(imageSource);
 
                     return _rootImage;

@@ -456,9 +456,9 @@ namespace Venue.ViewModels
             // twice if it is also selected directly.
             foreach (var item in _selectedItems.OfType<VRackViewModel>())
             {
-                foreach (var item2 in item.Children.OfType<IDeviceViewModel>())
+                foreach (var child in item.Children.OfType<IDeviceViewModel>())
                 {
-                    _selectedDevices.Add(item2);
+                    _selectedDevices.Add(child);
                 }
             }
 
