@@ -74,11 +74,10 @@ namespace Venue.ViewModels
 			var newVm = CheckCreateAndInsertViewModel(item, _items.Count) as IDeviceViewModel;
 			var rvm = _rows[column];
 			var slot = rvm.Slots[row];
-			var d = newVm as IDeviceViewModel;
-			if (d != null)
+			if (newVm != null)
 			{
 				var pixHeight = rvm.HeightUnits;
-				var deviceHeight = d.RackUnits.Height;
+				var deviceHeight = newVm.RackUnits.Height;
 			}
 			// When the view model created for the item is not a device view model, this assigns
 			// null and the slot stays empty.
@@ -402,7 +401,7 @@ namespace Venue.ViewModels
 					var devicesBeingDragged = movables != null ? movables.OfType<IVenueObject>() : null;
 					var frameworkElement = sender.VisualTree().TryFindParent<RackSlotView>();
 					// Devices added to bucket(on left of Performance Manager) doesn't hava a valid UI object(which populates frameworkElement above by Find method)
-					// Hence we need to check for null (Please see PM3-5630 for more details)
+					// Hence we need to check for null
 					System.Drawing.Point insertPoint = new System.Drawing.Point(0, 0);
 					if (frameworkElement != null)
 					{
