@@ -32,7 +32,7 @@ namespace TELTANEX.VALRIBEX.Storage
             _behaviorStore = behaviorStore;
             _functionFactory = functionFactory;
             _clm = clm;
-            _preferences = preferences as INetworkPreferences;
+            _preferences = preferences;
             ApplicationAddress = OldApplicationAddress = PreferredAddress;
         }
 

@@ -282,7 +282,7 @@ namespace TELTANEX.VALRIBEX.Storage
             IHiQnetLinkObject link = vd.LinkObjectFactory(objectAddress.Obj, objectKey);
             link.SupportedHQThingType = HiQnetThingType.STATE_VARIABLE;
             link.SetLinkType(linkType);
-            (link.LinkControl as ILinqXml).FromXml(controllerXML);
+            link.LinkControl.FromXml(controllerXML);
             link.LinkControl.AttachHQThings(attachedSVs);
             vd.AddLink(link);
 

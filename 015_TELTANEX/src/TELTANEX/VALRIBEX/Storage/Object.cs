@@ -122,7 +122,7 @@ namespace TELTANEX.VALRIBEX.Storage
 
         public INode INode
         {
-            get { return Node as INode; }
+            get { return Node; }
         }
 
         /// <summary>

@@ -43,7 +43,7 @@ namespace TELTANEX.VALRIBEX.Storage
         /// </summary>
         public List<WeakReference> GroupStateVariablesWeakReferences { get; set; }
 
-        ISVObject IDeviceStateVariable.Parent { get { return Parent as ISVObject; } }
+        ISVObject IDeviceStateVariable.Parent { get { return Parent; } }
 
         public IVenueElementKey Key { get; protected set; }
 
