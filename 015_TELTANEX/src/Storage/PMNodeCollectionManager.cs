@@ -215,8 +215,7 @@ namespace Storage
             var i = 0;
             foreach (var bundle in bundles)
             {
-                var bi = bundle;
-                versions[i++] = bi.version;
+                versions[i++] = bundle.version;
             }
 
             // With no bundles for this class there is nothing to compare against, so no update is

@@ -48,10 +48,9 @@ namespace TELTANEX.VALRIBEX.Storage
         public override IVenueDevice CreateProduct(IProductInfo productInfo, ushort address, XmlTextReader r, IQMessaging messaging)
         {
             Type type = GetType().Assembly.GetType(productInfo.AssemblyClassName, true);
-            object device = r == null
+            return (IVenueDevice)(r == null
                 ? Activator.CreateInstance(type, address, false, messaging, productInfo)
-                : Activator.CreateInstance(type, address, false, messaging, r, productInfo);
-            return (IVenueDevice)device;
+                : Activator.CreateInstance(type, address, false, messaging, r, productInfo));
         }
     }
 }

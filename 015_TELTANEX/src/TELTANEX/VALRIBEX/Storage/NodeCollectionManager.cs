@@ -3692,8 +3692,7 @@ namespace TELTANEX.VALRIBEX.Storage
             int infoIndex = 0;
 
             foreach (var info in bundleInfos) {
-                var bundleInfo = info;
-                packageVersions[infoIndex++] = bundleInfo.version;
+                packageVersions[infoIndex++] = info.version;
             }
 
             if (infoIndex > 0) {
