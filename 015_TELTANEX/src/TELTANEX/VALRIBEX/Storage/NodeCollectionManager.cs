@@ -219,7 +219,7 @@ namespace TELTANEX.VALRIBEX.Storage
             _synchronizer = null;
             NetworkStateChanging = null;
             if (_onlineAndOfflineNodesUnMatched.Any()) {
-                // #1059: Online Nodes & Offline nodes unmatched list still have items.
+                // Online Nodes & Offline nodes unmatched list still have items.
                 _onlineAndOfflineNodesUnMatched.Clear();
             }
         }
@@ -1542,7 +1542,7 @@ namespace TELTANEX.VALRIBEX.Storage
                     // before the new pair is recorded.
                     if(_onlineAndOfflineNodesUnMatched.Any())
                     {
-                        // #1059: Online Nodes & Offline nodes unmatched list still have items.
+                        // Online Nodes & Offline nodes unmatched list still have items.
                         _onlineAndOfflineNodesUnMatched.Clear();
                     }
                  if (onlineNode != null)

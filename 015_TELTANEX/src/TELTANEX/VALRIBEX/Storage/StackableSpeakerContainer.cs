@@ -372,7 +372,7 @@ namespace TELTANEX.VALRIBEX.Storage
                 }
 
                 /**
-                 *  Bugfix #43984: Sandwich in subs BEFORE non-sub contained within the array
+                 *  Sandwich in subs BEFORE non-sub contained within the array
                  *  because ground stack is going to fall apart for this circumstance
                  * */
                 if (!endStacks)
@@ -518,7 +518,7 @@ namespace TELTANEX.VALRIBEX.Storage
                 this.ResizeColumn(column, rowCount - 1);
                 // The rear-firing reference to the removed item is cleared as well, so none is
                 // left pointing to it.
-                this.RemoveRearFiringItem(item); // Bugfix #35577 (we need to clear m_RearFiringDevice)
+                this.RemoveRearFiringItem(item); // we need to clear m_RearFiringDevice
             }
         }
 
