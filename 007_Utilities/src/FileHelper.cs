@@ -722,7 +722,7 @@ namespace Utilities
 
             // inflate the compressed data
             var max = new MemoryStream();
-            using (var sm = new InflaterInputStream(new MemoryStream((byte[])data)))
+            using (var sm = new InflaterInputStream(new MemoryStream(data)))
             {
                 var wrkBuffer = new byte[4096]; // data is read by the decompressor in 4K chunks
                 int count;

@@ -15,12 +15,12 @@ namespace Utilities
 
         public static IPreferences Preferences
         {
-            get { return PMPreferences as IPreferences; }
+            get { return PMPreferences; }
         }
 
         public static IGeneralSettingsPreferences GeneralSettingsPreferences
         {
-            get { return PMPreferences as IGeneralSettingsPreferences; }
+            get { return PMPreferences; }
         }
 
         public static IPropertiesGrid PropertyGrid { get; set; }

@@ -115,14 +115,14 @@ namespace Utilities.Adorners
         {
             // Points are stored in surface coordinates. Subtracting the surface offset turns them
             // into drawing coordinates before rendering.
-            Point actualPoint = (Point)(_crossHairPoint - _adornerContext.OffsetFromOrigin);
+            Point actualPoint = _crossHairPoint - _adornerContext.OffsetFromOrigin;
             // Width of drawing area is the width of the canvas -- draw line through entire area
             dc.DrawLine(CROSSHAIR_PEN, new Point(0, actualPoint.Y), new Point(_adornerContext.CanvasWidth, actualPoint.Y));
             // Height of drawing area is the height of the canvas -- draw line through entire area
             dc.DrawLine(CROSSHAIR_PEN, new Point(actualPoint.X, 0), new Point(actualPoint.X, _adornerContext.CanvasHeight));
 
 
-            Point actualLastWayPoint = (Point)(_lastWayPoint - _adornerContext.OffsetFromOrigin);
+            Point actualLastWayPoint = _lastWayPoint - _adornerContext.OffsetFromOrigin;
             //Draw the guideline from the last way point
             dc.DrawLine(GUIDELINE_PEN, actualLastWayPoint, actualPoint);
 

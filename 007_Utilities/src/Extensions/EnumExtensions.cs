@@ -10,7 +10,7 @@ namespace Utilities.Extensions
         /// </summary>
         public static T? TryConvertToEnum<T>(this Enum value) where T : struct
         {
-            return value is T ? (T)(object)value : (T?)null;
+            return value is T ? (T)(object)value : null;
         }
     }
 }

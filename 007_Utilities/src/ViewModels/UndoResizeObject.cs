@@ -52,7 +52,7 @@ namespace Utilities.ViewModels
         protected IResizableObject FindObject()
         {
             var item = _surface.Find(_key) as IResizableObject;
-            var venueKey = (object)_key as IVenueElementKey;
+            var venueKey = _key as IVenueElementKey;
             if (item == null && venueKey != null && _undoStore != null)
                 item = _undoStore.Get(venueKey) as IResizableObject;
             return item;

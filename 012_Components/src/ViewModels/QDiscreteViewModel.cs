@@ -113,7 +113,7 @@ namespace Components.ViewModels
         {
             // Matches by exact double equality, so values must equal the stored item values
             // exactly; no match gives null.
-            return ((IEnumerable<DiscreteItem>)_items).FirstOrDefault(item => item.Value == value);
+            return _items.FirstOrDefault(item => item.Value == value);
         }
 
         public virtual void Filters(List<object> filters, object defaultItem)
