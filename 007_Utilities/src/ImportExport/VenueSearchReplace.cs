@@ -16,8 +16,7 @@ namespace Utilities.ImportExport
         public static MemoryStream ReplaceDeviceGroupGuids(MemoryStream modelXml, Dictionary<string, string> keys)
         {
             modelXml.Seek(0, SeekOrigin.Begin);
-            var text = new StreamReader(modelXml, Encoding.UTF8).ReadToEnd();
-            var builder = new StringBuilder(text);
+            var builder = new StringBuilder(new StreamReader(modelXml, Encoding.UTF8).ReadToEnd());
             foreach (var key in keys)
             {
                 builder.Replace(key.Key, key.Value);

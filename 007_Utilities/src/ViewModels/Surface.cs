@@ -391,8 +391,7 @@ namespace Utilities.ViewModels
                 else
                     modelsWithoutViewModels.Add(model);
             }
-            var pasted = PasteViewModels(viewModels, modelsWithoutViewModels);
-            SelectOnly(pasted.Cast<ISelectable>());
+            SelectOnly(PasteViewModels(viewModels, modelsWithoutViewModels).Cast<ISelectable>());
         }
 
         /// <summary>
