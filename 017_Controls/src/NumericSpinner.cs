@@ -188,7 +188,7 @@ namespace Controls
             {
                 textBox.PreviewKeyUp += TextBox_PreviewKeyUp;
                 textBox.LostFocus += TextBox_LostFocus;           
-                //BugID: 65061 - [08.00.04][System (Boost/Charge)] Done Keyboard will not proceed to the next state when Overrride value is the same as the recommended value.
+                //Lets the Done Keyboard proceed to the next state also when the Override value is the same as the recommended value.
                 textBox.PreviewMouseUp += TextBox_PreviewMouseUp;
                 // Undo and redo are disabled in the text box; BypassCommand reports them as
                 // unavailable.
@@ -323,8 +323,8 @@ namespace Controls
             return FormattedString.Trim( strip.ToArray() );
         }
 
-        //Bug 58832 - [Performance Manager] Numeric spinner control allows copy/paste of values
-        //Bug 58833 - [Performance Manager] Numeric spinner control allows undo/redo of values
+        //Keeps the numeric spinner control from allowing copy/paste of values
+        //Keeps the numeric spinner control from allowing undo/redo of values
         private void BypassCommand(object sender, CanExecuteRoutedEventArgs e)
         {
             // Marking the event handled stops the text box's own handling from enabling the
