@@ -188,7 +188,6 @@ namespace Controls
             {
                 textBox.PreviewKeyUp += TextBox_PreviewKeyUp;
                 textBox.LostFocus += TextBox_LostFocus;           
-                //Lets the Done Keyboard proceed to the next state also when the Override value is the same as the recommended value.
                 textBox.PreviewMouseUp += TextBox_PreviewMouseUp;
                 // Undo and redo are disabled in the text box; BypassCommand reports them as
                 // unavailable.
