@@ -216,7 +216,7 @@ namespace PMShell.Tests
       }
    }
 
-   #region Preferences (spk8)
+   #region Preferences
 
    [TestFixture]
    public class PMPreferencesTests
@@ -547,7 +547,7 @@ namespace PMShell.Tests
 
    #endregion
 
-   #region Node members (node9)
+   #region Node members
 
    [TestFixture]
    public class NodeMemberTests
@@ -615,7 +615,7 @@ namespace PMShell.Tests
 
    #endregion
 
-   #region Speaker, preset-table and array-calculator names (spkr9)
+   #region Speaker, preset-table and array-calculator names
 
    /// <summary>
    /// The names the preset and array-calculator code give the stored speaker, table and tuning

@@ -473,7 +473,7 @@ namespace PMShell.Tests
             Assert.That(sets[1], Is.Empty);
         }
     }
-    #region util9: address display, value conversions, link bookkeeping
+    #region Address display, value conversions, link bookkeeping
 
     [TestFixture]
     public class AddressDisplayTests
