@@ -49,8 +49,8 @@ namespace PMShell.Tests
         public void NodeIdHelpers_SortDevicesByClassId()
         {
             // Configurable and fixed card models both support cards; Contrio servers do not.
-            Assert.IsTrue(RALRAREXNodeIDHelpers.SupportsCards(0x0B));
-            Assert.IsTrue(RALRAREXNodeIDHelpers.SupportsCards(0x137));
+            Assert.IsTrue(RALRAREXNodeIDHelpers.SupportsCards((ushort)RALRAREXNodeClassID.BLULinkEnhanced));
+            Assert.IsTrue(RALRAREXNodeIDHelpers.SupportsCards((ushort)RALRAREXNodeClassID.VliteEight));
             Assert.IsFalse(RALRAREXNodeIDHelpers.SupportsCards((ushort)RALRAREXNodeClassID.Contrio15));
 
             Assert.IsTrue(RALRAREXNodeIDHelpers.IsSoundwebDevice((ushort)RALRAREXNodeClassID.BLULink24));
@@ -67,7 +67,7 @@ namespace PMShell.Tests
             Assert.IsTrue(RALRAREXNodeIDHelpers.IsCobranetCompatible((ushort)RALRAREXNodeClassID.BLULink2404));
 
             Assert.IsTrue(LexiconNodeIDHelpers.IsTranscendDevice((ushort)LexiconNodeClassID.Transcend));
-            Assert.IsFalse(LexiconNodeIDHelpers.IsTranscendDevice(0x0B));
+            Assert.IsFalse(LexiconNodeIDHelpers.IsTranscendDevice((ushort)RALRAREXNodeClassID.BLULinkEnhanced));
         }
 
         [Test]

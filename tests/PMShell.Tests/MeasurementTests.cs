@@ -222,7 +222,7 @@ namespace PMShell.Tests
             var spectrum = new Session(PMMeasurementShow.Spectrum);
             spectrum.Manager.RequestMeasurementGroups();
             Assert.AreEqual(SAPI_GROUP_TYPE.Spec, spectrum.SentOf<SAPICmdGroupGetNames>().Single().GroupTypeInput);
-            Assert.AreEqual(100, spectrum.Sent.Single().Item1);
+            Assert.AreEqual((int)SAPI_CMDS.sapiCmdGroupGetNames, spectrum.Sent.Single().Item1);
 
             var reverse = new Session(PMMeasurementShow.ReverseXfer);
             reverse.Manager.RequestMeasurementGroups();

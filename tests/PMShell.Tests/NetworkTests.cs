@@ -128,7 +128,7 @@ namespace PMShell.Tests
 
          var read = routes.ReadStaticRoutesFromFileOnDisk(file);
          Assert.That(read.Select(r => r.IP + "=" + r.IsActive), Is.EqualTo(new[] { "10.0.0.7=True", "10.0.0.8=False" }));
-         Assert.That(read[0].EP, Is.EqualTo(new IPEndPoint(IPAddress.Parse("10.0.0.7"), 3804)));
+         Assert.That(read[0].EP, Is.EqualTo(new IPEndPoint(IPAddress.Parse("10.0.0.7"), StaticRouteItem.HIQNET_PORT)));
          Assert.That(new StaticRouteItem("not an address", true).EP.Address, Is.EqualTo(IPAddress.None));
 
          routes.WriteStaticRoutesToDisk(new List<IStaticRouteItem>(), file);

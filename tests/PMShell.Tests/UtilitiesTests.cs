@@ -386,7 +386,7 @@ namespace PMShell.Tests
         [Test]
         public void CardInfoGivesOneByteASlotFromTheTopByteOnlyForDevicesWithCards()
         {
-            Assert.That(IOCardHelper.GetCardBytes(0x05, 0x01020004u), Is.EqualTo(new byte[] { 1, 2, 0, 4 }));
+            Assert.That(IOCardHelper.GetCardBytes((ushort)RALRAREXNodeClassID.BLULink24, 0x01020004u), Is.EqualTo(new byte[] { 1, 2, 0, 4 }));
             Assert.That(IOCardHelper.GetCardBytes(0x01, 0x01020004u), Is.Empty);
         }
     }
