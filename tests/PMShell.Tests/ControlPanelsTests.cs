@@ -277,18 +277,18 @@ namespace PMShell.Tests
             var a = new GroupableControl(0, 0);
             var b = new GroupableControl(20, 0);
             var group = GroupOwner.MakeNewGroup(new List<IGroupable> { a, b });
-            var a2 = new GroupableControl(0, 30) { ParentGuid = a.ParentGuid };
-            var b2 = new GroupableControl(20, 30) { ParentGuid = b.ParentGuid };
+            var aCopy = new GroupableControl(0, 30) { ParentGuid = a.ParentGuid };
+            var bCopy = new GroupableControl(20, 30) { ParentGuid = b.ParentGuid };
 
             var copies = GroupOwner.DuplicateGroupStructure(GroupOwner.GetGroupOwnersForSet(new IGroupable[] { a, b })).ToList();
             Assert.That(copies.Count, Is.EqualTo(1));
-            GroupOwner.InsertDiscreetItemsIntoGroupStructure(copies[0], a2);
-            GroupOwner.InsertDiscreetItemsIntoGroupStructure(copies[0], b2);
+            GroupOwner.InsertDiscreetItemsIntoGroupStructure(copies[0], aCopy);
+            GroupOwner.InsertDiscreetItemsIntoGroupStructure(copies[0], bCopy);
             GroupOwner.GenerateNewGuidsForGroupingTree(copies[0]);
 
-            Assert.That(a2.ParentGuid, Is.Not.EqualTo(a.ParentGuid));
-            Assert.That(GroupOwner.GetGroupOwnersForSet(new IGroupable[] { a2 }), Is.EqualTo(new[] { copies[0] }));
-            Assert.That(copies[0].GetDiscreteItems(), Is.EqualTo(new IGroupable[] { a2, b2 }));
+            Assert.That(aCopy.ParentGuid, Is.Not.EqualTo(a.ParentGuid));
+            Assert.That(GroupOwner.GetGroupOwnersForSet(new IGroupable[] { aCopy }), Is.EqualTo(new[] { copies[0] }));
+            Assert.That(copies[0].GetDiscreteItems(), Is.EqualTo(new IGroupable[] { aCopy, bCopy }));
             Assert.That(group.GetDiscreteItems(), Is.EqualTo(new IGroupable[] { a, b }));
         }
 

@@ -375,10 +375,10 @@ namespace PMShell.Tests
 
         private static DeviceStateLogic Logic(string logic, params string[] events)
         {
-            var l = new DeviceStateLogic { Logic = logic };
-            l.Nodes.AddRange(new[] { "1:Amp A:5", "2:Amp B:5", "3:Amp C:5" });
-            l.NodeEventList.AddRange(events);
-            return l;
+            var stateLogic = new DeviceStateLogic { Logic = logic };
+            stateLogic.Nodes.AddRange(new[] { "1:Amp A:5", "2:Amp B:5", "3:Amp C:5" });
+            stateLogic.NodeEventList.AddRange(events);
+            return stateLogic;
         }
 
         [Test]

@@ -91,12 +91,12 @@ namespace PMShell.Tests
 
          var read = new GriddedNodeCollection(string.Empty, grid.Key);
          read.FromXml(xml);
-         var b2 = new NodeCollection("b", b.Key);
-         read.Add(b2);
+         var bAgain = new NodeCollection("b", b.Key);
+         read.Add(bAgain);
 
          Assert.That(read.ColumnCount, Is.EqualTo(2));
-         Assert.That(b2.LocationHint, Is.EqualTo(new Point(1, 0)));
-         Assert.That(read.GetItemAtPosition(1, 0), Is.SameAs(b2));
+         Assert.That(bAgain.LocationHint, Is.EqualTo(new Point(1, 0)));
+         Assert.That(read.GetItemAtPosition(1, 0), Is.SameAs(bAgain));
          Assert.That(read.GetItemAtPosition(0, 0), Is.Null, "the first item's cell waits for it");
       }
    }
