@@ -495,10 +495,10 @@ namespace PMShell.Tests
                 clm.AddControl(new Utilities.IQNetAddress(5, 0, 0), widget);
                 var online = new Moq.Mock<Foundation.Interfaces.IDetectedNode>();
 
-                online.SetupGet(n => n.NodeAddress).Returns((ushort)6);
+                online.SetupGet(n => n.NodeAddress).Returns(6);
                 events.Raise(e => e.NodeOnline += null, online.Object);
                 Assert.IsEmpty(widget.Changes);
-                online.SetupGet(n => n.NodeAddress).Returns((ushort)5);
+                online.SetupGet(n => n.NodeAddress).Returns(5);
                 events.Raise(e => e.NodeOnline += null, online.Object);
                 CollectionAssert.AreEqual(new[] { ControlLinkManager.NodeChanged }, widget.Changes);
                 Assert.IsNull(clm.StateVariable(new Utilities.IQNetAddress(5, 0, 0), 1));

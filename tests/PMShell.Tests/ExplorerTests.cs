@@ -77,7 +77,7 @@ namespace PMShell.Tests
             tcp.Setup(t => t.IpAddress).Returns(System.Net.IPAddress.Loopback);
             tcp.Setup(t => t.UseDHCP).Returns(true);
             var aggregator = new Mock<INodeAggregator>();
-            aggregator.Setup(a => a.IsMatched((ushort)12)).Returns(true);
+            aggregator.Setup(a => a.IsMatched(12)).Returns(true);
 
             var device = new Explorer.Models.DiscoveredDeviceModel(Detected(tcp.Object).Object, aggregator.Object);
             Assert.That(device.HasTCPNetInfo && device.UseDHCP, Is.True);

@@ -101,7 +101,7 @@ namespace PMShell.Tests
         public void AMatchedDeviceNeedsSynchronizingOnlyWhileTheProgramIsOnline()
         {
             var nodes = new Mock<INodeAggregator>();
-            nodes.Setup(n => n.IsMatched((ushort)5)).Returns(true);
+            nodes.Setup(n => n.IsMatched(5)).Returns(true);
             var mediator = Mediator(nodes);
             var matched = mediator.FindOrCreateDeviceStateMachine(5);
             var unmatched = mediator.FindOrCreateDeviceStateMachine(6);
@@ -123,7 +123,7 @@ namespace PMShell.Tests
         public void ADeviceSentToThroughItsViewModelIsBusyUntilTheSynchronizationIsCancelled()
         {
             var nodes = new Mock<INodeAggregator>();
-            nodes.Setup(n => n.IsMatched((ushort)5)).Returns(true);
+            nodes.Setup(n => n.IsMatched(5)).Returns(true);
             var mediator = Mediator(nodes);
             Online(mediator, true);
             var viewModel = (ISynchronizeDevices)new StateMachineViewModelFactory(mediator).CreateNodeSynchronization(5, NetworkSynchronizationType.None);
