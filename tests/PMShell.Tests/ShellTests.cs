@@ -117,10 +117,10 @@ namespace PMShell.Tests
             notifier.IsFileLoading = false;
             CollectionAssert.AreEqual(new[] { "circuits", "linking" }, heard);
         }
-        private class TestContext : IGlobalContext
+        private class NamedContext : IGlobalContext
         {
             public readonly string Name;
-            public TestContext(string name) { Name = name; }
+            public NamedContext(string name) { Name = name; }
             public bool IsDisposed { get; private set; }
             public void Dispose() { IsDisposed = true; }
         }
@@ -130,24 +130,24 @@ namespace PMShell.Tests
         {
             var tracker = new GlobalContextTracker();
             var heard = new List<string>();
-            Action<TestContext> started = c => heard.Add("start " + c.Name);
-            Action<TestContext> ended = c => heard.Add("end " + c.Name);
+            Action<NamedContext> started = c => heard.Add("start " + c.Name);
+            Action<NamedContext> ended = c => heard.Add("end " + c.Name);
             tracker.SubscribeForContextNotification(started, ended);
 
-            var outer = new TestContext("outer");
+            var outer = new NamedContext("outer");
             using (tracker.DeclareContext(outer))
             {
-                using (tracker.DeclareContext(new TestContext("inner")))
+                using (tracker.DeclareContext(new NamedContext("inner")))
                 {
-                    Assert.AreEqual("inner", tracker.GetCurrentContextOfType<TestContext>().Name);
+                    Assert.AreEqual("inner", tracker.GetCurrentContextOfType<NamedContext>().Name);
                 }
-                Assert.AreSame(outer, tracker.GetCurrentContextOfType<TestContext>());
+                Assert.AreSame(outer, tracker.GetCurrentContextOfType<NamedContext>());
                 tracker.UnSubscribeForContextNotification(started, ended);
             }
 
             Assert.IsTrue(outer.IsDisposed);
-            Assert.IsFalse(tracker.IsContextActive<TestContext>());
-            Assert.IsNull(tracker.GetCurrentContextOfType<TestContext>());
+            Assert.IsFalse(tracker.IsContextActive<NamedContext>());
+            Assert.IsNull(tracker.GetCurrentContextOfType<NamedContext>());
             CollectionAssert.AreEqual(new[] { "start outer", "start inner", "end inner" }, heard);
         }
 
