@@ -386,7 +386,7 @@ namespace PMShell.Tests
         [Test]
         public void CardInfoGivesOneByteASlotFromTheTopByteOnlyForDevicesWithCards()
         {
-            Assert.That(IOCardHelper.GetCardBytes(0x05, 0x01020004u), Is.EqualTo(new byte[] { 1, 2, 0, 4 }));
+            Assert.That(IOCardHelper.GetCardBytes((ushort)RALRAREXNodeClassID.BLULink24, 0x01020004u), Is.EqualTo(new byte[] { 1, 2, 0, 4 }));
             Assert.That(IOCardHelper.GetCardBytes(0x01, 0x01020004u), Is.Empty);
         }
     }
@@ -473,7 +473,7 @@ namespace PMShell.Tests
             Assert.That(sets[1], Is.Empty);
         }
     }
-    #region util9: address display, value conversions, link bookkeeping
+    #region Address display, value conversions, link bookkeeping
 
     [TestFixture]
     public class AddressDisplayTests
