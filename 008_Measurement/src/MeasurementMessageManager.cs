@@ -364,9 +364,8 @@ namespace Measurement
         {
             SAPICmdGroupGetNames req = new SAPICmdGroupGetNames();
             req.GroupTypeInput = SAPI_GROUP_TYPE.Spec;
-            // 100 is the command id passed for the group-names request; the transfer-group request
-            // uses the same id and differs only by group type.
-            bool isSent = _commManager.SendSmaartRequest(100, req);
+            // The transfer-group request uses the same command id and differs only by group type.
+            bool isSent = _commManager.SendSmaartRequest((int)SAPI_CMDS.sapiCmdGroupGetNames, req);
             return isSent;
         }
 
@@ -378,7 +377,7 @@ namespace Measurement
         {
             SAPICmdGroupGetNames req = new SAPICmdGroupGetNames();
             req.GroupTypeInput = SAPI_GROUP_TYPE.Xfer;
-            bool isSent = _commManager.SendSmaartRequest(100, req);
+            bool isSent = _commManager.SendSmaartRequest((int)SAPI_CMDS.sapiCmdGroupGetNames, req);
             return isSent;
         }
 
@@ -413,7 +412,7 @@ namespace Measurement
             req.GroupTypeInput = groupType;
             req.GroupNameInput = groupName;
             //Send messege with false value of eedt result
-            bool isSent = _commManager.SendSmaartRequest(101, req, false);
+            bool isSent = _commManager.SendSmaartRequest((int)SAPI_CMDS.sapiCmdGroupGetStatus, req, false);
             return isSent;
         }
 
@@ -427,7 +426,7 @@ namespace Measurement
             SAPICmdGroupGetCurrent req = new SAPICmdGroupGetCurrent();
             req.GroupTypeInput = groupType;
             //Send messege with false value of eedt result
-            bool isSent = _commManager.SendSmaartRequest(103, req, false);
+            bool isSent = _commManager.SendSmaartRequest((int)SAPI_CMDS.sapiCmdGroupGetCurrent, req, false);
             return isSent;
         }
 
@@ -446,7 +445,7 @@ namespace Measurement
                 req.GroupTypeInput = groupType;
                 req.CurrentGroupNameInOut = groupName;
                 //Send messege with false value of eedt result
-                bool isSent = _commManager.SendSmaartRequest(102, req, false);
+                bool isSent = _commManager.SendSmaartRequest((int)SAPI_CMDS.sapiCmdGroupSetCurrent, req, false);
                 return isSent;
             }
             return false;

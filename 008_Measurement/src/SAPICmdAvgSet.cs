@@ -21,7 +21,7 @@ namespace Measurement
     #region Constructors
     public SAPICmdAvgSet()
     {
-      _commnadID = 300;
+      _commnadID = (int)SAPI_CMDS.sapiCmdAvgSet;
     }
     #endregion
 

@@ -19,7 +19,7 @@ namespace Measurement
     #region Constructors
     public SAPICmdDelayFind()
     {
-      _commnadID = 401;
+      _commnadID = (int)SAPI_CMDS.sapiCmdDelayFind;
     }
     #endregion
 

@@ -20,7 +20,7 @@ namespace Measurement
     #region Constructors
     public SAPICmdDelaySet()
     {
-      _commnadID = 400;
+      _commnadID = (int)SAPI_CMDS.sapiCmdDelaySet;
     }
     #endregion
 

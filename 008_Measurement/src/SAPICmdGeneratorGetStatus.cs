@@ -21,7 +21,7 @@ namespace Measurement
         #region Constructors
         public SAPICmdGeneratorGetStatus()
         {
-            _commnadID = 503;
+            _commnadID = (int)SAPI_CMDS.sapiCmdGeneratorGetStatus;
         }
         #endregion
 

@@ -20,7 +20,7 @@ namespace Measurement
     #region Constructors
     public SAPICmdGeneratorSetLevel()
     {
-      _commnadID = 502;
+      _commnadID = (int)SAPI_CMDS.sapiCmdGeneratorSetLevel;
     }
     #endregion
 

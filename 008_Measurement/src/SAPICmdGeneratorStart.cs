@@ -12,7 +12,7 @@ namespace Measurement
     #region Constructors
     public SAPICmdGeneratorStart()
     {
-      _commnadID = 501;
+      _commnadID = (int)SAPI_CMDS.sapiCmdGeneratorStart;
     }
     #endregion
 

@@ -12,7 +12,7 @@ namespace Measurement
     #region Constructors
     public SAPICmdGeneratorStop()
     {
-      _commnadID = 500;
+      _commnadID = (int)SAPI_CMDS.sapiCmdGeneratorStop;
     }
     #endregion
 

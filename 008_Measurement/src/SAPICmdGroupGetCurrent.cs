@@ -20,7 +20,7 @@ namespace Measurement
 
         public SAPICmdGroupGetCurrent()
         {
-            _commnadID = 103;
+            _commnadID = (int)SAPI_CMDS.sapiCmdGroupGetCurrent;
         }
 
         #region Input

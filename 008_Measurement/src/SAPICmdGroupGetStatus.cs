@@ -25,7 +25,7 @@ namespace Measurement
 
         public SAPICmdGroupGetStatus()
         {
-            _commnadID = 101;
+            _commnadID = (int)SAPI_CMDS.sapiCmdGroupGetStatus;
             _channels = new List<string>();
             _runningChannels = new List<string>();
         }

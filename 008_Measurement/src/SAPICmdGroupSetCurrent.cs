@@ -21,7 +21,7 @@ namespace Measurement
 
     public SAPICmdGroupSetCurrent()
     {
-      _commnadID = 102;
+      _commnadID = (int)SAPI_CMDS.sapiCmdGroupSetCurrent;
     }
 
     #region Input

@@ -24,7 +24,7 @@ namespace Measurement
         #region Constructors
         public SAPICmdMeasGetData()
         {
-            _commnadID = 203;
+            _commnadID = (int)SAPI_CMDS.sapiCmdMeasGetData;
             _meaDataOutput = null;
             OutputBlocks = new List<IDataBlockStructure>();
         }

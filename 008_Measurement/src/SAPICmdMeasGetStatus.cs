@@ -20,7 +20,7 @@ namespace Measurement
     #region Constructors
     public SAPICmdMeasGetStatus()
     {
-      _commnadID = 202;
+      _commnadID = (int)SAPI_CMDS.sapiCmdMeasGetStatus;
     }
     #endregion
 

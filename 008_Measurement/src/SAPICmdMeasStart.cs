@@ -23,7 +23,7 @@ namespace Measurement
     #region Constructors
     public SAPICmdMeasStart()
     {
-      _commnadID = 201;
+      _commnadID = (int)SAPI_CMDS.sapiCmdMeasStart;
     }
     #endregion
 

@@ -22,7 +22,7 @@ namespace Measurement
     #region Constructors
     public SAPICmdMeasStop()
     {
-      _commnadID = 200;
+      _commnadID = (int)SAPI_CMDS.sapiCmdMeasStop;
     }
     #endregion
 

@@ -19,7 +19,7 @@ namespace Measurement
     #region Constructors
     public SAPICmdTraceCapture()
     {
-      _commnadID = 600;
+      _commnadID = (int)SAPI_CMDS.sapiCmdTraceCapture;
     }
     #endregion
 

@@ -47,7 +47,7 @@ namespace PMComponents
 		/// Display type 3 is the one that writes the composed labels; any other value clears every
 		/// channel label to an empty string.
 		/// </summary>
-		public static void SendParameters( List<ICircuitableContainerViewModel> containers, byte frontPanelDisplayType = 3 )
+		public static void SendParameters( List<ICircuitableContainerViewModel> containers, byte frontPanelDisplayType = D2_SPEAKERTUNING_REFRESH )
 		{
 			foreach (IVenueDevice vdev in NodeCollectionManager.Instance.GetAllVenueDevices())
 			{
@@ -59,7 +59,7 @@ namespace PMComponents
 						// The display mode is set on every I-Tech HD and ITHD4 in the venue, not
 						// only on amps that carry a circuit from these containers.
 						GetStateVariable( node, 1703936u, 18 ).SetValue( null, frontPanelDisplayType );
-						if (frontPanelDisplayType == 0)
+						if (frontPanelDisplayType == D2_REFRESH)
 						{
 							GetStateVariable( node, 1703936u, 32 ).SetValue( null, 1 );
 						}
@@ -67,7 +67,7 @@ namespace PMComponents
 					else if (node.ClassName == "Crown ITHD4")
 					{
 						GetStateVariable( node, 2304256u, 4 ).SetValue( null, frontPanelDisplayType );
-						if (frontPanelDisplayType == 0)
+						if (frontPanelDisplayType == D2_REFRESH)
 						{
 							GetStateVariable( node, 2304256u, 11 ).SetValue( null, 1 );
 						}
@@ -154,7 +154,7 @@ namespace PMComponents
 									{
 										string frontPanelString;
 
-										if (frontPanelDisplayType == 3)
+										if (frontPanelDisplayType == D2_SPEAKERTUNING_REFRESH)
 										{
 											// The label must fit in 31 characters, and the 2
 											// accounts for the two separating spaces. For "C12"
