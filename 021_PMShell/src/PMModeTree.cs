@@ -15,53 +15,53 @@ namespace PMShell
 
             // For setting the sub root
             stateMachine.StartNewTree((PMRootWorkflow)PMMainWorkflow.RootMode, false);
-            stateMachine.AppendToTree((PMMainWorkflow)PMMainWorkflow.RootMode, (PMRootWorkflow)PMMainWorkflow.RootMode);
-            stateMachine.AppendToTree((PMPreShowWorkflow)PMPreShowWorkflow.RootMode, (PMMainWorkflow)PMMainWorkflow.RootMode);
-            stateMachine.AppendToTree((PMOfflineDesign)PMOfflineDesign.RootMode, (PMPreShowWorkflow)PMPreShowWorkflow.RootMode);
+            stateMachine.AppendToTree(PMMainWorkflow.RootMode, (PMRootWorkflow)PMMainWorkflow.RootMode);
+            stateMachine.AppendToTree(PMPreShowWorkflow.RootMode, PMMainWorkflow.RootMode);
+            stateMachine.AppendToTree(PMOfflineDesign.RootMode, PMPreShowWorkflow.RootMode);
             // Online control hangs off the OnlineControl node of pre-show, not off its root.
-            stateMachine.AppendToTree((PMOnlineControl)PMOnlineControl.RootMode, (PMPreShowWorkflow)PMPreShowWorkflow.OnlineControl);
+            stateMachine.AppendToTree(PMOnlineControl.RootMode, PMPreShowWorkflow.OnlineControl);
             // Run show hangs off the OperateShow node of the main workflow.
-            stateMachine.AppendToTree((PMRunShow)PMRunShow.RootMode, (PMMainWorkflow)PMMainWorkflow.OperateShow);
+            stateMachine.AppendToTree(PMRunShow.RootMode, PMMainWorkflow.OperateShow);
 
             // For setting the default mode
             stateMachine.StartNewTree((PMRootModeFunctions)PMModeFunctions.Export, false);
-            stateMachine.AppendToTree((PMModeFunctions)PMModeFunctions.Export, (PMRootModeFunctions)PMModeFunctions.Export);
+            stateMachine.AppendToTree(PMModeFunctions.Export, (PMRootModeFunctions)PMModeFunctions.Export);
             // For setting the default mode
             stateMachine.StartNewTree((PMRootBandpassMode)PMDeviceMode.LPF, false);
-            stateMachine.AppendToTree((PMDeviceMode)PMDeviceMode.LPF, (PMRootBandpassMode)PMDeviceMode.LPF);
+            stateMachine.AppendToTree(PMDeviceMode.LPF, (PMRootBandpassMode)PMDeviceMode.LPF);
             // For setting the default mode
             stateMachine.StartNewTree(default(PMRootShowSoloMode), false);
-            stateMachine.AppendToTree((PMShowSoloMode)PMShowSoloMode.Isolated, default(PMRootShowSoloMode));
+            stateMachine.AppendToTree(PMShowSoloMode.Isolated, default(PMRootShowSoloMode));
             // For setting the default mode
             stateMachine.StartNewTree((PMRootSoloMode)PMSoloMode.DynamicSolo, false);
-            stateMachine.AppendToTree((PMSoloMode)PMSoloMode.DynamicSolo, (PMRootSoloMode)PMSoloMode.DynamicSolo);
+            stateMachine.AppendToTree(PMSoloMode.DynamicSolo, (PMRootSoloMode)PMSoloMode.DynamicSolo);
 
             // For setting the default mode
             stateMachine.StartNewTree(default(PMRootMuteProtection), false);
-            stateMachine.AppendToTree((PMMuteProtection)PMMuteProtection.MuteAlerts, default(PMRootMuteProtection));
+            stateMachine.AppendToTree(PMMuteProtection.MuteAlerts, default(PMRootMuteProtection));
 
             // General
             stateMachine.StartNewTree(default(PMRootMeterType), false);
-            stateMachine.AppendToTree((PMMeterType)PMMeterType.Forensic, default(PMRootMeterType));
+            stateMachine.AppendToTree(PMMeterType.Forensic, default(PMRootMeterType));
             stateMachine.StartNewTree(default(PMRootShowACType), false);
-            stateMachine.AppendToTree((PMShowACType)PMShowACType.VoltmeterAC, default(PMRootShowACType));
+            stateMachine.AppendToTree(PMShowACType.VoltmeterAC, default(PMRootShowACType));
             stateMachine.StartNewTree((PMRootMeterKind)PMMeterKind.VRMS, false);
-            stateMachine.AppendToTree((PMMeterKind)PMMeterKind.VRMS, (PMRootMeterKind)PMMeterKind.VRMS);
+            stateMachine.AppendToTree(PMMeterKind.VRMS, (PMRootMeterKind)PMMeterKind.VRMS);
 
             stateMachine.StartNewTree((PMRootDelayType)PMDelayType.Time, false);
-            stateMachine.AppendToTree((PMDelayType)PMDelayType.Time, (PMRootDelayType)PMDelayType.Time);
+            stateMachine.AppendToTree(PMDelayType.Time, (PMRootDelayType)PMDelayType.Time);
             stateMachine.StartNewTree(default(PMRootRunShowMetersModeFunction), false);
-            stateMachine.AppendToTree((PMRunShowMeterSubModeType)PMRunShowMeterSubModeType.A_Meters, default(PMRootRunShowMetersModeFunction));
+            stateMachine.AppendToTree(PMRunShowMeterSubModeType.A_Meters, default(PMRootRunShowMetersModeFunction));
 
             // Computer Link
             stateMachine.StartNewTree((PMRootPrefMsrmt)PMPrefMsrmt.Interval, false);
-            stateMachine.AppendToTree((PMPrefMsrmt)PMPrefMsrmt.Interval, (PMRootPrefMsrmt)PMPrefMsrmt.Interval);
+            stateMachine.AppendToTree(PMPrefMsrmt.Interval, (PMRootPrefMsrmt)PMPrefMsrmt.Interval);
             // The measurement show joins the main workflow tree under Instrumentation, even though
             // it sits in the measurement block.
-            stateMachine.AppendToTree((PMMeasurementShow)PMMeasurementShow.RootMode, (PMMainWorkflow)PMMainWorkflow.Instrumentation);
+            stateMachine.AppendToTree(PMMeasurementShow.RootMode, PMMainWorkflow.Instrumentation);
 
             stateMachine.StartNewTree(default(PMRootMsrmtConnectionStatus), false);
-            stateMachine.AppendToTree((PMMsrmtConnectionStatus)PMMsrmtConnectionStatus.Closed, default(PMRootMsrmtConnectionStatus));
+            stateMachine.AppendToTree(PMMsrmtConnectionStatus.Closed, default(PMRootMsrmtConnectionStatus));
         }
     }
 }
