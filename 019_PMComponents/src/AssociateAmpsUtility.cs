@@ -73,7 +73,6 @@ namespace PMComponents
 		public void AssociateSelectedContainers()
 		{
 			// Get a list of the currently selected speaker containers (Verified that it actually does more than ONE container.
-			// #4048
 			List<ICircuitableContainerViewModel> containers = GetSelectedCiruitContainers().Where(viewModel => viewModel != null).ToList();
 			AssociateContainers(containers);
 		}
@@ -564,7 +563,6 @@ namespace PMComponents
 		{
 			/* Setting creation settings to null since device will be placed acc to requirement.
 			 * Also, this is to fix the issue when PMTouch UI design is created and user is trying to associate the amps/presets.
-			 * Fix for issue# 4101.
 			 */
 			if (!_newRacksCreatedDict.ContainsKey(container.Model))
 			{

@@ -1034,7 +1034,7 @@ namespace PMComponents
             //deselect all of the bandpasses
             Utilities.ServiceLocator.Instance.GetService<IPMVenueViewModel>().UnselectAllBandpasses(true);
 
-            // TFS Bug 10071: This change fainted here. After using the drag and drop features,
+            // This change fainted here. After using the drag and drop features,
             // the bandpasses would remain selected (highlighted) until a change was made or mode was changed.
             // By using the GUI dispatch we are putting this at the end of the queue to render.
             var funcToInvoke = new Action(() => DoAssociateBandpass(vRackModels, rackOldBandpassDict, associations));

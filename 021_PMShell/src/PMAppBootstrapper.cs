@@ -127,7 +127,7 @@ namespace PMShell
             CaliburnHelpers.ConfigureApplyAvailabilityEffect();
 
             // WPF Styling only
-            // Ref #285 : Winforms Style Buttons
+            // Winforms Style Buttons
             System.Windows.Forms.Integration.WindowsFormsHost.EnableWindowsFormsInterop(); // needed to use Winforms in WPF
         }
 
