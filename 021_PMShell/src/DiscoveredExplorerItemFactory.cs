@@ -8,7 +8,7 @@ using Guid = System.Guid;
 
 namespace PMShell
 {
-    public class DiscoveredExplorerItemFactory : Foundation.Interfaces.IDiscoveredExplorerItemFactory
+    public class DiscoveredExplorerItemFactory : IDiscoveredExplorerItemFactory
     {
         protected readonly IExplorer _explorer;
         private INodeAggregator _nodeAggregator;

@@ -14,7 +14,7 @@ namespace PMShell
     /// <summary>
     /// Builds explorer items for configured venue elements by looking up the model for a key.
     /// </summary>
-    public class ExplorerItemFactory : Foundation.Interfaces.IExplorerItemFactory
+    public class ExplorerItemFactory : IExplorerItemFactory
     {
         private readonly IExplorer _explorer;
         private readonly IVenueModel _venueModel;

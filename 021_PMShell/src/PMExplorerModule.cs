@@ -17,8 +17,8 @@ namespace PMShell
         public override void Load()
         {
             Bind<IExplorer>().To<ExplorerViewModel>().InSingletonScope();
-            Bind<Foundation.Interfaces.IExplorerItemFactory>().To<ExplorerItemFactory>().InSingletonScope();
-            Bind<Foundation.Interfaces.IDiscoveredExplorerItemFactory>().To<DiscoveredExplorerItemFactory>().InSingletonScope();
+            Bind<IExplorerItemFactory>().To<ExplorerItemFactory>().InSingletonScope();
+            Bind<IDiscoveredExplorerItemFactory>().To<DiscoveredExplorerItemFactory>().InSingletonScope();
             // One ExplorerStore singleton serves all three interfaces, so tree storage and both
             // device-count notifications come from the same object.
             Bind<ITreeItemStore, INotifyOfVenueDeviceCount, INotifyOfDiscoveredDeviceCount>().To<ExplorerStore>().InSingletonScope();
