@@ -56,7 +56,7 @@ namespace TELTANEX.VALRIBEX.Controls
 		protected TickData[] m_ScaleData;
 		protected int m_TickCount = 0;
 		protected CustomScaleMode m_customScaleMode;
-		//</POR_64> add peak alg selection
+		//add peak alg selection
 
 		private VEQSelect m_PEQSelection = VEQSelect.none;
 		private float m_GradFraction = .2f;
@@ -666,7 +666,7 @@ namespace TELTANEX.VALRIBEX.Controls
 				// set earlier.
 				if (m_customScaleMode == CustomScaleMode.Default)
 				{
-					//<POR_601> assign default ticks when set to display scale,
+					//assign default ticks when set to display scale,
 					//and overwrite custom ticks if in Default mode
 					m_ScaleData = DefaultTickData;
 				}
@@ -752,7 +752,7 @@ namespace TELTANEX.VALRIBEX.Controls
 			get { return m_ScaleData; }
 			set
 			{
-				//<POR_601> added setter to assign the TickData array
+				//added setter to assign the TickData array
 				m_ScaleData = value;
 				InvalidateEx();
 			}
@@ -807,7 +807,7 @@ namespace TELTANEX.VALRIBEX.Controls
 
 			set
 			{
-				//<POR_601> TickCount should not be less than 1. Added if clause
+				//TickCount should not be less than 1. Added if clause
 				if (value > 0)
 				{
 					m_TickCount = value;
@@ -1295,7 +1295,7 @@ namespace TELTANEX.VALRIBEX.Controls
 					for (int i = 0; i < this._StateVariableItems.Count; i++)
 					{
 						StateVariableItem svi = this._StateVariableItems[i];
-						values[i] = svi.stateCache;	//<POR_222>
+						values[i] = svi.stateCache;
 						svi.Tag = false;
 					}
 					object[] oar = { values };
@@ -1525,7 +1525,7 @@ namespace TELTANEX.VALRIBEX.Controls
 			h.Add("BorderStyle", m_borderStyle.ToString());
 			h.Add("BackColor1", Safe.FromColor(m_backColor1));
 			h.Add("BackColor2", Safe.FromColor(m_backColor2));
-			//<POR_64> add peak alg selection
+			//add peak alg selection
 			h.Add("MidThreshhold", FormatInCurrentLocale(m_MidThValue));
 			h.Add("HighThreshhold", FormatInCurrentLocale(m_HighThValue));
 			h.Add("GradFraction", GradFraction.ToString());
@@ -1539,7 +1539,7 @@ namespace TELTANEX.VALRIBEX.Controls
 			h.Add("TickCount", m_TickCount.ToString());
 			h.Add("ScaleSpace", m_ScaleSpace.ToString());
 
-			//<POR_64> add peak alg selection
+			//add peak alg selection
 			if (this.m_PEQSelection != VEQSelect.none)
 				h.Add("PEQSelect", this.m_PEQSelection.ToString());
 
@@ -1611,7 +1611,7 @@ namespace TELTANEX.VALRIBEX.Controls
 			m_borderStyle = (Border3DStyle)Safe.ToEnum(typeof(Border3DStyle), h["BorderStyle"], m_borderStyle);
 			m_backColor1 = Safe.ToColor(h["BackColor1"], m_backColor1);
 			m_backColor2 = Safe.ToColor(h["BackColor2"], m_backColor2);
-			//<POR_64> add peak alg selection
+			//add peak alg selection
 			m_MidThValue = Safe.ToString(h["MidThreshhold"], m_MidThValue);
 			m_HighThValue = Safe.ToString(h["HighThreshhold"], m_HighThValue);
 			this.GradFraction = Safe.ToFloat(h["GradFraction"], GradFraction);
@@ -1626,7 +1626,7 @@ namespace TELTANEX.VALRIBEX.Controls
 			Color bgcolor = Safe.ToColor(h["BackColor"], BackColor);
 			ScaleBackColor = Safe.ToColor(h["ScaleBackColor"], bgcolor);
 
-			//<POR_64> + <POR_586> read either our peak or peak alg
+			//read either our peak or peak alg
 			if (h["PEQSelect"] != null)
 			{
 				PEQSelection = (VEQSelect)Safe.ToEnum(typeof(VEQSelect), h["PEQSelect"]);
