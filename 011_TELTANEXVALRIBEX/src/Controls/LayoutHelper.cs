@@ -71,7 +71,7 @@ namespace TELTANEX.VALRIBEX.Controls
             var deltas = new Dictionary<IAlignable<T>, Vector2D>();
             for (int i = 0; i < sorted.Count; i++)
             {
-                deltas[sorted[i]] = Along(axis, (double)i * space);
+                deltas[sorted[i]] = Along(axis, i * space);
             }
             return deltas;
         }

@@ -49,7 +49,7 @@ namespace TELTANEX.VALRIBEX.Controls
         {
             get 
             {
-                return Convert.ToDouble(1.1);
+                return 1.1;
             }
         }
         [Browsable(false)]

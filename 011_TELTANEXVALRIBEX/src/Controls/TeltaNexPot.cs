@@ -1371,7 +1371,7 @@ namespace TELTANEX.VALRIBEX.Controls
 
             if (h["Increment"] != null)
             {
-                m_Increment = (double)Safe.ToDouble(h["Increment"], m_Increment);
+                m_Increment = Safe.ToDouble(h["Increment"], m_Increment);
             }
             m_antiAliasing = Safe.ToBool(h["AntiAliasing"], m_antiAliasing);
         }
