@@ -105,27 +105,25 @@ namespace EQGraphControl
         /// </summary>
         public static double Response(string filterType, double freq, double centerFreq, double gainDB, double q, double slope)
         {
-            double _centerFreq = centerFreq, _gainDB = gainDB, _q = q, _slope = slope;
-            string _filterType = filterType;
-            double w = freq / _centerFreq;
+            double w = freq / centerFreq;
             double w2 = w * w;
-            double a = Math.Pow(10.0, _gainDB / 40.0);
+            double a = Math.Pow(10.0, gainDB / 40.0);
             double g = a * a;
             double re, im, dre, dim;
-            switch (_filterType)
+            switch (filterType)
             {
                 case "PEQ":
                     // (s^2 + s A/Q + 1) / (s^2 + s/(A Q) + 1)
                     re = dre = 1 - w2;
-                    im = w * a / _q;
-                    dim = w / (a * _q);
+                    im = w * a / q;
+                    dim = w / (a * q);
                     break;
                 case "LPSh2":
                 case "HPSh2":
                 {
                     // A (s^2 + s sqrt(A)/Q + A) / (A s^2 + s sqrt(A)/Q + 1), Q from the slope
-                    double alpha = Math.Sqrt(a) * Math.Sqrt((a + 1 / a) * (1 / _slope - 1) + 2);
-                    bool low = _filterType == "LPSh2";
+                    double alpha = Math.Sqrt(a) * Math.Sqrt((a + 1 / a) * (1 / slope - 1) + 2);
+                    bool low = filterType == "LPSh2";
                     re = low ? a - w2 : 1 - a * w2;
                     im = w * alpha;
                     dre = low ? 1 - a * w2 : a - w2;
@@ -146,10 +144,10 @@ namespace EQGraphControl
                     re = 0; im = w; dre = 1; dim = w;
                     break;
                 case "LPEQ":
-                    re = 1; im = 0; dre = 1 - w2; dim = w / _q;
+                    re = 1; im = 0; dre = 1 - w2; dim = w / q;
                     break;
                 case "HPEQ":
-                    re = -w2; im = 0; dre = 1 - w2; dim = w / _q;
+                    re = -w2; im = 0; dre = 1 - w2; dim = w / q;
                     break;
                 default:
                     // all-pass: flat magnitude
