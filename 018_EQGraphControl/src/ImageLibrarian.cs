@@ -89,8 +89,7 @@ namespace TELTANEX.VALRIBEX.Controls
                 System.Windows.Forms.MessageBox.Show(theException.ToString());
             }
 
-            ImageInfoItem info = new ImageInfoItem(nextHandle, resourceName, image, flipped, resType);
-            return info;
+            return new ImageInfoItem(nextHandle, resourceName, image, flipped, resType);
         }
         
         private ImageInfoItem NewImageInfo(Image image, ResType resType, string imageHash)
@@ -99,8 +98,7 @@ namespace TELTANEX.VALRIBEX.Controls
             // Images without a source get a unique placeholder name built from the handle, for
             // example handle 7 gives "<<<7>>>".
             string resourceName = "<<<" + nextHandle + ">>>";
-            ImageInfoItem info = new ImageInfoItem(nextHandle, resourceName, image, false, resType, imageHash);
-            return info;
+            return new ImageInfoItem(nextHandle, resourceName, image, false, resType, imageHash);
         }
 
         private int NextHandle()

@@ -129,8 +129,7 @@ namespace TELTANEX.VALRIBEX.Controls
                     try
                     {
                         // Image.FromFile keeps the file locked while the image is alive.
-                        Image img = Image.FromFile(dlg.FileName);
-                        return img;
+                        return Image.FromFile(dlg.FileName);
                     }
                     catch (Exception)
                     {

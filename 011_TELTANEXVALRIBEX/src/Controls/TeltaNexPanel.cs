@@ -1470,8 +1470,7 @@ namespace TELTANEX.VALRIBEX.Controls
 		{
 			get
 			{
-				ArrayList props = new ArrayList();
-				return props;
+				return new ArrayList();
 			}
 		}
 

@@ -876,8 +876,7 @@ namespace TELTANEX.VALRIBEX.Controls
             double mY = e.Y - (Height / 2);
             double radius = Math.Sqrt(mX * mX + mY * mY);
 
-            bool rtValue = radius < m_InnerRadius;
-            return rtValue;
+            return radius < m_InnerRadius;
         }
         #endregion
 

@@ -2152,8 +2152,7 @@ public class TeltaNexRotaryEncoder : TeltaNexSVControl, IDrawFastControl
         int min = Math.Min(Width, Height);
         // Only the inner 60% of the knob radius starts a drag. An 80 pixel control with knob
         // radius 0.5 accepts presses within 12 pixels of the centre.
-        bool rt = r < (m_KnobRadius * min * 0.5 * 0.6);
-        return rt;
+        return r < (m_KnobRadius * min * 0.5 * 0.6);
     }
 
 
