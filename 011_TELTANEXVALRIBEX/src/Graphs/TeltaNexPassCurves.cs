@@ -256,7 +256,7 @@ namespace TELTANEX.VALRIBEX.Graphs
         public double Frequency
         {
             get { return _frequency; }
-            set { _frequency = value; WriteAll(1, value); Changed(); }
+            set { _frequency = value; WriteAll((ushort)DeEsserIndex.Frequency, value); Changed(); }
         }
 
         protected override StateVariableItem[] ParameterItems(GraphParamBase p)
@@ -267,10 +267,10 @@ namespace TELTANEX.VALRIBEX.Graphs
 
         protected override void ReadParameters()
         {
-            StateVariable active = GetPrimarySV((ushort)0);
+            StateVariable active = GetPrimarySV((ushort)DeEsserIndex.Active);
             if (active != null && active.IsReadable)
                 base.Active = active.UnitValue != 0;
-            _frequency = PrimaryValue(1, _frequency);
+            _frequency = PrimaryValue((ushort)DeEsserIndex.Frequency, _frequency);
         }
 
         public override double ComputeGainDB(double freq)
