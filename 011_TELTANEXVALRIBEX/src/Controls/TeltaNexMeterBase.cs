@@ -47,9 +47,6 @@ namespace TELTANEX.VALRIBEX.Controls
                 _timer.Start();
         }
 
-        /// <summary>
-        /// Moves the meter on by deltaSecs; true when it must be repainted.
-        /// </summary>
         protected string m_svMinStr;
         protected string m_svMaxStr;
         protected double m_MinValue;
@@ -153,6 +150,9 @@ namespace TELTANEX.VALRIBEX.Controls
             return pos;
         }
 
+        /// <summary>
+        /// Moves the meter on by deltaSecs; true when it must be repainted.
+        /// </summary>
         protected virtual bool PrepareControlForInvalidateEx(double deltaSecs)
         {
             return false;
