@@ -14,9 +14,9 @@ namespace TELTANEX.VALRIBEX.Controls
         {
             IHProContainerHelper.WalkForm(Controls, (ctrl, args) =>
             {
-                var sv = ctrl as TeltaNexSVControl;
-                if (sv != null)
-                    sv.Attach(obj);
+                var svControl = ctrl as TeltaNexSVControl;
+                if (svControl != null)
+                    svControl.Attach(obj);
             }, null);
         }
 
@@ -25,9 +25,9 @@ namespace TELTANEX.VALRIBEX.Controls
         {
             IHProContainerHelper.WalkForm(Controls, (ctrl, args) =>
             {
-                var sv = ctrl as TeltaNexSVControl;
-                if (sv != null)
-                    sv.Attached();
+                var svControl = ctrl as TeltaNexSVControl;
+                if (svControl != null)
+                    svControl.Attached();
             }, null);
         }
 
