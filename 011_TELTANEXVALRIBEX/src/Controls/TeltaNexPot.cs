@@ -876,8 +876,7 @@ namespace TELTANEX.VALRIBEX.Controls
             double mY = e.Y - (Height / 2);
             double radius = Math.Sqrt(mX * mX + mY * mY);
 
-            bool rtValue = radius < m_InnerRadius;
-            return rtValue;
+            return radius < m_InnerRadius;
         }
         #endregion
 
@@ -1371,7 +1370,7 @@ namespace TELTANEX.VALRIBEX.Controls
 
             if (h["Increment"] != null)
             {
-                m_Increment = (double)Safe.ToDouble(h["Increment"], m_Increment);
+                m_Increment = Safe.ToDouble(h["Increment"], m_Increment);
             }
             m_antiAliasing = Safe.ToBool(h["AntiAliasing"], m_antiAliasing);
         }
