@@ -491,7 +491,7 @@ namespace PMComponents.ViewModels
                             else
                                 Bandpass.Unselect();
                         }
-                        _isSelected = value; // BUG:4574:: using a member field instead of the Visual's property, IsSelected, here, to prevent the VisualChanged event from firing.  The _isSelected value must stay synchronized with the visual state.
+                        _isSelected = value; // using a member field instead of the Visual's property, IsSelected, here, to prevent the VisualChanged event from firing.  The _isSelected value must stay synchronized with the visual state.
 
                         if (SelectionChanged != null)
                         {

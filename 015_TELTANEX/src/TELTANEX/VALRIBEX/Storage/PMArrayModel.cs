@@ -131,7 +131,7 @@ namespace TELTANEX.VALRIBEX.Storage
         /// </summary>
         /// <param name="index">The column to resize to contain the specified number of rows</param>
         /// <param name="rows">The number of rows to allow in the specified column</param>
-        /// <remarks>ST-1201 : Never allow a speaker to be resized to 0</remarks>
+        /// <remarks>Never allow a speaker to be resized to 0</remarks>
         public override void ResizeColumn(int index, int rows)
         {
             if(rows < 1)
