@@ -43,16 +43,6 @@ namespace PMShell.Tests
         Process _server;
         Func<Type, string, object> _getInstance;
 
-        /// <summary>
-        /// The reader as LoadVenueFileNodes opens it: header and table of contents only.
-        /// </summary>
-        class TableOfContentsReader : PMVenueFileReader
-        {
-            public TableOfContentsReader(string path) : base(path)
-            {
-            }
-        }
-
         [SetUp]
         public void ServeTheDevicesLogs()
         {
@@ -169,7 +159,7 @@ namespace PMShell.Tests
             // by its class name, the device made from its saved form and put in the venue.
             var ftpClients = (IFTPClientFactory)root.Resolve(typeof(IFTPClientFactory), false);
             var imports = new List<IImportRALRAREXEventLogController>();
-            foreach (XmlTextReader xml in PMShellTests.DeviceEntries(new TableOfContentsReader(venueFile)))
+            foreach (XmlTextReader xml in PMShellTests.DeviceEntries(new PMShellTests.TableOfContentsReader(venueFile)))
             {
                 Node device = Make(products.GetProdInfoFromClassName(xml.GetAttribute("ClassName")), 0, xml, nodes);
                 nodes.AddNode(device, "\\", false, SyncReasonType.NotSpecified, FileLoadReasonSubtype.None);

@@ -47,7 +47,7 @@ namespace PMShell.Tests
         /// <summary>
         /// The reader as LoadVenueFileNodes opens it: header and table of contents only.
         /// </summary>
-        private class TableOfContentsReader : PMVenueFileReader
+        internal class TableOfContentsReader : PMVenueFileReader
         {
             public TableOfContentsReader(string path) : base(path)
             {
