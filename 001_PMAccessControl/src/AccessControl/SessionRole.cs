@@ -18,6 +18,7 @@ namespace AccessControl
             _roleIndex = index;
             _deviceList = new Dictionary<ushort, IDeviceRole>();
             IDeviceRole newDevice = new DeviceRole();
+            newDevice.Index = index;
             _deviceList.Add(deviceAddress, newDevice);
         }
 
