@@ -252,6 +252,21 @@ namespace PMShell.Tests
         }
 
         [Test]
+        public void AUserStoredWithMoreGuiFunctionsThanTheProgramKnowsIsStillRead()
+        {
+            NewSession();
+            var admin = new AccessControlUserInfo { userName = "Admin", passwordHash = MD5HashPassword.hashPassword("venue") };
+            var foh = new AccessControlUserInfo
+            {
+                userName = "foh", passwordHash = MD5HashPassword.hashPassword("foh"), IsDefaultUser = true,
+                guiFunctions = new bool[AccessControlInfo.GuiFunctionNames.Length + 1]
+            };
+
+            Assert.That(AccessControlManager.FromXml(DataAccessControl("1.0.0.1", admin, foh)), Is.True);
+            Assert.That(AccessControlManager.CurrentSession.CurrentUser.UserName, Is.EqualTo("foh"));
+        }
+
+        [Test]
         public void TheFourUsersAndTheLoggedOnUserComeBackFromTheVenueFile()
         {
             PMAccessControlManager.DestroyInstance();

@@ -125,6 +125,8 @@ namespace AccessControl
             _userName = inUser.UserName;
 
             _userPassword = new MD5HashPassword(inUser.UserPassword.PasswordHash);
+            _isStartupPanelHome = (inUser as SessionUser)._isStartupPanelHome;
+            IsDefaultUser = (inUser as SessionUser).IsDefaultUser;
 
             CreateSessionCustomPanel(inUser.CustomPanel.StartupPanel);
             foreach (System.Collections.DictionaryEntry item in inUser.CustomPanel.ModifiableCustomPanels)
@@ -163,7 +165,7 @@ namespace AccessControl
             CopyHashTable(inUser.CustomPanelModifyList, _sessionCustomPanel.ModifiableCustomPanels);
 
             _userGuiFunctions = new bool[AccessControlInfo.GuiFunctionNames.Length];
-            for (int i = 0; i < inUser.guiFunctions.Length; i++)
+            for (int i = 0; i < inUser.guiFunctions.Length && i < _userGuiFunctions.Length; i++)
             {
                 _userGuiFunctions[i] = inUser.guiFunctions[i];
             }
