@@ -161,8 +161,8 @@ namespace GalveVio
 		{
 			ControlType r;
 
-			// Exact equality, so only this precise Flags value selects the sensor types.
-			if (sv.Flags == Foundation.SVFLAGS.svNoReadAccess)
+			// Any Flags value that includes the no-read-access bit selects the sensor types.
+			if ((sv.Flags & Foundation.SVFLAGS.svNoReadAccess) == Foundation.SVFLAGS.svNoReadAccess)
 			{
 				// Can't read state variable.  Show a Sensor or Binary LED
 
