@@ -50,6 +50,9 @@ namespace Explorer
                             new DecoderReplacementFallback()
                         ) ;
                         string valueString = encoder.GetString(value).TrimEnd('\0') ;
+                        var oldVersionItem = item.Children.OfType<Explorer.ViewModels.DeviceInfoExplorerItem>().FirstOrDefault(c => c.ID.Equals("Dante Software Version")) ;
+                        if (oldVersionItem != null)
+                            item.Children.Remove(oldVersionItem) ;
                         item.Children.Add(new ViewModels.DeviceInfoExplorerItem("Dante Software Version", valueString, item)) ;
                     }
                     break ;
@@ -121,6 +124,9 @@ namespace Explorer
                         if (textItems.Length == 4)
                         {
                             var version = $"{textItems [0]}.{textItems [1]}.{textItems [2]}" ;
+                            var oldVersionItem = item.Children.OfType<Explorer.ViewModels.DeviceInfoExplorerItem>().FirstOrDefault(c => c.ID.Equals("CM1 Software Version")) ;
+                            if (oldVersionItem != null)
+                                item.Children.Remove(oldVersionItem) ;
                             item.Children.Add(new ViewModels.DeviceInfoExplorerItem("CM1 Software Version", version, item)) ;
 
                             foreach (var tmpItem in item.Children)
