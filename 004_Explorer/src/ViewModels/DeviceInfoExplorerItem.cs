@@ -61,7 +61,7 @@ namespace Explorer.ViewModels
 			get
             {
                 // An empty value shows the label alone, without a trailing separator.
-                if (_model.Length == 0)
+                if (string.IsNullOrEmpty(_model))
                     return _label;
                 else
                     return _label + " : " + _model;
