@@ -101,9 +101,11 @@ namespace Explorer.ViewModels
 
         public void Handle(ExplorerItemDeviceStateChangedMessage message)
         {
-            // FirstOrDefault with no matching key yields the default element, which the next line
-            // dereferences.
+            // FirstOrDefault with no matching key yields the default element, in which case the
+            // message is ignored.
             var node = _discoveryManager.OnlineNodeList.Where(x => x.Key == message.Key).FirstOrDefault();
+            if (node == null)
+                return;
             HandleDeviceStateChangedForContainer(node.NodeAddress, message.DeviceState);
         }
 
