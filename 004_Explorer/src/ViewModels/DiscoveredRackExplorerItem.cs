@@ -210,8 +210,10 @@ namespace Explorer.ViewModels
 
         public void Handle(ExplorerItemDeviceStateChangedMessage message)
         {
-            // An unknown key gives the default element, which the next line dereferences.
+            // An unknown key gives the default element, and the message is then ignored.
             var node = _discoveryManager.OnlineNodeList.Where(x => x.Key == message.Key).FirstOrDefault();
+            if (node == null)
+                return;
             HandleDeviceStateChangedForContainer(node.NodeAddress, message.DeviceState);
         }
 	}
