@@ -58,6 +58,11 @@ namespace Explorer.ViewModels
                     // This is a Windows Forms timer, so Tick is raised on the UI thread. After
                     // 7000 ms the flash is stopped automatically. Transcend devices and unmatched
                     // nodes get no timer and keep flashing until StopLocateFlash is called.
+                    if (_timer != null)
+                    {
+                        _timer.Stop();
+                        _timer.Tick -= OnTick;
+                    }
                     _timer = new Timer();
                     _timer.Interval = 7000;
                     _timer.Tick += OnTick;
