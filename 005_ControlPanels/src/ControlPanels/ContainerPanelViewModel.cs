@@ -507,9 +507,9 @@ namespace ControlPanels
         /// </returns>
         public bool IsCategoryEnabled(string categoryName)
         {
-            // This is not the negation of IsCategoryHidden. For example, an admin gets false for
+            // This is the negation of IsCategoryHidden. For example, an admin gets true for
             // every category, and a non-admin gets true only for categories outside the list.
-            bool isEnabled = !_accessControlPropertyCategories.Contains(categoryName) && !IsCurrentACUserAdmin;
+            bool isEnabled = !_accessControlPropertyCategories.Contains(categoryName) || IsCurrentACUserAdmin;
             return isEnabled;
         }
         #endregion
