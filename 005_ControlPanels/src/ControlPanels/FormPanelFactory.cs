@@ -132,8 +132,9 @@ namespace ControlPanels
         {
             var cpf = GetOrCreateCustomPanel(formId);
             
-            // Built even when GetOrCreateCustomPanel returned null, so the proxy may wrap a null
-            // form.
+            // A null form from GetOrCreateCustomPanel yields null, not a proxy.
+            if (cpf == null)
+                return null;
             var fp = new FormProxy(cpf, formId, new FormsAvailable(1), FormTypes.Custom);
             return fp;
         }
