@@ -40,7 +40,10 @@ namespace Utilities
         public AudioChannel()
         {
             _key = Guid.NewGuid();
-            _undoStore[_key] = this;
+            lock (_undoStore)
+            {
+                _undoStore[_key] = this;
+            }
         }
 
         ~AudioChannel()
@@ -54,9 +57,13 @@ namespace Utilities
         /// </summary>
         public virtual void Dispose()
         {
-            if (_undoStore.ContainsKey(_key))
+            lock (_undoStore)
             {
-                _undoStore.Remove(_key);
+                AudioChannel stored;
+                if (_undoStore.TryGetValue(_key, out stored) && stored == this)
+                {
+                    _undoStore.Remove(_key);
+                }
             }
         }
 
@@ -167,25 +174,28 @@ namespace Utilities
         public virtual void FromXml(XElement r)
         {
             // Elements with any other name are ignored silently and leave the object unchanged. A
-            // missing attribute makes .Value throw, and a non-numeric channel number makes
-            // int.Parse throw.
+            // missing channel number or key attribute makes .Value throw, and a non-numeric channel
+            // number makes int.Parse throw.
             if (r.Name == AUDIO_CHANNEL)
             {
-                Name = r.Attribute(NAME).Value;
+                Name = (string)r.Attribute(NAME);
 
-                DeviceName = r.Attribute(DEVICE_NAME).Value;
+                DeviceName = (string)r.Attribute(DEVICE_NAME);
                 ChannelNumber = int.Parse(r.Attribute(CHANNEL_NUMBER).Value);
-                // The entry is taken out under the old key before the key may change, and put back
-                // under the final key afterwards. Without this, a stale entry would be left
-                // pointing at this object.
-                _undoStore.Remove(_key);
-                // When a copy is being created, the fresh key from construction is kept. This
-                // stops the copy from taking over the original's store entry.
-                if (!DeserializationGlobalService.Coordinator.CreatingCopy)
+                lock (_undoStore)
                 {
-                    _key = Guid.Parse(r.Attribute(CHANNEL_KEY).Value);
+                    // The entry is taken out under the old key before the key may change, and put back
+                    // under the final key afterwards. Without this, a stale entry would be left
+                    // pointing at this object.
+                    _undoStore.Remove(_key);
+                    // When a copy is being created, the fresh key from construction is kept. This
+                    // stops the copy from taking over the original's store entry.
+                    if (!DeserializationGlobalService.Coordinator.CreatingCopy)
+                    {
+                        _key = Guid.Parse(r.Attribute(CHANNEL_KEY).Value);
+                    }
+                    _undoStore[_key] = this;
                 }
-                _undoStore[_key] = this;
             }
         }
         #endregion
@@ -244,28 +254,31 @@ namespace Utilities
         /// </summary>
         public object GetFromUndoStore()
         {
-            if (_undoStore.ContainsKey(_key))
+            lock (_undoStore)
             {
-                return _undoStore[_key];
+                if (_undoStore.ContainsKey(_key))
+                {
+                    return _undoStore[_key];
+                }
+                // there might be a stored audio channel that is equal to this channel
+                // if this channel is in the undo store itself we go on this.
+                AudioChannel matchChannel = _undoStore.Values.FirstOrDefault((c) =>
+                {
+                    INameable parentOfAudioObject = c.Parent as INameable;
+                    INameable parentOfThis = Parent as INameable;
+                    return parentOfAudioObject != null && parentOfThis != null &&
+                            c.ChannelNumber == ChannelNumber &&
+                            string.Equals(c.Name, Name) &&
+                            string.Equals(c.DeviceName, DeviceName) &&
+                            string.Equals(parentOfAudioObject.Name, parentOfThis.Name);
+                }
+                );
+                if(matchChannel != null)
+                {
+                    return matchChannel;
+                }
+                return this;
             }
-            // there might be a stored audio channel that is equal to this channel
-            // if this channel is in the undo store itself we go on this.
-            AudioChannel matchChannel = _undoStore.Values.FirstOrDefault((c) =>
-            {
-                INameable parentOfAudioObject = c.Parent as INameable;
-                INameable parentOfThis = Parent as INameable;
-                return parentOfAudioObject != null && parentOfThis != null &&
-                        c.ChannelNumber == ChannelNumber &&
-                        string.Equals(c.Name, Name) &&
-                        string.Equals(c.DeviceName, DeviceName) &&
-                        string.Equals(parentOfAudioObject.Name, parentOfThis.Name);
-            }
-            );
-            if(matchChannel != null)
-            {
-                return matchChannel;
-            }
-            return this;
         }
 
         // Keep track of our channels by key.
