@@ -131,8 +131,9 @@ namespace Utilities.Behaviors
             }
             catch (Exception ex)
             {
-                // Exceptions are reported and swallowed. If DoDragDrop throws, _isDragging stays
-                // true and no further drags start.
+                // Exceptions are reported and swallowed. If DoDragDrop throws, _isDragging is
+                // cleared so later drags can start.
+                _isDragging = false;
                 ExceptionTracker.Send(ex);
             }
         }
