@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Data;
 using Foundation;
 
@@ -19,6 +20,11 @@ namespace Utilities.Converters
             // Sequences are tested first, so a bound list of enum values comes back as a list of
             // description strings rather than one ToString of the list.
             var ie = value as IEnumerable<Enum>;
+            if (ie == null && value is System.Collections.IEnumerable && value.GetType().GetInterfaces().Any(
+                    i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IEnumerable<>) && i.GetGenericArguments()[0].IsEnum))
+            {
+                ie = ((System.Collections.IEnumerable)value).Cast<Enum>();
+            }
             if (ie != null)
             {
                 var output = new List<object>();
