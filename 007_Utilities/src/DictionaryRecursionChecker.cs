@@ -13,20 +13,29 @@ namespace Utilities
 
         public void AddThreadToRecursionChecker(object keyToTrack)
         {
-            _threadIDsToObjects.AddToSetInDictionary(System.Threading.Thread.CurrentThread.ManagedThreadId, keyToTrack);
+            lock (_threadIDsToObjects)
+            {
+                _threadIDsToObjects.AddToSetInDictionary(System.Threading.Thread.CurrentThread.ManagedThreadId, keyToTrack);
+            }
         }
 
         public bool IsThreadInRecursionChecker(object keyToTrack)
         {
             // Checking ContainsKey first lets a thread that never added anything get false instead
             // of a missing-key lookup.
-            return _threadIDsToObjects.ContainsKey(System.Threading.Thread.CurrentThread.ManagedThreadId) &&
-                   _threadIDsToObjects[System.Threading.Thread.CurrentThread.ManagedThreadId].Contains(keyToTrack);
+            lock (_threadIDsToObjects)
+            {
+                return _threadIDsToObjects.ContainsKey(System.Threading.Thread.CurrentThread.ManagedThreadId) &&
+                       _threadIDsToObjects[System.Threading.Thread.CurrentThread.ManagedThreadId].Contains(keyToTrack);
+            }
         }
 
         public void RemoveThreadFromRecursionChecker(object keyToTrack)
         {
-            _threadIDsToObjects.RemoveFromSetInDictionary(System.Threading.Thread.CurrentThread.ManagedThreadId, keyToTrack);
+            lock (_threadIDsToObjects)
+            {
+                _threadIDsToObjects.RemoveFromSetInDictionary(System.Threading.Thread.CurrentThread.ManagedThreadId, keyToTrack);
+            }
         }
 
     }
