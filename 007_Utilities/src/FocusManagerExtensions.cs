@@ -13,7 +13,7 @@ namespace Utilities
         // Using a DependencyProperty as the backing store for IsFocused.        
         // This enables animation, styling, binding, etc...
         public static readonly DependencyProperty IsFocusedProperty =
-            DependencyProperty.RegisterAttached("IsFocused", typeof(bool?), typeof(FocusManagerExtensions), new FrameworkPropertyMetadata(IsFocusedChanged));
+            DependencyProperty.RegisterAttached("IsFocused", typeof(bool?), typeof(FocusManagerExtensions), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, IsFocusedChanged));
 
         public static bool? GetIsFocused(DependencyObject element)
         {
@@ -47,9 +47,8 @@ namespace Utilities
                 fe.LostKeyboardFocus += FrameworkElement_LostKeyboardFocus;
             }
 
-            // Setting null here would throw on the cast. Only true and false values should be
-            // bound.
-            if ((bool)e.NewValue)
+            // A null value is treated like false and does not move focus.
+            if ((e.NewValue as bool?) == true)
             {
                 fe.Focus(); // Don't care about false values.
             }
@@ -57,12 +56,12 @@ namespace Utilities
 
         private static void FrameworkElement_GotKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
         {
-            ((FrameworkElement)sender).SetValue(IsFocusedProperty, true);
+            ((FrameworkElement)sender).SetCurrentValue(IsFocusedProperty, true);
         }
 
         private static void FrameworkElement_LostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
         {
-            ((FrameworkElement)sender).SetValue(IsFocusedProperty, false);
+            ((FrameworkElement)sender).SetCurrentValue(IsFocusedProperty, false);
         }
     }
 }
