@@ -537,7 +537,7 @@ namespace Measurement
                     {
                         // Reuses the channel info saved the last time transfer-function mode was
                         // left. Without a match, null is passed.
-                        selectedChannelInfo = _listofXerChannelInfos.FirstOrDefault(x => x.Name == channel.DisplayName && x.GroupName == channel.GroupName);
+                        selectedChannelInfo = _listofXerChannelInfos.FirstOrDefault(x => x != null && x.Name == channel.DisplayName && x.GroupName == channel.GroupName);
                     }
 
                     Channels.Add(new MeasurementParamViewModel(channel,
@@ -567,7 +567,7 @@ namespace Measurement
                     {
                         // Reuses the channel info saved the last time RTA mode was left. Without a
                         // match, null is passed.
-                        selectedChannelInfo = _listofSpecChannelInfos.FirstOrDefault(x => x.Name == channel.DisplayName && x.GroupName == channel.GroupName);
+                        selectedChannelInfo = _listofSpecChannelInfos.FirstOrDefault(x => x != null && x.Name == channel.DisplayName && x.GroupName == channel.GroupName);
                     }
 
                     Channels.Add(new MeasurementParamViewModel(channel,
