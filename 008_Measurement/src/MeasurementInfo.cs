@@ -111,9 +111,9 @@ namespace Measurement
                 Color = this.Color,
                 GraphLineThickness = this.GraphLineThickness,
                 IsInverted = this.IsInverted,
-                LastOperationDone = this.LastOperationDone,
                 Name = this.Name,
-                Offset = this.Offset
+                Offset = this.Offset,
+                LastOperationDone = this.LastOperationDone
             };
         }
     }
