@@ -721,9 +721,10 @@ namespace Measurement
         {
             if (this.SetupAndSendRequests())
             {
-                // An earlier token source is dropped without being cancelled here.
+                // An earlier token source is cancelled before being dropped here.
                 if (_sigGenStatusLoopCancelToken != null)
                 {
+                    _sigGenStatusLoopCancelToken.Cancel();
                     _sigGenStatusLoopCancelToken = null;
                 }
                 _sigGenStatusLoopCancelToken = new System.Threading.CancellationTokenSource();
