@@ -464,8 +464,7 @@ namespace Measurement
 
             //Do the data conversion if not dynamic fill as required in the viewmodel
             _settingsModel.AutoScanSmartApp = AutoScanSmartApplication;
-            // In auto-scan mode this is the selected app, which may be null; the address
-            // comparison below would then throw.
+            // In auto-scan mode this is the selected app, which Validate has required to be set.
             _settingsModel.AppEndPoint = GetIPAddressPortNo();
 
             _connectionManager.StopBroadcastResponseListener();
@@ -593,9 +592,9 @@ namespace Measurement
         public bool Validate(out string errorMessage)
         {
             errorMessage = string.Empty;
-            if (AutoScanSmartApplication && SelectedSmaartApp != null)
+            if (AutoScanSmartApplication)
             {
-                if (SelectedSmaartApp.Address.Equals(new IPAddress(0)))
+                if (SelectedSmaartApp == null || SelectedSmaartApp.Address.Equals(new IPAddress(0)))
                 {
                     errorMessage = "No Smaart application discovered";
                     return false;
@@ -604,9 +603,8 @@ namespace Measurement
             }
             bool isInvalidIPEntered = true;
             bool isInvalidPortEntered = true;
-            // The first octet is checked here with the general 0 to 254 range, unlike
-            // GetIPAddressPortNo, which requires at least 1.
-            if (IsValidIPBoxValue(_firstIPAddr) && IsValidIPBoxValue(_secondIPAddr) &&
+            // The first octet must be at least 1 here, as in GetIPAddressPortNo.
+            if (IsValidFirstIPBox() && IsValidIPBoxValue(_secondIPAddr) &&
                 IsValidIPBoxValue(_thirdIPAddr) && IsValidIPBoxValue(_fourthIPAddr))
             {
                 isInvalidIPEntered = false;
@@ -652,10 +650,9 @@ namespace Measurement
         protected override void OnDeactivate(bool close)
         {
             base.OnDeactivate(close);
-            // Losing activation always cancels: pending edits are discarded and the broadcast
-            // listener is stopped.
-            CancelChanges();
-            TryClose();
+            // Losing activation stops the broadcast listener; the fields are loaded from the model
+            // again when the view loads.
+            _connectionManager.StopBroadcastResponseListener();
         }
 
         #endregion
