@@ -131,6 +131,11 @@ namespace Measurement
             {
                 _events.Unsubscribe(this);
             }
+            if (_sendDataRequestTimer != null)
+            {
+                _sendDataRequestTimer.Elapsed -= GetDataTimerTick;
+                _sendDataRequestTimer.Dispose();
+            }
         }
 
         /// <summary>
