@@ -274,7 +274,7 @@ namespace Measurement
         protected override void OnDeactivate(bool close)
         {
             // Any deactivation discards unsaved edits. Only AcceptChanges keeps them.
-            CancelChanges();
+            LoadDataFromModel();
             base.OnDeactivate(close);
         }
 
