@@ -54,7 +54,7 @@ namespace Measurement
 				{
 					var packetHeaderData = new byte[8];
 
-					if (_stream.Read(packetHeaderData, 0, packetHeaderData.Length) > 0)
+					if (ReadFully(packetHeaderData) == packetHeaderData.Length)
 					{
 
 						var packetHeaderSigData = new byte[4];
@@ -70,13 +70,14 @@ namespace Measurement
 						var signatureDataHex = ByteArrayToString(packetHeaderSigData);
 						var msgSize = BitConverter.ToInt32(packetHeaderSizeData, 0);
 
-						if (signatureDataHex.ToUpper() == SAPI_SIGNATURE.ToUpper())
+						if (signatureDataHex.ToUpper() != SAPI_SIGNATURE.ToUpper())
 						{
-							_data = new byte[msgSize];
+							throw new InvalidOperationException("Unexpected packet signature: " + signatureDataHex);
 						}
+						_data = new byte[msgSize];
 
-						var length = _stream.Read(_data, 0, _data.Length);
-						if (length > 0 && !_stream.DataAvailable)
+						var length = ReadFully(_data);
+						if (length == _data.Length)
 						{
 							_isBusyReading = false;
 							ReceivedData(_data);
@@ -104,6 +105,19 @@ namespace Measurement
 		internal void StopReceiverThread()
 		{
 			this._receiveFromSmaartTimer.Stop();
+		}
+
+		private int ReadFully(byte[] buffer)
+		{
+			int total = 0;
+			while (total < buffer.Length)
+			{
+				int read = _stream.Read(buffer, total, buffer.Length - total);
+				if (read == 0)
+					break;
+				total += read;
+			}
+			return total;
 		}
 
 		string ByteArrayToString(byte[] ba)

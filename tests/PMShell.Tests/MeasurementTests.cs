@@ -427,6 +427,49 @@ namespace PMShell.Tests
                 Assert.IsFalse(published.OfType<PMMsrmtConnectionStatusMsg>().Single().IsConnected);
         }
 
+        /// <summary>Connects a connection manager to a listening application, reads the echo that opens the session, then talks.</summary>
+        private static void Connect(Action<SAPIConnectionManager, NetworkStream, List<object>> talk)
+        {
+            var published = new List<object>();
+            var events = new Mock<IEventAggregator>();
+            events.Setup(e => e.Publish(It.IsAny<object>())).Callback<object>(m => { lock (published) published.Add(m); });
+            var application = new TcpListener(IPAddress.Loopback, 0);
+            application.Start();
+            var manager = new SAPIConnectionManager(events.Object);
+            try
+            {
+                Assert.IsTrue(manager.OpenSmaartComm(IPAddress.Loopback, ((IPEndPoint)application.LocalEndpoint).Port, 20));
+                using (var client = application.AcceptTcpClient())
+                {
+                    var stream = client.GetStream();
+                    stream.ReadTimeout = 5000;
+                    ReadPacket(stream);
+                    talk(manager, stream, published);
+                }
+            }
+            finally
+            {
+                manager.CloseSmaartComm();
+                application.Stop();
+            }
+        }
+
+        [Test]
+        public void ConnectionManager_AReplyThatArrivesInTwoPartsIsReadWhole()
+        {
+            Connect((manager, stream, published) =>
+            {
+                var reply = Reply((int)SAPI_CMDS.sapiCmdGroupGetNames, "Type:1\nNum:2\nMembers:\"Front\",\"Delay\"\0", 0);
+                stream.Write(reply, 0, 20);
+                Thread.Sleep(300);
+                stream.Write(reply, 20, reply.Length - 20);
+                Func<SAPICmdGroupGetNames> names = () => { lock (published) return published.OfType<MsrmtMsgReceived>().Select(r => r.Message).OfType<SAPICmdGroupGetNames>().FirstOrDefault(); };
+                for (int wait = 0; wait < 100 && names() == null; wait++)
+                    Thread.Sleep(50);
+                CollectionAssert.AreEqual(new[] { "Front", "Delay" }, names()?.GroupNamesOutput);
+            });
+        }
+
         [Test]
         public void FindDelay_RequestNamesTheMeasurement_TheReplyGivesItsDelay()
         {
