@@ -71,9 +71,9 @@ namespace Measurement
 
                 sb.AppendLine(string.Format("Type:{0}", (int)GroupTypeInput));
                 sb.AppendLine(string.Format("Meas:{0}", MeasNameInput));
-                // Only live spectrum groups send the two smoothing settings. Every other group
-                // type sends the band instead, and the smoothing inputs are not sent.
-                if (GroupTypeInput == SAPI_GROUP_TYPE.E_LIVE_SPEC)
+                // Only spectrum groups send the band. Every other group type sends the two
+                // smoothing settings instead, and the band is not sent.
+                if (GroupTypeInput != SAPI_GROUP_TYPE.Spec && GroupTypeInput != SAPI_GROUP_TYPE.E_LIVE_SPEC)
                 {
                     sb.AppendLine(string.Format("SmoothMag:{0}", (int)MagSmoothInput));
                     sb.AppendLine(string.Format("SmoothPhs:{0}", (int)PhaseSmoothInput));

@@ -126,6 +126,16 @@ namespace PMShell.Tests
         }
 
         [Test]
+        public void MeasGetData_TransferRequestSendsItsSmoothing_SpectrumRequestItsBand()
+        {
+            var xfer = new SAPICmdMeasGetData { GroupTypeInput = SAPI_GROUP_TYPE.Xfer, MeasNameInput = "Ch1", MagSmoothInput = SAPI_SMOOTH.sapiSmoothOct, PhaseSmoothInput = SAPI_SMOOTH.sapiSmooth3rd, SpecBandInput = SAPI_BAND.sapiBand3rd };
+            CollectionAssert.AreEqual(new[] { "Type:" + (int)SAPI_GROUP_TYPE.Xfer, "Meas:Ch1", "SmoothMag:" + (int)SAPI_SMOOTH.sapiSmoothOct, "SmoothPhs:" + (int)SAPI_SMOOTH.sapiSmooth3rd }, Lines(xfer.GetParams));
+
+            var spec = new SAPICmdMeasGetData { GroupTypeInput = SAPI_GROUP_TYPE.Spec, MeasNameInput = "Ch1", MagSmoothInput = SAPI_SMOOTH.sapiSmoothOct, PhaseSmoothInput = SAPI_SMOOTH.sapiSmooth3rd, SpecBandInput = SAPI_BAND.sapiBand3rd };
+            CollectionAssert.AreEqual(new[] { "Type:" + (int)SAPI_GROUP_TYPE.Spec, "Meas:Ch1", "Band:" + (int)SAPI_BAND.sapiBand3rd }, Lines(spec.GetParams));
+        }
+
+        [Test]
         public void MsgFactory_CreatesTheMessageOfEachCommand()
         {
             foreach (SAPI_CMDS id in new[] { SAPI_CMDS.sapiCmdEcho, SAPI_CMDS.sapiCmdGroupGetNames, SAPI_CMDS.sapiCmdMeasGetStatus, SAPI_CMDS.sapiCmdMeasGetData,
