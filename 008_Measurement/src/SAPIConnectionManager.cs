@@ -164,16 +164,40 @@ namespace Measurement
         private async void AcceptBroadcastListenerClient(TcpListener listener)
         {
             //will stop when broadcast listener will be disposed
-            var newClient = await listener.AcceptTcpClientAsync();
-            TcpClient tcpClient = newClient as TcpClient;
-        
-            if (tcpClient.Connected)
+            TcpClient tcpClient = null;
+            try
             {
-               ParseBroadcastResponse(tcpClient);
+                tcpClient = await listener.AcceptTcpClientAsync();
+            }
+            catch (SocketException ex)
+            {
+                if (ex.SocketErrorCode != SocketError.ConnectionReset)
+                {
+                    return;
+                }
+            }
+            catch (Exception)
+            {
+                return;
+            }
+
+            if (tcpClient != null)
+            {
+                try
+                {
+                    if (tcpClient.Connected)
+                    {
+                       ParseBroadcastResponse(tcpClient);
+                    }
+                }
+                catch (Exception)
+                {
+                    tcpClient.Close();
+                }
             }
 
             // Recurses after each client so accepting continues for as long as the listener lives;
-            // a failed accept ends the chain.
+            // an accept that fails other than by a connection reset ends the chain.
             AcceptBroadcastListenerClient(listener);
         }
 
@@ -349,7 +373,7 @@ namespace Measurement
             msgHdr.MessageID = messageID;
             msgHdr.CommandID = commandID;
             msgHdr.ErrorID = SAPI_ERROR.SAPI_ERROR_NO_ERROR;
-            messageSize = parameters.Length;
+            messageSize = Encoding.UTF8.GetBytes(parameters).Length;
             // Non-empty parameters are counted with one extra byte, e.g. "test:test" (9 chars)
             // gives 10; empty gives 0.
             msgHdr.ParamsSize = (messageSize > 0) ? msgHdr.ParamsSize = messageSize + 1 : 0;
@@ -376,8 +400,7 @@ namespace Measurement
             System.Buffer.BlockCopy(BitConverter.GetBytes((int)msgHdr.ErrorID), 0, packetToBeSend, 3 * HEADER_SIZE, INT_BYTE_SIZE);  //24
             System.Buffer.BlockCopy(BitConverter.GetBytes(msgHdr.ParamsSize), 0, packetToBeSend, 7 * INT_BYTE_SIZE, INT_BYTE_SIZE);    //28
 
-            // The size above counts characters, not UTF-8 bytes, so multi-byte characters would
-            // overrun the buffer; the final byte stays zero as a terminator.
+            // The size above counts UTF-8 bytes; the final byte stays zero as a terminator.
             var paramsByteArray = Encoding.UTF8.GetBytes(msgHdr.Parameters);
             System.Buffer.BlockCopy(paramsByteArray, 0, packetToBeSend, 4 * HEADER_SIZE, paramsByteArray.Length);    //32
         }

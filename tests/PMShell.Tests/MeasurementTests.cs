@@ -481,6 +481,22 @@ namespace PMShell.Tests
         }
 
         [Test]
+        public void ConnectionManager_ARequestNamingAChannelWithAccentsIsSentWhole()
+        {
+            Connect((manager, stream, published) =>
+            {
+                var echo = Reply((int)SAPI_CMDS.sapiCmdEcho, "test:test\0", 0);
+                stream.Write(echo, 0, echo.Length);
+                var find = new SAPICmdDelayFind { MeasNameInput = "B\u00fchne S\u00fcd" };
+                manager.SendSmaartRequest(find.CommandID, find);
+
+                var request = ReadPacket(stream);
+                Assert.AreEqual(Encoding.UTF8.GetByteCount(find.GetParams) + 1, BitConverter.ToInt32(request, 20));
+                Assert.AreEqual(find.GetParams + "\0", Encoding.UTF8.GetString(request, 24, request.Length - 24));
+            });
+        }
+
+        [Test]
         public void FindDelay_RequestNamesTheMeasurement_TheReplyGivesItsDelay()
         {
             var session = new Session();
