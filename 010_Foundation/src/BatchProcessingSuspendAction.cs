@@ -58,17 +58,19 @@ namespace Foundation
                 _instances.Clear();
                 _instances = null;
             }
+            _manageQueueAbort = true;
             if (_methodThread != null)
             {
                 _methodThread.Join();
                 _methodThread = null;
                 // Runs a copy, so a method that queues more work does not change the list being
                 // walked.
-                foreach (var item in _methods.ToList())
+                var methods = _methods.ToList();
+                _methods.Clear();
+                foreach (var item in methods)
                 {
                     item();
                 }
-                _methods.Clear();
             }  
          }
 

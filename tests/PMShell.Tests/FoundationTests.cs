@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using Foundation;
 using Foundation.Interfaces;
 using NUnit.Framework;
@@ -288,6 +289,29 @@ namespace PMShell.Tests
             }
             Assert.IsFalse(SuspendAction.ActionIsSuspended(type));
             Assert.AreEqual(1, runs);
+        }
+
+        /// <summary>Queues its refresh as the batch it joined finishes.</summary>
+        private class BatchListener : IWantNotificationWhenBatchProcessingFinishes
+        {
+            public int Refreshes;
+            public void BatchProcessComplete() { BatchProcessingSuspendAction.AddMethod(Refresh); }
+            private void Refresh() { Refreshes++; }
+        }
+
+        [Test]
+        public void BatchProcessing_WorkAListenerQueuesAsTheBatchEndsRunsAndTheBatchEnds()
+        {
+            var listener = new BatchListener();
+            var batch = Task.Run(() =>
+            {
+                using (new BatchProcessingSuspendAction(SuspendAction.SuspendActionType.FileLoadBatchProcessing))
+                {
+                    Assert.IsTrue(BatchProcessingSuspendAction.First(listener));
+                }
+            });
+            Assert.IsTrue(batch.Wait(5000), "the batch ends");
+            Assert.AreEqual(1, listener.Refreshes);
         }
 
         [Test]
