@@ -95,7 +95,7 @@ namespace Foundation
             /// <summary>
             /// Undo runs in three passes, newest child first. Pass one undoes pre-process children
             /// and their pre-process. Pass two undoes the other children and collects their finish
-            /// steps. Pass three reverses the finish steps in reverse of the collected order.
+            /// steps. Pass three reverses the finish steps in the collected order.
             /// </summary>
             public bool Unexecute()
             {
@@ -132,9 +132,9 @@ namespace Foundation
                     }
                 }
 
-                // The collected list is newest-first, so walking it backwards runs finish steps
-                // oldest-first.
-                for (int i = buildPostProcessCommand.Count - 1; i >= 0; i--)
+                // The collected list is newest-first, so walking it forwards runs finish steps
+                // newest-first.
+                for (int i = 0; i < buildPostProcessCommand.Count; i++)
                 {
                     if (!buildPostProcessCommand[i].UnexecuteFinish())
                     {
@@ -1047,7 +1047,7 @@ namespace Foundation
                             // A scope that recorded nothing leaves no empty undo step behind.
                             if (!ac.ChildrenAdded)
                             {
-                                Instance.PopEmptyAutoComposites();
+                                PopEmptyAutoComposites();
                             }
                         }
                     }

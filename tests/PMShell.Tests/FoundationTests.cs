@@ -147,6 +147,16 @@ namespace PMShell.Tests
             }
         }
 
+        /// <summary>A step with a finishing phase that runs after every step of its composite.</summary>
+        private class FinishStep : Step, IFinishCommand
+        {
+            private readonly List<string> _finishLog;
+            private readonly string _finishName;
+            public FinishStep(List<string> log, string name) : base(log, name) { _finishLog = log; _finishName = name; }
+            public bool ExecuteFinish() { _finishLog.Add("finish " + _finishName); return true; }
+            public bool UnexecuteFinish() { _finishLog.Add("unfinish " + _finishName); return true; }
+        }
+
         private static Caretaker FreshCaretaker()
         {
             var caretaker = Caretaker.Instance;
@@ -269,6 +279,21 @@ namespace PMShell.Tests
             caretaker.AddExecute(new Step(log, "resize"));
             caretaker.Add(new Toggle(log, "panel"));
             Assert.AreEqual(4, caretaker.UndoCount, "a dirtying command in between stops the cancel");
+        }
+
+        [Test]
+        public void Caretaker_UndoingACompositeUnwindsItsFinishStepsNewestFirst()
+        {
+            var log = new List<string>();
+            var caretaker = FreshCaretaker();
+            caretaker.IsAutoCompositing = true;
+            caretaker.AddExecute(new FinishStep(log, "a"));
+            caretaker.AddExecute(new FinishStep(log, "b"));
+            caretaker.IsAutoCompositing = false;
+            log.Clear();
+
+            caretaker.Undo();
+            CollectionAssert.AreEqual(new[] { "undo b", "undo a", "unfinish b", "unfinish a" }, log);
         }
 
         [Test]
