@@ -199,7 +199,7 @@ namespace Foundation
                             return true;
                         }
                     }
-                    else if (IsCommandTooSignificantToDelete(_undoStack[index]))
+                    if (IsCommandTooSignificantToDelete(_undoStack[index]))
                     {
                         return false;
                     }

@@ -157,6 +157,17 @@ namespace PMShell.Tests
             public bool UnexecuteFinish() { _finishLog.Add("unfinish " + _finishName); return true; }
         }
 
+        /// <summary>A command that may cancel others but matches none, and sets the dirty flag.</summary>
+        private class Resize : Step, IModifyTheUndoStackWhenAdded
+        {
+            public Resize(List<string> log) : base(log, "resize") { }
+            public bool ShouldTheUndoStackBeModified(IModifyTheUndoStackWhenAdded other, out ICommand replacement)
+            {
+                replacement = null;
+                return false;
+            }
+        }
+
         private static Caretaker FreshCaretaker()
         {
             var caretaker = Caretaker.Instance;
@@ -294,6 +305,17 @@ namespace PMShell.Tests
 
             caretaker.Undo();
             CollectionAssert.AreEqual(new[] { "undo b", "undo a", "unfinish b", "unfinish a" }, log);
+        }
+
+        [Test]
+        public void Caretaker_ADirtyingCommandThatMayCancelOthersStopsTheCancelToo()
+        {
+            var log = new List<string>();
+            var caretaker = FreshCaretaker();
+            caretaker.AddExecute(new Toggle(log, "panel"));
+            caretaker.AddExecute(new Resize(log));
+            caretaker.Add(new Toggle(log, "panel"));
+            Assert.AreEqual(3, caretaker.UndoCount, "the resize stays undoable");
         }
 
         [Test]
