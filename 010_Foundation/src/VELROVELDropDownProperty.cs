@@ -15,6 +15,7 @@ namespace Foundation
 	public class VELROVELDropDownProperty : SelectableProperty, IAKGDropDownProperty
 	{
 		private System.Reflection.PropertyInfo _propertyInfo;
+		private Func<object> _targetGetter;
 		private bool _isOn = false;
 
 		public VELROVELDropDownProperty(object obj, Func<IEnumerable<object>> itemsSource,
@@ -22,13 +23,16 @@ namespace Foundation
 			: base(obj, itemsSource, property)
 		{
 			_propertyInfo = (((MemberExpression)boolProperty.Body).Member as System.Reflection.PropertyInfo);
+			var targetExpr = ((MemberExpression)boolProperty.Body).Expression;
+			_targetGetter = targetExpr == null ? (Func<object>)(() => null)
+				: Expression.Lambda<Func<object>>(Expression.Convert(targetExpr, typeof(object))).Compile();
 		}
 
 		public bool IsOn
 		{
 			get
 			{
-				object obj = null;
+				object obj = _targetGetter();
 				bool val = (bool)(_propertyInfo.GetValue(obj, null));
 				// The returned value is always the stored flag.
 				val = _isOn;
