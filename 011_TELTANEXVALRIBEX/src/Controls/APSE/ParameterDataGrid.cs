@@ -202,8 +202,8 @@ namespace TELTANEX.VALRIBEX.Controls.APSE
 
         private void PopulateParameterIdVL(UltraGridCell gridCell)
         {
-            // The grid row index is used directly as the index into _assignments.
-            ParameterAssignment paramAssign = _assignments[gridCell.Row.Index];
+            // The row's list index is used as the index into _assignments.
+            ParameterAssignment paramAssign = _assignments[gridCell.Row.ListIndex];
             APSEStateVariableVisitor svVisitor = new APSEStateVariableVisitor();
             // Parameters are looked up for this row's current object address.
             VALRIBEXObjectFinder.FindObjectStateVariables(paramAssign.SVI.iAddr, svVisitor);
@@ -218,7 +218,7 @@ namespace TELTANEX.VALRIBEX.Controls.APSE
 
         private void PopulateObjectAddressVL(UltraGridCell gridCell)
         {
-            ParameterAssignment paramAssign = _assignments[gridCell.Row.Index];
+            ParameterAssignment paramAssign = _assignments[gridCell.Row.ListIndex];
             APSEObjectVisitor objectVisitor = new APSEObjectVisitor();
             // Objects are looked up for this row's current device address, so the list depends on
             // the device chosen first.
@@ -631,7 +631,7 @@ namespace TELTANEX.VALRIBEX.Controls.APSE
             ParameterAssignment sviOfRow = e.Cell.Row.ListObject as ParameterAssignment;
             if (sviOfRow != null)
             {
-                StateVariableItem newSVI = GetNewSVI(e.Cell.Column.Key, e.Cell.Row.Index, e.Cell.Text);
+                StateVariableItem newSVI = GetNewSVI(e.Cell.Column.Key, e.Cell.Row.ListIndex, e.Cell.Text);
                 if (!TestNewSVI(newSVI, sviOfRow.SVKey))
                 {
                     e.Cancel = true;
@@ -658,7 +658,7 @@ namespace TELTANEX.VALRIBEX.Controls.APSE
                 ParameterAssignment sviOfRow = e.Cell.Row.ListObject as ParameterAssignment;
                 if (sviOfRow != null)
                 {
-                    StateVariableItem newSVI = GetNewSVI(e.Cell.Column.Key, e.Cell.Row.Index, e.Cell.Text);
+                    StateVariableItem newSVI = GetNewSVI(e.Cell.Column.Key, e.Cell.Row.ListIndex, e.Cell.Text);
                     if (!TestNewSVI(newSVI, sviOfRow.SVKey))
                     {
                         // The flag is set before CancelUpdate so that the BeforeCellUpdate that
