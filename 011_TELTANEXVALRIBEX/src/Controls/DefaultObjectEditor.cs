@@ -168,7 +168,7 @@ namespace TELTANEX.VALRIBEX.Controls
                         teltaNexTextBox[i].TabStop = true;
                         teltaNexTextBox[i].Text = "teltaNexTextBox1";
                         teltaNexTextBox[i].TextAlign = System.Windows.Forms.HorizontalAlignment.Center;
-                        teltaNexSliderH[i].Attach(new StateVariableItem(O, i, 0));
+                        teltaNexTextBox[i].Attach(new StateVariableItem(O, i, 0));
 
                         this.Controls.Add(this.teltaNexTextBox[i]);
                         this.Controls.Add(this.teltaNexSliderH[i]);
@@ -190,16 +190,16 @@ namespace TELTANEX.VALRIBEX.Controls
                 vScrollBar1.Location = new System.Drawing.Point(425, 0);
                 vScrollBar1.Size = new System.Drawing.Size(17, 530);
                 vScrollBar1.Minimum = 0;
-                vScrollBar1.Maximum= cur - 530;
                 vScrollBar1.SmallChange = 25;
                 vScrollBar1.LargeChange = 50;
-                vScrollBar1.Scroll+=new ScrollEventHandler(vScrollBar1_Scroll);
+                vScrollBar1.Maximum= cur - 530 + vScrollBar1.LargeChange - 1;
             }
             else
             {
                 this.ClientSize = new System.Drawing.Size(425, cur);
                 vScrollBar1.Visible = false;
             }
+            vScrollBar1.Scroll+=new ScrollEventHandler(vScrollBar1_Scroll);
 
             this.Name = "DefaultObjectEditor";
             this.Text = O.Name+" ("+O.Node.Address+","+O.VirtualDevice.Index+","+O.Address+")";
@@ -211,7 +211,7 @@ namespace TELTANEX.VALRIBEX.Controls
         private void menuItem2_Click(object sender, System.EventArgs e)
         {
             saveFileDialog1.Filter = "Object File (*.hpo)|*.hpo";
-            saveFileDialog1.ShowDialog();
+            if (saveFileDialog1.ShowDialog() != DialogResult.OK) return;
             string fileName = saveFileDialog1.FileName;
 
             // An empty file name writes nothing.
@@ -252,7 +252,7 @@ namespace TELTANEX.VALRIBEX.Controls
         private void menuItem3_Click(object sender, System.EventArgs e)
         {
             openFileDialog1.Filter = "Object File (*.hpo)|*.hpo";
-            openFileDialog1.ShowDialog();
+            if (openFileDialog1.ShowDialog() != DialogResult.OK) return;
             string fileName = openFileDialog1.FileName;
             if (fileName.Length>0)
             {
@@ -318,6 +318,7 @@ namespace TELTANEX.VALRIBEX.Controls
             for (ushort i=0;i<svCount;i++)
             {
                 label[i].Location = new System.Drawing.Point(15, pos + 15 + i * 25);
+                if (O.StateVariables[i] == null) continue;
                 // Must match the Flags bit 2 test used when building rows. Only the meter slot or
                 // the slider/text box slots are filled for each index.
                 if (((int)O.StateVariables[i].Flags & 2) == 2)
@@ -347,7 +348,7 @@ namespace TELTANEX.VALRIBEX.Controls
             {
                 this.ClientSize = new System.Drawing.Size(440, h);
                 vScrollBar1.Size = new System.Drawing.Size(17, h);
-                vScrollBar1.Maximum = cur - h;
+                vScrollBar1.Maximum = cur - h + vScrollBar1.LargeChange - 1;
                 vScrollBar1.Visible = true;
             }
             else
