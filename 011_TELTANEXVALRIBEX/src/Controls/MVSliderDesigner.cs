@@ -35,6 +35,10 @@ namespace TELTANEX.VALRIBEX.Controls
         /// Holds ChannelStartPt at drag start and is the base for both the SB and CT handles.
         /// </summary>
         private Point startBottom;
+        /// <summary>
+        /// Channel values at drag start, put back when the drag is cancelled.
+        /// </summary>
+        private float startEnd, startStart, startCenter;
         private DesignerVerbCollection verbCollection;
 
         /// <summary>
@@ -159,7 +163,7 @@ namespace TELTANEX.VALRIBEX.Controls
             }
 
             // A locked control never gets handles, even when it is selected.
-            EditMode = (somethingSelected && SelectionRules != SelectionRules.Locked);
+            EditMode = (somethingSelected && (SelectionRules & SelectionRules.Locked) == 0);
 
             // Only the newly selected control is repainted. When it is deselected, no extra
             // invalidate is issued here.
@@ -648,6 +652,9 @@ namespace TELTANEX.VALRIBEX.Controls
             startSize = s.CapSize;
             startTop = s.ChannelEndPt;
             startBottom = s.ChannelStartPt;
+            startEnd = s.ChannelEnd;
+            startStart = s.ChannelStart;
+            startCenter = s.ChannelCenter;
 
             // Make sure the control repaints itself at the appropriate time.
             s.InvalidateEx();
@@ -840,6 +847,18 @@ namespace TELTANEX.VALRIBEX.Controls
             if (dragMode != nubLoc.None)
             {
                 TeltaNexMVSlider s = (TeltaNexMVSlider)Control;
+
+                if (cancel)
+                {
+                    s.CapSize = startSize;
+                    s.ChannelEnd = startEnd;
+                    s.ChannelStart = startStart;
+                    s.ChannelCenter = startCenter;
+                    dragMode = nubLoc.None;
+                    s.InvalidateEx();
+                    base.OnMouseDragEnd (cancel);
+                    return;
+                }
 
                 PropertyDescriptor propDesc;
                 // Writing through the property descriptors raises change notification, so the
