@@ -314,7 +314,7 @@ namespace TELTANEX.VALRIBEX.Controls
                 if (this._stateMachine.IsInMode(PMMeasurementShow.AUTO_FO) && this._msrmtSettingsModel.IsCohEnabled)
                 {
                     if (showCoherence && capTrace.IsSelected &&
-                        capTrace.CohCurveData != null && capTrace.CohCurveData.Count() > 0)
+                        capTrace.CohCurveData != null && capTrace.CohCurveData.Count() > 1)
                     {
                         Pen pen1 = new Pen(Color.Red, 1.5f);
                         pen1.StartCap = LineCap.Flat;
