@@ -103,7 +103,7 @@ namespace TELTANEX.VALRIBEX.Controls
       }
 
       //set edit mode if and only if control is selected and control is not locked
-      this.EditMode =  bSelected && (this.SelectionRules != SelectionRules.Locked);
+      this.EditMode =  bSelected && (this.SelectionRules & SelectionRules.Locked) == 0;
 
       if(bSelected)
       {
@@ -456,8 +456,8 @@ namespace TELTANEX.VALRIBEX.Controls
     }
     /// <summary>
     /// Writes the final values through property descriptors so the designer sees the change, then
-    /// records undo steps only for values that differ from those captured at drag start. The cancel
-    /// flag is not used for this, so a cancelled handle drag still keeps its result.
+    /// records undo steps only for values that differ from those captured at drag start. A cancelled
+    /// handle drag puts those values back instead.
     /// </summary>
     protected override void OnMouseDragEnd(bool cancel)
     {
@@ -468,6 +468,17 @@ namespace TELTANEX.VALRIBEX.Controls
       }
       TeltaNexPot p = this.Control as TeltaNexPot;
 
+      if (cancel)
+      {
+        p.KnobSize = this.startSize;
+        p.StartPos = this.startPos;
+        p.EndPos = this.endPos;
+        dragMode = nubLoc.None;
+        p.InvalidateEx();
+        base.OnMouseDragEnd (cancel);
+        return;
+      }
+
       PropertyDescriptor pd;
 
       pd = TypeDescriptor.GetProperties(p)["KnobSize"];
@@ -475,6 +486,9 @@ namespace TELTANEX.VALRIBEX.Controls
 
       pd = TypeDescriptor.GetProperties(p)["StartPos"];
       pd.SetValue(p, p.StartPos);
+
+      pd = TypeDescriptor.GetProperties(p)["EndPos"];
+      pd.SetValue(p, p.EndPos);
 
       IDesignerHost dh;
       // Assumes the control sits in a designer host; if Container is not an IDesignerHost, dh is
