@@ -120,6 +120,20 @@ namespace PMShell.Tests
         }
 
         [Test]
+        public void ARuleThatFiredLeavesNoRuleActiveOnceTheRulesAreCleared()
+        {
+            var engine = (IRuleEngine)_root.Resolve(typeof(IRuleEngine));
+            StateVariable stage = AddDevice(12);
+            engine.SetRuleStatements(new List<LogicStatement> { new LogicStatement { Name = "Loud", StateVariableItems = new List<StateVariableItem> { new StateVariableItem(stage) },
+                Condition = LogicStatement.PresetCondition.GREATER_THAN, Threshold = 5 } });
+            stage.SetValue(this, 6);
+            Assert.IsTrue(engine.Evaluate());
+
+            ((IHaveDefaultState)engine).RevertToDefault();   // the venue is closed
+            Assert.IsFalse(engine.Evaluate());
+        }
+
+        [Test]
         public void APanelRenamedInTheGridSavedAndImportedKeepsOneNameItsWidgetsBindingsRulesAndPresets_EachRuleRecallsItsPresetWhenItsConditionHolds()
         {
             var engine = (IRuleEngine)_root.Resolve(typeof(IRuleEngine));

@@ -169,6 +169,7 @@ namespace TELTANEX.VALRIBEX.Controls
             foreach (LogicStatement ruleStatement in _ruleStatements)
                 ruleStatement.IsEnabled = false;
             _ruleStatements = new List<LogicStatement>();
+            _activeCounter = 0;
             this.Shutdown = false;
         }
 
@@ -196,10 +197,11 @@ namespace TELTANEX.VALRIBEX.Controls
         {
             lock (statement)
             {
+			    // A statement that has fired and not cleared is removed from the engine-wide count.
+			    if (statement.Fired && !statement.Active)
+			        _activeCounter--;
 				statement.Fired = false;
                 statement.Active = true;
-			    // This zeroes the engine-wide counter even though only one statement is reset.
-			    _activeCounter = 0;
             }
         }
 
