@@ -511,9 +511,8 @@ namespace TELTANEX.VALRIBEX.Controls
 
         /// <summary>
         /// TeltaNexPanel and TeltaNexTabPage2 take the control directly. Any other container passes
-        /// it to its first child that is an IHProContainer. In that branch the control is not added
-        /// to the selection list and is not shown. If no such child exists, the control is not
-        /// parented.
+        /// it to its first child that is an IHProContainer. If no such child exists, the container
+        /// takes the control directly. In every case the control is shown and selected.
         /// </summary>
         private void AddControlToPanel(List<Control> controlList, TeltaNexSVControl svControl, IHProContainer container)
         {
@@ -525,15 +524,21 @@ namespace TELTANEX.VALRIBEX.Controls
             }
             else
             {
+                bool added = false;
                 foreach (object child in container.Controls)
                 {
                     var childContainer = child as IHProContainer;
                     if (childContainer != null)
                     {
                         childContainer.Controls.Add(svControl);
+                        added = true;
                         break;
                     }
                 }
+                if (!added)
+                    container.Controls.Add(svControl);
+                controlList.Add(svControl);
+                svControl.Show();
             }
         }
 
