@@ -430,6 +430,15 @@ namespace PMShell.Tests
         }
 
         [Test]
+        public void AComboFillsBlankLabelsFromTheValuesOfTheListGiven()
+        {
+            var combo = new TeltaNexComboBox();
+            combo.ValueArray = new[] { new DiscreteItem("Off", "0"), new DiscreteItem("On", "1") };
+            combo.ValueArray = new[] { new DiscreteItem("", "5"), new DiscreteItem("", "9") };
+            CollectionAssert.AreEqual(new[] { "5", "9" }, combo.ValueArray.Select(i => i.Label).ToArray());
+        }
+
+        [Test]
         public void ValueEquationsCombineTheParametersAndUnknownOnesAreRefused()
         {
             ValueEquationAssem max = ValueEquationCache.Instance.LookupValueEquation("Max(P)");

@@ -519,10 +519,9 @@ namespace TELTANEX.VALRIBEX.Controls
             set
             {
                 m_userList = value;
-                // autoLabels is worked out from the current m_useList before it is replaced, so
-                // whether blank labels get filled depends on the previous array being all blank,
-                // not the incoming one.
-                bool autoLabels = m_useList.All(x => string.IsNullOrWhiteSpace(x.Label));
+                // autoLabels is worked out from the incoming array, so blank labels get filled
+                // only when every incoming label is blank.
+                bool autoLabels = m_userList.All(x => string.IsNullOrWhiteSpace(x.Label));
                 int len = m_userList.Count();
                 m_useList = new DiscreteItem[len];
                 for (int i = 0; i < len; i++)
@@ -543,8 +542,8 @@ namespace TELTANEX.VALRIBEX.Controls
                         {
                             item.Value = FormatInCurrentLocale(item.Value);
                         }
-                        // Blank labels are only filled from the value when every previous label
-                        // was blank. A mix of blank and named labels keeps its blanks.
+                        // Blank labels are only filled from the value when every incoming label
+                        // is blank. A mix of blank and named labels keeps its blanks.
                         if (autoLabels)
                         {
                             if ((item.Label != null) && (item.Label.Equals(string.Empty)))
@@ -862,9 +861,8 @@ namespace TELTANEX.VALRIBEX.Controls
 
         protected override void OnLeave(EventArgs e)
         {
-            // Only DropDown commits typed text on leaving. Simple keeps the text box but does not
-            // write here.
-            if (_comboStyle == ComboBoxStyle.DropDown)
+            // The editable styles (DropDown and Simple) commit typed text on leaving.
+            if (_comboStyle != ComboBoxStyle.DropDownList)
             {
                 _textbox.OnLeave(e);
                 base.OnLeave(e);
