@@ -69,6 +69,13 @@ namespace TELTANEX.VALRIBEX.Controls
                     continue;
                 }
 
+                // A name already held by another component in the designer host cannot be reused.
+                if ((pi.Name == "Name") && (host != null) && (host.Container.Components[oldCtrl.Name] != null)
+                    && (host.Container.Components[oldCtrl.Name] != newCtrl))
+                {
+                    continue;
+                }
+
                 // Bounds and the edge properties are skipped because they would also set the
                 // position, even when copyPosition is false.
                 if (pi.Name == "Bottom")
@@ -112,8 +119,9 @@ namespace TELTANEX.VALRIBEX.Controls
                                                 Control ctrl = null;
                                                 if (host != null)
                                                 {
+                                                    string childName = host.Container.Components[oldCtrl.Controls[j].Name] == null ? oldCtrl.Controls[j].Name : null;
                                                     ctrl = (Control)
-                                                        host.CreateComponent(oldCtrl.Controls[j].GetType(), oldCtrl.Controls[j].Name);
+                                                        host.CreateComponent(oldCtrl.Controls[j].GetType(), childName);
                                                     CopyControl(ctrl, oldCtrl.Controls[j], copyPosition, host);
                                                     ctrl.Show();
                                                 }
@@ -341,7 +349,14 @@ namespace TELTANEX.VALRIBEX.Controls
                                         else
                                             if (newCtrl is IXMLSerializableControl)
                                             {
-                                                ((IXMLSerializableControl)newCtrl).FromXml(xtr);
+                                                if (copyName)
+                                                {
+                                                    ((IXMLSerializableControl)newCtrl).FromXml(xtr);
+                                                }
+                                                else
+                                                {
+                                                    ((IXMLSerializableControl)newCtrl).CopyFromXml(xtr);
+                                                }
 
                                                 // for ctrlbar it needs end-init to update svItems
                                                 if (hpctrl != null)
