@@ -2297,10 +2297,9 @@ namespace TELTANEX.VALRIBEX.Controls
             if (!this.DesignMode && _StateVariableItems.Count > 0)
 
             {
-                // This indexes with m_primaryShadowIndex without the range check that
-                // GetPrimarySVItem performs.
-                StateVariableItem primarySVItem = (StateVariableItem)_StateVariableItems[m_primaryShadowIndex];
-                StateVariable primarySV = primarySVItem.SV;
+                // GetPrimarySVItem returns null when m_primaryShadowIndex is out of range.
+                StateVariableItem primarySVItem = GetPrimarySVItem();
+                StateVariable primarySV = primarySVItem?.SV;
 
                 if (primarySV != null)
                 {
@@ -2379,8 +2378,8 @@ namespace TELTANEX.VALRIBEX.Controls
         {
             if (!this.DesignMode && _StateVariableItems.Count > 0)
             {
-                StateVariableItem primarySVItem = (StateVariableItem)_StateVariableItems[m_primaryShadowIndex];
-                StateVariable primarySV = primarySVItem.SV;
+                StateVariableItem primarySVItem = GetPrimarySVItem();
+                StateVariable primarySV = primarySVItem?.SV;
                 bool updatedSvAdj = false;
 
                 if (primarySV != null)
@@ -2518,8 +2517,7 @@ namespace TELTANEX.VALRIBEX.Controls
                     break;
 
                 case InboundMode.Primary:
-                    // This check allows an index equal to Count, which the indexer would reject.
-                    if (this._StateVariableItems.Count >= m_primaryShadowIndex)
+                    if (this._StateVariableItems.Count > m_primaryShadowIndex)
                     {
                         StateVariableItem svi = (StateVariableItem)this._StateVariableItems[m_primaryShadowIndex];
                         if (svi != null && svi.SV != null)
@@ -2529,7 +2527,6 @@ namespace TELTANEX.VALRIBEX.Controls
                             {
                                 m_ThumbPosition = adj.pos;
                             }
-                            m_ThumbPosition = adj.pos;
                         }
                     }
                     break;
@@ -2541,8 +2538,12 @@ namespace TELTANEX.VALRIBEX.Controls
 
             foreach (StateVariableItem svi in this._StateVariableItems)
             {
-                // This reads adj.pos without a null check, unlike the averaging loop above.
+                // Items without an adjunct are skipped, as in the averaging loop above.
                 SVAdjunct adj = (SVAdjunct)svi.Tag;
+                if (adj == null)
+                {
+                    continue;
+                }
 
                 m_UpperPosition = Math.Max(m_UpperPosition, adj.pos);
                 m_LowerPosition = Math.Min(m_LowerPosition, adj.pos);
@@ -2833,9 +2834,8 @@ namespace TELTANEX.VALRIBEX.Controls
 
             this.ResetChannel();
 
-            // The source's InsideMargin, a pixel count, is assigned to LabelMargin, which is a
-            // fraction of the width. The source is also assumed to be a TeltaNexSlider, or this
-            // throws.
+            // A TeltaNexSlider's InsideMargin is its label margin, a fraction of the width like
+            // LabelMargin. The source is also assumed to be a TeltaNexSlider, or this throws.
             this.LabelMargin = srcSlider.InsideMargin;
 
             this.Width = 104;
