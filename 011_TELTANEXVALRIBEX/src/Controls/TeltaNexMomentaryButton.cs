@@ -526,15 +526,16 @@ namespace TELTANEX.VALRIBEX.Controls
 
 
 		/// <summary>
-		/// Timeout path: clears the pressed flag and writes the off value. Unlike mouse-up, it
-		/// writes it in bump mode and when the off value is empty, and it leaves m_state alone.
+		/// Timeout path: clears the pressed flag and writes the off value, except in bump mode.
+		/// Unlike mouse-up, it writes it when the off value is empty, and it leaves m_state alone.
 		/// </summary>
 		public override void TimeTimerEvent(object Sender, System.Timers.ElapsedEventArgs e)
 		{
 			base.StopTimeTimer();
 
 			buttonPressed = false;
-			SVString = m_OffValue;
+			if (!_isbumpUp && !_isbumpDown)
+				SVString = m_OffValue;
 			InvalidateEx();
 		}
 
