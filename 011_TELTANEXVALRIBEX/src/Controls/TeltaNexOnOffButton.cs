@@ -433,9 +433,16 @@ namespace TELTANEX.VALRIBEX.Controls
                     this.flashTimer.Dispose();
                     this.flashTimer = null;
                     // Only the instance that created the shared flash timer holds it in
-                    // flashTimer. Clearing the flag lets the next button to load start a new
-                    // timer, because the other buttons in flashInstances no longer get ticks.
+                    // flashTimer. Clearing the flag lets another button start a new timer, and a
+                    // button still in flashInstances takes it over at once.
                     flashTimerStarted = false;
+                    lock (flashInstances)
+                    {
+                        if (flashInstances.Count > 0)
+                        {
+                            ((TeltaNexOnOffButton)flashInstances[0]).StartFlashTimer();
+                        }
+                    }
                 }
 
                 if (this.m_ImageInfo != null)
@@ -473,6 +480,16 @@ namespace TELTANEX.VALRIBEX.Controls
 
         private void InitializeComponent()
         {
+        }
+
+        private void StartFlashTimer()
+        {
+            flashTimerStarted = true;
+            this.flashTimer = new System.Timers.Timer( flashTimerInterval );
+            this.flashTimer.Elapsed += new ElapsedEventHandler( this.FlashTimerEvent );
+            this.flashTimer.AutoReset = true;
+            this.flashTimer.Enabled = true;
+            this.flashTimer.Start();
         }
 
         /// <summary>
@@ -1369,12 +1386,13 @@ namespace TELTANEX.VALRIBEX.Controls
         protected SizeF ComputeDefaultTextSize( Graphics dc )
         {
             bool ownsGraphics = false;
+            Bitmap bitmap = null;
             if ( dc == null )
             {
                 ownsGraphics = true;
-                // The bitmap is disposed as soon as the using block ends, while the Graphics made
-                // from it is still used for MeasureString below and disposed later.
-                using ( Bitmap bitmap = new Bitmap( this.Width, this.Height, System.Drawing.Imaging.PixelFormat.Format32bppPArgb ) )
+                // The bitmap is kept alive while the Graphics made from it is used for
+                // MeasureString below, and both are disposed at the end.
+                bitmap = new Bitmap( this.Width, this.Height, System.Drawing.Imaging.PixelFormat.Format32bppPArgb );
                 {
                     dc = Graphics.FromImage( bitmap );
                 }
@@ -1429,6 +1447,7 @@ namespace TELTANEX.VALRIBEX.Controls
             if ( ownsGraphics )
             {
                 dc.Dispose();
+                bitmap.Dispose();
             }
 
             return txtSize;
@@ -1723,6 +1742,7 @@ namespace TELTANEX.VALRIBEX.Controls
 
             gr.DrawImageUnscaled( bmp, 0, 0, this.Width, this.Height );
             dc.Dispose();
+            bmp.Dispose();
         }
 
         /// <summary>
