@@ -366,6 +366,17 @@ namespace PMShell.Tests
         }
 
         [Test]
+        public void ACounterclockwiseKnobLimitedToPartOfItsRangeMapsItsTravelOntoThatPart()
+        {
+            var sv = Gain();
+            var pot = PotOn(sv, "-50", "0");
+            pot.Orientation = TeltaNexPot.KnobOrientation.Counterclockwise;
+
+            pot.RelativePos = 0.2;
+            Assert.AreEqual(-10.0, sv.UnitValue, 1e-9, "a fifth of the turn leaves a fifth of the range below the maximum");
+        }
+
+        [Test]
         public void ANudgeStepsByTheIncrementAndStopsAtTheLimits()
         {
             var sv = Gain();

@@ -343,7 +343,7 @@ namespace TELTANEX.VALRIBEX.Controls
             double tmp = m_MinPos + (unitPos * (m_MaxPos - m_MinPos));
             if (Orientation != KnobOrientation.Clockwise)
             {
-                return (1 - tmp);
+                return m_MinPos + ((1 - unitPos) * (m_MaxPos - m_MinPos));
             }
             else
             {
@@ -916,7 +916,7 @@ namespace TELTANEX.VALRIBEX.Controls
             base.OnMouseDown(e);
             if (!DesignMode && IsWriteable && e.Button == MouseButtons.Left && !dragDropActive)
             {
-                // For counterclockwise, the stored start position is MaxPos - RelativePos, not
+                // For counterclockwise, the stored start position is 1 - RelativePos, not
                 // RelativePos.
                 if (Orientation == KnobOrientation.Clockwise)
                 {
@@ -924,7 +924,7 @@ namespace TELTANEX.VALRIBEX.Controls
                 }
                 else
                 {
-                    m_downPosition = m_MaxPos - RelativePos;
+                    m_downPosition = 1 - RelativePos;
                 }
                 m_fullRotation = 0;
                 m_InteriorDownPoint = IsInInterior(e);
