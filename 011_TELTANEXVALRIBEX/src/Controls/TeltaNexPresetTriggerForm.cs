@@ -188,7 +188,9 @@ namespace TELTANEX.VALRIBEX.Controls
                     _enableWizardButton(this, false);
             }
 
-            SetTriggerNameTextBox();
+            // Only the default name is numbered; a loaded rule's name or one the caller gave stays.
+            if (TriggerName == "New Rule")
+                SetTriggerNameTextBox();
         }
 
         /// <summary>
@@ -1405,7 +1407,7 @@ namespace TELTANEX.VALRIBEX.Controls
                 else
                 {
                     SupportsMomentaryPresetLabel.Visible = false;
-                    MomentaryPresetCheckbox.Checked = false;
+                    MomentaryPresetCheckbox.Checked = _statement.MomentaryPresetEnabled;
                     _supportsMomentaryPreset = true;
                 }
             }
