@@ -177,9 +177,12 @@ namespace TELTANEX.VALRIBEX.Controls
       }
       else
       {
+        // Hiding shrinks by MENU_HEIGHT only when the height was increased for the menu.
+        if (heightOffset <= 0)
+        {
+          return;
+        }
         heightOffset = 0;
-        // Hiding always shrinks by MENU_HEIGHT without checking heightOffset, so calls to show and
-        // hide should be paired.
         this.Height -= MENU_HEIGHT;
         adjustment = -MENU_HEIGHT;
       }
@@ -371,11 +374,11 @@ namespace TELTANEX.VALRIBEX.Controls
         return;
 
       int count = 0;
-      ToolStripMenuItem menu = null;
+      ToolStripItem menu = null;
 
       // The mode entry that matches the target mode is disabled and the other is enabled, so the
       // current mode cannot be chosen again.
-      foreach (ToolStripMenuItem item in _viewMenu.DropDownItems)
+      foreach (ToolStripItem item in _viewMenu.DropDownItems)
       {
         if (item.Text == "&Basic")
         {
