@@ -450,6 +450,26 @@ namespace PMShell.Tests
         }
 
         [Test]
+        public void RadioButtonsKeepTheEntryPickedAndWriteNoValueReadFromTheDevice()
+        {
+            var a = Switch();
+            var b = Switch();
+            var radio = new TeltaNexRadBtns();
+            radio.StateVariableItems = new[] { new StateVariableItem(a), new StateVariableItem(b) };
+            radio.ValueArray = new[] { new DiscreteItem("Off", "0"), new DiscreteItem("On", "1") };
+
+            a.UnitValue = 1;
+            radio.StateVariableValueChanged(null, a.ID);
+            Assert.AreEqual(1, radio.SelectedIndex);
+            Assert.AreEqual(0.0, b.UnitValue, "a value read from the device is not written back");
+
+            radio.SelectedIndex = 0;
+            radio.ForeColor = Color.Red;
+            Assert.AreEqual(0, radio.SelectedIndex, "a colour change keeps the entry picked");
+            Assert.AreEqual(new[] { 0.0, 0.0 }, new[] { a.UnitValue, b.UnitValue });
+        }
+
+        [Test]
         public void ValueEquationsCombineTheParametersAndUnknownOnesAreRefused()
         {
             ValueEquationAssem max = ValueEquationCache.Instance.LookupValueEquation("Max(P)");

@@ -94,6 +94,8 @@ namespace TELTANEX.VALRIBEX.Controls
 				// sets it.
 				m_selectedIndex = value;
 				SelectButton(m_selectedIndex);
+				// The pick is written as the combo box writes it; a value read from the device is not.
+				SelectChanged(null, null);
 			}
 		}
 
