@@ -980,9 +980,15 @@ namespace TELTANEX.VALRIBEX.Controls
                         }
 
                         //Add new SVItem to the Control
-                        NewIndicationSVId = newSVItem.svID;
-                        NewIndicationSVAddress = newSVItem.iAddr;
-                        newParamList.Add(_indicationSVItem);
+                        if (newSVItem != null)
+                        {
+                            NewIndicationSVId = newSVItem.svID;
+                            NewIndicationSVAddress = newSVItem.iAddr;
+                        }
+                        if (newParamList != null && _indicationSVItem != null)
+                        {
+                            newParamList.Add(_indicationSVItem);
+                        }
                         break;
 
                     case Foundation.Enumerations.StatevariableParameterType.GetSet:
