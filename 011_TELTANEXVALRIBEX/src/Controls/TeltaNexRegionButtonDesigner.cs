@@ -140,7 +140,7 @@ namespace TELTANEX.VALRIBEX.Controls
 
             // Handles are editable only while this control is among the selected components and it
             // is not locked.
-            _editMode = open && (SelectionRules != SelectionRules.Locked);
+            _editMode = open && (SelectionRules & SelectionRules.Locked) == 0;
 
             if (open)
             {
@@ -214,7 +214,7 @@ namespace TELTANEX.VALRIBEX.Controls
             Point pp = _regionControl.DesignerControl.PointToClient(Cursor.Position);
 
             // check if we're over a vertice
-            _currentNub = IsPointOverNubbin(pp);
+            _currentNub = (_editMode && (SelectionRules & SelectionRules.Locked) == 0) ? IsPointOverNubbin(pp) : -1;
 
             // No vertex under the mouse, so the normal designer drag (move or select) runs
             // instead.
@@ -259,6 +259,14 @@ namespace TELTANEX.VALRIBEX.Controls
             if (_currentNub == -1)
             {
                 base.OnMouseDragEnd(cancel);
+                return;
+            }
+
+            if (cancel)
+            {
+                _regionControl.Vertices[_currentNub] = _dragVert;
+                _currentNub = -1;
+                _regionControl.DesignerControl.InvalidateEx();
                 return;
             }
 
