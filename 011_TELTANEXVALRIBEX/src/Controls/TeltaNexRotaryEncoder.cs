@@ -2365,8 +2365,8 @@ public class TeltaNexRotaryEncoder : TeltaNexSVControl, IDrawFastControl
             // range: 5 means 0.05 per wheel notch or arrow key, clamped to the rotary limits.
             nextPos += m_RotaryBumpIncrement / 100.0 * bump;
 
-            if (nextPos > m_RotaryMaxPos) nextPos = m_RotaryMaxPos;
-            else if (nextPos < m_RotaryMinPos) nextPos = m_RotaryMinPos;
+            if (nextPos > Math.Max(m_RotaryMaxPos, m_RotaryMinPos)) nextPos = Math.Max(m_RotaryMaxPos, m_RotaryMinPos);
+            else if (nextPos < Math.Min(m_RotaryMaxPos, m_RotaryMinPos)) nextPos = Math.Min(m_RotaryMaxPos, m_RotaryMinPos);
             sv.SV.UnitPosition = nextPos;
             UpdateShadowSVs(sv);
         }
@@ -2380,10 +2380,10 @@ public class TeltaNexRotaryEncoder : TeltaNexSVControl, IDrawFastControl
             //Then clamp it as well and Recalculate position with it
             double bumpVal = sv.SV.UnitBumpToUnitValue(bumpSet);
 
-            if (bumpVal > m_RotaryMaxVal)
-                bumpVal = m_RotaryMaxVal;
-            if (bumpVal < m_RotaryMinVal)
-                bumpVal = m_RotaryMinVal;
+            if (bumpVal > Math.Max(m_RotaryMaxVal, m_RotaryMinVal))
+                bumpVal = Math.Max(m_RotaryMaxVal, m_RotaryMinVal);
+            if (bumpVal < Math.Min(m_RotaryMaxVal, m_RotaryMinVal))
+                bumpVal = Math.Min(m_RotaryMaxVal, m_RotaryMinVal);
 
             sv.SV.UnitValue = bumpVal;
             UpdateShadowSVs(sv);
@@ -2400,8 +2400,8 @@ public class TeltaNexRotaryEncoder : TeltaNexSVControl, IDrawFastControl
             else
                 nextVal -= nextValSet;
 
-            if (nextVal > m_RotaryMaxVal) nextVal = m_RotaryMaxVal;
-            if (nextVal < m_RotaryMinVal) nextVal = m_RotaryMinVal;
+            if (nextVal > Math.Max(m_RotaryMaxVal, m_RotaryMinVal)) nextVal = Math.Max(m_RotaryMaxVal, m_RotaryMinVal);
+            if (nextVal < Math.Min(m_RotaryMaxVal, m_RotaryMinVal)) nextVal = Math.Min(m_RotaryMaxVal, m_RotaryMinVal);
 
             sv.SV.UnitValue = nextVal;
             UpdateShadowSVs(sv);
@@ -2875,6 +2875,8 @@ public class TeltaNexRotaryEncoder : TeltaNexSVControl, IDrawFastControl
         m_MeterSepAngle = Safe.ToDouble(h["SepAngle"]);
         m_MeterSegAngle = Safe.ToDouble(h["SegAngle"]);
         m_MeterNumSegs = Safe.ToInt(h["NumSegs"]);
+        // The end angle is not stored: it is where the last segment ends.
+        m_MeterEndAngle = m_MeterStartAngle + m_MeterNumSegs * m_MeterSegAngle + (m_MeterNumSegs - 1) * m_MeterSepAngle;
         m_MeterOnColor = Safe.ToColor(h["OnColor"]);
         m_MeterOffColor = Safe.ToColor(h["OffColor"]);
         m_MeterSegBorderColor = Safe.ToColor(h["SegBorder"]);
