@@ -491,8 +491,9 @@ namespace TELTANEX.VALRIBEX.Controls
 						_crcObj.StringCrc32(newVal, ref c._uint32);
 
 						// A repaint is also forced when the cache matches but the box text
-						// differs, which covers edits the user left unsent.
-						if (c._float != svItem.stateCache || !string.Equals(_guts.Text, newVal))
+						// differs, which covers edits the user left unsent; text the user is
+						// still typing is kept.
+						if (c._float != svItem.stateCache || (!Focused && !string.Equals(_guts.Text, newVal)))
 						{
 							svItem.stateCache = c._float;
 							// first SV is always primary...
