@@ -543,7 +543,10 @@ namespace TELTANEX.VALRIBEX.Controls
 					new PointF(i * majorTickInterval +leftMargin, this.ClientRectangle.Top + highMargin + majorTickLength + labelOffset);
 				// With ticks hidden, the label moves back by the tick length and offset, so it
 				// starts at the margin.
-				labelPoint.X = labelPoint.X-(displayTicks?0:majorTickLength + labelOffset);
+				if(orientation == TickOrientation.Vertical)
+					labelPoint.X = labelPoint.X-(displayTicks?0:majorTickLength + labelOffset);
+				else
+					labelPoint.Y = labelPoint.Y-(displayTicks?0:majorTickLength + labelOffset);
 				
 				if(displayTicks)
 				{
@@ -605,9 +608,12 @@ namespace TELTANEX.VALRIBEX.Controls
 							i * majorTickInterval + highMargin) :
 							new PointF(i * majorTickInterval +leftMargin, 
 							this.ClientRectangle.Bottom - lowMargin - this.FontHeight - majorTickLength - labelOffset);
-				// This mirrors the left case: with ticks hidden, the label moves right to sit
+				// This mirrors the left case: with ticks hidden, the label moves right (or down) to sit
 				// against the margin.
-				labelPoint.X = labelPoint.X+(displayTicks?0:majorTickLength + labelOffset);
+				if(orientation == TickOrientation.Vertical)
+					labelPoint.X = labelPoint.X+(displayTicks?0:majorTickLength + labelOffset);
+				else
+					labelPoint.Y = labelPoint.Y+(displayTicks?0:majorTickLength + labelOffset);
 				
 				if(displayTicks)
 				{
