@@ -499,7 +499,7 @@ namespace TELTANEX.VALRIBEX.Graphs
         addrForm.ControlType = eControlCompatibility.Numeric;
         addrForm.AddressMode = AddressMode.CHANNEL_ACTIVE_ADDRESS;
         TeltaNexEQCurve curve = null;
-        if ((curveCombo.SelectedIndex > -1) && (curveCombo.SelectedIndex < _curves.Length))
+        if ((_curves != null) && (curveCombo.SelectedIndex > -1) && (curveCombo.SelectedIndex < _curves.Length))
           curve = _curves[curveCombo.SelectedIndex];
         if (curve != null)
         {
