@@ -340,9 +340,15 @@ namespace TELTANEX.VALRIBEX.Graphs
                     TeltaNexMEQCurve crvMeq = _curve as TeltaNexMEQCurve;
                     if (crvMeq != null)
                     {
-                        // Dragging an MEQ block writes only FreqLo, so the next CalculateLocation
-                        // recomputes the midpoint from the moved FreqLo and the unchanged FreqHi.
-                        crvMeq.FreqLo = _frequency;
+                        // Dragging an MEQ block shifts FreqLo and FreqHi by the same screen-x
+                        // distance, so the band keeps its width and its midpoint follows the cursor.
+                        float xLo = _parentGraph.ConvertFreqToX(crvMeq.FreqLo);
+                        float xHi = _parentGraph.ConvertFreqToX(crvMeq.FreqHi);
+                        float shift = (X + _offsetX) - (xLo + xHi) / 2;
+                        double newLo = _parentGraph.ConvertXToFreq(xLo + shift);
+                        double newHi = _parentGraph.ConvertXToFreq(xHi + shift);
+                        crvMeq.FreqLo = newLo;
+                        crvMeq.FreqHi = newHi;
                     }
                     break;
                 default:
