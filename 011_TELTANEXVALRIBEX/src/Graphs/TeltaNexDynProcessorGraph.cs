@@ -244,8 +244,7 @@ namespace TELTANEX.VALRIBEX.Graphs
             if (_channels != null && _channels.Count > 0)
             {
                 _numChannels = _channels.Count;
-                _selectedChannel = _channels[0];
-                _selectedChannel.IsSelected = true;
+                SetSelectedChannel(0, null);
             }
             else
             {
@@ -420,7 +419,7 @@ namespace TELTANEX.VALRIBEX.Graphs
             get { return _selectedChannelNumber + 1; }
             // The user-facing number is 1-based and is checked against the channel count before
             // being stored 0-based.
-            set { if (value > 0 && _channels != null && value <= _channels.Count) _selectedChannelNumber = value - 1; }
+            set { if (value > 0 && _channels != null && value <= _channels.Count) SetSelectedChannel(value - 1, null); }
         }
 
         [Description("Color for the channel."), DisplayName("Channel Color"), DefaultValue(typeof(Color), "DarkOrange"), Category("\t\t\t\t\t\tChannel"), PropertyOrder(200)]
@@ -1140,8 +1139,11 @@ namespace TELTANEX.VALRIBEX.Graphs
                 if (channel.IsVisible && channel.IsReadable)
                     channel.Draw(dc);
 
-                // A new brush and pen are created for every channel and only the last ones are
-                // disposed after the loop.
+                // A new brush and pen are created for every channel; the previous ones are
+                // disposed first and the last ones after the loop.
+                var_gBrush.Dispose();
+                var_cBrush.Dispose();
+                var_wPen.Dispose();
                 var_gBrush = new SolidBrush(channel.ChannelColor);
 
                 // The selected channel's label box uses alpha 64, and the others alpha 16, so the
@@ -1151,6 +1153,7 @@ namespace TELTANEX.VALRIBEX.Graphs
                 else
                     channelColor = Color.FromArgb(16, channel.ChannelColor.R, channel.ChannelColor.G, channel.ChannelColor.B);
 
+                var_gBrush.Dispose();
                 var_gBrush = new SolidBrush(channel.ChannelColor);
                 var_cBrush = new SolidBrush(channelColor);
                 var_wPen = new Pen(var_cBrush);
@@ -1175,6 +1178,7 @@ namespace TELTANEX.VALRIBEX.Graphs
                     dc.DrawRectangle(var_wPen, channel.ChannelLabelPos.X + 1 - d, channel.ChannelLabelPos.Y + 1, 26 + d, 10);
                     dc.DrawString(channel.ChannelLabel, f, var_gBrush, channel.ChannelLabelPos.X - d, channel.ChannelLabelPos.Y);
                 }
+                f.Dispose();
 
             }
             var_gBrush.Dispose();
@@ -1248,10 +1252,11 @@ namespace TELTANEX.VALRIBEX.Graphs
         /// <param name="showGrid">determines whether or not we want to have lots of lines</param>
         private void DrawGrid(bool showGrid)
 		{
-			if( this._background == null || this._background.Height != GraphAndMarginHeight || this._background.Width != Width)
+			if( this._background == null || this._background.Height != GraphAndMarginHeight || this._background.Width != GraphWidth + 70)
 			{
-				// The bitmap is GraphWidth+70 wide, but this test compares it against Width.
-				// Whenever those differ, a new bitmap is allocated on every paint.
+				// The bitmap is GraphWidth+70 wide and is only reallocated when that width or the
+				// height changes; the old one is disposed.
+				if (_background != null) _background.Dispose();
 				_background = new Bitmap(GraphWidth + 70,GraphAndMarginHeight, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 			}
 
@@ -1531,7 +1536,7 @@ namespace TELTANEX.VALRIBEX.Graphs
             {
                 TeltaNexDynProcessorCurve newCurve = null;
                 // This is always true inside the loop. If DynGraphType is NONE, newCurve stays
-                // null and the next line throws.
+                // null and the channel is left without curves.
                 if (i < _numCurvesPerChannel )
                 {
                     if (_dynGraphType == DynGraphType.COMPRESSOR)
@@ -1552,6 +1557,12 @@ namespace TELTANEX.VALRIBEX.Graphs
                     }
                 }
 
+                if (newCurve == null)
+                {
+                    _channels[index].Curves = newCurves;
+                    channel.ResumeLayout(false);
+                    break;
+                }
                 newCurve.ParentGraph = this;
                 newCurve.ParentChannel = channel;
                 newCurves.Insert(i, newCurve);
