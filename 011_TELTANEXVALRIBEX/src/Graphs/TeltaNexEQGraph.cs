@@ -782,7 +782,7 @@ namespace TELTANEX.VALRIBEX.Graphs
         public int BlockHeight
         {
             get { return _blockHeight; }
-            set { if (value > 10 && value < 100) { _blockHeight = value; this.SetCurvesStale(); PropagateBlockSize(); InvalidateEx(); } }
+            set { if (value > 10 && value < 100) { _blockHeight = value; PropagateMargins(); InvalidateEx(); } }
         }
 
         [DescriptionAttribute("Font for control block labels.")]
@@ -1626,7 +1626,7 @@ namespace TELTANEX.VALRIBEX.Graphs
             {
                 // Assigning channels selects the first channel and rebuilds margins and blocks. An
                 // empty array clears the count and selection but leaves the old blocks in place.
-                _channels = value;
+                _channels = value ?? new EQChannel[0];
 
                 if (_channels != null && _channels.Length > 0)
                 {
@@ -2523,6 +2523,12 @@ namespace TELTANEX.VALRIBEX.Graphs
                 }
             }
             channel.Curves = tempHold;
+            int firstCurveIndex = 0;
+            for (int c = 0; _channels != null && c < _numChannels - 1 && c < _channels.Length; c++)
+            {
+                if (_channels[c] != null && _channels[c].Curves != null)
+                    firstCurveIndex += _channels[c].Curves.Length;
+            }
 
             for (int i = oldSize; i < channel.Curves.Length; i++)
             {
@@ -2560,7 +2566,7 @@ namespace TELTANEX.VALRIBEX.Graphs
                 curve.ParentChannel = channel;
                 // Index and channel number assume the channel being filled is the last one.
                 // Callers must raise the channel count first.
-                curve.CurveIndex = _numChannels - 1;
+                curve.CurveIndex = firstCurveIndex + i;
                 curve.BandNumber = i;
                 curve.ChannelNumber = _numChannels - 1;
                 switch (_curveColorScheme)
@@ -3916,8 +3922,8 @@ namespace TELTANEX.VALRIBEX.Graphs
 
 
         /// <summary>
-        /// Curves are given the margin-reduced size here, without subtracting the block height,
-        /// while GraphHeight does subtract it.
+        /// Curves are given the margin-reduced size here, less the block height when blocks are
+        /// shown, as GraphHeight is.
         /// </summary>
         protected override void OnSizeChanged(System.EventArgs e)
         {
@@ -3935,7 +3941,7 @@ namespace TELTANEX.VALRIBEX.Graphs
         [Browsable(false)]
         public Size ChildCurveSize
         {
-            get { return new Size(this.Width - (2 * _marginWidth), this.Height - (2 * _marginHeight)); }
+            get { return new Size(this.Width - (2 * _marginWidth), this.GraphHeight); }
         }
 
         /// <summary>
