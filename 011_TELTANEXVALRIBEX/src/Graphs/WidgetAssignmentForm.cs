@@ -417,7 +417,7 @@ namespace TELTANEX.VALRIBEX.Graphs
 			bool parmExists = false;
 			foreach(string s in info.ParameterList)
 			{
-				if (assignmentComboBox.FindString(s) != -1)
+				if (assignmentComboBox.FindStringExact(s) != -1)
 				{
                     parmExists = true;
 					break;
