@@ -77,6 +77,11 @@ namespace Components
         DispatcherTimer _dispatcherTimer;
 
         /// <summary>
+        /// How many loaded panels draw on each worker dispatcher; the last one unloaded shuts it down.
+        /// </summary>
+        static readonly Dictionary<Dispatcher, int> _panelsPerDispatcher = new Dictionary<Dispatcher, int>();
+
+        /// <summary>
         /// Meters drawn each tick; enumerated under QMeterMapViewModel.LockObject.
         /// </summary>
         List<QMeterMapViewModel.MeterMapItem> _metersST = new List<QMeterMapViewModel.MeterMapItem>();
@@ -173,6 +178,7 @@ namespace Components
                     // InitializeOnExistingWorkerThread only adds a Tick handler and does not
                     // create a timer.
                     Interlocked.Exchange(ref _dispatcherTimer, choices.ExistingTimer);
+                CountPanels(choices.ExistingDispatcher, 1);
                 Interlocked.Exchange(ref _workerThreadDispatcher, choices.ExistingDispatcher);
                 _workerThreadDispatcher.BeginInvoke(new Action(InitializeOnExistingWorkerThread));
 
@@ -209,6 +215,7 @@ namespace Components
         {
             // Published before Dispatcher.Run so other threads see it once the thread is up; the
             // refresh queued below runs only after Run starts the loop.
+            CountPanels(Dispatcher.CurrentDispatcher, 1);
             Interlocked.Exchange(ref _workerThreadDispatcher, Dispatcher.CurrentDispatcher);
 
             if (_needsRefreshOnStartup)
@@ -226,11 +233,25 @@ namespace Components
         {
             this.Unloaded -= OnUnloaded;
 
-            if (_workerThreadDispatcher != null)
+            if (_workerThreadDispatcher != null && CountPanels(_workerThreadDispatcher, -1) == 0)
             {
-                // Shuts down the worker thread's dispatcher, even when it is shared with other
-                // panels.
+                // Shuts down the worker thread's dispatcher once no other panel draws on it.
                 _workerThreadDispatcher.BeginInvokeShutdown(DispatcherPriority.Render);
+            }
+        }
+
+        private static int CountPanels(Dispatcher dispatcher, int change)
+        {
+            lock (_panelsPerDispatcher)
+            {
+                int panels;
+                _panelsPerDispatcher.TryGetValue(dispatcher, out panels);
+                panels += change;
+                if (panels > 0)
+                    _panelsPerDispatcher[dispatcher] = panels;
+                else
+                    _panelsPerDispatcher.Remove(dispatcher);
+                return panels;
             }
         }
 
@@ -293,7 +314,10 @@ namespace Components
 
         public void AddMeters(QMeterMapViewModel.MeterMapItem meter)
         {
-            _metersST.Add(meter);
+            lock (QMeterMapViewModel.LockObject)
+            {
+                _metersST.Add(meter);
+            }
         }
 
         private void WorkerThreadTick(object sender, EventArgs e)
@@ -314,9 +338,10 @@ namespace Components
 
             SetNewBitmapPositionAndSizeIfNeeded(SetBitmapSizeAndResolution);
 
-            // Leaves _stillWorking true, so ticks stay skipped for as long as no bitmap exists.
+            // Clears _stillWorking, so later ticks try again to get a bitmap.
             if (_bitmap == null)
             {
+                _stillWorking = false;
                 return;
             }
 
