@@ -8,10 +8,11 @@ namespace Components
     public class QFaderViewModel : QSubrangedViewModel
     {
         /// <summary>
-        /// The cap brush is static, so setting FaderCapColor on one fader changes it for every
-        /// fader, yet only the instance that was set raises the change event.
+        /// The default cap brush is static; each fader keeps its own cap brush, starting from that default.
         /// </summary>
         static private Brush _faderCapColor;
+
+        private Brush _capColor = _faderCapColor;
 
         static QFaderViewModel()
         {
@@ -32,10 +33,10 @@ namespace Components
         Category("Appearance")]
         public Brush FaderCapColor
         {
-            get { return _faderCapColor; }
+            get { return _capColor; }
             set
             {
-                _faderCapColor = value;
+                _capColor = value;
                 OnPropertyChanged("FaderCapColor");
             }
         }
