@@ -227,13 +227,17 @@ namespace Components
             get { return _qSubrangedModel.Orientation; }
             set
             {
+                bool turned = _qSubrangedModel.Orientation != value;
                 _qSubrangedModel.Orientation = value;
                 OnPropertyChanged("Orientation");
 
                 // Width and height are swapped so the control keeps its footprint when turned,
                 // e.g. 40x200 becomes 200x40.
-                Size s = Size;
-                Size = new Size(s.Height, s.Width);
+                if (turned)
+                {
+                    Size s = Size;
+                    Size = new Size(s.Height, s.Width);
+                }
             }
         }
 
