@@ -345,12 +345,13 @@ namespace Components.ViewModels
         {
             set
             {
-                // Old functions are unhooked and disposed before replacement, so a list passed
-                // back in is disposed too.
+                // Old functions are unhooked before replacement, and those not kept in the new
+                // list are disposed.
                 foreach (SystemFunction func in _systemFunctions)
                 {
                     func.ConnectionChanged -= SystemFunction_ConnectionChanged;
-                    func.Dispose();
+                    if (value == null || !value.Contains(func))
+                        func.Dispose();
                 }
 
                 if (value == null)
