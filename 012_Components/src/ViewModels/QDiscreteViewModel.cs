@@ -156,7 +156,7 @@ namespace Components.ViewModels
                 if (view != null && !view.MoveCurrentTo(SelectedItem))
                 {
                     // If its not in the filtered list, select whatever _filteredListDefaultItem was defined
-                    var defaultItem = _items.FirstOrDefault(item => item.Display == _filteredListDefaultItem);
+                    var defaultItem = _items.FirstOrDefault(item => object.Equals(item.Display, _filteredListDefaultItem));
 
 
                     if (defaultItem != null && view.MoveCurrentTo(defaultItem))
