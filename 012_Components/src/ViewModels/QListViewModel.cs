@@ -43,8 +43,9 @@ namespace Components.ViewModels
             {
                 _items.Add(new DiscreteItem(item.Display, item.Value));
             }
-            // Throws if nothing is selected yet; otherwise reselects by value among the new items.
-            _selectedItem = Select(_selectedItem.Value);
+            // Keeps no selection if nothing is selected yet; otherwise reselects by value among the new items.
+            if (_selectedItem != null)
+                _selectedItem = Select(_selectedItem.Value);
             OnPropertyChanged("SelectedItem");
         }
         public override void Filters(List<object> filters, object defaultItem)
