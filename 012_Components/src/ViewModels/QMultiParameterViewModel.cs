@@ -402,8 +402,8 @@ namespace Components.ViewModels
 			}
 			set
 			{
-				// A null value throws here because Equals is called on it.
-				_qMultiParameterModel.ValueUnit = value.Equals(string.Empty) ? "" : value;
+				// A null value is stored as an empty unit.
+				_qMultiParameterModel.ValueUnit = string.IsNullOrEmpty(value) ? "" : value;
 				OnPropertyChanged("ValueUnit");
 				ValueUnitChanged();
 			}
