@@ -89,8 +89,8 @@ namespace Components.Views
 
             List<PropertyInfo> properties = props.ToList();
 
-            // customAttr is not reset each time through the loop, so a property with no attribute
-            // reuses the previous property's attribute and still gets a column.
+            // customAttr is reset each time through the loop, so a property with no attribute
+            // gets no column.
             GridViewColumnInfoAttribute customAttr = null;
 
             // Column order follows reflection order plus each Position, so the same Position can
@@ -98,6 +98,7 @@ namespace Components.Views
             for (int j = 0; j < properties.Count; j++)
             {
                 PropertyInfo property = properties[j];
+                customAttr = null;
 
                 // A class-level attribute for a property takes precedence over one declared on the
                 // property itself.
