@@ -514,6 +514,30 @@ namespace PMShell.Tests
         }
 
         [Test]
+        public void VenueModel_ADeviceLeftOfTheOriginIsSavedAndLoadedAtItsPlace()
+        {
+            var root = new Mock<INodeCollection>();
+            root.Setup(x => x.Key).Returns(new VenueElementKey("root", VenueElementKeyType.CollectionKey));
+            var aggregator = new Mock<INodeAggregator>();
+            aggregator.Setup(x => x.Root).Returns(root.Object);
+            var device = new MementoTestDevice { Name = "Amp A", Key = new VenueElementKey("amp-1", VenueElementKeyType.DeviceKey), LocationHint = new Point(-40, 25) };
+            root.Setup(x => x.GetByElementKey(It.IsAny<System.Xml.Linq.XElement>())).Returns(root.Object);
+            root.Setup(x => x.GetByElementKey(It.Is<System.Xml.Linq.XElement>(k => k.ToString().Contains("amp-1")))).Returns(device);
+            var model = new VenueModel(new Mock<IProductFactory>().Object, new Mock<INodeCollectionFactory>().Object,
+                new Mock<INodeWindowHelper>().Object, aggregator.Object, new Mock<IEventAggregator>().Object,
+                new Mock<INodeEvents>().Object, new Mock<IExplorer>().Object, new VenueElementCollection());
+            model.AddDevice(device);
+            var s = new StringWriter();
+            using (var w = new XmlTextWriter(s))
+                model.ToXml(w);
+
+            device.LocationHint = Point.Empty;
+            model.FromXml(new XmlTextReader(new StringReader(s.ToString())));
+
+            Assert.AreEqual(new Point(-40, 25), device.LocationHint);
+        }
+
+        [Test]
         public void NodeMemento_RebuildsTheDeviceFromItsSnapshot_AtANewAddressOnlyWhenCopying()
         {
             IVenueElementKey rackKey;

@@ -438,8 +438,9 @@ namespace Venue.Models
 			#region ICommand Members
 
 			/// <summary>
-			/// Paste has no construct or destruct of its own. Both directions run Execute on every
-			/// child in list order, and the hooks fail if they are ever reached.
+			/// Paste has no construct or destruct of its own. Execute runs Execute on every child in
+			/// list order, Unexecute runs Unexecute on every child in reverse order, and the hooks
+			/// fail if they are ever reached.
 			/// </summary>
 			public bool Execute()
 			{
@@ -449,7 +450,12 @@ namespace Venue.Models
 
 			public bool Unexecute()
 			{
-				Paste();
+				for (int i = Count - 1; i >= 0; --i)
+				{
+					var c = GetChild(i);
+					if (c != null)
+						c.Unexecute();
+				}
 				return true;
 			}
 
@@ -1238,8 +1244,8 @@ namespace Venue.Models
 						{
 							// The pattern matches the text that Point.ToString writes, for example
 							// "{X=3,Y=5}". Groups 1 and 2 are the named X and Y groups, because
-							// the pattern has no unnamed groups. Only non-negative integers match.
-							var regexp = new Regex("{X=(?<X>\\d+),Y=(?<Y>\\d+)}");
+							// the pattern has no unnamed groups. Negative integers match as well.
+							var regexp = new Regex("{X=(?<X>-?\\d+),Y=(?<Y>-?\\d+)}");
 							var match = regexp.Match(venueItemElement.Element("LocationHint").Value);
 							var xText = match.Groups[1].Value;
 							var yText = match.Groups[2].Value;
