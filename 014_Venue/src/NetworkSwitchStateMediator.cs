@@ -51,7 +51,7 @@ namespace Venue
                     GuardClause.Confirm("NetworkSwitchStateMediator", networkSwitch, nodeAggregator, events, stateEvents, prodInfo, switchMonitor);
 
                     // A device that is not an IGenericSwitch leaves _networkSwitch null, and
-                    // Dispose then dereferences it.
+                    // Dispose then skips it.
                     var networkSwitch1 = networkSwitch as IGenericSwitch;
                     if (networkSwitch1 != null)
                     {
@@ -77,7 +77,10 @@ namespace Venue
 
                 public void Dispose()
                 {
-                    _networkSwitch.SwitchOnlineStatusChanged -= NetworkSwitch_SwitchOnlineStatusChanged;
+                    if (_networkSwitch != null)
+                    {
+                        _networkSwitch.SwitchOnlineStatusChanged -= NetworkSwitch_SwitchOnlineStatusChanged;
+                    }
                     _events.Unsubscribe(this);
 
                     _stateMachine.Unsubscribe(this, MwfState.LoadSilverlightData);
