@@ -115,6 +115,7 @@ namespace Venue
             // reversibility, locate or matching state shown here.
             GuardClause.Confirm("PM Device Base View model c'tor", prefsContainer, deviceWindowHelper);
             _stateMachine.Subscribe(this, PMDeviceMode.Matching);
+            _stateMachine.Subscribe(this, PMDeviceMode.LowFrequencyMapping);
             _stateMachine.Subscribe(this, PMDeviceMode.Orientation);
             _stateMachine.Subscribe(this, PMOfflineDesign.ResetArea);
             _stateMachine.Subscribe(this, PMOfflineDesign.ResetTopology);
@@ -257,7 +258,7 @@ namespace Venue
                     _pmVenueVM.Find(Model.Parent.Key) as ISpeakerCollectionBaseViewModel;
             }
 
-            if (speakerContainer.CircuitGridModel.IsSideBySide)
+            if (speakerContainer != null && speakerContainer.CircuitGridModel.IsSideBySide)
             {
                 UpdateRearFiringProperty();
                 return;
