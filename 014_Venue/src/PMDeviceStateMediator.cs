@@ -550,7 +550,7 @@ namespace Venue
                 SetIsOnNetwork(false);
                 SetIsSynchronized(false);
             }
-            else if (_stateEvents.IsInMode(PMOnlineControl.MatchAndSyncDevices))
+            else if (_stateEvents.IsInMode(PMPreShowWorkflow.MatchAndSyncDevices))
             {
                 _isMatchedDevicesMode = true;
                 _isSyncDevicesMode = true;

@@ -411,6 +411,25 @@ namespace PMShell.Tests
         }
 
         [Test]
+        public void PMDevice_MatchAndSyncModeShowsAMatchedDeviceAsMatching()
+        {
+            var modes = new HashSet<Enum> { PMPreShowWorkflow.MatchAndSyncDevices };
+            _modes.Setup(m => m.IsInMode(It.IsAny<Enum>())).Returns((Enum m) => modes.Contains(m));
+            var aggregator = new Mock<INodeAggregator>();
+            aggregator.Setup(a => a.GetByHiQnetAddress(Address)).Returns(_node.Object);
+            var mediator = new PMDeviceStateMediator(aggregator.Object, _nodeEvents.Object, _discovery.Object,
+                new Mock<IEventAggregator>().Object, _modes.Object, _products);
+            _node.SetupGet(n => n.IsMatched).Returns(true);
+            mediator.NodeAddress = Address;
+            var entered = new Mock<IModeEnteredMessage>();
+            entered.SetupGet(m => m.CallingMode).Returns(PMPreShowWorkflow.MatchAndSyncDevices);
+            mediator.Handle(entered.Object);
+
+            Assert.AreEqual(DeviceStateType.Matching, mediator.DeviceState);
+            Assert.AreEqual("Matching..", mediator.DeviceStateText);
+        }
+
+        [Test]
         public void PMDevice_OfflineDevicesModeShowsMatchingOrPreviousSync_OutsideItAFaultySyncedDeviceIsYellow()
         {
             var modes = new HashSet<Enum> { PMPreShowWorkflow.OfflineDevices };
