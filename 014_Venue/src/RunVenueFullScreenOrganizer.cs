@@ -239,8 +239,9 @@ namespace Venue
                 case GuiFunctionIndexes.MaximizeWindow:
                     // Showing the frame also brings back the control box, so the control box right
                     // is applied again at the same time.
-                    HandleAddControlBox(!_currentSession.IsAllowedGuiFunction(GuiFunctionIndexes.ShowControlBox));
                     HandleWindowFrame(!access);
+                    HandleAddControlBox(false);
+                    HandleAddControlBox(!_currentSession.IsAllowedGuiFunction(GuiFunctionIndexes.ShowControlBox));
                     break;
                 case GuiFunctionIndexes.ShowControlBox:
                     HandleAddControlBox(!access);
