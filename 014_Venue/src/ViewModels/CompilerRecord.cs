@@ -58,9 +58,9 @@ namespace Venue.ViewModels
             set
             {
                 _connectionStatusImage = value;
-                // The notification uses "ConnectionStatus", not the property name, so a binding to
-                // ConnectionStatusImage is not told about the change.
-                OnPropertyChanged("ConnectionStatus");
+                // The notification uses the property name, so a binding to
+                // ConnectionStatusImage is told about the change.
+                OnPropertyChanged("ConnectionStatusImage");
             }
         }
 
