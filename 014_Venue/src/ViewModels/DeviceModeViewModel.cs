@@ -132,7 +132,7 @@ namespace Venue.ViewModels
             _ncmEvents.ElementAdded += _ncmEvents_ElementAdded;
             _ncmEvents.ElementRemoved += _ncmEvents_ElementRemoved;
             // Only the Offline.On mode is subscribed here, so mode change messages are delivered
-            // for that mode and the CanHiQNetAddress state is refreshed from
+            // for that mode and the CanHiQNetAddress and CanIpAddress states are refreshed from
             // Handle(IModeChangedMessage).
             _stateMachine.Subscribe(this, Offline.On);
         }
@@ -518,6 +518,7 @@ namespace Venue.ViewModels
         public void Handle(IModeChangedMessage message)
         {
             NotifyOfPropertyChange(() => CanHiQNetAddress);
+            NotifyOfPropertyChange(() => CanIpAddress);
         }
 
         /// <summary>
