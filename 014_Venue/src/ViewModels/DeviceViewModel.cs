@@ -989,9 +989,11 @@ namespace Venue.ViewModels
 
         private static bool CurrentUserCanModifyDeviceInfoOnVenue()
         {
-            // This assumes a current session and user exist. Neither is checked here.
-            var user = CheckPoint.CurrentSession.CurrentUser;
-            return user.CanUserDoGuiFunction(GuiFunctionIndexes.VENUE_MODIFYDEVICEINFO);
+            // With no session, modification is allowed; with no current user, it is not.
+            var session = CheckPoint.CurrentSession;
+            if (session == null) return true;
+            var user = session.CurrentUser;
+            return user != null && user.CanUserDoGuiFunction(GuiFunctionIndexes.VENUE_MODIFYDEVICEINFO);
         }
 
         [Browsable(false)]
@@ -1166,6 +1168,7 @@ namespace Venue.ViewModels
                     var matchables = DoDeviceTypesMatch(collection);
                     if (matchables != null)
                     {
+                        matchables.RemoveAll(m => !ConfigurationSettingsMatch(m.Item1, m.Item2) || IsLocked(m.Item1));
                         TryMatchDroppedContainer(collection, matchables);
                     }                 
                 }
@@ -1769,12 +1772,9 @@ namespace Venue.ViewModels
 
             public int Compare(IVenueDevice x, IVenueDevice y)
             {
-                // Sort key packs X into the bits above 8 and ORs Y into the low 8 bits. Example:
-                // X=2, Y=5 gives 517. A Y of 256 or more overlaps X's bits and can reorder
-                // devices.
-                int xPos = (x.LocationHint.X << 8) | x.LocationHint.Y;
-                int yPos = (y.LocationHint.X << 8) | y.LocationHint.Y;
-                return xPos - yPos;                
+                // Devices are ordered by X first, and by Y when X is equal.
+                int xCompare = x.LocationHint.X.CompareTo(y.LocationHint.X);
+                return xCompare != 0 ? xCompare : x.LocationHint.Y.CompareTo(y.LocationHint.Y);
             }
         }
 
