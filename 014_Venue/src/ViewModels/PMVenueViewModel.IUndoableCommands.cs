@@ -52,9 +52,9 @@ namespace Venue.ViewModels
                 // index of those still to visit.
                 for (var i = _originalItemCount - 1; i >= 0; --i)
                 {
-                    // RemoveWithUndo may empty the room faster than the loop counts down; this
-                    // guard stops ElementAt from running on an empty sequence.
-                    if (_model.Items.Count() > 0)
+                    // RemoveWithUndo may shrink the room faster than the loop counts down; this
+                    // guard stops ElementAt from running past the end of the sequence.
+                    if (i < _model.Items.Count())
                     {
                         var item = _model.Items.ElementAt(i);
                         venueItem = _venueViewModel.Find(item.Key);
