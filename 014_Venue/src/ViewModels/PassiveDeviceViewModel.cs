@@ -105,10 +105,11 @@ namespace Venue.ViewModels
         {
             get
             {
-                // Only the three third-party camera and ceiling microphone categories read back
+                // Only the EtherSound, third-party camera and ceiling microphone categories read back
                 // the address; any other category logs a failure and returns an empty string.
                 if (PassiveDevice != null
-                    && (PassiveDevice.Category.Equals(DeviceCategory.ThirdPartyCameraAudioPort)
+                    && (PassiveDevice.Category.Equals(DeviceCategory.EtherSoundPort)
+                        || PassiveDevice.Category.Equals(DeviceCategory.ThirdPartyCameraAudioPort)
                         || PassiveDevice.Category.Equals(DeviceCategory.ThirdPartyCameraOnlyPort)
                         || PassiveDevice.Category.Equals(DeviceCategory.ThirdPartyCeilingMicrophonePort)))
                 {
@@ -122,9 +123,12 @@ namespace Venue.ViewModels
 
             set
             {
-                // Writes are taken only for EtherSoundPort devices, a different category from
-                // those the getter reads.
-                if (PassiveDevice != null && PassiveDevice.Category.Equals(DeviceCategory.EtherSoundPort))
+                // Writes are taken for the same categories the getter reads.
+                if (PassiveDevice != null
+                    && (PassiveDevice.Category.Equals(DeviceCategory.EtherSoundPort)
+                        || PassiveDevice.Category.Equals(DeviceCategory.ThirdPartyCameraAudioPort)
+                        || PassiveDevice.Category.Equals(DeviceCategory.ThirdPartyCameraOnlyPort)
+                        || PassiveDevice.Category.Equals(DeviceCategory.ThirdPartyCeilingMicrophonePort)))
                 {
                     // Validation for IP Address
                     if (!ValidateIPAddress(value))
@@ -283,6 +287,11 @@ namespace Venue.ViewModels
         /// </summary>
         public void Handle(VenueModelLoadedEvent message)
         {
+            if (_passiveDevice == null)
+            {
+                return;
+            }
+
             IsRearFiring = _passiveDevice.IsRearFiring;
         }
 
