@@ -237,6 +237,8 @@ namespace Venue.ViewModels
 
             // We add the device groups.
             // add back and order by key (Brand name).
+            this._products.Clear();
+            this._items.Clear();
             this._products.AddRange(brands.OrderBy(b => b.Header));
 
             // The brand groups must exist before the tree is populated, because
