@@ -564,7 +564,9 @@ namespace Venue.ViewModels {
 
             // Each virtual device is subscribed once per construction. Dispose removes these
             // handlers; without that, the view model would stay referenced by the virtual devices.
-            vd.WirableObjectsAdded += OnWirableObjectsAdded;
+            if (vd != null) {
+                vd.WirableObjectsAdded += OnWirableObjectsAdded;
+            }
         }
 
         private IList<IWirableModel> GetWirableObjects<T>(ISoundwebLondonVirtualDevice vd) {
