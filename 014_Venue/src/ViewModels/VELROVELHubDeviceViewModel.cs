@@ -187,14 +187,16 @@ namespace Venue.ViewModels
 
 		private IVenueDevice FindExistingVenueDevice(UInt16 domainaddress)
 		{
-			// Only class IDs 200, 202, 205 and 206 are searched, and only the low byte of each
+			// Only class IDs 200, 201, 202, 205, 206 and 207 are searched, and only the low byte of each
 			// node address is compared with domainaddress.
 			foreach (var vn in _nodeAggregator.Root.AllVenueDevices)
 			{
 				if (vn is IAKGNHNode)
 				{
 					if (vn.ProductInfo.NodeClassID == 200		//HUB
+						|| vn.ProductInfo.NodeClassID == 201	//SR4000
 						|| vn.ProductInfo.NodeClassID == 202	//SST4
+						|| vn.ProductInfo.NodeClassID == 207	//DSR800
 						|| vn.ProductInfo.NodeClassID == 205	//SR4500
 						|| vn.ProductInfo.NodeClassID == 206	//DSR700
 					)
@@ -360,15 +362,18 @@ namespace Venue.ViewModels
 								(d as IAKGNHNode).AssociatedHubAddress = hub.Address;
 							}
 						}
-						else
+						else if (item != null)
 						{
 							var v1 = _nodeAggregator.Root.AllVenueDevices;
-							// This branch also runs when no slot has the given ID, in which case
-							// item is null.
+							// This branch runs only for an occupied slot with the given ID.
 							var v = v1.Where(vNode => vNode is INode && item.Device.Address == (vNode as INode).Address)
  								.Select(vNode => vNode as IAKGNHNode);
-							v.FirstOrDefault().IsMatched = true;
-							v.FirstOrDefault().Online = true;
+							var first = v.FirstOrDefault();
+							if (first != null)
+							{
+								first.IsMatched = true;
+								first.Online = true;
+							}
 						}
 					}
 					break;
