@@ -171,8 +171,8 @@ namespace Venue.ViewModels
         {
             get
             {
-                // The name is hidden when container names are turned off, but the setter still
-                // uses this getter's value.
+                // The name is hidden when container names are turned off; the setter uses the
+                // base name instead.
                 if (IsShowingContainerNames)
                 {
                     return base.Name;
@@ -188,7 +188,10 @@ namespace Venue.ViewModels
                 // the panel name contains the vrack name, if you rename the vrack you need
                 // to update the panel name throughout the system, for example the
                 // message logging dialog includes the panel names.
-                _vRackPanelName = _vRackPanelName.Replace(Name, value);
+                if (!string.IsNullOrEmpty(base.Name))
+                {
+                    _vRackPanelName = _vRackPanelName.Replace(base.Name, value);
+                }
                 base.Name = value;
             }
         }
