@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics;
 using System.Threading;
 using Foundation;
@@ -34,7 +35,14 @@ namespace Storage.Database
          stopwatch.Start();
          // Reading Instance builds the singleton, which opens the database file and fills the
          // tables; the result is not otherwise used.
-         PresetDatabase pldb = PresetDatabase.Instance;
+         try
+         {
+            PresetDatabase pldb = PresetDatabase.Instance;
+         }
+         catch (Exception ex)
+         {
+            Debug.WriteLine(ex);
+         }
          // Clearing the reference marks the load as finished, so a later Stop does nothing.
          _thread = null;
       }
