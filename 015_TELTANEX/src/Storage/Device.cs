@@ -616,7 +616,7 @@ namespace Storage
       if (deviceInfo != null)
         productInfo.DeviceInfo.FromXml(deviceInfo);
 
-      XElement zOrderIndex = dataElement.Element("ZOrderIndex");
+      XAttribute zOrderIndex = dataElement.Attribute("ZOrderIndex");
       if (zOrderIndex != null)
         int.TryParse(zOrderIndex.Value, out _zOrderIndex);
     }
