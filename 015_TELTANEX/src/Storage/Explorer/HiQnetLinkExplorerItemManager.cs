@@ -852,9 +852,11 @@ namespace Storage.Explorer
         {
             LinkExplorerItemPackage items = GetSelectedLinkExplorerItems();
 
-            // Auto-compositing stays on only for the duration of the delete calls; every early
-            // return between here and the reset below leaves it switched on.
+            // Auto-compositing stays on only for the duration of the delete calls; the finally
+            // block below switches it off again on every exit path.
             Caretaker.Instance.IsAutoCompositing = true;
+            try
+            {
 
             // The branches are exclusive: if any folder is selected, selected link objects and
             // attached things are ignored for this command; objects win over attached things the
@@ -891,8 +893,7 @@ namespace Storage.Explorer
                     {
                         TelnetLog.Fail("Could not find folder in tree");
                         // A single selected folder missing from the hierarchy aborts the whole
-                        // delete, so none of the selected folders are removed, but
-                        // IsAutoCompositing is left true because the reset below is skipped.
+                        // delete, so none of the selected folders are removed.
                         return;
                     }
 
@@ -936,7 +937,11 @@ namespace Storage.Explorer
                 }
             }
 
-            Caretaker.Instance.IsAutoCompositing = false;
+            }
+            finally
+            {
+                Caretaker.Instance.IsAutoCompositing = false;
+            }
         }
 
         public void PerformMoveOnSelectedLinkExplorerItemsToFolder()
