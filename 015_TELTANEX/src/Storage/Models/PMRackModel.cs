@@ -839,7 +839,7 @@ namespace Storage.Models
         {
             if (ContainerType == DeviceContainerType.VRack)
             {
-                if (_productName == "VRack12000")
+                if (_productName == "VRack12000" || _productName == "VRACK 12000" || _productName == "VRACK")
                 {
                     ChangeOutputWiringModeToCustom(VRackOutputWiringModes.Custom12000);
                 }
