@@ -89,7 +89,7 @@ namespace PMShell.Tests
 
          // The device's own Set writes the configuration that a talker on the same variable reads.
          talker.GetType().GetMethod("Set").Invoke(talker, new object[] { new ushort[] { 4, 5 }, new[] { "x", "y" }, AvbStreamMode.Direct, "Direct:" + ID, "Main", null });
-         Assert.That(config.Value, Is.EqualTo("stream= Direct:" + ID + "@0,1 inputs=x,y"));
+         Assert.That(config.Value, Is.EqualTo("stream= Direct:" + ID + "@4,5 inputs=x,y"));
          IHiQNetAVBTalkerStream reader = AVBTalkerStreamFactory.Create(0, config, new StateVariable(1, 2, null), new StateVariable(1, 3, null), name);
          Assert.That(reader.IsConfigured, Is.True);
          Assert.That(reader.StreamIDWithType, Is.EqualTo("Direct:" + ID));

@@ -379,22 +379,22 @@ namespace TELTANEX.VALRIBEX.Storage.AVB
                 ListenerNodeKeyObjectKeyMap = new Dictionary<IVenueElementKey, List<IVenueElementKey>>();
             }
             /// <summary>
-            /// Serialize the config to string: the StreamIDWithType, the slot indices and the inputs.
+            /// Serialize the config to string: the StreamIDWithType, the slot values and the inputs.
             /// Returns an empty string when the slot map is empty.
             /// </summary>
             /// <returns></returns>
             private string WriteToStringConfigSV()
             {
                 StringBuilder builder = new StringBuilder();
-                // Example: with two slots and inputs a and b, the result is "stream= ID@0,1
-                // inputs=a,b". Note that the slot indices are written rather than the slot values.
+                // Example: with slots 0 and 1 and inputs a and b, the result is "stream= ID@0,1
+                // inputs=a,b". Note that the slot values are written rather than the slot indices.
                 if (_slotMap.Length > 0)
                 {
                     builder.AppendFormat("stream= {0}", StreamIDWithType);
                     builder.AppendFormat("@");
                     for (int i = 0; i < _slotMap.Length; i++)
                     {
-                        builder.AppendFormat("{0}", i);
+                        builder.AppendFormat("{0}", _slotMap[i]);
                         if (i != _slotMap.Length - 1)
                         {
                             builder.AppendFormat(",");
