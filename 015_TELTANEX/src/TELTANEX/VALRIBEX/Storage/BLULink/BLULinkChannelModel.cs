@@ -432,9 +432,9 @@ namespace TELTANEX.VALRIBEX.Storage.BLULink
 
             if (blulinkChannel.BusSlot != null)
             {
-                // Assigns the field directly, so no slot configuration handler is attached and no
-                // event is raised.
-                _busSlot = _bluLinkBus.BusSlots[blulinkChannel.BusSlot.SlotId - 1];
+                // Assigns through the property, so the slot configuration handler is attached and
+                // views are told to read the routing text again.
+                BusSlot = _bluLinkBus.BusSlots[blulinkChannel.BusSlot.SlotId - 1];
             }
         }
 
@@ -484,9 +484,9 @@ namespace TELTANEX.VALRIBEX.Storage.BLULink
                     _bluLinkBus = BLULinkBusManager.Instance.BluLinkBusList[0];
                 }
 
-                // Assigned without subscribing, so restored channels do not hear slot
-                // configuration changes until BusSlot is set through the property.
-                _busSlot = _bluLinkBus.GetBusSlotByID(ushort.Parse(self.Element("BusSlot").Attribute("SlotId").Value));
+                // Assigned through the property, so restored channels hear slot configuration
+                // changes.
+                BusSlot = _bluLinkBus.GetBusSlotByID(ushort.Parse(self.Element("BusSlot").Attribute("SlotId").Value));
             }
         }
 
