@@ -171,6 +171,11 @@ namespace TELTANEX.VALRIBEX.Storage.BLULink
             // remainder channels.
             int divider = numChannels / firstLeveldivideby;
 
+            if (divider < 1)
+            {
+                return;
+            }
+
             // Leaf headers carry a leading space, for example " 5".
             if(numChannels == LastLevelMenuNumber)
             {
