@@ -763,9 +763,9 @@ namespace TELTANEX.VALRIBEX.Storage
             var slot2Circuit = _circuits[column2][row2];
 
             var slot2ID = _circuits[column2][row2].Id;
-            // Counts the boxes in the column that already use row2's circuit. This assumes no null
-            // cells in the column.
-            var numAdjacent = _circuits[column].Count(c => c.Id == slot2ID);
+            // Counts the boxes in the column that already use row2's circuit. Null cells are
+            // skipped.
+            var numAdjacent = _circuits[column].Count(c => c != null && c.Id == slot2ID);
 
             if (numAdjacent > 1)
             {
@@ -806,7 +806,7 @@ namespace TELTANEX.VALRIBEX.Storage
             var cic = _circuits[column1][slot1];
             if (cic.HasAssociatedBandpass)
             {
-                ReInitializeCircuiting(stack);
+                ReInitializeCircuiting(column1);
                 return;
             }
             else
@@ -873,7 +873,7 @@ namespace TELTANEX.VALRIBEX.Storage
                 }
             }
 
-            ToggleCircuitingChangedFlag(stack);
+            ToggleCircuitingChangedFlag(column1);
         }
 
         /// <summary>
@@ -1013,7 +1013,7 @@ namespace TELTANEX.VALRIBEX.Storage
             var current = _circuits[column][row];
             for (var j = 0; j < GetRowCount(column); ++j)
             {
-                if (_circuits[column][j].Id == previousCircuitId)
+                if (_circuits[column][j] != null && _circuits[column][j].Id == previousCircuitId)
                 {
                     _circuits[column][j] = newCircuit;
                 }
