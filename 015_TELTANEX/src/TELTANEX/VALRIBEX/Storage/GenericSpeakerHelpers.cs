@@ -205,10 +205,10 @@ namespace TELTANEX.VALRIBEX.Storage
                         return firstChoice;
                     }
 
-                    // The later band's channel match still returns the first compatible band, not
-                    // this one.
+                    // A later band whose channel matches is returned in place of the first
+                    // compatible band.
                     if (data.Channel == presetChannel)
-                        return firstChoice;
+                        return data;
                 }
             }
             return firstChoice;
