@@ -647,11 +647,19 @@ namespace TELTANEX.VALRIBEX.Storage
         public void FromXml(XElement r)
         {
             StringBuilder sb = new StringBuilder();
-            // Every deviceInfo child is merged into the library: new models are added and
+            // Every readable deviceInfo child is merged into the library: new models are added and
             // conflicting ones replace the library version.
             foreach (XElement deviceInfoElement in r.Elements("deviceInfo"))
             {
-                ValidateAndDeserialize(deviceInfoElement);
+                try
+                {
+                    ValidateAndDeserialize(deviceInfoElement);
+                }
+                catch (Exception exc)
+                {
+                    sb.Append(Environment.NewLine + exc.Message);
+                    TeltaNexLog.Log(exc);
+                }
             }
 
             if (sb.Length > 0)
