@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 using Foundation;
@@ -230,14 +231,14 @@ namespace TELTANEX.VALRIBEX.Storage
                     }
                     // Gain has no null check, so an AdditionalLACData element must always carry a
                     // Gain attribute.
-                    gain = double.Parse(lacData.Attribute("Gain").Value);
+                    gain = double.Parse(lacData.Attribute("Gain").Value, CultureInfo.InvariantCulture);
                     if (lacData.Attribute("FiltersEnabled") != null)
                     {
                         filtersEnabled = bool.Parse(lacData.Attribute("FiltersEnabled").Value);
                     }
                     if (lacData.Attribute("Delay") != null)
                     {
-                        fineDelay = double.Parse(lacData.Attribute("Delay").Value);
+                        fineDelay = double.Parse(lacData.Attribute("Delay").Value, CultureInfo.InvariantCulture);
                     }
                     if (lacData.Attribute("PolarityInverted") != null)
                     {
@@ -261,7 +262,7 @@ namespace TELTANEX.VALRIBEX.Storage
                     // New Delay Data
                     if (circuit.Attribute("Delay") != null)
                     {
-                        double fDelay = double.Parse(circuit.Attribute("Delay").Value);
+                        double fDelay = double.Parse(circuit.Attribute("Delay").Value, CultureInfo.InvariantCulture);
                         _lacDataDictionary[id].FineDelay = fDelay;
                     }
 
@@ -277,7 +278,7 @@ namespace TELTANEX.VALRIBEX.Storage
                 // last one that carries CoarseDelay sets it.
                 if (circuit.Attribute("CoarseDelay") != null)
                 {
-                    LACCoarseDelay = double.Parse(circuit.Attribute("CoarseDelay").Value);
+                    LACCoarseDelay = double.Parse(circuit.Attribute("CoarseDelay").Value, CultureInfo.InvariantCulture);
                 }
 
                 if (circuit.Attribute("LACCrossover") != null)
@@ -550,7 +551,7 @@ namespace TELTANEX.VALRIBEX.Storage
         {
             StateVariable coarseDelay = PMAmplifierSVTableBasic.GetMonitorParameter(nodeKey, channelNumber, PMMonitorParameterType.CoarseInputDelay);
             if (coarseDelay != null)
-                coarseDelay.SetValue(this, LACCoarseDelay);
+                coarseDelay.SetValue(this, coarseDelay.UnitValueToValue(LACCoarseDelay));
             StateVariable fineDelay = PMAmplifierSVTableBasic.GetMonitorParameter(nodeKey, channelNumber, PMMonitorParameterType.FineInputDelay);
             if (fineDelay == null) return;
             // The coarse delay was already written above, so a circuit without stored data still
@@ -564,7 +565,7 @@ namespace TELTANEX.VALRIBEX.Storage
                 return;
             }
 
-            fineDelay.SetValue(this, _lacDataDictionary[circuitID].FineDelay);
+            fineDelay.SetValue(this, fineDelay.UnitValueToValue(_lacDataDictionary[circuitID].FineDelay));
         }
 
         void PushLAC_PolarityData(IVenueElementKey nodeKey, int circuitID, int channelNumber, bool doReset)
