@@ -400,6 +400,40 @@ namespace PMShell.Tests
       }
 
       [Test]
+      public void AGroupEmptiedByRemovingAVenuePresetLeavesTheOtherGroupsChoicesInPlaceOnLoad()
+      {
+         var fsvFactory = new Mock<IFunctionStateVariableFactory>();
+         fsvFactory.Setup(f => f.MakeFunctionSV(It.IsAny<ushort>(), It.IsAny<string>(), It.IsAny<List<ISVFunction>>(), It.IsAny<FunctionSVMode>(),
+               It.IsAny<FSVPathLabelBehaviorType>(), It.IsAny<SVFLAGS2>(), It.IsAny<IVenueElementKey>(), It.IsAny<IVenueElementKey>()))
+            .Returns(() => new Mock<IVenueElementKey>().Object);
+         var fsv = new Mock<IFunctionStateVariable>();
+         fsv.Setup(f => f.Functions).Returns(new System.Collections.ObjectModel.ReadOnlyCollection<ISVFunction>(new[] { new Mock<ISVFunction>().Object }));
+         fsvFactory.Setup(f => f.FindFSV(It.IsAny<IVenueElementKey>())).Returns(fsv.Object);
+         var manager = new VenuePresetRecallManager(fsvFactory.Object, new Mock<ISVFunctionFactory>().Object,
+            new Mock<IControlLinkManager>().Object, new Mock<Caliburn.Micro.IEventAggregator>().Object);
+         manager.Initialize();
+         var recalls = manager.GetVenuePresetCollection();
+         recalls.Add(new MasterVenueRecall("Show", 3));
+         recalls.SetSelectedParameterPreset(3, "Mixer", "Loud");
+         recalls.SetSelectedParameterPreset(5, "Lights", "Dim");
+         recalls.Remove(3);
+         var text = new StringWriter();
+         using (var w = new XmlTextWriter(text))
+         {
+            recalls.ToXml(w);
+         }
+
+         manager.Initialize();
+         recalls.Clear();
+         var r = new XmlTextReader(new StringReader(text.ToString()));
+         r.MoveToContent();
+         recalls.FromXml(r);
+
+         Assert.That(recalls.ParameterPresetStore["Mixer"], Is.Empty);
+         Assert.AreEqual("Dim", recalls.GetSelectedParameterPreset(5, "Lights"));
+      }
+
+      [Test]
       public void ChoosingAgainForAVenuePresetReplacesTheEarlierChoice()
       {
          var recalls = NewCollection();

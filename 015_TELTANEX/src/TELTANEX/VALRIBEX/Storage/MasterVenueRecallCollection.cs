@@ -234,7 +234,7 @@ namespace TELTANEX.VALRIBEX.Storage
 
                 // This inner loop consumes the whole store element, up to and including its end
                 // tag, before the outer loop resumes.
-                if (r.NodeType == XmlNodeType.Element && r.Name == "ParameterPresetStore")
+                if (r.NodeType == XmlNodeType.Element && r.Name == "ParameterPresetStore" && !r.IsEmptyElement)
                 {
                     while (r.Read())
                     {
@@ -250,6 +250,10 @@ namespace TELTANEX.VALRIBEX.Storage
                                     if (!ParameterPresetStore.ContainsKey(groupName))
                                     {
                                         ParameterPresetStore.Add(groupName, new List<ParameterPresetData>());
+                                    }
+                                    if (r.IsEmptyElement)
+                                    {
+                                        break;
                                     }
                                     while (r.Read())
                                     {
