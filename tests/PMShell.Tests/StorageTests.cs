@@ -199,6 +199,28 @@ namespace PMShell.Tests
       }
 
       [Test]
+      public void NodeCollectionManager_DeletingAGroupFreesTheAddressesOfItsDevices()
+      {
+         CreateManagerWithNode12();
+         try
+         {
+            var manager = NodeCollectionManager.Instance;
+            var node = new Node(20, false, null, VenueElementKeyFactory.Instance.MakeNewKey(VenueElementKeyType.DeviceKey));
+            node.VirtualDevices.Add(node.VirtualDeviceFactory(0));
+            manager.AddNode(node, "\\Stage\\", false, SyncReasonType.None, FileLoadReasonSubtype.None);
+
+            manager.RemoveCollection((INodeCollection)node.Parent);
+
+            Assert.That(manager.GetNodeByAddress(20), Is.Null);
+            Assert.That(manager.GetNodeByKey(node.Key), Is.Null);
+         }
+         finally
+         {
+            NodeCollectionManager.DestroyInstance();
+         }
+      }
+
+      [Test]
       public void AChannelOfADeviceWithoutFilterTablesHasNoEqBands()
       {
          var node = StorageTests.CreateManagerWithNode12();

@@ -2120,9 +2120,9 @@ namespace TELTANEX.VALRIBEX.Storage
                 if (isFWUpdateInProgress) {
                     result = FirmwareStatus.InProgress;
                 } else if (flashRequired) {
-                    result = FirmwareStatus.NeedsReboot;
-                } else if(rebootRequired) {
                     result = FirmwareStatus.BadFirmware;
+                } else if(rebootRequired) {
+                    result = FirmwareStatus.NeedsReboot;
                 }
             }
             return result;
@@ -3069,7 +3069,7 @@ namespace TELTANEX.VALRIBEX.Storage
                     return true;
                 }
             } else if(direction == AddressDirection.Descending){
-                if (lastAddress < 0 && increment > 1) {
+                if (lastAddress < -UInt16.MaxValue && increment > 1) {
                     return true;
                 }
             }
@@ -4071,6 +4071,9 @@ namespace TELTANEX.VALRIBEX.Storage
                 }
 
                 parentCollection.Remove(node);
+                if (node.Key != null) {
+                    FlatNodes.Remove(node.Key);
+                }
 
                 if (NodeRemoved != null) {
                     NodeRemoved(node);
