@@ -18,6 +18,11 @@ namespace TELTANEX.VALRIBEX.Storage {
     /// </summary>
     private MultiValueDictionary<IVenueElementKey, StateVariable> _subscribedStateVariables;
 
+    /// <summary>
+    /// Object keys whose object-added notification this controller is still waiting for.
+    /// </summary>
+    private List<IVenueElementKey> _pendingObjectKeys = new List<IVenueElementKey>();
+
     #region Public API
 
     public ObjectLinkControllerBase(IHiQnetLinkObject linkModel,
@@ -73,6 +78,7 @@ namespace TELTANEX.VALRIBEX.Storage {
           else { 
             // The object is not loaded yet or the server has not sent it to the controller yet. subscribe for updates.
             _hqServicePackage.HQObjectManager.SubscribeForHiQnetObjectAdded(objectKey, OnPendingAttachedObjectAdded);
+            _pendingObjectKeys.Add(objectKey);
           }
         }
 
@@ -85,6 +91,7 @@ namespace TELTANEX.VALRIBEX.Storage {
     /// </summary>
     private void OnPendingAttachedObjectAdded(IVenueElementKey objectKey) {
       _hqServicePackage.HQObjectManager.UnSubscribeFromHiQNetObjectAdded(objectKey, OnPendingAttachedObjectAdded);
+      _pendingObjectKeys.Remove(objectKey);
       var hqObject = _hqServicePackage.HQObjectManager.FindObjectByKey(objectKey);
       if (hqObject != null) {
         AttachHQThings(new List<IHiQnetThing> { hqObject });
@@ -219,6 +226,11 @@ namespace TELTANEX.VALRIBEX.Storage {
       }
 
       _subscribedStateVariables.Clear();
+      foreach (var pendingKey in _pendingObjectKeys) {
+        _hqServicePackage.HQObjectManager.UnSubscribeFromHiQNetObjectAdded(pendingKey, OnPendingAttachedObjectAdded);
+      }
+
+      _pendingObjectKeys.Clear();
       base.Dispose();
     }
 
