@@ -294,10 +294,15 @@ namespace TELTANEX.VALRIBEX.Storage
         /// <returns>A count.</returns>
         public static int GetFilterParamsCount(IVenueElementKey deviceKey, int channelNumber)
         {
-            // A key that resolves to no Node gives a null device here. LookupTable then
-            // dereferences it, so unlike GetMonitorParameter this overload has no null guard for
-            // an unknown key.
+            // A key that resolves to no Node gives a null device here, and that counts as a
+            // device with no filters.
             Node device = NodeCollectionManager.Instance.GetNodeByKey(deviceKey) as Node;
+
+            if( null == device )
+            {
+                return 0;
+            }
+
             return GetFilterParamsCount(device, channelNumber);
         }
 
@@ -331,6 +336,12 @@ namespace TELTANEX.VALRIBEX.Storage
         public static FilterParams GetFilterParams(IVenueElementKey deviceKey, int channelNumber, int filterNumber)
         {
             Node device = NodeCollectionManager.Instance.GetNodeByKey(deviceKey) as Node;
+
+            if( null == device )
+            {
+                return null;
+            }
+
             return GetFilterParams(device, channelNumber, filterNumber);
         }
 
