@@ -32,15 +32,18 @@ namespace TELTANEX.VALRIBEX.Storage
                          INodeEvents nodeEvents)
          : base(model, parent, networkSynchronizationViewModel)
       {
-         // Only the aggregator is checked here; node events may be null, and Dispose allows for
-         // that, though the subscription just below still uses it.
+         // Only the aggregator is checked here; node events may be null, and both Dispose and the
+         // subscription just below allow for that.
          GuardClause.Confirm("PMArray ExplorerItem C'tor", eventAggregator);
          _eventAggregator = eventAggregator;
          _nodeEvents = nodeEvents;
          // Subscribing here keeps this item referenced by the aggregator until Dispose
          // unsubscribes it.
          _eventAggregator.Subscribe(this);
-         _nodeEvents.DeviceStateChanged += _nodeEvents_DeviceStateChanged;
+         if (_nodeEvents != null)
+         {
+            _nodeEvents.DeviceStateChanged += _nodeEvents_DeviceStateChanged;
+         }
       }
 
       #region IPMHaveDeviceLocate
