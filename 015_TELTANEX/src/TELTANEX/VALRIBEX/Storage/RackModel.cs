@@ -230,9 +230,9 @@ namespace TELTANEX.VALRIBEX.Storage
                     {
                         node.LocationHint = new Point(c, i);
 
-                        // The recorded "from" point is c - 1, while the "to" point adds toAdd to
+                        // The recorded "from" point is c - 1, while the "to" point is
                         // the current index c.
-                        itemsMoved.Add(new Tuple<Point, Point>(new Point(c - 1, i), new Point(c + toAdd, i)));
+                        itemsMoved.Add(new Tuple<Point, Point>(new Point(c - 1, i), new Point(c, i)));
                     }
                 }
             }
@@ -246,7 +246,7 @@ namespace TELTANEX.VALRIBEX.Storage
         /// </summary>
         private bool DeviceFitsInSlot(int column, int row, IBasicDeviceInfo device)
         {
-            if (column >= _venueElementColumns.Length || row >= _venueElementColumns[column].Length)
+            if (column >= _venueElementColumns.Length || (_venueElementColumns[column] != null && row >= _venueElementColumns[column].Length))
             {
 
                 return false;
