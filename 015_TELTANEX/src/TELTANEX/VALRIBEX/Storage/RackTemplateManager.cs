@@ -300,7 +300,7 @@ namespace TELTANEX.VALRIBEX.Storage
 
                     // Check for obsolete amplifiers
                     bool hasObsoleteAmplifier = template.ProductNames.Any(p => p == "I-Tech Series" || p == "Macro Tech i Series");
-                    // The return here ends the whole batch, so files after an obsolete one are not
+                    // Only the obsolete file is skipped; files after it in the batch are still
                     // imported.
                     if (hasObsoleteAmplifier)
                     {
@@ -311,7 +311,7 @@ namespace TELTANEX.VALRIBEX.Storage
                             string msg = string.Format("Custom Rack {0} has obsolete amplifiers and will not be added to library.", template.Name);
                             WPFMessageBox.Show(TeltaNexStrings.APP_NAME, msg, WPFMessageBoxButtons.OK);
                         }
-                        return;
+                        continue;
                     }
 
                     // Check for duplicates
