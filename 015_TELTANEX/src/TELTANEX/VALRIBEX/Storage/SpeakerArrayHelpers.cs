@@ -941,9 +941,10 @@ namespace TELTANEX.VALRIBEX.Storage
         {
             try
             {
-                // True when the template uses exactly one distinct amplifier product. Any
-                // exception is logged and the method returns false.
-                return template.ProductNames.Distinct().Count() == 1;
+                // True when the template uses exactly one distinct amplifier product and the
+                // speaker has a preset for it. Any exception is logged and the method returns false.
+                return template.ProductNames.Distinct().Count() == 1 &&
+                    DoesAmpliferTypeMatchGenericSpeaker(speaker as TELTANEX.VALRIBEX.Storage.GenericSpeaker, template.ProductNames.First());
             }
             catch (Exception ex)
             {
