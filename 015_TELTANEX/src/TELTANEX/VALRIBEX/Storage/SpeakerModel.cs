@@ -459,6 +459,13 @@ namespace TELTANEX.VALRIBEX.Storage
                 case Model.CSX_F35_95:
                     return Family.CSX;
 
+                case Model.SRX812P:
+                case Model.SRX815P:
+                case Model.SRX835P:
+                case Model.SRX818SP:
+                case Model.SRX828SP:
+                    return Family.SRX;
+
                 case Model.NONE:
                     return Family.NONE;
 
