@@ -221,9 +221,9 @@ namespace TELTANEX.VALRIBEX.Storage
                 return true; // Nothing to verify
             }
 
-            // This reads s.Model with no null check, so it depends on every slot in the column
-            // being filled at this point.
-            var numV20s = speakers.Count(s => s.Model == model);
+            // Empty slots are null, so only the filled slots are read when counting the V20s in
+            // the column.
+            var numV20s = speakers.Count(s => s != null && s.Model == model);
 
             // We really only need to test if we are placing a V25 series or V20s in a array for the above
             // conditions. If we are adding a V25 in or V20, in what we know is a V25 only or V20 only, we
