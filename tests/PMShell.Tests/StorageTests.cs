@@ -199,6 +199,25 @@ namespace PMShell.Tests
       }
 
       [Test]
+      public void AGenericSpeakerSavedWithTheVenueKeepsItsAvbAndVenueDataVersionsAndItsFrameFlag()
+      {
+         var library = new global::Utilities.DeviceInfo();
+         Assert.That(library.ReadDeviceInfo(new StringReader("<deviceInfo><model>Fill 8</model><hasAvb talkerBlockVersion=\"2\" listenerBlockVersion=\"3\" />" +
+            "<implementsVenueData>1.4</implementsVenueData><suppressArrayFrame>true</suppressArrayFrame></deviceInfo>")), Is.True);
+         var saved = new GenericSpeakerManager(new Mock<IProductHost>().Object);
+         saved.Add(library);
+
+         var loaded = new GenericSpeakerManager(new Mock<IProductHost>().Object);
+         loaded.FromXml(saved.ToXml());
+
+         var read = (global::Utilities.DeviceInfo)loaded.UserCreatedDevices.Single();
+         Assert.That(read.SuppressArrayFrame, Is.True);
+         Assert.That(read.AvbTalkerBlockVersion, Is.EqualTo(2));
+         Assert.That(read.AvbListenerBlockVersion, Is.EqualTo(3));
+         Assert.That(read.VenueDataAwareVersion, Is.EqualTo("1.4"));
+      }
+
+      [Test]
       public void NodeCollectionManager_DeletingAGroupFreesTheAddressesOfItsDevices()
       {
          CreateManagerWithNode12();

@@ -301,12 +301,17 @@ namespace Utilities
             // completes.
             TeltaNexCulture.PushSerializationVenueCulture();
 
-            // XElement.Load reads the whole element from the reader's current position, so the
-            // reader should be positioned at the deviceInfo element.
-            var deviceInfo = XElement.Load(reader);
-            this.FromXml(deviceInfo);
-
-            TeltaNexCulture.PopVenueCulture();
+            try
+            {
+                // XElement.Load reads the whole element from the reader's current position, so the
+                // reader should be positioned at the deviceInfo element.
+                var deviceInfo = XElement.Load(reader);
+                this.FromXml(deviceInfo);
+            }
+            finally
+            {
+                TeltaNexCulture.PopVenueCulture();
+            }
         }
 
         /// <summary>
@@ -582,7 +587,7 @@ namespace Utilities
                 root.Add(rackHeightUnitsElement);
             }
 
-            // Boolean capabilities are stored as empty marker elements. The element's presence
+            // Boolean capabilities are stored as marker elements. The element's presence
             // sets the value, and its absence means the default.
             if (!this.AllowsNameChange)
             {
@@ -591,7 +596,10 @@ namespace Utilities
 
             if (this.HasAvb)
             {
-                root.Add(new XElement("hasAvb"));
+                root.Add(new XElement(
+                    "hasAvb",
+                    new XAttribute("talkerBlockVersion", this.AvbTalkerBlockVersion),
+                    new XAttribute("listenerBlockVersion", this.AvbListenerBlockVersion)));
             }
 
             if (this.HasAvbPool)
@@ -621,14 +629,14 @@ namespace Utilities
 
             if (this.ImplementsVenueData)
             {
-                root.Add(new XElement("implementsVenueData"));
+                root.Add(new XElement("implementsVenueData", this.VenueDataAwareVersion ?? string.Empty));
             }
 
             // FromXml reads this marker only when implementsVenueData is also present. A V3 marker
             // on its own is ignored on load.
             if (this.ImplementsVenueDataV3)
             {
-                root.Add(new XElement("implementsVenueDataV3"));
+                root.Add(new XElement("implementsVenueDataV3", this.VenueDataV3AwareVersion ?? string.Empty));
             }
 
             if (this.IsTourManagerDevice)
@@ -694,7 +702,7 @@ namespace Utilities
 
             if (this.SuppressArrayFrame)
             {
-                root.Add(new XElement("suppressArrayFrame"));
+                root.Add(new XElement("suppressArrayFrame", "true"));
             }
 
             // The generic speaker serializes itself as a nested element. FromXml looks for it
