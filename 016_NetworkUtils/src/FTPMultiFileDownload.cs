@@ -16,6 +16,7 @@ namespace NetworkUtils
         private event EventHandler<RALRAREXGetFileEventArgs> _requestGetFilesCompleted;
         private string[] _filenames;
         private MemoryStream[] _streams;
+        private bool _completedRaised;
 
         #region "Constructor"
         public FTPMultiFileDownload(IFTPClient ftpClient)
@@ -88,6 +89,7 @@ namespace NetworkUtils
         /// </summary>
         private void _ftpFileDownloader_DownloadCompleted(object sender, FTPEventArgs e)
         {
+            _completedRaised = false;
             try
             {
                 // The handler is detached before anything else, because StartNextDownload attaches
@@ -136,6 +138,10 @@ namespace NetworkUtils
             }
             catch (Exception ex)
             {
+                if (_completedRaised)
+                {
+                    throw;
+                }
                 e.Error = ex;
                 CleanupStreams();
                 RaiseDownloadCompleted(e);
@@ -156,6 +162,7 @@ namespace NetworkUtils
         /// </summary>
         private void RaiseDownloadCompleted(FTPEventArgs e)
         {
+            _completedRaised = true;
             if (_requestGetFilesCompleted != null)
             {
                 RALRAREXGetFileEventArgs e2 = new RALRAREXGetFileEventArgs()
