@@ -70,6 +70,7 @@ namespace NetworkUtils
 		private DateTime _enqueuedTimestamp = DateTime.MinValue;
 		private ISynchronizeInvoke _sync = null;
 		private ImportRALRAREXEventLogThrottle _throttle = null;
+		private volatile bool _stopRequested = false;
 		#endregion
 
 		#region "Properties"
@@ -146,11 +147,13 @@ namespace NetworkUtils
 		public void Start()
 		{
 			CheckDisposed();
+			_stopRequested = false;
 			SetNextDownload(SUCCESS_DOWNLOAD_INTERVAL_SECS);
 		}
 		public void Stop()
 		{
 			CheckDisposed();
+			_stopRequested = true;
 			this.KillTimer();
             _eventLogDownloader.CancelAsyncRequest();            
         }
@@ -272,6 +275,12 @@ namespace NetworkUtils
 				{
 					this._logEvents.Log(_nodeID, LogType.Warning, LogCategory.technical,
 								LogPriority.Medium, DateTime.Now, "_eventLogDownloader_timer_Tick", ex.ToString());
+					if (_eventLogDownloader != null)
+					{
+						_eventLogDownloader.DownloadCompleted -= _eventLogDownloader_DownloadCompleted;
+						_eventLogDownloader.TransferProgress -= _eventLogDownloader_TransferProgress;
+					}
+					this.RequeueAfterFailure();
 				}
 				finally
 				{
@@ -411,6 +420,10 @@ namespace NetworkUtils
         private void RequeueAfterSuccess()
 		{
 			this.ResetTrackingVars();
+			if (_stopRequested)
+			{
+				return;
+			}
 			if (this.Throttle != null)
 			{
 				// Under a throttle the timer is stopped and the controller goes back onto the

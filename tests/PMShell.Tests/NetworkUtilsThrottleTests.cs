@@ -110,6 +110,52 @@ namespace PMShell.Tests
         }
 
         [Test]
+        public void ADownloadThatCannotStartQueuesTheControllerToTryAgain()
+        {
+            var downloader = new Mock<IEventLogDownloader>();
+            downloader.Setup(d => d.DownloadEventLogAsync(It.IsAny<ushort>(), It.IsAny<IPAddress>(), It.IsAny<int>(), It.IsAny<string>(), It.IsAny<string>(), It.IsAny<string>()))
+                .Throws(new InvalidOperationException("busy"));
+            var throttle = new ImportRALRAREXEventLogThrottle();
+
+            using (var controller = Controller(downloader, new Mock<ILogEvents>().Object))
+            {
+                StartOverdue(controller, throttle);
+                Assert.AreNotEqual(DateTime.MinValue, controller.EnqueuedTimestamp);
+                Assert.AreSame(throttle, controller.Throttle);
+            }
+        }
+
+        [Test]
+        public void AControllerStoppedWhileItParsesALogStaysStoppedUntilStartedAgain()
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, EventLogXml);
+            var downloader = new Mock<IEventLogDownloader>();
+            downloader.Setup(d => d.DownloadEventLogAsync(12, IPAddress.Loopback, 21, It.IsAny<string>(), It.IsAny<string>(), "EventLog.xml"))
+                .Callback(() => downloader.Raise(d => d.DownloadCompleted += null, new FTPEventArgs { Message = file }));
+            var parsing = new ManualResetEvent(false);
+            var release = new ManualResetEvent(false);
+            var logEvents = new Mock<ILogEvents>();
+            logEvents.Setup(l => l.Log(It.IsAny<ushort>(), It.IsAny<int>(), It.IsAny<LogType>(), It.IsAny<LogCategory>(), It.IsAny<LogPriority>(), It.IsAny<DateTime>(), It.IsAny<string>(), It.IsAny<string>(), It.IsAny<int>(), It.IsAny<string>()))
+                .Callback(() => { parsing.Set(); release.WaitOne(); });
+            var throttle = new ImportRALRAREXEventLogThrottle();
+
+            using (var controller = Controller(downloader, logEvents.Object))
+            {
+                StartOverdue(controller, throttle);
+                Assert.IsTrue(parsing.WaitOne(5000));
+                controller.Stop();
+                release.Set();
+                Assert.IsTrue(SpinWait.SpinUntil(() => !File.Exists(file), 5000));
+                Assert.IsFalse(SpinWait.SpinUntil(() => controller.EnqueuedTimestamp != DateTime.MinValue, 500), "stopped, it does not queue again");
+
+                TeltaNexLog.Preferences = new LogPrefs();
+                controller.Start();
+                Assert.AreNotEqual(DateTime.MinValue, controller.EnqueuedTimestamp, "started again, it queues again");
+            }
+        }
+
+        [Test]
         public void FacadeQueuesItsControllerOnTheSharedThrottleUntilStoppedOrDisposed()
         {
             var stopped = new Mock<IEventLogDownloader>();
