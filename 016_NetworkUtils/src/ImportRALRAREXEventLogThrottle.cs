@@ -51,9 +51,9 @@ namespace NetworkUtils
 
 		void QueueThread()
 		{
-			try
+			do
 			{
-				do
+				try
 				{
 					// Terminate?
 					if (!_running)
@@ -84,7 +84,15 @@ namespace NetworkUtils
 						{
 							ImportRALRAREXEventLogController controller = _importControllers.Dequeue();
 							_runningControllers.Add(controller);
-							controller.Start();
+							try
+							{
+								controller.Start();
+							}
+							catch (Exception ex)
+							{
+								ExceptionTracker.Send(ex);
+								AddFailedController(controller);
+							}
 						}
 						// Loop until empty
 					}
@@ -97,12 +105,13 @@ namespace NetworkUtils
 					// Wait for a change to pump the queue....
 					_queueWait.WaitOne(FAILURE_DOWNLOAD_INTERVAL_SECS * 1000);
 				}
-				while (_running);
+				catch (Exception ex)
+				{
+					ExceptionTracker.Send(ex);
+					_queueWait.WaitOne(FAILURE_DOWNLOAD_INTERVAL_SECS * 1000);
+				}
 			}
-			catch (Exception ex)
-			{
-				ExceptionTracker.Send(ex);
-			}
+			while (_running);
 		}
 
 		#endregion // Private Methods
