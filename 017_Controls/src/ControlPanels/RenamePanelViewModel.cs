@@ -150,8 +150,8 @@ namespace ControlPanels
                 {
                     // Disable close.
                     IntPtr windowHandle = new System.Windows.Interop.WindowInteropHelper(this.view1).Handle;
-                    // Clearing WS_SYSMENU hides the system menu and close button. Esc still closes
-                    // the dialog through KeyDown.
+                    // Clearing WS_SYSMENU hides the system menu and close button. KeyDown ignores
+                    // Esc while cancelling is disallowed.
                     SetWindowLong(windowHandle, RenamePanelViewModel.GWL_STYLE, GetWindowLong(windowHandle, RenamePanelViewModel.GWL_STYLE) & ~RenamePanelViewModel.WS_SYSMENU);
                 }
             }
@@ -171,8 +171,12 @@ namespace ControlPanels
                     break;
 
                 case Key.Escape: // Pressed "Esc"
-                    // Escape closes even when cancelling is disallowed. _canceled remains true.
-                    this.TryClose();
+                    // Escape closes only when cancelling is allowed. _canceled remains true.
+                    if (this.IsCancelAllowed)
+                    {
+                        this.TryClose();
+                    }
+
                     break;
             }
         }
