@@ -162,7 +162,12 @@ namespace Controls.Models
                 {
                     // A folder with any selected child gives no data; only a folder with no
                     // selected children drags all of its files.
-                    if (!_children.Any(x => x.IsSelected))
+                    bool anySelected;
+                    lock (_childrenLockingObject)
+                    {
+                        anySelected = _children.Any(x => x.IsSelected);
+                    }
+                    if (!anySelected)
                     {
                         var files = new List<object>();
                         AddFilesToList(files);
@@ -301,7 +306,12 @@ namespace Controls.Models
             {
                 return;
             }
-            foreach (var node in _children)
+            List<ITypeBrowserTreeItem> snapshot;
+            lock (_childrenLockingObject)
+            {
+                snapshot = _children.ToList();
+            }
+            foreach (var node in snapshot)
             {
                 if (node.IsDirectory)
                 {
