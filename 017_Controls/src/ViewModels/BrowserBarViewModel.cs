@@ -200,6 +200,10 @@ namespace Controls.ViewModels
 					
 				if (pane is IUtilizeContentPane)
 				{
+					if (_contentPane != null)
+					{
+						_contentPane.Closed -= OnActivePaneClosed;
+					}
 					_contentPane = ((IUtilizeContentPane)pane).MyContentPane;
 					// Only the most recent content pane is tracked; Dispose unsubscribes just that
 					// one.
@@ -225,9 +229,16 @@ namespace Controls.ViewModels
 			if (pane != null && pane.IsActiveDocument)
 			{
 				_isNavigating = true;
-				_contentPane.Closed -= OnActivePaneClosed;
+				pane.Closed -= OnActivePaneClosed;
 
 				_activeScreenList.Remove(_activeScreen);
+				if (_activeScreenList.Count == 0)
+				{
+					_isNavigating = false;
+					_currentIndex = 0;
+					Navigate(_rootView);
+					return;
+				}
 				// Steps back by one unless already at the first entry, so the index stays in
 				// range.
 				_currentIndex = _currentIndex > 0 ? --_currentIndex : _currentIndex;
