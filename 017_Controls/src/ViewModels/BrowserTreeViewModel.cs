@@ -393,13 +393,18 @@ namespace Controls.ViewModels
         /// </summary>
         private void CreateDriveTree()
         {
+            var newItems = new List<ITypeBrowserTreeItem>();
             foreach (var drv in _allDrives)
             {
-                _drivers.Add(new TypeBrowserTreeItemModel(drv.RootDirectory.ToString(), _typeStore, true));
+                if (!_drivers.Exists(x => string.Equals(x.FullPath, drv.Name)))
+                {
+                    newItems.Add(new TypeBrowserTreeItemModel(drv.RootDirectory.ToString(), _typeStore, true));
+                }
             }
 
-            _typeStore.AddRootItems(_drivers);
-            foreach (var drv in _drivers)
+            _drivers.AddRange(newItems);
+            _typeStore.AddRootItems(newItems);
+            foreach (var drv in newItems)
             {
                 drv.CreateChildren();
             }
