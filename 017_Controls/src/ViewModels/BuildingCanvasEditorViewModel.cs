@@ -181,10 +181,7 @@ namespace Controls.ViewModels
         {
             // The active building may change with the workspace, so the displayed grid values are
             // re-read.
-            if (CurrentBuilding != null)
-            {
-                NotifyOfGridChanged();
-            }
+            NotifyOfGridChanged();
         }
 
         public void ReorderFloors()
