@@ -316,6 +316,49 @@ namespace PMShell.Tests
         }
 
         [Test]
+        public void ACanceledNetworkLoadFallsBackOnNoBackupCopyAndOnlyReportsTheCancel()
+        {
+            var collector = new Mock<INetworkVenueCollector>();
+            var reader = new Mock<INetworkVenueFileReader>();
+            var header = new DesignFileNodeHeader();
+            collector.Setup(c => c.GetNodeHeader(It.IsAny<System.Guid>(), out header)).Returns(true);
+            reader.SetupProperty(r => r.CompletionNotification);
+            reader.Setup(r => r.LoadVenueFileFromNetwork(It.IsAny<DesignFileNodeHeader>())).Callback(() => reader.Object.CompletionNotification());
+            var files = new NetworkFileViewModel(collector.Object, reader.Object, new Mock<INetworkVenueFileDeleter>().Object,
+                new Mock<IVenueFile>().Object, new Mock<IAutoSave>().Object, new Mock<IPreferences>().Object, new Mock<Caliburn.Micro.IEventAggregator>().Object);
+            var design = new NetworkDesignFileInfo { Name = "Hall" };
+            files.Handle(new LoadVenueFileListFromNetworkResponse
+            {
+                DesignFiles = new List<NetworkDesignFileInfo> { design },
+                BackupDesignFiles = new Dictionary<string, List<NetworkDesignFileInfo>> { { "Hall", new List<NetworkDesignFileInfo> { new NetworkDesignFileInfo { Name = "Hall" } } } },
+            });
+            files.SelectedDesignFile = design;
+
+            var shown = new List<string>();
+            System.EventHandler answer = (sender, e) =>
+            {
+                var box = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().LastOrDefault(f => f.Modal);
+                if (box != null)
+                {
+                    shown.Add(box.Text);
+                    box.Close();
+                }
+            };
+            System.Windows.Forms.Application.Idle += answer;
+            try
+            {
+                files.Handle(new LoadVenueFileFromNetworkResponse { Canceled = true });
+            }
+            finally
+            {
+                System.Windows.Forms.Application.Idle -= answer;
+            }
+
+            reader.Verify(r => r.LoadVenueFileFromNetwork(It.IsAny<DesignFileNodeHeader>()), Times.Never);
+            Assert.That(shown, Is.EqualTo(new[] { "Network File Load" }));
+        }
+
+        [Test]
         public void AFileListWithoutItsBackupMapEmptiesTheList()
         {
             var files = NetworkFiles(new Mock<IVenueFile>(), new Mock<Caliburn.Micro.IEventAggregator>());

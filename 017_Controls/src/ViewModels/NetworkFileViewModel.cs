@@ -385,7 +385,7 @@ namespace Controls.ViewModels
         {
             // if we failed to fetch the design file just now, and there is a backup file 
             // for the original design file, then give it a try
-            if (message.DesignFile == null || message.DesignFileName == null)
+            if ((message.DesignFile == null || message.DesignFileName == null) && !message.Canceled)
             {
                 // A failed fetch first falls back to the next backup copy. That starts a new load,
                 // and its result comes back through this same handler.
@@ -549,13 +549,13 @@ namespace Controls.ViewModels
                 {
                     Thread.Sleep(POLL_NETWORK_OP_COMPLETED_MS);
 
-                    // For example, after 600 polls (about 60 s) the user is asked. Answering No
+                    // For example, after 600 polls (about 60 s) the user is asked. Answering Yes
                     // resets the count and waits another 60 s.
                     if (++pulse >= ASK_USER_CONTINUE_WAITING_INTERVAL)
                     {
                         Dialog<Answer> lengthy_response = new Dialog<Answer>(DialogType.Question, Answer.No, "Network File Load", "The file load operation is taking a long time. Continue to wait?" + Environment.NewLine + "Answer \"No\" to cancel the network file load.", Answer.No, Answer.Yes);
 
-                        if (lengthy_response.GivenResponse == Answer.Yes)
+                        if (lengthy_response.GivenResponse == Answer.No)
                         {
                             // The load may finish while the question is open; in that case nothing
                             // is cancelled.
