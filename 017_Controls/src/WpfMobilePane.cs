@@ -88,12 +88,11 @@ namespace Controls
 
         /// <summary>
         /// Saves the pane's docking settings before locking it in place, so unpinning can restore
-        /// them exactly. AllowUnpinning starts false, so setting it to true before any pin-down
-        /// restores default field values.
+        /// them exactly. AllowUnpinning starts true, as a new pane is not pinned down.
         /// </summary>
         private class PinDownSettings
         {
-            public bool AllowUnpinning { get; private set; }
+            public bool AllowUnpinning { get; private set; } = true;
             private bool _allowClose;
             private bool _allowInDocumentHost;
             private bool _allowFloatingOnly;
