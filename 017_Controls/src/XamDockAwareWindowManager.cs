@@ -704,7 +704,7 @@ namespace Controls
         // Set the Initial location on splitpane, remember its not the content pane  
         XamDockManager.SetInitialLocation( splitPane, 
           settings.AllowDocking ? 
-            InitialPaneLocation.FloatingOnly : settings.InitialLocation.ToInitialPaneLocation() );
+            settings.InitialLocation.ToInitialPaneLocation() : InitialPaneLocation.FloatingOnly );
 
         // The floating size is applied only when the settings give one. Otherwise the dock manager
         // chooses the size.
@@ -966,18 +966,17 @@ namespace Controls
     {
       if ( view != null )
       {
-        // Options menu
+        // Options menu. view_OptionsMenuOpening clears the menu items, so it is subscribed only
+        // where no custom menu replaces them.
         if ( view.DataContext is IHaveCustomMenu )
           view.OptionsMenuOpening += OptionsMenuOpening;
+        else
+          view.OptionsMenuOpening += view_OptionsMenuOpening;
 
         // Handle closing/closed
         view.Closing += OnContentPaneClosing;
 
         view.ExecutingCommand += _contentPane_ExecutingCommand;
-
-        // view_OptionsMenuOpening clears the menu items. Both handlers run, and whether the custom
-        // menu survives depends on the order in which the handlers were subscribed.
-        view.OptionsMenuOpening += view_OptionsMenuOpening;
       }
     }
 
