@@ -313,11 +313,11 @@ namespace EQGraphControl
             // Gain is shown to one decimal; whole values are padded, so 3 becomes "3.0dB".
             textList.Add(PadGain(Math.Round(gain, 1).ToString())+"dB");
 
-            if (curveGenus == FilterGenus.PARAMETRIC ||
-                curveGenus == FilterGenus.NOTCH)
+            if (iCurve != null && (curveGenus == FilterGenus.PARAMETRIC ||
+                curveGenus == FilterGenus.NOTCH))
             {
                 // For any non-parametric block, curveGenus stays PARAMETRIC and iCurve stays null,
-                // so this line dereferences iCurve.
+                // so no Q row is added.
                 textList.Add("Q " + Math.Round(iCurve.Q*1000/1000, 3).ToString("0.###"));
             }
             else if(curveGenus == FilterGenus.VARIABLE_Q)
@@ -330,7 +330,7 @@ namespace EQGraphControl
             {
                 // Only the LPSh2 and HPSh2 types get a slope row; any other type has only three
                 // rows.
-                if (iCurve.FilterTypeLabelShort == "LPSh2" || iCurve.FilterTypeLabelShort == "HPSh2")
+                if (iCurve != null && (iCurve.FilterTypeLabelShort == "LPSh2" || iCurve.FilterTypeLabelShort == "HPSh2"))
                 {
                     textList.Add("SL " + Math.Round(iCurve.Slope, 3).ToString("0.###"));
                 }
@@ -372,10 +372,10 @@ namespace EQGraphControl
             sb2.Dispose();
             p.Dispose();
 
-            // The bitmap b is never disposed, so a new bitmap is left for the finaliser on every
-            // draw.
+            // The bitmap b is disposed once it has been copied to the graph.
             g.DrawImageUnscaled(b, _drawX, _drawY,Width, Height);
             g2.Dispose();
+            b.Dispose();
         }
         #endregion
         /// <summary>
