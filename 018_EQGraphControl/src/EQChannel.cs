@@ -58,14 +58,14 @@ namespace EQGraphControl
         public EQChannel(EQChannel channel)
         {
             // Fills the next free slot in cArray. Curves that are not ParametricEQCurve are
-            // skipped, which leaves null entries at the end of the array.
+            // skipped, and the array is trimmed to the copied curves.
             int i = 0;
             Active = channel.Active;
             BandpassGain = channel.BandpassGain;
             _blitRect = channel._blitRect;
             ChannelColor = channel.ChannelColor;
-            // ChannelLabel must be non-null, or Clone throws.
-            ChannelLabel = (string)channel.ChannelLabel.Clone();
+            // A null ChannelLabel is copied as null.
+            ChannelLabel = channel.ChannelLabel == null ? null : (string)channel.ChannelLabel.Clone();
             ChannelNumber = channel.ChannelNumber;
             // The Site is shared with the source channel rather than copied.
             Site = channel.Site;
@@ -86,6 +86,7 @@ namespace EQGraphControl
                 ParametricEQCurve parCurve = curve as ParametricEQCurve;
                 if (parCurve != null) cArray[i++] = new ParametricEQCurve(parCurve);
             }
+            Array.Resize(ref cArray, i);
             Curves = cArray;
         }
 
@@ -588,8 +589,9 @@ namespace EQGraphControl
                 _sumCurveBitmap.Height != _parentGraph.GraphHeight ||
                 _sumCurveBitmap.Width != _parentGraph.GraphWidth)
             {
-                // The bitmap is rebuilt whenever the plot size changes. The previous bitmap is not
+                // The bitmap is rebuilt whenever the plot size changes. The previous bitmap is
                 // disposed here.
+                if (_sumCurveBitmap != null) _sumCurveBitmap.Dispose();
                 _sumCurveBitmap =
                     new Bitmap(_parentGraph.GraphWidth,
                                _parentGraph.GraphHeight,
