@@ -692,6 +692,7 @@ namespace EQGraphControl
                 if (value > 10 && value < 100)
                 {
                     _blockHeight = value;
+                    PropagateMargins();
                     _backgroundStale = true;
                     SetCurvesStale();
                     PropagateBlockSize();
@@ -855,7 +856,7 @@ namespace EQGraphControl
                 // Assigning channels selects the first one and pushes the margins and size to
                 // every curve. An empty or null array clears the selection. The blocks are not
                 // rebuilt here.
-                _channels = value;
+                _channels = value ?? new EQChannel[0];
                 if (_channels != null && _channels.Length > 0)
                 {
                     _numChannels = _channels.Length;
@@ -1136,8 +1137,11 @@ namespace EQGraphControl
 
             // replace the background image in case the size has changed
             if (_backgroundImage == null || _backgroundImage.Height != GraphAndMarginHeight || _backgroundImage.Width != Width)
+            {
+                if (_backgroundImage != null) _backgroundImage.Dispose();
                 _backgroundImage = new Bitmap(Width, GraphAndMarginHeight,
                   System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+            }
 
             // clear the background image to the background color, and draw the ticks we always draw over     
             // get a dc for the background image and draw and clear all to BackColor
@@ -1631,9 +1635,9 @@ namespace EQGraphControl
         [Browsable(false)]
         public Size ChildCurveSize
         {
-            // Unlike GraphHeight, this height does not subtract the block strip. OnSizeChanged
-            // passes this size to the channels.
-            get { return new Size(Width - (2 * _marginWidth), Height - (2 * _marginHeight)); }
+            // Like GraphHeight, this height subtracts the block strip when blocks are shown.
+            // OnSizeChanged passes this size to the channels.
+            get { return new Size(Width - (2 * _marginWidth), GraphHeight); }
         }
 
         // deal with clicks that may be changing a curve's position or selection
@@ -1983,7 +1987,7 @@ namespace EQGraphControl
 
             int curveNum = 0;
             // There is one block per curve of the selected channel. b advances inside the body,
-            // and curveNum advances only for parametric curves.
+            // and curveNum advances for every curve.
             for (int b = 0; b < numTotalBlocks; /* n/a */)
             {
                 // set up the block's basic fields
@@ -1997,8 +2001,8 @@ namespace EQGraphControl
                 if (c is ParametricEQCurve)
                 {
                     bl.BlockType = BlockType.PEQ_CURVE;
-                    curveNum++;
                 }
+                curveNum++;
 
                 // New blocks start disabled and hidden. They are drawn only through DrawFast,
                 // which checks IsWorthDrawing.
