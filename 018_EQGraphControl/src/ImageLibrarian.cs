@@ -298,7 +298,7 @@ namespace TELTANEX.VALRIBEX.Controls
                         // The hash of an existing entry is filled in lazily and then kept.
                         item1.ImageHash = MakeImageHash(item1.Image);
                     }
-                    if (item1.ImageHash.Equals(newImageHash))
+                    if (!String.IsNullOrEmpty(newImageHash) && item1.ImageHash.Equals(newImageHash))
                     {
                         return item1;
                     }
