@@ -868,7 +868,7 @@ namespace PMComponents
 					return items.OfType<ICircuitableContainerViewModel>();
 				}
 			}
-			return null;
+			return Enumerable.Empty<ICircuitableContainerViewModel>();
 		}
 
 		#endregion
