@@ -1539,10 +1539,12 @@ namespace PMComponents
 
                             data.CircuitName = string.Format("{0} {1} {2}", speakerBandpass.ParentContainer.Name, cgId, bandpassCircuitType);
                             data.ID = NodeCollectionManager.Instance.GetAddressFromKey(channelData.DeviceKey);
-                            // A linked channel is always recorded as channel 2, so it must match a
-                            // row added under that number. Rows not already present are never
-                            // added here.
-                            data.ChannelNum = isLinkedChannel ? 2 : channelData.ChannelNumber;
+                            // A linked channel is recorded under the number of the first linked
+                            // output channel, matching the row added in AddImpedanceForBandpass.
+                            // Rows not already present are never added here.
+                            data.ChannelNum = isLinkedChannel
+                                ? node.NodeManager.ChannelTable[channelData.LinkedChannels.First(), eChannelType.Output].Number
+                                : channelData.ChannelNumber;
 
                             int index = TestReportViewModel.CircuitTestReport.IndexOf(data);
 
