@@ -73,7 +73,7 @@ namespace PMComponents
         public List<IBandpass> BandpassLabels
         {
             //Could return empty List<IBandpass> in case Circuits[0] is null, but value would be null in such circumstances anyway.
-            get { return Circuits[0].Bandpasses; }
+            get { return (Circuits.Count == 0 || (Circuits[0] == null)) ? null : Circuits[0].Bandpasses; }
         }
 
         /// <summary>
@@ -98,7 +98,7 @@ namespace PMComponents
         {
             // Only the first circuit's state counts as the control's selection; the other circuits
             // are never read here.
-            get { return Circuits[0].IsSelected; }
+            get { return (Circuits.Count != 0) && (Circuits[0] != null) && Circuits[0].IsSelected; }
             set
             {
                 // The same checks as NumberOfBandpasses, plus a no-change test, so setting the
