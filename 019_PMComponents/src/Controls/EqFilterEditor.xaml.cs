@@ -389,9 +389,9 @@ namespace PMComponents.Controls
                 }
                 else
                 {
-                    // A fixed-number editor copies from the selected channel, but OnApplyTemplate
-                    // binds it to channel 0.
-                    curve = _eqGraph.SelectedChannel.Curves[EditingFilterNumber - 1] as TeltaNexParametricEQCurve;
+                    // A fixed-number editor copies from channel 0, the channel OnApplyTemplate
+                    // binds it to.
+                    curve = _eqGraph.Channels[0].Curves[EditingFilterNumber - 1] as TeltaNexParametricEQCurve;
                 }
 
                 if (curve != null)
@@ -425,7 +425,7 @@ namespace PMComponents.Controls
                 }
                 else
                 {
-                    curveToPasteTo = _eqGraph.SelectedChannel.Curves[EditingFilterNumber - 1] as TeltaNexParametricEQCurve;
+                    curveToPasteTo = _eqGraph.Channels[0].Curves[EditingFilterNumber - 1] as TeltaNexParametricEQCurve;
                 }
 
                 var copiedCurveInfo = _eqGraph.CopiedCurveInfo;
