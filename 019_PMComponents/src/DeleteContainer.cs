@@ -418,10 +418,10 @@ namespace PMComponents
                     //Check for crown or passive device deletions
                     IDeviceViewModel device = viewModel as IDeviceViewModel;
 
-                    // Stops checking all remaining objects, not just this one, as soon as a
-                    // non-device, non-collection object is met.
+                    // Skips only this object when it is neither a device nor a collection;
+                    // the remaining objects are still checked.
                     if (device == null)
-                        break;
+                        continue;
 
                     CircuitableGriddedNodeCollection circuitableCollection = ((IVenueDevice)device.Model).Parent as CircuitableGriddedNodeCollection;
                     if (circuitableCollection != null)
