@@ -59,6 +59,8 @@ namespace PMComponents
             if (dta != null)
             {
               var node = NodeCollectionManager.Instance.GetNodeByKey(dta.DeviceKey) as Node;
+              if (node == null)
+                continue;
               ushort ampClassId = node.ClassID;
               // Only amplifiers with class ID 0x8c get the extra AES Mode entry; AmpLabel reports
               // 140 as a separate model.
