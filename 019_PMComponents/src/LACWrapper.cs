@@ -720,9 +720,9 @@ namespace PMComponents
 			{
 				if(array == null) continue;
 				var i = 0;
-				// Circuits of the current array drive this loop for every aliased array, and each
-				// circuit is paired by order with a group from BuildCircuitListSet.
-				foreach (var arrayCircuit in CurrentArray.GetCircuits())
+				// Each aliased array's own circuits drive this loop, and each circuit is paired by
+				// order with a group from BuildCircuitListSet.
+				foreach (var arrayCircuit in array.GetCircuits())
 				{
 					if(arrayCircuit == null) break;
 					var lacFilterData = new List<LACFilterData>();
@@ -733,8 +733,7 @@ namespace PMComponents
 
 					if (includeEQ)
 					{
-						// Only the first five filter slots are stored, the same count GetFilters
-						// reads back.
+						// Only the first five filter slots are stored.
 						for (int iFilter = 0; iFilter < 5; ++iFilter)
 						{
 							var filterData = filters[pos, iFilter].ToStorageFilter();
@@ -839,7 +838,7 @@ namespace PMComponents
 			{
 				bool berror;
 				LACInstance.GetFiltersN(n, fenable, ftype, ffreq, fgain, fq, fslope, out berror);
-				for (int f = 0; f < 5; ++f)
+				for (int f = 0; f < 6; ++f)
 				{
 					fltrs[n, f].Enable = fenable[f];
 					fltrs[n, f].Type = ftype[f];
