@@ -101,9 +101,12 @@ namespace PMComponents
                         _selectedNode = node;
                         IPresetParser pp = node as IPresetParser;
 
-                        // Speaker tuning protection is turned off on every node selected while
-                        // this dialog is subscribed.
-                        pp.SpeakerTuningProtectionEnabled = false;
+                        // Speaker tuning protection is turned off on every preset parser node
+                        // selected while this dialog is subscribed.
+                        if (pp != null)
+                        {
+                            pp.SpeakerTuningProtectionEnabled = false;
+                        }
                         return;
                     }
                 }
@@ -437,7 +440,10 @@ namespace PMComponents
                 RootFolder = Environment.SpecialFolder.MyComputer,
                 SelectedPath = CsvFilePath
             };
-            fbd.ShowDialog();
+            if (fbd.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+            {
+                return;
+            }
             // Every .csv file directly in the chosen folder is read, in the order returned by
             // GetFiles.
             string[] fileNames = Directory.GetFiles(fbd.SelectedPath, "*.csv");
@@ -1516,6 +1522,11 @@ namespace PMComponents
                     continue;
                 }
 
+                if (line.StartsWith("<<NODE"))
+                {
+                    continue;
+                }
+
                 int index = line.IndexOf('@');
 
                 // Skipping two characters passes "@ " and leaves "[b2.b1.b0] id Processing value".
@@ -1561,17 +1572,21 @@ namespace PMComponents
                         StringBuilder sb = new StringBuilder();
                         int total = 0;
 
-                        // Base64 lines are collected until one ends in '='. A block whose Base64
-                        // has no padding runs on into the following lines.
+                        // Base64 lines are collected until their length, with the line breaks
+                        // between them, reaches n.
                         do
                         {
                             lineCounter++;
                             line = file.ReadLine();
                             line = line.TrimEnd('\r', '\n');
+                            if (total > 0)
+                            {
+                                total += "\r\n".Length;
+                            }
                             sb.Append(line);
 
                             total += line.Length;
-                        } while ( line[line.Length-1] != '=' );
+                        } while ( total < length );
 
                         string allLines = sb.ToString();
 
