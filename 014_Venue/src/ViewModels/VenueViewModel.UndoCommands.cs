@@ -967,11 +967,13 @@ namespace Venue.ViewModels
                     count = _model.Items.Count();
                 }
 
-                // Children are walked from the last index down, and the loop also stops once the
-                // room is empty, because each RemoveWithUndo can shrink the item list. Children
-                // without a view model on the surface are left in place.
-                for (var i = count - 1; i >= 0 && _model.Items.Count() > 0; --i)
+                // Children are walked from the last index down, and an index past the end is
+                // skipped, because each RemoveWithUndo can shrink the item list by more than one.
+                // Children without a view model on the surface are left in place.
+                for (var i = count - 1; i >= 0; --i)
                 {
+                    if (i >= _model.Items.Count())
+                        continue;
                     var child = _model.Items.ElementAt(i);
                     var childVM = _venueViewModel.Find(child.Key);
                     if (childVM != null)
