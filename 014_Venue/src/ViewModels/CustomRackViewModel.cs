@@ -320,8 +320,11 @@ namespace Venue.ViewModels
             set 
             {
                 // The cached panel name is kept in step by replacing the old rack name inside it;
-                // if the old name is not a substring, the panel name stays unchanged.
-                this._rackPanelName = this._rackPanelName.Replace(base.Name, value);
+                // if the old name is empty or not a substring, the panel name stays unchanged.
+                if (!string.IsNullOrEmpty(base.Name))
+                {
+                    this._rackPanelName = this._rackPanelName.Replace(base.Name, value);
+                }
                 base.Name = value;
             }
         }
