@@ -520,10 +520,11 @@ namespace Venue.ViewModels
             {
                 if (vdevice is IAKGNHNode)
                 {
-                    // Class 201 is created in the association path but is not among the classes
-                    // searched here.
+                    // Classes 200, 201, 202, 205, 206 and 207 are searched.
                     if (vdevice.ProductInfo.NodeClassID == 200 ||
+                        vdevice.ProductInfo.NodeClassID == 201 ||
                         vdevice.ProductInfo.NodeClassID == 202 ||
+                        vdevice.ProductInfo.NodeClassID == 207 ||
                         vdevice.ProductInfo.NodeClassID == 205 ||
                         vdevice.ProductInfo.NodeClassID == 206)
                     {
@@ -592,16 +593,19 @@ namespace Venue.ViewModels
                             (device as IAKGNHNode).AssociatedHubAddress = hub.Address;
                         }
                     }
-                    else
+                    else if (_item != null)
                     {
-                        // Reached when the slot is missing or already holds a device; a missing
-                        // slot leaves _item null, and no matching venue device leaves
-                        // FirstOrDefault null, and either one throws here.
+                        // Reached when the slot already holds a device; without a matching venue
+                        // device nothing is marked.
                         var _vDevices = from vNode in _nodeAggregator.Root.AllVenueDevices
                                         where vNode is INode && _item.Device.Address == (vNode as INode).Address
                                         select vNode as IAKGNHNode;
-                        (_vDevices.FirstOrDefault()).IsMatched = true;
-                        (_vDevices.FirstOrDefault()).Online = true;
+                        var first = _vDevices.FirstOrDefault();
+                        if (first != null)
+                        {
+                            first.IsMatched = true;
+                            first.Online = true;
+                        }
                     }
                 }
                 else if (obj.Device is IAKGDevice)
