@@ -279,15 +279,12 @@ namespace Venue.ViewModels
 
                 if (IsAnyRackSelectedOnVenue)
                 {
-                    foreach (var rackbp in GetAllRackBandpass())
+                    // The selected rack bandpasses are collected first, because UnselectAll after
+                    // the first one clears the selection of the rest. Null entries are skipped.
+                    foreach (var rackbp in GetAllRackBandpass().Where(bp => bp != null && bp.IsSelected).ToList())
                     {
-                        // Rack bandpasses may be null in the sequence, so each one is checked
-                        // before it is cleared.
-                        if (rackbp != null && rackbp.IsSelected)
-                        {
-                            BandpassHelper.ClearBandpassAssociation(rackbp, _events);
-                            UnselectAll();
-                        }
+                        BandpassHelper.ClearBandpassAssociation(rackbp, _events);
+                        UnselectAll();
                     }
                 }
             }
