@@ -151,8 +151,11 @@ namespace Venue.ViewModels
                         for (var i = 0; i < toolboxItem.Quantity; i++)
                         {
                             //  Composite drops need to always be added to a different container
-                            AddDevices(productInfo, collectionViewModelList, dropPoint, keys[i], containerKey, numItems,
-                                qtItem, ref creationSettings);
+                            if (!AddDevices(productInfo, collectionViewModelList, dropPoint, keys[i], containerKey, numItems,
+                                qtItem, ref creationSettings))
+                            {
+                                return null;
+                            }
                             // Each further copy of a composite goes to the next free rack position
                             // after the last container, so copies do not stack at the drop point.
                             dropPoint = GetNextAvailablePositionForVRack(collectionViewModelList[collectionViewModelList.Count - 1] as ContainerViewModel);
