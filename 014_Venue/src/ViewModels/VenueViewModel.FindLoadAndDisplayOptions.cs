@@ -530,7 +530,7 @@ namespace Venue.ViewModels
             if (point.X > SCREEN_WIDTH_WRAP)
             {
                 point.X = 10.0;
-                point.Y += viewVm.RectangleBounds.Height + 50.0;
+                point.Y += (viewVm != null ? viewVm.RectangleBounds.Height : 0.0) + 50.0;
             }
 
             return point;
