@@ -602,7 +602,7 @@ namespace Venue.ViewModels
         }
 
         /// <summary>
-        /// Categories are inserted at their source index, except the one named "VALRIBEX", which is
+        /// Categories are inserted in their source order, except the one named "VALRIBEX", which is
         /// skipped. A separator follows the inserted items; with no categories there is no
         /// separator, but the menu is still marked initialized.
         /// </summary>
@@ -618,10 +618,9 @@ namespace Venue.ViewModels
                     {
                         MenuItemViewModel rootMenu = new MenuItemViewModel(category.DisplayName);
                         PopulateSubItems(category.Children.OfType<IProductExplorerItem>(), rootMenu);
-                        // Inserting at i rather than counter assumes that skipped categories do
-                        // not come before included ones; otherwise the positions leave gaps out of
-                        // order.
-                        _newMenu.Items.Insert(i, rootMenu);
+                        // Inserting at counter keeps included categories contiguous even when a
+                        // skipped category comes before them.
+                        _newMenu.Items.Insert(counter, rootMenu);
                         counter++;
                     }
                 }
