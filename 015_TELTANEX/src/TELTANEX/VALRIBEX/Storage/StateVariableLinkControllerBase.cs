@@ -25,6 +25,10 @@ namespace TELTANEX.VALRIBEX.Storage {
     protected const ushort RALRAREX_RADIO_OFF_LINK_CONTROL_TYPE = 1;
     protected const ushort RALRAREX_EXACT_LINK_CONTROL_TYPE = 2;
     protected const ushort RALRAREX_SOFT_LINK_CONTROL_TYPE = 4;
+    /// <summary>
+    /// SV keys whose SV-added notification this controller is still waiting for.
+    /// </summary>
+    private List<IVenueElementKey> _pendingSVKeys = new List<IVenueElementKey>();
     #region Public API
 
     public StateVariableLinkControllerBase(IHiQnetLinkObject linkModel,
@@ -154,6 +158,7 @@ namespace TELTANEX.VALRIBEX.Storage {
           else {
             // The object is not loaded yet or the server has not sent it to the controller yet. subscribe for updates.
             _hqServicePackage.HQStateVariableManager.SubscribeForHiQnetStateVariableAdded(svKey, OnPendingAttachedSVAdded);
+            _pendingSVKeys.Add(svKey);
           }
         }
 
@@ -169,6 +174,7 @@ namespace TELTANEX.VALRIBEX.Storage {
     /// </summary>
     private void OnPendingAttachedSVAdded(IVenueElementKey svKey) {
       _hqServicePackage.HQStateVariableManager.UnSubscribeFromHiQNetStateVariableAdded(svKey, OnPendingAttachedSVAdded);
+      _pendingSVKeys.Remove(svKey);
       IDeviceStateVariable sv = _hqServicePackage.HQStateVariableManager.FindStateVariableByKey(svKey);
       if (sv != null) {
         AttachHQThings(new List<IDeviceStateVariable>{ sv });
@@ -237,6 +243,15 @@ namespace TELTANEX.VALRIBEX.Storage {
     }
 
     public abstract override IEnumerable<IHiQnetThing> GetHQThings();
+
+    public override void Dispose() {
+      foreach (var pendingKey in _pendingSVKeys) {
+        _hqServicePackage.HQStateVariableManager.UnSubscribeFromHiQNetStateVariableAdded(pendingKey, OnPendingAttachedSVAdded);
+      }
+
+      _pendingSVKeys.Clear();
+      base.Dispose();
+    }
 
     protected abstract override void OnOffChanged(object Sender, StateVariable sv, eSvChangeType type);
 
