@@ -60,6 +60,7 @@ namespace TELTANEX.VALRIBEX.Controls
         Size startSize;
         Point startTop;
         Point startBottom;
+        float startEnd, startStart, startCenter;
 
 
         DesignerVerb[] verbs = new DesignerVerb[2];
@@ -141,7 +142,7 @@ namespace TELTANEX.VALRIBEX.Controls
             }
             // Handles are only live while this control is selected and not locked. Painting, hit
             // testing and drag handling all check this flag.
-            EditMode = isSelected && (SelectionRules != System.Windows.Forms.Design.SelectionRules.Locked);
+            EditMode = isSelected && (SelectionRules & System.Windows.Forms.Design.SelectionRules.Locked) == 0;
             if (isSelected)
             {
                 // Repaint so the handles appear or disappear with the selection.
@@ -510,6 +511,9 @@ namespace TELTANEX.VALRIBEX.Controls
             // starts from the end point and SB from the start point.
             startTop = hs.ChannelEndPoint;
             startBottom = hs.ChannelStartPoint;
+            startEnd = hs.ChannelEnd;
+            startStart = hs.ChannelStart;
+            startCenter = hs.ChannelCenter;
            hs.InvalidateEx();
         }
         //--------------------------------------------------------------------
@@ -686,6 +690,18 @@ namespace TELTANEX.VALRIBEX.Controls
             if (dragMode != nubLoc.None)
             {
                 TeltaNexSlider hs = (TeltaNexSlider)Control;
+                if (cancel)
+                {
+                    // A cancelled drag puts the values of its start back.
+                    hs.KnobSize = startSize;
+                    hs.ChannelEnd = startEnd;
+                    hs.ChannelStart = startStart;
+                    hs.ChannelCenter = startCenter;
+                    dragMode = nubLoc.None;
+                    hs.InvalidateEx();
+                    base.OnMouseDragEnd(cancel);
+                    return;
+                }
                 // The final values are pushed through their descriptors once, at the end of the
                 // drag. During the move the control's properties were set directly.
                 PropertyDescriptor pdProp = TypeDescriptor.GetProperties(hs)["KnobSize"];
