@@ -807,8 +807,8 @@ namespace TELTANEX.VALRIBEX.Controls
 			h.Add("InnerRadius", m_guts.InnerRadius.ToString() );
 			h.Add("StartAngle", m_guts.StartAngle.ToString() );
 			h.Add("SepAngle", m_guts.SepAngle.ToString() );
-			// SegAngle is saved, but EndAngle is not, so a reload keeps the default end angle. On
-			// read, the stored SegAngle is used without recomputation.
+			// SegAngle is saved, but EndAngle is not: a read works it out from the other angles and
+			// the count. On read, the stored SegAngle is used without recomputation.
 			h.Add("SegAngle", m_guts.SegAngle.ToString() );
 			h.Add("NumSegs", m_guts.NumSegs.ToString());
 			
@@ -841,6 +841,7 @@ namespace TELTANEX.VALRIBEX.Controls
 			m_guts.SepAngle = global::Utilities.Safe.ToDouble(h[ "SepAngle"], m_guts.SepAngle);
 			m_guts.SegAngle = global::Utilities.Safe.ToDouble(h[ "SegAngle"], m_guts.SegAngle);
 			m_guts.NumSegs = global::Utilities.Safe.ToInt(h[ "NumSegs"], m_guts.NumSegs);
+			m_guts.EndAngle = m_guts.StartAngle + m_guts.NumSegs * m_guts.SegAngle + (m_guts.NumSegs - 1) * m_guts.SepAngle;
 			
 			m_guts.OffColor = global::Utilities.Safe.ToColor(h[ "OffColor"], m_guts.OffColor);
 			m_guts.SegBorderColor = global::Utilities.Safe.ToColor(h[ "SegBorder"], m_guts.SegBorderColor);
