@@ -392,7 +392,9 @@ namespace TELTANEX.VALRIBEX.Components
     }
     public bool CanOrder()
     {
-      // Unlike the other guards, this one does not check _selectionInfo for null.
+      // Like the other guards, this one checks _selectionInfo for null first.
+      if (_selectionInfo == null)
+        return false;
       return _selectionInfo.HasControl && !_selectionInfo.HasNonCopyPasteControl;
     }
     public bool CanGroupControls()
