@@ -753,8 +753,9 @@ namespace TELTANEX.VALRIBEX.Components
 									}
 								}
 
-								// Only the first saved entry of a matching type is used, even when
-								// its name could not be applied.
+								// Only the first saved entry of a matching type is used and then
+								// removed, even when its name could not be applied.
+								moveTransactionData.Remove(d);
 								break;
 							}
 						}
