@@ -286,6 +286,36 @@ namespace PMShell.Tests
         }
 
         [Test]
+        public void AControlResizedFromItsLeftEdgeComesBackToItsPlaceAndSizeInOneUndo()
+        {
+            var saved = new CustomControlPanel { Name = "Stage", PanelName = "Stage" };
+            saved.Controls.Add(new TeltaNexSliderV { Name = "Fader", Location = new Point(40, 10) });
+            var file = new MemoryStream();
+            var writer = new System.Xml.XmlTextWriter(file, System.Text.Encoding.UTF8);
+            saved.ToXml(writer);
+            writer.Flush();
+            var factory = (IControlPanelFactory)_root.Resolve(typeof(IControlPanelFactory));
+            FormId id;
+            var designer = (ControlPanelForm)factory.CreateDesignerControlPanel(out id, file);
+            Control fader = designer.CustomForm.Controls[0];
+            Rectangle before = fader.Bounds;
+
+            // Dragging its left edge, as the designer does: one transaction moves it left and widens it.
+            var properties = System.ComponentModel.TypeDescriptor.GetProperties(fader);
+            using (var resize = designer.Host.CreateTransaction("Resize"))
+            {
+                properties["Location"].SetValue(fader, new Point(before.X - 20, before.Y));
+                properties["Size"].SetValue(fader, new Size(before.Width + 20, before.Height));
+                resize.Commit();
+            }
+            Assert.That(fader.Bounds, Is.EqualTo(new Rectangle(before.X - 20, before.Y, before.Width + 20, before.Height)));
+
+            Caretaker.Instance.Undo();
+            Assert.That(fader.Bounds, Is.EqualTo(before));
+            factory.ReleaseControlPanel(id, false);
+        }
+
+        [Test]
         public void AButtonsFunctionOpensTheCustomPanelChosenByNameWhileThePanelIsThere()
         {
             var factory = (IControlPanelFactory)_root.Resolve(typeof(IControlPanelFactory));

@@ -172,9 +172,10 @@ namespace TELTANEX.VALRIBEX.Components
                     // The first size change for a control records both its starting size and its
                     // location. Later changes only overwrite newSize, so one undo returns the
                     // control to the size it had before the whole drag.
-                    if (!this.transCtrls.Contains(sizedCtrl))
+                    if (!this.transCtrls.Where((c, i) => c == sizedCtrl && transData[i] is UndoSize.SizeData).Any())
                     {
-                        transactionType = 4;
+                        if (transactionType != 0)
+                            transactionType = 4;
                         this.transCtrls.Add(sizedCtrl);
 
                         UndoSize.SizeData size = new UndoSize.SizeData(from, to, sizedCtrl.Location);
@@ -185,12 +186,14 @@ namespace TELTANEX.VALRIBEX.Components
                     {
                         if (transactionType == 4 || transactionType == 0)
                         {
-                            // This relies on transData[i] belonging to transCtrls[i]. The cast
-                            // assumes the entry was recorded as a size change.
+                            // This relies on transData[i] belonging to transCtrls[i]. Entries
+                            // recorded as moves are skipped.
                             for (int i = 0; i < transCtrls.Count; i++)
                             {
                                 if (sizedCtrl == transCtrls[i])
                                 {
+                                    if (!(transData[i] is UndoSize.SizeData))
+                                        continue;
                                     UndoSize.SizeData size = (UndoSize.SizeData)transData[i];
                                     size.newSize = to;
                                     break;
