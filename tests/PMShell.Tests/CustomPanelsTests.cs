@@ -316,6 +316,63 @@ namespace PMShell.Tests
         }
 
         [Test]
+        public void ComboBoxesMorphedIntoListBoxesWhereOneShowsASensorMorphTheOthersInOneUndoableStep()
+        {
+            StateVariable gain = AddDevice(12);
+            StateVariable level = AddDevice(14);
+            level.Flags = SVFLAGS.Sensor;
+            var factory = (IControlPanelFactory)_root.Resolve(typeof(IControlPanelFactory));
+            FormId id;
+            var designer = (ControlPanelForm)factory.CreateDesignerControlPanel(out id);
+            var first = Drop<TeltaNexComboBox>(designer, DropableControls.ComboBox, 10);
+            var second = Drop<TeltaNexComboBox>(designer, DropableControls.ComboBox, 80);
+            first.Attach(new StateVariableItem(gain));
+            second.Attach(new StateVariableItem(level));
+
+            // Both selected, morphed from the context menu and undone inside transactions, as the
+            // designer's own moves are (the selection handler then leaves out the WPF command manager,
+            // which Mono lacks); the warning that a list box cannot show a sensor is closed.
+            var warnings = new List<string>();
+            EventHandler closeWarning = (sender, e) =>
+            {
+                Form top = Application.OpenForms[Application.OpenForms.Count - 1];
+                if (top.Modal)
+                {
+                    warnings.Add(top.Text);
+                    top.Close();
+                }
+            };
+            Application.Idle += closeWarning;
+            try
+            {
+                using (var morph = designer.Host.CreateTransaction("Morph"))
+                {
+                    ((System.ComponentModel.Design.ISelectionService)designer.Host.GetService(typeof(System.ComponentModel.Design.ISelectionService)))
+                        .SetSelectedComponents(new[] { first, second });
+                    typeof(ControlPanelForm).GetMethod("OnMorph", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                        .Invoke(designer, new object[] { new ToolStripMenuItem { Tag = typeof(TeltaNexListBox) }, EventArgs.Empty });
+                    morph.Commit();
+                }
+            }
+            finally
+            {
+                Application.Idle -= closeWarning;
+            }
+            Assert.That(warnings, Is.EqualTo(new[] { "Morphing Problem" }));
+
+            Assert.That(designer.CustomForm.Controls.Cast<Control>().Select(c => c.GetType()), Is.EquivalentTo(new[] { typeof(TeltaNexListBox), typeof(TeltaNexComboBox) }));
+            Assert.That(designer.Host.Container.Components.OfType<TeltaNexListBox>().Count(), Is.EqualTo(1));
+            Assert.That(designer.CustomForm.Controls.Contains(second), Is.True);
+            using (var undo = designer.Host.CreateTransaction("Undo"))
+            {
+                Caretaker.Instance.Undo();
+                undo.Commit();
+            }
+            Assert.That(designer.CustomForm.Controls.OfType<TeltaNexComboBox>().Select(combo => combo.Name), Is.EquivalentTo(new[] { first.Name, second.Name }));
+            factory.ReleaseControlPanel(id, false);
+        }
+
+        [Test]
         public void AButtonsFunctionOpensTheCustomPanelChosenByNameWhileThePanelIsThere()
         {
             var factory = (IControlPanelFactory)_root.Resolve(typeof(IControlPanelFactory));

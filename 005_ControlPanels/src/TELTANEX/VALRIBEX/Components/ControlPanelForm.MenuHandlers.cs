@@ -609,9 +609,13 @@ namespace TELTANEX.VALRIBEX.Components
                         if (newCtrl.ControlType == eControlCompatibility.AllNumbers ||
                             (byte)(svItem.ControlCompatibility & newCtrl.ControlType) != (byte)svItem.ControlCompatibility)
                         {
+                            host.DestroyComponent(newCtrl);
                             Dialog<Answer> d = new Dialog<Answer>(DialogType.YesNoNeverStop, "Morphing Problem",
                                             "The target control is incompatible with source state variable", Answer.Ok);
-                            return;
+                            if (newCtrlList.Count == 0)
+                                return;
+                            oldCtrlList = oldCtrlList.GetRange(0, newCtrlList.Count);
+                            break;
                         }
                     }
                 }
