@@ -218,7 +218,7 @@ namespace TELTANEX.VALRIBEX.Components
 
                 if (!ReadyToCreate)
                 {
-                    foreach (Control ctrl in ctrls)
+                    foreach (Control ctrl in _ctrls)
                     {
                         ctrl.ParentChanged += new EventHandler(UndoCreateControl_ParentChanged);
                     }
@@ -361,8 +361,7 @@ namespace TELTANEX.VALRIBEX.Components
             private void UndoCreateControl_ParentChanged(object sender, EventArgs e)
             {
                 // Writing is deferred until every control has a parent. Once WriteData runs it
-                // sets _ctrls to null, so ParentChanged events that fire later would hit a null
-                // list.
+                // unsubscribes every control listened to here and sets _ctrls to null.
                 bool AllReady = true;
                 foreach (Control ctrl in _ctrls)
                 {
