@@ -333,15 +333,7 @@ namespace PMShell.Tests
             // designer's own moves are (the selection handler then leaves out the WPF command manager,
             // which Mono lacks); the warning that a list box cannot show a sensor is closed.
             var warnings = new List<string>();
-            EventHandler closeWarning = (sender, e) =>
-            {
-                Form top = Application.OpenForms[Application.OpenForms.Count - 1];
-                if (top.Modal)
-                {
-                    warnings.Add(top.Text);
-                    top.Close();
-                }
-            };
+            EventHandler closeWarning = FormsOpenTests.ClosingModalDialogs(warnings);
             Application.Idle += closeWarning;
             try
             {

@@ -367,6 +367,19 @@ namespace PMShell.Tests
          Presets.VenuePresetRecall = null;
       }
 
+      /// <summary>A state variable factory that makes a new key for each state variable and finds, for every key, one state variable with one function.</summary>
+      private static Mock<IFunctionStateVariableFactory> FsvFactoryFindingOneFunction(out Mock<IFunctionStateVariable> fsv)
+      {
+         var fsvFactory = new Mock<IFunctionStateVariableFactory>();
+         fsvFactory.Setup(f => f.MakeFunctionSV(It.IsAny<ushort>(), It.IsAny<string>(), It.IsAny<List<ISVFunction>>(), It.IsAny<FunctionSVMode>(),
+               It.IsAny<FSVPathLabelBehaviorType>(), It.IsAny<SVFLAGS2>(), It.IsAny<IVenueElementKey>(), It.IsAny<IVenueElementKey>()))
+            .Returns(() => new Mock<IVenueElementKey>().Object);
+         fsv = new Mock<IFunctionStateVariable>();
+         fsv.Setup(f => f.Functions).Returns(new System.Collections.ObjectModel.ReadOnlyCollection<ISVFunction>(new[] { new Mock<ISVFunction>().Object }));
+         fsvFactory.Setup(f => f.FindFSV(It.IsAny<IVenueElementKey>())).Returns(fsv.Object);
+         return fsvFactory;
+      }
+
       [Test]
       public void ParameterPresetChoicesAreSavedAndLoadedWithTheVenue()
       {
@@ -443,13 +456,8 @@ namespace PMShell.Tests
       [Test]
       public void AGroupEmptiedByRemovingAVenuePresetLeavesTheOtherGroupsChoicesInPlaceOnLoad()
       {
-         var fsvFactory = new Mock<IFunctionStateVariableFactory>();
-         fsvFactory.Setup(f => f.MakeFunctionSV(It.IsAny<ushort>(), It.IsAny<string>(), It.IsAny<List<ISVFunction>>(), It.IsAny<FunctionSVMode>(),
-               It.IsAny<FSVPathLabelBehaviorType>(), It.IsAny<SVFLAGS2>(), It.IsAny<IVenueElementKey>(), It.IsAny<IVenueElementKey>()))
-            .Returns(() => new Mock<IVenueElementKey>().Object);
-         var fsv = new Mock<IFunctionStateVariable>();
-         fsv.Setup(f => f.Functions).Returns(new System.Collections.ObjectModel.ReadOnlyCollection<ISVFunction>(new[] { new Mock<ISVFunction>().Object }));
-         fsvFactory.Setup(f => f.FindFSV(It.IsAny<IVenueElementKey>())).Returns(fsv.Object);
+         Mock<IFunctionStateVariable> fsv;
+         var fsvFactory = FsvFactoryFindingOneFunction(out fsv);
          var manager = new VenuePresetRecallManager(fsvFactory.Object, new Mock<ISVFunctionFactory>().Object,
             new Mock<IControlLinkManager>().Object, new Mock<Caliburn.Micro.IEventAggregator>().Object);
          manager.Initialize();
@@ -522,13 +530,8 @@ namespace PMShell.Tests
       [Test]
       public void RecallingAVenuePresetRecallsTheChosenPresetOfEachGroupAndShowsIt()
       {
-         var fsvFactory = new Mock<IFunctionStateVariableFactory>();
-         fsvFactory.Setup(f => f.MakeFunctionSV(It.IsAny<ushort>(), It.IsAny<string>(), It.IsAny<List<ISVFunction>>(), It.IsAny<FunctionSVMode>(),
-               It.IsAny<FSVPathLabelBehaviorType>(), It.IsAny<SVFLAGS2>(), It.IsAny<IVenueElementKey>(), It.IsAny<IVenueElementKey>()))
-            .Returns(() => new Mock<IVenueElementKey>().Object);
-         var fsv = new Mock<IFunctionStateVariable>();
-         fsv.Setup(f => f.Functions).Returns(new System.Collections.ObjectModel.ReadOnlyCollection<ISVFunction>(new[] { new Mock<ISVFunction>().Object }));
-         fsvFactory.Setup(f => f.FindFSV(It.IsAny<IVenueElementKey>())).Returns(fsv.Object);
+         Mock<IFunctionStateVariable> fsv;
+         var fsvFactory = FsvFactoryFindingOneFunction(out fsv);
          var presetService = new Mock<IRalrarexPresetService>();
          PresetServiceProvider.SetRalrarexPresetServiceForUnitTestingPurposes(presetService.Object);
          try
