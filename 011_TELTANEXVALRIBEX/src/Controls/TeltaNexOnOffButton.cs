@@ -1547,15 +1547,10 @@ namespace TELTANEX.VALRIBEX.Controls
                 // its own flashTimer field. Every later button relies on that one.
                 if ( flashTimerStarted == false )
                 {
-                    flashTimerStarted = true;
-                    flashTimer = new System.Timers.Timer( flashTimerInterval );
                     // The handler is an instance method of the creating button, but
                     // FlashTimerEvent walks the whole static list, so every registered button gets
                     // the tick.
-                    this.flashTimer.Elapsed += new ElapsedEventHandler( this.FlashTimerEvent );
-                    this.flashTimer.AutoReset = true;
-                    this.flashTimer.Enabled = true;
-                    this.flashTimer.Start();
+                    StartFlashTimer();
                 }
             }
         }
