@@ -256,7 +256,6 @@ namespace PMComponents
             foreach (DrivePackPreset preset in _drivePackPresets)
             {
                 SendDrivePackPreset(preset, isTest);
-                SendDrivePackPreset(preset, isTest);
             }
 
             foreach (AmpBlurPresets preset in _blurPresets)
