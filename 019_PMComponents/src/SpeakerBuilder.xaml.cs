@@ -243,8 +243,8 @@ namespace PMComponents
 
             if (Mode == SpeakerBuilderMode.Bandpasses)
             {
-                // The name is trimmed only here, so validation checks the untrimmed text,
-                // including the 57-character limit.
+                // The name is trimmed only here, so validation other than the name clash checks
+                // the untrimmed text, including the 57-character limit.
                 SpeakerName = SpeakerName.Trim();
                 DialogResult = true;
                 Close();
@@ -453,7 +453,7 @@ namespace PMComponents
                         return $"The loudspeaker name cannot contain the '{invalidCharacter}' character.";
                     }
 
-                    upper = SpeakerName.ToUpper();
+                    upper = SpeakerName.Trim().ToUpper();
                     productNames = _products.Keys;
 
                     foreach (string item in productNames)
