@@ -67,7 +67,7 @@ namespace PMComponents
 
             if (template.ProductName == "VRack12000" || template.ProductName == "VRack4x3500")
             {
-                viewModel = AddRackTemplate(surface, location, template.ProductName, template.BandpassLabels);
+                viewModel = AddRackTemplate(surface, location, template.ProductNames, template.BandpassLabels);
             }
             else
             {
