@@ -108,15 +108,15 @@ namespace PMComponents.ViewModels
                     var toolboxItem = new DeviceToolboxItem(product.ProductName, product.Order, image, product);
 
                     // A CROWN group with a null PMGroup goes to CrownDevices, while PMGroup
-                    // "CROWN" goes to RackDevices. Any other product with a null PMGroup throws on
-                    // the ToUpper call in the switch.
+                    // "CROWN" goes to RackDevices. Any other product with a null PMGroup falls to
+                    // the default case in the switch.
                     if (product.PMGroup == null && product.GroupName.ToUpper() == "CROWN")
                     {
                         tempCrownDevices.Add(toolboxItem);
                     } // Existing Crown devices have Product Type = null now we must add the device to the hard coded Product Group
                     else
                     {
-                        switch (product.PMGroup.ToUpper())
+                        switch ((product.PMGroup ?? string.Empty).ToUpper())
                         {
                             case "CROWN":
                                 tempRackDevices.Add(toolboxItem);
