@@ -289,6 +289,11 @@ namespace PMComponents.ViewModels
             if (!IsDragging)
             {
                 OnClick();
+                _dragStarted = false;
+                if (source != null)
+                {
+                    source.ReleaseMouseCapture();
+                }
                 return;
             }
 
