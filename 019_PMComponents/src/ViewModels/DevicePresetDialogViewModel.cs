@@ -132,7 +132,8 @@ namespace PMComponents.ViewModels
                     ushort tag = (ushort)(idx + 1);
                     // A name already prefixed with its slot number, e.g. "3: Main" for slot 3, is
                     // kept as is; otherwise it becomes "3: Main".
-                    item.Content = MostCommonName(idx).StartsWith(tag + ":") ? MostCommonName(idx) : string.Format("{0}: {1}", tag, MostCommonName(idx));
+                    string name = MostCommonName(idx) ?? string.Empty;
+                    item.Content = name.StartsWith(tag + ":") ? name : string.Format("{0}: {1}", tag, name);
                     item.Tag = tag;
                     SlotItems.Add(item);
                 }
