@@ -116,6 +116,8 @@ namespace PMComponents.ViewModels
             }
             _isDisposed = true;
 
+            NodeCollectionManager.Instance.NodeAddressChanged -= Instance_NodeAddressChanged;
+
             //Get UsedFilter % before dispose of graph
             if (View != null)
             {
