@@ -1057,9 +1057,9 @@ namespace PMComponents.ViewModels
 			// UserGroupingGuid.
 			CircuitBandpassGroupViewModel vm = new CircuitBandpassGroupViewModel(userGroup, usergrp.Parent as GroupTemplateViewModel);
 			UserGroups.Add(userGroup);
-			// The value stored is the User Groups root's bandpass list, not the new group's. Mute
-			// styling for this entry is therefore computed from that list.
-			GroupingMap.Map.Add(vm, _userGroupsItem.Model.Bandpasses);
+			// The value stored is the new group's bandpass list, so mute styling for this entry
+			// is computed from that list.
+			GroupingMap.Map.Add(vm, userGroup.Bandpasses);
 			_userGroupsItem.Children.Add(vm);
 			_userGroupsItem.LoadChildren();
 		}
@@ -1456,9 +1456,9 @@ namespace PMComponents.ViewModels
 				_backupMap.PrevMap.Add(pair.Key, clone);
 			}
 
-			// This stores the same list reference, not a copy. Any change made to UserGroups after
-			// the backup is also visible in the "backup" unless UserGroups is reassigned first.
-			_backupUserGroups = UserGroups;
+			// This stores a copy of the list, so later additions to or removals from UserGroups
+			// do not alter the backup.
+			_backupUserGroups = new List<CircuitBandpassGroup>(UserGroups);
 		}
 
 		public void ArrayConfigurationRestore()
@@ -1615,7 +1615,8 @@ namespace PMComponents.ViewModels
 			// members.
 			_beingEditedModelCopy = new CircuitBandpassGroup(_beingEdited.Model.Name, _beingEdited.Model.Bandpasses, _beingEdited.Model.ParentGuid)
 			{
-				IsUserGroup = _beingEdited.Model.IsUserGroup
+				IsUserGroup = _beingEdited.Model.IsUserGroup,
+				GuidId = _beingEdited.Model.GuidId
 			};
 			SelectInVenueView(_beingEdited.Model.Bandpasses);
 			EnableVenueItemSelection(false);
