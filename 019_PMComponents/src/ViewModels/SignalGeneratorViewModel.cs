@@ -326,9 +326,9 @@ namespace PMComponents.ViewModels
         }
 
         /// <summary>
-        /// Saves the router fader and mute for the channel and then forces them to test levels; the
-        /// add throws if the same device and channel is saved twice before the dictionary is
-        /// cleared.
+        /// Saves the router fader and mute for the channel and then forces them to test levels; if
+        /// the same device and channel is visited again before the dictionary is cleared, the first
+        /// saved values are kept.
         /// </summary>
         private void MakeInputRouterAudible(Node device, int channelNumber)
         {
@@ -336,7 +336,9 @@ namespace PMComponents.ViewModels
            var muteSV = PMAmplifierSVTableBasic.GetMonitorParameter(device, channelNumber, PMMonitorParameterType.SI_ROUTER_AUD_MUTE);
            if(faderSV!=null && muteSV!=null)
            {
-               _inputRouterDictionary.Add(new InputRouterCompositeKey(device.Address, channelNumber), new InputRouterCompositeValue(faderSV.Value, muteSV.Value));
+               var key = new InputRouterCompositeKey(device.Address, channelNumber);
+               if (!_inputRouterDictionary.ContainsKey(key))
+                   _inputRouterDictionary.Add(key, new InputRouterCompositeValue(faderSV.Value, muteSV.Value));
                faderSV.SetValue(this, TestModeFaderValue);
                muteSV.SetValue(this, TestModeMuteValue);
            }
