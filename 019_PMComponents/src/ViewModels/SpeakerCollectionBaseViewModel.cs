@@ -944,7 +944,7 @@ namespace PMComponents.ViewModels
         //-------------------------------------------------------------------
         public void UpdateCircuitColors()
         {
-            for (var c = 0; c < CircuitGridModel.Circuits.Length; c++)
+            for (var c = 0; c < CircuitGridModel.Circuits.Length && c < Stacks.Count; c++)
             {
                 for (var r = 0; r < CircuitGridModel.Circuits[c].Length; r++)
                 {
@@ -1333,19 +1333,21 @@ namespace PMComponents.ViewModels
         //----------------------------------------------------------------
         private void UpdateCustomPickerImages(bool isAltSide, int stack, int slot1, int slot2)
         {
+            var cell1 = Stacks[stack].Items.FirstOrDefault(x => x.Slot == slot1);
+            var cell2 = Stacks[stack].Items.FirstOrDefault(x => x.Slot == slot2);
             if (isAltSide)
             {
-                Stacks[stack].Items[slot1].NotifyOfPropertyChange(
-                    () => Stacks[stack].Items[slot1].CircuitPickerImageSourcePrev2);
-                Stacks[stack].Items[slot2].NotifyOfPropertyChange(
-                    () => Stacks[stack].Items[slot2].CircuitPickerImageSourceLater2);
+                cell1?.NotifyOfPropertyChange(
+                    () => cell1.CircuitPickerImageSourcePrev2);
+                cell2?.NotifyOfPropertyChange(
+                    () => cell2.CircuitPickerImageSourceLater2);
                 return;
             }
 
-            Stacks[stack].Items[slot1].NotifyOfPropertyChange(
-                () => Stacks[stack].Items[slot1].CircuitPickerImageSourcePrev1);
-            Stacks[stack].Items[slot2].NotifyOfPropertyChange(
-                () => Stacks[stack].Items[slot2].CircuitPickerImageSourceLater1);
+            cell1?.NotifyOfPropertyChange(
+                () => cell1.CircuitPickerImageSourcePrev1);
+            cell2?.NotifyOfPropertyChange(
+                () => cell2.CircuitPickerImageSourceLater1);
         }
         //----------------------------------------------------------------
         private void FindNearestConnection(int stack, int slot, bool isRightSide, bool searchPrevious, out int connectSlot)
@@ -1632,6 +1634,7 @@ namespace PMComponents.ViewModels
                     else
                     {
                         connectRow2 = i;
+                        return;
                     }
                 }
             }
