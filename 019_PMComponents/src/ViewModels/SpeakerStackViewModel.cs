@@ -278,9 +278,10 @@ namespace PMComponents.ViewModels
 
                 foreach (var item in _items)
                 {
-                    // A populated cell with a slot at or beyond the new row count stays, and
-                    // indexing by its slot throws IndexOutOfRangeException.
-                    itemSlots[item.Slot] = true;
+                    // A populated cell with a slot at or beyond the new row count stays, but
+                    // marks no row.
+                    if (item.Slot < itemSlots.Length)
+                        itemSlots[item.Slot] = true;
                     item.StackHeight = _numRows;
                 }
 
