@@ -402,7 +402,7 @@ namespace PMComponents.Views
 				IDeviceViewModel viewModel = dev;
 				var viewAwareElement = dev as IViewAware;
 				var view = viewAwareElement != null ? viewAwareElement.GetView() as FrameworkElement : null;
-				var newCell = new ContainerCell(viewModel, view, ViewModel.CircuitModel.GetCircuitAtPosition(rackRow, column), column, padding);
+				var newCell = new ContainerCell(viewModel, view, ViewModel.CircuitModel.GetCircuitAtPosition(rackRow, column), distFillRow, padding);
 
 				ViewMatrix[rackRow][column] = newCell;
 				// Once a subwoofer circuit is found the flag stays set; later cells are not
