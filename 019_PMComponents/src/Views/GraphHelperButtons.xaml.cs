@@ -51,9 +51,9 @@ namespace PMComponents.Views
 
         public void SetData(TeltaNexEQGraph eQGraph, Dictionary<BandGroupIndex, BandGroup> eqBandData, Dictionary<int, GraphParamBase[]> savedBypassParameters, Guid selectedGroupGuid)
         {
-            // GetBypassParams reads _isArrayCalibration before the overload below sets it from
-            // this graph. The choice of bands therefore follows the previous SetData call, or
-            // false on the first one.
+            // GetBypassParams reads _isArrayCalibration, so it is set from this graph before the
+            // bands are chosen.
+            _isArrayCalibration = eQGraph.InArrayCalibrationPanel;
             SetData(eQGraph, GetBypassParams(eqBandData), savedBypassParameters, selectedGroupGuid);
         }
 
