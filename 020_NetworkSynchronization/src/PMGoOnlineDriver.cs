@@ -44,8 +44,14 @@ namespace NetworkSynchronization
 
         public void Dispose()
         {
-            DisposeGoOnline(false);
             _taskCompleted = null;
+            var session = _pmGoOnline;
+            if (session != null)
+            {
+                session.TaskCompleted -= _goOnline_TaskCompleted;
+                session.WorkUnitCompleted -= goOnline_WorkUnitCompleted;
+                DisposeGoOnline(true);
+            }
         }
 
 
