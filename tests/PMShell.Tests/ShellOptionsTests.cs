@@ -136,5 +136,16 @@ namespace PMShell.Tests
             PMCompositionRoot.DestroyInstance();
             Assert.That(Start(next).Prefs.AppIQNetAddrInfo, Is.Not.EqualTo(4321));
         }
+
+        [Test]
+        public void TheWarningsDialogOpenedAgainOverAnotherPriorityAcceptsThatPriority()
+        {
+            var dialog = new CustomizeWarningsDialogViewModel();
+            dialog.UserOptions = WarningOptions.HighPriority;
+            // Opened again (the dialog is a singleton) over preferences holding another priority.
+            dialog.UserOptions = WarningOptions.MediumPriority;
+            dialog.AcceptCustomizedWarnings();
+            Assert.That(dialog.UserOptions, Is.EqualTo(WarningOptions.MediumPriority));
+        }
     }
 }

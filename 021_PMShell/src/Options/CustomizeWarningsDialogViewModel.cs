@@ -236,10 +236,10 @@ namespace PMShell.Options
 			ProtocolCategory = EvalBits(flags, WarningOptions.ProtocolCategory);
 
 			// Priority
-			HighPriority |= EvalBits(flags, WarningOptions.HighPriority);
-			MediumPriority |= EvalBits(flags, WarningOptions.MediumPriority);
-			LowPriority |= EvalBits(flags, WarningOptions.LowPriority);
-			NoPriority |= EvalBits(flags, WarningOptions.NoPriority);
+			HighPriority = EvalBits(flags, WarningOptions.HighPriority);
+			MediumPriority = EvalBits(flags, WarningOptions.MediumPriority);
+			LowPriority = EvalBits(flags, WarningOptions.LowPriority);
+			NoPriority = EvalBits(flags, WarningOptions.NoPriority);
 		}
 	}
 }
