@@ -178,9 +178,9 @@ namespace PMShell.Options
         /// </summary>
         public void DisplayNetworkConnectivity(bool jumpToAddNIC)
         {
-            // A new page is created on each visit, unlike the network settings page, which is
-            // created once and reused for the whole dialog.
-            _networkConnectivityViewModel = _settingsFactory.CreateSettings(SettingsType.NetworkConnectivity);            
+            // Created once and reused for the whole dialog, like the network settings page, so
+            // its state survives switching to other pages and back.
+            _networkConnectivityViewModel = _networkConnectivityViewModel ?? _settingsFactory.CreateSettings(SettingsType.NetworkConnectivity);            
             CurrentPage = _networkConnectivityViewModel;
             CurrentPage.IsControlsEnabled = CanDoGuiFunction(GuiFunctionIndexes.NetworkRelatedChanges);
             // Jumping to add an adapter only happens when the page's controls are enabled.
