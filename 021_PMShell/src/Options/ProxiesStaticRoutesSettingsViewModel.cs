@@ -114,7 +114,7 @@ namespace PMShell.Options
                 // With an empty list the selection is left on the removed item, so
                 // CanRemoveStaticRoute stays true.
                 if (StaticRoutes.Count != 0)
-                    CurrentlySelectedStaticRoute = index >= StaticRoutes.Count ? StaticRoutes[index - 1] : StaticRoutes[index];
+                    CurrentlySelectedStaticRoute = index >= StaticRoutes.Count ? StaticRoutes[index - 1] : StaticRoutes[Math.Max(index, 0)];
 
                 IdleMethodManager.Queue(new IdleMethodManager.IdleMethod(() => _prefsContainer.NetworkConfigChanged(this)));
             }
@@ -238,7 +238,7 @@ namespace PMShell.Options
             {
                 // Same rule as for routes: past the end falls back to the previous item, otherwise
                 // the item that slid into the removed slot is selected.
-                CurrentlySelectedProxyConnection = index >= _proxyConnections.Count ? _proxyConnections[index - 1] : _proxyConnections[index];
+                CurrentlySelectedProxyConnection = index >= _proxyConnections.Count ? _proxyConnections[index - 1] : _proxyConnections[Math.Max(index, 0)];
             }
 
             IdleMethodManager.Queue(new IdleMethodManager.IdleMethod(() => _prefsContainer.NetworkConfigChanged(this)));
