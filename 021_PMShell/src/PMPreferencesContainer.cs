@@ -525,10 +525,10 @@ namespace PMShell
               }
 
 
-              if (_networkPrefs.ProxyInfo.Count != 0)
+              if (_preferences.ProxyInfo.Count != 0)
               {
                 StringBuilder contentsToWriteToFile = new StringBuilder();
-                foreach (IProxyInfo info in _networkPrefs.ProxyInfo)
+                foreach (IProxyInfo info in _preferences.ProxyInfo)
                 {
                   // Writes each entry as "address 0|1", the format the readers parse.
                   contentsToWriteToFile.AppendFormat("{0} {1}",
