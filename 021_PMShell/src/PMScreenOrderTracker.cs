@@ -65,16 +65,16 @@ namespace PMShell
                 }
                 else
                 {
-                    // A ranked screen sorts before an unranked one, so its rank must be positive
-                    // for this to hold.
-                    return -1;
+                    // A front-ranked screen sorts before an unranked one and a back-ranked screen
+                    // after it.
+                    return _screenRanks[x] > 0 ? -1 : 1;
                 }
             }
             else
             {
                 if (_screenRanks.ContainsKey(y))
                 {
-                    return 1;
+                    return _screenRanks[y] > 0 ? 1 : -1;
                 }
                 else
                 {
