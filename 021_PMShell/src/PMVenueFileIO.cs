@@ -188,6 +188,7 @@ namespace PMShell
         private System.Windows.Forms.Timer _rulesEngineTimer;
         private List<FormStateCollection> _openedWindows;
         private PMVenueFileWriter _venueWriter;
+        private string _venueTempFileName;
         private IObservableCollection<IScreen> _model;
         private readonly object _lock = new object();
 
@@ -243,16 +244,15 @@ namespace PMShell
         }
 
         /// <summary>
-        /// Closes the active writer and then deletes the file at the current venue file name, not
-        /// the temp file.
+        /// Closes the active writer and then deletes the temp file it was writing to.
         /// </summary>
         public void CancelWritingAndDeleteFile()
         {
             _venueWriter.Close();
 
-            if (File.Exists(_currentVenueFileName))
+            if (File.Exists(_venueTempFileName))
             {
-                File.Delete(_currentVenueFileName);
+                File.Delete(_venueTempFileName);
             }
         }
         public int GetVenueEntryCount()
@@ -314,7 +314,7 @@ namespace PMShell
             // successful write and close, so a failed save leaves the previous file as it was.
             string tempfile = Path.GetTempFileName();
             // Every early return from here on leaves the temp file created by GetTempFileName on
-            // disk, because the delete below only runs when a writer exists.
+            // disk, because the delete below only runs when the lock is held and a writer exists.
             if (!UserObjectInterop.HaveAvailableUserResources())
                 return FileOperationResult.Failure;
 
@@ -325,7 +325,7 @@ namespace PMShell
             try
             {
                 // Idle methods are paused while writing; the flag is cleared again in the
-                // innermost finally, which only runs when a writer was created.
+                // finally by the save that holds the lock.
                 IdleMethodManager.Pause = true;
 
                 // Waits up to LockTimeout (3000 ms) for another save to finish; if the lock is not
@@ -340,6 +340,7 @@ namespace PMShell
                 // is written.
                 int venueEntryCount = container.GetVenueEntryCount();
                 _venueWriter = _fileFactory.CreateFileWriter(tempfile, venueEntryCount) as PMVenueFileWriter;
+                _venueTempFileName = tempfile;
 
                 #region Write File
 
@@ -449,7 +450,7 @@ namespace PMShell
             #endregion
             finally
             {
-                if (_venueWriter != null)
+                if (gotLock && _venueWriter != null)
                 {
                     try
                     {
@@ -492,18 +493,15 @@ namespace PMShell
                         }
                         writerResult = FileOperationResult.Failure;
                     }
-                    finally
-                    {
-                        // The lock is released here, so it is only released when a writer exists;
-                        // if creating the writer threw or returned something other than a
-                        // PMVenueFileWriter, a lock already taken stays held.
-                        if (gotLock)
-                        {
-                            Monitor.Exit(_lock);
-                        }
+                }
 
-                        IdleMethodManager.Pause = false;
-                    }
+                // The lock and the idle pause are released by the save that holds the lock,
+                // whether or not a writer was created.
+                if (gotLock)
+                {
+                    Monitor.Exit(_lock);
+
+                    IdleMethodManager.Pause = false;
                 }
             }
 
