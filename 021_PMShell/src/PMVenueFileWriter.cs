@@ -204,6 +204,7 @@ namespace PMShell
                 foreach (NodeCollection nodeCollection in nodeCollections)
                 {
                     nodeCollection.ToXml(writer);
+                    writer.Flush();
                     FileHelper.CreateVenueFileEntry(EntryType.NodeCollection, memoryStream, true, this._venueFile, this._tableOfContents);
                 }
             }
