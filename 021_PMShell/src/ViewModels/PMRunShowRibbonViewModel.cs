@@ -210,7 +210,7 @@ namespace PMShell.ViewModels
             _stateMachine.ChangeMode(PMRunShow.SystemHealthMode);
         }
 
-        public bool CanShowPriorityInput
+        public bool CanShowInputPriority
         {
             get { return (PMAccessControlHelper.IsGUIFunctionAllowed(PMAccessFunctions.RMMenus)); }
         }
@@ -564,6 +564,9 @@ namespace PMShell.ViewModels
             NotifyOfPropertyChange(() => CanShowMuteMatrix);
             NotifyOfPropertyChange(() => CanToggleMuteProtection);
             NotifyOfPropertyChange(() => CanShowArrayVolume);
+            NotifyOfPropertyChange(() => CanShowArrayLevelAndShading);
+            NotifyOfPropertyChange(() => CanShowInputPriority);
+            NotifyOfPropertyChange(() => CanShowAESStatus);
         }
 
         private void OnMutingChanged(object sender, EventArgs e)
