@@ -1309,7 +1309,7 @@ namespace PMShell.ViewModels
                     return false;
                 }
 
-                bool canDelete = false;
+                bool canDelete = true;
 
                 canDelete &= !_stateMachine.IsInMode(PMPreShowWorkflow.Synchronize) && 
                              !_stateMachine.IsInMode(PMPreShowWorkflow.Online) && 
@@ -1321,7 +1321,11 @@ namespace PMShell.ViewModels
 
                 if (canDeleteItem != null && !_grimReaper.IsObjectBeingReaped(canDeleteItem))
                 {
-                    canDelete = canDeleteItem.CanDelete;
+                    canDelete &= canDeleteItem.CanDelete;
+                }
+                else
+                {
+                    canDelete = false;
                 }
 
                 // In the venue's add-devices mode, deleting also requires the add-nodes right.
@@ -1615,6 +1619,7 @@ namespace PMShell.ViewModels
             NotifyOfPropertyChange(() => InfoBarTextColor);
             NotifyOfPropertyChange(() => CanShowGroupEQ);
             NotifyOfPropertyChange(() => CanShowGroupArrayTapering);
+            NotifyOfPropertyChange(() => CanDelete);
         }
 
         /// <summary>
@@ -1671,6 +1676,7 @@ namespace PMShell.ViewModels
         private void OnSoloMultipleOrMuteProtectionChanged(object sender, EventArgs e)
         {
             NotifyOfPropertyChange(()=>CanToggleMuteProtection);
+            NotifyOfPropertyChange(()=>CanToggleSolo);
         }
 
         #endregion
