@@ -337,6 +337,9 @@ namespace PMComponents.ViewModels
 
         public void OnClick()
         {
+            // A click ends the press, so a later move cannot start a drag from its press point.
+            _dragStarted = false;
+
             // The polarity button is also found by name under the pointer, because the release
             // handler calls OnClick and does not see PolarityClick.
             var curButton = System.Windows.Input.Mouse.DirectlyOver as ToggleButton;
