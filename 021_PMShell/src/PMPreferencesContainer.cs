@@ -472,7 +472,7 @@ namespace PMShell
         "ProxyConnections", "Active rows read from file: " + count + Environment.NewLine + "Filename: " + filename);
 
 
-      _networkPrefs.ProxyInfo = proxies;
+      _preferences.ProxyInfo = proxies;
 
     }
 
