@@ -159,5 +159,21 @@ namespace PMShell.Tests
          Assert.That(page.CanRemoveStaticRoute, Is.True);
          Assert.That(page.ValidatePage(), Is.True);
       }
+
+      [Test]
+      public void ProxiesAndRoutesPage_RemovingAfterTheLastRouteWentAndDiscoveryRefilledTheList_KeepsTheList()
+      {
+         var prefs = new PMPreferences();
+         prefs.EthernetInfo.Add("10.0.0.5\t02-00-00-00-00-05\tStatic\tA\tFirst");
+         var found = Mock.Of<IDetectedNode>(n => n.ClassID == 1 && n.NetInfo == Mock.Of<ITCPNetInfo>(t => t.IpAddress == IPAddress.Parse("10.0.0.20")));
+         var page = new ProxiesStaticRoutesSettingsViewModel(Options(prefs).Object, Mock.Of<IDiscoveryManager>(d => d.OnlineNodeList == new[] { found }), new ProxyInfoParser());
+
+         page.AddStaticRoute();
+         page.RemoveStaticRoute();
+         page.AutoPopulateWithDiscoveredDevices();
+         page.RemoveStaticRoute();
+         Assert.That(page.StaticRoutes.Single().IP, Is.EqualTo("10.0.0.20"));
+         Assert.That(page.CurrentlySelectedStaticRoute, Is.SameAs(page.StaticRoutes[0]));
+      }
    }
 }
