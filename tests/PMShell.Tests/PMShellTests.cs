@@ -198,6 +198,30 @@ namespace PMShell.Tests
         }
 
         /// <summary>
+        /// Two device groups saved as WriteVenueFile saves them, one entry each, then each entry
+        /// loaded as ReadDeviceGroups loads it.
+        /// </summary>
+        [Test]
+        public void VenueFile_EachDeviceGroupIsSavedWholeInItsOwnEntry()
+        {
+            var writer = Writer();
+            writer.WriteDeviceGroups(new List<NodeCollection> { new NodeCollection("Stage left"), new NodeCollection("Balcony") });
+            writer.Close();
+
+            var reader = Reader();
+            List<MemoryStream> streams;
+            try
+            {
+                streams = FileHelper.GetStreamsFromEntry(EntryType.NodeCollections, reader.VenueFile, reader.TableOfContents);
+            }
+            finally
+            {
+                reader.Close();
+            }
+            Assert.That(streams.Select(s => XElement.Load(new XmlTextReader(s)).Attribute("Name").Value), Is.EqualTo(new[] { "Stage left", "Balcony" }));
+        }
+
+        /// <summary>
         /// Each device entry of a venue file as ReadDevices reads it: past its VenueData, on the
         /// device element. The reader is closed.
         /// </summary>
