@@ -1637,6 +1637,7 @@ namespace PMShell.ViewModels
             NotifyOfPropertyChange(() => CanShowGroupEQ);
             NotifyOfPropertyChange(() => CanShowMuteMatrix);
             NotifyOfPropertyChange(() => CanToggleMuteProtection);
+            NotifyOfPropertyChange(() => CanToggleSolo);
             NotifyOfPropertyChange(() => CanShowInputMeters);
             NotifyOfPropertyChange(() => CanShowOutputMeters);
             NotifyOfPropertyChange(() => CanShowGroupArrayTapering);
