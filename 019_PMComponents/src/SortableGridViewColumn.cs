@@ -32,21 +32,14 @@ namespace PMComponents
         typeof(SortableGridViewColumn),
         new PropertyMetadata(double.NaN));
     #endregion
-    #region Constructor
-    public SortableGridViewColumn()
-    {
-      // GridViewColumn has no Width changed event, so OnPropertyChanged is used to watch the Width
-      // dependency property.
-      dpDescr = DependencyPropertyDescriptor.FromProperty(GridViewColumn.WidthProperty, typeof(GridViewColumn));
-    }
-    #endregion
+    // GridViewColumn has no Width changed event, so OnPropertyChanged is used to watch the Width
+    // dependency property.
     protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
     {
       base.OnPropertyChanged(e);
       if (e.Property == GridViewColumn.WidthProperty)
         OnWidthChanged(this, EventArgs.Empty);
     }
-    private DependencyPropertyDescriptor dpDescr;
     /// <summary> Delegate that is called when width changed</summary>  
     private void OnWidthChanged(object sender, EventArgs e)
     {

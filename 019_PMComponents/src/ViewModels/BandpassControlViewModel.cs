@@ -289,7 +289,6 @@ namespace PMComponents.ViewModels
             if (!IsDragging)
             {
                 OnClick();
-                _dragStarted = false;
                 if (source != null)
                 {
                     source.ReleaseMouseCapture();
