@@ -360,6 +360,37 @@ namespace PMShell.Tests
             Assert.That(manager.FoHEngineer, Is.Null);
         }
 
+        [Serializable]
+        private class ReadBack
+        {
+            public static int Count;
+
+            [System.Runtime.Serialization.OnDeserialized]
+            private void Deserialized(System.Runtime.Serialization.StreamingContext context) { Count++; }
+        }
+
+        [Test]
+        public void AnAccessControlEntryWhoseDataWasReplacedIsRefusedBeforeAnyOfItsObjectsIsBuilt()
+        {
+            PMAccessControlManager.DestroyInstance();
+            PMAccessControlManager.CreateInstance();
+            PMAccessControlManager.Instance.SystemEngineer = new PMUser(PMUserType.SystemEngineer, MD5HashPassword.hashPassword("se"));
+            string entry = WrittenAccessControlEntry();
+            string data = XElement.Parse(entry).Element("PMAccessControlData").Value;
+            byte[] written = Convert.FromBase64String(data);
+            // Another list in place of the users, the written hash kept after it.
+            var stream = new MemoryStream();
+            new BinaryFormatter().Serialize(stream, new List<object> { new ReadBack() });
+            stream.Write(written, written.Length - 20, 20);
+            byte[] bytes = stream.ToArray();
+            ReadBack.Count = 0;
+
+            Assert.That(PMAccessControlManager.FromXml(new XmlTextReader(new StringReader(entry.Replace(data, Convert.ToBase64String(bytes))
+                .Replace("Len=\"" + written.Length + "\"", "Len=\"" + bytes.Length + "\"")))), Is.False);
+            Assert.That(ReadBack.Count, Is.Zero);
+            Assert.That(PMAccessControlManager.Instance.SystemEngineer, Is.Null);
+        }
+
         [Test]
         public void AGuiFunctionIsAllowedWithNoUserAndOtherwiseOnlyByTheUsersPermissions()
         {

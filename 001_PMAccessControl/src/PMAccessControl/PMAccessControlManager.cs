@@ -379,6 +379,24 @@ namespace PMAccessControl
             {
                 if (inputData != null)
                 {
+                    // The hash is written after the data: read it from the last 20 bytes to determine if the file has been modified internally
+                    byte[] hashValue = new byte[20];
+                    Array.Copy(inputData, inputData.Length - 20, hashValue, 0, 20);
+
+                    // Compute the SHA Hash of the stored data set using the API defined unique array, before anything in it is deserialized
+                    byte[] accessControlSignature = new byte[8] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
+
+                    // create the hash to compare with the hash in the file to determin if the file has been modified internally
+                    HMACSHA1 HMACmd5 = new HMACSHA1(accessControlSignature);
+                    byte[] encryptedContentValue = HMACmd5.ComputeHash(inputData, 0, inputData.Length - 20);
+
+                    // Compare the encrypted hashes to determine if the file has been modified
+                    if (!MD5HashPassword.AreEqual(encryptedContentValue, hashValue, 19))
+                    {
+                        TelnetLog.Assert(false, "Unable to read in access control information from xml document.  Document has been modified");
+                        return false;
+                    }
+
                     MemoryStream stream = new MemoryStream(inputData);
 
                 // Ensure that the stream is seeked to the beginning of the file
@@ -387,31 +405,8 @@ namespace PMAccessControl
                     // Setup up the binary formatter object to read custom access control data
                     BinaryFormatter formatter = new BinaryFormatter();
 
-                    // Deserialize the binary stream (without including the hash, since we do not know how long that is)
+                    // Deserialize the binary stream (the hash after it is left unread)
                     List<PMUser> usersFromDeserialization = (List<PMUser>)formatter.Deserialize(stream);
-
-                    // Create the hash to compare with the hash in the file to determine if the file has been modified internally
-                    byte[] hashValue = new byte[20];
-                    int read = stream.Read(hashValue, 0, 20);
-
-                    // Create a new memory stream after deserializing the contents for an accurate hash of the actual contents inside
-                    stream = new MemoryStream();
-                    formatter.Serialize(stream, usersFromDeserialization);
-
-                    // Compute the SHA Hash of the current data set using the API defined unique array (IMPORTANT: This array must be the same number of bytes before and after deserialization)
-                    byte[] accessControlSignature = new byte[8] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
-
-                    // create the hash to compare with the hash in the file to determin if the file has been modified internally
-                    HMACSHA1 HMACmd5 = new HMACSHA1(accessControlSignature);
-                    stream.Position = 0;
-                    byte[] encryptedContentValue = HMACmd5.ComputeHash(stream);
-
-                    // Compare the encrypted hashes to determine if the file has been modified
-                    if (!MD5HashPassword.AreEqual(encryptedContentValue, hashValue, 19))
-                    {
-                        TelnetLog.Assert(false, "Unable to read in access control information from xml document.  Document has been modified");
-                        return false;
-                    }
 
                     foreach (var user in usersFromDeserialization)
                     {
