@@ -597,9 +597,9 @@ namespace Explorer {
             IDeviceStateVariable lastRecalledPresetSV,
             IFunctionStateVariable groupSV) {
             // Worked example: a last-preset value of 3 gives group index 2, so the device's
-            // numbering is one higher than the group's index. A last-preset value of 0 overflows
-            // the byte subtraction and throws OverflowException from Convert.ToByte.
-            byte lastRecalledPresetAsID = Convert.ToByte(Convert.ToByte(lastRecalledPresetSV.Value) - 1);
+            // numbering is one higher than the group's index. A last-preset value of 0 (no preset
+            // recalled yet) wraps to 255, past every preset of the group, so none shows as recalled.
+            byte lastRecalledPresetAsID = unchecked((byte)(Convert.ToByte(lastRecalledPresetSV.Value) - 1));
             // The group value is written, and a change is fired, only when the index really
             // differs, so repeated notifications with the same preset cause no redundant GUI
             // updates.

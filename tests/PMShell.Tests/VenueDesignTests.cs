@@ -132,6 +132,44 @@ namespace PMShell.Tests
         }
 
         [Test]
+        public void AnAmplifierWithStoredPresetsButNoneRecalledYet_GetsItsWholePresetGroup_WithNoPresetShownAsRecalled()
+        {
+            var made = (CrownNode)new StorageNodeFactory().CreateProduct(_products["I-Tech HD Series"], 42, null, null);
+            ((NodeCollectionManager)_root.Resolve(typeof(INodeAggregator), false)).FlatNodes[made.Key] = made;
+            made.StorePreset(1, "Loud");
+            made.StorePreset(2, "Quiet");
+            Assert.AreEqual((ushort)0, System.Convert.ToUInt16(((ICrownBaseNode)made).GetLastPresetSV().Value));
+
+            // The group's function variables (their explorer items do not load under Mono), each at 0.
+            var svs = new Dictionary<IVenueElementKey, Mock<IFunctionStateVariable>>();
+            var fsvFactory = new Mock<IFunctionStateVariableFactory>();
+            fsvFactory.Setup(f => f.MakeFunctionSV(It.IsAny<ushort>(), It.IsAny<string>(), It.IsAny<List<ISVFunction>>(), It.IsAny<FunctionSVMode>(),
+                    It.IsAny<FSVPathLabelBehaviorType>(), It.IsAny<SVFLAGS2>(), It.IsAny<IVenueElementKey>(), It.IsAny<IVenueElementKey>()))
+                .Returns(() =>
+                {
+                    var key = VenueElementKeyFactory.Instance.MakeNewKey(VenueElementKeyType.StateVariableKey);
+                    svs[key] = new Mock<IFunctionStateVariable>();
+                    svs[key].Setup(sv => sv.Value).Returns((byte)0);
+                    return key;
+                });
+            fsvFactory.Setup(f => f.FindFSV(It.IsAny<IVenueElementKey>())).Returns<IVenueElementKey>(key => svs[key].Object);
+            var clm = new Mock<IControlLinkManager>();
+            var store = new Explorer.CrownFunctionSVStore(null, (INodeAggregator)_root.Resolve(typeof(INodeAggregator), false), null, null, null,
+                clm.Object, new Mock<IStateVariableChangedNotificationService>().Object, fsvFactory.Object, null, null);
+
+            // The amplifier's item in the venue explorer gets the device's preset group.
+            var item = new Mock<IVenueExplorerItem>();
+            item.Setup(i => i.Model).Returns(made);
+            store.TryAddItemToCrownStore(item.Object);
+
+            var group = svs.Values.First();
+            group.Verify(sv => sv.ProvideNewFunctionList(It.Is<List<ISVFunction>>(functions => functions.Count == 2)));
+            // No preset is shown as recalled: the group's value is past its two presets.
+            group.Verify(sv => sv.SetValueWithoutCallingFunctions(It.Is<byte>(value => value >= 2)));
+            clm.Verify(c => c.AttachStateVariableToYearningControls(It.IsAny<IDeviceStateVariable>()), Times.Exactly(3));
+        }
+
+        [Test]
         public void Rename_WhileDesigningADevicesNameIsEditable_TheNodeCollectionRenamesIt_AndRefusesAnEmptyName()
         {
             // A device view model lets its name be edited in the pre-show's idle (offline) state.
