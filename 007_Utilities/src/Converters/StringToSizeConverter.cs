@@ -20,14 +20,14 @@ namespace Utilities.Converters
 
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // ConvertTo is given the binding's target type, so the target must be a type
-            // SizeConverter can produce.
-            return converter.ConvertTo(value, targetType);
+            return converter.ConvertFrom(value);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            return converter.ConvertFrom(value);
+            // ConvertTo is given the binding's source type, so the source must be a type
+            // SizeConverter can produce.
+            return converter.ConvertTo(value, targetType);
         }
 
         #endregion
