@@ -57,10 +57,10 @@ namespace Controls
                         ItemWidth = availableWidth;
                     }
                 }
+                // Counts only the measures that lay children out in rows, so the widest-child scan
+                // runs on the first of them, even when the children are added after the first pass.
+                _loadCount++;
             }
-            // Counts every measure, including vertical or empty ones, so the widest-child scan
-            // runs only on the first measure pass.
-            _loadCount++;
             return base.MeasureOverride(availableSize);
         }
     }
