@@ -700,6 +700,27 @@ namespace PMShell.Tests
             Assert.IsInstanceOf<SVToolStripMenuItem>(forBoth[0]);
             Assert.IsFalse(((SVToolStripMenuItem)forBoth[0]).IsMultipleControl);
         }
+
+        [Test]
+        public void AnEmptyFaderCapImageOpensTheImagePickerAndTakesTheImagePicked()
+        {
+            var picked = new Bitmap(8, 4);
+            var editorService = new Moq.Mock<System.Windows.Forms.Design.IWindowsFormsEditorService>();
+            editorService.Setup(s => s.ShowDialog(Moq.It.IsAny<System.Windows.Forms.Form>()))
+                .Returns((System.Windows.Forms.Form picker) =>
+                {
+                    // As the picker's Browse does with the file chosen.
+                    picker.GetType().GetField("_Image").SetValue(picker, picked);
+                    picker.GetType().GetField("_ResType").SetValue(picker, ResType.FILE);
+                    return System.Windows.Forms.DialogResult.OK;
+                });
+            var provider = new Moq.Mock<IServiceProvider>();
+            provider.Setup(p => p.GetService(typeof(System.Windows.Forms.Design.IWindowsFormsEditorService))).Returns(editorService.Object);
+
+            object value = new SliderImageEditor().EditValue(Moq.Mock.Of<System.ComponentModel.ITypeDescriptorContext>(), provider.Object, null);
+
+            Assert.AreSame(picked, value);
+        }
     }
 
     [TestFixture]

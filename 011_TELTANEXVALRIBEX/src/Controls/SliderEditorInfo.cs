@@ -209,7 +209,7 @@ namespace TELTANEX.VALRIBEX.Controls
 
         public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
         {
-            if (context != null && provider != null && value != null)
+            if (context != null && provider != null)
             {
                 edSrv = (IWindowsFormsEditorService)provider.GetService(typeof(IWindowsFormsEditorService));
 
