@@ -16,11 +16,11 @@ namespace Venue
 
                  new DeviceStateMediatorRow()
                 {
-                    // Any row with IsMatched false and off network stops here, so the LED-specific
-                    // unmatched rows below are reached only when this one fails to match. Its
-                    // enabled state is left at the type's default.
+                    // This row applies only while on the network and unmatched. When off the
+                    // network, it falls through to the rows below. Its enabled state is left at
+                    // the type's default.
                     IsMatchedDevicesMode = true,
-                    IsOnNetwork = false,
+                    IsOnNetwork = true,
                     IsMatched = false,
                     DeviceState = DeviceStateType.UnMatched,
                     DeviceStateText ="UNMATCHED",

@@ -411,6 +411,24 @@ namespace PMShell.Tests
         }
 
         [Test]
+        public void Switch_MatchedDevicesModeShowsASwitchThatLeftTheNetworkUnmatchedAndEnabled()
+        {
+            var device = new Mock<IVenueDevice>();
+            var networkSwitch = device.As<IGenericSwitch>();
+            var mediator = new NetworkSwitchStateMediator(device.Object, new Mock<INodeAggregator>().Object,
+                new Mock<IEventAggregator>().Object, _modes.Object, _products, new Mock<INetworkSwitchMonitor>().Object);
+            _mode = Online.ActivateDevices;
+            mediator.Handle(new Mock<IModeEnteredMessage>().Object);
+
+            networkSwitch.Raise(s => s.SwitchOnlineStatusChanged += null, networkSwitch.Object, true);
+            Assert.AreEqual(DeviceStateEnabledType.MatchedOnly, mediator.DeviceStateEnabled);
+
+            networkSwitch.Raise(s => s.SwitchOnlineStatusChanged += null, networkSwitch.Object, false);
+            Assert.AreEqual(DeviceStateType.UnMatched, mediator.DeviceState);
+            Assert.AreEqual(DeviceStateEnabledType.Enabled, mediator.DeviceStateEnabled);
+        }
+
+        [Test]
         public void PMDevice_MatchAndSyncModeShowsAMatchedDeviceAsMatching()
         {
             var modes = new HashSet<Enum> { PMPreShowWorkflow.MatchAndSyncDevices };
