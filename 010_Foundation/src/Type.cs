@@ -928,6 +928,7 @@ namespace Foundation
         Monitors,
         Stand,
         AdHoc,
+        Left,
         Right,
         Reverse,
         Line,

@@ -334,7 +334,7 @@ namespace Venue.ViewModels
                 }
                 else
                 {
-                    container = array.IsStackedOnEnd ? SpeakerContainers.Undefined : SpeakerContainers.Line;
+                    container = array.IsStackedOnEnd ? SpeakerContainers.Left : SpeakerContainers.Line;
                 }
             }
             else
