@@ -206,9 +206,8 @@ namespace Venue.ViewModels
 
             fileType = GetFileFromCmdArgs(out fileName);
 
-            // Any recognised type counts as opened on a file, including Device, which the switch
-            // below has no case for: it sets _isVenueFileLoaded but loads nothing and does not
-            // call RevertToDefault.
+            // Any recognised type counts as opened on a file, including Device: a device file
+            // loads into devices of a venue and a start has none, so it opens the default venue.
             var isOpenedOnFile = !(fileType == LoadFileType.Unknown);
 
             if (!isOpenedOnFile)
@@ -234,6 +233,9 @@ namespace Venue.ViewModels
                     {
                         case LoadFileType.AudioArchitect:
                             LoadVenueFile(fileName);
+                            break;
+                        case LoadFileType.Device:
+                            RevertToDefault();
                             break;
                         case LoadFileType.Panel:
                             RevertToDefault();
