@@ -139,9 +139,10 @@ namespace Venue.ViewModels
         }
         private void ncmEvents_IsMatchedChanged(IAddressableDevice node)
         {
-            var _device = node as IAKGHubNode;
-            // The address test compares the node with itself, so every hub whose match state
-            // changes updates its receivers, whatever this view model shows.
+            var _device = _model as IAKGHubNode;
+            // Reacts only when this view model is a hub and the node whose match state changed is
+            // that hub; each receiver in its slots is then matched and online with it, or
+            // unmatched and offline with it.
             if (_device != null && !this.IsHUB && _device.Address == node.Address)
             {
                 var _velrovelNodes = _device.SlotItems.Where(n => n.Device != null).Select(n => n.Device);
@@ -152,8 +153,8 @@ namespace Venue.ViewModels
                 {
                     if (vd != null)
                     {
-                        (vd).IsMatched = true;
-                        (vd).Online = true;
+                        (vd).IsMatched = node.IsMatched;
+                        (vd).Online = node.IsMatched;
                         this.NotifyOfPropertyChange(() => this.IPAddress);
                         NotifyOfPropertyChange(() => this.ShowOffline);
                         NotifyOfPropertyChange(() => this.Online);
