@@ -620,9 +620,10 @@ namespace Venue.ViewModels
                         string dataType = dev.BandName.Split(new char[] { '-' }).FirstOrDefault();
                         SelectedBand = (dev.BandName).Replace(dataType + "-", "");
                         var hub = FindHUBFromAddress(dev.HUBAddress);
-                        // FindHUBFromAddress returns null when no hub has that address, and
-                        // hub.Address then throws.
-                        SelectedHUB = GetPropertyItem(hub.Address, "HUB");
+                        // FindHUBFromAddress returns null when no hub has that address; the
+                        // selected hub is then left as it is.
+                        if (hub != null)
+                            SelectedHUB = GetPropertyItem(hub.Address, "HUB");
                     }
                 }
             }
