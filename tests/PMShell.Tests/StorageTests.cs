@@ -131,6 +131,17 @@ namespace PMShell.Tests
       }
 
       [Test]
+      public void AContainerSavedWhileItsPanelPaneIsClosedKeepsItsPanelId()
+      {
+         var rack = new ContainerPanelModel("Rack", null) { ContainerPanelId = new FormId(3, 4, 7) };
+
+         var read = new ContainerPanelModel(string.Empty, rack.Key);
+         read.FromXml(rack.ToXml());
+
+         Assert.That(read.ContainerPanelId, Is.EqualTo(new FormId(3, 4, 7)));
+      }
+
+      [Test]
       public void Node_IsFoundByAddressAndRenamedInItsFolder()
       {
          var root = new RootNodeCollection();

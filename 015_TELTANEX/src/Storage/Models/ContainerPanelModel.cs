@@ -101,15 +101,12 @@ namespace Storage.Models
 
             if (this.ContainerPanelId != null)
             {
-                // The id is saved only while its pane is active; an id whose pane is closed is
-                // left out of the XML.
-                if (PaneFinder.IsPaneActive(ContainerPanelId))
-                {
-                    var containerPanelIdElm = new XElement("ContainerPanelId");
-                    containerPanelIdElm.SetAttributeValue("PanelFormId", this.ContainerPanelId);
+                // The id is saved whether or not its pane is open, so the container's panel keeps
+                // its form id after a reload.
+                var containerPanelIdElm = new XElement("ContainerPanelId");
+                containerPanelIdElm.SetAttributeValue("PanelFormId", this.ContainerPanelId);
 
-                    element.Add(containerPanelIdElm);
-                }
+                element.Add(containerPanelIdElm);
             }
         }
 
