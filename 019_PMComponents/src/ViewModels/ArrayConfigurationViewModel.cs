@@ -574,13 +574,15 @@ namespace PMComponents.ViewModels
                     {
                         // For a sub-only array, "EQ only" is held as the top box mode with the sub
                         // mode Off. The getter above maps this state back to EqOnly for display.
-                        TopBoxCircuitMode = BasicCircuitModes.EqOnly;
+                        // The sub mode is written first, so that the check the TopBoxCircuitMode
+                        // setter runs sees it.
                         _model.SubwooferCircuitMode = BasicCircuitModes.Off;
+                        TopBoxCircuitMode = BasicCircuitModes.EqOnly;
                     }
                     else
                     {
-                        TopBoxCircuitMode = BasicCircuitModes.EqAndOutput;
                         _model.SubwooferCircuitMode = value;
+                        TopBoxCircuitMode = BasicCircuitModes.EqAndOutput;
                     }
 
                     // The TopBoxCircuitMode setter stores its VerifyDataDeletion result in
