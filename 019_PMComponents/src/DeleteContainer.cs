@@ -77,13 +77,14 @@ namespace PMComponents
         {
             EQTuningPanelViewModel tuningPanelVm = ServiceLocator.Instance.GetService<IEQTuningPanelViewModel>() as EQTuningPanelViewModel;
 
-            // Without the EQ tuning panel view model, nothing is deleted, neither group EQs nor
-            // objects.
-            if (tuningPanelVm == null) { return; }
-
-            foreach (IGroupingItemModel model in groups)
+            // Without the EQ tuning panel view model, no group EQ is deleted; the objects are
+            // removed all the same.
+            if (tuningPanelVm != null)
             {
-                tuningPanelVm.DeleteGroupEQ(model.GuidId);
+                foreach (IGroupingItemModel model in groups)
+                {
+                    tuningPanelVm.DeleteGroupEQ(model.GuidId);
+                }
             }
 
             // Selected speaker arrays and distributed fills are expanded to all their aliases
