@@ -260,11 +260,11 @@ namespace PMShell
                         return false;
                     break;
                 case logCategory.User:
-                    if (!Options.CustomizeWarningsDialogViewModel.EvalBits(_logEntryOptions, WarningOptions.ShowCommonCategory))
+                    if (!Options.CustomizeWarningsDialogViewModel.EvalBits(_logEntryOptions, WarningOptions.ShowUserCategory))
                         return false;
                     break;
                 case logCategory.Common:
-                    if (!Options.CustomizeWarningsDialogViewModel.EvalBits(_logEntryOptions, WarningOptions.ShowUserCategory))
+                    if (!Options.CustomizeWarningsDialogViewModel.EvalBits(_logEntryOptions, WarningOptions.ShowCommonCategory))
                         return false;
                     break;
             }
