@@ -281,6 +281,10 @@ namespace PMShell
 			}
 
 			// do login
+			if (result == AuthenticationResult.LoggedOn)
+			{
+				return true;
+			}
 			if (!AccessControlManager.HasDefaultUser && !ACLoginTester.HasCredentails)
 			{
 				// should never happen since we can't create such a file ourselves.

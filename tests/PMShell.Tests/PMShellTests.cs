@@ -279,6 +279,69 @@ namespace PMShell.Tests
             }
         }
 
+        /// <summary>
+        /// A venue file whose users have access control on (the admin has a password), opened as
+        /// ReadAccessControl opens it: a user other than the default one logs on, then a wrong
+        /// password is entered.
+        /// </summary>
+        [Test]
+        public void VenueFile_AnAccessControlledFileLoadsAfterAUserLogsOn_AFailedLoginRefusesIt()
+        {
+            var users = new[]
+            {
+                new AccessControl.AccessControlUserInfo { userName = "Admin", passwordHash = AccessControl.MD5HashPassword.hashPassword("venue") },
+                new AccessControl.AccessControlUserInfo { userName = "foh", passwordHash = AccessControl.MD5HashPassword.hashPassword("foh"), IsDefaultUser = true },
+                new AccessControl.AccessControlUserInfo { userName = "op", passwordHash = AccessControl.MD5HashPassword.hashPassword("op") }
+            };
+            var binary = new MemoryStream();
+            new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(binary, users);
+            var xml = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(string.Format(
+                "<DataAccessControl Version=\"1.0.0.1\"><AccessControlData>{0}</AccessControlData></DataAccessControl>", System.Convert.ToBase64String(binary.ToArray()))));
+            xml.Position = xml.Length;
+            using (var file = new FileStream(_path, FileMode.Create))
+            {
+                var toc = new List<VenueFileEntry>();
+                file.Seek(12 + 33, SeekOrigin.Begin);
+                FileHelper.CreateVenueFileEntry(EntryType.AccessControl, xml, true, file, toc);
+                file.Seek(0, SeekOrigin.Begin);
+                file.Write(new PMVenueFileHeader(1, 4.0f, 0xDEADBEEF).ToByteArray(), 0, 12);
+                file.Write(toc[0].ToByteArray(), 0, 33);
+            }
+            var login = new Mock<ISystemFunctions>();
+            var preferences = TeltaNexApplication.PMPreferences;
+            TeltaNexApplication.PMPreferences = new Mock<IPMPreferences>().Object;
+            AccessControl.AccessControlManager.DestroyInstance();
+            AccessControl.AccessControlManager.CreateInstance(null, null);
+            System.Func<Foundation.Interfaces.Events.User.AuthenticationResult, bool> open = result =>
+            {
+                login.Setup(f => f.AuthenticateAndChangeUser(Foundation.Interfaces.Events.User.AuthenticationMode.Login)).Returns(result);
+                // The full constructor's other services do not load under Mono; only the login one is used.
+                var reader = Reader();
+                typeof(PMVenueFileReader).GetField("_systemFunctions", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(reader, login.Object);
+                try
+                {
+                    return reader.ReadAccessControl();
+                }
+                finally
+                {
+                    reader.Close();
+                }
+            };
+            try
+            {
+                Assert.That(open(Foundation.Interfaces.Events.User.AuthenticationResult.LoggedOn), Is.True);
+                Assert.That(AccessControl.AccessControlManager.CurrentSession.IsAccessControlEnabled, Is.True);
+
+                Assert.That(open(Foundation.Interfaces.Events.User.AuthenticationResult.Failed), Is.False);
+                Assert.That(AccessControl.AccessControlManager.CurrentSession.IsAccessControlEnabled, Is.False);
+            }
+            finally
+            {
+                AccessControl.AccessControlManager.DestroyInstance();
+                TeltaNexApplication.PMPreferences = preferences;
+            }
+        }
+
         [Test]
         public void StateVariableItemService_SlugsTakeTheParameterNameAndValue_UnattachedItemsKeepTheText()
         {

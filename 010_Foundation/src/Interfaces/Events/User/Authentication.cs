@@ -13,6 +13,14 @@ namespace Foundation.Interfaces.Events.User
     /// </summary>
     public enum AuthenticationResult
     {
-        DefaultUser
+        DefaultUser,
+        /// <summary>
+        /// A user other than the default one logged on with the right password.
+        /// </summary>
+        LoggedOn,
+        /// <summary>
+        /// No valid user name and password were entered.
+        /// </summary>
+        Failed
     }
 }
