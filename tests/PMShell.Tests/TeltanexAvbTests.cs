@@ -96,6 +96,25 @@ namespace PMShell.Tests
       }
 
       [Test]
+      public void HiQNetTalker_AModeChangeIsAnnouncedAsTheModeAndTheIdChangeCarriesTheId()
+      {
+         StorageTests.CreateManagerWithNode12();
+         var config = new StateVariable(1, 1, null) { Value = "stream= Direct:" + ID + "@0,1 inputs=a,b" };
+         IHiQNetAVBTalkerStream talker = AVBTalkerStreamFactory.Create(0, config, new StateVariable(1, 2, null), new StateVariable(1, 3, null), new StateVariable(1, 4, null) { Value = "Main" });
+         var changes = new List<StreamChangesEventArgs>();
+         talker.PropertyChanged += (s, e) => changes.Add((StreamChangesEventArgs)e);
+
+         config.Value = "stream= MultiCast:" + ID + "@0,1 inputs=a,b";
+         config.FireChangeNotification(this, eSvChangeType.Programmatic);
+
+         var mode = changes.Single(c => c.PropertyName == "StreamMode");
+         Assert.That(mode.OldValue, Is.EqualTo(AvbStreamMode.Direct));
+         Assert.That(mode.NewValue, Is.EqualTo(AvbStreamMode.MultiCast));
+         var id = changes.Single(c => c.PropertyName == "StreamId");
+         Assert.That(id.NewValue, Is.EqualTo("MultiCast:" + ID));
+      }
+
+      [Test]
       public void ThirdPartyTalkers_AreSavedWithTheVenueAndReadBackOncePerStreamId()
       {
          StorageTests.CreateManagerWithNode12();

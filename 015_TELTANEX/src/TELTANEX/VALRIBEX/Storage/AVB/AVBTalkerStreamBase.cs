@@ -83,7 +83,7 @@ namespace TELTANEX.VALRIBEX.Storage.AVB
                 {
                     var oldValue = _streamMode;
                     _streamMode = value;
-                    NotifyPropertyChanged("StreamId", oldValue, _streamMode);
+                    NotifyPropertyChanged("StreamMode", oldValue, _streamMode);
                 }
             }
         }
