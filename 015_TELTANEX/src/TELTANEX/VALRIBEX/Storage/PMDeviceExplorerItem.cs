@@ -290,8 +290,8 @@ namespace TELTANEX.VALRIBEX.Storage
             // amp-mode change, so the handler is removed before it is added to avoid duplicates.
             PopulateOutputChannels(node);
 
-            // This handler is added without removing it first, so each repopulate adds another
-            // subscription and recalled presets are handled repeatedly.
+            // Removed before it is added too, so each repopulate keeps a single subscription.
+            node.NodePresetRecalled -= OnNodePresetRecalled;
             node.NodePresetRecalled += OnNodePresetRecalled;
 
             foreach (var virtualDevice in node.VirtualDevices)
