@@ -1246,6 +1246,11 @@ namespace PMShell.ViewModels
                 _locateControl = GetLocateControl();
             }
 
+            if (_locateControl == null)
+            {
+                return;
+            }
+
             // The caption names the action that the next press will perform.
             _locateControl.Caption = isOn ? "Disable Locate" : "Enable Locate";
             SetLocateDeviceImageOn(isOn);
