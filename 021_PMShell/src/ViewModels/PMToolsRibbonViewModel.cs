@@ -322,7 +322,8 @@ namespace PMShell.ViewModels
             {
                 // Firmware update also needs an active network. NetworkStateChanged refreshes this
                 // guard when that changes.
-                return CanEnableToolsTab && NodeCollectionManager.Instance.IsNetworkActive();
+                return CanEnableToolsTab && NodeCollectionManager.Instance != null &&
+                       NodeCollectionManager.Instance.IsNetworkActive();
             }
         }
 
