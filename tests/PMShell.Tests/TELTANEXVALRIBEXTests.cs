@@ -721,6 +721,28 @@ namespace PMShell.Tests
 
             Assert.AreSame(picked, value);
         }
+
+        [Test]
+        public void AnEmptyFaderCapImageInfoOpensTheImagePickerAndTakesTheCapPicked()
+        {
+            const string cap = "TELTANEX.VALRIBEX.Controls.Images.Faders.Slider1.png";
+            var editorService = new Moq.Mock<System.Windows.Forms.Design.IWindowsFormsEditorService>();
+            editorService.Setup(s => s.ShowDialog(Moq.It.IsAny<System.Windows.Forms.Form>()))
+                .Returns((System.Windows.Forms.Form picker) =>
+                {
+                    // As the picker's tile click does with the cap clicked.
+                    picker.GetType().GetField("_ResourceName").SetValue(picker, cap);
+                    picker.GetType().GetField("_ResType").SetValue(picker, ResType.THIS_DLL);
+                    return System.Windows.Forms.DialogResult.OK;
+                });
+            var provider = new Moq.Mock<IServiceProvider>();
+            provider.Setup(p => p.GetService(typeof(System.Windows.Forms.Design.IWindowsFormsEditorService))).Returns(editorService.Object);
+
+            var value = new SliderImageInfoEditor().EditValue(Moq.Mock.Of<System.ComponentModel.ITypeDescriptorContext>(), provider.Object, null) as ImageInfoItem;
+
+            Assert.IsNotNull(value);
+            Assert.AreEqual(cap, value.ResourceName);
+        }
     }
 
     [TestFixture]

@@ -168,8 +168,7 @@ namespace TELTANEX.VALRIBEX.Controls
 
         public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
         {
-            // A null value also skips the dialog and returns the value unchanged.
-            if (context != null && provider != null && value != null)
+            if (context != null && provider != null)
             {
                 edSrv = (IWindowsFormsEditorService)provider.GetService(typeof(IWindowsFormsEditorService));
 
