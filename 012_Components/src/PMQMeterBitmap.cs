@@ -19,11 +19,7 @@ namespace Components
     public class PMQMeterBitmap 
         : PMSeparatelyThreadedBitmapMeters
     {
-        /// <summary>
-        /// The constructor ignores its service argument, so each instance uses its own new service
-        /// here.
-        /// </summary>
-        DispatcherTimerSharingService _dispatcherSharingService = new DispatcherTimerSharingService();
+        DispatcherTimerSharingService _dispatcherSharingService;
 
         List<QMeterMapViewModel.MeterMapItem> _meters = new List<QMeterMapViewModel.MeterMapItem>();
 
@@ -34,6 +30,7 @@ namespace Components
         public PMQMeterBitmap(DispatcherTimerSharingService dispatcherSharingService, int pixelWidth, int pixelHeight, Color backGround)
             : base()
         {
+            _dispatcherSharingService = dispatcherSharingService;
             _pixelHeight = pixelHeight;
             _pixelWidth = pixelWidth;
 
