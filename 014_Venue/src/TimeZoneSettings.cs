@@ -261,13 +261,13 @@ namespace Venue
 			{
 				DSTType = DSTType.US;
 
-				StartCount = WeekCount.First;
+				StartCount = WeekCount.Second;
 				StartDOW = DayOfWeek.Sunday;
 				StartMonth = MonthOfYear.March;
 				StartDay = 1;
 				StartHour = 2;
 				StartMinute = 0;
-				EndCount = WeekCount.Last;
+				EndCount = WeekCount.First;
 				EndDOW = DayOfWeek.Sunday;
 				EndMonth = MonthOfYear.November;
 				EndDay = 1;

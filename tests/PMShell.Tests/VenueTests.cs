@@ -168,7 +168,7 @@ namespace PMShell.Tests
             var settings = new TimeZoneSettings();
 
             CollectionAssert.AreEqual(
-                new byte[] { 1, 1, 3, 1, 11, 1, 5, 0, 0, 2, 0, 2, 0, 0, 0, 0, 0 },
+                new byte[] { 1, 1, 3, 1, 11, 2, 1, 0, 0, 2, 0, 2, 0, 0, 0, 0, 0 },
                 settings.ToByteAray());
         }
 
