@@ -244,17 +244,17 @@ namespace Venue
 
 				// Day 1 is set as well as the week-count rule, so both ways of giving the date
 				// have a value.
-				StartCount = WeekCount.Fourth;
+				StartCount = WeekCount.First;
 				StartDOW = DayOfWeek.Sunday;
-				StartMonth = MonthOfYear.March;
+				StartMonth = MonthOfYear.April;
 				StartDay = 1;
-				StartHour = 1;
+				StartHour = 2;
 				StartMinute = 0;
-				EndCount = WeekCount.Fourth;
+				EndCount = WeekCount.Last;
 				EndDOW = DayOfWeek.Sunday;
 				EndMonth = MonthOfYear.October;
 				EndDay = 1;
-				EndHour = 1;
+				EndHour = 2;
 				EndMinute = 0;
 			}
 			else if (type == DSTType.USA_2007)

@@ -173,6 +173,16 @@ namespace PMShell.Tests
         }
 
         [Test]
+        public void TimeZoneSettings_TheLegacyUSRuleRunsFromTheFirstSundayOfAprilToTheLastSundayOfOctober_At2AM()
+        {
+            var settings = new TimeZoneSettings();
+            settings.SetDefaults(DSTType.USA_Legacy);
+
+            Assert.AreEqual(new object[] { WeekCount.First, MonthOfYear.April, 2, WeekCount.Last, MonthOfYear.October, 2 },
+                new object[] { settings.StartCount, settings.StartMonth, settings.StartHour, settings.EndCount, settings.EndMonth, settings.EndHour });
+        }
+
+        [Test]
         public void AudioVenueOptions_RoundTripThroughTheVenueFile_AFileBeforeVersion15KeepsTheDefaults()
         {
             var saved = new AudioVenueOptions
