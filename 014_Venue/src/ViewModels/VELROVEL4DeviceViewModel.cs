@@ -530,9 +530,8 @@ namespace Venue.ViewModels
                         vdevice.ProductInfo.NodeClassID == 206)
                     {
                         IAKGNHNode device = vdevice as IAKGNHNode;
-                        // Only the low byte of the venue address is compared, so addresses 0x0105
-                        // and 0x0205 both match a domain address of 5.
-                        if (device != null && (byte)device.Address == domainaddress)
+                        // The whole venue address is compared with the domain address.
+                        if (device != null && device.Address == domainaddress)
                         {
                             return vdevice;
                         }

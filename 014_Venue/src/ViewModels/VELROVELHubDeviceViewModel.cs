@@ -187,8 +187,8 @@ namespace Venue.ViewModels
 
 		private IVenueDevice FindExistingVenueDevice(UInt16 domainaddress)
 		{
-			// Only class IDs 200, 201, 202, 205, 206 and 207 are searched, and only the low byte of each
-			// node address is compared with domainaddress.
+			// Only class IDs 200, 201, 202, 205, 206 and 207 are searched, and each whole node
+			// address is compared with domainaddress.
 			foreach (var vn in _nodeAggregator.Root.AllVenueDevices)
 			{
 				if (vn is IAKGNHNode)
@@ -202,7 +202,7 @@ namespace Venue.ViewModels
 					)
 					{
 						IAKGNHNode nodeType = vn as IAKGNHNode;
-						if (nodeType != null && (Byte)nodeType.Address == domainaddress)
+						if (nodeType != null && nodeType.Address == domainaddress)
 						{
 							return vn;
 						}
