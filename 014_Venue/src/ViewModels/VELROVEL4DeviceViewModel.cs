@@ -637,10 +637,9 @@ namespace Venue.ViewModels
                 var hubVar = FindHUBFromAddress(device.AssociatedHubAddress);
                 if (hubVar != null)
                 {
-                    var slot = hubVar.SlotItems.Where(d => d.Device == device).Select(element => element.ID).FirstOrDefault();
-                    // Slot ID 0 is also what FirstOrDefault gives when no slot holds this device,
-                    // so slot 0 cannot open the screen.
-                    if ((byte)slot != 0)
+                    // Slot IDs start at 0, so the screen opens when any slot of the hub holds
+                    // this device.
+                    if (hubVar.SlotItems.Any(d => d.Device == device))
                         CreateAndShowScreen();
                 }
                 else

@@ -173,11 +173,9 @@ namespace Venue.ViewModels
 
                             if (connectedHub != null)
                             {
-                                // FirstOrDefault yields 0 when the device sits in no slot of the
-                                // hub, so a nonzero slot means the device is still assigned to
-                                // that hub.
-                                var _slot = (byte) connectedHub.SlotItems.Where(d => d.Device == _device).Select(element => element.ID).FirstOrDefault();
-                                if (_slot != 0)
+                                // Slot IDs start at 0, so the device is still assigned to that
+                                // hub when any of its slots holds it.
+                                if (connectedHub.SlotItems.Any(d => d.Device == _device))
                                 {
                                     return false;
                                 }
