@@ -362,13 +362,13 @@ namespace Venue.ViewModels
 
         void UpdateAssociation()
         {
-            // Expects a selected hub; a null _hubSelected or an address with no hub throws here or
-            // at hub.SlotItems.
+            // Expects a selected hub; a null _hubSelected throws here, and a hub no longer in the
+            // venue links nothing.
             var hub = this.FindHUBFromAddress(_hubSelected.Device.Address);
             // The device's old slot and any device already in the chosen slot are cleared before
             // linking, so a slot holds one device and a device one slot.
             RemoveAllocateSlotIfAny(hub);
-            if (_slotSelected != null)
+            if (hub != null && _slotSelected != null)
             {
                 hub.SlotItems.Where(i => i == _slotSelected).FirstOrDefault().Device = device;
                 device.AssociatedHubAddress = hub.Address;
