@@ -515,8 +515,8 @@ namespace TELTANEX.VALRIBEX.Storage
             {
                 var griddedCollection = ((ITreeViewItem)venueItem).Model as IGriddedNodeCollection;
                 // ContainerInfo is refreshed only when the renamed gridded collection's new name
-                // equals this device's stored container name.
-                if (griddedCollection != null
+                // equals this device's stored container name (a device that is not a node has none).
+                if (griddedCollection != null && _node != null
                     && ((INameable)griddedCollection).Name.Equals(message.NewName)
                     && _node.VenueData.ContainerName.Equals(((INameable)griddedCollection).Name))
                 {
