@@ -307,6 +307,12 @@ namespace PMShell.Tests
         }
 
         [Test]
+        public void WritingTheAccessControlEntryReportsSuccess()
+        {
+            Assert.That(PMAccessControlManager.ToXml(new XmlTextWriter(new StringWriter())), Is.True);
+        }
+
+        [Test]
         public void PermissionsSetInTheDialogsTreeAreKeptInTheVenueFileAndGateThatUserAfterReading()
         {
             try

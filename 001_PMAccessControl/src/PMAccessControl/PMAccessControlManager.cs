@@ -260,7 +260,7 @@ namespace PMAccessControl
                 xmlTextWriter.WriteBase64(unMappedArray, 0, unMappedArray.Length);
                 xmlTextWriter.WriteEndElement();
                 xmlTextWriter.WriteEndElement();
-
+                return true;
             }
             catch (Exception e)
             {
