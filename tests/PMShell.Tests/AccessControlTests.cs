@@ -366,6 +366,20 @@ namespace PMShell.Tests
             Assert.That(manager.FoHEngineer, Is.Null);
         }
 
+        [Test]
+        public void AnAccessControlEntryWhoseHashDiffersInItsLastByteIsRefused()
+        {
+            PMAccessControlManager.DestroyInstance();
+            PMAccessControlManager.CreateInstance();
+            PMAccessControlManager.Instance.SystemEngineer = new PMUser(PMUserType.SystemEngineer, MD5HashPassword.hashPassword("se"));
+            string entry = WrittenAccessControlEntry();
+            string data = XElement.Parse(entry).Element("PMAccessControlData").Value;
+            byte[] bytes = Convert.FromBase64String(data);
+            bytes[bytes.Length - 1] ^= 1;
+
+            Assert.That(PMAccessControlManager.FromXml(new XmlTextReader(new StringReader(entry.Replace(data, Convert.ToBase64String(bytes))))), Is.False);
+        }
+
         [Serializable]
         private class ReadBack
         {

@@ -391,7 +391,7 @@ namespace PMAccessControl
                     byte[] encryptedContentValue = HMACmd5.ComputeHash(inputData, 0, inputData.Length - 20);
 
                     // Compare the encrypted hashes to determine if the file has been modified
-                    if (!MD5HashPassword.AreEqual(encryptedContentValue, hashValue, 19))
+                    if (!MD5HashPassword.AreEqual(encryptedContentValue, hashValue, 20))
                     {
                         TelnetLog.Assert(false, "Unable to read in access control information from xml document.  Document has been modified");
                         return false;
