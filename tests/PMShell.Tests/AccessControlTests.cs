@@ -296,6 +296,14 @@ namespace PMShell.Tests
             Assert.That(manager.SystemEngineer.UserPermissions.IsPermissionAllowed(PMAccessFunctions.SaveFile), Is.True);
         }
 
+        private static string EntryWrittenForASystemEngineer()
+        {
+            PMAccessControlManager.DestroyInstance();
+            PMAccessControlManager.CreateInstance();
+            PMAccessControlManager.Instance.SystemEngineer = new PMUser(PMUserType.SystemEngineer, MD5HashPassword.hashPassword("se"));
+            return WrittenAccessControlEntry();
+        }
+
         private static string WrittenAccessControlEntry()
         {
             var text = new StringWriter();
@@ -369,10 +377,7 @@ namespace PMShell.Tests
         [Test]
         public void AnAccessControlEntryWhoseHashDiffersInItsLastByteIsRefused()
         {
-            PMAccessControlManager.DestroyInstance();
-            PMAccessControlManager.CreateInstance();
-            PMAccessControlManager.Instance.SystemEngineer = new PMUser(PMUserType.SystemEngineer, MD5HashPassword.hashPassword("se"));
-            string entry = WrittenAccessControlEntry();
+            string entry = EntryWrittenForASystemEngineer();
             string data = XElement.Parse(entry).Element("PMAccessControlData").Value;
             byte[] bytes = Convert.FromBase64String(data);
             bytes[bytes.Length - 1] ^= 1;
@@ -392,10 +397,7 @@ namespace PMShell.Tests
         [Test]
         public void AnAccessControlEntryWhoseDataWasReplacedIsRefusedBeforeAnyOfItsObjectsIsBuilt()
         {
-            PMAccessControlManager.DestroyInstance();
-            PMAccessControlManager.CreateInstance();
-            PMAccessControlManager.Instance.SystemEngineer = new PMUser(PMUserType.SystemEngineer, MD5HashPassword.hashPassword("se"));
-            string entry = WrittenAccessControlEntry();
+            string entry = EntryWrittenForASystemEngineer();
             string data = XElement.Parse(entry).Element("PMAccessControlData").Value;
             byte[] written = Convert.FromBase64String(data);
             // Another list in place of the users, the written hash kept after it.

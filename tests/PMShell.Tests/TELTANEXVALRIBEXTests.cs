@@ -705,19 +705,10 @@ namespace PMShell.Tests
         public void AnEmptyFaderCapImageOpensTheImagePickerAndTakesTheImagePicked()
         {
             var picked = new Bitmap(8, 4);
-            var editorService = new Moq.Mock<System.Windows.Forms.Design.IWindowsFormsEditorService>();
-            editorService.Setup(s => s.ShowDialog(Moq.It.IsAny<System.Windows.Forms.Form>()))
-                .Returns((System.Windows.Forms.Form picker) =>
-                {
-                    // As the picker's Browse does with the file chosen.
-                    picker.GetType().GetField("_Image").SetValue(picker, picked);
-                    picker.GetType().GetField("_ResType").SetValue(picker, ResType.FILE);
-                    return System.Windows.Forms.DialogResult.OK;
-                });
-            var provider = new Moq.Mock<IServiceProvider>();
-            provider.Setup(p => p.GetService(typeof(System.Windows.Forms.Design.IWindowsFormsEditorService))).Returns(editorService.Object);
+            // As the picker's Browse does with the file chosen.
+            var provider = ProviderWhoseImagePickerTakes("_Image", picked, ResType.FILE);
 
-            object value = new SliderImageEditor().EditValue(Moq.Mock.Of<System.ComponentModel.ITypeDescriptorContext>(), provider.Object, null);
+            object value = new SliderImageEditor().EditValue(Moq.Mock.Of<System.ComponentModel.ITypeDescriptorContext>(), provider, null);
 
             Assert.AreSame(picked, value);
         }
@@ -726,22 +717,30 @@ namespace PMShell.Tests
         public void AnEmptyFaderCapImageInfoOpensTheImagePickerAndTakesTheCapPicked()
         {
             const string cap = "TELTANEX.VALRIBEX.Controls.Images.Faders.Slider1.png";
+            // As the picker's tile click does with the cap clicked.
+            var provider = ProviderWhoseImagePickerTakes("_ResourceName", cap, ResType.THIS_DLL);
+
+            var value = new SliderImageInfoEditor().EditValue(Moq.Mock.Of<System.ComponentModel.ITypeDescriptorContext>(), provider, null) as ImageInfoItem;
+
+            Assert.IsNotNull(value);
+            Assert.AreEqual(cap, value.ResourceName);
+        }
+
+        // The designer's editor service, whose image picker is closed with OK after the picked
+        // value is set in the given field.
+        private static IServiceProvider ProviderWhoseImagePickerTakes(string field, object picked, ResType resType)
+        {
             var editorService = new Moq.Mock<System.Windows.Forms.Design.IWindowsFormsEditorService>();
             editorService.Setup(s => s.ShowDialog(Moq.It.IsAny<System.Windows.Forms.Form>()))
                 .Returns((System.Windows.Forms.Form picker) =>
                 {
-                    // As the picker's tile click does with the cap clicked.
-                    picker.GetType().GetField("_ResourceName").SetValue(picker, cap);
-                    picker.GetType().GetField("_ResType").SetValue(picker, ResType.THIS_DLL);
+                    picker.GetType().GetField(field).SetValue(picker, picked);
+                    picker.GetType().GetField("_ResType").SetValue(picker, resType);
                     return System.Windows.Forms.DialogResult.OK;
                 });
             var provider = new Moq.Mock<IServiceProvider>();
             provider.Setup(p => p.GetService(typeof(System.Windows.Forms.Design.IWindowsFormsEditorService))).Returns(editorService.Object);
-
-            var value = new SliderImageInfoEditor().EditValue(Moq.Mock.Of<System.ComponentModel.ITypeDescriptorContext>(), provider.Object, null) as ImageInfoItem;
-
-            Assert.IsNotNull(value);
-            Assert.AreEqual(cap, value.ResourceName);
+            return provider.Object;
         }
     }
 
